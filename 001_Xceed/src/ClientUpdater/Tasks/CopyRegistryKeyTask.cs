@@ -1,0 +1,54 @@
+using System;
+using Microsoft.Win32;
+
+namespace ClientUpdater.Tasks
+{
+    public class CopyRegistryKeyTask : ITask
+    {
+        public void Execute()
+        {
+            try
+            {
+                string productsFolderPath = string.Format(@"SOFTWARE\{0}", "OnlineBackupClient");
+                RegistryKey srcRootKey = Registry.LocalMachine.OpenSubKey(productsFolderPath);
+                if (srcRootKey == null)
+                {
+                    srcRootKey = Registry.LocalMachine.OpenSubKey(productsFolderPath);
+                    if (srcRootKey == null)
+                        throw new ApplicationException("Failed to open HKLM\\" + productsFolderPath);
+
+                    RegistryKey srcParentKey;
+                    try
+                    {
+                        srcParentKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE", true);
+                    }
+                    catch (Exception ex)
+                    {
+                        throw new ApplicationException(@"Failed to open HKLM\SOFTWARE for writing: " + ex.Message);
+                    }
+
+                    try
+                    {
+                        srcParentKey = srcParentKey.CreateSubKey("OnlineBackupClient");
+                    }
+                    catch (Exception ex)
+                    {
+                        throw new ApplicationException(@"Failed to create HKLM\SOFTWARE\OnlineBackupClient : " + ex.Message);
+                    }
+
+                    foreach (string valueName in srcRootKey.GetValueNames())
+                    {
+                        object value = srcRootKey.GetValue(valueName);
+                        RegistryValueKind kind = srcRootKey.GetValueKind(valueName);
+
+                        srcParentKey.SetValue(valueName, value, kind);                        
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                throw new ApplicationException("Failed to read or write registr: "+ ex.Message);
+            }
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+namespace GarneVio.DomainObjects.ScheduleTime
+{
+    [Serializable]
+    [ComVisible(false)]
+    public class TimeListDo : List<TimeDo>
+    {
+        private sealed class TimeDoComparer : IComparer<TimeDo>
+        {
+            private const int smalSimpleNumber = 397;
+
+            [ComVisible(false)]
+            public int Compare(TimeDo x, TimeDo y)
+			{
+				return (x.Hour * smalSimpleNumber + x.Minute).CompareTo(y.Hour * smalSimpleNumber + y.Minute);
+			}
+        }
+
+        [ComVisible(false)]
+        public new void Add(TimeDo task)
+        {
+            base.Add(task);
+            Sort(new TimeDoComparer());
+        }
+
+        [ComVisible(false)]
+        public new void AddRange(IEnumerable<TimeDo> collection)
+        {
+            base.AddRange(collection);
+            Sort(new TimeDoComparer());
+        }
+    }
+}

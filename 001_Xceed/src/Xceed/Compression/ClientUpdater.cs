@@ -1,0 +1,352 @@
+#pragma warning disable 1591
+
+using System;
+using System.Runtime.InteropServices;
+
+namespace Xceed.Compression
+{
+  internal class ManagedDeflateDecompressor : Decompressor
+  {
+    private Xceed.Compression.CompressionEngine.Managed.z_stream_s m_zstream;
+    private byte[] m_decompressionBuffer;
+
+    public ManagedDeflateDecompressor()
+      : this(false)
+    {
+    }
+
+    public ManagedDeflateDecompressor(bool useZlibHeaders)
+    {
+      this.m_zstream = (Xceed.Compression.CompressionEngine.Managed.z_stream_s) null;
+      this.m_decompressionBuffer = (byte[]) null;
+      try
+      {
+        this.m_zstream = new Xceed.Compression.CompressionEngine.Managed.z_stream_s();
+        int windowBits = useZlibHeaders ? this.MaxWindowBits : -this.MaxWindowBits;
+        if (Xceed.Compression.CompressionEngine.Managed.XZLib.InflateInit2(ref this.m_zstream, this.Method, windowBits) != Xceed.Compression.CompressionEngine.Managed.ReturnCode.Z_OK)
+          throw new CompressionException("Unable to initialize the managed deflate decompression engine.");
+      }
+      catch (CompressionException)
+      {
+        throw;
+      }
+      catch (Exception ex)
+      {
+        if (Xceed.Utils.Exceptions.ExceptionFilter.IsPublicException(ex))
+          throw;
+        else
+          throw new CompressionInternalException(ex);
+      }
+    }
+
+    [ComVisible(false)]
+    public virtual int Method
+    {
+      get
+      {
+        return 8;
+      }
+    }
+
+    [ComVisible(false)]
+    public virtual int MaxWindowBits
+    {
+      get
+      {
+        return 15;
+      }
+    }
+
+    [ComVisible(false)]
+    public override int Decompress(byte[] buffer, int offset, int count, ref bool endOfData, out byte[] decompressed, out int remaining)
+    {
+      if (buffer == null)
+        throw new ArgumentNullException("buffer", "The buffer parameter cannot be null.");
+      if (offset < 0)
+        Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException("offset", (object) offset, "The offset parameter must be zero.");
+      if (count < 0)
+        Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException("count", (object) count, "The count parameter cannot be less than zero.");
+      if (count > buffer.Length - offset)
+        Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException("count", (object) count, "The count parameter exceeds the buffer's remaining length after offset.");
+      if (count == 0 && (long) this.m_zstream.total_in == 0L)
+      {
+        endOfData = true;
+        decompressed = new byte[0];
+        remaining = 0;
+        return 0;
+      }
+      try
+      {
+        int decompressionBufferSize = count * 2;
+        this.m_zstream.next_in = buffer;
+        this.m_zstream.next_in_index = (uint) offset;
+        this.m_zstream.avail_in = (uint) count;
+        if (count == 0)
+          decompressionBufferSize = 65536;
+        if (this.m_decompressionBuffer == null || this.m_decompressionBuffer.Length < decompressionBufferSize)
+          this.m_decompressionBuffer = new byte[decompressionBufferSize];
+        else
+          decompressionBufferSize = this.m_decompressionBuffer.Length;
+        this.m_zstream.next_out = this.m_decompressionBuffer;
+        this.m_zstream.next_out_index = 0U;
+        this.m_zstream.avail_out = (uint) decompressionBufferSize;
+        ulong total_out = this.m_zstream.total_out;
+        if (endOfData)
+        {
+          byte[] destinationArray = new byte[count + 1];
+          if (count > 0)
+            Array.Copy((Array) buffer, offset, (Array) destinationArray, 0, count);
+          this.m_zstream.next_in = destinationArray;
+          this.m_zstream.next_in_index = 0U;
+          this.m_zstream.avail_in = (uint) (count + 1);
+          Xceed.Compression.CompressionEngine.Managed.ReturnCode returnCode = Xceed.Compression.CompressionEngine.Managed.XZLib.Inflate(ref this.m_zstream, Xceed.Compression.CompressionEngine.Managed.FlushValue.Z_FINISH);
+          while (returnCode == Xceed.Compression.CompressionEngine.Managed.ReturnCode.Z_OK || returnCode == Xceed.Compression.CompressionEngine.Managed.ReturnCode.Z_BUF_ERROR)
+          {
+            decompressionBufferSize += decompressionBufferSize >= 268435456 ? 134217728 : decompressionBufferSize;
+            byte[] numArray = new byte[decompressionBufferSize];
+            this.m_decompressionBuffer.CopyTo((Array) numArray, 0);
+            this.m_decompressionBuffer = numArray;
+            this.m_zstream.next_out = this.m_decompressionBuffer;
+            this.m_zstream.next_out_index = (uint) ((long) this.m_zstream.total_out - (long) total_out);
+            this.m_zstream.avail_out = (uint) decompressionBufferSize - (uint) ((long) this.m_zstream.total_out - (long) total_out);
+            ulong total_out1 = this.m_zstream.total_out;
+            returnCode = Xceed.Compression.CompressionEngine.Managed.XZLib.Inflate(ref this.m_zstream, Xceed.Compression.CompressionEngine.Managed.FlushValue.Z_FINISH);
+            if ((long) total_out1 == (long) this.m_zstream.total_out)
+              returnCode = Xceed.Compression.CompressionEngine.Managed.ReturnCode.Z_DATA_ERROR;
+          }
+          --this.m_zstream.avail_in;
+          if (returnCode == Xceed.Compression.CompressionEngine.Managed.ReturnCode.Z_STREAM_END)
+            decompressionBufferSize = (int) ((long) this.m_zstream.total_out - (long) total_out);
+          else
+            throw new CompressionException("Expected end of stream not found");
+        }
+        else
+        {
+          Xceed.Compression.CompressionEngine.Managed.FlushValue flush = Xceed.Compression.CompressionEngine.Managed.FlushValue.Z_NO_FLUSH;
+          if (count == 0)
+            flush = Xceed.Compression.CompressionEngine.Managed.FlushValue.Z_SYNC_FLUSH;
+          Xceed.Compression.CompressionEngine.Managed.ReturnCode returnCode = Xceed.Compression.CompressionEngine.Managed.XZLib.Inflate(ref this.m_zstream, flush);
+          while (this.m_zstream.avail_out == 0U && this.m_zstream.avail_in != 0U)
+          {
+            decompressionBufferSize += decompressionBufferSize >= 268435456 ? 134217728 : decompressionBufferSize;
+            byte[] numArray = new byte[decompressionBufferSize];
+            this.m_decompressionBuffer.CopyTo((Array) numArray, 0);
+            this.m_decompressionBuffer = numArray;
+            this.m_zstream.next_out = this.m_decompressionBuffer;
+            this.m_zstream.next_out_index = (uint) ((long) this.m_zstream.total_out - (long) total_out);
+            this.m_zstream.avail_out = (uint) decompressionBufferSize - (uint) ((long) this.m_zstream.total_out - (long) total_out);
+            returnCode = Xceed.Compression.CompressionEngine.Managed.XZLib.Inflate(ref this.m_zstream, flush);
+          }
+          switch (returnCode)
+          {
+            case Xceed.Compression.CompressionEngine.Managed.ReturnCode.Z_OK:
+              decompressionBufferSize = (int) ((long) this.m_zstream.total_out - (long) total_out);
+              break;
+            case Xceed.Compression.CompressionEngine.Managed.ReturnCode.Z_STREAM_END:
+              decompressionBufferSize = (int) ((long) this.m_zstream.total_out - (long) total_out);
+              endOfData = true;
+              break;
+            default:
+              throw new CompressionException("Expected end of stream not found");
+          }
+        }
+        decompressed = this.m_decompressionBuffer;
+        remaining = (int) this.m_zstream.avail_in;
+        return decompressionBufferSize;
+      }
+      catch (CompressionException)
+      {
+        throw;
+      }
+      catch (Exception ex)
+      {
+        if (Xceed.Utils.Exceptions.ExceptionFilter.IsPublicException(ex))
+          throw;
+        else
+          throw new CompressionInternalException(ex);
+      }
+    }
+  }
+}
+
+namespace Xceed.Compression
+{
+  internal class ManagedDeflate64Decompressor : ManagedDeflateDecompressor
+  {
+    public ManagedDeflate64Decompressor()
+    {
+      Licenser.VerifyLicense(FeatureID.Deflate64);
+    }
+
+    public ManagedDeflate64Decompressor(bool useZlibHeaders)
+      : base(useZlibHeaders)
+    {
+      Licenser.VerifyLicense(FeatureID.Deflate64);
+    }
+
+    [ComVisible(false)]
+    public override int Method
+    {
+      get
+      {
+        return 9;
+      }
+    }
+
+    [ComVisible(false)]
+    public override int MaxWindowBits
+    {
+      get
+      {
+        return 16;
+      }
+    }
+  }
+}
+
+namespace Xceed.Compression
+{
+  [ComVisible(false)]
+  public class QuickCompression
+  {
+    [ComVisible(false)]
+    public static byte[] Compress(byte[] buffer)
+    {
+      if (buffer == null)
+        throw new ArgumentNullException(nameof (buffer));
+      else
+        return QuickCompression.Compress(buffer, 0, buffer.Length, CompressionMethod.Deflated, CompressionLevel.Normal);
+    }
+
+    [ComVisible(false)]
+    public static byte[] Compress(byte[] buffer, CompressionMethod method, CompressionLevel level)
+    {
+      if (buffer == null)
+        throw new ArgumentNullException(nameof (buffer));
+      else
+        return QuickCompression.Compress(buffer, 0, buffer.Length, method, level);
+    }
+
+    [ComVisible(false)]
+    public static byte[] Compress(byte[] buffer, int offset, int count, CompressionMethod method, CompressionLevel level)
+    {
+      if (buffer == null)
+        throw new ArgumentNullException(nameof (buffer));
+      if (offset < 0)
+        Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException(nameof (offset), (object) offset, "The offset parameter cannot be less than zero.");
+      if (count < 0)
+        Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException(nameof (count), (object) count, "The count parameter cannot be less than zero.");
+      if (count > buffer.Length - offset)
+        Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException(nameof (count), (object) count, "The count parameter exceeds the buffer's remaining length after offset.");
+      if (!Enum.IsDefined(typeof (CompressionMethod), (object) method))
+        Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException(nameof (method), (object) method, "The compression method is not a valid CompressionMethod member.");
+      switch (method)
+      {
+        case CompressionMethod.Deflated:
+          Compressor compressor1 = (Compressor) new ManagedDeflateCompressor((int) level);
+          byte[] compressed1;
+          int byte_count1 = compressor1.Compress(buffer, offset, count, true, out compressed1);
+          if (byte_count1 < compressed1.Length)
+          {
+            byte[] dst = new byte[byte_count1];
+            Buffer.BlockCopy((Array) compressed1, 0, (Array) dst, 0, byte_count1);
+            return dst;
+          }
+          else
+            return compressed1;
+        case CompressionMethod.Deflated64:
+          Compressor compressor2 = (Compressor) new ManagedDeflate64Compressor((int) level);
+          byte[] compressed2;
+          int byte_count2 = compressor2.Compress(buffer, offset, count, true, out compressed2);
+          if (byte_count2 < compressed2.Length)
+          {
+            byte[] dst = new byte[byte_count2];
+            Buffer.BlockCopy((Array) compressed2, 0, (Array) dst, 0, byte_count2);
+            return dst;
+          }
+          else
+            return compressed2;
+        case CompressionMethod.Stored:
+          byte[] destinationArray = new byte[count];
+          Array.Copy((Array) buffer, offset, (Array) destinationArray, 0, count);
+          return destinationArray;
+        default:
+          throw new CompressionInternalException();
+      }
+    }
+
+    [ComVisible(false)]
+    public static byte[] Decompress(byte[] buffer)
+    {
+      if (buffer == null)
+        throw new ArgumentNullException(nameof (buffer));
+      else
+        return QuickCompression.Decompress(buffer, 0, buffer.Length, CompressionMethod.Deflated);
+    }
+
+    [ComVisible(false)]
+    public static byte[] Decompress(byte[] buffer, CompressionMethod method)
+    {
+      if (buffer == null)
+        throw new ArgumentNullException(nameof (buffer));
+      else
+        return QuickCompression.Decompress(buffer, 0, buffer.Length, method);
+    }
+
+    [ComVisible(false)]
+    public static byte[] Decompress(byte[] buffer, int offset, int count, CompressionMethod method)
+    {
+      if (buffer == null)
+        throw new ArgumentNullException(nameof (buffer));
+      if (offset < 0)
+        Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException(nameof (offset), (object) offset, "The offset parameter cannot be less than zero.");
+      if (count < 0)
+        Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException(nameof (count), (object) count, "The count parameter cannot be less than zero.");
+      if (count > buffer.Length - offset)
+        Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException(nameof (count), (object) count, "The count parameter exceeds the buffer's remaining length after offset.");
+      if (!Enum.IsDefined(typeof (CompressionMethod), (object) method))
+        Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException(nameof (method), (object) method, "The compression method is not a valid DecompressionMethod member.");
+      switch (method)
+      {
+        case CompressionMethod.Deflated:
+          Decompressor decompressor1 = (Decompressor) new ManagedDeflateDecompressor();
+          bool endOfData1 = true;
+          int remaining1 = 0;
+          byte[] decompressed1;
+          int byte_count1 = decompressor1.Decompress(buffer, offset, count, ref endOfData1, out decompressed1, out remaining1);
+          if (byte_count1 < decompressed1.Length)
+          {
+            byte[] dst = new byte[byte_count1];
+            Buffer.BlockCopy((Array) decompressed1, 0, (Array) dst, 0, byte_count1);
+            return dst;
+          }
+          else
+            return decompressed1;
+        case CompressionMethod.Deflated64:
+          Decompressor decompressor2 = (Decompressor) new ManagedDeflate64Decompressor();
+          bool endOfData2 = true;
+          int remaining2 = 0;
+          byte[] decompressed2;
+          int byte_count2 = decompressor2.Decompress(buffer, offset, count, ref endOfData2, out decompressed2, out remaining2);
+          if (byte_count2 < decompressed2.Length)
+          {
+            byte[] dst = new byte[byte_count2];
+            Buffer.BlockCopy((Array) decompressed2, 0, (Array) dst, 0, byte_count2);
+            return dst;
+          }
+          else
+            return decompressed2;
+        case CompressionMethod.Stored:
+          byte[] destinationArray = new byte[count];
+          Array.Copy((Array) buffer, offset, (Array) destinationArray, 0, count);
+          return destinationArray;
+        default:
+          throw new CompressionInternalException();
+      }
+    }
+
+    private QuickCompression()
+    {
+    }
+  }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace GarneVio.Business.Backuper.CheckSum
+{
+    public class ChecksumIsEmptyException : ApplicationException
+    {
+        public ChecksumIsEmptyException()
+            : base()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,243 @@
+namespace GarneVio.Business.Backuper.Common
+{
+    using ResourceModel;
+    using Scheduler.Abstract;
+    using System;
+    using System.IO;
+    using GarneVio.KnownObjects;
+    using GarneVio.Diagnostics.Interfaces;
+    using GarneVio.Business.Backuper.Stategies;
+    using GarneVio.GarneVioWebService.GarneVioServiceReference;
+    using GarneVio.Service.Communication;
+    using GarneVio.Business.Backuper.BackupEntities;
+    using GarneVio.Logging;
+    using GarneVio.Business.Backuper.Service;
+
+    public class BackupHelper : IBackupHelper
+    {
+        public static AccountInfo GetAccountInfo()
+        {
+            return CommunicationService.Service.GetAccountInfoEx(Environment.MachineName);
+        }
+
+        public void PrescriptFailed()
+        {
+            BackupService.Instance.ProcessState.Status = BackuperStateStatus.Failed;
+            BackupService.Instance.CancelProcess(BackuperCancelReason.Others);
+        }
+
+        public static string GetZipFileName(AbstractSchedulePluginTask task)
+        {
+            string localBackupLocation = task.LocalBackupLocation;
+            if (!localBackupLocation.EndsWith("/") && !localBackupLocation.EndsWith(@"\"))
+            {
+                localBackupLocation = localBackupLocation + @"\";
+            }
+            localBackupLocation = localBackupLocation + task.TaskName;
+            if (File.Exists(localBackupLocation + ".zip"))
+            {
+                int num = 1;
+                while (File.Exists(localBackupLocation + "_" + num + ".zip"))
+                {
+                    num++;
+                }
+                localBackupLocation = localBackupLocation + "_" + num + ".zip";
+            }
+            else
+            {
+                localBackupLocation = localBackupLocation + ".zip";
+            }
+            return localBackupLocation;
+        }
+
+        public static bool BackupFile(string zipFile, PatchingBackupStrategy strategy,
+            BackupMemento information, ResourceFileType resourceFileType, long originalSize,
+            bool isLocalBackup, BackupProcessState processState)
+        {
+            bool flag = false;
+            processState.ResourceFileType = resourceFileType;
+            CustomFileInfo file = new CustomFileInfo(zipFile);
+            if (file.Exists)
+            {
+                processState.ProcessInformation.CurrentFileBeingProcessed.TotalBytes = file.Length;
+                processState.ProcessInformation.CurrentFileBeingProcessed.ProcessedBytes = 0L;
+                try
+                {
+                    if (isLocalBackup)
+                    {
+                        FileInformation serverFileInformation = strategy.FormServerFileInformation(file, processState.ResourceFileType);
+                        processState.ProcessInformation = information;
+                        flag = strategy.BackupFileLocally(file, originalSize, serverFileInformation, null, resourceFileType);
+                        return flag;
+                    }
+                    if (resourceFileType == ResourceFileType.PluginSystemstate)
+                    {
+                        information.forceNoCompression = true;
+                    }
+                    flag = strategy.BackupFile(file, originalSize, true, resourceFileType);
+                    information.forceNoCompression = false;
+                }
+                catch (Exception exception)
+                {
+                    DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose,
+                        new object[] { string.Empty }, 
+                        "Thread name: " + System.Threading.Thread.CurrentThread.Name, exception.ToString(), exception.StackTrace);
+                    throw;
+                }
+                finally
+                {
+                    processState.ProcessInformation.CurrentFileBeingProcessed.ProcessedBytes = 0L;
+                }
+                return flag;
+            }
+            string message = string.Format("The temporary backup file could not be found. The file is: '{0}'", file.FullName);
+            EventLogWriter.WriteError(message, LogAction.NONE, LogType.Server);
+            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose, new object[] { string.Empty },
+                "Thread name: " + System.Threading.Thread.CurrentThread.Name + " " + message);
+            return flag;
+        }
+
+        public static FileInformation GetFileInformation(CustomFileInfo file, string path)
+        {
+            FileInformation information = new FileInformation
+            {
+                Name = file.Name,
+                Path = path
+            };
+            if (file.Exists)
+            {
+                information.Size = file.Length;
+                information.dateChanged = file.LastWriteTimeUtc;
+                information.dateCreated = file.CreationTimeUtc;
+                return information;
+            }
+            information.Size = -1L;
+            information.dateChanged = DateTime.Now.ToUniversalTime();
+            information.dateCreated = DateTime.Now.ToUniversalTime();
+            return information;
+        }
+
+        public static FileInformation FormServerFileInformation(CustomFileInfo file, ResourceFileType resourceFileType, BackupProcessState processState)
+        {
+            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose,
+            new object[] { file.FullName, resourceFileType }, string.Empty);
+            FileInformation information = new FileInformation();
+            BackupMemento information2 = (BackupMemento)processState.ProcessInformation;
+            ResourceFileType type = resourceFileType;
+            if (type == ResourceFileType.LocalFile)
+            {
+                string start = file.FullName.Substring(0, 3);
+                if (information2.IsVssEnabled && (start.IndexOf(@":\", StringComparison.OrdinalIgnoreCase) > 0))
+                {
+                    string str2 = information2.VssMappings[start.ToUpper()];
+                    if (!string.IsNullOrEmpty(str2))
+                    {
+                        information.Path = BackupPathController.GetFileServerPath(file.FullName.Replace(start.ToUpper(), str2));
+                    }
+                    else
+                    {
+                        information.Path = BackupPathController.GetServerPath(file);
+                    }
+                }
+                else
+                {
+                    information.Path = BackupPathController.GetServerPath(file);
+                }
+                information.Name = file.Name;
+            }
+            else if (type == ResourceFileType.PluginExchange)
+            {
+                information.Name = file.Name;
+                information.Path = BackupPathController.GetPluginServerPath(file, "MSExchange");
+            }
+            else if (type == ResourceFileType.PluginSQL)
+            {
+                information.Name = file.Name;
+                information.Path = BackupPathController.GetPluginServerPath(file.FullName, "MS SQL Server");
+            }
+            else if (type == ResourceFileType.PluginSystemstate)
+            {
+                information.Name = file.Name;
+                information.Path = BackupPathController.GetPluginServerPath(file, "System State");
+            }
+            else if (type == ResourceFileType.PluginMAPI)
+            {
+                information.Name = file.Name;
+                information.Path = BackupPathController.GetPluginMAPIServerPath(file);
+            }
+            else
+            {
+                DiagnosticsService.Instance.ReportDiagnosticsInfo(new DiagnosticsInfo(DiagnosticLevel.Info,
+                    typeof(BackupHelper),
+                    "FormServerFileInformation",
+                    null,
+                    "Unknown resourceFileType can be the reason of wrong result of this method"));
+            }
+            if (file.Exists)
+            {
+                information.Size = file.Length;
+                information.dateChanged = file.LastWriteTimeUtc;
+                information.dateCreated = file.CreationTimeUtc;
+                return information;
+            }
+            information.Size = -1L;
+            information.dateChanged = DateTime.Now;
+            information.dateCreated = DateTime.Now;
+            return information;
+        }
+
+        public static int CompareVersions(string version1, int[] version2)
+        {
+            int num = 1;
+            try
+            {
+                num = CompareVersions(GetVersionFromString(version1), version2);
+            }
+            catch (Exception exception)
+            {
+                DiagnosticsService.Instance.Log("Failed to compare versions");
+                DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose,
+                    new object[] { version1, version2 }, exception);
+            }
+            return num;
+        }
+
+        public static int CompareVersions(int[] version1, int[] version2)
+        {
+            if ((version1.Length != 4) || (version2.Length != 4))
+            {
+                throw new ArgumentException("Invalid version specified");
+            }
+            for (int i = 0; i < 4; i++)
+            {
+                if (version1[i] == version2[i])
+                {
+                    continue;
+                }
+                return version1[i].CompareTo(version2[i]);
+            }
+            return 0;
+        }
+
+        private static int[] GetVersionFromString(string version)
+        {
+            try
+            {
+                string[] strArray = version.Split(new char[] { '.' });
+                int length = strArray.Length;
+                int[] numArray = new int[length];
+                int index = 0;
+                while (index < length)
+                {
+                    numArray[index] = int.Parse(strArray[index]);
+                    index++;
+                }
+                return numArray;
+            }
+            catch
+            {
+                return new int[0];
+            }
+        }
+    }
+}

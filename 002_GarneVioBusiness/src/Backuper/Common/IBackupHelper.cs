@@ -1,0 +1,7 @@
+namespace GarneVio.Business.Backuper.Common
+{
+    public interface IBackupHelper
+    {
+        void PrescriptFailed();
+    }
+}

@@ -1,0 +1,8 @@
+namespace GarneVio.Business.Backuper.Service
+{
+    public enum BackupStorageType
+    {
+        Online,
+        Local
+    }
+}

@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using GarneVio.Plugins.ExchangeVss;
+using GarneVio.Business.Resources;
+using GarneVio.Business.Resources.Abstract;
+using GarneVio.Plugins.ExchangeServer;
+using GarneVio.Plugins.MAPI;
+using GarneVio.Plugins.SystemState;
+using GarneVio.Client.Shared.SystemCore.Enums;
+using GarneVio.Client.Shared.SystemCore.Win32;
+
+namespace GarneVio.Business.Common
+{
+    /// <summary>
+    /// Provides access to the plugins objects
+    /// </summary>
+    public class PluginConstants
+    {
+        // Exchange2007VSSPlugin var
+        public static ExchangeVssBackend ExchangeVssBackend;
+        
+        // ExchangeServerPlugin variables
+        public static int [] ExchImgIndexes;
+        public static ExchangeServerBackend ExchServBackend;
+        public static ExchangeServerConfig ExchServConf;
+
+        // MapiPlugin var
+        public static MAPIBackend MapiBackend;
+        public static int[] MAPIImgIndexes;
+        public static int[] MAPIImgIndexesForRestore;
+        public static int[] OutlookImgIndexes;
+        public static bool restoreImagesSet;
+
+        // SqlServerPlugin
+        public static int [] SQLServerImgIndexes;
+
+        // SystemStatePlugin
+        public static int[] SysStateImgIndexes;
+
+        // SysStatePlugin
+        public static SystemStateBackend SystemStateBackend;
+        public static SystemStateConfig SystemStateConf;
+
+        public static Dictionary<string, SqlServerPlugin> SqlServerPluginList { get; set; } 
+
+
+        public static bool SupportVssSystemState
+        {
+            get
+            {
+                OSVersion osVersion = Win32Helper.GetOSVersion();
+                return osVersion == OSVersion.WinVista || osVersion == OSVersion.Windows2008 ||
+                       osVersion == OSVersion.Windows7 || osVersion == OSVersion.Windows2008R2 ||
+                       osVersion == OSVersion.Windows8 || osVersion == OSVersion.Windows2012 ||
+                       osVersion == OSVersion.Windows81 || osVersion == OSVersion.Windows2012R2;
+            }
+        }
+    }
+}

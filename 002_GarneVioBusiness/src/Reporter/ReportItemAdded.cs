@@ -1,0 +1,4 @@
+namespace GarneVio.Business.Reporter
+{
+    public delegate void ReportItemAdded();
+}

@@ -1,0 +1,12 @@
+namespace GarneVio.Business.RestoreTask
+{
+    /// <summary>
+    /// Store option for local restore
+    /// </summary>
+    public enum LocalRestoreSource
+    {
+        None = 0,
+        RestoreFromFile,
+        RestoreFromDirectory,
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using GarneVio.Business.Helpers;
+using GarneVio.Business.Scheduler.Abstract;
+using GarneVio.Client.Shared.IO;
+using GarneVio.DomainObjects;
+using GarneVio.Diagnostics.Interfaces;
+using GarneVio.KnownObjects;
+using GarneVio.Logging;
+
+namespace GarneVio.Business.Scheduler
+{
+    public struct ResourceItem
+    {
+        public string Name;
+        public ResourceType Type;
+
+        public ResourceItem(string name, ResourceType type)
+        {
+            Name = name;
+            Type = type;
+        }
+    }
+
+    public class SchedulerSerializer
+    {
+        #region Vars --------------------------------------------------
+        private readonly ResourceTranformer resourceTranformer = new ResourceTranformer();
+
+        #endregion
+
+        #region Logic --------------------------------------------------
+        public void LoadTasks(out ScheduleTasks tasks)
+        {
+            try
+            {
+                var tmpTaskBaseDo = (List<SchedulePluginTaskDo>)ResourcesSerializer.DeserializeObject(typeof(List<SchedulePluginTaskDo>), FilePathProvider.SchedulerFilePath);
+                tasks = new ScheduleTasks();
+
+                foreach (var schedulePluginTaskDo in tmpTaskBaseDo)
+                {
+                    var tmp = new SchedulePluginTask();
+                    tmp.SetSchedulePluginTaskDo(schedulePluginTaskDo);
+                    tasks.Add(tmp);
+                }
+                resourceTranformer.TransfromVssExchangeTasks(tasks);
+                resourceTranformer.TransformTaskNames(tasks);
+            }
+            catch (Exception e)
+            {
+                EventLogWriter.WriteError("Error loading backup tasks", e, LogAction.BackupConfiguration);
+                tasks = new ScheduleTasks();
+            }
+        }
+
+        public void SaveTasks(ScheduleTasks tasks)
+        {
+            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Middle, string.Format("Saving {0} tasks.", tasks.Count));
+
+            // Before save tasks we return all exchange mailboxes/databases to its original name (back to ESE)
+            resourceTranformer.TranformExchnageResoursesFromVssToEse(tasks);
+            // Now save tasks
+            try
+            {
+                var tmpScheduler = new List<SchedulePluginTaskDo>();
+                foreach (var task in tasks)
+                {
+                    tmpScheduler.Add(task.GetSchedulePluginTaskDo());
+                }
+
+                var doc = ResourcesSerializer.SerializeObject(tmpScheduler);
+
+                // save file
+                resourceTranformer.TransformPluginNode(tasks);
+                doc.Save(FilePathProvider.SchedulerFilePath);
+            }
+            catch (Exception ex)
+            {
+                EventLogWriter.WriteError("Cannot save schedule changes.", ex, LogAction.BackupConfiguration);
+            }
+            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Middle, string.Format("{0} tasks saved.", tasks.Count));
+        }
+
+        #endregion
+    }
+}

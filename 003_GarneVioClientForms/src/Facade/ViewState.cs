@@ -1,0 +1,8 @@
+namespace GarneVio.Client.Forms.Facade {
+    public class ViewState
+    {
+		public string Name { get; set; }
+
+		public object Data { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace GarneVio.Client.Forms.Interfaces
+{
+    public interface IViewIdle
+    {
+        void DoIdle();
+    }
+}

@@ -1,0 +1,8 @@
+namespace GarneVio.Client.Forms.Interfaces
+{
+    public interface IWizardView
+    {
+        void NextView();
+        bool IsFocusOnNext();
+    }
+}

@@ -1,0 +1,7 @@
+namespace GarneVio.Client.WpfForms.Interfaces
+{
+	public interface ILocalizable
+	{
+		void Localize();
+	}
+}

@@ -1,0 +1,7 @@
+namespace GarneVio.ConsoleHelper.Base
+{
+    public class CommandConstants
+    {
+        public const string SuccessfulCommandResult = "SUCCESSFUL";
+    }
+}

@@ -1,0 +1,6 @@
+namespace GarneVio.ConsoleHelper.Base
+{
+    public class CommandException : System.ApplicationException
+    {
+    }
+}

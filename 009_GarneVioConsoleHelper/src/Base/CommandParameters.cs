@@ -1,0 +1,6 @@
+namespace GarneVio.ConsoleHelper.Base
+{
+    public class CommandParameters : System.Collections.Hashtable
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using GarneVio.ConsoleHelper.Base;
+
+namespace GarneVio.ConsoleHelper.Exceptions
+{
+    public class CommandNotSpecifiedException : CommandException
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace GarneVio.ConsoleHelper.Exceptions
+{
+    using GarneVio.ConsoleHelper.Base;
+
+    public class InactiveAccountException : CommandException
+    {
+    }
+}

@@ -1,0 +1,78 @@
+namespace GarneVio.ConsoleHelper
+{
+    using System;
+    using System.ServiceProcess;
+    using System.Threading;
+
+    using GarneVio.ConsoleHelper.Commands;
+
+    public class Helper
+    {
+        public static bool IsContainsData(string s)
+        {
+            return !string.IsNullOrEmpty(s);
+        }
+
+        public static void GetVersion(string versionValue, out VersionType type, out int versionNumber)
+        {
+            versionNumber = 0;
+
+            switch (versionValue.ToUpper())
+            {
+                case "ALL":
+                    type = VersionType.All;
+                    break;
+
+                case "LAST":
+                    type = VersionType.Last;
+                    break;
+                default:
+                    type = VersionType.Number;
+                    versionNumber = int.Parse(versionValue);
+                    break;
+            }
+        }
+
+        public static string GetServiceReferense(string server)
+        {
+            if (server == null)
+            {
+                server = String.Empty;
+            }
+            string result = server;
+            result = result.Replace(@"\", "/");
+            result += @"/GarneVioService/BackupService.svc";
+            return result;
+        }
+
+        public static string EncodeFileName(string name)
+        {
+            return name.Replace("|", "\\|");
+        }
+
+        public static void WaitForStatus(ServiceController service, ServiceControllerStatus requiredStatus)
+        {
+            if (service == null)
+            {
+                return;
+            }
+
+            int i = 0;
+            while (!service.Status.Equals(requiredStatus))
+            {
+                Thread.Sleep(100);
+
+                i++;
+                if (i > 100)
+                {
+                    break;
+                }
+
+                service.Refresh();
+            }
+
+            Thread.Sleep(8000);
+        }
+
+    }
+}

@@ -1,0 +1,145 @@
+using System.Collections.Generic;
+using GarneVio.ExchangeVssHelper;
+using GarneVio.Plugins.Enums;
+using System;
+
+namespace GarneVio.Plugins.ExchangeVss
+{
+    public class ExchangeVssBackend
+    {
+
+        //Used to split strings on "/" and "\" just in case one goes missing
+        readonly char[] splitters = { '\\', '/' };
+
+        public IList<ExchangeStoreMetadata> Stores { get; set; }
+
+
+
+        public ExchangeVssItem GetRoot()
+        {
+            
+           
+            ExchangeVssItem result = null;
+            ExchangeVssBrowser browser = new ExchangeVssBrowser();
+            Stores = browser.GetStores();
+            
+            if (Stores !=null && Stores.Count > 0 )
+            {
+                var splitPath = Stores[0].LogicalPath.Split(splitters);
+                result = new ExchangeVssItem
+                {
+                    Text = splitPath[0],
+                    FullPath = splitPath[0],
+                    
+                    Type = PluginBackupItemType.ExchangeVssBaseNode
+                };
+
+               
+
+          
+            }
+
+      
+         
+
+          return result;
+        }
+
+        public bool IsStoreExist(string name)
+        {
+            bool flag = false;
+            foreach (var store in Stores)
+            {
+                if (store.Name == name)
+                {
+                    flag = true;
+                    break;
+                }
+            }
+            return flag;
+        }
+
+        public void LoadNodes (ExchangeVssItem parent)
+        {
+            List<ExchangeStoreMetadata> storesCopy = new List<ExchangeStoreMetadata>();
+           
+            //collect the stores below the parent into a new list
+            foreach (var store in Stores)
+            {
+                if (store.LogicalPath.Contains(parent.FullPath))
+                {
+                    storesCopy.Add(store);
+                }
+            }
+            
+            //whenever we get a new item we add it to the list
+
+            List<ExchangeVssItem> nodes = new List<ExchangeVssItem>();
+            foreach (var store in storesCopy){
+
+            string[] splitPath1 = parent.FullPath.Split(splitters);
+            string[] splitPath2 = store.LogicalPath.Split(splitters);
+            int index = splitPath1.Length;
+
+                ExchangeVssItem newItem = null;
+
+                ExchangeVersionHelper evh = new ExchangeVersionHelper();
+                
+                #region exchange 2007
+                //split the sections, compare
+                //if parent level == store level then we want that
+                if (((int) evh.InstalledExchangeVersion >= (int) EVssExchangeVersion.EVssExchangeVersion2007) && splitPath2.Length == splitPath1.Length)
+                {
+                   newItem = new ExchangeVssItem
+                    {
+                        Text = store.Name,
+                        Type = PluginBackupItemType.ExchangeVssMailbox,
+                        FullPath = parent.FullPath + "\\" + store.Name,
+                        Metadata = store
+                    };
+                }
+               
+                #endregion
+                #region exchange 2003
+                else if (((int) evh.InstalledExchangeVersion < (int) EVssExchangeVersion.EVssExchangeVersion2007) && splitPath2.Length == splitPath1.Length)
+                {
+                    newItem = new ExchangeVssItem
+                    {
+                        Text = store.Name,
+                        Type = PluginBackupItemType.ExchangeVssStorageGroup,
+                        FullPath = parent.FullPath + "\\" + store.Name,
+                        Metadata = store
+                    };
+                }
+                
+                #endregion
+                else
+                {
+                    if (splitPath2.Length > splitPath1.Length)
+                    {
+                        newItem = new ExchangeVssItem
+                        {
+                            Text = splitPath2[index],
+                            Type = (PluginBackupItemType) ((int) PluginBackupItemType.ExchangeVssBaseNode + index),
+                            FullPath = parent.FullPath + "\\" + splitPath2[index]
+                        };
+                    }
+                    
+                }
+                if (newItem != null){
+                    if (nodes.Find(item => item.Text == newItem.Text) == null){
+                        newItem.Parent = parent;
+                        nodes.Add(newItem);
+                    }
+                }
+            }
+
+        
+
+
+            parent.Loaded = true;
+            parent.Children.AddRange(nodes);
+        }
+        
+    }
+}

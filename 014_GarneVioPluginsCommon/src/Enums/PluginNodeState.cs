@@ -1,0 +1,10 @@
+namespace GarneVio.Plugins.Common.Enums
+{
+    public enum PluginNodeState
+    {
+        NotSelected, 
+        Selected, 
+        SelectedParent, 
+        SelectedChild
+    }
+}

@@ -1,0 +1,11 @@
+using System.Drawing;
+
+namespace GarneVio.Plugins.Common.Interfaces
+{
+    public interface ICustomizableTreeNode
+    {
+        Icon GetIcon();
+
+        Icon GetSelectedIcon();
+    }
+}

@@ -1,0 +1,9 @@
+using System.IO;
+
+namespace GarneVio.Plugins.Common.Interfaces
+{
+	public interface IInputStreamBuilder
+	{
+		Stream GetInputStream(IStorageNode node);
+	}
+}

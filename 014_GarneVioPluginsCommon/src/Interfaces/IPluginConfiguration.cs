@@ -1,0 +1,7 @@
+namespace GarneVio.Plugins.Common.Interfaces
+{
+    public interface IPluginConfiguration
+    {
+        bool IsActive { get; }
+    }
+}

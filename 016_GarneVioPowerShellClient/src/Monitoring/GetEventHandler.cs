@@ -1,0 +1,68 @@
+using System;
+using System.Management.Automation;
+using GarneVio.PowerShell.Communication.Client;
+
+
+namespace GarneVio.PowerShell.Client.Monitoring
+{
+    [Cmdlet(VerbsCommon.Get, "EventHandler", DefaultParameterSetName = GetByEventMaskParamSetName)]
+    [OutputType(typeof(string), typeof(GetEventHandler.HandlerInformation))]
+    public class GetEventHandler : PSCmdlet
+    {
+        private const string GetByEventMaskParamSetName = "GetByEventMaskParamSet";
+
+        private const string GetAllHandlersParamSetName = "GetAllHandlersParamSet";
+
+        [Parameter(Mandatory = true, ParameterSetName = GetByEventMaskParamSetName)]
+        public int EventMask { get; set; }
+
+        [Parameter(Mandatory = true, ParameterSetName = GetAllHandlersParamSetName)]
+        public SwitchParameter All { get; set; }
+
+        protected override void ProcessRecord()
+        {
+            switch (ParameterSetName)
+            {
+                case GetByEventMaskParamSetName:
+                    try
+                    {
+                        string script;
+                        script = ClientHelper.Instance.GetEventHandler(EventMask);
+                        WriteObject(script);
+                    }
+                    catch (Exception e)
+                    {
+                        WriteObject(e);
+                    }
+                    break;
+                case GetAllHandlersParamSetName:
+                    try
+                    {
+                        var handlers = ClientHelper.Instance.GetAllEventHandlers();
+                        foreach(var handler in handlers)
+                        {
+                            HandlerInformation info = new HandlerInformation()
+                            {
+                            EventMask = handler.Key,
+                            ScriptCode = handler.Value
+                            };
+                            WriteObject(info);
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        WriteObject(e);
+                    }
+                    break;
+                default:
+                    throw new ArgumentException("Invalid ParameterSet name - " + ParameterSetName);
+            }
+        }
+
+        public class HandlerInformation
+        {
+            public int EventMask {get; set;}
+            public string ScriptCode {get; set;}
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using GarneVio.GarneVioWebService.GarneVioServiceReference;
+
+namespace GarneVio.Resources.Interfaces
+{
+    public interface IClientCulture
+    {
+        ClientLanguageType Language { get; }
+    }
+}

@@ -1,0 +1,18 @@
+namespace GarneVio.Service.Business.BaasConversion.JsonObjects.BackupPlan.BackupPlan
+{
+    using Newtonsoft.Json.Linq;
+
+    using Newtonsoft.Json;
+
+    public class BeginDate
+    {
+        [JsonProperty("day")]
+        public int Day { get; set; }
+
+        [JsonProperty("month")]
+        public int Month { get; set; }
+
+        [JsonProperty("year")]
+        public int Year { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+namespace GarneVio.Service.Business.BaasConversion.JsonObjects.BackupPlan.BackupPlan
+{
+    using Newtonsoft.Json.Linq;
+
+    using Newtonsoft.Json;
+
+    public class DiskSpeed
+    {
+        [JsonProperty("mode")]
+        public string Mode { get; set; }
+
+        [JsonProperty("value")]
+        public int Value { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace GarneVio.Service.Business.BaasConversion
+{
+    public enum MigrationStatus
+    {
+        Imported = 1,
+        Migrating,
+        Cannot_migrate,
+        Failed,
+        Migrated,
+        Confirmed
+    }
+}

@@ -1,0 +1,7 @@
+namespace GarneVio.Service.Business.Interfaces
+{
+    interface IInitializable
+    {
+        void Ininialize();
+    }
+}

@@ -1,0 +1,10 @@
+using GarneVio.Entities.Progress;
+
+namespace GarneVio.Service.Business.Progress
+{
+    interface IProgressDataCollector
+    {
+        ProgressData GetNextProgressData();
+        ProgressData CurrentProgress { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace GarneVio.Service.ManagementFramework
+{
+    public interface IManagementPlugin
+    {
+        void Initialize(IServiceHelper serviceHelper);
+    }
+}

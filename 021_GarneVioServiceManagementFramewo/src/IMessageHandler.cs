@@ -1,0 +1,7 @@
+namespace GarneVio.Service.ManagementFramework.Notifications
+{
+    public interface IMessageHandler
+    {
+        void HandleMessage(IMessage message);
+    }
+}

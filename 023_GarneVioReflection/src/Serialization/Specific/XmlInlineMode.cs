@@ -1,0 +1,9 @@
+namespace GarneVio.Reflection.Serialization.Specific
+{
+    public enum XmlInlineMode
+    {
+        Default,
+        Inline,
+        Element,
+    }
+}

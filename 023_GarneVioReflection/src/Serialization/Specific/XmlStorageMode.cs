@@ -1,0 +1,11 @@
+namespace GarneVio.Reflection.Serialization.Specific
+{
+    public enum XmlStorageMode
+    {
+        Attribute,
+        CData,
+        Text,
+        Comment,
+        Default = Text,
+    }
+}

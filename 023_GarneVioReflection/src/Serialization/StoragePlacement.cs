@@ -1,0 +1,9 @@
+namespace GarneVio.Reflection.Serialization
+{
+    public enum StoragePlacement
+    {
+        Registry,
+        XmlFile,
+        Default = Registry,
+    }
+}

@@ -1,0 +1,10 @@
+namespace GarneVio.Diagnostics
+{
+    public enum AnalyticsEvents
+    {
+        Plugin,
+        Tasks,
+        BandwidthThrottling,
+        DataUsage,
+    }
+}

@@ -1,0 +1,7 @@
+namespace GarneVio.Diagnostics.Interfaces
+{
+    public interface IDiagnosticsListner
+    {
+        void AddedDiagnosticsInfomation(DiagnosticsEvent diagnosticsEvent);
+    }
+}

@@ -1,0 +1,4 @@
+namespace GarneVio.Diagnostics.Interfaces
+{
+    public enum LoggerInstance { Scheduler, main4NetLogger, ServiceState }
+}

@@ -1,0 +1,43 @@
+using System;
+using System.Windows.Forms;
+using System.Runtime.Serialization.Formatters.Binary;
+
+using MAPI33;
+using MAPI33.MapiTypes;
+
+using __MAPI33__INTERNALS__;
+
+
+
+
+namespace MAPI33.Helpers.Processors
+{
+	[SerializableAttribute()]
+	public class ProcessAttachmentEventArgs: ProcessObjectEventArgs
+	{
+		public MAPI33.IMessage Parent;
+
+
+		internal ProcessAttachmentEventArgs(MAPI33.IMessage parent, MAPI33.MapiTypes.Value id, MAPI33.MapiTypes.Value[,] rows): base(id, rows)
+		{
+			Parent = parent;
+		}
+	}
+
+
+
+	public class AttachmentsProcessor: Processor
+	{
+		public AttachmentsProcessor(MAPI33.MapiRestrictions.Restriction restriction, Tags[] tags, params Processor[] processors): base(restriction, processors)
+		{
+			int i, tlen;
+			tlen = (tags == null) ? 0 : tags.Length;
+
+			this.tags = new Tags [1 + tlen];
+			this.tags[0] = Tags.PR_ATTACH_NUM;
+			
+			for ( i = 0; i < tlen; i ++ )
+				this.tags[i + 1] = tags[i];
+		}
+	}
+}

@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using GarneVio.GarneVioWebService.GarneVioServiceReference;
+using GarneVio.KnownObjects.Framework;
+using GarneVio.Service.Communication;
+using GarneVio.Business;
+namespace GarneVio.Client
+{
+    public class ServerFolderSizeCache : Singleton<ServerFolderSizeCache>
+    {
+        private System.Threading.Timer calculationResultTimer;
+        private readonly Dictionary<string, long> cachedFoldersSize = new Dictionary<string, long>();
+        private readonly object syncRoot = new object();
+        public event EventHandler FolderSizeCalculationFinished;
+        public event EventHandler CacheResetted;
+
+        private ServerFolderSizeCache()
+        {
+        }
+
+        public long this[string key]
+        {
+            get { return cachedFoldersSize[key]; }
+        }
+
+        public void Remove(string key)
+        {
+            cachedFoldersSize.Remove(key);
+        }
+
+        public void Reset()
+        {
+            cachedFoldersSize.Clear();
+            if (CacheResetted != null)
+            {
+                CacheResetted(this, EventArgs.Empty);
+            }
+        }
+
+        public bool ContainsKey(string key)
+        {
+            return cachedFoldersSize.ContainsKey(key);
+        }
+
+        public void CalculateFolderSize(string folderPath, string computerName)
+        {
+            CommunicationService.Service.StartFolderSizeCalculation(folderPath, computerName);
+            if (calculationResultTimer != null)
+            {
+                calculationResultTimer.Dispose();
+            }
+            var callbackDelegate = new System.Threading.TimerCallback(GetFolderSizeCalculationResult);
+            this.calculationResultTimer = new System.Threading.Timer(callbackDelegate, computerName, 0, 5000);
+        }
+
+        public void StopFolderSizeCalculation(string computerName)
+        {
+            CommunicationService.Service.StopFolderSizeCalculation(computerName);
+            if (FolderSizeCalculationFinished != null)
+            {
+                FolderSizeCalculationFinished(this, EventArgs.Empty);
+            }
+            FinalizeCalculation();
+        }
+
+        public void CleanCacheForFolderAndParentFolders(string folderPath)
+        {
+            while (!string.IsNullOrEmpty(folderPath))
+            {
+                cachedFoldersSize.Remove(folderPath);
+                folderPath = GetParentFolderOrRemoveLastSlash(folderPath);
+            }
+        }
+
+        private string GetParentFolderOrRemoveLastSlash(string folderPath)
+        {
+            if (folderPath.IndexOf("\\") == -1)
+            {
+                return null;
+            }
+            return folderPath.Remove(folderPath.LastIndexOf("\\"));
+        }
+
+        private void AddCalculationResults(string computerName, SerializableKeyValuePairOfstringlong[] calcualationResult)
+        {
+            if (calcualationResult.Length > 0)
+            {
+                var parentFolderPath = GetParentFolderOrRemoveLastSlash(calcualationResult[calcualationResult.Length - 1].Key);
+                CleanCacheForFolderAndParentFolders(parentFolderPath);
+                foreach (var item in calcualationResult)
+                {
+                    var fullPath = computerName + "\\" + GetParentFolderOrRemoveLastSlash(item.Key);
+                    if (cachedFoldersSize.ContainsKey(fullPath))
+                    {
+                        cachedFoldersSize[fullPath] = item.Value;
+                    }
+                    else
+                    {
+                        cachedFoldersSize.Add(fullPath, item.Value);
+                    }
+                }
+            }
+        }
+
+        private void FinalizeCalculation()
+        {
+            if (calculationResultTimer != null)
+            {
+                calculationResultTimer.Dispose();
+            }
+            calculationResultTimer = null;
+        }
+
+        private void GetFolderSizeCalculationResult(object computerName)
+        {
+            if (System.Threading.Monitor.TryEnter(syncRoot))
+            {
+                var calcualationResult = new FolderSizeCalculationResult();
+                try
+                {
+                    calcualationResult = CommunicationService.Service.GetFolderSizeCalculationResult(computerName.ToString());
+                    if (calcualationResult.State == FolderSizeCalculationJobState.Finished)
+                    {
+                        AddCalculationResults((string)computerName, calcualationResult.Result);
+                        if (FolderSizeCalculationFinished != null)
+                        {
+                            FolderSizeCalculationFinished(this, EventArgs.Empty);
+                        }
+                    }
+                }
+                finally
+                {
+                    if (calcualationResult.State != FolderSizeCalculationJobState.Received)
+                    {
+                        FinalizeCalculation();
+                    }
+                    System.Threading.Monitor.Exit(syncRoot);
+                }
+            }
+        }
+    }
+}
