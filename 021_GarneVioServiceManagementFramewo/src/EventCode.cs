@@ -27,6 +27,21 @@ namespace GarneVio.Service.ManagementFramework.Notifications
         [MessageClassInformation(typeof(BaseMessage), EventGroup.ServicesInformation)]
         ServiceFinishing = (ushort)EventGroup.ServicesInformation + 3,
 
+        //  Code | EventCode.ServiceStopped |  BaseMessage|
+        //  Description | Raised when the service has stopped.
+        [MessageClassInformation(typeof(BaseMessage), EventGroup.ServicesInformation)]
+        ServiceStopped = (ushort)EventGroup.ServicesInformation + 4,
+
+        //  Code | EventCode.ConnectionLossWithServer |  BaseMessage|
+        //  Description | Raised when the connection with the backup server changed.
+        [MessageClassInformation(typeof(BaseMessage), EventGroup.ServicesInformation)]
+        ConnectionLossWithServer = (ushort)EventGroup.ServicesInformation + 5,
+
+        //  Code | EventCode.WrongEventCode |  BaseMessage|
+        //  Description | A status change that no management event stands for.
+        [MessageClassInformation(typeof(BaseMessage), EventGroup.EmptyGroup)]
+        WrongEventCode = (ushort)EventGroup.EmptyGroup + 1,
+
         // Task management messages
         // Code | EventCode.TaskCreated | TaskManagementMessage |
         // Description | Raised when new task created. Management portlet is notified with task ID value.

@@ -156,12 +156,12 @@ namespace GarneVio.Service.ManagementService
 		private void TasksDeleted(object sender, TaskDeletedNotificationArgs notificationArgs)
 		{
 			PublishMessage(
-				new TaskManagementMessage(EventCode.TaskDeleted, notificationArgs.TaskId, false));
+				new TaskManagementMessage(EventCode.TaskRemoved, notificationArgs.TaskId, false));
 		}
 
 		private void TasksAddedOrUpdated(object sender, TaskAddedOrUpdatedNotificationArgs notificationArgs)
 		{
-			EventCode eventId = notificationArgs.IsNew ? EventCode.TaskAdded : EventCode.TaskUpdated;
+			EventCode eventId = notificationArgs.IsNew ? EventCode.TaskCreated : EventCode.TaskModified;
 			PublishMessage(new TaskManagementMessage(eventId, notificationArgs.TaskId, notificationArgs.IsActive));
 		}
 

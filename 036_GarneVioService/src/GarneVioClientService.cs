@@ -759,7 +759,7 @@ namespace GarneVio.Service
 
         private static void OnApplicationStatusChanged(EventCode eventCode)
         {
-            if (eventCode != EventCode.EmptyCode)
+            if (eventCode != EventCode.EmptyEvent)
                 NotificationManager.Instance.PublishMessage(
                     new ServiceStatusMessage(eventCode, ApplicationStatus.Instance.IsConnected));
 
