@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 
 using GarneVio.DomainObjects.Plugins;
 using GarneVio.DomainObjects.Resources;
-using GarneVio.DomainObjects.RetentionPolicies;
 using GarneVio.DomainObjects.ScheduleTime.Base;
 
 namespace GarneVio.DomainObjects.SchedultTasks
