@@ -32,7 +32,7 @@ namespace Xceed.Compression
       }
       catch (Exception ex)
       {
-        if (Xceed.Utils.Exceptions.ExceptionFilter.IsPublicException(ex))
+        if (Xceed.Utils.Exceptions.ExceptionHelper.IsPublicException(ex))
           throw;
         else
           throw new CompressionInternalException(ex);
@@ -63,11 +63,11 @@ namespace Xceed.Compression
       if (buffer == null)
         throw new ArgumentNullException("buffer", "The buffer parameter cannot be null.");
       if (offset < 0)
-        Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException("offset", (object) offset, "The offset parameter must be zero.");
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException("offset", (object) offset, "The offset parameter must be zero.");
       if (count < 0)
-        Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException("count", (object) count, "The count parameter cannot be less than zero.");
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException("count", (object) count, "The count parameter cannot be less than zero.");
       if (count > buffer.Length - offset)
-        Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException("count", (object) count, "The count parameter exceeds the buffer's remaining length after offset.");
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException("count", (object) count, "The count parameter exceeds the buffer's remaining length after offset.");
       if (count == 0 && (long) this.m_zstream.total_in == 0L)
       {
         endOfData = true;
@@ -160,7 +160,7 @@ namespace Xceed.Compression
       }
       catch (Exception ex)
       {
-        if (Xceed.Utils.Exceptions.ExceptionFilter.IsPublicException(ex))
+        if (Xceed.Utils.Exceptions.ExceptionHelper.IsPublicException(ex))
           throw;
         else
           throw new CompressionInternalException(ex);
@@ -233,13 +233,13 @@ namespace Xceed.Compression
       if (buffer == null)
         throw new ArgumentNullException(nameof (buffer));
       if (offset < 0)
-        Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException(nameof (offset), (object) offset, "The offset parameter cannot be less than zero.");
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (offset), (object) offset, "The offset parameter cannot be less than zero.");
       if (count < 0)
-        Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException(nameof (count), (object) count, "The count parameter cannot be less than zero.");
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (count), (object) count, "The count parameter cannot be less than zero.");
       if (count > buffer.Length - offset)
-        Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException(nameof (count), (object) count, "The count parameter exceeds the buffer's remaining length after offset.");
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (count), (object) count, "The count parameter exceeds the buffer's remaining length after offset.");
       if (!Enum.IsDefined(typeof (CompressionMethod), (object) method))
-        Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException(nameof (method), (object) method, "The compression method is not a valid CompressionMethod member.");
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (method), (object) method, "The compression method is not a valid CompressionMethod member.");
       switch (method)
       {
         case CompressionMethod.Deflated:
@@ -299,13 +299,13 @@ namespace Xceed.Compression
       if (buffer == null)
         throw new ArgumentNullException(nameof (buffer));
       if (offset < 0)
-        Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException(nameof (offset), (object) offset, "The offset parameter cannot be less than zero.");
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (offset), (object) offset, "The offset parameter cannot be less than zero.");
       if (count < 0)
-        Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException(nameof (count), (object) count, "The count parameter cannot be less than zero.");
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (count), (object) count, "The count parameter cannot be less than zero.");
       if (count > buffer.Length - offset)
-        Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException(nameof (count), (object) count, "The count parameter exceeds the buffer's remaining length after offset.");
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (count), (object) count, "The count parameter exceeds the buffer's remaining length after offset.");
       if (!Enum.IsDefined(typeof (CompressionMethod), (object) method))
-        Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException(nameof (method), (object) method, "The compression method is not a valid DecompressionMethod member.");
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (method), (object) method, "The compression method is not a valid DecompressionMethod member.");
       switch (method)
       {
         case CompressionMethod.Deflated:

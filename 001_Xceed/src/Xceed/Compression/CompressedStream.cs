@@ -11,6 +11,7 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using Xceed.Utils.Exceptions;
+using Xceed.Utils.Streams;
 
 namespace Xceed.Compression
 {
@@ -68,7 +69,7 @@ namespace Xceed.Compression
 			// The method is validated only after the flag is removed, so a flagged form of a valid
 			// member passes. The level is not validated here.
 			if( !Enum.IsDefined( typeof( CompressionMethod ), method ) )
-				ThrowException.ThrowArgumentOutOfRangeException( "method", method, 
+				ExceptionHelper.ThrowArgumentOutOfRangeException( "method", method, 
 					"The compression method is not a valid CompressionMethod member." );
 
 			m_compressionMethod = method;
@@ -78,11 +79,11 @@ namespace Xceed.Compression
 			// exists, because Read and Write build them from m_compressionMethod on first use.
 			m_delayedInitialization = true;
 
-			// When the level has no header flag, method None or level None switches the stream to
+			// When the level has no header flag, method Stored or level None switches the stream to
 			// pass-through, where Read, Write and the Can properties defer straight to the inner
 			// stream.
 			if( !useZlibHeadersForLevel )
-				if( ( m_compressionMethod == CompressionMethod.None ) || ( level == CompressionLevel.None ) )
+				if( ( m_compressionMethod == CompressionMethod.Stored ) || ( level == CompressionLevel.None ) )
           m_noCompression = true;
 		}
 
@@ -133,7 +134,7 @@ namespace Xceed.Compression
         // Exceptions that the filter accepts as public propagate unchanged. Any other exception is
         // wrapped, so callers see only CompressionInternalException for unexpected failures; Read,
         // Write and Dispose follow the same rule.
-        if( ExceptionFilter.IsPublicException( ex ) )
+        if( ExceptionHelper.IsPublicException( ex ) )
           throw;
 
         throw new CompressionInternalException(
@@ -386,15 +387,15 @@ namespace Xceed.Compression
 					"The buffer parameter cannot be null." );
 
 			if( offset < 0 )
-				ThrowException.ThrowArgumentOutOfRangeException( "offset", offset, 
+				ExceptionHelper.ThrowArgumentOutOfRangeException( "offset", offset, 
 					"The offset parameter cannot be less than zero." );
 
 			if( count < 0 )
-				ThrowException.ThrowArgumentOutOfRangeException( "count", count, 
+				ExceptionHelper.ThrowArgumentOutOfRangeException( "count", count, 
 					"The count parameter cannot be less than zero." );
 
 			if( count > ( buffer.Length - offset ) )
-				ThrowException.ThrowArgumentOutOfRangeException( "count", count,
+				ExceptionHelper.ThrowArgumentOutOfRangeException( "count", count,
 					"The count parameter exceeds the buffer's remaining length after offset." );
 
 			try
@@ -492,7 +493,7 @@ namespace Xceed.Compression
       }
 			catch( System.Exception ex )
 			{
-        if( ExceptionFilter.IsPublicException( ex ) )
+        if( ExceptionHelper.IsPublicException( ex ) )
           throw;
 
 				throw new CompressionInternalException( ex );
@@ -531,15 +532,15 @@ namespace Xceed.Compression
 					"The buffer parameter cannot be null." );
 
 			if( offset < 0 )
-				ThrowException.ThrowArgumentOutOfRangeException( "offset", offset,
+				ExceptionHelper.ThrowArgumentOutOfRangeException( "offset", offset,
 					"The offset parameter cannot be less than zero." );
 
 			if( count < 0 )
-				ThrowException.ThrowArgumentOutOfRangeException( "count", count,
+				ExceptionHelper.ThrowArgumentOutOfRangeException( "count", count,
 					"The count parameter cannot be less than zero." );
 
 			if( count > ( buffer.Length - offset ) )
-				ThrowException.ThrowArgumentOutOfRangeException( "count", count,
+				ExceptionHelper.ThrowArgumentOutOfRangeException( "count", count,
 					"The count parameter exceeds the buffer's remaining length after offset." );
 
 			try
@@ -590,7 +591,7 @@ namespace Xceed.Compression
       }
       catch( System.Exception ex )
       {
-        if( ExceptionFilter.IsPublicException( ex ) )
+        if( ExceptionHelper.IsPublicException( ex ) )
           throw;
 
         throw new CompressionInternalException( ex );
@@ -680,7 +681,7 @@ namespace Xceed.Compression
           // in both cases, so the release steps below still run.
           if( disposing )
           {
-            if( ExceptionFilter.IsPublicException( ex ) )
+            if( ExceptionHelper.IsPublicException( ex ) )
               throw;
 
             throw new CompressionInternalException( ex );

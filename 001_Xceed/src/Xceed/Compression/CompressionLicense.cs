@@ -10,14 +10,14 @@ namespace Xceed.Compression
   /// <summary>
   /// Instances can be made only through CreateLicense, because the constructor is private.
   /// </summary>
-  internal class CompressionLicense : XceedLicense
+  internal class CompressionLicense : LicenseBase
   {
     [ComVisible( false )]
-    public static XceedLicense CreateLicense( string licenseKey, Type licenserType )
+    public static LicenseBase CreateLicense( string licenseKey, Type licenserType )
     {
       // A license whose key comes back null or empty is reported as null instead of being
       // returned, so callers must handle a null result.
-      XceedLicense license = new CompressionLicense( licenseKey, licenserType );
+      LicenseBase license = new CompressionLicense( licenseKey, licenserType );
 
       if( ( license.LicenseKey == null ) || ( license.LicenseKey.Length == 0 ) )
         return null;
@@ -34,24 +34,24 @@ namespace Xceed.Compression
     /// Each access builds a new array of accepted product and version pairs, listed from newest to
     /// oldest for each product.
     /// </summary>
-    protected override XceedLicense.ProductVersion[] AllowedVersions
+    protected override LicenseBase.ProductVersion[] AllowedVersions
     {
       get
 			{
 				return new ProductVersion[]
 												 {
-												 	new ProductVersion( LicenseProduct.XceedZipNET, 3, 2 ),
-                  new ProductVersion( LicenseProduct.XceedZipNET, 3, 1 ),
-                  new ProductVersion( LicenseProduct.XceedZipNET, 3, 0 ),
-                  new ProductVersion( LicenseProduct.XceedZipNET, 2, 3 ),
-                  new ProductVersion( LicenseProduct.XceedZipNET, 2, 2 ),
-                  new ProductVersion( LicenseProduct.XceedZipNET, 2, 1 ),
-                  new ProductVersion( LicenseProduct.XceedZipNET, 2, 0 ),
-                  new ProductVersion( LicenseProduct.XceedZipNET, 1, 0 ),
-                  new ProductVersion( LicenseProduct.XceedFtpNET, 3, 2 ),
-                  new ProductVersion( LicenseProduct.XceedFtpNET, 3, 1 ),
-                  new ProductVersion( LicenseProduct.XceedFtpNET, 3, 0 ),
-                  new ProductVersion( LicenseProduct.XceedCompressNET, 1, 0 )
+												 	new ProductVersion( Product.XceedZipNET, 3, 2 ),
+                  new ProductVersion( Product.XceedZipNET, 3, 1 ),
+                  new ProductVersion( Product.XceedZipNET, 3, 0 ),
+                  new ProductVersion( Product.XceedZipNET, 2, 3 ),
+                  new ProductVersion( Product.XceedZipNET, 2, 2 ),
+                  new ProductVersion( Product.XceedZipNET, 2, 1 ),
+                  new ProductVersion( Product.XceedZipNET, 2, 0 ),
+                  new ProductVersion( Product.XceedZipNET, 1, 0 ),
+                  new ProductVersion( Product.XceedFtpNET, 3, 2 ),
+                  new ProductVersion( Product.XceedFtpNET, 3, 1 ),
+                  new ProductVersion( Product.XceedFtpNET, 3, 0 ),
+                  new ProductVersion( Product.XceedCompressNET, 1, 0 )
 												 };
 			}
     }
@@ -59,14 +59,14 @@ namespace Xceed.Compression
     /// <summary>
     /// Only the 3.2 versions of the two products are listed as latest.
     /// </summary>
-    protected override XceedLicense.ProductVersion[] LatestVersions
+    protected override LicenseBase.ProductVersion[] LatestVersions
     {
       get
 			{
 				return new ProductVersion[]
 												 {
-													 new ProductVersion( LicenseProduct.XceedZipNET, 3, 2 ),
-													 new ProductVersion( LicenseProduct.XceedFtpNET, 3, 2 )
+													 new ProductVersion( Product.XceedZipNET, 3, 2 ),
+													 new ProductVersion( Product.XceedFtpNET, 3, 2 )
 												 };
 			}
     }

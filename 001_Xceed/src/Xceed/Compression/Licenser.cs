@@ -89,10 +89,10 @@ namespace Xceed.Compression
       {
         // The most recently added license, the last list entry, is the one named in the upgrade
         // message.
-        XceedLicense lastLicense = LicenseList[ LicenseList.Count - 1 ] as XceedLicense;
+        LicenseBase lastLicense = LicenseList[ LicenseList.Count - 1 ] as LicenseBase;
         lastLicense.DisplayFeatureRequireUpgrade( lastLicense.VersionMajor, lastLicense.VersionMinor, lastLicense.Product, requiredProductVersion );
 
-        ThrowException.ThrowLicenseException( null, null, "You are using a v" + lastLicense.VersionMajor + "." + lastLicense.VersionMinor + " registered license key but are accessing the " + requiredProductVersion + "." );
+        ExceptionHelper.ThrowLicenseException( null, null, "You are using a v" + lastLicense.VersionMajor + "." + lastLicense.VersionMinor + " registered license key but are accessing the " + requiredProductVersion + "." );
       }
     }
 
@@ -102,15 +102,15 @@ namespace Xceed.Compression
       {
         // Any one license is enough. A list holding Zip 1.0 and Compress 1.0 allows deflate64
         // because of the second entry, while Zip 1.0 alone does not.
-        foreach( XceedLicense license in LicenseList )
+        foreach( LicenseBase license in LicenseList )
         {
           switch( license.Product )
           {
-            case ( LicenseProduct.XceedCompressNET ):
+            case ( Product.XceedCompressNET ):
               return true;
 
-            case ( LicenseProduct.XceedZipNET ):
-            case ( LicenseProduct.XceedZipNETCF ):
+            case ( Product.XceedZipNET ):
+            case ( Product.XceedZipNETCF ):
               if( license.VersionMajor >= 2 )
                 return true;
               break;
@@ -124,7 +124,7 @@ namespace Xceed.Compression
 
     private static void CreateLicense( string licenseKey )
 		{
-			XceedLicense newLicense = CompressionLicense.CreateLicense( licenseKey, typeof( Licenser ) );
+			LicenseBase newLicense = CompressionLicense.CreateLicense( licenseKey, typeof( Licenser ) );
 
       // Locked so that concurrent setters do not modify the list at the same time.
       lock( LicenseList.SyncRoot )

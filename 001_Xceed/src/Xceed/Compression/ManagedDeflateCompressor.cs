@@ -47,7 +47,7 @@ namespace Xceed.Compression
       }
       catch (System.Exception ex)
       {
-        if (Xceed.Utils.Exceptions.ExceptionFilter.IsPublicException(ex))
+        if (Xceed.Utils.Exceptions.ExceptionHelper.IsPublicException(ex))
           throw;
 
         throw new CompressionInternalException(ex);
@@ -84,15 +84,15 @@ namespace Xceed.Compression
 					"The buffer parameter cannot be null." );
 
 			if( offset < 0 )
-				Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException( "offset", offset, 
+				Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException( "offset", offset, 
 					"The offset parameter must be zero." );
 
 			if( count < 0 )
-				Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException( "count", count, 
+				Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException( "count", count, 
 					"The count parameter cannot be less than zero." );
 
 			if( count > ( buffer.Length - offset ) )
-				Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException( "count", count, 
+				Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException( "count", count, 
 					"The count parameter exceeds the buffer's remaining length after offset." );
 
 			// Compress buffer range.
@@ -222,7 +222,7 @@ namespace Xceed.Compression
       }
 			catch( System.Exception ex )
 			{
-        if( Xceed.Utils.Exceptions.ExceptionFilter.IsPublicException( ex ) )
+        if( Xceed.Utils.Exceptions.ExceptionHelper.IsPublicException( ex ) )
           throw;
 
         throw new CompressionInternalException( ex );

@@ -1052,7 +1052,7 @@ namespace Xceed.FileSystem
 				return exception;
 			}
 
-			if( Xceed.Utils.Exceptions.g.IsPublicException(except) )
+			if( Xceed.Utils.Exceptions.ExceptionHelper.IsPublicException(except) )
 				return except;
 
 			return new FileSystemInternalException( this, except );

@@ -37,7 +37,7 @@ namespace Xceed.FileSystem
       }
       catch( Exception ex )
       {
-        Exceptions.ThrowArgumentException( "The filename is invalid.", "filename", ex );
+        ExceptionHelper.ThrowArgumentException( "The filename is invalid.", "filename", ex );
       }
 
       m_fullName = fileName;

@@ -39,7 +39,7 @@ namespace Xceed.FileSystem
       }
       catch( Exception ex )
       {
-        Exceptions.ThrowArgumentException( "The folder name is invalid.", "folderName", ex );
+        ExceptionHelper.ThrowArgumentException( "The folder name is invalid.", "folderName", ex );
       }
 
       // make sure we append a DirectorySeparatorChar at the end of the full name.

@@ -19,7 +19,7 @@ namespace Xceed.FileSystem
         {
           try
           {
-            return message + Xceed.Utils.Environment.XceedEnvironment.NewLine + "Type: " + this.Item.GetType().ToString() + Xceed.Utils.Environment.XceedEnvironment.NewLine + "FullName: " + this.Item.FullName;
+            return message + System.Environment.NewLine + "Type: " + this.Item.GetType().ToString() + System.Environment.NewLine + "FullName: " + this.Item.FullName;
           }
           catch
           {
@@ -479,7 +479,7 @@ namespace Xceed.FileSystem
       this.m_filters = Filter.GetFiltersFromParams(filters);
       if (this.m_filters.Length >= 2)
         return;
-      Xceed.Utils.Exceptions.ThrowException.ThrowArgumentOutOfRangeException("filters", (object) this.m_filters.Length, "An AndFilter requires at least two filters.");
+      Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException("filters", (object) this.m_filters.Length, "An AndFilter requires at least two filters.");
     }
 
     [ComVisible(false)]

@@ -1023,7 +1023,7 @@ namespace Xceed.FileSystem
         return fileSystemException;
       }
 
-      if( Xceed.Utils.Exceptions.ExceptionHelpers.IsPublicException( except ) )
+      if( Xceed.Utils.Exceptions.ExceptionHelper.IsPublicException( except ) )
         return except;
 
       return new FileSystemInternalException( this, except );

@@ -29,7 +29,7 @@ namespace Xceed.FileSystem
 
 			// Note that we do not test for '*' and '?' since they are used
 			// for wildcard pattern matching
-			if( fileName.IndexOfAny( IsolatedFile.InvalidChars ) != -1 )
+			if( fileName.IndexOfAny( this.InvalidChars ) != -1 )
 				throw new ArgumentException( "The file name contains invalid characters.", "fileName" );
 
 			// Convert all alternative directory separator characters (as defined

@@ -23,7 +23,7 @@ namespace Xceed.FileSystem
 			// Note that we do not test for '*' and '?' since they are used
 			// for wildcard pattern matching
 			folderName = folderName.TrimEnd( new char[] { } );
-			if( folderName.IndexOfAny( IsolatedFolder.InvalidChars ) != -1 )
+			if( folderName.IndexOfAny( this.InvalidChars ) != -1 )
 				throw new ArgumentException( "The folder name contains invalid characters.", "folderName" );
 
 			// Convert all alternative directory separator characters (as defined

@@ -314,7 +314,7 @@ namespace Xceed.FileSystem
       }
       else if( except is System.NotSupportedException )
 				return new FileSystemNotSupportedException( this, except );
-      else if( Xceed.Utils.Exceptions.g.IsPublicException( except ) )
+      else if( Xceed.Utils.Exceptions.ExceptionHelper.IsPublicException( except ) )
 				return except;
 			else
 				return new FileSystemInternalException( this, except );

@@ -780,7 +780,7 @@ namespace Xceed.FileSystem
       // ExceptionHelpers are wrapped in FileSystemInternalException before any handler or caller
       // sees them.
       if( ( except is Xceed.FileSystem.FileSystemException == false ) &&
-          ( Xceed.Utils.Exceptions.ExceptionHelpers.IsPublicException( except ) == false ) )
+          ( Xceed.Utils.Exceptions.ExceptionHelper.IsPublicException( except ) == false ) )
         except = new Xceed.FileSystem.FileSystemInternalException( except );
 
       if( m_events.WantsItemException == true )

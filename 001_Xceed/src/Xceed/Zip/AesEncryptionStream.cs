@@ -261,13 +261,13 @@ namespace Xceed.Zip
                 throw new ArgumentNullException( "buffer" );
 
             if( offset < 0 )
-                ExceptionThrower.ThrowArgumentOutOfRangeException( "offset", offset, "The offset cannot be less than zero." );
+                ExceptionHelper.ThrowArgumentOutOfRangeException( "offset", offset, "The offset cannot be less than zero." );
 
             if( count < 0 )
-                ExceptionThrower.ThrowArgumentOutOfRangeException( "count", count, "The count cannot be less than zero." );
+                ExceptionHelper.ThrowArgumentOutOfRangeException( "count", count, "The count cannot be less than zero." );
 
             if( count > buffer.Length - offset )
-                ExceptionThrower.ThrowArgumentOutOfRangeException( "count", count, "The count exceeds the buffer's remaining length after offset." );
+                ExceptionHelper.ThrowArgumentOutOfRangeException( "count", count, "The count exceeds the buffer's remaining length after offset." );
 
             // The caller's buffer is overwritten with ciphertext in place, so its contents are not
             // plaintext after Write returns; a zero count skips cipher and MAC.

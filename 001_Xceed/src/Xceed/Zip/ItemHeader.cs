@@ -274,6 +274,8 @@ namespace Xceed.Zip
 		public bool Encrypted
 		{
 			[ComVisible( false )]
+			get { return ( m_generalBitFlags & ZipGeneralBitFlags.Encrypted ) != 0; }
+			[ComVisible( false )]
 			set
 			{
 				if( value == true )
@@ -286,6 +288,8 @@ namespace Xceed.Zip
 		[ComVisible( false )]
 		public bool HasDescriptorHeader
 		{
+			[ComVisible( false )]
+			get { return ( m_generalBitFlags & ZipGeneralBitFlags.DescriptorHeader ) != 0; }
 			[ComVisible( false )]
 			set
 			{

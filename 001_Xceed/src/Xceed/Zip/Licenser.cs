@@ -146,14 +146,14 @@ namespace Xceed.Zip {
                 bool allowZip64 = false;
                 foreach( ZipLicense license in LicenseList ) {
                     switch( license.Product ) {
-                        case legal.product.XceedZipNET:
-                        case legal.product.XceedZipNETCF:
+                        case Product.XceedZipNET:
+                        case Product.XceedZipNETCF:
                             if( ( license.VersionMajor > 2 )
                               || ( ( license.VersionMajor == 2 ) && ( license.VersionMinor >= 3 ) ) ) {
                                 allowZip64 = true;
                             }
                             break;
-                        case legal.product.XceedFtpNET:
+                        case Product.XceedFtpNET:
                             if( license.VersionMajor >= 3 )
                                 allowZip64 = true;
                             break;
@@ -173,14 +173,14 @@ namespace Xceed.Zip {
                 bool allowExtraHeaders = false;
                 foreach( ZipLicense license in LicenseList ) {
                     switch( license.Product ) {
-                        case legal.product.XceedZipNET:
-                        case legal.product.XceedZipNETCF:
+                        case Product.XceedZipNET:
+                        case Product.XceedZipNETCF:
                             if( ( license.VersionMajor > 2 )
                               || ( ( license.VersionMajor == 2 ) && ( license.VersionMinor >= 2 ) ) ) {
                                 allowExtraHeaders = true;
                             }
                             break;
-                        case legal.product.XceedFtpNET:
+                        case Product.XceedFtpNET:
                             if( license.VersionMajor >= 3 )
                                 allowExtraHeaders = true;
                             break;
@@ -201,12 +201,12 @@ namespace Xceed.Zip {
 
                 foreach( ZipLicense license in LicenseList ) {
                     switch( license.Product ) {
-                        case legal.product.XceedZipNET:
-                        case legal.product.XceedZipNETCF:
+                        case Product.XceedZipNET:
+                        case Product.XceedZipNETCF:
                             if( license.VersionMajor >= 2 )
                                 allowSFX = true;
                             break;
-                        case legal.product.XceedFtpNET:
+                        case Product.XceedFtpNET:
                             if( license.VersionMajor >= 3 )
                                 allowSFX = true;
                             break;
@@ -226,12 +226,12 @@ namespace Xceed.Zip {
 
                 foreach( ZipLicense license in LicenseList ) {
                     switch( license.Product ) {
-                        case legal.product.XceedZipNET:
-                        case legal.product.XceedZipNETCF:
+                        case Product.XceedZipNET:
+                        case Product.XceedZipNETCF:
                             if( license.VersionMajor >= 2 )
                                 allowSpanning = true;
                             break;
-                        case legal.product.XceedFtpNET:
+                        case Product.XceedFtpNET:
                             if( license.VersionMajor >= 3 )
                                 allowSpanning = true;
                             break;
@@ -251,12 +251,12 @@ namespace Xceed.Zip {
 
                 foreach( ZipLicense license in LicenseList ) {
                     switch( license.Product ) {
-                        case legal.product.XceedZipNET:
-                        case legal.product.XceedZipNETCF:
+                        case Product.XceedZipNET:
+                        case Product.XceedZipNETCF:
                             if( license.VersionMajor >= 2 )
                                 allowDeflate64 = true;
                             break;
-                        case legal.product.XceedFtpNET:
+                        case Product.XceedFtpNET:
                             if( license.VersionMajor >= 3 )
                                 allowDeflate64 = true;
                             break;
@@ -275,9 +275,9 @@ namespace Xceed.Zip {
                 bool allowWinZipAes = false;
                 foreach( ZipLicense license in LicenseList ) {
                     switch( license.Product ) {
-                        case legal.product.XceedZipNET:
-                        case legal.product.XceedZipNETCF:
-                        case legal.product.XceedFtpNET:
+                        case Product.XceedZipNET:
+                        case Product.XceedZipNETCF:
+                        case Product.XceedFtpNET:
                             if( ( license.VersionMajor > 3 )
                               || ( ( license.VersionMajor == 3 ) && ( license.VersionMinor >= 1 ) ) ) {
                                 allowWinZipAes = true;

@@ -116,7 +116,9 @@ namespace Xceed.Zip
 		[ComVisible(false)]
 		PkZip,
 		[ComVisible(false)]
-		WinZip
+		WinZip,
+		[ComVisible(false)]
+		FileExtension
 	}
 
 	/// <summary>

@@ -310,7 +310,7 @@ namespace Xceed.Zip
 
         CheckIfDisposed();
         if( value < 0 )
-          ExceptionThrower.ThrowArgumentOutOfRangeException( "SplitSize", value, "The split size cannot be less than zero." );
+          ExceptionHelper.ThrowArgumentOutOfRangeException( "SplitSize", value, "The split size cannot be less than zero." );
 
         this.m_splitSize = value;
       }
@@ -1208,7 +1208,7 @@ namespace Xceed.Zip
             if( reader.Read( buf, 0, buf.Length ) != buf.Length )
               throw new InvalidZipStructureException( "Could not find a central header where one was expected in the zip file.", m_zipFile );
 
-            if( System.BitConverter.ToInt32( buf, 0 ) != ( int )BaseHeaders.CentralHeaderSignature )
+            if( System.BitConverter.ToInt32( buf, 0 ) != ( int )ItemHeader.CentralSignature )
               throw new InvalidZipStructureException( "Could not find a central header where one was expected in the zip file.", m_zipFile );
 
             ItemHeader itemHeader = new ItemHeader();
@@ -1286,7 +1286,7 @@ namespace Xceed.Zip
 
         StreamSearcher searcher = new StreamSearcher( stream );
 
-        if( !searcher.ReverseFind( ( uint )BaseHeaders.EndHeaderSignature ) )
+        if( !searcher.ReverseFind( EndHeader.Signature ) )
           throw new InvalidZipStructureException( "The zip end header signature could not be found in the zip file.", m_zipFile );
 
         m_endHeader = new EndHeader( reader );
@@ -1296,7 +1296,7 @@ namespace Xceed.Zip
         {
           Licenser.VerifyLicense( FeatureID.Zip64 );
 
-          if( searcher.ReverseFind( ( uint )BaseHeaders.Zip64EndLocatorSignature, true ) )
+          if( searcher.ReverseFind( EndHeader.Zip64LocatorSignature, true ) )
           {
             m_endHeader.ReadZip64EndLocator( reader );
 
@@ -1311,7 +1311,7 @@ namespace Xceed.Zip
               if( buf.Length != 4 )
                 throw new InvalidZipStructureException( "Could not find a Zip64 End Header where one was expected.", m_zipFile );
 
-              if( System.BitConverter.ToInt32( buf, 0 ) != ( int )BaseHeaders.Zip64EndHeaderSignature )
+              if( System.BitConverter.ToInt32( buf, 0 ) != ( int )EndHeader.Zip64Signature )
                 throw new InvalidZipStructureException( "Could not find a Zip64 End Header where one was expected.", m_zipFile );
 
               m_endHeader.ReadZip64EndHeader( reader );
@@ -1387,7 +1387,7 @@ namespace Xceed.Zip
         }
 
         if( this.AllowSpanning || this.SplitSize > 0 )
-          writer.Write( ( uint )BaseHeaders.SpanningSignature );
+          writer.Write( ItemHeader.DescriptorSignature );
 
         this.WriteLocalHeaders( session, writer );
         if( zipSession != null )

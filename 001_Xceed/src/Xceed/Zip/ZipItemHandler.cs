@@ -510,7 +510,7 @@ namespace Xceed.Zip
           if( m_zipHandler.CurrentDiskNumber != m_header.LocalHeaderDisk )
             m_zipHandler.ChangeDisk( session as ZipEventsSession, m_header.LocalHeaderDisk, DiskRequiredReason.Reading );
 
-          // This method owns zipStream until the LimitStream wraps it. Any failure before then
+          // This method owns zipStream until the WindowStream wraps it. Any failure before then
           // closes it in the catch.
           ZipStream zipStream = m_zipHandler.OpenRead( session );
           try
@@ -552,7 +552,7 @@ namespace Xceed.Zip
             zipStream.Lock( this.CompressedSize );
             // Exposes exactly CompressedSize bytes that start right after the local header, so
             // readers stop at the end of this entry's data.
-            rawStream = new LimitStream( zipStream, this.CompressedSize );
+            rawStream = new WindowStream( zipStream, this.CompressedSize );
           }
           catch
           {
@@ -1295,7 +1295,7 @@ namespace Xceed.Zip
       header.UncompressedSize = checked( header.UncompressedSize + args.Count );
     }
 
-    private void OnClosingWritingStreamEvent( object sender, NotifyStreamArgs args )
+    private void OnClosingWritingStreamEvent( object sender, EventArgs args )
     {
       // This handler runs once per write stream and unsubscribes itself first, so a repeated close
       // event is not handled twice.
@@ -1337,7 +1337,7 @@ namespace Xceed.Zip
       m_zipHandler.ReleaseModify( session );
     }
 
-    private void OnClosingReadingStreamEvent( object sender, NotifyStreamArgs args )
+    private void OnClosingReadingStreamEvent( object sender, EventArgs args )
     {
       NotifyStream notifyStream = sender as NotifyStream;
 

@@ -29,6 +29,29 @@ namespace Xceed.Utils.Encryption
       this.m_position = blockSize;
     }
 
+    /// <summary>
+    /// XORs the data with the key stream: the encrypted blocks of a little-endian counter that
+    /// starts at 1. Encrypting and decrypting are the same operation.
+    /// </summary>
+    [ComVisible(false)]
+    public void Encrypt(byte[] buffer, int offset, int count)
+    {
+      for (int i = offset; i < offset + count; i++)
+      {
+        if (this.m_position == this.m_blockSize)
+        {
+          for (int j = 0; j < this.m_blockSize && ++this.m_nonce[j] == 0; j++)
+          {
+          }
+
+          this.m_rijndaelTransform.TransformBlock(this.m_nonce, 0, this.m_blockSize, this.m_encryptionBlock, 0);
+          this.m_position = 0;
+        }
+
+        buffer[i] ^= this.m_encryptionBlock[this.m_position++];
+      }
+    }
+
     [ComVisible(false)]
     public void Dispose()
     {

@@ -20,7 +20,7 @@ namespace Xceed.Utils.Streams
                 throw new ArgumentNullException( "dest" );
 
             if( size < -1 || size == 0 )
-                ExceptionThrower.ThrowArgumentOutOfRangeException( "size", size, "The size can be -1 for up to end-of-stream copy, or a value greater than 0." );
+                ExceptionHelper.ThrowArgumentOutOfRangeException( "size", size, "The size can be -1 for up to end-of-stream copy, or a value greater than 0." );
 
             byte[] buffer = new byte[ 8192 ];
             long totalBytesRead = 0;

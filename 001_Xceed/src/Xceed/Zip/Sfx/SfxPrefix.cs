@@ -79,7 +79,7 @@ namespace Xceed.Zip.Sfx
         throw new ArgumentNullException( "prefixSource" );
 
       if( prefixSize < -1 || prefixSize == 0 )
-        Xceed.Utils.Exceptions.ak.ThrowArgumentOutOfRangeException( "prefixSize", prefixSize, "The module size can be -1 for up to end-of-file, or a value greater than 0." );
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException( "prefixSize", prefixSize, "The module size can be -1 for up to end-of-file, or a value greater than 0." );
 
       MemoryFile memoryFile = new MemoryFile();
       if( !memoryFile.Exists )

@@ -41,7 +41,9 @@ namespace Xceed.Zip.Sfx
 		[ComVisible(false)]
 		Agree,
 		[ComVisible(false)]
-		Refuse
+		Refuse,
+		[ComVisible(false)]
+		Close
 	}
 
 	internal delegate void ChangedEventHandler(object sender, EventArgs e);

@@ -731,7 +731,7 @@ namespace Xceed.Zip.Sfx
       internal static bool IsXceedSfx( Stream prefix, long maxSize )
       {
           using( Stream transientStream =
-                     new ChainedStream( new TransientStream( prefix ), 0, maxSize ) )
+                     new WindowStream( new TransientStream( prefix ), maxSize ) )
           {
               StreamSearcher searcher = new StreamSearcher( transientStream );
               return searcher.Find( SfxSignature );
