@@ -17,7 +17,7 @@ namespace ClientUpdater
             try
             {
                 CommandLineArgs commandLineArgs = new CommandLineArgs(args);
-                LocationHelper locationHelper = new LocationHelper();
+                LocationHelper locationHelper = new LocationHelper(commandLineArgs.ApplicationFolder, commandLineArgs.SettingsFolder);
                 UpdaterHandler updaterHandler = new UpdaterHandler(locationHelper);
                 XmlRootNameUpdater xmlRootNameUpdater = new XmlRootNameUpdater(locationHelper);
                 Versions versions = new Versions(locationHelper);

@@ -230,7 +230,7 @@ namespace ClientUpdater.Common
                 ProcessStartInfo processStartInfo = new ProcessStartInfo
                 {
                     WindowStyle = ProcessWindowStyle.Hidden,
-                    FileName = Path.Combine(updateDirectory, "Updater\\ClientUpdater.exe"),
+                    FileName = Path.Combine(updateDirectory, "Updater", "ClientUpdater.exe"),
                     CreateNoWindow = true,
                     UseShellExecute = false
                 };

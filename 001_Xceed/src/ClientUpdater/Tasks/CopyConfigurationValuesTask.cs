@@ -4,7 +4,7 @@ using ClientUpdater.Common;
 
 namespace ClientUpdater.Tasks
 {
-    public sealed class CopyConfigurationValuesTask
+    public sealed class CopyConfigurationValuesTask : ITask
     {
         public CopyConfigurationValuesTask(LocationHelper locationHelper)
         {

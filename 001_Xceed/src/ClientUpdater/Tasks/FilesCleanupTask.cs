@@ -4,7 +4,7 @@ using GarneVio.Updater.Shared;
 
 namespace ClientUpdater.Tasks
 {
-	public sealed class FilesCleanupTask
+	public sealed class FilesCleanupTask : ITask
 	{
 		private LocationHelper LocationHelper { get; set; }
 

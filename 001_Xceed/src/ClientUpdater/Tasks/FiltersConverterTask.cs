@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Xml;
+using GarneVio.DomainObjects.Filters;
 using GarneVio.Updater.Shared;
 
 namespace ClientUpdater.Tasks

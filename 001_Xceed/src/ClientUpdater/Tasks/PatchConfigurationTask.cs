@@ -5,7 +5,7 @@ using ClientUpdater.Common;
 
 namespace ClientUpdater.Tasks
 {
-	public sealed class PatchConfigurationTask
+	public sealed class PatchConfigurationTask : ITask
 	{
 		private LocationHelper LocationHelper { get; set; }
 		private readonly List<XmlPatchSet> patchSets;

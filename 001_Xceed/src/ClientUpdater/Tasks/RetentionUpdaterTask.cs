@@ -3,7 +3,7 @@ using GarneVio.Updater.Shared;
 
 namespace ClientUpdater.Tasks
 {
-	public class RetentionUpdaterTask
+	public class RetentionUpdaterTask : ITask
 	{
 		#region
 		private readonly string settingsDirectory;

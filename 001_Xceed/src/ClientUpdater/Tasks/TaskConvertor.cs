@@ -12,7 +12,7 @@ using Convertor = GarneVio.ScheduleTasks4to5Convertor.Convertor;
 
 namespace ClientUpdater.Tasks
 {
-	public sealed class TaskConvertor
+	public sealed class TaskConvertor : ITask
 	{
 	    private readonly string scheduleXmlFilePath;
 

@@ -24,6 +24,11 @@ namespace ClientUpdater.Tasks
 			this.newVersion = newVersion;
 		}
 		
+		public void Add(ITask task)
+		{
+			tasks.Add(task);
+		}
+
 		public void RunTasks() 
 		{
 			foreach (var task in tasks)

@@ -484,6 +484,7 @@ namespace Xceed.FileSystem
       try
       {
         m_info.Create().Close();
+        m_info.Refresh();
         bCreated = true;
 
         if( m_creationTime != DateTime.MinValue )

@@ -470,6 +470,7 @@ namespace Xceed.FileSystem
       try
       {
         m_info.Create();
+        m_info.Refresh();
         bCreated = true;
 
         if( m_creationTime != DateTime.MinValue )

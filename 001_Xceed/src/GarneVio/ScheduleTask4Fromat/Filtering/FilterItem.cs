@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Serialization;
+using GarneVio.DomainObjects.Filters;
 
 namespace GarneVio.ScheduleTask4Fromat.Filtering
 {

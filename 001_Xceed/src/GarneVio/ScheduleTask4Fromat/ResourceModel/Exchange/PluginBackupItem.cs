@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using GarneVio.Client.Shared.Common;
+using GarneVio.Plugins.Enums;
 
 namespace GarneVio.ScheduleTask4Fromat.ResourceModel.Exchange
 {

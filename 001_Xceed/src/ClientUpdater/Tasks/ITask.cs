@@ -1,0 +1,7 @@
+namespace ClientUpdater.Tasks
+{
+    public interface ITask
+    {
+        void Execute();
+    }
+}

@@ -1,0 +1,12 @@
+namespace GarneVio.ScheduleTask4Fromat.Code
+{
+    public enum TaskValidationStatus
+    {
+        OK,
+        OnceBackupInThePast,
+        WeeklyTimesNotSelected,
+        MonthlyBackupDayNotSelected,
+        MonthlyBackupWeekNotSelected,
+        MultipleDailyTimeNotSelected
+    }
+}

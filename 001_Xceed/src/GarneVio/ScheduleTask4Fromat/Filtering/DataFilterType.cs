@@ -1,0 +1,9 @@
+namespace GarneVio.ScheduleTask4Fromat.Filtering
+{
+    public enum DataFilterType
+    {
+        AllFiles,
+        ExceptFiles,
+        OnlyFiles
+    }
+}
