@@ -5,7 +5,7 @@ namespace MAPI33
     /// <summary>
     ///   Static class that encapsulates the Native Mapi calls
     /// </summary>
-    public abstract class MAPI
+    public abstract partial class MAPI
     {
         /// <summary>
         ///   LogonFlags bitmask

@@ -16,16 +16,7 @@ namespace MAPI33
 	using MAPI33.MapiNotifications;
 	using MAPI33.MapiTypes;
 
-	using __MAPIFOLDER = MAPI33.MapiTypes.MAPIFolder;
-	using __MAPICONTAINER = MAPI33.MapiTypes.MAPIContainer;
-	using __DISTLIST = MAPI33.MapiTypes.DistList;
-	using __MAPITABLE = MAPI33.MapiTypes.MAPITable;
-	using __MAPISESSION = MAPI33.MapiTypes.MAPISession;
-	using __MAPIPROP = MAPI33.MapiTypes.MAPIProp;
-    using __ACTIONS = MAPI33.MapiRuleActions.Actions;
-	using __MAPIADVISESINK = MAPI33.MapiTypes.AdviseSink;
-    using __NOTIFICATION = MAPI33.MapiNotifications.Notification;
-    public sealed class IUnknown : __MAPI33__INTERNALS__.Unknown
+    public sealed partial class IUnknown : __MAPI33__INTERNALS__.Unknown
     {public static Guid IID;internal unsafe IUnknown(void* p) : base(p) {}public new void Finalize(){GC.SuppressFinalize(this);base.Finalize();}}
     public sealed class IABContainer : __MAPI33__INTERNALS__.ABContainer
     {public static Guid IID;internal unsafe IABContainer(void* p) : base(p) {}public new void Finalize(){GC.SuppressFinalize(this);base.Finalize();}}

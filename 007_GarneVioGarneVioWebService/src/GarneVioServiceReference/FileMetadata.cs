@@ -3,7 +3,6 @@
  * encryption type and full name and keeps the version itself. None of these carry DataMember, so
  * they are not serialized.
  */
-using GarneVio.Client.Business;
 
 namespace GarneVio.GarneVioWebService.GarneVioServiceReference
 {

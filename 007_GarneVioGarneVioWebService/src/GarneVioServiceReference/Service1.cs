@@ -2,61 +2,66 @@ namespace GarneVio.GarneVioWebService.GarneVioServiceReference {
     using System.Runtime.Serialization;
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
     [System.Runtime.Serialization.DataContractAttribute(Name="LanguageType", Namespace="http://schemas.datacontract.org/2004/07/GarneVio.Entities.Enums")]
-    public enum LanguageType : int {
+    public enum ClientLanguageType : int {
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
-        None = 0,
+        XX = 0,
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
-        LanguageType_NL = 1,
+        NL = 1,
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
-        LanguageType_EN = 2,
+        EN = 2,
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
-        LanguageType_FR = 3,
+        FR = 3,
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
-        LanguageType_ES = 4,
+        ES = 4,
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
-        LanguageType_DE = 5,
+        DE = 5,
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
-        LanguageType_IT = 6,
+        IT = 6,
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
-        LanguageType_DA = 7,
+        DA = 7,
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
-        LanguageType_PL = 8,
+        PL = 8,
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
-        LanguageType_HU = 9,
+        HU = 9,
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
-        LanguageType_PT = 10,
+        PT = 10,
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
-        LanguageType_RO = 11,
+        RO = 11,
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
-        LanguageType_RU = 12,
+        RU = 12,
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
-        LanguageType_TR = 14,
+        TR = 14,
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
-        LanguageType_JA = 15,
+        JA = 15,
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
-        LanguageType_PTBR = 16,
+        PTBR = 16,
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
-        LanguageType_VI = 17,
+        VI = 17,
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
-        LanguageType_NO = 18,
+        NO = 18,
+        
+        DK = DA,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        UK = 19,
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
@@ -288,5 +293,14 @@ namespace GarneVio.GarneVioWebService.GarneVioServiceReference {
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
         Home = 2,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        Standard = 3,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        Advanced = 4,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        Workstation = 5,
     }
 }

@@ -84,7 +84,7 @@ namespace MAPI33.Helpers
         /// <returns>Error code or S_OK</returns>
         public static Error IfError(Value Value)
         {
-            return (Value != null && Type(Value.PropTag) == TagTypes.PT_ERROR) ? (Value as MapiError).Value : Error.Success;
+            return (Value != null && Type(Value.PropTag) == TagTypes.TypeError) ? (Value as MapiError).Value : Error.Success;
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace MAPI33.Helpers
         {
             if (Values != null)
                 for (int Index = 0; Index < Values.Length; Index++)
-                    if (Values[Index] as Value != null && (Type((Values[Index] as Value).PropTag) != TagTypes.PT_ERROR || ((Values[Index] as Value) as MapiError).Value == Error.Success))
+                    if (Values[Index] as Value != null && (Type((Values[Index] as Value).PropTag) != TagTypes.TypeError || ((Values[Index] as Value) as MapiError).Value == Error.Success))
                         return Values[Index] as Value;
 
             return null;

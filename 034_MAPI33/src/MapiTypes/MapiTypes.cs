@@ -764,7 +764,7 @@ namespace MAPI33.MapiTypes
             uint lpszA = (uint)Value_->lpszA;
             if (lpszA == 0)
                 throw new OutOfMemoryException();
-            Value.ToNative(lpszA, LastAllocatedBuffer);
+            Value.ToNative((_actions*)lpszA, LastAllocatedBuffer);
         }
     }
 	/// <summary>

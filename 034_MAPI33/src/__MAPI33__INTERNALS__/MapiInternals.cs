@@ -14,36 +14,8 @@ namespace __MAPI33__INTERNALS__
 	using MAPI33.MapiRules;
 	using MAPI33.MapiActions;
 
-    using _MAPISTATUS = MAPI33.MapiObjects._MAPISTATUS;
-    using _STREAM = MAPI33.MapiObjects._STREAM;
-    using _STREAMTNEF = MAPI33.MapiObjects._STREAMTNEF;
-    using _STORAGE = MAPI33.MapiObjects._STORAGE;
-    using _MESSAGE = MAPI33.MapiObjects._MESSAGE;
-    using _MAPITABLE = MAPI33.MapiObjects._MAPITABLE;
-    using _MAPISESSION = MAPI33.MapiObjects._MAPISESSION;
-    using _MAPIPROP = MAPI33.MapiObjects._MAPIPROP;
-    using _MAPIFOLDER = MAPI33.MapiObjects._MAPIFOLDER;
-    using _MAPICONTAINER = MAPI33.MapiObjects._MAPICONTAINER;
-    using _DISTLIST = MAPI33.MapiObjects._DISTLIST;
-    using _MAILUSER = MAPI33.MapiObjects._MAILUSER;
-    using _ATTACHMENT = MAPI33.MapiObjects._ATTACHMENT;
-    using _ABCONTAINER = MAPI33.MapiObjects._ABCONTAINER;
-    using _ADVISESINK = MAPI33.MapiObjects._ADVISESINK;
-    using __MAPITABLE = MAPI33.MapiTypes.MAPITable;
-	using __MAPISESSION = MAPI33.MapiTypes.MAPISession;
-	using __MAPIPROP = MAPI33.MapiTypes.MAPIProp;
-	using __MAPIFOLDER = MAPI33.MapiTypes.MAPIFolder;
-	using __MAPICONTAINER = MAPI33.MapiTypes.MAPIContainer;
-	using __DISTLIST = MAPI33.MapiTypes.DistList;
-	using __MAILUSER = MAPI33.MapiTypes.MailUser;
-	using __ATTACHMENT = MAPI33.MapiTypes.Attachment;
-	using __ABCONTAINER = MAPI33.MapiTypes.ABContainer;
-	using __ADVISESINK = MAPI33.MapiTypes.AdviseSink;
-    using __NOTIFICATION = MAPI33.MapiNotifications.Notification;
 
-    using _MAPIVERSIONINFO = MAPI33.MapiObjects._MAPIVERSIONINFO;
 
-    using _SMAPIUID = MAPI33.MapiStructures._SMAPIUID;
 
     public abstract class ExchangeRuleAction : Unknown
     {
