@@ -249,7 +249,7 @@ namespace GarneVio.GarneVioWebService.GarneVioServiceReference
 
     public enum ServerExceptionType
     {
-        FileNotFound = 9,
+        InvalidFile = 9,
         UserAdminLimits = 11,
         InvalidSession = 13,
         InvalidAccount = 15
@@ -257,8 +257,7 @@ namespace GarneVio.GarneVioWebService.GarneVioServiceReference
 
     public enum InvalidAccountExceptionType
     {
-        InvalidCredentials = 2,
-        InactiveAccount = 6
+        InvalidCredentials = 2
     }
 
     [DataContract]

@@ -1,5 +1,8 @@
 using System;
+using System.Linq;
+using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
+using System.ServiceModel.Security;
 
 namespace GarneVio.GarneVioWebService.GarneVioServiceReference
 {
@@ -8,9 +11,21 @@ namespace GarneVio.GarneVioWebService.GarneVioServiceReference
     /// </summary>
     public class GarneVioServiceClient : ClientBase<IGarneVioService>, IGarneVioServiceClient
     {
+        /// <summary>
+        /// The server is known by its certificate, named after the server's host and trusted when
+        /// it stands in the user's TrustedPeople store.
+        /// </summary>
         public GarneVioServiceClient(string endpointConfigurationName, EndpointAddress remoteAddress)
             : base(endpointConfigurationName, remoteAddress)
         {
+            var host = remoteAddress.Uri.Host;
+            Endpoint.Address = new EndpointAddress(remoteAddress.Uri, new DnsEndpointIdentity(host));
+            ClientCredentials.ServiceCertificate.Authentication.CertificateValidationMode = X509CertificateValidationMode.PeerTrust;
+            var store = new X509Store(StoreName.TrustedPeople, StoreLocation.CurrentUser);
+            store.Open(OpenFlags.ReadOnly);
+            ClientCredentials.ServiceCertificate.DefaultCertificate =
+                store.Certificates.Find(X509FindType.FindBySubjectName, host, false).OfType<X509Certificate2>().FirstOrDefault();
+            store.Close();
         }
 
         public string Url => Endpoint.Address.Uri.ToString();
