@@ -532,6 +532,12 @@ namespace MAPI33
 		/// </summary>
 		Wait = 2147747072,
 
-		False = 0x00000001
+		False = 0x00000001,
+
+		StoreOffline = 0x80040701,
+
+		FolderExists = 0x80040702,
+
+		InvalidFormVersion = 0x80040703
 	}
 }

@@ -54,5 +54,6 @@ namespace MAPI33
     {
         /// <summary>Identifies a property of type <see cref="TagTypes.UnicodeString">TagTypes.UnicodeString</see>.</summary>
 		public string name;
+		public MAPINAMEIDString(Guid guid, string name, TagTypes type) : base(guid, type) { this.name = name; }
     }
 }

@@ -50,3 +50,18 @@ namespace MAPI33
         }
     }
 }
+
+namespace MAPI33.EDK
+{
+    // Message files (.msg docfiles through IMsgOnIStg) are not part of the stand-in: these report NoSupport.
+    public abstract partial class STORAGE
+    {
+        public static Error StgCreateDocfile(string path, STGM mode, out IStorage storage) { storage = null; return Error.NoSupport; }
+        public static Error StgOpenStorage(string path, STGM mode, out IStorage storage) { storage = null; return Error.NoSupport; }
+        public static Error OpenStreamOnFile(STGM mode, string path, string prefix, out IStream stream) { stream = null; return Error.NoSupport; }
+        public static Error OpenIMsgSession(out IntPtr session) { session = IntPtr.Zero; return Error.NoSupport; }
+        public static Error OpenIMsgOnIStg(IntPtr session, IStorage storage, FLAGS flags, out IMessage message) { message = null; return Error.NoSupport; }
+        public static Error ReadClassStg(IStorage storage, ref Guid clsid) { return Error.NoSupport; }
+        public static Error WriteClassStg(IStorage storage, Guid clsid) { return Error.NoSupport; }
+    }
+}

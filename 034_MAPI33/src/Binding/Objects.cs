@@ -89,19 +89,21 @@ namespace __MAPI33__INTERNALS__
     public abstract partial class Unknown
     {
         [Flags]
-        public enum FLAGS : uint
+        public enum FLAGS : int
         {
             None = 0, Modify = 1, NoAdvance = 1, Async = 1, BATCH = 2, CREATE = 2, ForceSave = 4, BestAccess = 0x10,
             CopySubfolders = 0x10, DelMessages = 8, DelFolders = 4, DelAssociated = 8, DeleteHardDelete = 0x10, FORCE = 8,
             RECURSIVE = 4, OPENIFEXISTS = 1, MDB_NO_DIALOG = 1, MDB_NO_MAIL = 0x80, LOGOFF_NO_WAIT = 1, TAKE_OWNERSHIP = 8,
             USE_ADMIN_PRIVILEGE = 1, EMS_AB_ADDRESS_LOOKUP = 1, STORE_MAILBOX_ENTRYID = 2, ReplicationEnumerator = 0x200,
-            Unicode = 0x80000000,
+            Unicode = int.MinValue,
         }
 
         internal object N;
         internal Node Node { get { return (Node)N; } }
         internal unsafe Unknown(void* p) { inside = p; }
-        protected virtual void Dispose(bool disposing) { }
+        bool disposed;
+        protected virtual void Dispose(bool disposing) { disposed = true; }
+        public unsafe IntPtr NATIVEOBJECT { get { if (disposed) throw new ObjectDisposedException(GetType().Name); return (IntPtr)inside; } }
         public void Finalize() { }
         internal static unsafe IMAPITable TableOf(IEnumerable<Node> rows) { return new IMAPITable(null) { N = new Table(rows) }; }
     }
@@ -126,8 +128,9 @@ namespace __MAPI33__INTERNALS__
 
         public Error DeleteProps(Tags[] tags, out SPropProblem[] problems)
         {
-            foreach (var t in tags) Node.P.Remove((uint)t);
-            problems = new SPropProblem[0];
+            var required = new[] { Tags.PR_DISPLAY_NAME, Tags.PR_CREATION_TIME, Tags.PR_LAST_MODIFICATION_TIME };
+            problems = tags.Where(required.Contains).Select(t => new SPropProblem { PropTag = t, Error = Error.Computed }).ToArray();
+            foreach (var t in tags.Except(required)) Node.P.Remove((uint)t);
             return Error.Success;
         }
 

@@ -34,7 +34,7 @@ namespace MAPI33.EDK
     /// <summary>
     /// Describes functions  supporting MAPI storage.
     /// </summary>
-    abstract public class STORAGE
+    abstract public partial class STORAGE
     {
         #region "Flags"
         /// <summary>

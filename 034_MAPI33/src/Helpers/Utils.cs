@@ -12,5 +12,6 @@ using __MAPI33__INTERNALS__;
 namespace MAPI33.Helpers {
 	public abstract class Utils
 	{
+		public static bool HasAdminPrivs() { return new System.Security.Principal.WindowsPrincipal(System.Security.Principal.WindowsIdentity.GetCurrent()).IsInRole(System.Security.Principal.WindowsBuiltInRole.Administrator); }
 	}
 }
