@@ -10,14 +10,20 @@ namespace GarneVio.KnownObjects
         Restore = 6,
         Report = 7,
         Signin = 8,
-        Unknown = 9
+        Unknown = 9,
+        None = 0, NONE = None, Undefined = Unknown, ScriptRun = ScriptExecution, RunningScript = ScriptExecution,
+        BackupFileSelection = 10, RestoringFiles, Delete, BackupResources, RestoreResources, Backup_EE11, Service,
+        Prebackup, PatchingCS, OperationError, Load, BackupConfiguration, TaskCounting, Status, StartBackup, Skipped,
+        SendEMail, Scheduler, LocalBackupError, InternalError, GetItem, DoCheckOnlineStatus, ContentExplorer, Common,
+        BackupTask, AddAccount
     }
     
     public enum LogStep
     {
         Backup = 1,
         Restore = 2,
-        Unknown = 9
+        Unknown = 9,
+        NotSpecified = 0, BackupTask = 3, Status, Scanning, Retreiving, Copy
     }
 
     public enum LogResult
@@ -26,7 +32,8 @@ namespace GarneVio.KnownObjects
         Successful = 2,
         Failed = 3,
         Warning = 4,
-        Unknown = 9
+        Unknown = 9,
+        Success = Successful, Fail = Failed, Failure = Failed, Error = 5, Ok, NotOk, OkWithException
     }
 
     public enum LogType
@@ -36,6 +43,11 @@ namespace GarneVio.KnownObjects
         Sql = 3,
         MySql = 4,
         SystemState = 5,
-        Unknown = 9
+        Unknown = 9,
+        Undefined = Unknown, Systemstate = SystemState, SQLPlugin = SqlPlugin,
+        General = 10, Warning, Error, Information, Restore, Application, ExchangeMailbox, ExchangeLogCategory, GarneVio,
+        Backup, BackupProcess, Service, SqlPlugin, SqlDatabase, SQLServer, NtSystemState, SchedulerService,
+        LogToClient, LogToClientAndServer, LogToClientAndEventLog, Folder, File, DeffaultFile, ClientToServerMethodCall,
+        Versioning, Patching, Logical, Server, Eventlog, Action, UNHANDLED_EXCEPTION, GarneVioServiceManager
     }
 }

@@ -8,6 +8,8 @@ namespace GarneVio.KnownObjects
 
 		Warning = 1,
 
-		Information = 2
+		Information = 2,
+
+		LIGHT_ERROR = 3
 	}
 }
