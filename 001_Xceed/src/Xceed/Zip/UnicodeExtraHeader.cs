@@ -36,10 +36,8 @@ namespace Xceed.Zip
       if( ( offset < 0 ) || ( size < 0 ) || ( offset + size > data.Length ) )
         Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException( "size", size, "The size is out of range." );
 
-      if( size < 5 || data[ offset ] != 1 )
-        throw new InvalidZipStructureException( "The Unicode extra header is invalid." );
-
-      if( BitConverter.ToUInt32( data, offset + 1 ) == NameCrc32( header ) )
+      // Only version 1 is known; a field of another version is skipped.
+      if( size >= 5 && data[ offset ] == 1 && BitConverter.ToUInt32( data, offset + 1 ) == NameCrc32( header ) )
       {
         string name = Encoding.UTF8.GetString( data, offset + 5, size - 5 );
         bool isFolder = header.IsFolder;
