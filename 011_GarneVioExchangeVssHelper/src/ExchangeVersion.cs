@@ -2,6 +2,9 @@ namespace GarneVio.ExchangeVssHelper
 {
     public enum ExchangeVersion
     {
+        NotInstalled = -3,
+        Exchange2000 = -2,
+        Exchange2003 = -1,
         Unknown = 0,
         Exchange2007 = 1,
         Exchange2010 = 2,

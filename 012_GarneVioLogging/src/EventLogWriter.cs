@@ -51,9 +51,15 @@ namespace GarneVio.Logging
 
 		static EventLogWriter()
 		{
-			if (!EventLog.SourceExists(SourceName))
+			try
 			{
-				EventLog.CreateEventSource(SourceName, "Application");
+				if (!EventLog.SourceExists(SourceName))
+				{
+					EventLog.CreateEventSource(SourceName, "Application");
+				}
+			}
+			catch
+			{
 			}
 		}
 
@@ -83,7 +89,7 @@ namespace GarneVio.Logging
 				int eventId = CombineEventLogCode(action, type, step, result);
 				Write(message, eventId, result);
 			}
-			LoggerService.LogEvent(message, MapLogResultToSeverity[result]);
+			LoggerService.LogEvent(message, MapLogResultToSeverity.TryGetValue(result, out var severity) ? severity : Severity.Warning);
 		}
 
 		public static void Write(string message, LogAction action, LogType type, LogResult result)

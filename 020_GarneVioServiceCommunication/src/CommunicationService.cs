@@ -223,7 +223,7 @@ namespace GarneVio.Service.Communication
                         {
                             bool signInWithNewPassword =
                                 TrySignIn(userName, newPassword, false, out exception);
-                            result = signInWithNewPassword ? ChangePasswordResult.Success : ChangePasswordResult.TurnOnServerToPasswords;
+                            result = signInWithNewPassword ? ChangePasswordResult.Success : ChangePasswordResult.ChangedButNotLoggedIn;
                         }
                     }
                     catch (Exception ex)

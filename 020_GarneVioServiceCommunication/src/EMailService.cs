@@ -2,14 +2,12 @@ using System;
 using System.Collections;
 using GarneVio.GarneVioWebService;
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
-using GarneVio.GarneVioWebService.GarneVioServiceReference.TypedMessageContracts;
 using GarneVio.Logging;
 using GarneVio.Resources;
 using System.ServiceModel;
 using GarneVio.KnownObjects;
 using GarneVio.Client.Shared.SystemCore;
 
-using GarneVio.Service.Communication.CommunicationTypes;
 
 namespace GarneVio.Service.Communication
 {
@@ -37,24 +35,24 @@ namespace GarneVio.Service.Communication
 
             mapLangStrToLangEnum = new Hashtable
                                        {
-                                           { "DE", LanguageType.DE },
-                                           { DefaultLanguage, LanguageType.EN },
-                                           { "ES", LanguageType.ES },
-                                           { "FR", LanguageType.FR },
-                                           { "HU", LanguageType.HU },
-                                           { "IT", LanguageType.IT },
-                                           { "NL", LanguageType.NL },
-                                           { "PL", LanguageType.PL },
-                                           { "RO", LanguageType.RO },
-                                           { "RU", LanguageType.RU },
-                                           { "PT", LanguageType.PT },
-                                           { "DA", LanguageType.DA },
-                                           { "TR", LanguageType.TR },
-                                           { "JA", LanguageType.JA },
-                                           { "PTBR", LanguageType.PTBR },
-                                           { "VI", LanguageType.VI },
-                                           { "UK", LanguageType.EN },
-                                           { "NO", LanguageType.NO }
+                                           { "DE", ClientLanguageType.DE },
+                                           { DefaultLanguage, ClientLanguageType.EN },
+                                           { "ES", ClientLanguageType.ES },
+                                           { "FR", ClientLanguageType.FR },
+                                           { "HU", ClientLanguageType.HU },
+                                           { "IT", ClientLanguageType.IT },
+                                           { "NL", ClientLanguageType.NL },
+                                           { "PL", ClientLanguageType.PL },
+                                           { "RO", ClientLanguageType.RO },
+                                           { "RU", ClientLanguageType.RU },
+                                           { "PT", ClientLanguageType.PT },
+                                           { "DA", ClientLanguageType.DA },
+                                           { "TR", ClientLanguageType.TR },
+                                           { "JA", ClientLanguageType.JA },
+                                           { "PTBR", ClientLanguageType.PTBR },
+                                           { "VI", ClientLanguageType.VI },
+                                           { "UK", ClientLanguageType.EN },
+                                           { "NO", ClientLanguageType.NO }
                                        };
         }
 
@@ -93,7 +91,7 @@ namespace GarneVio.Service.Communication
                     using (TimeoutOverrideExtension.TimeoutOverride(service, timeoutValue, null))
                     {
 
-                        service.SendEMailAdmin(ResellerEmailTypes.ForgotKey, GetLanguageType(), userName, string.Empty);
+                        service.SendEMailAdmin(ResellerEmailTypes.Email_ForgotEncryptionKey, GetLanguageType(), userName, string.Empty);
                         RaiseKeyByEMailSentEvent();
                     }
                 }
@@ -113,7 +111,7 @@ namespace GarneVio.Service.Communication
         {
             try
             {
-                LanguageType langType = GetLanguageType();
+                ClientLanguageType langType = GetLanguageType();
                 if(sendMail)
                 {
                     using (IGarneVioServiceClient serviceClient = GetWebService(urlValue, user, password))
@@ -139,7 +137,7 @@ namespace GarneVio.Service.Communication
         {
             try
             {
-                LanguageType langType = GetLanguageType();
+                ClientLanguageType langType = GetLanguageType();
                 try
                 {
                     if (sendMail)
@@ -241,21 +239,21 @@ namespace GarneVio.Service.Communication
             return GarneVioServiceFactory.Instance.NewGarneVioServiceClient(url, userName, password);
         }
 
-        private static LanguageType GetLanguageType()
+        private static ClientLanguageType GetLanguageType()
         {
-            var langType = LanguageType.EN;
+            var langType = ClientLanguageType.EN;
             if (CommunicationService.IsServerAboveOrEqual(new [] {3, 10, 4, 1}))
             {
                 if (mapLangStrToLangEnum.Contains(languageValue))
                 {
-                    langType = (LanguageType)mapLangStrToLangEnum[languageValue];
+                    langType = (ClientLanguageType)mapLangStrToLangEnum[languageValue];
                 }
             }
             else
             {
                 if (languageValue == "NL")
                 {
-                    langType = LanguageType.NL;
+                    langType = ClientLanguageType.NL;
                 }
             }
             return langType;

@@ -71,7 +71,7 @@ namespace GarneVio.Service.Communication
             RetryMethod("CreateFolder", () => CommunicationService.Service.CreateFolder(folderToCreate, path, computer));
         }
 
-        public static bool SaveStatusReportEMail(string serviceUrl, string userName, string userPassword, int timeoutValue, BackupReportInfo objBackupReport, LanguageType languageType, string[] logMessages, DateTime[] logDates)
+        public static bool SaveStatusReportEMail(string serviceUrl, string userName, string userPassword, int timeoutValue, BackupReportInfo objBackupReport, ClientLanguageType languageType, string[] logMessages, DateTime[] logDates)
         {
             return RetryMethod<bool>("SaveStatusReportEMail", () =>
                 {
@@ -83,7 +83,7 @@ namespace GarneVio.Service.Communication
                 });
         }
 
-        public static bool SendStatusReportEMail_Ex(string serviceUrl, string userName, string userPassword, int timeoutValue, BackupReportInfo objBackupReport, LanguageType languageType, string[] logMessages, DateTime[] logDates)
+        public static bool SendStatusReportEMail_Ex(string serviceUrl, string userName, string userPassword, int timeoutValue, BackupReportInfo objBackupReport, ClientLanguageType languageType, string[] logMessages, DateTime[] logDates)
         {
             return RetryMethod<bool>("SendStatusReportEMail_Ex", () =>
                 {

@@ -9,7 +9,10 @@ namespace GarneVio.Service.Communication
         Success,
         Failed,
         WrongCurrentPassword,
-        ChangedButNotLoggedIn
+        ChangedButNotLoggedIn,
+        NoConnection,
+        AccountLocked,
+        PasswordWasChangedFileWasNotSaved
     }
 
     /// <summary>

@@ -37,6 +37,11 @@ namespace GarneVio.ZipLib
         private static long zipFilesProgressionOffset = (long)0;
 
         /// <summary>
+        /// Compression level that callers pass for index files; ZipStream64 compresses at Normal.
+        /// </summary>
+        public const int CompressionLevelIndex = (int)CompressionLevel.Normal;
+
+        /// <summary>
         /// Copies decompressed data in chunks sized to what is left, so the last read asks for no
         /// more than remains. When fileSize is above zero, the limit counts decompressed bytes
         /// read. Otherwise the limit is the compressed inner stream's length, checked against its
@@ -241,7 +246,7 @@ namespace GarneVio.ZipLib
             writeArchive.TempFolder         = tmpFolder;
             // With archiveOnly, files are stored without compression but still inside a zip
             // container.
-            writeArchive.DefaultCompressionLevel = (archiveOnly ? CompressionLevel.NoCompression : CompressionLevel.Normal);
+            writeArchive.DefaultCompressionLevel = (archiveOnly ? CompressionLevel.None : CompressionLevel.Normal);
             writeArchive.DefaultCompressionMethod = CompressionMethod.Deflated64;
 
             // The default FileSorter orders the list in place from the smallest file to the
@@ -463,7 +468,7 @@ namespace GarneVio.ZipLib
             ZipArchive writeArchive = new ZipArchive(fileSystemEvents, "zip archive", file);
             DiskFolder tmpFolder = new DiskFolder(tempFolder);
             writeArchive.TempFolder = tmpFolder;
-            writeArchive.DefaultCompressionLevel = CompressionLevel.NoCompression;
+            writeArchive.DefaultCompressionLevel = CompressionLevel.None;
             writeArchive.DefaultCompressionMethod = CompressionMethod.Deflated64;
 
             // create split archive and move original file into archive

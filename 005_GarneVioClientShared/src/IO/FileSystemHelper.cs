@@ -173,7 +173,7 @@ namespace GarneVio.Client.Shared.IO
 
         public static string NormalizePath(string path)
         {
-            if (!path.EndsWith(Alphaleonis.Win32.Filesystem.Path.DirectorySeparatorChar))
+            if (!path.EndsWith(Alphaleonis.Win32.Filesystem.Path.DirectorySeparatorChar.ToString()))
             {
                 path += Alphaleonis.Win32.Filesystem.Path.DirectorySeparatorChar;
             }

@@ -63,7 +63,7 @@ namespace GarneVio.Entities.Filtering
             {
                 var hasBeenAddedToGroup = false;
                 
-                if (filterItem.Type != FilterItemType.Regular)
+                if (filterItem.Type != FilterItemType.AnyType)
                 {
                     foreach (var groupName in GroupNames)
                     {
@@ -104,7 +104,7 @@ namespace GarneVio.Entities.Filtering
 
             foreach (var filterItem in Patterns)
             {
-                if (filterItem.Type != FilterItemType.Regular)
+                if (filterItem.Type != FilterItemType.AnyType)
                 {
                     var splitList = filterItem.Content.Split('\\', '/', '*', '?', ':').ToList();
                     splitList.RemoveAll(string.IsNullOrEmpty);
@@ -259,7 +259,7 @@ namespace GarneVio.Entities.Filtering
             foreach (var pattern in patterns)
             {                
                 //checking the file name for regular patterns
-                var searchString = pattern.Type == FilterItemType.Extended ? resourceName : leafName;
+                var searchString = pattern.Type == FilterItemType.Pattern ? resourceName : leafName;
 
                 if (MatchPattern(pattern.Content, pattern.Type, searchString))
                 {
@@ -286,7 +286,7 @@ namespace GarneVio.Entities.Filtering
                     break;
                 }
 
-                if (pattern.Type == FilterItemType.Extended && 
+                if (pattern.Type == FilterItemType.Pattern && 
                     FileSystemHelper.NormalizePath(folderName).ContainsIgnoreCase(pattern.Content))
                 {
                     result = true;
@@ -300,7 +300,7 @@ namespace GarneVio.Entities.Filtering
         public static bool MatchPattern(string pattern, FilterItemType filterItemType, string searchString)
         {
             var result = false;
-            if (filterItemType == FilterItemType.Regular)
+            if (filterItemType == FilterItemType.AnyType)
             {
                 var split_strings = pattern.Split(new[] { '|' });
                 foreach (var pattern_string in split_strings)
@@ -312,7 +312,7 @@ namespace GarneVio.Entities.Filtering
                     }
                 }
             }
-            else if (filterItemType == FilterItemType.Extended)
+            else if (filterItemType == FilterItemType.Pattern)
             {
                 result = MatchPatternFully(pattern, searchString);
             }
@@ -354,10 +354,10 @@ namespace GarneVio.Entities.Filtering
             var result = true;
             switch (type)
             {
-                case DataFilterType.Blocked:
+                case DataFilterType.ExceptFiles:
                     result = !MatchAnyPattern(patternsToCheck, resourceName);
                     break;
-                case DataFilterType.Allowed:
+                case DataFilterType.OnlyFiles:
                     result = MatchAnyPattern(patternsToCheck, resourceName);
                     break;
             }

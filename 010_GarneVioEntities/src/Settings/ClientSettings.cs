@@ -128,11 +128,11 @@ namespace GarneVio.Entities.Settings
             RestartInCommandLine = this.IsCommandLineArg(CommandLineArgRestart);
             if (this.IsCommandLineArg(CommandLineArgTraceAll))
             {
-                traceMode = TraceModes.All;
+                traceMode = TraceModes.OneFile;
             }
             else if (this.IsCommandLineArg(CommandLineArgTraceObjects))
             {
-                traceMode = TraceModes.Objects;
+                traceMode = TraceModes.FilePerObject;
             }
             else
             {

@@ -13,17 +13,12 @@ using System.Xml.Serialization;
 using Alphaleonis.Win32.Filesystem;
 
 using GarneVio.Client.Shared.IO;
-using GarneVio.Client.Shared.Security;
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
-using GarneVio.Entities.Database;
 using GarneVio.Entities.Filtering;
-using GarneVio.Entities.Plugins;
 using GarneVio.Entities.Properties;
 using GarneVio.KnownObjects;
 using GarneVio.KnownObjects.Framework;
-using GarneVio.KnownObjects.Scheduler;
 using GarneVio.Logging;
-using GarneVio.Reflection.AccountManagement;
 using GarneVio.Reflection.Serialization.Specific;
 using GarneVio.Reflection.Settings;
 using GarneVio.Resources;
@@ -666,7 +661,7 @@ namespace GarneVio.Entities.Settings
 
 				if (DefaultFilters == null)
 				{
-					XmlTextReader reader = new XmlTextReader(new StringReader(Resources.DefaultFilters));
+					XmlTextReader reader = new XmlTextReader(new StringReader(Properties.Resources.DefaultFilters));
 					DefaultFilters = IOHelper.LoadSerialized<FilterItems>(reader);
 					IOHelper.SaveSerialized(DefaultFilters, FilePathProvider.DefaultFiltersFilePath);
 				}

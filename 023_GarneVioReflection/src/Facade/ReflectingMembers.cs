@@ -14,5 +14,7 @@ namespace GarneVio.Reflection.Facade
 
 		Default = Fields | Public | NonPublic,
 		All = Fields | Properties | Public | NonPublic,
+		Private = NonPublic,
+		Reflectable = All,
     }
 }

@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Diagnostics;
 
 using GarneVio.Client.Shared.Text;
+using GarneVio.DomainObjects.MapDrives.Encriptor;
 using GarneVio.Reflection.Facade;
 using GarneVio.Reflection.Convertion;
 using System.Globalization;

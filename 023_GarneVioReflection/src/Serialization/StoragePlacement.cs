@@ -5,5 +5,8 @@ namespace GarneVio.Reflection.Serialization
         Registry,
         XmlFile,
         Default = Registry,
+        FileSystem = XmlFile,
+        XmlWellDefinedPath = XmlFile,
+        Common = XmlFile,
     }
 }

@@ -49,7 +49,7 @@ namespace GarneVio.ZipLib.Common
             DiskFile file = new DiskFile(ZipHelper.CreateUniqueFileName(this.ZipFileName));
             Xceed.Zip.ZipArchive writeArchive = new Xceed.Zip.ZipArchive(fileSystemEvents, "zip archive", file);
             writeArchive.TempFolder = new DiskFolder(this.TempFolder);
-            writeArchive.DefaultCompressionLevel = Xceed.Compression.CompressionLevel.NoCompression;
+            writeArchive.DefaultCompressionLevel = Xceed.Compression.CompressionLevel.None;
             writeArchive.DefaultCompressionMethod = Xceed.Compression.CompressionMethod.Deflated64;
             // 0x60000000 bytes is 1,536 MiB per split part. With NoCompression the folder's files
             // are stored unchanged, in parts named by file extension.

@@ -44,6 +44,32 @@ namespace MAPIPlugin.Helpers
 	}
 
 
+	/// <summary>
+	/// Occurs when a MAPI call or a step of the wrapper fails; Code is one of <see cref="MapiErrorCodes"/>.
+	/// </summary>
+	public class MapiException : ApplicationException
+	{
+		public MapiException(int number, string message)
+			: this(number, message, null)
+		{
+		}
+
+
+		public MapiException(int number, string message, Exception exception)
+			: base(message, exception)
+		{
+			CustomMessage = string.Empty;
+			Code = number;
+		}
+
+
+		public int Code { get; private set; }
+
+
+		public string CustomMessage { get; set; }
+	}
+
+
 	public class MapiErrorCodes
 	{
 		#region Error Codes

@@ -88,7 +88,7 @@ namespace MAPIPlugin.Helpers
             }
             else
             {
-                throw new MapiException(MAPI_E.CALL_FAILED, string.Format("Unhandled Registry main key: {0}", _key.Name));
+                throw new MapiException(MapiErrorCodes.REGISTRYERROR, string.Format("Unhandled Registry main key: {0}", _key.Name));
             }
 
             return result;
@@ -133,7 +133,7 @@ namespace MAPIPlugin.Helpers
             }
             else
             {
-                throw new MapiException(MAPI_E.CALL_FAILED, string.Format("Unhandled Registry main key: {0}", MainKey.Name));
+                throw new MapiException(MapiErrorCodes.REGISTRYERROR, string.Format("Unhandled Registry main key: {0}", MainKey.Name));
             }
             return handle;
         }
@@ -272,15 +272,15 @@ namespace MAPIPlugin.Helpers
 
             if (_key == null)
             {
-                throw new MapiException(MAPI_E.CALL_FAILED, "Key not set");
+                throw new MapiException(MapiErrorCodes.REGISTRYERROR, "Key not set");
             }
             if (this.HasValue(name))
             {
-                throw new MapiException(MAPI_E.ALREADY_EXISTS, string.Format("Value '{0}' already exists", name));
+                throw new MapiException(MapiErrorCodes.REGISTRYERROR, string.Format("Value '{0}' already exists", name));
             }
             if (this._modifiable == false)
             {
-                throw new MapiException(MAPI_E.CALL_FAILED, "Key is not set as modifiable");
+                throw new MapiException(MapiErrorCodes.REGISTRYERROR, "Key is not set as modifiable");
             }
 
             // Wir brauchen für den Schreibvorgang einen kompletten Zugriff auf den Registry-Key
@@ -288,7 +288,7 @@ namespace MAPIPlugin.Helpers
             int lResult = RegOpenKeyEx(hkResult, Path, 0, (uint)KEY_.SET_VALUE, ref hkResult);
             if (lResult != (int)CONSTANTS.ERROR_SUCCESS)
             {
-                throw new MapiException(MAPI_E.CALL_FAILED, string.Format("RegOpenKeyEx failed with result {0}", lResult));
+                throw new MapiException(MapiErrorCodes.REGISTRYERROR, string.Format("RegOpenKeyEx failed with result {0}", lResult));
             }
 
             // Nun schreiben wir den Wert in den Registry-Key
@@ -297,7 +297,7 @@ namespace MAPIPlugin.Helpers
             lResult = RegSetValueEx(hkResult, name, 0, (uint)REG_.REG_QWORD, (IntPtr)ptrData, (uint)8);
             if (lResult != (int)CONSTANTS.ERROR_SUCCESS)
             {
-                throw new MapiException(MAPI_E.CALL_FAILED, string.Format("RegSetKeyValue failed with result {0}", lResult));
+                throw new MapiException(MapiErrorCodes.REGISTRYERROR, string.Format("RegSetKeyValue failed with result {0}", lResult));
             }
 
             System.Runtime.InteropServices.Marshal.FreeHGlobal(ptrData);
@@ -305,7 +305,7 @@ namespace MAPIPlugin.Helpers
             lResult = RegCloseKey(hkResult);
             if (lResult != (int)CONSTANTS.ERROR_SUCCESS)
             {
-                throw new MapiException(MAPI_E.CALL_FAILED, string.Format("RegCloseKeyValue failed with result {0}", lResult));
+                throw new MapiException(MapiErrorCodes.REGISTRYERROR, string.Format("RegCloseKeyValue failed with result {0}", lResult));
             }
         }
 
@@ -320,15 +320,15 @@ namespace MAPIPlugin.Helpers
 
             if (_key == null)
             {
-                throw new MapiException(MAPI_E.CALL_FAILED, "Key not set");
+                throw new MapiException(MapiErrorCodes.REGISTRYERROR, "Key not set");
             }
             if (this.HasValue(name))
             {
-                throw new MapiException(MAPI_E.NOT_FOUND, string.Format("Value '{0}' already exists", name));
+                throw new MapiException(MapiErrorCodes.REGISTRYERROR, string.Format("Value '{0}' already exists", name));
             }
             if (this._modifiable == false)
             {
-                throw new MapiException(MAPI_E.CALL_FAILED, "Key is not set as modifiable");
+                throw new MapiException(MapiErrorCodes.REGISTRYERROR, "Key is not set as modifiable");
             }
 
             // Wir brauchen für den Schreibvorgang einen kompletten Zugriff auf den Registry-Key
@@ -336,7 +336,7 @@ namespace MAPIPlugin.Helpers
             int lResult = RegOpenKeyEx(hkResult, Path, 0, (uint)KEY_.SET_VALUE, ref hkResult);
             if (lResult != (int)CONSTANTS.ERROR_SUCCESS)
             {
-                throw new MapiException(MAPI_E.CALL_FAILED, string.Format("RegOpenKeyEx failed with result {0}", lResult));
+                throw new MapiException(MapiErrorCodes.REGISTRYERROR, string.Format("RegOpenKeyEx failed with result {0}", lResult));
             }
 
             // Nun schreiben wir den Wert in den Registry-Key
@@ -345,7 +345,7 @@ namespace MAPIPlugin.Helpers
             lResult = RegSetValueEx(hkResult, name, 0, (uint)REG_.DWORD, (IntPtr)ptrData, (uint)4);
             if (lResult != (int)CONSTANTS.ERROR_SUCCESS)
             {
-                throw new MapiException(MAPI_E.CALL_FAILED, string.Format("RegSetKeyValue failed with result {0}", lResult));
+                throw new MapiException(MapiErrorCodes.REGISTRYERROR, string.Format("RegSetKeyValue failed with result {0}", lResult));
             }
 
             System.Runtime.InteropServices.Marshal.FreeHGlobal(ptrData);
@@ -353,7 +353,7 @@ namespace MAPIPlugin.Helpers
             lResult = RegCloseKey(hkResult);
             if (lResult != (int)CONSTANTS.ERROR_SUCCESS)
             {
-                throw new MapiException(MAPI_E.CALL_FAILED, string.Format("RegCloseKeyValue failed with result {0}", lResult));
+                throw new MapiException(MapiErrorCodes.REGISTRYERROR, string.Format("RegCloseKeyValue failed with result {0}", lResult));
             }
         }
 
@@ -367,15 +367,15 @@ namespace MAPIPlugin.Helpers
             name = name.Trim();
             if (_key == null)
             {
-                throw new MapiException(MAPI_E.CALL_FAILED, "Key not set");
+                throw new MapiException(MapiErrorCodes.REGISTRYERROR, "Key not set");
             }
             if (this.HasValue(name))
             {
-                throw new MapiException(MAPI_E.NOT_FOUND, string.Format("Value '{0}' already exists", name));
+                throw new MapiException(MapiErrorCodes.REGISTRYERROR, string.Format("Value '{0}' already exists", name));
             }
             if (this._modifiable == false)
             {
-                throw new MapiException(MAPI_E.CALL_FAILED, "Key is not set as modifiable");
+                throw new MapiException(MapiErrorCodes.REGISTRYERROR, "Key is not set as modifiable");
             }
 
             _key.SetValue(name, data);

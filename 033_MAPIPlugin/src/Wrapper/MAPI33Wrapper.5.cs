@@ -2,7 +2,7 @@ using System;
 
 namespace MAPIPlugin.Wrapper {
 
-    public sealed partial class Mapi33Wrapper : Interfaces.IMapi, IDisposable {
+    public sealed partial class Mapi33Wrapper : IMapi, IDisposable {
 
         #region Private Methods and Properties
 
@@ -16,7 +16,7 @@ namespace MAPIPlugin.Wrapper {
             int attachmentIndex;
             MAPI33.SPropProblem[] problems;
             result = ((__MAPI33__INTERNALS__.Message)message).CreateAttach(MAPI33.IMessage.IID, 0, out attachmentIndex, out attach);
-            if (result != MAPI33.Error.OK) {
+            if (result != MAPI33.Error.Success) {
                 throw new MAPIPlugin.Helpers.MapiException(7, string.Format("CreateAttach on object IMessage failed with hr={0}", result));
             }
             if (attachmentIndex != originalNumber) {
@@ -24,12 +24,12 @@ namespace MAPIPlugin.Wrapper {
             }
             using (MAPI33.IAttachment attachment = attach) {
                 result = ((__MAPI33__INTERNALS__.MAPIProp)attach).SetProps(props, out problems);
-                if (result != MAPI33.Error.OK) {
+                if (result != MAPI33.Error.Success) {
                     throw new MAPIPlugin.Helpers.MapiException(7, string.Format("SetProps on object IAttachment failed with hr={0}", result));
                 }
                 result = ((__MAPI33__INTERNALS__.MAPIProp)attach).SaveChanges(__MAPI33__INTERNALS__.MAPIProp.FLAGS.ForceSave);
 
-                if (result != MAPI33.Error.OK) {
+                if (result != MAPI33.Error.Success) {
                     throw new MAPIPlugin.Helpers.MapiException(5, string.Format("SaveChanges on object IAttachment failed with hr={0}", result));
                 }
             }
@@ -422,7 +422,7 @@ namespace MAPIPlugin.Wrapper {
             using (msg) {
                 MAPI33.MapiTypes.Value[] msgProps;
                 MAPI33.Error hr = ((__MAPI33__INTERNALS__.MAPIProp)msg).GetProps(null, 0, out msgProps);
-                if (hr != MAPI33.Error.OK) {
+                if (hr != MAPI33.Error.Success) {
                     // certain properties might not be accessible, this may not necessarily be reason to stop
                     if (hr == MAPI33.Error.ErrorsReturned) {
                         GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance.ReportDiagnosticsInfo(GarneVio.Diagnostics.Interfaces.DiagnosticLevel.Verbose, new object[0], "Errors returned when loading message properties, not all properties accessible - Thread name: " + System.Threading.Thread.CurrentThread.Name);

@@ -61,9 +61,9 @@ namespace MAPIPlugin.Wrapper
 							IntPtr.Zero,
 							null,
 							0);
-						if(hr != Error.OK)
+						if(hr != Error.Success)
 						{
-							if(hr == Error.PARTIAL_COMPLETION)
+							if(hr == Error.PartialCompletion)
 							{
 								MAPIERROR mapiErr;
 								try
@@ -126,7 +126,7 @@ namespace MAPIPlugin.Wrapper
 
 				// "force save" mode to avoid requiring opening again the folder
 				Error hrSaveFolder = toFolder.SaveChanges(IMAPIProp.FLAGS.ForceSave);
-				if (hrSaveFolder!=Error.OK)
+				if (hrSaveFolder!=Error.Success)
 					throw new MapiException(7, string.Format(@"SaveChanges on object IMAPIFolder failed with hr={0}", hrSaveFolder));
 			}
 		}
@@ -210,7 +210,7 @@ namespace MAPIPlugin.Wrapper
 
 				// "force save" mode to avoid requiring opening again the folder
 				Error hrSaveFolder = toFolder.SaveChanges(IMAPIProp.FLAGS.ForceSave);
-				if (hrSaveFolder!=Error.OK)
+				if (hrSaveFolder!=Error.Success)
 					throw new MapiException(7, string.Format(@"SaveChanges on object IMAPIFolder failed with hr={0}", hrSaveFolder));
 			}
 		}
@@ -309,13 +309,13 @@ namespace MAPIPlugin.Wrapper
 
 				switch(hr)
 				{
-					case Error.OK:
+					case Error.Success:
 						continue;
 
-					case Error.PARTIAL_COMPLETION:
+					case Error.PartialCompletion:
 						throw new MapiException(23, "Partial completion");
 
-					case Error.COLLISION:
+					case Error.Collision:
 						if(deleteOnCollision)
 						{
 							if(nbTries == 0)
@@ -364,7 +364,7 @@ namespace MAPIPlugin.Wrapper
 			}
 
 			Error hrSaveFolder = toFolder.SaveChanges(IMAPIProp.FLAGS.ForceSave);
-			if (hrSaveFolder!=Error.OK)
+			if (hrSaveFolder!=Error.Success)
 				throw new MapiException(7, string.Format(@"SaveChanges on IMAPIFolder failed with hr={0}", hrSaveFolder));
 		}
 
@@ -413,7 +413,7 @@ namespace MAPIPlugin.Wrapper
 				Tags[] folderProps = new Tags[1];
 				folderProps[0] = Tags.PR_PARENT_ENTRYID;
 				Error hr = m_folder.GetProps(folderProps, 0, out props);
-				if(hr != Error.OK)
+				if(hr != Error.Success)
 					throw new MapiException(7, string.Format(@"GetProps on object IMAPIFolder failed with hr={0}", hr));
 			}
 
@@ -441,7 +441,7 @@ namespace MAPIPlugin.Wrapper
 			using(folder)
 			{
 				Error hr = folder.EmptyFolder(IntPtr.Zero, null, IMAPIFolder.FLAGS.DelAssociated);
-				if(hr != Error.OK)
+				if(hr != Error.Success)
 					throw new MapiException(7, string.Format(@"EmptyFolder on object IMAPIFolder failed with hr={0}", hr));
 			}
 		}
@@ -470,14 +470,14 @@ namespace MAPIPlugin.Wrapper
 					using(IMAPIFolder sysFolder = FolderGet(subfolder.EID, folder)) //open the folder...
 					{
 						Error hr = sysFolder.EmptyFolder(IntPtr.Zero, null, IMAPIFolder.FLAGS.DelAssociated);
-						if(hr != Error.OK)
+						if(hr != Error.Success)
 							throw new MapiException(7, string.Format(@"EmptyFolder on object IMAPIFolder failed with hr={0}", hr));
 					}
 				}
 				else
 				{
 					Error hr = folder.DeleteFolder(subfolder.EID, IntPtr.Zero, null, IMAPIFolder.FLAGS.DelFolders | IMAPIFolder.FLAGS.DelMessages);
-					if(hr != Error.OK)
+					if(hr != Error.Success)
 						throw new MapiException(7, string.Format(@"DeleteFolder on object IMAPIFolder failed with hr={0}", hr));
 				}
 			}
@@ -491,7 +491,7 @@ namespace MAPIPlugin.Wrapper
 					IntPtr.Zero,
 					null,
 					IMAPIFolder.FLAGS.DeleteHardDelete);
-				if(hr != Error.OK)
+				if(hr != Error.Success)
 					throw new MapiException(7, string.Format(@"DeleteMessages on object IMAPIFolder failed with hr={0}", hr));
 			}
 		
@@ -500,12 +500,12 @@ namespace MAPIPlugin.Wrapper
 			Error hr1 = folder.GetPropList(
 				(IMAPIProp.FLAGS) int.MinValue, 
 				out foldPropList);
-			if(hr1 != Error.OK)
+			if(hr1 != Error.Success)
 				throw new MapiException(7, string.Format(@"GetPropList on object IMAPIFolder failed with hr={0}", hr1));
 
 			SPropProblem[] problems;
 			Error hr2 = folder.DeleteProps(foldPropList, out problems);
-			if(hr2 != Error.OK)
+			if(hr2 != Error.Success)
 				throw new MapiException(7, string.Format(@"DeleteProps on object IMAPIFolder failed with hr={0}", hr2));
 		}
 		#endregion
@@ -540,9 +540,9 @@ namespace MAPIPlugin.Wrapper
 
 				MapiTypes.Value[] props;
 				Error hr = store.GetProps(storeProps, 0, out props);
-				if(hr != Error.OK)
+				if(hr != Error.Success)
 				{
-					if(hr == Error.ERRORS_RETURNED)
+					if(hr == Error.ErrorsReturned)
 					{
 						DiagnosticsService.Instance.ReportDiagnosticsInfo(
 							DiagnosticLevel.VerboseDebug, 
@@ -628,7 +628,7 @@ namespace MAPIPlugin.Wrapper
 
 					MapiTypes.Value[] props;
 					Error hr = msgStore.GetProps(storeProps, 0, out props);
-					if(hr != Error.OK)
+					if(hr != Error.Success)
 						throw new MapiException(7, string.Format(@"GetProps on object IMsgStore failed with hr={0}", hr));
 
 					object eid = GetValueByTag(Tags.PR_ENTRYID, props);

@@ -61,7 +61,7 @@ namespace MAPIPlugin.Wrapper
 							// QueryRows
 							// 4.2.2.1.8 GoTo 4.2.2.1.9.1
 							MAPI33.MapiTypes.Value[,] publicFolders;
-							hr = hierarchyTable.QueryRows(rowCount, MAPI33.IMAPITable.FLAGS.TBL_NOADVANCE, out publicFolders);
+							hr = hierarchyTable.QueryRows(rowCount, MAPI33.IMAPITable.FLAGS.NoAdvance, out publicFolders);
 							if (hr != 0)
 								throw new MapiException(7, String.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
 							if (rowCount > publicFolders.GetLength(0))
@@ -243,7 +243,7 @@ namespace MAPIPlugin.Wrapper
             using (recipientsTable)
             {
                 MAPI33.Tags[] tags = new MAPI33.Tags[] { MAPI33.Tags.PR_ENTRYID, MAPI33.Tags.PR_DISPLAY_NAME_A, MAPI33.Tags.PR_ADDRTYPE_A, MAPI33.Tags.PR_SMTP_ADDRESS_A, MAPI33.Tags.PR_RECIPIENT_TYPE, MAPI33.Tags.PR_EMAIL_ADDRESS_A };
-                hr = recipientsTable.SetColumns(tags, MAPI33.IMAPITable.FLAGS.TBL_ASYNC);
+                hr = recipientsTable.SetColumns(tags, MAPI33.IMAPITable.FLAGS.Async);
                 if (hr != 0)
                     throw new MapiException(7, String.Format("SetColumns on object IMAPITable failed with hr={0}", hr));
                 // 4.2.2.2.3.9.6 GoTo 4.2.2.2.3.9.8.1
@@ -259,7 +259,7 @@ namespace MAPIPlugin.Wrapper
                 }
                 // 4.2.2.2.3.9.6.4 GoTo 4.2.2.2.3.9.8.2
                 MAPI33.MapiTypes.Value[,] recipients;
-                hr = recipientsTable.QueryRows(rowCount, MAPI33.IMAPITable.FLAGS.TBL_NOADVANCE, out recipients);
+                hr = recipientsTable.QueryRows(rowCount, MAPI33.IMAPITable.FLAGS.NoAdvance, out recipients);
                 if (hr != 0)
                     throw new MapiException(7, String.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
                 if (rowCount > recipients.GetLength(0))
@@ -416,12 +416,12 @@ namespace MAPIPlugin.Wrapper
 	                // 4.5.6.4.2 and 4.5.5.4 and GoTo 4.5.6.4.4.XX
 	                MAPI33.MapiRestrictions.Compare restrictNameEqual = new MAPI33.MapiRestrictions.Compare(
 	                    MAPI33.Tags.PR_DISPLAY_NAME_A,
-	                    MAPI33.MapiRestrictions.Compare.TYPES.EQ,
+	                    MAPI33.MapiRestrictions.Compare.TYPES.Equal,
 	                    new MAPI33.MapiTypes.MapiString(MAPI33.Tags.PR_DISPLAY_NAME_A, name)
 	                    );
 
 	                // 4.5.6.4.4 GoTo 4.5.6.4.4.1.3 + 4.5.6.4.4.XX
-	                hr = contentsTable.Restrict(restrictNameEqual, MAPI33.IMAPITable.FLAGS.TBL_ASYNC);
+	                hr = contentsTable.Restrict(restrictNameEqual, MAPI33.IMAPITable.FLAGS.Async);
 	                if (hr != 0)
 	                    throw new MapiException(7, String.Format("Restrict on object IMAPITable failed with hr={0}", hr));
 
@@ -447,7 +447,7 @@ namespace MAPIPlugin.Wrapper
 	                // 4.5.6.4.5 GoTo 4.5.6.4.6.XX
 	                // 4.5.6.4.4.3.2
 	                MAPI33.MapiTypes.Value[,] folders;
-	                hr = contentsTable.QueryRows(rowCount, MAPI33.IMAPITable.FLAGS.TBL_NOADVANCE, out folders);
+	                hr = contentsTable.QueryRows(rowCount, MAPI33.IMAPITable.FLAGS.NoAdvance, out folders);
 	                if (hr != 0)
 	                    throw new MapiException(7, String.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
 	                if (rowCount > folders.GetLength(0))
@@ -542,7 +542,7 @@ namespace MAPIPlugin.Wrapper
                     throw new MapiException(19, String.Format("Rows found: {0}, expected: {1}", rowCount, count));
 
                 MAPI33.MapiTypes.Value[,] messages;
-                hr = contentsTable.QueryRows(rowCount, MAPI33.IMAPITable.FLAGS.TBL_NOADVANCE, out messages);
+                hr = contentsTable.QueryRows(rowCount, MAPI33.IMAPITable.FLAGS.NoAdvance, out messages);
                 if (hr != 0)
                     throw new MapiException(7, String.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
 
@@ -557,7 +557,7 @@ namespace MAPIPlugin.Wrapper
                     // Query new set upto Marks
                     if (columnIndex == messages.GetLength(0))
                     {
-                        hr = contentsTable.QueryRows(QueryRowCount, MAPI33.IMAPITable.FLAGS.TBL_NOADVANCE, out messages);
+                        hr = contentsTable.QueryRows(QueryRowCount, MAPI33.IMAPITable.FLAGS.NoAdvance, out messages);
                         if (hr != 0)
                             throw new MapiException(7, String.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
                         columnIndex = 0; // Reset index to start at the beginning (it will match rowcount)

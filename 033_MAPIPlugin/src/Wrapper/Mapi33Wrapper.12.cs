@@ -11,8 +11,6 @@ using MAPIPlugin.Helpers;
 
 using MAPIPlugin.Wrapper;
 using GarneVio.Diagnostics.Interfaces;
-using IBasKnownObject = GarneVio.Interfaces.KnownObjects.IBasKnownObject;
-using GarneVio.Utility.DateAndTime;
 
 namespace MAPIPlugin.Wrapper
 {
@@ -41,10 +39,10 @@ namespace MAPIPlugin.Wrapper
                 int rowsCount;
                 MapiTypes.Value[,] buffer;
 
-                hresult = folder.OpenProperty(Tags.PR_CONTAINER_CONTENTS, MAPI33.IMAPITable.IID, 0, MAPIProp.FLAGS.NOFLAGS, out unk);
-                if(hresult != Error.SUCCESS)
+                hresult = folder.OpenProperty(Tags.PR_CONTAINER_CONTENTS, MAPI33.IMAPITable.IID, 0, IMAPIProp.FLAGS.None, out unk);
+                if(hresult != Error.Success)
                 {
-                    throw new MapiException((int)MapiError.MapiCallFailed,
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
                         "OpenProperty on object IMAPIFolder failed with hr=" + hresult.ToString());
                 }
                 table = (MAPI33.IMAPITable)unk;
@@ -53,22 +51,22 @@ namespace MAPIPlugin.Wrapper
                 {
                     rowsCount = 0;
                     hresult = table.GetRowCount(out rowsCount);
-                    if(hresult != Error.SUCCESS)
+                    if(hresult != Error.Success)
                     {
-                        throw new MapiException((int)MapiError.MapiCallFailed,
+                        throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
                             "GetRowCount on object IMAPITable failed with hr=" + hresult.ToString());
                     }
 
                     if(rowsCount != contentCount)
                     {
-                        throw new MapiException((int)MapiError.UnexpectedData,
+                        throw new MapiException(MapiErrorCodes.FOLDERERROR,
                             String.Format("Messages found {0} but expected {1}", rowsCount, contentCount));
                     }
 
-                    hresult = table.QueryRows(rowsCount, MAPI33.IMAPITable.FLAGS.NOADVANCE, out buffer);
-                    if(hresult != Error.SUCCESS)
+                    hresult = table.QueryRows(rowsCount, MAPI33.IMAPITable.FLAGS.NoAdvance, out buffer);
+                    if(hresult != Error.Success)
                     {
-                        throw new MapiException((int)MapiError.MapiCallFailed,
+                        throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
                             "QueryRows on object IMAPITable failed with hr=" + hresult.ToString());
                     }
 
@@ -78,10 +76,10 @@ namespace MAPIPlugin.Wrapper
                     {
                         if(bufferIndex == buffer.GetLength(0))
                         {
-                            hresult = table.QueryRows(toReadCount, MAPI33.IMAPITable.FLAGS.NOADVANCE, out buffer);
-                            if(hresult != Error.SUCCESS)
+                            hresult = table.QueryRows(toReadCount, MAPI33.IMAPITable.FLAGS.NoAdvance, out buffer);
+                            if(hresult != Error.Success)
                             {
-                                throw new MapiException((int)MapiError.MapiCallFailed,
+                                throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
                                     "QueryRows on object IMAPITable failed with hr=" + hresult.ToString());
                             }
                             bufferIndex = 0;
@@ -138,13 +136,13 @@ namespace MAPIPlugin.Wrapper
                                 PR_MSG_EDITOR_FORMAT
                             };
                             MapiTypes.Value[]values2;
-                            hresult = message.GetProps(tags, MAPIProp.FLAGS.NOFLAGS, out values2);
-                            if(hresult != Error.SUCCESS)
+                            hresult = message.GetProps(tags, IMAPIProp.FLAGS.None, out values2);
+                            if(hresult != Error.Success)
                             {
                                 // Some properties may not be accessible; the message is still kept in the list.
-                                if(hresult != Error.ERRORS_RETURNED)
+                                if(hresult != Error.ErrorsReturned)
                                 {
-                                    throw new MapiException((int)MapiError.MapiCallFailed,
+                                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
                                         "GetProps on object IMessage failed with hr=" + hresult.ToString());
                                 }
                                 else
@@ -307,10 +305,10 @@ namespace MAPIPlugin.Wrapper
             int rowsCount;
             MapiTypes.Value[,] buffer;
 
-            hresult = message.OpenProperty(Tags.PR_MESSAGE_ATTACHMENTS, MAPI33.IMAPITable.IID, 0, MAPIProp.FLAGS.NOFLAGS, out unk);
-            if(hresult != Error.SUCCESS)
+            hresult = message.OpenProperty(Tags.PR_MESSAGE_ATTACHMENTS, MAPI33.IMAPITable.IID, 0, IMAPIProp.FLAGS.None, out unk);
+            if(hresult != Error.Success)
             {
-                throw new MapiException((int)MapiError.MapiCallFailed,
+                throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
                     "OpenProperty on object IMessage failed with hr=" + hresult.ToString());
             }
             table = (MAPI33.IMAPITable)unk;
@@ -319,9 +317,9 @@ namespace MAPIPlugin.Wrapper
             {
                 rowsCount = 0;
                 hresult = table.GetRowCount(out rowsCount);
-                if(hresult != Error.SUCCESS)
+                if(hresult != Error.Success)
                 {
-                    throw new MapiException((int)MapiError.MapiCallFailed,
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
                         "GetRowCount on object IMAPITable failed with hr=" + hresult.ToString());
                 }
                 if(rowsCount == 0)
@@ -329,15 +327,15 @@ namespace MAPIPlugin.Wrapper
                     return attachments;
                 }
 
-                hresult = table.QueryRows(rowsCount, MAPI33.IMAPITable.FLAGS.NOADVANCE, out buffer);
-                if(hresult != Error.SUCCESS)
+                hresult = table.QueryRows(rowsCount, MAPI33.IMAPITable.FLAGS.NoAdvance, out buffer);
+                if(hresult != Error.Success)
                 {
-                    throw new MapiException((int)MapiError.MapiCallFailed,
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
                         "QueryRows on object IMAPITable failed with hr=" + hresult.ToString());
                 }
                 if(rowsCount > buffer.GetLength(0))
                 {
-                    throw new MapiException((int)MapiError.RuntimeState,
+                    throw new MapiException(MapiErrorCodes.UNKNOWERROR,
                         String.Format("Message contains more attachments({0}) than buffer({1}): batch " +
                         "fetching must be used", rowsCount, buffer.GetLength(0)));
                 }
@@ -355,10 +353,10 @@ namespace MAPIPlugin.Wrapper
                     IAttachment attachmentObj;
 
                     hresult = message.OpenAttach(attachment.Number, MAPI33.IAttachment.IID,
-                        MAPI33.IMessage.FLAGS.BEST_ACCESS, out attachmentObj);
-                    if(hresult != Error.SUCCESS)
+                        MAPI33.IMessage.FLAGS.BestAccess, out attachmentObj);
+                    if(hresult != Error.Success)
                     {
-                        throw new MapiException((int)MapiError.MapiCallFailed,
+                        throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
                             "OpenAttach on object IMessage failed with hr=" + hresult.ToString());
                     }
 
@@ -376,12 +374,12 @@ namespace MAPIPlugin.Wrapper
                             Tags.PR_ATTACH_RENDERING,
                             Tags.PR_ATTACH_SIZE };
                         MapiTypes.Value[] attachProps;
-                        hresult = attachmentObj.GetProps(attachmentTags, MAPIProp.FLAGS.NOFLAGS, out attachProps);
-                        if(hresult != Error.SUCCESS)
+                        hresult = attachmentObj.GetProps(attachmentTags, IMAPIProp.FLAGS.None, out attachProps);
+                        if(hresult != Error.Success)
                         {
-                            if(hresult != Error.ERRORS_RETURNED)
+                            if(hresult != Error.ErrorsReturned)
                             {
-                                throw new MapiException((int)MapiError.MapiCallFailed,
+                                throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
                                     "GetProps on object IAttachment failed with hr=" + hresult.ToString());
                             }
                             else
@@ -468,26 +466,26 @@ namespace MAPIPlugin.Wrapper
                 Thread.CurrentThread.Name);
 
             MAPI33.MapiTypes.Value[] values;
-            Error hresult = folder.GetProps(new Tags[] { tag }, MAPIProp.FLAGS.NOFLAGS, out values);
-            if(hresult != Error.SUCCESS)
+            Error hresult = folder.GetProps(new Tags[] { tag }, IMAPIProp.FLAGS.None, out values);
+            if(hresult != Error.Success)
             {
-                if(hresult == Error.ERRORS_RETURNED)
+                if(hresult == Error.ErrorsReturned)
                 {
                     if(failIfMissing)
                     {
-                        throw new MapiException((int)MapiError.UnexpectedData,
+                        throw new MapiException(MapiErrorCodes.FOLDERERROR,
                             "Property " + tag.ToString() + " is not available");
                     }
                     return null;
                 }
-                throw new MapiException((int)MapiError.MapiCallFailed,
+                throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
                     "GetProps on object IMAPIFolder failed with hr=" + hresult.ToString());
             }
 
             object objValue = GetValueByTag(tag, values);
             if(failIfNull && objValue == null)
             {
-                throw new MapiException((int)MapiError.UnexpectedData,
+                throw new MapiException(MapiErrorCodes.FOLDERERROR,
                     "Property " + tag.ToString() + " is null");
             }
 
@@ -510,7 +508,7 @@ namespace MAPIPlugin.Wrapper
                 DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.All, new object[0], Thread.CurrentThread.Name,
                     ex.Message, ex.StackTrace);
 
-                if(ex.Code != (int)MapiError.FolderNotFound)
+                if(ex.Code != MapiErrorCodes.FOLDERNOTFOUND)
                 {
                     throw;
                 }
@@ -558,7 +556,7 @@ namespace MAPIPlugin.Wrapper
                         DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.All, new object[0], Thread.CurrentThread.Name,
                             ex.Message, ex.StackTrace);
 
-                        if(ex.Code != (int)MapiError.FolderNotFound)
+                        if(ex.Code != MapiErrorCodes.FOLDERNOTFOUND)
                         {
                             throw;
                         }
@@ -595,15 +593,15 @@ namespace MAPIPlugin.Wrapper
             try
             {
                 Error hresult = _g.Session.OpenEntry(id, MAPI33.IMAPIFolder.IID, (makeModifiable == true ?
-                    MAPI33.IMAPISession.FLAGS.MODIFY : MAPI33.IMAPISession.FLAGS.NOFLAGS), ref type, ref unk);
-                if(hresult != Error.SUCCESS)
+                    MAPI33.IMAPISession.FLAGS.Modify : MAPI33.IMAPISession.FLAGS.None), ref type, ref unk);
+                if(hresult != Error.Success)
                 {
-                    throw new MapiException((int)MapiError.MapiCallFailed,
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
                         "OpenEntry on object IMAPISession failed with hr=" + hresult.ToString());
                 }
-                if(type != MAPI33.MAPI.TYPE.FOLDER)
+                if(type != MAPI33.MAPI.TYPE.Folder)
                 {
-                    throw new MapiException((int)MapiError.UnexpectedData, "Not a folder");
+                    throw new MapiException(MapiErrorCodes.FOLDERERROR, "Not a folder");
                 }
 
                 folder = (MAPI33.IMAPIFolder)unk;
@@ -642,15 +640,15 @@ namespace MAPIPlugin.Wrapper
             try
             {
                 Error hresult = store.OpenEntry(id, MAPI33.IMAPIFolder.IID,
-                    (makeModifiable == true ? MAPI33.IMsgStore.FLAGS.MODIFY : MAPI33.IMsgStore.FLAGS.NOFLAGS), ref type, ref unk);
-                if(hresult != Error.SUCCESS)
+                    (makeModifiable == true ? MAPI33.IMsgStore.FLAGS.Modify : MAPI33.IMsgStore.FLAGS.None), ref type, ref unk);
+                if(hresult != Error.Success)
                 {
-                    throw new MapiException((int)MapiError.MapiCallFailed,
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
                         "OpenEntry on object IMsgStore failed with hr=" + hresult.ToString());
                 }
-                if(type != MAPI33.MAPI.TYPE.FOLDER)
+                if(type != MAPI33.MAPI.TYPE.Folder)
                 {
-                    throw new MapiException((int)MapiError.UnexpectedData, "Not a folder");
+                    throw new MapiException(MapiErrorCodes.FOLDERERROR, "Not a folder");
                 }
 
                 folder = (MAPI33.IMAPIFolder)unk;
@@ -692,23 +690,23 @@ namespace MAPIPlugin.Wrapper
             try
             {
                 Error hresult = parent.OpenEntry(id, MAPI33.IMAPIFolder.IID,
-                    (MAPI33.IMAPIContainer.FLAGS)Global.IIf(makeModifiable, MAPI33.IMAPIContainer.FLAGS.MODIFY, MAPI33.IMsgStore.FLAGS.BEST_ACCESS),
+                    (MAPI33.IMAPIContainer.FLAGS)Global.IIf(makeModifiable, MAPI33.IMAPIContainer.FLAGS.Modify, MAPI33.IMsgStore.FLAGS.BestAccess),
                     ref type, ref unk);
-                if(hresult != Error.SUCCESS)
+                if(hresult != Error.Success)
                 {
                     switch(hresult)
                     {
-                        case MAPI33.Error.NOT_FOUND:
-                            throw new MapiException((int)MapiError.FolderNotFound,
+                        case MAPI33.Error.NotFound:
+                            throw new MapiException(MapiErrorCodes.FOLDERNOTFOUND,
                                 "OpenEntry on object IMAPIFolder failed with hr=" + hresult.ToString());
                         default:
-                            throw new MapiException((int)MapiError.MapiCallFailed,
+                            throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
                                 "OpenEntry on object IMAPIFolder failed with hr=" + hresult.ToString());
                     }
                 }
-                if(type != MAPI33.MAPI.TYPE.FOLDER)
+                if(type != MAPI33.MAPI.TYPE.Folder)
                 {
-                    throw new MapiException((int)MapiError.UnexpectedData, "Entry is not a folder");
+                    throw new MapiException(MapiErrorCodes.FOLDERERROR, "Entry is not a folder");
                 }
 
                 folder = (MAPI33.IMAPIFolder)unk;

@@ -23,10 +23,10 @@ namespace MAPIPlugin.Wrapper
             try
             {
                 Error error = _g.Session.OpenEntry(entryID, IMessage.IID,
-                    (makeModifiable ? IMAPISession.FLAGS.Modify : IMAPISession.FLAGS.BestAccess), out returnType, out uknObj);
-                if (error != Error.OK)
-                    throw new MapiException(ErrorType.OLE32Fail, String.Format("OpenEntry on object IMAPISession failed with hr={0}", error));
-                if (returnType != MAPI.TYPE.Message) throw new MapiException(ErrorType.InvalidEntryType, "Entry is not a message");
+                    (makeModifiable ? IMAPISession.FLAGS.Modify : IMAPISession.FLAGS.BestAccess), ref returnType, ref uknObj);
+                if (error != Error.Success)
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenEntry on object IMAPISession failed with hr={0}", error));
+                if (returnType != MAPI.TYPE.Message) throw new MapiException(MapiErrorCodes.MESSAGEERROR, "Entry is not a message");
                 msg = (IMessage)uknObj;
                 _mo.Add(msg);
             }
@@ -66,18 +66,18 @@ namespace MAPIPlugin.Wrapper
                 Error error = parent.OpenEntry(
                     id, IMessage.IID,
                     (makeModifiable ? IMAPIFolder.FLAGS.Modify : IMAPIFolder.FLAGS.BestAccess),
-                    out returnType, out uknObj);
+                    ref returnType, ref uknObj);
                 switch (error)
                 {
-                    case Error.OK:
+                    case Error.Success:
                         break;
                     case Error.NotFound:
-                    case Error.InvalidEntryID:
-                        throw new MapiException(ErrorType.FolderDoesNotExists, String.Format("OpenEntry on object IMAPIFolder failed with hr={0}", error));
+                    case Error.InvalidEntryId:
+                        throw new MapiException(MapiErrorCodes.FOLDERNOTFOUND, String.Format("OpenEntry on object IMAPIFolder failed with hr={0}", error));
                     default:
-                        throw new MapiException(ErrorType.OLE32Fail, String.Format("OpenEntry on object IMAPIFolder failed with hr={0}", error));
+                        throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenEntry on object IMAPIFolder failed with hr={0}", error));
                 }
-                if (returnType != MAPI.TYPE.Message) throw new MapiException(ErrorType.InvalidEntryType, "Entry is not a message");
+                if (returnType != MAPI.TYPE.Message) throw new MapiException(MapiErrorCodes.MESSAGEERROR, "Entry is not a message");
                 msg = (IMessage)uknObj;
                 _mo.Add(msg);
             }
@@ -92,7 +92,7 @@ namespace MAPIPlugin.Wrapper
         #region MakeValues
         private MapiTypes.Value[] MakeValues(MapiTypes.Value[,] rows, int rowIndex)
         {
-            if (0 == rows.Length) throw new MapiException(ErrorType.InvalidArguments, "Argument 'rows' is an empty array");
+            if (0 == rows.Length) throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, "Argument 'rows' is an empty array");
             MapiTypes.Value[] retValue = new MapiTypes.Value[rows.GetLength(1)];
             for (uint i = 0; i < retValue.Length; i++)
             {
@@ -167,7 +167,7 @@ namespace MAPIPlugin.Wrapper
                     break;
 
                 default:
-                    throw new MapiException(ErrorType.InvalidArguments, String.Format("Argument 'pair' has an unhandled MapiType type: '{0}'", pair.Type));
+                    throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, String.Format("Argument 'pair' has an unhandled MapiType type: '{0}'", pair.Type));
             }
             return retValue;
         }
@@ -204,7 +204,7 @@ namespace MAPIPlugin.Wrapper
             else if (type == typeof(MapiTypes.MapiError))
                 retObject = null;
             else
-                throw new MapiException(ErrorType.InvalidArguments, String.Format("Argument 'val' has an unhandled MapiType type: '{0}'", type.Name));
+                throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, String.Format("Argument 'val' has an unhandled MapiType type: '{0}'", type.Name));
 
             return retObject;
         }
@@ -229,7 +229,7 @@ namespace MAPIPlugin.Wrapper
         {
             bool retValue = false;
 
-            if (!Global.IsFilled(name)) throw new MapiException(ErrorType.InvalidArguments, "Argument 'name' is not specified");
+            if (!Global.IsFilled(name)) throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, "Argument 'name' is not specified");
 
             // The top folder doesn't have a parent and has a specific name.
             if (!Global.IsFilled(parentName))
@@ -282,7 +282,7 @@ namespace MAPIPlugin.Wrapper
                     retArray[6].Type = FOLDER_TYPE.TASKS;
                     break;
                 default:
-                    throw new MapiException(ErrorType.InvalidArguments, String.Format("Value of argument 'flag', {0}, specified an unhandled MTEA flag", flag));
+                    throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, String.Format("Value of argument 'flag', {0}, specified an unhandled MTEA flag", flag));
             }
             return retArray;
         }
@@ -298,7 +298,7 @@ namespace MAPIPlugin.Wrapper
                 // 2) Check if the parentFolder is a Store; (this is an obvious check because if the parent is a Store, then the folder must be one of the root ones).
                 // 3) Check if the parent has the modes A and B, that is the parent is either the root folder ('...\') or the support folder ('...\Top of Information Store').
 
-                if ((id.Flag & EntryIDFlag.Short) == EntryIDFlag.Short) throw new MapiException(ErrorType.InvalidArguments, "Value of argument 'id' specified a short-term id which not be used. Only long-term ids are accepted");
+                if ((id.Flag & EntryIDFlag.Short) == EntryIDFlag.Short) throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, "Value of argument 'id' specified a short-term id which not be used. Only long-term ids are accepted");
                 IMAPIFolder parent = FolderGetParent(id);
                 using (parent)
                 {
@@ -319,7 +319,7 @@ namespace MAPIPlugin.Wrapper
                     arr = MakeTypeElementsArray(MTEA.INBOX_FOLDER);
                     string messageClass;
                     Error err = store.GetReceiveFolder("IPM", 0, out entryID, out messageClass);
-                    if (err != Error.OK) throw new MapiException(ErrorType.OLE32Fail, String.Format("GetReceiveFolder on object IMsgStore failed with hr={0}", err));
+                    if (err != Error.Success) throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("GetReceiveFolder on object IMsgStore failed with hr={0}", err));
                     if (Global.IsSameArray(entryID.ab, id.ab)) return arr[0].Type;
                     #endregion
                     #region Type B
@@ -385,10 +385,10 @@ namespace MAPIPlugin.Wrapper
             IMsgStore store = null;
             try
             {
-                if ((_g.Status & STATUS_TYPE.INITIALIZED) != STATUS_TYPE.INITIALIZED) throw new MapiException(ErrorType.NotInitializedYet, "Not initialized yet");
-                if ((_g.Status & STATUS_TYPE.LOGON_SUCCEDED) != STATUS_TYPE.LOGON_SUCCEDED) throw new MapiException(ErrorType.NotInitializedYet, "Not logged on yet");
-                if (!Global.IsFilled(id)) throw new MapiException(ErrorType.InvalidArguments, "Argument 'id' not specified");
-                if (!Global.IsFilled(storeID)) throw new MapiException(ErrorType.InvalidArguments, "Argument 'storeID' not specified");
+                if ((_g.Status & STATUS_TYPE.INITIALIZED) != STATUS_TYPE.INITIALIZED) throw new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Not initialized yet");
+                if ((_g.Status & STATUS_TYPE.LOGON_SUCCEDED) != STATUS_TYPE.LOGON_SUCCEDED) throw new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Not logged on yet");
+                if (!Global.IsFilled(id)) throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, "Argument 'id' not specified");
+                if (!Global.IsFilled(storeID)) throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, "Argument 'storeID' not specified");
                 ENTRYID EntryID = ENTRYID.Create(id);
                 ENTRYID EntryID2 = ENTRYID.Create(parentFolderID);
                 ENTRYID EntryID3 = ENTRYID.Create(storeID);
@@ -403,10 +403,10 @@ namespace MAPIPlugin.Wrapper
         }
         public FOLDER_INFO FolderQuery(String id, String storeID)
         {
-            if ((_g.Status & STATUS_TYPE.INITIALIZED) != STATUS_TYPE.INITIALIZED) throw new MapiException(ErrorType.NotInitializedYet, "Plug-in is not initialized yet");
-            if ((_g.Status & STATUS_TYPE.LOGON_SUCCEDED) != STATUS_TYPE.LOGON_SUCCEDED) throw new MapiException(ErrorType.NotInitializedYet, "Not logged on yet");
-            if (!Global.IsFilled(id)) throw new MapiException(ErrorType.InvalidArguments, "Argument 'id' is not specified");
-            if (!Global.IsFilled(storeID)) throw new MapiException(ErrorType.InvalidArguments, "Argument 'storeID' is not specified");
+            if ((_g.Status & STATUS_TYPE.INITIALIZED) != STATUS_TYPE.INITIALIZED) throw new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Plug-in is not initialized yet");
+            if ((_g.Status & STATUS_TYPE.LOGON_SUCCEDED) != STATUS_TYPE.LOGON_SUCCEDED) throw new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Not logged on yet");
+            if (!Global.IsFilled(id)) throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, "Argument 'id' is not specified");
+            if (!Global.IsFilled(storeID)) throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, "Argument 'storeID' is not specified");
 
             ENTRYID ClassId = ENTRYID.Create(id);
             ENTRYID ClassStoreId = ENTRYID.Create(storeID);
@@ -451,9 +451,9 @@ namespace MAPIPlugin.Wrapper
         }
         public MAILBOX_INFO MailboxQuery(String id)
         {
-            if ((_g.Status & STATUS_TYPE.INITIALIZED) != STATUS_TYPE.INITIALIZED) throw new MapiException(ErrorType.NotLoggedOnYet, "Plug-in is not initialized yet");
-            if ((_g.Status & STATUS_TYPE.LOGON_SUCCEDED) != STATUS_TYPE.LOGON_SUCCEDED) throw new MapiException(ErrorType.NotLoggedOnYet, "Not logged on yet");
-            if (!Global.IsFilled(id)) throw new MapiException(ErrorType.InvalidArguments, "Argument 'id' is not specified");
+            if ((_g.Status & STATUS_TYPE.INITIALIZED) != STATUS_TYPE.INITIALIZED) throw new MapiException(MapiErrorCodes.LOGINERROR, "Plug-in is not initialized yet");
+            if ((_g.Status & STATUS_TYPE.LOGON_SUCCEDED) != STATUS_TYPE.LOGON_SUCCEDED) throw new MapiException(MapiErrorCodes.LOGINERROR, "Not logged on yet");
+            if (!Global.IsFilled(id)) throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, "Argument 'id' is not specified");
 
             ENTRYID ClassId = ENTRYID.Create(id);
             return MailboxQuery2(ClassId);

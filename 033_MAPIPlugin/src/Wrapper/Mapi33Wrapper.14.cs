@@ -31,11 +31,11 @@ namespace MAPIPlugin.Wrapper
 				// check preconditions
 				if ((this._g.Status & STATUS_TYPE.INITIALIZED) != STATUS_TYPE.INITIALIZED) 
 				{
-					throw new MapiException(ERROR_CODES.UNEXPECTED, "Plug-in is not initialized yet");
+					throw new MapiException(MapiErrorCodes.UNKNOWERROR, "Plug-in is not initialized yet");
 				}
 				if ((this._g.Status & STATUS_TYPE.LOGON_SUCCEDED) != STATUS_TYPE.LOGON_SUCCEDED) 
 				{
-					throw new MapiException(ERROR_CODES.UNEXPECTED, "Not logged on yet");
+					throw new MapiException(MapiErrorCodes.UNKNOWERROR, "Not logged on yet");
 				}
 
 				// add query results
@@ -52,7 +52,7 @@ namespace MAPIPlugin.Wrapper
 				{
 					DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.VerboseDebug, new object[0],  System.Threading.Thread.CurrentThread.Name, e.Message, e.StackTrace);
 						
-					if (e.Code == ERROR_CODES.NOT_FOUND) 
+					if (e.Code == MapiErrorCodes.STOREDISMOUNTED) 
 					{
 						o_Query.IsMounted = false;
 					}
@@ -78,7 +78,7 @@ namespace MAPIPlugin.Wrapper
 						Error error = (Error)manageStore.GetMailboxTable(this._g.Server.DistinguishedName, out mailboxTable, MAPI33.IExchangeManageStore5.FLAGS.ReplicationEnumerator );
 						if (error != Error.Success) 
 						{
-							throw new MapiException(ERROR_CODES.INTERNAL, String.Format("GetMailboxTable on object IExchangeManageStore5 failed with hr={0}", error));
+							throw new MapiException(MapiErrorCodes.UNKNOWERROR, String.Format("GetMailboxTable on object IExchangeManageStore5 failed with hr={0}", error));
 						}
 
 						try 
@@ -87,14 +87,14 @@ namespace MAPIPlugin.Wrapper
 							error = (Error)mailboxTable.SetColumns(colsToGet, MAPI33.IMAPITable.FLAGS.None);
 							if (error != Error.Success)
 							{
-								throw new MapiException(ERROR_CODES.INTERNAL, String.Format("SetColumns on object IMAPITable failed with hr={0}", error));
+								throw new MapiException(MapiErrorCodes.UNKNOWERROR, String.Format("SetColumns on object IMAPITable failed with hr={0}", error));
 							}
 
 							int rowCount = 0;
 							error = (Error)mailboxTable.GetRowCount(out rowCount);
 							if (error != Error.Success)
 							{
-								throw new MapiException(ERROR_CODES.INTERNAL, String.Format("GetRowCount on object IMAPITable failed with hr={0}", error));
+								throw new MapiException(MapiErrorCodes.UNKNOWERROR, String.Format("GetRowCount on object IMAPITable failed with hr={0}", error));
 							}
 
 							// fetch all available rows
@@ -104,11 +104,11 @@ namespace MAPIPlugin.Wrapper
 								error = (Error)mailboxTable.QueryRows(rowCount, MAPI33.IMAPITable.FLAGS.None, out rows);
 								if (error != Error.Success)
 								{
-									throw new MapiException(ERROR_CODES.INTERNAL, String.Format("QueryRows on object IMAPITable failed with hr={0}", error));
+									throw new MapiException(MapiErrorCodes.UNKNOWERROR, String.Format("QueryRows on object IMAPITable failed with hr={0}", error));
 								}
 								if (rowCount > rows.GetLength(0))
 								{
-									throw new MapiException(ERROR_CODES.UNEXPECTED, String.Format("Rows counter contains more rows({0}) than buffer({1}): batch fetching must be used", rowCount, rows.GetLength(0)));
+									throw new MapiException(MapiErrorCodes.UNKNOWERROR, String.Format("Rows counter contains more rows({0}) than buffer({1}): batch fetching must be used", rowCount, rows.GetLength(0)));
 								}
 
 								for (int i_row = 0; i_row < rowCount; i_row++)
@@ -174,37 +174,37 @@ namespace MAPIPlugin.Wrapper
 			// check preconditions
 			if ((this._g.Status & STATUS_TYPE.INITIALIZED) != STATUS_TYPE.INITIALIZED) 
 			{
-				throw new MapiException(ERROR_CODES.INITIALIZATION, "Plug-in is not initialized yet");
+				throw new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Plug-in is not initialized yet");
 			}
 			if ((this._g.Status & STATUS_TYPE.LOGON_SUCCEDED) != STATUS_TYPE.LOGON_SUCCEDED) 
 			{
-				throw new MapiException(ERROR_CODES.INITIALIZATION, "Not logged on yet");
+				throw new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Not logged on yet");
 			}
 
 			IMAPITable storesTable;
 			Error error = (Error)this._g.Session.GetMsgStoresTable(MAPI33.IMAPISession.FLAGS.None , out storesTable);
 			if (error!=Error.Success)
 			{
-				throw new MapiException(ERROR_CODES.INTERNAL, String.Format("GetMsgStoresTable on object IMAPISession failed with hr={0}", error));
+				throw new MapiException(MapiErrorCodes.UNKNOWERROR, String.Format("GetMsgStoresTable on object IMAPISession failed with hr={0}", error));
 			}
 			try
 			{
-				MapiRestrictions.Restriction res = new MapiRestrictions.And(new MapiRestrictions.Or(new MapiRestrictions.Compare(Tags.PR_MDB_PROVIDER, MapiRestrictions.Compare.TYPES.EQUAL, new MapiTypes.MapiBinary(Tags.PR_MDB_PROVIDER, WellKnownValues.PR_MDB_PROVIDER.PrimaryUserGuid)) , new MapiRestrictions.Compare(Tags.PR_MDB_PROVIDER, MapiRestrictions.Compare.TYPES.EQUAL, new MapiTypes.MapiBinary(Tags.PR_MDB_PROVIDER, WellKnownValues.PR_MDB_PROVIDER.PublicGuid))), new MapiRestrictions.Compare(Tags.PR_RESOURCE_TYPE, MapiRestrictions.Compare.TYPES.EQUAL, new MapiTypes.MapiInt32(Tags.PR_RESOURCE_TYPE, 33)) );
+				MapiRestrictions.Restriction res = new MapiRestrictions.And(new MapiRestrictions.Or(new MapiRestrictions.Compare(Tags.PR_MDB_PROVIDER, MapiRestrictions.Compare.TYPES.Equal, new MapiTypes.MapiBinary(Tags.PR_MDB_PROVIDER, WellKnownValues.PR_MDB_PROVIDER.PrimaryUserGuid)) , new MapiRestrictions.Compare(Tags.PR_MDB_PROVIDER, MapiRestrictions.Compare.TYPES.Equal, new MapiTypes.MapiBinary(Tags.PR_MDB_PROVIDER, WellKnownValues.PR_MDB_PROVIDER.PublicGuid))), new MapiRestrictions.Compare(Tags.PR_RESOURCE_TYPE, MapiRestrictions.Compare.TYPES.Equal, new MapiTypes.MapiInt32(Tags.PR_RESOURCE_TYPE, 33)) );
 				error = (Error)storesTable.Restrict(res, MAPI33.IMAPITable.FLAGS.None);
 				if (error!=Error.Success)
 				{
-					throw new MapiException(ERROR_CODES.INTERNAL, String.Format("Restrict on object IMAPITable failed with hr={0}", error));
+					throw new MapiException(MapiErrorCodes.UNKNOWERROR, String.Format("Restrict on object IMAPITable failed with hr={0}", error));
 				}
 			
 				int count = 0;
 				error = (Error)storesTable.GetRowCount(out count);
 				if (error!=Error.Success)
 				{
-					throw new MapiException(ERROR_CODES.INTERNAL, String.Format("GetRowCount on object IMAPITable failed with hr={0}", error));
+					throw new MapiException(MapiErrorCodes.UNKNOWERROR, String.Format("GetRowCount on object IMAPITable failed with hr={0}", error));
 				}
 				if (count < 1)
 				{
-					throw new MapiException(ERROR_CODES.INITIALIZATION, "No store found, at least 1 expected");
+					throw new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "No store found, at least 1 expected");
 				}
 				
 				o_Query.StoresCount = count;
@@ -298,7 +298,7 @@ namespace MAPIPlugin.Wrapper
 			}
 			else
 			{
-				throw new MapiException(ERROR_CODES.NOT_SUPPORTED, "Expected substring is missing in function 'MakeStoreDN' with parameter emailAddressDN=" + emailAddressDN);
+				throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, "Expected substring is missing in function 'MakeStoreDN' with parameter emailAddressDN=" + emailAddressDN);
 			}
 
 			return o_Result;
@@ -375,10 +375,10 @@ namespace MAPIPlugin.Wrapper
 			{
 				// check preconditions
 				if ((this._g.Status & STATUS_TYPE.INITIALIZED) != STATUS_TYPE.INITIALIZED) {
-					throw new MapiException(ERROR_CODES.UNEXPECTED, "Plug-in is not initialized yet");
+					throw new MapiException(MapiErrorCodes.UNKNOWERROR, "Plug-in is not initialized yet");
 				}
 				if ((this._g.Status & STATUS_TYPE.LOGON_SUCCEDED) != STATUS_TYPE.LOGON_SUCCEDED) {
-					throw new MapiException(ERROR_CODES.UNEXPECTED, "Not logged on yet");
+					throw new MapiException(MapiErrorCodes.UNKNOWERROR, "Not logged on yet");
 				}
 
 				// determine store mount state
@@ -391,7 +391,7 @@ namespace MAPIPlugin.Wrapper
 				{
 					DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.VerboseDebug, new object[0],  System.Threading.Thread.CurrentThread.Name, e.Message, e.StackTrace);
 						
-					if (e.Code == ERROR_CODES.NOT_FOUND) 
+					if (e.Code == MapiErrorCodes.STOREDISMOUNTED) 
 					{
 						o_Result = false;
 					}
@@ -429,14 +429,14 @@ namespace MAPIPlugin.Wrapper
 			{
 				// check preconditions
 				if ((this._g.Status & STATUS_TYPE.INITIALIZED) != STATUS_TYPE.INITIALIZED) {
-					throw new MapiException(ERROR_CODES.NOT_INITIALIZED, "Plug-in is not initialized yet");
+					throw new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Plug-in is not initialized yet");
 				}
 				if ((this._g.Status & STATUS_TYPE.LOGON_SUCCEDED) != STATUS_TYPE.LOGON_SUCCEDED) {
-					throw new MapiException(ERROR_CODES.NOT_INITIALIZED, "Not logged on yet");
+					throw new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Not logged on yet");
 				}
 
 				if (Global.IsFilled(id) == false) {
-					throw new MapiException(ERROR_CODES.ARGUMENT_NOT_DEFINED, "Argument 'id' is not specified");
+					throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, "Argument 'id' is not specified");
 				}
 
 				MAILBOX mailbox = this.MailboxGet(ENTRYID.Create(id));
@@ -452,7 +452,7 @@ namespace MAPIPlugin.Wrapper
 				{
 					DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.VerboseDebug, new object[0],  System.Threading.Thread.CurrentThread.Name, e.Message, e.StackTrace);
 						
-					if (e.Code == ERROR_CODES.USER_NOT_FOUND)
+					if (e.Code == MapiErrorCodes.NOUSERFOUNDFORMAILBOX)
 					{
 						o_Result = false;
 					}
@@ -489,14 +489,14 @@ namespace MAPIPlugin.Wrapper
 			{
 				// check preconditions
 				if ((this._g.Status & STATUS_TYPE.INITIALIZED) != STATUS_TYPE.INITIALIZED) {
-					throw new MapiException(ERROR_CODES.NOT_INITIALIZED, "Plug-in is not initialized yet");
+					throw new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Plug-in is not initialized yet");
 				}
 				if ((this._g.Status & STATUS_TYPE.LOGON_SUCCEDED) != STATUS_TYPE.LOGON_SUCCEDED) {
-					throw new MapiException(ERROR_CODES.NOT_INITIALIZED, "Not logged on yet");
+					throw new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Not logged on yet");
 				}
 
 				if (Global.IsFilled(id) == false) {
-					throw new MapiException(ERROR_CODES.ARGUMENT_NOT_DEFINED, "Argument 'id' is not specified");
+					throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, "Argument 'id' is not specified");
 				}
 				ENTRYID entryID = ENTRYID.Create(id);
 

@@ -1,12 +1,10 @@
 namespace MAPIPlugin.Wrapper
 {
 	using GarneVio.Diagnostics.Interfaces;
-	using GarneVio.Interfaces.Helpers;
 	using GarneVio.KnownObjects;
 	using GarneVio.Logging;
 	using MAPI33;
 	using MAPIPlugin.Helpers;
-	using MAPIPlugin.Properties;
 	using Microsoft.Win32;
 	using System;
 	using System.Collections;
@@ -29,12 +27,12 @@ namespace MAPIPlugin.Wrapper
 			{
 				if ((_g.Status & STATUS_TYPE.INITIALIZED) != STATUS_TYPE.INITIALIZED)
 				{
-					MapiException me = new MapiException(MapiException.ErrorCode.INVALID_OPERATION, "Plug-in is not initialized yet");
+					MapiException me = new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Plug-in is not initialized yet");
 					throw me;
 				}
 				if ((_g.Status & STATUS_TYPE.LOGON_SUCCEDED) != STATUS_TYPE.LOGON_SUCCEDED)
 				{
-					MapiException me = new MapiException(MapiException.ErrorCode.INVALID_OPERATION, "Not logged on yet");
+					MapiException me = new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Not logged on yet");
 					throw me;
 				}
 
@@ -46,7 +44,7 @@ namespace MAPIPlugin.Wrapper
 				{
 					DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Execution,
 						new object[] { }, System.Threading.Thread.CurrentThread.Name, me.Message, me.StackTrace);
-					if (me.Code == MapiException.ErrorCode.STORE_NOT_AVAILABLE)
+					if (me.Code == MapiErrorCodes.STOREDISMOUNTED)
 					{
 						RaiseEvent(EVENT_TYPE.OBJECT_WARNING,
 							string.Format("Can not access '#NAME#' on server '{0}': store is dismounted", _g.Server.Name),
@@ -63,9 +61,9 @@ namespace MAPIPlugin.Wrapper
 				MapiTypes.Value[] mvs;
 
 				Error hr = store.GetProps(props, 0, out mvs);
-				if (hr != Error.SUCCESS)
+				if (hr != Error.Success)
 				{
-					MapiException me = new MapiException(MapiException.ErrorCode.FUNCTION_FAILED,
+					MapiException me = new MapiException(MapiErrorCodes.MAPICALLFAILED,
 						string.Format("GetProps on object IMsgStore failed with hr={0}", hr));
 					throw me;
 				}
@@ -74,10 +72,10 @@ namespace MAPIPlugin.Wrapper
 				using (storeEmExtended)
 				{
 					IMAPITable table;
-					hr = storeEmExtended.GetMailboxTable(_g.Server.DistinguishedName, out table, IExchangeManageStore5.FLAGS.MAPI_UNICODE);
-					if (hr != Error.SUCCESS)
+					hr = storeEmExtended.GetMailboxTable(_g.Server.DistinguishedName, out table, IExchangeManageStore5.FLAGS.Unicode);
+					if (hr != Error.Success)
 					{
-						MapiException me = new MapiException(MapiException.ErrorCode.FUNCTION_FAILED,
+						MapiException me = new MapiException(MapiErrorCodes.MAPICALLFAILED,
 							string.Format("GetMailboxTable on object IExchangeManageStore5 failed with hr={0}", hr));
 						throw me;
 					}
@@ -96,31 +94,31 @@ namespace MAPIPlugin.Wrapper
 							MAPI33.Tags.PR_STORAGE_LIMIT_INFORMATION,
 							(Tags)0x67070102, // user GUID
 						};
-						hr = table.SetColumns(props, 1);
-						if (hr != Error.SUCCESS)
+						hr = table.SetColumns(props, IMAPITable.FLAGS.Async);
+						if (hr != Error.Success)
 						{
-							MapiException me = new MapiException(MapiException.ErrorCode.FUNCTION_FAILED,
+							MapiException me = new MapiException(MapiErrorCodes.MAPICALLFAILED,
 								string.Format("SetColumns on object IMAPITable failed with hr={0}", hr));
 							throw me;
 						}
 						SortOrder so = new SortOrder();
 						so.Tag = MAPI33.Tags.PR_DISPLAY_NAME;
-						so.Order = SortOrder.TYPE.ASCENDING;
+						so.Order = SortOrder.TYPE.Ascending;
 						SortOrderSet sos = new SortOrderSet(1);
 						sos.Segments = new SortOrder[] { so };
-						hr = table.SortTable(sos, 1);
-						if (hr != Error.SUCCESS)
+						hr = table.SortTable(sos, IMAPITable.FLAGS.Async);
+						if (hr != Error.Success)
 						{
-							MapiException me = new MapiException(MapiException.ErrorCode.FUNCTION_FAILED,
+							MapiException me = new MapiException(MapiErrorCodes.MAPICALLFAILED,
 								string.Format("SortTable on object IMAPITable failed with hr={0}", hr));
 							throw me;
 						}
 
 						int rows_cnt = 0;
 						hr = table.GetRowCount(out rows_cnt);
-						if (hr != Error.SUCCESS)
+						if (hr != Error.Success)
 						{
-							MapiException me = new MapiException(MapiException.ErrorCode.FUNCTION_FAILED,
+							MapiException me = new MapiException(MapiErrorCodes.MAPICALLFAILED,
 								string.Format("GetRowCount on object IMAPITable failed with hr={0}", hr));
 							throw me;
 						}
@@ -130,16 +128,16 @@ namespace MAPIPlugin.Wrapper
 						}
 
 						MapiTypes.Value[,] values;
-						hr = table.QueryRows(rows_cnt, 1, out values);
-						if (hr != Error.SUCCESS)
+						hr = table.QueryRows(rows_cnt, IMAPITable.FLAGS.NoAdvance, out values);
+						if (hr != Error.Success)
 						{
-							MapiException me = new MapiException(MapiException.ErrorCode.FUNCTION_FAILED,
+							MapiException me = new MapiException(MapiErrorCodes.MAPICALLFAILED,
 								string.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
 							throw me;
 						}
 						if (rows_cnt > values.GetLength(0))
 						{
-							MapiException me = new MapiException(MapiException.ErrorCode.INVALID_OPERATION,
+							MapiException me = new MapiException(MapiErrorCodes.INITIALIZATIONERROR,
 								string.Format("Rows counter contains more rows({0}) than buffer({1}): batch fetching must be used", rows_cnt, values.GetLength(0)));
 							throw me;
 						}
@@ -213,9 +211,9 @@ namespace MAPIPlugin.Wrapper
 									store_dn = MakeStoreDN(mb.LegacyExchangeDN);
 								}
 								hr = storeEmExtended.CreateStoreEntryID(store_dn, mb.LegacyExchangeDN, IExchangeManageStore5.FLAGS.EMS_AB_ADDRESS_LOOKUP | IExchangeManageStore5.FLAGS.STORE_MAILBOX_ENTRYID, ref mb.EID);
-								if (hr != Error.SUCCESS)
+								if (hr != Error.Success)
 								{
-									MapiException me = new MapiException(MapiException.ErrorCode.FUNCTION_FAILED,
+									MapiException me = new MapiException(MapiErrorCodes.MAPICALLFAILED,
 										string.Format("CreateStoreEntryID on object IExchangeManageStore5 failed with hr={0}", hr));
 									throw me;
 								}
@@ -236,7 +234,7 @@ namespace MAPIPlugin.Wrapper
 									{
 										DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Execution,
 											new object[] { }, System.Threading.Thread.CurrentThread.Name, me.Message, me.StackTrace);
-										if (me.Code != MapiException.ErrorCode.GUID_NOT_FOUND)
+										if (me.Code != MapiErrorCodes.NOUSERFOUNDFORMAILBOX)
 										{
 											throw;
 										}
@@ -474,11 +472,11 @@ namespace MAPIPlugin.Wrapper
 				}
 				else
 				{
-					MapiException me = new MapiException(MapiException.ErrorCode.STORE_TYPE_ERROR,
+					MapiException me = new MapiException(MapiErrorCodes.STOREERROR,
 						string.Format("Unhandled GUID: '{0}'", new Guid(provider_guid).ToString("B")));
 					throw me;
 				}
-				MapiException me2 = new MapiException(MapiException.ErrorCode.STORE_TYPE_ERROR,
+				MapiException me2 = new MapiException(MapiErrorCodes.STOREERROR,
 					string.Format("Unexpected GUID: 'PR_MDB_PROVIDER.{0}'", s));
 				throw me2;
 			}
@@ -499,24 +497,24 @@ namespace MAPIPlugin.Wrapper
 			{
 				if ((_g.Status & STATUS_TYPE.INITIALIZED) != STATUS_TYPE.INITIALIZED)
 				{
-                    MapiException me = new MapiException(MapiException.ErrorCode.LIBRARY_ACCESS_VIOLATION,
+                    MapiException me = new MapiException(MapiErrorCodes.INITIALIZATIONERROR,
                         "Plug-in is not initialized yet");
 					throw me;
 				}
 				if ((_g.Status & STATUS_TYPE.LOGON_SUCCEDED) != STATUS_TYPE.LOGON_SUCCEDED)
 				{
-                    MapiException me = new MapiException(MapiException.ErrorCode.LIBRARY_ACCESS_VIOLATION, "Not logged on yet");
+                    MapiException me = new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Not logged on yet");
 					throw me;
 				}
 				if (Global.IsFilled(storeID) == false)
 				{
-					MapiException me = new MapiException(MapiException.ErrorCode.INVALID_ARGUMENT,
+					MapiException me = new MapiException(MapiErrorCodes.INVALIDARGUMENT,
 						"Argument 'storeID' is not specified");
 					throw me;
 				}
 				if (Global.IsFilled(folderID) == false)
 				{
-					MapiException me = new MapiException(MapiException.ErrorCode.INVALID_ARGUMENT,
+					MapiException me = new MapiException(MapiErrorCodes.INVALIDARGUMENT,
 						"Argument 'folderID' is not specified");
 					throw me;
 				}
@@ -563,9 +561,9 @@ namespace MAPIPlugin.Wrapper
 			{
 				int rows_cnt = 0;
 				Error hr = children.GetRowCount(out rows_cnt);
-				if (hr != Error.SUCCESS)
+				if (hr != Error.Success)
 				{
-					MapiException me = new MapiException(MapiException.ErrorCode.FUNCTION_FAILED,
+					MapiException me = new MapiException(MapiErrorCodes.MAPICALLFAILED,
 						string.Format("GetRowCount on object IMAPITable failed with hr={0}", hr));
 					throw me;
 				}
@@ -577,19 +575,19 @@ namespace MAPIPlugin.Wrapper
 				Tags[] propTags = {
 					MAPI33.Tags.PR_DISPLAY_NAME
 				};
-				hr = children.SetColumns(propTags, 1);
-				if (hr != Error.SUCCESS)
+				hr = children.SetColumns(propTags, IMAPITable.FLAGS.Async);
+				if (hr != Error.Success)
 				{
-					MapiException me = new MapiException(MapiException.ErrorCode.FUNCTION_FAILED,
+					MapiException me = new MapiException(MapiErrorCodes.MAPICALLFAILED,
 						string.Format("SetColumns on object IMAPITable failed with hr={0}", hr));
 					throw me;
 				}
 
 				MapiTypes.Value[,] rows;
-				hr = children.QueryRows(rows_cnt, 1, out rows);
-				if (hr != Error.SUCCESS)
+				hr = children.QueryRows(rows_cnt, IMAPITable.FLAGS.NoAdvance, out rows);
+				if (hr != Error.Success)
 				{
-					MapiException me = new MapiException(MapiException.ErrorCode.FUNCTION_FAILED,
+					MapiException me = new MapiException(MapiErrorCodes.MAPICALLFAILED,
 						string.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
 					throw me;
 				}
@@ -601,10 +599,10 @@ namespace MAPIPlugin.Wrapper
 				{
 					if (rowsPopped == rows.GetLength(0))
 					{
-						hr = children.QueryRows(rowsLeft, 1, out rows);
-						if (hr != Error.SUCCESS)
+						hr = children.QueryRows(rowsLeft, IMAPITable.FLAGS.NoAdvance, out rows);
+						if (hr != Error.Success)
 						{
-							MapiException me = new MapiException(MapiException.ErrorCode.FUNCTION_FAILED,
+							MapiException me = new MapiException(MapiErrorCodes.MAPICALLFAILED,
 								string.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
 							throw me;
 						}
@@ -702,17 +700,17 @@ namespace MAPIPlugin.Wrapper
 			{
 				if ((_g.Status & STATUS_TYPE.INITIALIZED) != STATUS_TYPE.INITIALIZED)
 				{
-                    MapiException me = new MapiException(MapiException.ErrorCode.INVALID_OPERATION, "Plug-in is not initialized yet");
+                    MapiException me = new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Plug-in is not initialized yet");
 					throw me;
 				}
 				if ((_g.Status & STATUS_TYPE.LOGON_SUCCEDED) != STATUS_TYPE.LOGON_SUCCEDED)
 				{
-                    MapiException me = new MapiException(MapiException.ErrorCode.INVALID_OPERATION, "Not logged on yet");
+                    MapiException me = new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Not logged on yet");
 					throw me;
 				}
 				if (Global.IsFilled(id) == false)
 				{
-					MapiException me = new MapiException(MapiException.ErrorCode.INVALID_ARGUMENT,
+					MapiException me = new MapiException(MapiErrorCodes.INVALIDARGUMENT,
 						"Argument 'id' is not specified");
 					throw me;
 				}

@@ -19,10 +19,10 @@ namespace MAPIPlugin.Wrapper
         {
             GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance.ReportDiagnosticsInfo(GarneVio.Diagnostics.Interfaces.DiagnosticLevel.All, new object[] { mailbox }, System.Threading.Thread.CurrentThread.Name);
             if ((_g.Status & STATUS_TYPE.INITIALIZED) != STATUS_TYPE.INITIALIZED)
-                throw new MapiException(MAPI_ERRORS.INTERNAL_ERROR, "Plug-in is not initialized yet");
+                throw new MapiException(MapiErrorCodes.UNKNOWERROR, "Plug-in is not initialized yet");
 
             if ((_g.Status & STATUS_TYPE.LOGON_SUCCEDED) != STATUS_TYPE.LOGON_SUCCEDED)
-                throw new MapiException(MAPI_ERRORS.INTERNAL_ERROR, "Not logged on yet");
+                throw new MapiException(MapiErrorCodes.UNKNOWERROR, "Not logged on yet");
 
             MAPI33.IMAPIFolder folder = GetStoreSubtreeFolder(mailbox.EID);
             using (folder)
@@ -42,52 +42,52 @@ namespace MAPIPlugin.Wrapper
             PROFILE profile = new PROFILE();
 
             if (!Global.IsFilled(name))
-                throw new MapiException(MAPI_ERRORS.INVALID_ARGUMENT, "Argument 'name' not specified in ProfileLookup");
+                throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, "Argument 'name' not specified in ProfileLookup");
 
             MAPI33.Error hr;
             MAPI33.IProfAdmin profadmin = null;
             hr = MAPI33.MAPI.AdminProfiles(0, out profadmin);
             if (hr != 0)
-                throw new MapiException(MAPI_ERRORS.MAPI_FAIL, String.Format("AdminProfiles failed with hr={0}", hr));
+                throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("AdminProfiles failed with hr={0}", hr));
 
             using (profadmin)
             {
                 MAPI33.IMAPITable table = null;
                 hr = profadmin.GetProfileTable(0, ref table);
                 if (hr != 0)
-                    throw new MapiException(MAPI_ERRORS.MAPI_FAIL, String.Format("GetProfileTable failed with hr={0}", hr));
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("GetProfileTable failed with hr={0}", hr));
                 
                 using (table)
                 {
                     MAPI33.MapiRestrictions.Restriction restriction =
                         new MAPI33.MapiRestrictions.Compare(
                             MAPI33.Tags.PR_DISPLAY_NAME,
-                            MAPI33.MapiRestrictions.Compare.TYPES.eq,
+                            MAPI33.MapiRestrictions.Compare.TYPES.Equal,
                             new MAPI33.MapiTypes.MapiString(MAPI33.Tags.PR_DISPLAY_NAME, name));
 
-                    hr = table.Restrict(restriction, MAPI33.MAPITable.FLAGS.TBL_ASYNC);
+                    hr = table.Restrict(restriction, MAPI33.IMAPITable.FLAGS.Async);
                     if (hr != 0)
-                        throw new MapiException(MAPI_ERRORS.MAPI_FAIL, String.Format("Restrict failed on object IMAPITable with hr={0}", hr));
+                        throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("Restrict failed on object IMAPITable with hr={0}", hr));
 
                     int rowsCount = 0;
                     hr = table.GetRowCount(out rowsCount);
                     if (hr != 0)
-                        throw new MapiException(MAPI_ERRORS.MAPI_FAIL, String.Format("GetRowCount failed on object IMAPITable with hr={0}", hr));
+                        throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("GetRowCount failed on object IMAPITable with hr={0}", hr));
 
                     if (rowsCount == 0)
-                        throw new MapiException(MAPI_ERRORS.NOT_FOUND, String.Format("No match found for profile '{0}'", name));
+                        throw new MapiException(MapiErrorCodes.PROFILEERROR, String.Format("No match found for profile '{0}'", name));
                     if (rowsCount != 1)
-                        throw new MapiException(MAPI_ERRORS.NOT_FOUND, String.Format("Rows found: {0}, expected: 1", rowsCount));
+                        throw new MapiException(MapiErrorCodes.PROFILEERROR, String.Format("Rows found: {0}, expected: 1", rowsCount));
 
                     //we have exactly 1 row for selected profile. Proceed to retrieving the key value
                     MAPI33.MapiTypes.Value[,] table_values;
-                    hr = table.QueryRows(rowsCount, MAPI33.MAPITable.FLAGS.TBL_NOADVANCE, out table_values);
+                    hr = table.QueryRows(rowsCount, MAPI33.IMAPITable.FLAGS.NoAdvance, out table_values);
                     if (hr != 0)
-                        throw new MapiException(MAPI_ERRORS.MAPI_FAIL, String.Format("QueryRows failed on object IMAPITable with hr={0}", hr));
+                        throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("QueryRows failed on object IMAPITable with hr={0}", hr));
 
                     //make sure the buffer holds all rows
                     if (rowsCount > table_values.GetLength(0))
-                        throw new MapiException(MAPI_ERRORS.NOT_FOUND, String.Format("Rows counter contains more rows({0}) than buffer({1}): batch fetching must be used", rowsCount, table_values.GetLength(0)));
+                        throw new MapiException(MapiErrorCodes.PROFILEERROR, String.Format("Rows counter contains more rows({0}) than buffer({1}): batch fetching must be used", rowsCount, table_values.GetLength(0)));
 
                     MAPI33.MapiTypes.Value[] values = MakeValues(table_values, 0);
 
@@ -141,9 +141,9 @@ namespace MAPIPlugin.Wrapper
                         break;
                     case STORE_TYPE.UNKNOWN:
                     case STORE_TYPE.PERSONAL_STORE:
-                        throw new MapiException(MAPI_ERRORS.INVALID_ARGUMENT, String.Format("The value of the arguement 'type' is an unexpected STORE_TYPE: {0}", type));
+                        throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, String.Format("The value of the arguement 'type' is an unexpected STORE_TYPE: {0}", type));
                     default:
-                        throw new MapiException(MAPI_ERRORS.INVALID_ARGUMENT, String.Format("The value of the arguement 'type' is an unhandled STORE_TYPE: {0}", type));
+                        throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, String.Format("The value of the arguement 'type' is an unhandled STORE_TYPE: {0}", type));
                 }
             }
             finally
@@ -177,21 +177,21 @@ namespace MAPIPlugin.Wrapper
         {
             GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance.ReportDiagnosticsInfo(GarneVio.Diagnostics.Interfaces.DiagnosticLevel.All, new object[] { storeID }, System.Threading.Thread.CurrentThread.Name);
             MAPI33.IMsgStore store = null;
-            MAPI33.Error hr = _g.Session.OpenMsgStore(IntPtr.Zero, storeID, MAPI33.IMsgStore.IID, MAPI33.MAPISession.FLAGS.MDB_NO_DIALOG | MAPI33.MAPISession.FLAGS.MAPI_BEST_ACCESS | MAPI33.MAPISession.FLAGS.MDB_NO_MAIL, ref store);
+            MAPI33.Error hr = _g.Session.OpenMsgStore(IntPtr.Zero, storeID, MAPI33.IMsgStore.IID, MAPI33.IMAPISession.FLAGS.MDB_NO_DIALOG | MAPI33.IMAPISession.FLAGS.BestAccess | MAPI33.IMAPISession.FLAGS.MDB_NO_MAIL, ref store);
             switch (hr)
             {
-                case MAPI33.Error.OK:
+                case MAPI33.Error.Success:
                     break;
-                case MAPI33.Error.E_MAPI_E_CALL_FAILED:
+                case MAPI33.Error.CallFailed:
                     if (!ProfileExists())
-                        throw new MapiException(MAPI_ERRORS.INVALID_STATE, "Profile deleted by user");
+                        throw new MapiException(MapiErrorCodes.STOREERROR, "Profile deleted by user");
                     else
-                        throw new MapiException(MAPI_ERRORS.MAPI_FAIL, String.Format("OpenMsgStore on object IMAPISession failed with hr={0}", hr));
-                case MAPI33.Error.E_MAPI_E_INVALID_ENTRYID:
-                    throw new MapiException(MAPI_ERRORS.INTERNAL_ERROR, "Error opening mailbox, probably it does not exist or is disabled");
-                case MAPI33.Error.E_MAPI_E_FAILONEPROVIDER:
+                        throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenMsgStore on object IMAPISession failed with hr={0}", hr));
+                case MAPI33.Error.InvalidEntryId:
+                    throw new MapiException(MapiErrorCodes.UNKNOWERROR, "Error opening mailbox, probably it does not exist or is disabled");
+                case MAPI33.Error.FailOneProvider:
                 default:
-                    throw new MapiException(MAPI_ERRORS.MAPI_FAIL, String.Format("OpenMsgStore on object IMAPISession failed with hr={0}", hr));
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenMsgStore on object IMAPISession failed with hr={0}", hr));
             }
             _mo.Add(store);
             return store;
@@ -216,10 +216,10 @@ namespace MAPIPlugin.Wrapper
         private void LogoffStore(MAPI33.IMsgStore store, bool dispose)
         {
             GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance.ReportDiagnosticsInfo(GarneVio.Diagnostics.Interfaces.DiagnosticLevel.All, new object[] { store, dispose }, System.Threading.Thread.CurrentThread.Name);
-            MAPI33.MsgStore.FLAGS flags = MAPI33.MsgStore.FLAGS.LOGOFF_NO_WAIT;
+            MAPI33.IMsgStore.FLAGS flags = MAPI33.IMsgStore.FLAGS.LOGOFF_NO_WAIT;
             MAPI33.Error hr = store.StoreLogoff(ref flags);
-            if (hr != MAPI33.Error.OK)
-                throw new MapiException(MAPI_ERRORS.MAPI_FAIL, String.Format("StoreLogoff on object IMsgStore failed with hr={0}", hr));
+            if (hr != MAPI33.Error.Success)
+                throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("StoreLogoff on object IMsgStore failed with hr={0}", hr));
             //there should be no saved AddRefs or Releases of the objects created with IMsgStore.OpenProperty()
             if (dispose)
                 store.Dispose();
@@ -307,46 +307,46 @@ namespace MAPIPlugin.Wrapper
                     guid = MAPI33.WellKnownValues.PR_MDB_PROVIDER.PersonalGuid;
                     break;
                 case STORE_TYPE.UNKNOWN:
-                    throw new MapiException(MAPI_ERRORS.INVALID_STATE, String.Format("Unexpected STORE_TYPE: {0}", type));
+                    throw new MapiException(MapiErrorCodes.STOREERROR, String.Format("Unexpected STORE_TYPE: {0}", type));
                 default:
-                    throw new MapiException(MAPI_ERRORS.INVALID_STATE, String.Format("Unhandled STORE_TYPE: {0}", type));
+                    throw new MapiException(MapiErrorCodes.STOREERROR, String.Format("Unhandled STORE_TYPE: {0}", type));
             }
 
             MAPI33.Error hr;
             MAPI33.IMAPITable table = null;
             hr = _g.Session.GetMsgStoresTable(0, out table);
-            if (hr != MAPI33.Error.OK)
-                throw new MapiException(MAPI_ERRORS.MAPI_FAIL, String.Format("GetMsgStoresTable on object IMAPISession failed with hr={0}", hr));
+            if (hr != MAPI33.Error.Success)
+                throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("GetMsgStoresTable on object IMAPISession failed with hr={0}", hr));
 
             MAPI33.MapiTypes.Value[,] table_values;
             using (table)
             {
                 MAPI33.MapiRestrictions.Restriction restriction = new MAPI33.MapiRestrictions.And(
-                    new MAPI33.MapiRestrictions.Compare(MAPI33.Tags.PR_MDB_PROVIDER, MAPI33.MapiRestrictions.Compare.TYPES.eq, new MAPI33.MapiTypes.MapiBinary(MAPI33.Tags.PR_MDB_PROVIDER, guid)),
-                    new MAPI33.MapiRestrictions.Compare(MAPI33.Tags.PR_RESOURCE_TYPE, MAPI33.MapiRestrictions.Compare.TYPES.eq, new MAPI33.MapiTypes.MapiInt32(MAPI33.Tags.PR_RESOURCE_TYPE, 33)));
+                    new MAPI33.MapiRestrictions.Compare(MAPI33.Tags.PR_MDB_PROVIDER, MAPI33.MapiRestrictions.Compare.TYPES.Equal, new MAPI33.MapiTypes.MapiBinary(MAPI33.Tags.PR_MDB_PROVIDER, guid)),
+                    new MAPI33.MapiRestrictions.Compare(MAPI33.Tags.PR_RESOURCE_TYPE, MAPI33.MapiRestrictions.Compare.TYPES.Equal, new MAPI33.MapiTypes.MapiInt32(MAPI33.Tags.PR_RESOURCE_TYPE, 33)));
 
-                hr = table.Restrict(restriction, MAPI33.MAPITable.FLAGS.TBL_ASYNC);
-                if (hr != MAPI33.Error.OK)
-                    throw new MapiException(MAPI_ERRORS.MAPI_FAIL, String.Format("Restrict on object IMAPITable failed with hr={0}", hr));
+                hr = table.Restrict(restriction, MAPI33.IMAPITable.FLAGS.Async);
+                if (hr != MAPI33.Error.Success)
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("Restrict on object IMAPITable failed with hr={0}", hr));
 
                 int rowsCount;
                 hr = table.GetRowCount(out rowsCount);
-                if (hr != MAPI33.Error.OK)
-                    throw new MapiException(MAPI_ERRORS.MAPI_FAIL, String.Format("GetRowCount on object IMAPITable failed with hr={0}", hr));
+                if (hr != MAPI33.Error.Success)
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("GetRowCount on object IMAPITable failed with hr={0}", hr));
                 
                 if (rowsCount == 0)
-                    throw new MapiException(MAPI_ERRORS.INVALID_STATE, "No rows found, exactly 1 expected");
+                    throw new MapiException(MapiErrorCodes.STOREERROR, "No rows found, exactly 1 expected");
                 else
                 if (rowsCount != 1)
-                    throw new MapiException(MAPI_ERRORS.INVALID_STATE, String.Format("{0} rows found, exactly 1 expected.", rowsCount));
+                    throw new MapiException(MapiErrorCodes.STOREERROR, String.Format("{0} rows found, exactly 1 expected.", rowsCount));
 
-                hr = table.SetColumns(new MAPI33.Tags[] { MAPI33.Tags.PR_ENTRYID, MAPI33.Tags.PR_INSTANCE_KEY, MAPI33.Tags.PR_DISPLAY_NAME, MAPI33.Tags.PR_RESOURCE_FLAGS, MAPI33.Tags.PR_SERVICE_UID, MAPI33.Tags.PR_PROVIDER_DISPLAY }, MAPI33.MAPITable.FLAGS.TBL_ASYNC);
-                if (hr != MAPI33.Error.OK)
-                    throw new MapiException(MAPI_ERRORS.MAPI_FAIL, String.Format("SetColumns on object IMAPITable failed with hr={0}", hr));
+                hr = table.SetColumns(new MAPI33.Tags[] { MAPI33.Tags.PR_ENTRYID, MAPI33.Tags.PR_INSTANCE_KEY, MAPI33.Tags.PR_DISPLAY_NAME, MAPI33.Tags.PR_RESOURCE_FLAGS, MAPI33.Tags.PR_SERVICE_UID, MAPI33.Tags.PR_PROVIDER_DISPLAY }, MAPI33.IMAPITable.FLAGS.Async);
+                if (hr != MAPI33.Error.Success)
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("SetColumns on object IMAPITable failed with hr={0}", hr));
 
-                hr = table.QueryRows(rowsCount, MAPI33.MAPITable.FLAGS.TBL_NOADVANCE, out table_values);
-                if (hr != MAPI33.Error.OK)
-                    throw new MapiException(MAPI_ERRORS.MAPI_FAIL, String.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
+                hr = table.QueryRows(rowsCount, MAPI33.IMAPITable.FLAGS.NoAdvance, out table_values);
+                if (hr != MAPI33.Error.Success)
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
             }
 
             return MakeValues(table_values, 0);
@@ -370,47 +370,47 @@ namespace MAPIPlugin.Wrapper
             MAPI33.ENTRYID entry = MAPI33.ENTRYID.Create((byte[])value);
             
             MAPI33.IMsgStore store = null;
-            MAPI33.Error hr = _g.Session.OpenMsgStore(IntPtr.Zero, entry, MAPI33.IMsgStore.IID, MAPI33.MAPISession.FLAGS.MDB_NO_DIALOG | MAPI33.MAPISession.FLAGS.MAPI_BEST_ACCESS | MAPI33.MAPISession.FLAGS.MDB_NO_MAIL, ref store);
+            MAPI33.Error hr = _g.Session.OpenMsgStore(IntPtr.Zero, entry, MAPI33.IMsgStore.IID, MAPI33.IMAPISession.FLAGS.MDB_NO_DIALOG | MAPI33.IMAPISession.FLAGS.BestAccess | MAPI33.IMAPISession.FLAGS.MDB_NO_MAIL, ref store);
             ulong flags = 0;
             switch (hr)
             {
-                case MAPI33.Error.OK:
+                case MAPI33.Error.Success:
                     break;
-                case MAPI33.Error.E_MAPI_E_INVALID_ENTRYID:
-                    throw new MapiException(MAPI_ERRORS.INTERNAL_ERROR, "Error opening mailbox, probably it does not exist or is disabled");
-                case MAPI33.Error.E_MAPI_E_UNCONFIGURED:
+                case MAPI33.Error.InvalidEntryId:
+                    throw new MapiException(MapiErrorCodes.UNKNOWERROR, "Error opening mailbox, probably it does not exist or is disabled");
+                case MAPI33.Error.Unconfigured:
                     if (type == STORE_TYPE.PERSONAL_STORE)
                     {
                         value = GetValueByTag(MAPI33.Tags.PR_RESOURCE_FLAGS, values);
                         flags = Convert.ToUInt64(value);
                         if ((flags & 0x800UL) == 0x800UL)
-                            throw new MapiException(MAPI_ERRORS.INVALID_STATE, "Call 'ConfigureMsgService' first.");
+                            throw new MapiException(MapiErrorCodes.STOREERROR, "Call 'ConfigureMsgService' first.");
                     }
-                    throw new MapiException(MAPI_ERRORS.MAPI_FAIL, String.Format("OpenMsgStore on object IMAPISession failed with hr={0}", hr));
-                case MAPI33.Error.E_MAPI_E_FAILONEPROVIDER:
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenMsgStore on object IMAPISession failed with hr={0}", hr));
+                case MAPI33.Error.FailOneProvider:
                     if (!_g.IsExchange2007 && !_remote)
                         ValidateExchange2003SP(2);
                     if (!IsWindowsServiceRunning(MICROSOFT_EXCHANGE_INFORMATION_STORE_NAME))
-                        throw new MapiConfigurationException(MAPI_CONFIGURATION_ERRORS.LOCAL_MICROSOFT_EXCHANGE_INFORMATION_STORE_IS_NOT_RUNNING, String.Format("The Windows Service '{0}' is not running.", MICROSOFT_EXCHANGE_INFORMATION_STORE_NAME));
+                        throw new MapiConfigurationException(MapiErrorCodes.CONFIGURATIONERROR, String.Format("The Windows Service '{0}' is not running.", MICROSOFT_EXCHANGE_INFORMATION_STORE_NAME));
 
                     if (type == STORE_TYPE.PERSONAL_STORE)
                     {
                         value = GetValueByTag(MAPI33.Tags.PR_RESOURCE_FLAGS, values);
                         flags = Convert.ToUInt64(value);
                         if ((flags & 0x800UL) == 0x800UL)
-                            throw new MapiException(MAPI_ERRORS.INVALID_STATE, "Session must be reopened first");
+                            throw new MapiException(MapiErrorCodes.STOREERROR, "Session must be reopened first");
                         else
-                            throw new MapiException(MAPI_ERRORS.MAPI_FAIL, String.Format("OpenMsgStore on object IMAPISession failed with hr={0}", hr));
+                            throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenMsgStore on object IMAPISession failed with hr={0}", hr));
                     }
                     else
-                        throw new MapiException(MAPI_ERRORS.STORE_DISMOUNTED_OR_SERVICE_DOWN, "Store is dismounted.");
-                case MAPI33.Error.E_MAPI_E_CALL_FAILED:
+                        throw new MapiException(MapiErrorCodes.STOREDISMOUNTED, "Store is dismounted.");
+                case MAPI33.Error.CallFailed:
                     if (!ProfileExists())
-                        throw new MapiException(MAPI_ERRORS.INVALID_STATE, "Profile deleted by user");
+                        throw new MapiException(MapiErrorCodes.STOREERROR, "Profile deleted by user");
                     else
-                        throw new MapiException(MAPI_ERRORS.MAPI_FAIL, String.Format("OpenMsgStore on object IMAPISession failed with hr={0}", hr));
+                        throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenMsgStore on object IMAPISession failed with hr={0}", hr));
                 default:
-                    throw new MapiException(MAPI_ERRORS.MAPI_FAIL, String.Format("OpenMsgStore on object IMAPISession failed with hr={0}", hr));
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenMsgStore on object IMAPISession failed with hr={0}", hr));
             }
                 _mo.Add(store);
 
@@ -431,8 +431,8 @@ namespace MAPIPlugin.Wrapper
             try
             {
                 MAPI33.Error hr = folder.OpenProperty(MAPI33.Tags.PR_CONTAINER_HIERARCHY, MAPI33.IMAPITable.IID, 0, 0, out tmptable);
-                if (hr != MAPI33.Error.OK)
-                    throw new MapiException(MAPI_ERRORS.MAPI_FAIL, String.Format("OpenProperty on object IMAPIFolder failed with hr={0}", hr));
+                if (hr != MAPI33.Error.Success)
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenProperty on object IMAPIFolder failed with hr={0}", hr));
 
                 table = (MAPI33.IMAPITable)tmptable;
                 _mo.Add(table);
@@ -465,21 +465,21 @@ namespace MAPIPlugin.Wrapper
             {
                 int total_rows = 0;
                 MAPI33.Error hr = table.GetRowCount(out total_rows);
-                if (hr != MAPI33.Error.OK)
-                    throw new MapiException(MAPI_ERRORS.MAPI_FAIL, String.Format("GetRowCount on object IMAPITable failed with hr={0}", hr));
+                if (hr != MAPI33.Error.Success)
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("GetRowCount on object IMAPITable failed with hr={0}", hr));
 
                 //no rows
                 if (total_rows == 0)
                     return 0;
 
-                hr = table.SetColumns(new MAPI33.Tags[] { MAPI33.Tags.PR_ENTRYID, MAPI33.Tags.PR_DISPLAY_NAME }, MAPI33.MAPITable.FLAGS.TBL_ASYNC);
-                if (hr != MAPI33.Error.OK)
-                    throw new MapiException(MAPI_ERRORS.MAPI_FAIL, String.Format("SetColumns on object IMAPITable failed with hr={0}", hr));
+                hr = table.SetColumns(new MAPI33.Tags[] { MAPI33.Tags.PR_ENTRYID, MAPI33.Tags.PR_DISPLAY_NAME }, MAPI33.IMAPITable.FLAGS.Async);
+                if (hr != MAPI33.Error.Success)
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("SetColumns on object IMAPITable failed with hr={0}", hr));
 
                 MAPI33.MapiTypes.Value[,] table_values;
-                hr = table.QueryRows(total_rows, MAPI33.MAPITable.FLAGS.TBL_NOADVANCE, out table_values);
-                if (hr != MAPI33.Error.OK)
-                    throw new MapiException(MAPI_ERRORS.MAPI_FAIL, String.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
+                hr = table.QueryRows(total_rows, MAPI33.IMAPITable.FLAGS.NoAdvance, out table_values);
+                if (hr != MAPI33.Error.Success)
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
 
                 int batch_rows = total_rows;
                 int r = 0;
@@ -488,9 +488,9 @@ namespace MAPIPlugin.Wrapper
                     //check if batch is completed, if so: refetch
                     if (r == table_values.GetLength(0))
                     {
-                        hr = table.QueryRows(batch_rows, MAPI33.MAPITable.FLAGS.TBL_NOADVANCE, out table_values);
-                        if (hr != MAPI33.Error.OK)
-                            throw new MapiException(MAPI_ERRORS.MAPI_FAIL, String.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
+                        hr = table.QueryRows(batch_rows, MAPI33.IMAPITable.FLAGS.NoAdvance, out table_values);
+                        if (hr != MAPI33.Error.Success)
+                            throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
                         r = 0;
                     }
 

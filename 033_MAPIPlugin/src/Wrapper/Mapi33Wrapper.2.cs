@@ -11,17 +11,10 @@ using System.DirectoryServices;
 using Microsoft.Win32;
 using GarneVio.Diagnostics.Interfaces;
 using MAPI33;
-using MAPI33.Constants;
 using MAPI33.Helpers;
 using MAPIPlugin.Helpers;
 using GarneVio.Client.Shared.SystemCore.Win32;
 using GarneVio.Resources;
-using Interfaces=GarneVio.KnownObjects.Interfaces;
-using Common=GarneVio.Interfaces.Messages.Common;
-using Session=GarneVio.Interfaces.Messages.Session;
-using SelectedItemsInfo=GarneVio.Interfaces.Messages.SelectedItemsInfo;
-using NetBackup=GarneVio.Interfaces.Messages.NetBackup;
-using GarneVio.Interfaces.Helpers;
 
 
 namespace MAPIPlugin.Wrapper
@@ -59,24 +52,24 @@ namespace MAPIPlugin.Wrapper
                     Error e = interfac.GetMailboxTable(
                             _g.Server.DistinguishedName,
                             out IMAPITable table,
-                            ExchangeManageStore.FLAGS.UNICODE);
+                            IExchangeManageStore.FLAGS.Unicode);
 
-                    if (e == Error.SUCCESS)
+                    if (e == Error.Success)
                     {
                         IMAPITable t = table;
                         using (t)
                         {
                             tags2 = new Tags[] { Tags.PR_EMAIL_ADDRESS, Tags.PR_CONTENT_COUNT, Tags.PR_MESSAGE_SIZE_EXTENDED };
-                            e = t.SetColumns(tags2, MAPITable.FLAGS.ASYNC);
-                            if (e == Error.SUCCESS)
+                            e = t.SetColumns(tags2, IMAPITable.FLAGS.Async);
+                            if (e == Error.Success)
                             {
                                 int rows;
                                 e = t.GetRowCount(out rows);
-                                if (e == Error.SUCCESS && rows > 0)
+                                if (e == Error.Success && rows > 0)
                                 {
                                     MapiTypes.Value[,] tab;
-                                    e = t.QueryRows(rows, MAPITable.FLAGS.NOADVANCE, out tab);
-                                    if (e == Error.SUCCESS && rows == tab.GetLength(0))
+                                    e = t.QueryRows(rows, IMAPITable.FLAGS.NoAdvance, out tab);
+                                    if (e == Error.Success && rows == tab.GetLength(0))
                                     {
                                         name = null;
                                         dn = null;
@@ -94,10 +87,10 @@ namespace MAPIPlugin.Wrapper
                                             }
 
                                             e = interfac.CreateStoreEntryID(dn, name,
-                                                ExchangeManageStore.FLAGS.USE_ADMIN_PRIVILEGE | ExchangeManageStore.FLAGS.TAKE_OWNERSHIP,
+                                                IExchangeManageStore.FLAGS.USE_ADMIN_PRIVILEGE | IExchangeManageStore.FLAGS.TAKE_OWNERSHIP,
                                                 ref entry);
 
-                                            if (e == Error.SUCCESS && entry.ToString() == entryID)
+                                            if (e == Error.Success && entry.ToString() == entryID)
                                             {
                                                 value = GetValueByTag(Tags.PR_MESSAGE_SIZE_EXTENDED, values);
                                                 size += Convert.ToInt64(value);
@@ -271,7 +264,7 @@ namespace MAPIPlugin.Wrapper
             bool status = false;
             try
             {
-                Error error = Error.SUCCESS;
+                Error error = Error.Success;
                 error.ToString();
                 status = true;
             }
@@ -521,9 +514,9 @@ namespace MAPIPlugin.Wrapper
                         e = interfac.DeleteMsgService(service.ID);
                         switch (e)
                         {
-                            case Error.SUCCESS: break;
-                            case Error.CALL_FAILED:
-                            case Error.NOT_FOUND:
+                            case Error.Success: break;
+                            case Error.CallFailed:
+                            case Error.NotFound:
                                 {
                                     if (!ProfileExists())
                                     {
@@ -756,12 +749,12 @@ namespace MAPIPlugin.Wrapper
             }
 
             MAPIINIT mi = new MAPIINIT();
-            mi.Version = MAPIINIT.VERSIONS.NONE;
-            mi.Flag = (MAPIINIT.FLAGS)Global.IIf(_g.AsService, MAPIINIT.FLAGS.NT_SERVICE | 
-                MAPIINIT.FLAGS.NO_COINIT, MAPIINIT.FLAGS.NO_COINIT);
+            mi.Version = MAPIINIT.VERSIONS.InitVersion;
+            mi.Flag = (MAPIINIT.FLAGS)Global.IIf(_g.AsService, MAPIINIT.FLAGS.NTService | 
+                MAPIINIT.FLAGS.NoCoInit, MAPIINIT.FLAGS.NoCoInit);
 
             Error e = MAPI.Initialize(mi);
-            if (e != Error.SUCCESS)
+            if (e != Error.Success)
             {
                 throw new MapiException(7,
                     string.Format("Initialize failed with hr={0}", e));

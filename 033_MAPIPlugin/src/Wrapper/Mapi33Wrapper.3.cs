@@ -9,9 +9,9 @@ using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 
 using MAPI33;
+using MAPI33.MapiTypes;
 using __MAPI33__INTERNALS__;
 
-using COMHelper = GarneVio.Interfaces.COM.Helper;
 using GlobalHelper = MAPIPlugin.Helpers.Global;
 
 using DiagnosticsService = GarneVio.Diagnostics.Interfaces.DiagnosticsService;
@@ -49,11 +49,11 @@ namespace MAPIPlugin.Wrapper
             hr = MAPI.LogonEx(IntPtr.Zero
                             , _g.ProfileName
                             , null
-                            , MAPI.FLAGS.NEW_SESSION | MAPI.FLAGS.EXTENDED
-                                | ((MAPI.FLAGS)Helpers.Global.IIf(_g.AsService, MAPI.FLAGS.NT_SERVICE, default(MAPI.FLAGS)))
-                                | MAPI.FLAGS.NO_MAIL
-                                | MAPI.FLAGS.EXPLICIT_PROFILE
-                            , out _g.Session);
+                            , MAPI.FLAGS.NewSession | MAPI.FLAGS.Extended
+                                | ((MAPI.FLAGS)Helpers.Global.IIf(_g.AsService, MAPI.FLAGS.NTService, default(MAPI.FLAGS)))
+                                | MAPI.FLAGS.NoMail
+                                | MAPI.FLAGS.ExplicitProfile
+                            , ref _g.Session);
             switch (hr)
             {
                 case 0:
@@ -174,26 +174,26 @@ namespace MAPIPlugin.Wrapper
 
                     MAPI33.Error hr = container.GetMailboxTable(_g.Server.DistinguishedName
                                                                             , out table
-                                                                            , unchecked((ExchangeManageStore.FLAGS)0x80000000));
+                                                                            , unchecked((IExchangeManageStore.FLAGS)0x80000000));
                     if (hr != 0)
                         throw new Helpers.MapiException(7, String.Format("GetMailboxTable on object IExchangeManageStore5 failed with hr={0}", hr));
 
                     using (IMAPITable containerContents = table)
                     {
                         hr = table.SetColumns(new Tags[] { Tags.PR_DISPLAY_NAME_W }
-                                                                        , MAPITable.FLAGS.BATCH);
+                                                                        , IMAPITable.FLAGS.BATCH);
                         if (hr != 0)
                             throw new Helpers.MapiException(7, String.Format("SetColumns on object {0} failed with hr={1}", "IMAPITable", hr));
 
                         SortOrder order = new SortOrder();
                         order.Tag = Tags.PR_DISPLAY_NAME_W;
-                        order.Order = SortOrder.TYPE.Ascnd;
+                        order.Order = SortOrder.TYPE.Ascending;
 
                         SortOrderSet orderSet = new SortOrderSet(1);
                         orderSet.Segments = new SortOrder[] { order };
 
                         hr = table.SortTable(orderSet
-                                                , MAPITable.FLAGS.BATCH);
+                                                , IMAPITable.FLAGS.BATCH);
                         if (hr != 0)
                             throw new Helpers.MapiException(7, String.Format("SortTable on object {0} failed with hr={1}", "IMAPITable", hr));
 
@@ -213,7 +213,7 @@ namespace MAPIPlugin.Wrapper
                         Value[,] rows;
 
                         hr = table.QueryRows(rowCount
-                                                                , MAPITable.FLAGS.BATCH
+                                                                , IMAPITable.FLAGS.BATCH
                                                                 , out rows);
                         if (hr != 0)
                             throw new Helpers.MapiException(7, String.Format("QueryRows on object {0} failed with hr={1}", "IMAPITable", hr));
@@ -277,11 +277,11 @@ namespace MAPIPlugin.Wrapper
             DiagnosticsService.Instance.ReportDiagnosticsInfo(GarneVio.Diagnostics.Interfaces.DiagnosticLevel.Verbose, new object[] { value }, Thread.CurrentThread.Name);
 
             if (value.GetType() == typeof(string))
-                return TagTypes.STRING8;
+                return TagTypes.TypeString8;
             if (value.GetType() == typeof(System.DateTime))
-                return TagTypes.TIME;
+                return TagTypes.TypeSysTime;
             if (value.GetType() == typeof(MAPI33.ENTRYID))
-                return TagTypes.BINARY;
+                return TagTypes.TypeBinary;
 
             throw new Helpers.MapiException(2, String.Format("Argument 'value' has an unhandled type '{0}'", value.GetType().Name));
         }
@@ -527,7 +527,7 @@ namespace MAPIPlugin.Wrapper
             MAPI33.Error hr = store.GetIDsFromNames(new MAPINAMEID[] { new MAPINAMEIDString(Guid.Empty
                                                                                                                                                 , name
                                                                                                                                                 , mapi33Type) }
-                                                                                        , MAPIProp.FLAGS.CREATE
+                                                                                        , IMAPIProp.FLAGS.CREATE
                                                                                         , out tags);
             if (hr != 0)
                 throw new Helpers.MapiException(7, String.Format("GetIDsFromNames on object {0} failed with hr={1}", "IMsgStore", hr));
@@ -540,7 +540,7 @@ namespace MAPIPlugin.Wrapper
             if (hr != 0)
                 throw new Helpers.MapiException(7, String.Format("SetProps on object {0} failed with hr={1}", "IMsgStore", hr));
 
-            hr = store.SaveChanges(MAPIProp.FLAGS.FORCE_SAVE);
+            hr = store.SaveChanges(IMAPIProp.FLAGS.ForceSave);
             if (hr != 0)
                 throw new Helpers.MapiException(7, String.Format("SaveChanges on object {0} failed with hr={1}", "IMsgStore", hr));
         }
@@ -562,7 +562,7 @@ namespace MAPIPlugin.Wrapper
             MAPI33.Error hr = folder.GetIDsFromNames(new MAPINAMEID[] { new MAPINAMEIDString(Guid.Empty
                                                                                                                         , name
                                                                                                                         , mapi33Type) }
-                                                                                        , MAPIProp.FLAGS.CREATE, out tags);
+                                                                                        , IMAPIProp.FLAGS.CREATE, out tags);
             if (hr != 0)
                 throw new Helpers.MapiException(7, String.Format("GetIDsFromNames on object {0} failed with hr={1}", "IMAPIFolder", hr));
 
@@ -574,7 +574,7 @@ namespace MAPIPlugin.Wrapper
             if (hr != 0)
                 throw new Helpers.MapiException(7, String.Format("SetProps on object {0} failed with hr={1}", "IMAPIFolder", hr));
 
-            hr = folder.SaveChanges(MAPIProp.FLAGS.FORCE_SAVE);
+            hr = folder.SaveChanges(IMAPIProp.FLAGS.ForceSave);
             if (hr != 0)
                 throw new Helpers.MapiException(7, String.Format("SaveChanges on object {0} failed with hr={1}", "IMAPIFolder", hr));
         }
@@ -608,7 +608,7 @@ namespace MAPIPlugin.Wrapper
             MAPI33.Error hr = message.GetIDsFromNames(new MAPINAMEID[] { new MAPINAMEIDString(Guid.Empty
                                                                                                                                             , name
                                                                                                                                             , mapi33Type) }
-                                                                                        , MAPIProp.FLAGS.CREATE, out tags);
+                                                                                        , IMAPIProp.FLAGS.CREATE, out tags);
             if (hr != 0)
                 throw new Helpers.MapiException(7, String.Format("GetIDsFromNames on object {0} failed with hr={1}", "IMessage", hr));
 
@@ -622,7 +622,7 @@ namespace MAPIPlugin.Wrapper
 
             if (commitChanges)
             {
-                hr = message.SaveChanges(MAPIProp.FLAGS.FORCE_SAVE);
+                hr = message.SaveChanges(IMAPIProp.FLAGS.ForceSave);
                 if (hr != 0)
                     throw new Helpers.MapiException(7, String.Format("SaveChanges on object {0} failed with hr={1}", "IMessage", hr));
             }

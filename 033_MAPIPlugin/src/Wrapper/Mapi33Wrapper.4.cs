@@ -27,7 +27,7 @@ namespace MAPIPlugin.Wrapper
                 case PROPERTY_TYPE.TIMESTAMP: return type.ToString();
                 case PROPERTY_TYPE.COMPANY: return type.ToString();
                 case PROPERTY_TYPE.OLD_ENTRYID: return type.ToString();
-                default: throw new MapiException(MapiException.Codes.CHEESY, String.Format("Value of argument 'type' is unhandled: {0}", type.ToString()));
+                default: throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, String.Format("Value of argument 'type' is unhandled: {0}", type.ToString()));
             }
         }
         #endregion
@@ -70,30 +70,30 @@ namespace MAPIPlugin.Wrapper
             DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Intensive, new object[] { message, excludeAttachments, filePath }, Thread.CurrentThread.Name);
 
             if (!Global.IsFilled(filePath))
-                throw new MapiException(MapiException.Codes.CHEESY, "Argument 'filePath' not specified");
+                throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, "Argument 'filePath' not specified");
             if (File.Exists(filePath))
-                throw new MapiException(MapiException.Codes.DUPLICATE_OBJECT, String.Format("File '{0}' already exists", filePath));
+                throw new MapiException(MapiErrorCodes.MESSAGEERROR, String.Format("File '{0}' already exists", filePath));
 
             IStorage fileObject;
             Error hr;
-            hr = EDK.STORAGE.StgCreateDocfile(filePath, STGM.READWRITE | STGM.CREATE | STGM.TRANSACTED | STGM.DIRECT, out fileObject);
-            if (hr != Error.OK)
-                throw new MapiException(MapiException.Codes.MAPI, String.Format("StgCreateDocfile on MAPI33.EDK.STORAGE failed with hr={0}", hr));
+            hr = EDK.STORAGE.StgCreateDocfile(filePath, STGM.ReadWrite | STGM.Create | STGM.Transacted | STGM.Direct, out fileObject);
+            if (hr != Error.Success)
+                throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("StgCreateDocfile on MAPI33.EDK.STORAGE failed with hr={0}", hr));
             using (fileObject)
             {
                 IntPtr session;
                 hr = EDK.STORAGE.OpenIMsgSession(out session);
-                if (hr != Error.OK)
-                    throw new MapiException(MapiException.Codes.MAPI, String.Format("OpenIMsgSession on MAPI33.EDK.STORAGE failed with hr={0}", hr));
+                if (hr != Error.Success)
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenIMsgSession on MAPI33.EDK.STORAGE failed with hr={0}", hr));
                 IMessage msg;
-                hr = EDK.STORAGE.OpenIMsgOnIStg(session, fileObject, EDK.STORAGE.FLAGS.NONE, out msg);
-                if (hr != Error.OK)
-                    throw new MapiException(MapiException.Codes.MAPI, String.Format("OpenIMsgOnIStg on MAPI33.EDK.STORAGE failed with hr={0}", hr));
+                hr = EDK.STORAGE.OpenIMsgOnIStg(session, fileObject, EDK.STORAGE.FLAGS.Default, out msg);
+                if (hr != Error.Success)
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenIMsgOnIStg on MAPI33.EDK.STORAGE failed with hr={0}", hr));
                 using (msg)
                 {
                     hr = EDK.STORAGE.WriteClassStg(fileObject, this.CLSID_MailMessage);
-                    if (hr != Error.OK)
-                        throw new MapiException(MapiException.Codes.MAPI, String.Format("WriteClassStg on MAPI33.EDK.STORAGE failed with hr={0}", hr));
+                    if (hr != Error.Success)
+                        throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("WriteClassStg on MAPI33.EDK.STORAGE failed with hr={0}", hr));
                     using (IUnknown MAPIProgress1 = msg)
                     {
                         Object getValue;
@@ -109,18 +109,18 @@ namespace MAPIPlugin.Wrapper
 
                         SPropProblem[] msgProblems;
                         hr = message.CopyTo(new Guid[] { }, excludedInterfaces, IntPtr.Zero, null, IMessage.IID, MAPIProgress1, 0, out msgProblems);
-                        if (hr != Error.OK)
-                            throw new MapiException(MapiException.Codes.MAPI, String.Format("CopyTo on object IMessage failed with hr={0}", hr));
+                        if (hr != Error.Success)
+                            throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("CopyTo on object IMessage failed with hr={0}", hr));
                     }
 
-                    hr = msg.SaveChanges(MAPIProp.FLAGS.FORCE_SAVE);
-                    if (hr != Error.OK)
-                        throw new MapiException(MapiException.Codes.MAPI, String.Format("SaveChanges on object IMessage failed with hr={0}", hr));
+                    hr = msg.SaveChanges(IMAPIProp.FLAGS.ForceSave);
+                    if (hr != Error.Success)
+                        throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("SaveChanges on object IMessage failed with hr={0}", hr));
                 }
 
-                hr = fileObject.Commit(STGC.DEFAULT);
-                if (hr != Error.OK)
-                    throw new MapiException(MapiException.Codes.MAPI, String.Format("Commit on object IStorage failed with hr={0}", hr));
+                hr = fileObject.Commit(STGC.Default);
+                if (hr != Error.Success)
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("Commit on object IStorage failed with hr={0}", hr));
                 EDK.STORAGE.CloseIMsgSession(session);
                 session = IntPtr.Zero;
             }
@@ -140,30 +140,30 @@ namespace MAPIPlugin.Wrapper
             DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Intensive, new object[] { message, filePath, commitChanges }, Thread.CurrentThread.Name);
 
             if (!File.Exists(filePath))
-                throw new MapiException(MapiException.Codes.DUPLICATE_OBJECT, String.Format("The required file '{0}' can not be found.", filePath));
+                throw new MapiException(MapiErrorCodes.MESSAGEERROR, String.Format("The required file '{0}' can not be found.", filePath));
 
             IStorage fileObject;
             Error hr;
-            hr = EDK.STORAGE.StgOpenStorage(filePath, STGM.READ | STGM.SHARE_DENY_WRITE | STGM.DIRECT, out fileObject);
-            if (hr != Error.OK)
-                throw new MapiException(MapiException.Codes.MAPI, String.Format("StgOpenStorage on MAPI33.EDK.STORAGE failed with hr={0}", hr));
+            hr = EDK.STORAGE.StgOpenStorage(filePath, STGM.Read | STGM.ShareDenyWrite | STGM.Direct, out fileObject);
+            if (hr != Error.Success)
+                throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("StgOpenStorage on MAPI33.EDK.STORAGE failed with hr={0}", hr));
             IntPtr session;
             using (fileObject)
             {
                 Guid clsid = new Guid();
                 hr = EDK.STORAGE.ReadClassStg(fileObject, ref clsid);
-                if (hr != Error.OK)
-                    throw new MapiException(MapiException.Codes.MAPI, String.Format("ReadClassStg on MAPI33.EDK.STORAGE failed with hr={0}", hr));
+                if (hr != Error.Success)
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("ReadClassStg on MAPI33.EDK.STORAGE failed with hr={0}", hr));
                 if (clsid.CompareTo(CLSID_MailMessage) != 0)
-                    throw new MapiException(MapiException.Codes.DUPLICATE_OBJECT, "Expected (MailMessage)CLSID not present");
+                    throw new MapiException(MapiErrorCodes.MESSAGEERROR, "Expected (MailMessage)CLSID not present");
 
                 hr = EDK.STORAGE.OpenIMsgSession(out session);
-                if (hr != Error.OK)
-                    throw new MapiException(MapiException.Codes.MAPI, String.Format("OpenIMsgSession on MAPI33.EDK.STORAGE failed with hr={0}", hr));
+                if (hr != Error.Success)
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenIMsgSession on MAPI33.EDK.STORAGE failed with hr={0}", hr));
                 IMessage src;
-                hr = EDK.STORAGE.OpenIMsgOnIStg(session, fileObject, EDK.STORAGE.FLAGS.NONE, out src);
-                if (hr != Error.OK)
-                    throw new MapiException(MapiException.Codes.MAPI, String.Format("OpenIMsgOnIStg on MAPI33.EDK.STORAGE failed with hr={0}", hr));
+                hr = EDK.STORAGE.OpenIMsgOnIStg(session, fileObject, EDK.STORAGE.FLAGS.Default, out src);
+                if (hr != Error.Success)
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenIMsgOnIStg on MAPI33.EDK.STORAGE failed with hr={0}", hr));
                 using (src)
                 {
                     using (IUnknown MAPIProgress2 = message)
@@ -171,16 +171,16 @@ namespace MAPIPlugin.Wrapper
                         Tags[] excludedInterfaces = null; //EmailObject.Msg saves attachments too
                         SPropProblem[] msgProblems;
                         hr = src.CopyTo(new Guid[] { }, excludedInterfaces, IntPtr.Zero, null, IMessage.IID, MAPIProgress2, 0, out msgProblems);
-                        if (hr != Error.OK)
-                            throw new MapiException(MapiException.Codes.MAPI, String.Format("CopyTo on object IMessage failed with hr={0}", hr));
+                        if (hr != Error.Success)
+                            throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("CopyTo on object IMessage failed with hr={0}", hr));
                     }
                 }
 
                 if (commitChanges)
                 {
-                    hr = message.SaveChanges(MAPIProp.FLAGS.FORCE_SAVE);
-                    if (hr != Error.OK)
-                        throw new MapiException(MapiException.Codes.MAPI, String.Format("SaveChanges on object IMessage failed with hr={0}", hr));
+                    hr = message.SaveChanges(IMAPIProp.FLAGS.ForceSave);
+                    if (hr != Error.Success)
+                        throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("SaveChanges on object IMessage failed with hr={0}", hr));
                 }
             }
             EDK.STORAGE.CloseIMsgSession(session);
@@ -206,13 +206,13 @@ namespace MAPIPlugin.Wrapper
             {
                 Object getValue = MessagePropertyGet(message, Tags.PR_HASATTACH);
                 if (!(bool)getValue)
-                    throw new MapiException(MapiException.Codes.DUPLICATE_OBJECT, String.Format("Message with ID {0} has no attachments", messageEntryID));
+                    throw new MapiException(MapiErrorCodes.MESSAGEERROR, String.Format("Message with ID {0} has no attachments", messageEntryID));
 
                 IAttachment attach;
                 Error hr;
-                hr = message.OpenAttach(number, IAttachment.IID, Message.FLAGS.BEST_ACCESS, out attach);
-                if (hr != Error.OK)
-                    throw new MapiException(MapiException.Codes.MAPI, String.Format("OpenAttach on object IMessage failed with hr={0}", hr));
+                hr = message.OpenAttach(number, IAttachment.IID, IMessage.FLAGS.BestAccess, out attach);
+                if (hr != Error.Success)
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenAttach on object IMessage failed with hr={0}", hr));
                 using (attach)
                 {
                     Tags[] attachTags = new Tags[]
@@ -231,12 +231,12 @@ namespace MAPIPlugin.Wrapper
 					};
                     MAPI33.MapiTypes.Value[] values;
                     hr = attach.GetProps(attachTags, 0, out values);
-                    if (hr != Error.OK)
+                    if (hr != Error.Success)
                     {
-                        if (hr == Error.ERRORS_RETURNED)
+                        if (hr == Error.ErrorsReturned)
                             DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Intensive, new object[] { }, "Errors returned when loading attachment's properties, not all properties accessible - Thread name: " + Thread.CurrentThread.Name);
                         else
-                            throw new MapiException(MapiException.Codes.MAPI, String.Format("GetProps on object IAttachment failed with hr={0}", hr));
+                            throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("GetProps on object IAttachment failed with hr={0}", hr));
                     }
 
                     getValue = GetValueByTag(Tags.PR_ATTACH_METHOD, values);
@@ -253,46 +253,46 @@ namespace MAPIPlugin.Wrapper
                         filePath = String.Format("{0:000-000-000}.att", _g.AttachmentOrdinal);
                     }
                     if (File.Exists(filePath))
-                        throw new MapiException(MapiException.Codes.DUPLICATE_OBJECT, String.Format("File '{0}' already exists", filePath));
+                        throw new MapiException(MapiErrorCodes.MESSAGEERROR, String.Format("File '{0}' already exists", filePath));
 
                     IUnknown wrappedObject;
                     switch (attachmentType)
                     {
                         case MAPI.IMAPI_ATTACH_BY_VALUE:
-                            hr = attach.OpenProperty(Tags.PR_ATTACH_DATA_BIN, IStream.IID, 0, MAPIProp.FLAGS.MODIFY, out wrappedObject);
-                            if (hr != Error.OK)
-                                throw new MapiException(MapiException.Codes.MAPI, String.Format("OpenProperty on object IAttachment failed with hr={0}", hr));
+                            hr = attach.OpenProperty(Tags.PR_ATTACH_DATA_BIN, IStream.IID, 0, IMAPIProp.FLAGS.Modify, out wrappedObject);
+                            if (hr != Error.Success)
+                                throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenProperty on object IAttachment failed with hr={0}", hr));
                             IStream embeddedObject = (IStream)wrappedObject;
                             using (embeddedObject)
                             {
                                 IStream currentObject;
-                                hr = EDK.STORAGE.OpenStreamOnFile(STGM.CREATE | STGM.READWRITE, filePath, null, out currentObject);
-                                if (hr != Error.OK)
-                                    throw new MapiException(MapiException.Codes.MAPI, String.Format("OpenStreamOnFile on MAPI33.EDK.STORAGE failed with hr={0}", hr));
+                                hr = EDK.STORAGE.OpenStreamOnFile(STGM.Create | STGM.ReadWrite, filePath, null, out currentObject);
+                                if (hr != Error.Success)
+                                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenStreamOnFile on MAPI33.EDK.STORAGE failed with hr={0}", hr));
                                 using (currentObject)
                                 {
                                     MAPI33.STATSTG statStg;
                                     ulong read, written;
 
-                                    hr = embeddedObject.Stat(out statStg, STATFLAG.NOOPEN);
-                                    if (hr != Error.OK)
-                                        throw new MapiException(MapiException.Codes.MAPI, String.Format("Stat on object IStream failed with hr={0}", hr));
+                                    hr = embeddedObject.Stat(out statStg, STATFLAG.NoOpen);
+                                    if (hr != Error.Success)
+                                        throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("Stat on object IStream failed with hr={0}", hr));
                                     hr = embeddedObject.CopyTo(currentObject, statStg.Size, out read, out written);
-                                    if (hr != Error.OK)
-                                        throw new MapiException(MapiException.Codes.MAPI, String.Format("CopyTo on object IStream failed with hr={0}", hr));
+                                    if (hr != Error.Success)
+                                        throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("CopyTo on object IStream failed with hr={0}", hr));
                                     if (written != statStg.Size)
-                                        throw new MapiException(MapiException.Codes.DUPLICATE_OBJECT, String.Format("When saving attachment {0} bytes have been written but {1} were expected.", written, statStg.Size));
-                                    hr = currentObject.Commit(STGC.DEFAULT);
-                                    if (hr != Error.OK)
-                                        throw new MapiException(MapiException.Codes.MAPI, String.Format("Commit on IStream failed with hr={0}", hr));
+                                        throw new MapiException(MapiErrorCodes.MESSAGEERROR, String.Format("When saving attachment {0} bytes have been written but {1} were expected.", written, statStg.Size));
+                                    hr = currentObject.Commit(STGC.Default);
+                                    if (hr != Error.Success)
+                                        throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("Commit on IStream failed with hr={0}", hr));
                                 }
                                 wrappedObject.Dispose();
                             }
                             break;
                         case MAPI.IMAPI_ATTACH_EMBEDDED_MSG:
-                            hr = attach.OpenProperty(Tags.PR_ATTACH_DATA_OBJ, IMessage.IID, 0, MAPIProp.FLAGS.MODIFY, out wrappedObject);
-                            if (hr != Error.OK)
-                                throw new MapiException(MapiException.Codes.MAPI, String.Format("OpenProperty on object IAttachment failed with hr={0}", hr));
+                            hr = attach.OpenProperty(Tags.PR_ATTACH_DATA_OBJ, IMessage.IID, 0, IMAPIProp.FLAGS.Modify, out wrappedObject);
+                            if (hr != Error.Success)
+                                throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenProperty on object IAttachment failed with hr={0}", hr));
                             IMessage nestedMessage = (IMessage)wrappedObject;
                             using (nestedMessage)
                             {
@@ -301,9 +301,9 @@ namespace MAPIPlugin.Wrapper
                             }
                             break;
                         case MAPI.IMAPI_ATTACH_OLE:
-                            throw new MapiException(MapiException.Codes.DUPLICATE_OBJECT, String.Format("Unexpected attachment type: {0}", attachmentType));
+                            throw new MapiException(MapiErrorCodes.MESSAGEERROR, String.Format("Unexpected attachment type: {0}", attachmentType));
                         default:
-                            throw new MapiException(MapiException.Codes.DUPLICATE_OBJECT, String.Format("Unhandled attachment type: {0}", attachmentType));
+                            throw new MapiException(MapiErrorCodes.MESSAGEERROR, String.Format("Unhandled attachment type: {0}", attachmentType));
                     }
                 }
             }
@@ -336,7 +336,7 @@ namespace MAPIPlugin.Wrapper
             //Note that MAPI will open existing attachment object in via OpenAttach() each time there's request to do so,
             //so our object nor any other objects holding references to it (if found) need to be updated, it will suffice to save them
             if (!File.Exists(filePath))
-                throw new MapiException(MapiException.Codes.CHEESY, String.Format("When loading an attachment, the required file can not be found: '{0}'", filePath));
+                throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, String.Format("When loading an attachment, the required file can not be found: '{0}'", filePath));
 
             Error hr;
             IUnknown wrappedObject;
@@ -344,62 +344,62 @@ namespace MAPIPlugin.Wrapper
             switch (attachmentType)
             {
                 case MAPI.IMAPI_ATTACH_BY_VALUE:
-                    hr = attachment.OpenProperty(Tags.PR_ATTACH_DATA_BIN, IStream.IID, 1, MAPIProp.FLAGS.MODIFY | MAPIProp.FLAGS.CREATE, out wrappedObject);
-                    if (hr != Error.OK)
-                        throw new MapiException(MapiException.Codes.MAPI, String.Format("OpenProperty on object IAttachment failed with hr={0}", hr));
+                    hr = attachment.OpenProperty(Tags.PR_ATTACH_DATA_BIN, IStream.IID, 1, IMAPIProp.FLAGS.Modify | IMAPIProp.FLAGS.CREATE, out wrappedObject);
+                    if (hr != Error.Success)
+                        throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenProperty on object IAttachment failed with hr={0}", hr));
                     IStream embeddedObject = (IStream)wrappedObject;
                     using (embeddedObject)
                     {
                         IStream currentObject;
                         hr = EDK.STORAGE.OpenStreamOnFile(0, filePath, null, out currentObject);
-                        if (hr != Error.OK)
-                            throw new MapiException(MapiException.Codes.MAPI, String.Format("OpenStreamOnFile on MAPI33.EDK.STORAGE failed with hr={0}", hr));
+                        if (hr != Error.Success)
+                            throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenStreamOnFile on MAPI33.EDK.STORAGE failed with hr={0}", hr));
                         using (currentObject)
                         {
                             MAPI33.STATSTG statStg;
                             ulong read, written;
-                            hr = currentObject.Stat(out statStg, STATFLAG.NOOPEN);
-                            if (hr != Error.OK)
-                                throw new MapiException(MapiException.Codes.MAPI, String.Format("Stat on object IStream failed with hr={0}", hr));
+                            hr = currentObject.Stat(out statStg, STATFLAG.NoOpen);
+                            if (hr != Error.Success)
+                                throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("Stat on object IStream failed with hr={0}", hr));
                             hr = currentObject.CopyTo(embeddedObject, statStg.Size, out read, out written);
-                            if (hr != Error.OK)
-                                throw new MapiException(MapiException.Codes.MAPI, String.Format("CopyTo on object IStream failed with hr={0}", hr));
+                            if (hr != Error.Success)
+                                throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("CopyTo on object IStream failed with hr={0}", hr));
                             if (written != statStg.Size)
-                                throw new MapiException(MapiException.Codes.DUPLICATE_OBJECT, String.Format("When loading attachment {0} bytes have been written but {1} were expected.", written, statStg.Size));
-                            hr = embeddedObject.Commit(STGC.DEFAULT);
-                            if (hr != Error.OK)
-                                throw new MapiException(MapiException.Codes.MAPI, String.Format("Commit on object IStream failed with hr={0}", hr));
+                                throw new MapiException(MapiErrorCodes.MESSAGEERROR, String.Format("When loading attachment {0} bytes have been written but {1} were expected.", written, statStg.Size));
+                            hr = embeddedObject.Commit(STGC.Default);
+                            if (hr != Error.Success)
+                                throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("Commit on object IStream failed with hr={0}", hr));
                         }
                         wrappedObject.Dispose();
                     }
                     break;
                 case MAPI.IMAPI_ATTACH_EMBEDDED_MSG:
-                    hr = attachment.OpenProperty(Tags.PR_ATTACH_DATA_OBJ, IMessage.IID, 0, MAPIProp.FLAGS.MODIFY | MAPIProp.FLAGS.CREATE, out wrappedObject);
-                    if (hr != Error.OK)
-                        throw new MapiException(MapiException.Codes.MAPI, String.Format("OpenProperty on object IAttachment failed with hr={0}", hr));
+                    hr = attachment.OpenProperty(Tags.PR_ATTACH_DATA_OBJ, IMessage.IID, 0, IMAPIProp.FLAGS.Modify | IMAPIProp.FLAGS.CREATE, out wrappedObject);
+                    if (hr != Error.Success)
+                        throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenProperty on object IAttachment failed with hr={0}", hr));
                     IMessage nested = (IMessage)wrappedObject;
                     using (nested)
                     {
                         IStorage fileObject;
-                        hr = EDK.STORAGE.StgOpenStorage(filePath, (STGM.READ | STGM.SHARE_DENY_WRITE | STGM.DIRECT), out fileObject);
-                        if (hr != Error.OK)
-                            throw new MapiException(MapiException.Codes.MAPI, String.Format("StgOpenStorage on MAPI33.EDK.STORAGE failed with hr={0}", hr));
+                        hr = EDK.STORAGE.StgOpenStorage(filePath, (STGM.Read | STGM.ShareDenyWrite | STGM.Direct), out fileObject);
+                        if (hr != Error.Success)
+                            throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("StgOpenStorage on MAPI33.EDK.STORAGE failed with hr={0}", hr));
                         using (fileObject)
                         {
                             Guid clsid = new Guid();
                             hr = EDK.STORAGE.ReadClassStg(fileObject, ref clsid);
-                            if (hr != Error.OK)
-                                throw new MapiException(MapiException.Codes.MAPI, String.Format("ReadClassStg on MAPI33.EDK.STORAGE failed with hr={0}", hr));
+                            if (hr != Error.Success)
+                                throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("ReadClassStg on MAPI33.EDK.STORAGE failed with hr={0}", hr));
                             if (clsid.CompareTo(CLSID_MailMessage) != 0)
-                                throw new MapiException(MapiException.Codes.DUPLICATE_OBJECT, "Expected (MailMessage)CLSID not present");
+                                throw new MapiException(MapiErrorCodes.MESSAGEERROR, "Expected (MailMessage)CLSID not present");
 
                             hr = EDK.STORAGE.OpenIMsgSession(out session);
-                            if (hr != Error.OK)
-                                throw new MapiException(MapiException.Codes.MAPI, String.Format("OpenIMsgSession on MAPI33.EDK.STORAGE failed with hr={0}", hr));
+                            if (hr != Error.Success)
+                                throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenIMsgSession on MAPI33.EDK.STORAGE failed with hr={0}", hr));
                             IMessage src;
-                            hr = EDK.STORAGE.OpenIMsgOnIStg(session, fileObject, EDK.STORAGE.FLAGS.NONE, out src);
-                            if (hr != Error.OK)
-                                throw new MapiException(MapiException.Codes.MAPI, String.Format("OpenIMsgOnIStg on MAPI33.EDK.STORAGE failed with hr={0}", hr));
+                            hr = EDK.STORAGE.OpenIMsgOnIStg(session, fileObject, EDK.STORAGE.FLAGS.Default, out src);
+                            if (hr != Error.Success)
+                                throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenIMsgOnIStg on MAPI33.EDK.STORAGE failed with hr={0}", hr));
                             using (src)
                             {
                                 using (IUnknown FOO4 = wrappedObject)
@@ -407,28 +407,28 @@ namespace MAPIPlugin.Wrapper
                                     Tags[] excludedInterfaces = null; //EmailObject.Msg saves attachments too
                                     SPropProblem[] msgProblems;
                                     hr = src.CopyTo(new Guid[] { }, excludedInterfaces, IntPtr.Zero, null, IMessage.IID, FOO4, 0, out msgProblems);
-                                    if (hr != Error.OK)
-                                        throw new MapiException(MapiException.Codes.MAPI, String.Format("CopyTo on object IMessagefailed with hr={0}", hr));
+                                    if (hr != Error.Success)
+                                        throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("CopyTo on object IMessagefailed with hr={0}", hr));
                                 }
                             }
                         }
 
-                        hr = nested.SaveChanges(MAPIProp.FLAGS.FORCE_SAVE);
-                        if (hr != Error.OK)
-                            throw new MapiException(MapiException.Codes.MAPI, String.Format("SaveChanges on object IMessage failed with hr={0}", hr));
+                        hr = nested.SaveChanges(IMAPIProp.FLAGS.ForceSave);
+                        if (hr != Error.Success)
+                            throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("SaveChanges on object IMessage failed with hr={0}", hr));
                         wrappedObject.Dispose();
                     }
                     EDK.STORAGE.CloseIMsgSession(session);
                     session = IntPtr.Zero;
                     break;
                 default:
-                    throw new MapiException(MapiException.Codes.DUPLICATE_OBJECT, String.Format("Unhandled attachment type to load: {0}", attachmentType));
+                    throw new MapiException(MapiErrorCodes.MESSAGEERROR, String.Format("Unhandled attachment type to load: {0}", attachmentType));
             }
             if (commitChanges)
             {
-                hr = attachment.SaveChanges(MAPIProp.FLAGS.FORCE_SAVE);
-                if (hr != Error.OK)
-                    throw new MapiException(MapiException.Codes.MAPI, String.Format("SaveChanges on IAttachment failed with hr={0}", hr));
+                hr = attachment.SaveChanges(IMAPIProp.FLAGS.ForceSave);
+                if (hr != Error.Success)
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("SaveChanges on IAttachment failed with hr={0}", hr));
             }
         }
         #endregion
@@ -440,9 +440,9 @@ namespace MAPIPlugin.Wrapper
 
             IAttachment attachment = null;
 
-            Error hr = message.OpenAttach(number, IAttachment.IID, Message.FLAGS.BEST_ACCESS, out attachment);
-            if (hr != Error.OK)
-                throw new MapiException(MapiException.Codes.MAPI, String.Format("OpenAttach on object IMessage failed with hr={0}", hr));
+            Error hr = message.OpenAttach(number, IAttachment.IID, IMessage.FLAGS.BestAccess, out attachment);
+            if (hr != Error.Success)
+                throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenAttach on object IMessage failed with hr={0}", hr));
 
             _mo.Add(attachment);
             return attachment;
@@ -478,9 +478,9 @@ namespace MAPIPlugin.Wrapper
                 AttachmentLoadFromFile(attachment, filePath, type);
                 if (commitChanges)
                 {
-                    Error hr = message.SaveChanges(MAPIProp.FLAGS.FORCE_SAVE);
-                    if (hr != Error.OK)
-                        throw new MapiException(MapiException.Codes.MAPI, String.Format("SaveChanges on object IMessage failed with hr={0}", hr));
+                    Error hr = message.SaveChanges(IMAPIProp.FLAGS.ForceSave);
+                    if (hr != Error.Success)
+                        throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("SaveChanges on object IMessage failed with hr={0}", hr));
                 }
             }
         }

@@ -36,8 +36,8 @@ namespace MAPIPlugin.Wrapper
             using (IMessage message = MessageGet(messageEntryID))
             {
                 IAttachment attach;
-                MAPI33.Error error = message.OpenAttach(attachment.Number, MAPI33.IAttachment.IID, MAPI33.IMessage.FLAGS.BEST_ACCESS, out attach);
-                if (error != MAPI33.Error.NO_ERROR)
+                MAPI33.Error error = message.OpenAttach(attachment.Number, MAPI33.IAttachment.IID, MAPI33.IMessage.FLAGS.BestAccess, out attach);
+                if (error != MAPI33.Error.Success)
                 {
                     throw new MapiException(7, string.Format("OpenAttach on object IAttachment failed with hr={0}", error));
                 }
@@ -45,11 +45,11 @@ namespace MAPIPlugin.Wrapper
                 using (attach)
                 {
                     Value[] propertyValues;
-                    error = attach.GetProps(null, MAPI33.IMAPIProp.FLAGS.DEFAULT, out propertyValues);
+                    error = attach.GetProps(null, MAPI33.IMAPIProp.FLAGS.None, out propertyValues);
 
-                    if (error != MAPI33.Error.NO_ERROR)
+                    if (error != MAPI33.Error.Success)
                     {
-                        if (error == MAPI33.Error.ERRORS_RETURNED)
+                        if (error == MAPI33.Error.ErrorsReturned)
                         {
                             /// Since we don't need every property, we just log this instance as an FYI.
                             DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.DEBUG, new string[] { }, "Errors returned when loading attachment properties, not all properties accessible - Thread name: " + Thread.CurrentThread.Name);
@@ -194,7 +194,7 @@ namespace MAPIPlugin.Wrapper
             return false;
         }
 
-        private string LDAP_MakeFilter(string[] pairs)
+        private string LDAP_MakeFilter(params string[] pairs)
         {
             return LDAP_MakeFilter(pairs, true);
         }

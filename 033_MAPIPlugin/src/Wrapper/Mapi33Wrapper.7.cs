@@ -10,10 +10,8 @@ using System.IO;
 using GarneVio.Interfaces;
 
 using MAPIPlugin.Helpers;
-using MAPIPlugin.Wrapper.Interface;
 using System.DirectoryServices;
 using GarneVio.Diagnostics.Interfaces;
-using GarneVio.Client.Shared.Global;
 using GarneVio.Logging;
 using GarneVio.KnownObjects;
 

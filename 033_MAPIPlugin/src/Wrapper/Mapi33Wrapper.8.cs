@@ -1,7 +1,6 @@
 using GarneVio.Client.Shared;
 using GarneVio.Diagnostics;
 using GarneVio.Diagnostics.Interfaces;
-using GarneVio.Helpers;
 using GarneVio.Interfaces;
 using GarneVio.KnownObjects;
 using GarneVio.Logging;
@@ -63,7 +62,7 @@ namespace MAPIPlugin.Wrapper
                     Error hr = (Error)((MsgServiceAdmin)_g.OutlookService.Owner).ConfigureMsgService(_g.OutlookService.ID, IntPtr.Zero, 0, values);
                     if (hr != Error.Success)
                     {
-                        if ((int)hr == (int)Error.CallFailed)
+                        if (hr == Error.CallFailed)
                         {
                             if (!ProfileExists())
                             {
@@ -176,7 +175,7 @@ namespace MAPIPlugin.Wrapper
                     hr = (Error)((MsgServiceAdmin)_g.OutlookService.Owner).DeleteMsgService(_g.OutlookService.ID);
                     if (hr != Error.Success)
                     {
-                        if ((int)hr == (int)Error.CallFailed || (int)hr == (int)Error.NotFound)
+                        if (hr == Error.CallFailed || hr == Error.NotFound)
                         {
                             if (!ProfileExists())
                             {
@@ -269,7 +268,7 @@ namespace MAPIPlugin.Wrapper
                 Error hr = (Error)((MsgServiceAdmin)_g.OutlookService.Owner).ConfigureMsgService(_g.OutlookService.ID, IntPtr.Zero, 0, values);
                 if (hr != Error.Success)
                 {
-                    if ((int)hr == (int)Error.CallFailed)
+                    if (hr == Error.CallFailed)
                     {
                         if (!ProfileExists())
                         {
@@ -332,7 +331,7 @@ namespace MAPIPlugin.Wrapper
                     hr = (Error)((MsgServiceAdmin)_g.OutlookService.Owner).DeleteMsgService(_g.OutlookService.ID);
                     if (hr != Error.Success)
                     {
-                        if ((int)hr == (int)Error.CallFailed || (int)hr == (int)Error.NotFound)
+                        if (hr == Error.CallFailed || hr == Error.NotFound)
                         {
                             if (!ProfileExists())
                             {
@@ -425,7 +424,7 @@ namespace MAPIPlugin.Wrapper
                 Error hr = (Error)((MsgServiceAdmin)_g.OutlookService.Owner).ConfigureMsgService(_g.OutlookService.ID, IntPtr.Zero, 0, values);
                 if (hr != Error.Success)
                 {
-                    if ((int)hr == (int)Error.CallFailed)
+                    if (hr == Error.CallFailed)
                     {
                         if (!ProfileExists())
                         {
@@ -491,7 +490,7 @@ namespace MAPIPlugin.Wrapper
                     hr = (Error)((MsgServiceAdmin)_g.OutlookService.Owner).DeleteMsgService(_g.OutlookService.ID);
                     if (hr != Error.Success)
                     {
-                        if ((int)hr == (int)Error.CallFailed || (int)hr == (int)Error.NotFound)
+                        if (hr == Error.CallFailed || hr == Error.NotFound)
                         {
                             if (!ProfileExists())
                             {
@@ -564,7 +563,7 @@ namespace MAPIPlugin.Wrapper
                 Error hr = (Error)((MsgServiceAdmin)_g.OutlookService.Owner).ConfigureMsgService(_g.OutlookService.ID, IntPtr.Zero, 0, values);
                 if (hr != Error.Success)
                 {
-                    if ((int)hr == (int)Error.CallFailed)
+                    if (hr == Error.CallFailed)
                     {
                         if (!ProfileExists())
                         {
@@ -609,7 +608,7 @@ namespace MAPIPlugin.Wrapper
                 hr = (Error)((MsgServiceAdmin)_g.OutlookService.Owner).DeleteMsgService(_g.OutlookService.ID);
                 if (hr != Error.Success)
                 {
-                    if ((int)hr == (int)Error.CallFailed || (int)hr == (int)Error.NotFound)
+                    if (hr == Error.CallFailed || hr == Error.NotFound)
                     {
                         if (!ProfileExists())
                         {

@@ -4,18 +4,13 @@ using System.IO;
 using System.Xml;
 using System.Linq;
 using System.Runtime.InteropServices;
-using UnmanagedMemoryManager = MAPIPlugin.Helpers.UnmanagedMemoryManager;
-using PropNameManager = MAPIPlugin.Helpers.PropNameManager;
 
-using UserInterface = GarneVio.Interfaces.UserInterface;
 
 using MAPI33;
 using MAPIPlugin.Helpers;
-using MAPIPlugin.Interfaces;
 using GarneVio.Diagnostics;
 using GarneVio.Diagnostics.Interfaces;
 using GarneVio.Resources;
-using SR = GarneVio.Resources.StaticResources;
 
 namespace MAPIPlugin.Wrapper
 {
@@ -64,7 +59,7 @@ namespace MAPIPlugin.Wrapper
 
             if ((_g.Status & STATUS_TYPE.INITIALIZED) != STATUS_TYPE.INITIALIZED)
             {
-                throw new MapiException((int)MAPIPluginError.ERR_NOT_INITIALIZED, "MS Exchange folder level not initialized yet");
+                throw new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "MS Exchange folder level not initialized yet");
             }
 
             // 1) check if profile to reuse is provided
@@ -73,7 +68,7 @@ namespace MAPIPlugin.Wrapper
             {
                 if (_g.ProfileName==null || _g.ProfileName.Length==0)
                 {
-                    throw new MapiException((int)MAPIPluginError.ERR_NOT_INITIALIZED, "No profile to reuse for login");
+                    throw new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "No profile to reuse for login");
                 }
             }
 
@@ -97,8 +92,8 @@ namespace MAPIPlugin.Wrapper
             Error response;
 
             // Log on
-            response = MAPI33.MAPI.LogonEx(IntPtr.Zero, _g.ProfileName, null, MAPI33.MAPI.FLAGS.NEW_SESSION|MAPI33.MAPI.FLAGS.EXTENDED|(_g.AsService?MAPI33.MAPI.FLAGS.NT_SERVICE:0)|MAPI33.MAPI.FLAGS.NO_MAIL|MAPI33.MAPI.FLAGS.EXPLICIT_PROFILE, ref _g.Session);
-            if (response == Error.NOERROR)
+            response = MAPI33.MAPI.LogonEx(IntPtr.Zero, _g.ProfileName, null, MAPI33.MAPI.FLAGS.NewSession|MAPI33.MAPI.FLAGS.Extended|(_g.AsService?MAPI33.MAPI.FLAGS.NTService:0)|MAPI33.MAPI.FLAGS.NoMail|MAPI33.MAPI.FLAGS.ExplicitProfile, ref _g.Session);
+            if (response == Error.Success)
             {
                 _g.Status |= STATUS_TYPE.LOGON_SUCCEDED;
                 _mo.Add(_g.Session);
@@ -107,7 +102,7 @@ namespace MAPIPlugin.Wrapper
             else
             {
                 _g.Status |= STATUS_TYPE.LOGON_FAILED;
-                throw new MapiException((int)MAPIPluginError.ERR_LOGON_FOLDER, string.Format("LogonEx failed with hr={0}", response));
+                throw new MapiException(MapiErrorCodes.LOGINERROR, string.Format("LogonEx failed with hr={0}", response));
             }
         }
 
@@ -164,9 +159,9 @@ namespace MAPIPlugin.Wrapper
 
                 // Get profile administration interface
                 response = MAPI33.MAPI.AdminProfiles(0, out profileAdmin);
-                if (response != Error.NOERROR)
+                if (response != Error.Success)
                 {
-                    throw new MapiException((int)MAPIPluginError.ERR_PROFILE_ADD, string.Format("AdminProfiles failed with hr={0}", response));
+                    throw new MapiException(MapiErrorCodes.PROFILEERROR, string.Format("AdminProfiles failed with hr={0}", response));
                 }
 
                 try
@@ -175,49 +170,49 @@ namespace MAPIPlugin.Wrapper
                     response = profileAdmin.CreateProfile(name, null, IntPtr.Zero, 0);
                     switch(response)
                     {
-                    case Error.NOERROR:
+                    case Error.Success:
                         // OK
                         break;
                     default:
-                        throw new MapiException((int)MAPIPluginError.ERR_PROFILE_ADD, string.Format("CreateProfile on object IProfAdmin failed with hr={0}", response));
+                        throw new MapiException(MapiErrorCodes.PROFILEERROR, string.Format("CreateProfile on object IProfAdmin failed with hr={0}", response));
                     }                  
                     // Fill the profile with one service, the MS Exchange service
 
                     // Get service administration interface
                     response = profileAdmin.AdminServices(name, null, IntPtr.Zero, 0, out serviceAdmin);
-                    if (response != Error.NOERROR)
+                    if (response != Error.Success)
                     {
-                        throw new MapiException((int)MAPIPluginError.ERR_PROFILE_ADD, string.Format("AdminServices on object IProfAdmin failed with hr={0}", response));
+                        throw new MapiException(MapiErrorCodes.PROFILEERROR, string.Format("AdminServices on object IProfAdmin failed with hr={0}", response));
                     }
 
                     try
                     {
                         // Create (anonymous) service
                         serviceName = ServiceGetName(SERVICE_TYPE.MSEMS);
-                        response = serviceAdmin.CreateMsgService(serviceName, null, IntPtr.Zero, MsgServiceAdmin.FLAGS.NONE);
+                        response = serviceAdmin.CreateMsgService(serviceName, null, IntPtr.Zero, IMsgServiceAdmin.FLAGS.None);
                         switch (response)
                         {
-                        case Error.NOERROR:
+                        case Error.Success:
                             break;
-                        case Error.CALL_FAILED:
+                        case Error.CallFailed:
                             if(!ProfileExists())
                             {
-                                throw new MapiException((int)MAPIPluginError.ERR_PROFILE_DELETED_BY_USER, "Profile deleted by user");
+                                throw new MapiException(MapiErrorCodes.PROFILEERROR, "Profile deleted by user");
                             }
-                            throw new MapiException((int)MAPIPluginError.ERR_PROFILE_ADD, string.Format("CreateMsgService on object IMsgServiceAdmin failed with hr={0}", response));
-                        case Error.NOT_FOUND:
+                            throw new MapiException(MapiErrorCodes.PROFILEERROR, string.Format("CreateMsgService on object IMsgServiceAdmin failed with hr={0}", response));
+                        case Error.NotFound:
                             ValidateMapisvcInfFile(serviceName);
-                            throw new MapiException((int)MAPIPluginError.ERR_PROFILE_ADD, string.Format("CreateMsgService on object IMsgServiceAdmin failed with hr={0}", response));
+                            throw new MapiException(MapiErrorCodes.PROFILEERROR, string.Format("CreateMsgService on object IMsgServiceAdmin failed with hr={0}", response));
                         default:
-                            throw new MapiException((int)MAPIPluginError.ERR_PROFILE_ADD, string.Format("CreateMsgService on object IMsgServiceAdmin failed with hr={0}", response));
+                            throw new MapiException(MapiErrorCodes.PROFILEERROR, string.Format("CreateMsgService on object IMsgServiceAdmin failed with hr={0}", response));
                         }
 
                         // Get a MAPI table of all services in current admin object
                         IMAPITable serviceTable;
-                        response = serviceAdmin.GetMsgServiceTable(MsgServiceAdmin.FLAGS.NONE, out serviceTable);
-                        if (response != Error.NOERROR)
+                        response = serviceAdmin.GetMsgServiceTable(IMsgServiceAdmin.FLAGS.None, out serviceTable);
+                        if (response != Error.Success)
                         {
-                            throw new MapiException((int)MAPIPluginError.ERR_PROFILE_ADD, string.Format("GetMsgServiceTable on object IMsgServiceAdmin failed with hr={0}", response));
+                            throw new MapiException(MapiErrorCodes.PROFILEERROR, string.Format("GetMsgServiceTable on object IMsgServiceAdmin failed with hr={0}", response));
                         }
 
                         try
@@ -225,32 +220,32 @@ namespace MAPIPlugin.Wrapper
                             // Filter MAPI table to the only one we are interested in
                             // (one that we've just added with serviceAdmin.CreateMsgService(...) )
                             MapiRestrictions.Restriction restriction;
-                            restriction = new MapiRestrictions.Compare(Tags.PR_SERVICE_NAME, (MapiRestrictions.Compare.TYPES)MapiRestrictions.Compare.RELOP.EQ, new MapiTypes.MapiString(Tags.PR_SERVICE_NAME, serviceName));
-                            response = serviceTable.Restrict(restriction, (MAPITable.FLAGS)MAPITable.RESTRICT.SET_SEARCH_FLAG);
-                            if (response != Error.NOERROR)
+                            restriction = new MapiRestrictions.Compare(Tags.PR_SERVICE_NAME, MapiRestrictions.Compare.TYPES.Equal, new MapiTypes.MapiString(Tags.PR_SERVICE_NAME, serviceName));
+                            response = serviceTable.Restrict(restriction, (IMAPITable.FLAGS)IMAPITable.RESTRICT.SET_SEARCH_FLAG);
+                            if (response != Error.Success)
                             {
-                                throw new MapiException((int)MAPIPluginError.ERR_PROFILE_ADD, string.Format("Restrict on object IMAPITable failed with hr={0}", response));
+                                throw new MapiException(MapiErrorCodes.PROFILEERROR, string.Format("Restrict on object IMAPITable failed with hr={0}", response));
                             }
 
                             // Check how many services are filtered in
                             int rowCount;
                             MapiTypes.Value[,] rows;
                             response = serviceTable.GetRowCount(out rowCount);
-                            if (response != Error.NOERROR)
+                            if (response != Error.Success)
                             {
-                                throw new MapiException((int)MAPIPluginError.ERR_PROFILE_ADD, string.Format("GetRowCount on object IMAPITable failed with hr={0}", response));
+                                throw new MapiException(MapiErrorCodes.PROFILEERROR, string.Format("GetRowCount on object IMAPITable failed with hr={0}", response));
                             }
 
                             if (rowCount != 1)
                             {
-                                throw new MapiException((int)MAPIPluginError.ERR_SERVICE_NOT_FOUND, string.Format("Could not find exactly 1 message service with the name '{0}'", serviceName));
+                                throw new MapiException(MapiErrorCodes.PROFILEERROR, string.Format("Could not find exactly 1 message service with the name '{0}'", serviceName));
                             }
 
                             // Get the requested service
-                            response = serviceTable.QueryRows(rowCount /*only one service should be filtered in*/, (MAPITable.FLAGS)MAPITable.QUERYROWS_FLAGS.NOADVANCE, out rows);
-                            if (response != Error.NOERROR)
+                            response = serviceTable.QueryRows(rowCount /*only one service should be filtered in*/, IMAPITable.FLAGS.NoAdvance, out rows);
+                            if (response != Error.Success)
                             {
-                                throw new MapiException((int)MAPIPluginError.ERR_PROFILE_ADD, string.Format("QueryRows on object IMAPITable failed with hr={0}", response));
+                                throw new MapiException(MapiErrorCodes.PROFILEERROR, string.Format("QueryRows on object IMAPITable failed with hr={0}", response));
                             }
 
                             // Get the service uid, needed to configure it
@@ -270,7 +265,7 @@ namespace MAPIPlugin.Wrapper
 								new MapiTypes.MapiString(Tags.PR_PROFILE_UNRESOLVED_SERVER, serverName),
 								new MapiTypes.MapiString(Tags.PR_PROFILE_UNRESOLVED_NAME, "=" + mailboxName)
 							};
-                            response = serviceAdmin.ConfigureMsgService(uid, IntPtr.Zero, MsgServiceAdmin.FLAGS.NONE, values);
+                            response = serviceAdmin.ConfigureMsgService(uid, IntPtr.Zero, IMsgServiceAdmin.FLAGS.None, values);
 
                             switch ((uint)response)
                             {
@@ -280,23 +275,23 @@ namespace MAPIPlugin.Wrapper
                             case 0x8004011C:
                                 if (mailboxName != null && mailboxName.Length > 0)
                                 {
-                                    throw new MapiException((int)MAPIPluginError.ERR_USER_NOT_FOUND, string.Format("Invalid mailbox name: '{0}'", mailboxName));
+                                    throw new MapiException(MapiErrorCodes.NOUSERFOUNDFORMAILBOX, string.Format("Invalid mailbox name: '{0}'", mailboxName));
                                 }
-                                throw new MapiException((int)MAPIPluginError.ERR_USER_NOT_FOUND, "Mailbox name can not be empty");
+                                throw new MapiException(MapiErrorCodes.NOUSERFOUNDFORMAILBOX, "Mailbox name can not be empty");
                             case 0x81002746:
                                 if (mailboxName == "System Attendant" || mailboxName == "Microsoft System Attendant")
                                 {
-                                    throw new MapiException((int)MAPIPluginError.ERR_USER_INVALID, string.Format("Mailbox '{0}' is not allowed.", mailboxName));
+                                    throw new MapiException(MapiErrorCodes.USERMAILBOXERROR, string.Format("Mailbox '{0}' is not allowed.", mailboxName));
                                 }
 
                                 if ((!_g.IsExchange2007 && mailboxName == UserSystemAccountName) ||
                                     (_g.IsExchange2007 && mailboxName == userAdminAccountName))
                                 {
-                                    throw new MapiException((int)MAPIPluginError.ERR_USER_INVALID, string.Format("User account '{0}' not properly configured", mailboxName));
+                                    throw new MapiException(MapiErrorCodes.USERMAILBOXERROR, string.Format("User account '{0}' not properly configured", mailboxName));
                                 }
-                                throw new MapiException((int)MAPIPluginError.ERR_USER_NOT_FOUND, string.Format("The mailbox '{0}' does not exist.", mailboxName));
+                                throw new MapiException(MapiErrorCodes.NOUSERFOUNDFORMAILBOX, string.Format("The mailbox '{0}' does not exist.", mailboxName));
                             default:
-                                throw new MapiException((int)MAPIPluginError.ERR_PROFILE_ADD, string.Format("ConfigureMsgService on object IMsgServiceAdmin failed with hr={0}", response));
+                                throw new MapiException(MapiErrorCodes.PROFILEERROR, string.Format("ConfigureMsgService on object IMsgServiceAdmin failed with hr={0}", response));
                             }
                         }
                         finally
@@ -340,50 +335,50 @@ namespace MAPIPlugin.Wrapper
             {
                 // From the profile get the service administration interface
                 response = admin.AdminServices(profileName, null, IntPtr.Zero, 0, out serviceAdmin);
-                if (response != Error.NOERROR)
+                if (response != Error.Success)
                 {
-                    throw new MapiException((int)MAPIPluginError.ERR_PROFILE_REMOVE, string.Format("AdminServices on object IProfAdmin failed with hr={0}", response));
+                    throw new MapiException(MapiErrorCodes.PROFILEERROR, string.Format("AdminServices on object IProfAdmin failed with hr={0}", response));
                 }
 
                 try
                 {
                     // Get a MAPI table of all services in current admin object
                     IMAPITable serviceTable;
-                    response = serviceAdmin.GetMsgServiceTable(MsgServiceAdmin.FLAGS.NONE, out serviceTable);
-                    if (response != Error.NOERROR)
+                    response = serviceAdmin.GetMsgServiceTable(IMsgServiceAdmin.FLAGS.None, out serviceTable);
+                    if (response != Error.Success)
                     {
-                        throw new MapiException((int)MAPIPluginError.ERR_SERVICE_REMOVE, string.Format("GetMsgServiceTable on object IMsgServiceAdmin failed with hr={0}", response));
+                        throw new MapiException(MapiErrorCodes.PROFILEERROR, string.Format("GetMsgServiceTable on object IMsgServiceAdmin failed with hr={0}", response));
                     }
 
                     try
                     {
                         // Filter MAPI table to the only one we are interested in
                         MapiRestrictions.Restriction restriction;
-                        restriction = new MapiRestrictions.Compare(Tags.PR_SERVICE_NAME, (MapiRestrictions.Compare.TYPES)MapiRestrictions.Compare.RELOP.EQ, new MapiTypes.MapiString(Tags.PR_SERVICE_NAME, serviceName));
-                        response = serviceTable.Restrict(restriction, (MAPITable.FLAGS)MAPITable.RESTRICT.SET_SEARCH_FLAG);
-                        if (response != Error.NOERROR)
+                        restriction = new MapiRestrictions.Compare(Tags.PR_SERVICE_NAME, MapiRestrictions.Compare.TYPES.Equal, new MapiTypes.MapiString(Tags.PR_SERVICE_NAME, serviceName));
+                        response = serviceTable.Restrict(restriction, (IMAPITable.FLAGS)IMAPITable.RESTRICT.SET_SEARCH_FLAG);
+                        if (response != Error.Success)
                         {
-                            throw new MapiException((int)MAPIPluginError.ERR_SERVICE_REMOVE, string.Format("Restrict on object IMAPITable failed with hr={0}", response));
+                            throw new MapiException(MapiErrorCodes.PROFILEERROR, string.Format("Restrict on object IMAPITable failed with hr={0}", response));
                         }
 
                         // Check how many services are filtered in
                         int rowCount = 0;
                         MapiTypes.Value[,] rows;
                         response = serviceTable.GetRowCount(out rowCount);
-                        if (response != Error.NOERROR)
+                        if (response != Error.Success)
                         {
-                            throw new MapiException((int)MAPIPluginError.ERR_SERVICE_REMOVE, string.Format("GetRowCount on object IMAPITable failed with hr={0}", response));
+                            throw new MapiException(MapiErrorCodes.PROFILEERROR, string.Format("GetRowCount on object IMAPITable failed with hr={0}", response));
                         }
                         if (rowCount != 1)
                         {
-                            throw new MapiException((int)MAPIPluginError.ERR_SERVICE_NOT_FOUND, string.Format("Could not find exactly 1 message service with the name '{0}'", serviceName));
+                            throw new MapiException(MapiErrorCodes.PROFILEERROR, string.Format("Could not find exactly 1 message service with the name '{0}'", serviceName));
                         }
 
                         // Get the requested service
-                        response = serviceTable.QueryRows(rowCount /*only one service should be filtered in*/, (MAPITable.FLAGS)MAPITable.QUERYROWS_FLAGS.NOADVANCE, out rows);
-                        if (response != Error.NOERROR)
+                        response = serviceTable.QueryRows(rowCount /*only one service should be filtered in*/, IMAPITable.FLAGS.NoAdvance, out rows);
+                        if (response != Error.Success)
                         {
-                            throw new MapiException((int)MAPIPluginError.ERR_SERVICE_REMOVE, string.Format("QueryRows on object IMAPITable failed with hr={0}", response));
+                            throw new MapiException(MapiErrorCodes.PROFILEERROR, string.Format("QueryRows on object IMAPITable failed with hr={0}", response));
                         }
                         // Get the service uid, needed to delete it
                         MapiTypes.Value[] row;
@@ -396,18 +391,18 @@ namespace MAPIPlugin.Wrapper
                         response = serviceAdmin.DeleteMsgService(uid);
                         switch (response)
                         {
-                        case Error.NOERROR:
+                        case Error.Success:
                             // OK
                             break;
-                        case Error.CALL_FAILED:
-                        case Error.NOT_FOUND:
+                        case Error.CallFailed:
+                        case Error.NotFound:
                             if (!ProfileExists())
                             {
-                                throw new MapiException((int)MAPIPluginError.ERR_PROFILE_DELETED_BY_USER, "Profile deleted by user");
+                                throw new MapiException(MapiErrorCodes.PROFILEERROR, "Profile deleted by user");
                             }
-                            throw new MapiException((int)MAPIPluginError.ERR_SERVICE_REMOVE, string.Format("DeleteMsgService on object IMsgServiceAdmin failed with hr={0}", response));
+                            throw new MapiException(MapiErrorCodes.PROFILEERROR, string.Format("DeleteMsgService on object IMsgServiceAdmin failed with hr={0}", response));
                         default:
-                            throw new MapiException((int)MAPIPluginError.ERR_SERVICE_REMOVE, string.Format("DeleteMsgService on object IMsgServiceAdmin failed with hr={0}", response));
+                            throw new MapiException(MapiErrorCodes.PROFILEERROR, string.Format("DeleteMsgService on object IMsgServiceAdmin failed with hr={0}", response));
                         }
                     }
                     finally
@@ -439,9 +434,9 @@ namespace MAPIPlugin.Wrapper
             GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance.ReportDiagnosticsInfo(GarneVio.Diagnostics.Interfaces.DiagnosticLevel.Detailed, new object[2] { name, removeService }, System.Threading.Thread.CurrentThread.Name);
             IProfAdmin admin;
             Error response = MAPI33.MAPI.AdminProfiles(0, out admin);
-            if (response != Error.NOERROR)
+            if (response != Error.Success)
             {
-                throw new MapiException((int)MAPIPluginError.ERR_PROFILE_REMOVE, string.Format("AdminProfiles failed with hr={0}", response));
+                throw new MapiException(MapiErrorCodes.PROFILEERROR, string.Format("AdminProfiles failed with hr={0}", response));
             }
 
             using (admin)
@@ -453,9 +448,9 @@ namespace MAPIPlugin.Wrapper
 
                 // Delete profile
                 response = admin.DeleteProfile(name, 0);
-                if (response != Error.NOERROR)
+                if (response != Error.Success)
                 {
-                    throw new MapiException((int)MAPIPluginError.ERR_PROFILE_REMOVE, string.Format("DeleteProfile on object IProfAdmin failed with hr={0}", response));
+                    throw new MapiException(MapiErrorCodes.PROFILEERROR, string.Format("DeleteProfile on object IProfAdmin failed with hr={0}", response));
                 }
             }
         }
@@ -533,25 +528,25 @@ namespace MAPIPlugin.Wrapper
         private MAPI33.IMAPIFolder FolderAdd(string subFolderName, MAPI33.IMAPIFolder parent, MapiTypes.Value[] props, bool failIfExists, bool makeModifiable, bool useUnicode)
         {
             GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance.ReportDiagnosticsInfo(GarneVio.Diagnostics.Interfaces.DiagnosticLevel.Detailed, new object[6] { subFolderName, parent, props, failIfExists, makeModifiable, useUnicode }, System.Threading.Thread.CurrentThread.Name);
-            MAPIFolder.FLAGS createFolderFlags = MAPIFolder.FLAGS.NONE;
+            IMAPIFolder.FLAGS createFolderFlags = IMAPIFolder.FLAGS.None;
             if (useUnicode)
             {
-                createFolderFlags |= MAPIFolder.FLAGS.UNICODE;
+                createFolderFlags |= IMAPIFolder.FLAGS.Unicode;
             }
-            createFolderFlags |= MAPIFolder.FLAGS.OPENIFEXISTS;
+            createFolderFlags |= IMAPIFolder.FLAGS.OPENIFEXISTS;
 
             // Create the folder
             Error response;
             IMAPIFolder newfolder;
-            response = parent.CreateFolder(MAPIFolder.FOLDERTYPE.GENERIC, subFolderName, null, Guid.Empty, createFolderFlags, out newfolder);
+            response = parent.CreateFolder(IMAPIFolder.FOLDERTYPE.GENERIC, subFolderName, null, Guid.Empty, createFolderFlags, out newfolder);
             switch(response)
             {
-            case Error.NOERROR: break;
-            case Error.COLLISION:
-            case Error.FOLDER_EXISTS:
-            case Error.INVALID_FORMVERSION:
+            case Error.Success: break;
+            case Error.Collision:
+            case Error.FolderExists:
+            case Error.InvalidFormVersion:
             default:
-                throw new MapiException((int)MAPIPluginError.ERR_FOLDER_ADD, string.Format("CreateFolder on object IMAPIFolder failed with hr={0}", response));
+                throw new MapiException(MapiErrorCodes.FOLDERERROR, string.Format("CreateFolder on object IMAPIFolder failed with hr={0}", response));
             }
 
             ENTRYID folderEid;
@@ -569,7 +564,7 @@ namespace MAPIPlugin.Wrapper
                     response = newfolder.SetProps(props, out propProblems);
                     if(response!=0)
                     {
-                        throw new MapiException((int)MAPIPluginError.ERR_FOLDER_ADD, string.Format("SetProps on object IMAPIFolder failed with hr={0}", response));
+                        throw new MapiException(MapiErrorCodes.FOLDERERROR, string.Format("SetProps on object IMAPIFolder failed with hr={0}", response));
                     }
 
                     // Add the attribute OLD_ENTRYID to the mapi object
@@ -577,10 +572,10 @@ namespace MAPIPlugin.Wrapper
                 }
                 else
                 {
-                    response = newfolder.SaveChanges(MAPIProp.FLAGS.FORCE_SAVE);
+                    response = newfolder.SaveChanges(IMAPIProp.FLAGS.ForceSave);
                     if(response!=0)
                     {
-                        throw new MapiException((int)MAPIPluginError.ERR_FOLDER_ADD, string.Format("SaveChanges on object IMAPIFolder failed with hr={0}", response));
+                        throw new MapiException(MapiErrorCodes.FOLDERERROR, string.Format("SaveChanges on object IMAPIFolder failed with hr={0}", response));
                     }
                 }
             }
@@ -623,17 +618,17 @@ namespace MAPIPlugin.Wrapper
             GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance.ReportDiagnosticsInfo(GarneVio.Diagnostics.Interfaces.DiagnosticLevel.Detailed, new object[2] { id, parent }, System.Threading.Thread.CurrentThread.Name);
             Error response;
             // Remove the folder from the parent
-            response = parent.DeleteFolder(id, IntPtr.Zero, null, MAPIFolder.FLAGS.FORCE | MAPIFolder.FLAGS.RECURSIVE);
+            response = parent.DeleteFolder(id, IntPtr.Zero, null, IMAPIFolder.FLAGS.FORCE | IMAPIFolder.FLAGS.RECURSIVE);
             switch(response)
             {
-            case Error.NOERROR:
+            case Error.Success:
                 break;
-            case Error.PARTIAL_COMPLETION:
-                throw new MapiException((int)MAPIPluginError.ERR_PARTIAL_DELETION, string.Format("Partial deletion of folder with entry id '{0}'", id.ToString()));
-            case Error.STORE_OFFLINE:
-            case Error.NO_ACCESS:
+            case Error.PartialCompletion:
+                throw new MapiException(MapiErrorCodes.PARTIALCOMPLETIONERROR_DELETE, string.Format("Partial deletion of folder with entry id '{0}'", id.ToString()));
+            case Error.StoreOffline:
+            case Error.NoAccess:
             default:
-                throw new MapiException((int)MAPIPluginError.ERR_FOLDER_REMOVE, string.Format("DeleteFolder on object IMAPIFolder failed with hr={0}", response));
+                throw new MapiException(MapiErrorCodes.FOLDERERROR, string.Format("DeleteFolder on object IMAPIFolder failed with hr={0}", response));
             }
         }
 
@@ -679,7 +674,7 @@ namespace MAPIPlugin.Wrapper
 
                 if(toStoreType== STORE_TYPE.PERSONAL_STORE)
                 {
-                    throw new MapiException((int)MAPIPluginError.ERR_VALUE_INVALID, string.Format("Unexpected store type destination: {0}", toStoreType));
+                    throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, string.Format("Unexpected store type destination: {0}", toStoreType));
                 }
             }
 
@@ -695,7 +690,7 @@ namespace MAPIPlugin.Wrapper
                 valueObject = FolderPropertyGet(fromFolder, Tags.PR_DISPLAY_NAME);
                 folderDisplayName = (string)valueObject;
 
-                throw new MapiException((int)MAPIPluginError.ERR_FOLDER_TOO_LARGE_TO_COPY, string.Format("Source folder '{0}' size too large(total size: {1} bytes, maximum allowed size: {2} bytes)", folderDisplayName, Global.GetFormattedSize(fromFldSize), Global.GetFormattedSize(MAX_FOLDER_SIZE_TO_COPY)));
+                throw new MapiException(MapiErrorCodes.FOLDERERROR, string.Format("Source folder '{0}' size too large(total size: {1} bytes, maximum allowed size: {2} bytes)", folderDisplayName, Global.GetFormattedSize(fromFldSize), Global.GetFormattedSize(MAX_FOLDER_SIZE_TO_COPY)));
             }
 
             // Only for the pst's check for free disk space
@@ -710,7 +705,7 @@ namespace MAPIPlugin.Wrapper
                 estimatedSize = (long)Math.Floor(fromFldSize * 1.5 / (double)1);
                 if (fldFreeSizeOnDisk < fromFldSize)
                 {
-                    throw new MapiException((int)MAPIPluginError.ERR_FOLDER_COPY_DEST_FULL, string.Format("Not enough free space on disk '({0})'; available: {1} bytes, required: {2} bytes", Path.GetPathRoot(_g.OutlookService.PstFilePath), Global.GetFormattedSize(fldFreeSizeOnDisk), Global.GetFormattedSize(estimatedSize)));
+                    throw new MapiException(MapiErrorCodes.FOLDERERROR, string.Format("Not enough free space on disk '({0})'; available: {1} bytes, required: {2} bytes", Path.GetPathRoot(_g.OutlookService.PstFilePath), Global.GetFormattedSize(fldFreeSizeOnDisk), Global.GetFormattedSize(estimatedSize)));
                 }
             }
 

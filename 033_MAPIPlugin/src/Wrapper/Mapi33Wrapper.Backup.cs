@@ -608,7 +608,7 @@ namespace MAPIPlugin.Wrapper
 				(MAPI33.MAPI.FLAGS) 0,
 				out profAdmin);
 
-			if (hr != MAPI33.Error.OK)
+			if (hr != MAPI33.Error.Success)
 			{
 				throw new Helpers.MapiException(7, String.Format("AdminProfiles failed with hr={0}", hr));
 			}
@@ -623,7 +623,7 @@ namespace MAPIPlugin.Wrapper
 					(IProfAdmin.FLAGS) 0,
 					out service.Owner);
 
-				if (hr != MAPI33.Error.OK)
+				if (hr != MAPI33.Error.Success)
 				{
 					throw new Helpers.MapiException(7, String.Format("AdminServices on object IProfAdmin failed with hr={0}", hr));
 				}
@@ -634,9 +634,9 @@ namespace MAPIPlugin.Wrapper
 					service.Name,
 					null,
 					System.IntPtr.Zero,
-					(MsgServiceAdmin.FLAGS) 0);
+					(IMsgServiceAdmin.FLAGS) 0);
 
-				if (hr != MAPI33.Error.OK)
+				if (hr != MAPI33.Error.Success)
 				{
 					if ((int) hr == MAPI_E_NOT_FOUND)
 					{
@@ -650,10 +650,10 @@ namespace MAPIPlugin.Wrapper
 				IMAPITable mapiTable;
 
 				hr = service.Owner.GetMsgServiceTable(
-					(MsgServiceAdmin.FLAGS) 0,
+					(IMsgServiceAdmin.FLAGS) 0,
 					out mapiTable);
 
-				if (hr != MAPI33.Error.OK)
+				if (hr != MAPI33.Error.Success)
 				{
 					throw new Helpers.MapiException(7, String.Format("GetMsgServiceTable on object IMsgServiceAdmin failed with hr={0}", hr));
 				}
@@ -664,19 +664,19 @@ namespace MAPIPlugin.Wrapper
 					// Set restriction
 					MAPI33.MapiRestrictions.Restriction restrit = new MAPI33.MapiRestrictions.Compare(
 						(MAPI33.Tags) PR_SERVICE_NAME_A,
-						MAPI33.MapiRestrictions.Compare.TYPES.EQ,
+						MAPI33.MapiRestrictions.Compare.TYPES.Equal,
 						new MAPI33.MapiTypes.MapiString(
 							(MAPI33.Tags) PR_SERVICE_NAME_A, service.Name));
 
-					hr = mapiTable.Restrict(restrit, MAPI33.MAPITable.FLAGS.UNICODE);
-					if (hr != MAPI33.Error.OK)
+					hr = mapiTable.Restrict(restrit, MAPI33.IMAPITable.FLAGS.Unicode);
+					if (hr != MAPI33.Error.Success)
 					{
 						throw new Helpers.MapiException(7, String.Format("Restrict on object IMAPITable failed with hr={0}", hr));
 					}
 
 					int rowCount;
 					hr = mapiTable.GetRowCount(out rowCount);
-					if (hr != MAPI33.Error.OK)
+					if (hr != MAPI33.Error.Success)
 					{
 						throw new Helpers.MapiException(7, String.Format("GetRowCount on object IMAPITable failed with hr={0}", hr));
 					}
@@ -689,10 +689,10 @@ namespace MAPIPlugin.Wrapper
 					MAPI33.MapiTypes.Value[,] rows;
 					hr = mapiTable.QueryRows(
 						rowCount,
-						MAPI33.MAPITable.FLAGS.UNICODE,
+						MAPI33.IMAPITable.FLAGS.Unicode,
 						out rows);
 
-					if (hr != MAPI33.Error.OK)
+					if (hr != MAPI33.Error.Success)
 					{
 						throw new Helpers.MapiException(7, String.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
 					}

@@ -31,29 +31,29 @@ namespace MAPIPlugin.Wrapper
                     Error hr;
                     int rows_cnt;
                     hr = table.GetRowCount(out rows_cnt);
-                    if (hr != Error.SUCCESS)
-                         throw new MapiException(MAPIPlugin.Helpers.MapiException.ErrorCode.MAPI_GettingPropertyValueFailure, string.Format("GetRowCount on object IMAPITable failed with hr={0}", hr));
+                    if (hr != Error.Success)
+                         throw new MapiException(MapiErrorCodes.MAPICALLFAILED, string.Format("GetRowCount on object IMAPITable failed with hr={0}", hr));
                     if (rows_cnt != 0)
                     {
                          Tags[] col_tags;
                          MapiTypes.Value[,] rows;
 
                          col_tags = new Tags[2] { Tags.PR_ENTRYID, Tags.PR_DISPLAY_NAME };
-                         hr = table.SetColumns(col_tags, IMAPITable.FLAGS.DONTCARE);
-                         if (hr != Error.SUCCESS)
-                              throw new MapiException(MAPIPlugin.Helpers.MapiException.ErrorCode.MAPI_SettingPropertyValueFailure, string.Format("SetColumns on object IMAPITable failed with hr={0}", hr));
-                         hr = table.QueryRows(rows_cnt, IMAPITable.FLAGS.DONTCARE, out rows);
-                         if (hr != Error.SUCCESS)
-                              throw new MapiException(MAPIPlugin.Helpers.MapiException.ErrorCode.MAPI_ProcessingInputDataFailure, string.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
+                         hr = table.SetColumns(col_tags, IMAPITable.FLAGS.None);
+                         if (hr != Error.Success)
+                              throw new MapiException(MapiErrorCodes.MAPICALLFAILED, string.Format("SetColumns on object IMAPITable failed with hr={0}", hr));
+                         hr = table.QueryRows(rows_cnt, IMAPITable.FLAGS.None, out rows);
+                         if (hr != Error.Success)
+                              throw new MapiException(MapiErrorCodes.MAPICALLFAILED, string.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
                          int n_rows = rows_cnt;
                          int row = 0;
                          for (int res = 0; res < rows_cnt; res++)
                          {
                               if (row == rows.GetLength(0))
                               {
-                                   hr = table.QueryRows(n_rows, IMAPITable.FLAGS.DONTCARE, out rows);
-                                   if (hr != Error.SUCCESS)
-                                        throw new MapiException(MAPIPlugin.Helpers.MapiException.ErrorCode.MAPI_ProcessingInputDataFailure, string.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
+                                   hr = table.QueryRows(n_rows, IMAPITable.FLAGS.None, out rows);
+                                   if (hr != Error.Success)
+                                        throw new MapiException(MapiErrorCodes.MAPICALLFAILED, string.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
                                    row = 0;
                               }
                               MapiTypes.Value[] values = this.MakeValues(rows, row);
@@ -117,11 +117,11 @@ namespace MAPIPlugin.Wrapper
 
                type = 0;
                unknown = null;
-               hr = item.Parent.OpenEntry(item.EID, IMAPIFolder.IID, IMAPIContainer.FLAGS.BEST_ACCESS, ref type, ref unknown);
-               if (hr != Error.SUCCESS)
-                    throw new MapiException(MapiException.ErrorCode.MAPI_OpenEntryFailure, string.Format("OpenEntry on IMAPIFolder failed with hr={0}", hr));
-               if (type != MAPI.TYPE.FOLDER)
-                    throw new MapiException(MapiException.ErrorCode.MAPI_NotAFolder, "Not a folder");
+               hr = item.Parent.OpenEntry(item.EID, IMAPIFolder.IID, IMAPIContainer.FLAGS.BestAccess, ref type, ref unknown);
+               if (hr != Error.Success)
+                    throw new MapiException(MapiErrorCodes.MAPICALLFAILED, string.Format("OpenEntry on IMAPIFolder failed with hr={0}", hr));
+               if (type != MAPI.TYPE.Folder)
+                    throw new MapiException(MapiErrorCodes.FOLDERERROR, "Not a folder");
 
                list = new ArrayList();
                using (IMAPIFolder folder = (IMAPIFolder)unknown)
@@ -134,13 +134,13 @@ namespace MAPIPlugin.Wrapper
                               int rows_cnt = 0;
 
                               hr = table.GetRowCount(out rows_cnt);
-                              if (hr != Error.SUCCESS)
-                                   throw new MapiException(MapiException.ErrorCode.MAPI_GettingPropertyValueFailure, string.Format("GetRowCount on object IMAPITable failed with hr={0}", hr));
+                              if (hr != Error.Success)
+                                   throw new MapiException(MapiErrorCodes.MAPICALLFAILED, string.Format("GetRowCount on object IMAPITable failed with hr={0}", hr));
                               if (rows_cnt == 0)
                                    return new FOLDER[0];
-                              hr = table.QueryRows(rows_cnt, IMAPITable.FLAGS.DONTCARE, out MapiTypes.Value[,] rows);
-                              if (hr != Error.SUCCESS)
-                                   throw new MapiException(MapiException.ErrorCode.MAPI_ProcessingInputDataFailure, string.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
+                              hr = table.QueryRows(rows_cnt, IMAPITable.FLAGS.None, out MapiTypes.Value[,] rows);
+                              if (hr != Error.Success)
+                                   throw new MapiException(MapiErrorCodes.MAPICALLFAILED, string.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
 
                               object val = null;
                               int n_rows = rows_cnt;
@@ -149,9 +149,9 @@ namespace MAPIPlugin.Wrapper
                               {
                                    if (row == rows.GetLength(0))
                                    {
-                                        hr = table.QueryRows(n_rows, IMAPITable.FLAGS.DONTCARE, out rows);
-                                        if (hr != Error.SUCCESS)
-                                             throw new MapiException(MapiException.ErrorCode.MAPI_ProcessingInputDataFailure, string.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
+                                        hr = table.QueryRows(n_rows, IMAPITable.FLAGS.None, out rows);
+                                        if (hr != Error.Success)
+                                             throw new MapiException(MapiErrorCodes.MAPICALLFAILED, string.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
                                         row = 0;
                                    }
                                    MapiTypes.Value[] values = this.MakeValues(rows, row);
@@ -232,7 +232,7 @@ namespace MAPIPlugin.Wrapper
                Diag.DiagnosticsService.Instance.ReportDiagnosticsInfo(GarneVio.Diagnostics.Interfaces.DiagnosticLevel.Verbose, new object[] { force }, Thread.CurrentThread.Name);
                int remained = this._mo.Refresh(force);
                if (remained != 0)
-                    throw new MapiException(MapiException.ErrorCode.SystemFailure, string.Format("Undisposed objects left: {0}, expected 0", remained));
+                    throw new MapiException(MapiErrorCodes.UNKNOWERROR, string.Format("Undisposed objects left: {0}, expected 0", remained));
           }
 
           public void Dispose()
@@ -315,7 +315,8 @@ namespace MAPIPlugin.Wrapper
                OBJECT_SUCCESS,
                OBJECT_WARNING,
                OBJECT_FAILURE,
-               DELEGATE_EVENT
+               DELEGATE_EVENT,
+               UNDEFINED
           };
 
           private struct GLOBALS

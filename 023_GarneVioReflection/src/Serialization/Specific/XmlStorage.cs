@@ -26,6 +26,10 @@ namespace GarneVio.Reflection.Serialization.Specific
         }
         #endregion
 
+        public XmlMemberStorageAttribute()
+        {
+        }
+
         public XmlMemberStorageAttribute(XmlStorageMode storageMode)
         {
             this.StorageMode = storageMode;

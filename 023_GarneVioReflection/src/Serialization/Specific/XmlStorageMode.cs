@@ -7,5 +7,6 @@ namespace GarneVio.Reflection.Serialization.Specific
         Text,
         Comment,
         Default = Text,
+        Elements = Text,
     }
 }

@@ -1,0 +1,11 @@
+namespace GarneVio.Entities
+{
+    public enum BackupRunAnswers
+    {
+        None,
+        Ok,
+        No,
+        YesToAll,
+        NoToAll
+    }
+}

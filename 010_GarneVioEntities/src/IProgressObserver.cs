@@ -1,0 +1,9 @@
+namespace GarneVio.Entities
+{
+    public interface IProgressObserver
+    {
+        void UpdateOperationTaskName(string currentTaskName);
+        void UpdateOperationFileName(string fileName);
+        void UpdateOperationPercent(int persent);
+    }
+}

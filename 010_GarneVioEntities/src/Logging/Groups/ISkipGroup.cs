@@ -1,0 +1,7 @@
+namespace GarneVio.Entities.Logging.Groups
+{
+    public interface ISkipGroup
+    {
+        string ReasonStr { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace GarneVio.Entities.Reporting
+{
+    public enum ReportType
+    {
+        Backup,
+        Restore,
+        BackupEvent,
+        RestoreEvent
+    }
+}

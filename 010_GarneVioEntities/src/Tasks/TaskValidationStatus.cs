@@ -1,0 +1,12 @@
+namespace GarneVio.Entities.Tasks
+{
+    public enum TaskValidationStatus
+    {
+        OK,
+        OnceBackupInThePast,
+        WeeklyTimesNotSelected,
+        MonthlyBackupDayNotSelected,
+        MonthlyBackupWeekNotSelected,
+        MultipleDailyTimeNotSelected
+    }
+}
