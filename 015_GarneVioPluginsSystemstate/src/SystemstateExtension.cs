@@ -55,6 +55,10 @@ namespace GarneVio.Plugins.Systemstate
         RestoreLocation,
         RestoreLocationType,
         ProviderId,
-        RestoreBeforeDate
+        RestoreBeforeDate,
+        LocalFileRevision = Version,
+        LocalLocationPath = RestoreLocation,
+        LocalRestoreLocationType = RestoreLocationType,
+        RestoreDataTime = RestoreBeforeDate
     }
 }

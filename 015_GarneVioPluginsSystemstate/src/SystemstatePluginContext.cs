@@ -18,7 +18,7 @@ using GarneVio.Plugins.Common.Implementation;
 using GarneVio.Plugins.Common.Implementation.Base;
 using GarneVio.Plugins.Common.Interfaces;
 using Microsoft.Win32;
-using Alphaleonis.Win32.Filesystem;
+using System.IO;
 
 namespace GarneVio.Plugins.Systemstate
 {
@@ -156,10 +156,10 @@ namespace GarneVio.Plugins.Systemstate
 
             foreach (var writerMetadata in VssComponents.WriterMetadata)
             {
-                RaiseProcessLogging(null, LoggingEventType.Info, "Writer: " + writerMetadata.WriterName);
+                RaiseProcessLogging(null, LoggingEventType.Information, "Writer: " + writerMetadata.WriterName);
                 foreach (IVssWMComponent component in writerMetadata.Components)
                 {
-                    RaiseProcessLogging(null, LoggingEventType.Info, "Component: " + component.ComponentName);
+                    RaiseProcessLogging(null, LoggingEventType.Information, "Component: " + component.ComponentName);
                     VssComponents.AddComponent(writerMetadata.InstanceId, writerMetadata.WriterId, component.Type, component.LogicalPath, component.ComponentName);
 
                     foreach (VssWMFileDescriptor file in component.Files)
@@ -194,9 +194,9 @@ namespace GarneVio.Plugins.Systemstate
             // Prepare for backup          
             VssComponents.PrepareForBackup();
 
-            RaiseProcessLogging(null, LoggingEventType.Info, "DoSnapshotSet");
+            RaiseProcessLogging(null, LoggingEventType.Information, "DoSnapshotSet");
             VssComponents.DoSnapshotSet();
-            RaiseProcessLogging(null, LoggingEventType.Info, "End DoSnapshotSet");
+            RaiseProcessLogging(null, LoggingEventType.Information, "End DoSnapshotSet");
 
             string srcPath;
             string fileSpec;
@@ -227,7 +227,7 @@ namespace GarneVio.Plugins.Systemstate
                     if (IsFileExcluded(item, excludedFileDescriptors) == false)
                     {
                         var taskId = System.Threading.Tasks.Task.CurrentId;
-                        RaiseProcessLogging(null, LoggingEventType.Info, string.Format("PrepareForBackup from ApplicationCycle, Task id : {0} , File : {1}", taskId, srcPath));
+                        RaiseProcessLogging(null, LoggingEventType.Information, string.Format("PrepareForBackup from ApplicationCycle, Task id : {0} , File : {1}", taskId, srcPath));
 
                         ProcessFiles(srcPath, fileSpec, item.IsRecursive, volumeToSnapshotVolume, kvp.Key.WriterId, kvp.Key.WriterName,
                                      result);
@@ -365,14 +365,14 @@ namespace GarneVio.Plugins.Systemstate
             if ((versionsInfo.Count == 1 && versionsInfo.First().Key == version) || 
                 (beforeDate == DateTime.MaxValue && keepLatest == false))
             {
-                this.RaiseProcessLogging(this.RootNode, LoggingEventType.Info, "Deleting system state folder");
+                this.RaiseProcessLogging(this.RootNode, LoggingEventType.Information, "Deleting system state folder");
                 this.Storage.DeleteFolder(this.Plugin.Uid.ToString());
             }
             else
             {
                 Dictionary<string, List<DateTime>> mapFileToVersions = this.LoadSystemstateXmlVersionsToMap(versionsInfo);
 
-                this.RaiseProcessLogging(this.RootNode, LoggingEventType.Info, "Collecting data");
+                this.RaiseProcessLogging(this.RootNode, LoggingEventType.Information, "Collecting data");
                 IList<int> versionsToDelete = this.GetVersionsToDelete(beforeDate, version);
 
                 if (keepLatest && versionsToDelete.Count > 0)
@@ -383,21 +383,21 @@ namespace GarneVio.Plugins.Systemstate
                 // If deletion range is greater than range of available versions.
                 if (versionsInfo.Count() == versionsToDelete.Count())
                 {
-                    this.RaiseProcessLogging(this.RootNode, LoggingEventType.Info, "Deleting system state folder");
+                    this.RaiseProcessLogging(this.RootNode, LoggingEventType.Information, "Deleting system state folder");
                     this.Storage.DeleteFolder(this.Plugin.Uid.ToString());
                 }
                 else
                 {
                     foreach (int key in versionsToDelete.Reverse())
                     {
-                        this.RaiseProcessLogging(this.RootNode, LoggingEventType.Info, string.Format("System state deletion. Processing {0} version", key));
+                        this.RaiseProcessLogging(this.RootNode, LoggingEventType.Information, string.Format("System state deletion. Processing {0} version", key));
                         this.Delete(mapFileToVersions, key, versionsToDelete);
                     }
 
                     versionsInfo = this.Storage.GetAllFileVersionsContent(this.Plugin.Uid.ToString(), SystemstateXml);
                     mapFileToVersions = this.LoadSystemstateXmlVersionsToMap(versionsInfo);
 
-                    this.RaiseProcessLogging(this.RootNode, LoggingEventType.Info, "System state deletion. Removing garbage");
+                    this.RaiseProcessLogging(this.RootNode, LoggingEventType.Information, "System state deletion. Removing garbage");
                     this.Storage.DeleteGarbage(this.Plugin.Uid.ToString(), mapFileToVersions);
                     
                     mapFileToVersions = this.LoadSystemstateXmlVersionsToMap(versionsInfo);
@@ -409,7 +409,7 @@ namespace GarneVio.Plugins.Systemstate
                 }
             }
 
-            this.RaiseProcessLogging(this.RootNode, LoggingEventType.Info, "System state deletion. Removing garbage");
+            this.RaiseProcessLogging(this.RootNode, LoggingEventType.Information, "System state deletion. Removing garbage");
         }
 
         public override bool CanResetRetention()
@@ -582,7 +582,7 @@ namespace GarneVio.Plugins.Systemstate
                 }
                 catch (Exception)
                 {
-                    RaiseProcessLogging(null, LoggingEventType.Info, string.Format("Get Exact Path: '{0}', WriterName: '{1}', WriterId: '{2}'", item.LocalPath, item.WriterName, item.WriterId));
+                    RaiseProcessLogging(null, LoggingEventType.Information, string.Format("Get Exact Path: '{0}', WriterName: '{1}', WriterId: '{2}'", item.LocalPath, item.WriterName, item.WriterId));
                 }
             }
         }
@@ -878,7 +878,7 @@ namespace GarneVio.Plugins.Systemstate
 
             if (!snapshots.ContainsKey(rootPath))
             {
-                RaiseProcessLogging(null, LoggingEventType.Info, string.Format("Process volume '{0}'", rootPath));
+                RaiseProcessLogging(null, LoggingEventType.Information, string.Format("Process volume '{0}'", rootPath));
 
                 var logicalDrives = new List<string>();
 
@@ -897,7 +897,7 @@ namespace GarneVio.Plugins.Systemstate
                 {
                     RaiseProcessLogging(
                         null,
-                        LoggingEventType.Info,
+                        LoggingEventType.Information,
                         string.Format("Volume '{1}' assigned as logical drive(s):{0}{2}", Environment.NewLine, rootPath, string.Join(";", logicalDrives)));
                 }
 
@@ -940,7 +940,7 @@ namespace GarneVio.Plugins.Systemstate
 
                 RaiseProcessLogging(
                     null,
-                    LoggingEventType.Info,
+                    LoggingEventType.Information,
                     string.Format("Volume '{0}' added with UID '{1}'", rootPath, volumeID));
 
                 snapshots.Add(rootPath, volumeID);
@@ -1106,7 +1106,7 @@ namespace GarneVio.Plugins.Systemstate
                 }
             }
 
-            this.RaiseProcessLogging(this.RootNode, LoggingEventType.Info, $"Version {version} is going to be restored for the file: {SystemstateXml}");
+            this.RaiseProcessLogging(this.RootNode, LoggingEventType.Information, $"Version {version} is going to be restored for the file: {SystemstateXml}");
 
             return version;
         }

@@ -5,6 +5,13 @@ namespace GarneVio.Plugins.Common.Enums
         NotSelected, 
         Selected, 
         SelectedParent, 
-        SelectedChild
+        SelectedChild,
+        Included,
+        Imported,
+        CheckedState,
+        Unselected = NotSelected,
+        None = NotSelected,
+        Manual = Selected,
+        Partial = SelectedChild
     }
 }

@@ -1,5 +1,5 @@
 using System;
-using Alphaleonis.Win32.Filesystem;
+using System.IO;
 using GarneVio.Plugins.Common.Implementation.Base;
 
 namespace GarneVio.Plugins.Common.Implementation

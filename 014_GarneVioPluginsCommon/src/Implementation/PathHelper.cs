@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Alphaleonis.Win32.Filesystem;
+using System.IO;
 
 namespace GarneVio.Plugins.Common.Implementation
 {

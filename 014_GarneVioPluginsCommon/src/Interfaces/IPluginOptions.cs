@@ -1,0 +1,9 @@
+namespace GarneVio.Plugins.Common.Interfaces
+{
+    /// <summary>
+    /// Options handed to IPluginContext.Restore.
+    /// </summary>
+    public interface IPluginOptions
+    {
+    }
+}

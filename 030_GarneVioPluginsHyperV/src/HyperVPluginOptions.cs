@@ -1,0 +1,11 @@
+namespace GarneVio.Plugins.HyperV
+{
+    public enum HyperVPluginOptions
+    {
+        LocalFileRevision,
+        LocalLocationPath,
+        LocalRestoreLocationType,
+        MountVHD,
+        RestoreDataTime,
+    }
+}
