@@ -1,0 +1,121 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using GarneVio.Client.Shared.SystemCore.Win32;
+using GarneVio.Entities.Settings;
+using GarneVio.KnownObjects.Framework;
+using GarneVio.Service.Communication;
+using Xunit;
+
+namespace GarneVio.Service.Communication.Tests
+{
+    /// <summary>Runs the stand-in backup server on a free port of 127.0.0.1 with one account.</summary>
+    public sealed class ServerFixture : IDisposable
+    {
+        public const string User = "bob", Password = "pa55";
+        public readonly string Url, Data = Path.Combine(Path.GetTempPath(), "garnevio-comm-" + Guid.NewGuid().ToString("N"));
+        private readonly Process server;
+
+        public ServerFixture()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BackupServer.exe");
+            server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" --port {1} --data \"{2}\" --user {3}:{4}:bob@example.com", exe, port, Data, User, Password))
+                                   { UseShellExecute = false, RedirectStandardOutput = true });
+            Assert.StartsWith("Backup server listening", server.StandardOutput.ReadLine());
+            Url = string.Format("http://127.0.0.1:{0}/GarneVioService/BackupService.svc", port);
+            CommunicationService.InitCommunicationService(User, Password, 30000, Url, Data, false);
+        }
+
+        public void Dispose()
+        {
+            server.Kill();
+            server.WaitForExit();
+            Directory.Delete(Data, true);
+        }
+    }
+
+    public class CommunicationTests : IClassFixture<ServerFixture>
+    {
+        private readonly ServerFixture server;
+
+        public CommunicationTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        [Fact]
+        public void SignInSucceedsAndAWrongPasswordFailsWithTheLoginCode()
+        {
+            Exception error;
+            Assert.True(Singleton<CommunicationService>.Instance.TrySignIn(ServerFixture.User, ServerFixture.Password, false, out error));
+            Assert.False(Singleton<CommunicationService>.Instance.TrySignIn(ServerFixture.User, "wrong", false, out error));
+            Assert.Contains("BAWS015002", error.Message);
+        }
+
+        [Fact]
+        public void AccountInfoAndServerVersionComeFromTheServer()
+        {
+            Assert.True(ServerService.Instance.UpdateServerVersion() >= new Version(4, 0));
+            var info = RetryProcessHelper.GetAccountInfoEx("PC-COMM");
+            Assert.True(info.active && info.BlockSizeBytes > 0);
+        }
+
+        [Fact]
+        public void PasswordReminderIsMailed()
+        {
+            bool sent = false;
+            EMailService.PasswordByEMailSent += () => sent = true;
+            EMailService.InitService("EN", 30000, ServerFixture.User, ServerFixture.Password, server.Url);
+            EMailService.SendPasswordByEmail(ServerFixture.User, server.Url);
+            Assert.True(sent);
+            var mail = File.ReadAllText(Directory.GetFiles(Path.Combine(server.Data, "mail")).Single());
+            Assert.Contains("To: bob@example.com", mail);
+        }
+    }
+
+    public class ServiceSettingsTests
+    {
+        [Fact(Skip = "AlphaFS cannot run under Mono on Linux (NativeMethods: GetNativeSystemInfo missing); needs an AlphaFS stand-in")]
+        public void SettingsAreSavedAndLoadedBack()
+        {
+            var folder = Win32Helper.GetClientApplicationData();
+            var file = Path.Combine(folder, "ServiceSettings.xml");
+            bool existed = Directory.Exists(folder);
+            var kept = File.Exists(file) ? File.ReadAllText(file) : null;
+            Directory.CreateDirectory(folder);
+            var engine = ServiceSettingsEngine.Instance;
+            engine.SettingsLocation = () => Win32Helper.GetClientApplicationData;
+            try
+            {
+                engine.Load();
+                var account = new Account { Guid = "bob@127.0.0.1", UserName = "bob", Password = "pa55", SecretKey = "k", WebReference = "http://127.0.0.1/GarneVioService/BackupService.svc" };
+                engine.Settings.Users = new[] { account };
+                engine.Settings.RetentionValue = 45;
+                engine.Settings.CompressionSettings = new CompressionSettings { Enabled = false, MinimumSize = 1024 };
+                engine.Settings.SqlServers = new[] { new SqlServerSettings("PC\\SQLEXPRESS") { IsChecked = true, SqlPassword = "sql" } };
+                engine.ChangeCurrentAccount(account);
+                Assert.DoesNotContain("pa55", File.ReadAllText(file));
+
+                engine.CreateDefault();
+                engine.Load();
+                var read = engine.Settings;
+                Assert.Equal(new object[] { "bob", "pa55", "k", account.WebReference }, new object[] { read.Account.UserName, read.Account.Password, read.Account.SecretKey, read.WebReference });
+                Assert.Equal(new object[] { 45, false, 1024L }, new object[] { read.RetentionValue, read.CompressionSettings.Enabled, read.CompressionSettings.MinimumSize });
+                Assert.Equal(new object[] { "PC\\SQLEXPRESS", true, "sql" }, new object[] { read.SqlServers[0].ServerName, read.SqlServers[0].IsChecked, read.SqlServers[0].SqlPassword });
+            }
+            finally
+            {
+                if (!existed) Directory.Delete(folder, true);
+                else if (kept == null) File.Delete(file);
+                else File.WriteAllText(file, kept);
+            }
+        }
+    }
+}
