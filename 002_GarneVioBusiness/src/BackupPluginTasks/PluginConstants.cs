@@ -1,6 +1,6 @@
 namespace GarneVio.Business.BackupPluginTasks
 {
-	public class PluginConstants
+	public class PluginPropertyConstants
 	{
 		public const string ExceptFilesFilter       = "ExceptFilesFilter";
 		public const string ShowHiddenFiles         = "ShowHiddenFiles";

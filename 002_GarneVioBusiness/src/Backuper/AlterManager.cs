@@ -6,6 +6,7 @@ using GarneVio.GarneVioWebService.GarneVioServiceReference;
 
 namespace GarneVio.Business.Backuper
 {
+    using Resources = GarneVio.Business.ResourceModel.Resources;
     public class AlterManager
     {
         #region Constructors, Destructor

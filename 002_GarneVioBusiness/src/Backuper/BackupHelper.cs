@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Alphaleonis.Win32.Filesystem;
+using FileAttributes = System.IO.FileAttributes;
 using GarneVio.Business.Backuper.BackupEntities;
 using GarneVio.Business.Backuper.LocalTransfer;
 using GarneVio.Business.Backuper.LocalTransfer.Metadata;
@@ -77,12 +78,12 @@ namespace GarneVio.Business.Backuper
 		/// <param name="logAction">Action to be logged.</param>
 		public static void ValidateEncryptionKey(IGarneVioServiceClient service, LogAction logAction)
 		{
-            CylaLixKeyVerification verifyOperationResult = CylaLixKeyVerification.InvalidKey;
+            DigiNotarKeyVerification verifyOperationResult = DigiNotarKeyVerification.InvalidKey;
 
             try
             {
                 string secretKey = Singleton<ServiceSettingsEngine>.Instance.Settings.Account.SecretKey;
-                var keyData = Common.SecretKeyService.GetKeyData(secretKey);
+                var keyData = Business.Common.SecretKeyService.GetKeyData(secretKey);
 
                 verifyOperationResult = service.VerifyExistenceOfCylaLixKey(keyData);
             }
@@ -91,7 +92,7 @@ namespace GarneVio.Business.Backuper
                 DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Info, new object[] { }, "VerifyExistenceOfCylaLixKey is failed.", ex.Message, ex.StackTrace);
             }
 
-            if(verifyOperationResult == CylaLixKeyVerification.InvalidKey || verifyOperationResult == CylaLixKeyVerification.ValidKey)
+            if(verifyOperationResult == DigiNotarKeyVerification.InvalidKey || verifyOperationResult == DigiNotarKeyVerification.ValidKey)
             { 
                 string message = ResourceStrings.GetString("WRONGSECRETKEYMSG");
                 EventLogWriter.WriteInformation(message, logAction, LogType.Information);
@@ -108,7 +109,7 @@ namespace GarneVio.Business.Backuper
 		public static void CancelProcess(BackupProcessState processState, BackuperCancelReason reason, bool force)
 		{
 			DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Info, new object[] { }, "processState.State: " + processState.State);
-            if (processState.State != ProcessState.Idle)
+            if (processState.State != BackuperState.None)
             {
                 string fileName = processState.ProcessInformation != null ? processState.ProcessInformation.CurrentFileBeingProcessed.Name : null;
 
@@ -151,12 +152,12 @@ namespace GarneVio.Business.Backuper
 
 				if (Singleton<ServiceSettingsEngine>.Instance.Settings.ActivateExchange)
 				{
-					if (versionHelper.InstalledExchangeVersion >= ExchangeVersion.Ex2010 || (versionHelper.InstalledExchangeVersion == ExchangeVersion.Ex2007 && version != OSVersion.Win2008 && version != OSVersion.Win2008R2))
+					if (versionHelper.InstalledExchangeVersion >= ExchangeVersion.Exchange2010 || (versionHelper.InstalledExchangeVersion == ExchangeVersion.Exchange2007 && version != OSVersion.Win2008 && version != OSVersion.Win2008R2))
 					{
 						PluginConstants.ExchangeVssBackend = new ExchangeVssBackend();
 					}
 
-					if (versionHelper.InstalledExchangeVersion == ExchangeVersion.Ex2007)
+					if (versionHelper.InstalledExchangeVersion == ExchangeVersion.Exchange2007)
 					{
 						PluginConstants.ExchServConf.Active = Singleton<ServiceSettingsEngine>.Instance.Settings.ActivateExchange;
                         PluginConstants.ExchServConf.TempDir = Win32Helper.MapPath(Singleton<ServiceSettingsEngine>.Instance.Settings.TempDirectoryPath, "Plugins");
@@ -202,7 +203,7 @@ namespace GarneVio.Business.Backuper
 				PluginConstants.SystemStateBackend = new SystemStateBackend();
 				PluginConstants.SystemStateBackend.Initialize(PluginConstants.SystemStateConf);
 
-				if (version != OSVersion.Win8 && version != OSVersion.Win8_1 && version != OSVersion.Win2012 && version != OSVersion.Win2012R2 && version != OSVersion.WinVistaPreRelease && version != OSVersion.WinVista && version != OSVersion.Win7 && version != OSVersion.Win10)
+				if (version != OSVersion.Win8 && version != OSVersion.Win8Dot1 && version != OSVersion.Win2012 && version != OSVersion.Win2012R2 && version != OSVersion.WinVistaPreRelease && version != OSVersion.WinVista && version != OSVersion.Win7 && version != OSVersion.Win10)
 				{
 					PluginConstants.SystemStateBackend.GetBackupItems();
 				}

@@ -119,7 +119,7 @@ namespace GarneVio.Business.Backuper
         {
             DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Debug, new object[] { path, plugin }, "");
 
-            var pathArray = Path.GetDirectoryName(path).Split(Path.DirectorySeparatorChar.First());
+            var pathArray = Path.GetDirectoryName(path).Split(Path.DirectorySeparatorChar);
 
             var serverPath = "";
 

@@ -1,5 +1,6 @@
 namespace GarneVio.Business.Backuper
 {
+    using GarneVio.ZipLib;
     using Backuper.BackupEntities;
     using CheckSum;
     using GarneVio.GarneVioWebService.GarneVioServiceReference;
@@ -100,7 +101,7 @@ namespace GarneVio.Business.Backuper
         private static Stream GetChecksumFileStream(CustomFileInfo file, bool useVSS)
         {
             return ((file.PluginData == null)
-                ? new CustomStream(file.FullName, CustomStreamMode.Read,
+                ? new CustomStream(file.FullName, CustomStreamMode.Backup,
                     Singleton<ServiceSettingsEngine>.Instance.Settings.UsePrivileges,
                     useVSS, Singleton<ServiceSettingsEngine>.Instance.Settings.TempDirectoryPath).FileStream
                 : file.PluginData.GetDataInputStream());

@@ -2,6 +2,9 @@ namespace GarneVio.Business.Backuper
 {
 	#region Namespaces
 
+	using static GarneVio.Business.Backuper.Service.BackupService;
+	using GarneVio.Interfaces;
+	using GarneVio.Business.Helpers.Implementation;
 	using System;
 	using System.Collections;
 	using System.Collections.Generic;
@@ -19,7 +22,6 @@ namespace GarneVio.Business.Backuper
 	using GarneVio.Business.Backuper.Common;
 	using GarneVio.Business.Backuper.Cryptor;
 	using GarneVio.Business.Backuper.Service;
-	using GarneVio.Business.Backuper.Slicer;
 	using GarneVio.Business.Backuper.Stategies;
 	using GarneVio.Business.Backuper.Transfer;
 	using GarneVio.Business.Backuper.Versioning;
@@ -36,14 +38,11 @@ namespace GarneVio.Business.Backuper
 	using GarneVio.KnownObjects;
 	using GarneVio.Logging;
 	using GarneVio.Plugins.MAPI;
-	using GarneVio.Reflection.Attributes;
-	using GarneVio.Reflection.Interfaces;
-	using GarneVio.Reflection.Services;
 	using GarneVio.Resources;
 	using GarneVio.Service.Communication;
-	using GarneVio.Business.Helpers.BackupFilter;
 	using GarneVio.Business.Backuper.BackupEntities;
 	using Alphaleonis.Win32.Filesystem;
+	using FileAttributes = System.IO.FileAttributes;
 	using GarneVio.Business.Backuper.ReparsePoints;
 	using System.Collections.Concurrent;
 	using GarneVio.Business.Backuper.ProducerConsumer;
@@ -164,7 +163,7 @@ namespace GarneVio.Business.Backuper
 		private bool VerifyUpload(long oldSize, long newSize)
 		{
 			#pragma warning disable 612,618
-			if (BackupHelper.CompareVersions(Singleton<ServerService>.Instance.Version.ToString(), new[] { 3, 10, 2, 0 }) < 0)
+			if (Common.BackupHelper.CompareVersions(Singleton<ServerService>.Instance.Version.ToString(), new[] { 3, 10, 2, 0 }) < 0)
 			{
 				return CommunicationService.Service.VerifyUpload(oldSize, newSize);
 			}
@@ -675,7 +674,7 @@ namespace GarneVio.Business.Backuper
 		/// </summary>
 		/// <param name="information">The information.</param>
 		/// <param name="currentBatch">The current batch.</param>
-		public void UploadBatch(BackupMemento information, BackupBatchFile[] currentBatch)
+		public void UploadBatch(BackupMemento information, BackupBatchFile[] currentBatch = null)
 		{
 			bool gotLock = false;
 			try
@@ -1004,7 +1003,7 @@ namespace GarneVio.Business.Backuper
 				}
 				else
 				{
-					using (var reader = new CustomStream(batchFile.File.FullName, CustomStreamMode.OpenReadOnly, Singleton<ServiceSettingsEngine>.Instance.Settings.UsePrivileges, information.IsVssEnabled, Singleton<ServiceSettingsEngine>.Instance.Settings.TempDirectoryPath).FileStream)
+					using (var reader = new CustomStream(batchFile.File.FullName, CustomStreamMode.Backup, Singleton<ServiceSettingsEngine>.Instance.Settings.UsePrivileges, information.IsVssEnabled, Singleton<ServiceSettingsEngine>.Instance.Settings.TempDirectoryPath).FileStream)
 					{
 						reader.Read(data, 0, data.Length);
 					}

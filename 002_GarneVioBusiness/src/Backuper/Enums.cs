@@ -66,6 +66,7 @@ namespace GarneVio.Business.Backuper
         NONE = 0,
         ABORT = 1,
         SKIP = 2,
-        RETRY = 4
+        RETRY = 4,
+        UPDATE_REQUIRED = 8
     }
 }

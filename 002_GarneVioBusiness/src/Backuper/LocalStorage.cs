@@ -1,3 +1,4 @@
+using GarneVio.ZipLib;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -123,6 +124,29 @@ namespace GarneVio.Business.Backuper
                 fileVersions.AddRange(fileVersion.Value);
             }
             return fileVersions.Cast<T>().ToList();
+        }
+
+        /// <summary>
+        /// A local backup keeps its versions: plug-ins delete only on the server.
+        /// </summary>
+        public void DeleteVersions(Dictionary<string, DateTime> toDelete)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void DeleteFile(string filePath, string fileName, int version)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void DeleteFolder(string path)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void DeleteGarbage(string folderPath, Dictionary<string, List<DateTime>> mapFileToVersions)
+        {
+            throw new NotSupportedException();
         }
 
         private string DownloadFile(string filePath, string fileName, LocalFileVersion fileVersion)

@@ -1,22 +1,19 @@
 #region
+using GarneVio.ZipLib;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using GarneVio.Business.Backuper.Service;
 using GarneVio.Business.Backuper.BackupEntities;
 using GarneVio.Business.Backuper.Common;
-using GarneVio.Business.Shared.Providers.Common;
-using GarneVio.Business.Shared.Providers.File;
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
 using GarneVio.Diagnostics.Interfaces;
 using GarneVio.Interfaces;
 using GarneVio.Entities.Logging;
 using GarneVio.Entities.Logging.Groups;
 using GarneVio.Entities.Settings;
-using GarneVio.KnownObjects.Constants;
 using GarneVio.Logging;
 using GarneVio.Service.Communication;
-using GarneVio.KnownObjects.Extensions;
 using System.IO;
 using GarneVio.Client.Shared.IO;
 using GarneVio.ZipLib.Common;
@@ -239,7 +236,7 @@ namespace GarneVio.Business.Backuper
             for (int i = 0; i < results.Count; i++)
             {
                 RestoreBatchFileResultType resultType = results[i].Result;
-                if (resultType == RestoreBatchFileResultType.OK)
+                if (resultType == RestoreBatchFileResultType.Success)
                 {
                     WriteAttachment(results[i], batchfiles[i], information);
                     information.FullFileProcessedBytes += batchfiles[i].ServerFile.Size;
@@ -351,7 +348,7 @@ namespace GarneVio.Business.Backuper
             {
                 if (!serverSupportBatchRestore.HasValue)
                 {
-                    serverSupportBatchRestore = BackupHelper.CompareVersions(ServerService.Instance.Version.ToString(), BatchServerMinVersion) >= 0;
+                    serverSupportBatchRestore = Common.BackupHelper.CompareVersions(ServerService.Instance.Version.ToString(), BatchServerMinVersion) >= 0;
                 }
 
                 return serverSupportBatchRestore.Value;

@@ -10,16 +10,16 @@ namespace GarneVio.Business.Common
     {
         private static List<FullOSVersion> osRestrictedForWorkstationAccount = new List<FullOSVersion>
                                                                                    {
-                                                                                       FullOSVersion.Windows2003Workstation,
-                                                                                       FullOSVersion.Windows2003Professional,
-                                                                                       FullOSVersion.Windows2008Professional,
-                                                                                       FullOSVersion.Windows2008Profession,
-                                                                                       FullOSVersion.Windows7Home,
-                                                                                       FullOSVersion.WindowsXPProfessional,
-                                                                                       FullOSVersion.WindowsXPHomeEdition,
-                                                                                       FullOSVersion.WindowsVistaUltimate,
-                                                                                       FullOSVersion.Windows2008R2Professional, 
-                                                                                       FullOSVersion.Windows2008R2Profession,
+                                                                                       FullOSVersion.Server2003,
+                                                                                       FullOSVersion.Server2003R2,
+                                                                                       FullOSVersion.Server2008,
+                                                                                       FullOSVersion.Server2008,
+                                                                                       FullOSVersion.Seven,
+                                                                                       FullOSVersion.XpProfessional,
+                                                                                       FullOSVersion.XpHome,
+                                                                                       FullOSVersion.Vista,
+                                                                                       FullOSVersion.Server2008R2, 
+                                                                                       FullOSVersion.Server2008R2,
                                                                                    };
         /// <summary>
         /// At first we provide a workaround when we can have a possibility to provide 

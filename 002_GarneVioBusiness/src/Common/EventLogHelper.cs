@@ -9,6 +9,7 @@ using GarneVio.KnownObjects;
 
 namespace GarneVio.Business.Common
 {
+    using Resources = GarneVio.Business.ResourceModel.Resources;
     public static class EventLogHelper
     {
         private static readonly Dictionary<ResourceFileType, LogType> MapResourceFileTypeToLogType = new Dictionary<ResourceFileType, LogType>

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using GarneVio.Plugins.ExchangeVss;
-using GarneVio.Business.Resources;
-using GarneVio.Business.Resources.Abstract;
 using GarneVio.Plugins.ExchangeServer;
 using GarneVio.Plugins.MAPI;
 using GarneVio.Plugins.SystemState;
@@ -48,10 +46,10 @@ namespace GarneVio.Business.Common
             get
             {
                 OSVersion osVersion = Win32Helper.GetOSVersion();
-                return osVersion == OSVersion.WinVista || osVersion == OSVersion.Windows2008 ||
-                       osVersion == OSVersion.Windows7 || osVersion == OSVersion.Windows2008R2 ||
-                       osVersion == OSVersion.Windows8 || osVersion == OSVersion.Windows2012 ||
-                       osVersion == OSVersion.Windows81 || osVersion == OSVersion.Windows2012R2;
+                return osVersion == OSVersion.WinVista || osVersion == OSVersion.Win2008 ||
+                       osVersion == OSVersion.Win7 || osVersion == OSVersion.Win2008R2 ||
+                       osVersion == OSVersion.Win8 || osVersion == OSVersion.Win2012 ||
+                       osVersion == OSVersion.Win8Dot1 || osVersion == OSVersion.Win2012R2;
             }
         }
     }

@@ -12,15 +12,15 @@ using GarneVio.KnownObjects;
 using GarneVio.Logging;
 using GarneVio.Resources;
 using GarneVio.Service.Communication;
-using Microsoft.Web.Services2.Security.X509;
+using System.Security.Cryptography.X509Certificates;
 using GarneVio.Client.Shared.SystemCore.Win32;
 
 namespace GarneVio.Business.Common
 {
     public static class SecretKeyService
     {
-        private static X509Certificate certificate;
-        internal static X509Certificate Certificate
+        private static X509Certificate2 certificate;
+        internal static X509Certificate2 Certificate
         {
             get { return certificate ?? (certificate = CreateCertificate()); }
         }
@@ -84,76 +84,60 @@ namespace GarneVio.Business.Common
 
         public static bool HasCertificate()
         {
-            using (X509CertificateStore store = X509CertificateStore.CurrentUserStore("My"))
-            {
-                store.OpenRead();
-                var certificateCollection = store.FindCertificateByHash(CertificateHashStringBytes);
-
-                if (certificateCollection.Count <= 0)
-                {
-                    using (X509CertificateStore machineStore = X509CertificateStore.LocalMachineStore("My"))
-                    {
-                        machineStore.OpenRead();
-                        var machinecertificateCollection = machineStore.FindCertificateByHash(CertificateHashStringBytes);
-
-                        if (machinecertificateCollection.Count <= 0)
-                            return false;
-                    }
-                }
-            }
-            return true;
+            return FindByHash(StoreLocation.CurrentUser) != null || FindByHash(StoreLocation.LocalMachine) != null;
         }
 
-        private static X509Certificate CreateCertificate()
+        /// <summary>
+        /// The escrow certificate from the user's or the machine's personal store (the framework's X509 store).
+        /// </summary>
+        private static X509Certificate2 CreateCertificate()
         {
-            using (X509CertificateStore store = X509CertificateStore.CurrentUserStore("My"))
+            var cert = FindByHash(StoreLocation.CurrentUser) ?? FindByHash(StoreLocation.LocalMachine) ?? GetCertByName();
+            if (cert == null)
+                throw new SecretKeyException(ResourceStrings.GetString("CERTIFICATE_ABSENT"));
+
+            return cert;
+        }
+
+        private static X509Certificate2 FindByHash(StoreLocation location)
+        {
+            var store = new X509Store(StoreName.My, location);
+            try
             {
-                store.OpenRead();
-                var certificateCollection = store.FindCertificateByHash(CertificateHashStringBytes);
-
-                if (certificateCollection.Count <= 0)
-                {
-                    using (X509CertificateStore machineStore = X509CertificateStore.LocalMachineStore("My"))
-                    {
-                        machineStore.OpenRead();
-                        var machinecertificateCollection = machineStore.FindCertificateByHash(CertificateHashStringBytes);
-
-                        if (machinecertificateCollection.Count <= 0)
-                        {
-                            var cert = GetCertByName(machineStore);
-                            if (cert == null)
-                                throw new SecretKeyException(ResourceStrings.GetString("CERTIFICATE_ABSENT"));
-
-                            return cert; 
-                        }
-                        
-                        return machinecertificateCollection[0];
-                    }
-                }
-                return certificateCollection[0];
+                store.Open(OpenFlags.ReadOnly);
+                var thumbprint = BitConverter.ToString(CertificateHashStringBytes).Replace("-", string.Empty);
+                return store.Certificates.Find(X509FindType.FindByThumbprint, thumbprint, false).OfType<X509Certificate2>().FirstOrDefault();
+            }
+            finally
+            {
+                store.Close();
             }
         }
 
-        private static X509Certificate GetCertByName(X509CertificateStore machineStore)
+        private static X509Certificate2 GetCertByName()
         {
             if (!Win32Helper.IsWin64)
                 return null;
 
             #region patch cert for 64x
 
-            foreach (X509Certificate cert in machineStore.Certificates)
+            var machineStore = new X509Store(StoreName.My, StoreLocation.LocalMachine);
+            try
             {
-                if (cert.FriendlyDisplayName == "DalnoVan BV")
-                    return cert;
+                machineStore.Open(OpenFlags.ReadOnly);
+                return machineStore.Certificates.OfType<X509Certificate2>().FirstOrDefault(cert => cert.FriendlyName == "DalnoVan BV");
+            }
+            finally
+            {
+                machineStore.Close();
             }
 
             #endregion
-            return null;
         }
 
         internal static byte[] CertificateHashKey(string key)
         {
-            System.Security.Cryptography.RSAParameters RSAKeyInfo = Certificate.PublicKey.ExportParameters(false);
+            System.Security.Cryptography.RSAParameters RSAKeyInfo = Certificate.GetRSAPublicKey().ExportParameters(false);
 
             //Get an instance of RSACryptoServiceProvider.
             var RSA = new RSACryptoServiceProvider();

@@ -26,7 +26,7 @@ namespace GarneVio.Business.ExceptionHandling
         {
             handlers = new Dictionary<Type, ExceptionHandlerRoutine>();
             map = new Dictionary<Type, Type>();
-            if (Win32Helper.GetOSVersion() == OSVersion.Windows7)
+            if (Win32Helper.GetOSVersion() == OSVersion.Win7)
             {
                 werReportFault = new WERReportFault();    
             }
@@ -170,7 +170,7 @@ namespace GarneVio.Business.ExceptionHandling
             try
             {
                 DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Error, new object[]{message, args}, exceptionInstance);
-                DiagnosticsService.GetDiagnosticsService(LoggerInstance.EventLog).
+                DiagnosticsService.GetDiagnosticsService(LoggerInstance.main4NetLogger).
                     ReportDiagnosticsInfo(DiagnosticLevel.Error, new object[] {message, args}, exceptionInstance);
             }
             catch (Exception exp) 

@@ -21,8 +21,8 @@ namespace GarneVio.Business.Helpers
                 var osversion = Win32Helper.GetOSVersion();
                 var useVss = (int) ExchangeServerBackend.InstalledExchangeVersion >= 2 ||
                              (ExchangeServerBackend.InstalledExchangeVersion == ExchangeVersion.Exchange2003 &&
-                              osversion != Client.Shared.SystemCore.Enums.OSVersion.Os2008 &&
-                              osversion != Client.Shared.SystemCore.Enums.OSVersion.Vista);
+                              osversion != Client.Shared.SystemCore.Enums.OSVersion.Win2008 &&
+                              osversion != Client.Shared.SystemCore.Enums.OSVersion.WinVista);
                 return useVss;
             }
         }

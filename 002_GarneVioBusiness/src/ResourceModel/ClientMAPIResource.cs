@@ -1,3 +1,4 @@
+using GarneVio.Plugins.Enums;
 using System;
 using System.IO;
 using GarneVio.Client.Shared.Common;
@@ -84,23 +85,16 @@ namespace GarneVio.Business.ResourceModel
         {
             get
             {
-                switch (Type)
+                switch ((PluginBackupItemType)Type)
                 {
-                    case PluginBackupItemType.MAPI_MAILBOX:
+                    case PluginBackupItemType.Mapi_Mailbox:
                         return "MAPI Mailbox";
-                    case PluginBackupItemType.MAPI_PUBLIC_FOLDER:
+                    case PluginBackupItemType.Mapi_PublicFolder:
                         return "MAPI Public Folder";
-                    case PluginBackupItemType.MAPI_FOLDER:
+                    case PluginBackupItemType.Mapi_Folder:
                         return "MAPI Folder";
-                    case PluginBackupItemType.MAPI_MESSAGE:
+                    case PluginBackupItemType.Mapi_Message:
                         return "MAPI Message";
-                    case PluginBackupItemType.NULLDATA:
-                        throw new Exception(string.Format("Unhandled PluginBackupItemType: {0}", Type));
-                    case PluginBackupItemType.STREAMDETAILS_FILECOUNT:
-                    case PluginBackupItemType.STREAMDETAILS_ITEM:
-                    case PluginBackupItemType.STREAMDETAILS_SIZE:
-                    case PluginBackupItemType.STREAMDETAILS_ITEMPERCENT:
-                        throw new Exception(string.Format("Unsupported PluginBackupItemType: {0}", Type));
                     default:
                         return "Unknown";
                 }

@@ -12,7 +12,7 @@ namespace GarneVio.Business.ResourceModel
     [Serializable]
     public class ClientSQLDatabases : Resources
     {
-        private ForceFullBackupType forceBackupType = ForceFullBackupType.Incremental;
+        private ForceFullBackupType forceBackupType = ForceFullBackupType.Never;
 
         public ClientSQLDatabase this[int index]
         {

@@ -12,7 +12,6 @@ using GarneVio.Resources;
 using GarneVio.Service.Communication;
 using GarneVio.Business.Backuper;
 using GarneVio.DomainObjects;
-using GarneVio.Business.Utility;
 
 namespace GarneVio.Business.ResourceModel
 {

@@ -499,7 +499,7 @@ namespace GarneVio.Business.ResourceModel
             {
                 try
                 {
-                    return CommunicationService.IsServerAbove(3, 9, 2, 0);
+                    return CommunicationService.IsServerAbove(new[] { 3, 9, 2, 0 });
                 }
                 catch (Exception)
                 {

@@ -8,19 +8,15 @@ using System.Net.Sockets;
 using GarneVio.Diagnostics;
 
 //3rd party libs
-using Microsoft.Web.Services2;
-using Microsoft.Web.Services2.Messaging;
 
 //garnevio objects
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
 using GarneVio.Resources;
 using GarneVio.Client.Shared.SystemCore;
-using GarneVio.Client.Shared.Environment;
 using GarneVio.Client.Shared.Text;
 using GarneVio.Business.Backuper;
 using GarneVio.DomainObjects;
 using GarneVio.Service.Communication;
-using GarneVio.Common.Utility.Time;
 using GarneVio.Client.Shared.SystemCore.Win32;
 
 namespace GarneVio.Business.ResourceModel
@@ -189,7 +185,7 @@ namespace GarneVio.Business.ResourceModel
                         }
                         else
                         {
-                            GarneVio.Logging.EventLogWriter.WriteError(ResourceStrings.GetString("DELETE_VERSION_FAILED"), ex);
+                            GarneVio.Logging.EventLogWriter.WriteError(ResourceStrings.GetString("DELETE_VERSION_FAILED"), ex, KnownObjects.LogAction.RestoringFiles, KnownObjects.LogType.LogToClientAndServer);
                         }
                     }
                 }

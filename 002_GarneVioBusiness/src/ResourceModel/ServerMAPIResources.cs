@@ -130,7 +130,7 @@ namespace GarneVio.Business.ResourceModel {
 
 			bool isRestorable = node.Name != "mailbox" && isChecked;
 			node.Attributes.RemoveNamedItem("Checked");
-			plugin.MAPIHelper.CreateAttribute(node, "IsRestorable", isRestorable);
+			MAPIPlugin.Helpers.Global.CreateAttribute(node, "IsRestorable", isRestorable);
 			if(isRestorable)
 			{
 				XmlNode root = node.AppendChild(node.OwnerDocument.CreateElement("versions"));
@@ -154,7 +154,7 @@ namespace GarneVio.Business.ResourceModel {
 					{
 						fi.Name = node.Attributes["FileName"].Value;
 						if(CommunicationService.Service.Timeout !=
-							Framework.Singleton<ServiceSettingsEngine>.Instance.Settings.ServiceTimeOut)
+							KnownObjects.Framework.Singleton<ServiceSettingsEngine>.Instance.Settings.ServiceTimeOut)
 						{
 							throw new Exception("Service timeout is not equal to Settings.ServiceTimeOut");
 						}
@@ -212,7 +212,7 @@ namespace GarneVio.Business.ResourceModel {
 						}
 					}
 
-					plugin.MAPIHelper.CreateAttribute(subFolder, "Retention", catalogCianVal);
+					MAPIPlugin.Helpers.Global.CreateAttribute(subFolder, "Retention", catalogCianVal);
 				}
 
 				AdjustNode(subFolder, store, mailbox, foldersInfo);
@@ -243,7 +243,7 @@ namespace GarneVio.Business.ResourceModel {
 			MetadataReaderUniversal mru = new MetadataReaderUniversal(
 				directory
 				, string.Empty
-				, Framework.Singleton<ServiceSettingsEngine>.Instance.Settings.Account.UserName);
+				, KnownObjects.Framework.Singleton<ServiceSettingsEngine>.Instance.Settings.Account.UserName);
 
 			Dictionary<string, List<LocalFileVersion>> metadataForFiles = mru.ReadMetadata();
 
@@ -276,7 +276,7 @@ namespace GarneVio.Business.ResourceModel {
 
 			bool isRestorable = node.Name != "mailbox" && isChecked;
 			node.Attributes.RemoveNamedItem("Checked");
-			plugin.MAPIHelper.CreateAttribute(node, "IsRestorable", isRestorable);
+			MAPIPlugin.Helpers.Global.CreateAttribute(node, "IsRestorable", isRestorable);
 			if (isRestorable)
 			{
 				XmlNode root = node.AppendChild(node.OwnerDocument.CreateElement("versions"));
@@ -299,7 +299,7 @@ namespace GarneVio.Business.ResourceModel {
 
 					fi.Name = node.Attributes["FileName"].Value;
 					if(CommunicationService.Service.Timeout !=
-						 Framework.Singleton<ServiceSettingsEngine>.Instance.Settings.ServiceTimeOut)
+						 KnownObjects.Framework.Singleton<ServiceSettingsEngine>.Instance.Settings.ServiceTimeOut)
 					{
 						throw new Exception("Service timeout is not equal to Settings.ServiceTimeOut");
 					}

@@ -9,14 +9,11 @@ namespace GarneVio.Business.ResourceModel {
 	using GarneVio.KnownObjects;
 	using GarneVio.Logging;
 	using GarneVio.Service.Communication;
-	using GarneVio.SQLPlugin;
 
 	using GarneVio.Resources;
 
 	using GarneVio.GarneVioWebService.GarneVioServiceReference;
 
-	using Pair = GarneVio.Common.Pair<System.String, GarneVio.GarneVioWebService.GarneVioServiceReference.FileVersion>;
-    using GarneVio.KnownObjects.Resources;
 
 	public class ServerSQLDatabase : Resource
 	{

@@ -8,14 +8,11 @@ using GarneVio.Common;
 using GarneVio.KnownObjects;
 using GarneVio.Logging;
 using GarneVio.Service.Communication;
-using GarneVio.SQLPlugin;
 
 using GarneVio.Resources;
 
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
-using GarneVio.KnownObjects.Resources;
 
-using Pair = GarneVio.Common.Pair<System.String, GarneVio.GarneVioWebService.GarneVioServiceReference.FileVersion>;
 
 
 namespace GarneVio.Business.ResourceModel

@@ -15,6 +15,7 @@ using GarneVio.Business.Common;
 
 namespace GarneVio.Business.RestoreTask
 {
+    using Resources = GarneVio.Business.ResourceModel.Resources;
     [Serializable,
         DataContract]
     public class RestoreTask
@@ -84,7 +85,7 @@ namespace GarneVio.Business.RestoreTask
         public RestoreTask()
         {
             resources = new Resources();
-            LocationPath = Framework.Singleton<ServiceSettingsEngine>.Instance.Settings.RestoreDirectory;
+            LocationPath = KnownObjects.Framework.Singleton<ServiceSettingsEngine>.Instance.Settings.RestoreDirectory;
         }
 
         public void AddResources(Resources resourcesToRestore)

@@ -1,3 +1,4 @@
+using GarneVio.DomainObjects.MapDrives.Encriptor;
 using System;
 using System.Xml.Serialization;
 using GarneVio.Business.ResourceModel;

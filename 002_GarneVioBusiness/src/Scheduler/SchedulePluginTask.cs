@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using GarneVio.Business.BackupPluginTasks.Sql;
 using GarneVio.Business.BackupPluginTasks.SystemState;
 using GarneVio.Business.BackupPluginTasks;
-using GarneVio.Business.QuotaState;
 using GarneVio.Business.ResourceModel;
 using GarneVio.Business.Scheduler.Abstract;
 using GarneVio.Business.Scheduler.Schedulers;
@@ -17,6 +16,7 @@ using Helper = GarneVio.Client.Shared.Common.Helper;
 
 namespace GarneVio.Business.Scheduler
 {
+    using Resources = GarneVio.Business.ResourceModel.Resources;
     /// <summary>
     /// Represent Task.
     /// </summary>

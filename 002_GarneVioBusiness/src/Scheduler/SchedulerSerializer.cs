@@ -48,14 +48,14 @@ namespace GarneVio.Business.Scheduler
             }
             catch (Exception e)
             {
-                EventLogWriter.WriteError("Error loading backup tasks", e, LogAction.BackupConfiguration);
+                EventLogWriter.WriteError("Error loading backup tasks", e, LogAction.BackupConfiguration, LogType.SchedulerService);
                 tasks = new ScheduleTasks();
             }
         }
 
         public void SaveTasks(ScheduleTasks tasks)
         {
-            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Middle, string.Format("Saving {0} tasks.", tasks.Count));
+            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Middle, new object[0], string.Format("Saving {0} tasks.", tasks.Count));
 
             // Before save tasks we return all exchange mailboxes/databases to its original name (back to ESE)
             resourceTranformer.TranformExchnageResoursesFromVssToEse(tasks);
@@ -76,9 +76,9 @@ namespace GarneVio.Business.Scheduler
             }
             catch (Exception ex)
             {
-                EventLogWriter.WriteError("Cannot save schedule changes.", ex, LogAction.BackupConfiguration);
+                EventLogWriter.WriteError("Cannot save schedule changes.", ex, LogAction.BackupConfiguration, LogType.SchedulerService);
             }
-            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Middle, string.Format("{0} tasks saved.", tasks.Count));
+            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Middle, new object[0], string.Format("{0} tasks saved.", tasks.Count));
         }
 
         #endregion

@@ -10,7 +10,6 @@ using GarneVio.Logging;
 using GarneVio.Reflection;
 using GarneVio.Resources;
 using GarneVio.KnownObjects;
-using GarneVio.KnownObjects.Caching;
 using GarneVio.Business.Scheduler.Abstract;
 using GarneVio.Diagnostics.Interfaces;
 using GarneVio.KnownObjects.Framework;
@@ -173,7 +172,7 @@ namespace GarneVio.Business.Scheduler
       if (rootLogger)
         DiagnosticsService.Instance.Log(DiagnosticLevel.Fine, message);
       else
-        DiagnosticsService.GetDiagnosticsService(LoggerInstance.SchedulerService).Log(DiagnosticLevel.Fine, message);
+        DiagnosticsService.GetDiagnosticsService(LoggerInstance.Scheduler).Log(DiagnosticLevel.Fine, message);
     }
 
     public void BackupTask(AbstractSchedulePluginTask task, bool addReport, bool runInThread)
@@ -569,7 +568,7 @@ namespace GarneVio.Business.Scheduler
         }
         catch (Exception ex)
         {
-          DiagnosticsService.GetDiagnosticsService(LoggerInstance.SchedulerService).ReportDiagnosticsInfo(DiagnosticLevel.Fine,
+          DiagnosticsService.GetDiagnosticsService(LoggerInstance.Scheduler).ReportDiagnosticsInfo(DiagnosticLevel.Fine,
             new object[0],
             "Thread name: " + Thread.CurrentThread.Name,
             ex.ToString(),
@@ -590,7 +589,7 @@ namespace GarneVio.Business.Scheduler
       }
       catch (Exception ex)
       {
-        DiagnosticsService.GetDiagnosticsService(LoggerInstance.SchedulerService).ReportDiagnosticsInfo(DiagnosticLevel.Fine,
+        DiagnosticsService.GetDiagnosticsService(LoggerInstance.Scheduler).ReportDiagnosticsInfo(DiagnosticLevel.Fine,
           new object[0],
           "Thread name: " + Thread.CurrentThread.Name,
           ex.ToString(),

@@ -4,12 +4,11 @@ using System.Collections;
 using System.Threading;
 
 using Alphaleonis.Win32.Filesystem;
+using FileAttributes = System.IO.FileAttributes;
 
 using GarneVio.Business.Backuper;
 using GarneVio.Business.Backuper.Plugins.ExchangeVss;
 using GarneVio.Business.Backuper.ReparsePoints;
-using GarneVio.Business.Backuper.Streams;
-using GarneVio.Business.Backuper.UNCNetworkShare;
 using GarneVio.Business.Common;
 using GarneVio.Business.NetworkDriveMap;
 using GarneVio.Business.ResourceModel;
@@ -22,15 +21,10 @@ using GarneVio.Entities.Filtering;
 using GarneVio.Entities.Settings;
 using GarneVio.KnownObjects;
 using GarneVio.KnownObjects.Framework;
-using GarneVio.Localization.Resources;
 using GarneVio.Logging;
-using GarneVio.Plugins.Common.Base;
-using GarneVio.Plugins.HyperV.Model;
 using GarneVio.Plugins.SQLServer;
 using GarneVio.Plugins.Systemstate;
-using GarneVio.Service.Communication.Commands.Reporters;
 
-using MAPIPlugin.Log;
 using MAPIPlugin.Wrapper;
 
 namespace GarneVio.Business.Scheduler

@@ -1,11 +1,9 @@
 using System;
 using System.Runtime;
-using GarneVio.Business.Properties;
 using GarneVio.Client.Shared;
 using GarneVio.Client.Shared.IO;
 using GarneVio.Diagnostics.Interfaces;
 using GarneVio.KnownObjects;
-using GarneVio.Localization.Resources;
 using GarneVio.Logging;
 
 namespace GarneVio.Business.Scripts

@@ -42,7 +42,7 @@ namespace GarneVio.Client.Forms.Configuration
 			{
 				Task[] tasks = view.GetTasks();
 
-				for (var i = tasks.Length, j = 0; j < i; j++)
+				for (int i = tasks.Length, j = 0; j < i; j++)
 				{
 					if (tasks[j].View == "show-options")
 					{

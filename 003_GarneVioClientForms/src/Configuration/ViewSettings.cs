@@ -68,6 +68,11 @@ namespace GarneVio.Client.Forms.Configuration
 		/// <param name="formatProvider">Provided format information</param>
 		private void LoadTasks(XmlNode configNode, IFormatProvider formatProvider)
 		{
+			foreach (XmlNode taskNode in configNode.SelectNodes(TasksXPath))
+			{
+				Task task = new Task(taskNode, formatProvider);
+				tasks[task.HashCode()] = task;
+			}
 		}
 		#endregion
 

@@ -23,6 +23,11 @@ namespace GarneVio.Plugins.ExchangeServer
         /// <summary>
         /// Copies all log files and database files
         /// </summary>
-        COPY = 4
+        COPY = 4,
+
+        /// <summary>
+        /// Backs up the log files only
+        /// </summary>
+        LogDifferential = 5
     };
 }

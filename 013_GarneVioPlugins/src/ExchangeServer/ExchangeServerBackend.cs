@@ -222,6 +222,22 @@ namespace GarneVio.Plugins.ExchangeServer
         #region helpers
         public bool IsCircular(string storageGroupName)
         {
+            // Without a reachable directory (no domain, or no LDAP here) circular logging is taken as off:
+            // ESE itself then refuses an incremental backup of a circular-logged group with
+            // F_NOINCREMENTAL_WITHCIRCULARLOGGING, which asks for a full backup.
+            try
+            {
+                return this.IsCircularInDirectory(storageGroupName);
+            }
+            catch (Exception e)
+            {
+                DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Trace, new object[] { storageGroupName }, "Circular logging not read from the directory: " + e.Message);
+                return false;
+            }
+        }
+
+        private bool IsCircularInDirectory(string storageGroupName)
+        {
             DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Trace, new object[1], "Thread name: " + Thread.CurrentThread.Name);
 
             bool circularlogging = false;
@@ -1606,6 +1622,18 @@ namespace GarneVio.Plugins.ExchangeServer
                 {
                     Console.WriteLine("{0}", fi.FullName);
                 }
+            }
+
+            return hr;
+        }
+
+        unsafe public int RestoreAddDatabase(string name, Guid guid, ArrayList srcStreams, ArrayList dstStreams)
+        {
+            IntPtr dstNames = IntPtr.Zero;
+            int hr = this.ESEHelper.RestoreAddDatabase(name, (GUID*)&guid, this.ESECombineStrings(srcStreams), ref dstNames);
+            foreach (string dst in this.ESESplitStrings(dstNames))
+            {
+                dstStreams.Add(new FileInfo(dst));
             }
 
             return hr;

@@ -38,7 +38,7 @@ namespace GarneVio.Plugins.ExchangeVss
             {
                 base.CheckBoxState = value;
             
-            if(value == CheckBoxStates.True || value == CheckBoxStates.Unchecked){
+            if(value == CheckBoxStates.Checked || value == CheckBoxStates.Unchecked){
 
             foreach (ExchangeVssItem store in Children)
             {

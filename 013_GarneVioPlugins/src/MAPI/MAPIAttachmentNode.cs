@@ -13,7 +13,7 @@ namespace GarneVio.Plugins.MAPI
             MAPIPlugin.Wrapper.ATTACHMENT attachment)
             : base(false)
         {
-            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose1, new object[] { attachment }, System.Threading.Thread.CurrentThread.Name);
+            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose, new object[] { attachment }, System.Threading.Thread.CurrentThread.Name);
             SizeBytes = attachment.Size;
             Text = attachment.FileName;
             Type = PluginBackupItemType.Mapi_Attachment;
@@ -22,7 +22,7 @@ namespace GarneVio.Plugins.MAPI
         public MAPIAttachmentNode(XmlNode node)
             : base(node)
         {
-            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose1, new object[] { node }, System.Threading.Thread.CurrentThread.Name);
+            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose, new object[] { node }, System.Threading.Thread.CurrentThread.Name);
             Text = node.Attributes["FileName"].Value;
             Type = PluginBackupItemType.Mapi_Attachment;
             ImageIndex = 35;

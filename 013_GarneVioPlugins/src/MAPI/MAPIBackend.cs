@@ -17,15 +17,12 @@ namespace GarneVio.Plugins.MAPI
     using System.Data;
     using System.IO;
     using System.Xml;
-    using csiSchedule;
-    using GarneVio.BackupVss;
 
     using GarneVio.Common;
     using GarneVio.Common.XML;
     using GarneVio.Client.Shared.Common;
     using Microsoft.Win32;
 
-    using MAPIPlugin.UtilityClasses;
     using MAPIPlugin;
     using MAPIPlugin.Helpers;
     using MAPIPlugin.Wrapper;
@@ -138,7 +135,7 @@ namespace GarneVio.Plugins.MAPI
              string applicationTempDirectory, bool remote, string exchangeServer) {
              // Like every entry point below, the constructor first reports its arguments to the
              // diagnostics service at VERBOSE level, tagged with the current thread's name.
-             IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+             DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
              ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] { scheduleXmlFilePath, applicationTempDirectory},
                   System.Threading.Thread.CurrentThread.Name);
              _scheduleXmlFilePath = scheduleXmlFilePath;
@@ -313,12 +310,12 @@ namespace GarneVio.Plugins.MAPI
                                  System.Diagnostics.EventLogEntryType.Information);
                             break;
                         default:
-                            throw new MapiException((int)ErrorCode.INVALID_INFO_ERROR,
+                            throw new MapiException(MapiErrorCodes.INVALIDARGUMENT,
                                  String.Format("Unknown TRACE_MODE type: {0}", _traceMode));
                     }
                     break;
                 default:
-                    throw new MapiException((int)ErrorCode.INVALID_INFO_ERROR,
+                    throw new MapiException(MapiErrorCodes.INVALIDARGUMENT,
                          String.Format("Unknown TRACE_MODE type: {0}", _traceMode));
             }
         }
@@ -327,7 +324,7 @@ namespace GarneVio.Plugins.MAPI
         /// </summary>
         /// <returns>Xmldocument with the selection.</returns>
         private XmlDocument MakeSelectionXmlDocument() {
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {},
                  System.Threading.Thread.CurrentThread.Name);
             // The schedule file is required: if it is absent, a plain Exception is raised instead
@@ -346,7 +343,7 @@ namespace GarneVio.Plugins.MAPI
             XmlDocument executionSelection = new XmlDataDocument();
             XmlNode newRoot = executionSelection.CreateElement("root");
             executionSelection.AppendChild(newRoot);
-            MAPIHelper.CreateAttribute(newRoot, "Checked", false);
+            Global.CreateAttribute(newRoot, "Checked", false);
 
             XmlNode executionServer = null;
             XmlNode executionStore = null;
@@ -387,17 +384,17 @@ namespace GarneVio.Plugins.MAPI
                 if (executionServer == null) {
                     executionServer = executionSelection.CreateElement("server");
                     newRoot.AppendChild(executionServer);
-                    MAPIHelper.CreateAttribute(executionServer, "Name", dataNameParts[1]);
-                    MAPIHelper.CreateAttribute(executionServer, "Checked", false);
+                    Global.CreateAttribute(executionServer, "Name", dataNameParts[1]);
+                    Global.CreateAttribute(executionServer, "Checked", false);
 
                     executionStore = executionSelection.CreateElement("store");
                     executionServer.AppendChild(executionStore);
                     // The store ID comes from Path while its name comes from Name. ForMailboxes is
                     // always true here, so task selections never contain public folder stores.
-                    MAPIHelper.CreateAttribute(executionStore, "ID", dataPathParts[2]);
-                    MAPIHelper.CreateAttribute(executionStore, "Name", dataNameParts[2]);
-                    MAPIHelper.CreateAttribute(executionStore, "ForMailboxes", true);
-                    MAPIHelper.CreateAttribute(executionStore, "Checked", false);
+                    Global.CreateAttribute(executionStore, "ID", dataPathParts[2]);
+                    Global.CreateAttribute(executionStore, "Name", dataNameParts[2]);
+                    Global.CreateAttribute(executionStore, "ForMailboxes", true);
+                    Global.CreateAttribute(executionStore, "Checked", false);
                 }
 
                 // A new mailbox element is created for every resource, even when an earlier
@@ -405,21 +402,21 @@ namespace GarneVio.Plugins.MAPI
                 // two sibling mailbox elements, each holding one folder.
                 XmlNode itemBox = executionSelection.CreateElement("mailbox");
                 executionStore.AppendChild(itemBox);
-                MAPIHelper.CreateAttribute(itemBox, "ID", dataPathParts[3]);
-                MAPIHelper.CreateAttribute(itemBox, "Name", dataNameParts[3]);
+                Global.CreateAttribute(itemBox, "ID", dataPathParts[3]);
+                Global.CreateAttribute(itemBox, "Name", dataNameParts[3]);
                 // Example: a 4-part name gives a checked mailbox with no children. A 5-part name
                 // gives an unchecked mailbox holding one folder, built from name part 4 and path
                 // part 4.
-                MAPIHelper.CreateAttribute(itemBox, "Checked", Helper.IIf(dataNameParts.Length == 4, true, false));
+                Global.CreateAttribute(itemBox, "Checked", Helper.IIf(dataNameParts.Length == 4, true, false));
 
                 if (dataNameParts.Length > 4) {
                     XmlNode itemFolder = executionSelection.CreateElement("folder");
                     itemBox.AppendChild(itemFolder);
                     // The switch above limits the length to 4 or 5, so inside this branch it is
                     // always 5 and the folder is always checked.
-                    MAPIHelper.CreateAttribute(itemFolder, "Checked", Helper.IIf(dataNameParts.Length == 5, true, false));
-                    MAPIHelper.CreateAttribute(itemFolder, "Name", dataNameParts[4]);
-                    MAPIHelper.CreateAttribute(itemFolder, "ID", dataPathParts[4]);
+                    Global.CreateAttribute(itemFolder, "Checked", Helper.IIf(dataNameParts.Length == 5, true, false));
+                    Global.CreateAttribute(itemFolder, "Name", dataNameParts[4]);
+                    Global.CreateAttribute(itemFolder, "ID", dataPathParts[4]);
                 }
             }
             return executionSelection;
@@ -432,7 +429,7 @@ namespace GarneVio.Plugins.MAPI
         /// It is responsible for deleting the directory of the execution's backup.
         /// </summary>
         public void BackupDirectoryDelete() {
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {},
                  System.Threading.Thread.CurrentThread.Name);
 
@@ -447,7 +444,7 @@ namespace GarneVio.Plugins.MAPI
                     // set.
                     Directory.Delete(_backupDirectory, true);
                 } catch (IOException ioex) {
-                    IDiagnosticsService ds2 = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+                    DiagnosticsService ds2 = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
                     ds2.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {},
                          System.Threading.Thread.CurrentThread.Name, ioex.Message, ioex.StackTrace);
                     Directory.Delete(_backupDirectory, true);
@@ -462,7 +459,7 @@ namespace GarneVio.Plugins.MAPI
         /// <param name="storesDirectory">Directory that will contain the Xml file Stores.xml.</param>
         /// <returns>List with the XML_FILE structs necessary to perform the backup of the current execution.</returns>
         public ArrayList BackupDirectoryCreate(string storesDirectory) {
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {storesDirectory},
                  System.Threading.Thread.CurrentThread.Name);
 
@@ -485,7 +482,7 @@ namespace GarneVio.Plugins.MAPI
             } else {
                 root = storesFile.CreateElement("root");
                 storesFile.AppendChild(root);
-                MAPIHelper.CreateAttribute(root, "ServerName", _serverName);
+                Global.CreateAttribute(root, "ServerName", _serverName);
             }
 
             // Iterates the store elements under the selection's single server. The loop also
@@ -529,7 +526,7 @@ namespace GarneVio.Plugins.MAPI
                         // The known store's folder name is copied onto the selection's store
                         // element, so the selection carries the same numbered folder that
                         // Stores.xml records.
-                        MAPIHelper.CreateAttribute(store, "FolderName", storeFolder);
+                        Global.CreateAttribute(store, "FolderName", storeFolder);
                         continue;
                     }
                 }
@@ -538,19 +535,19 @@ namespace GarneVio.Plugins.MAPI
                 // this call returns no XML_FILE entry for it.
                 XmlNode nStore = storesFile.CreateElement("store");
                 root.AppendChild(nStore);
-                MAPIHelper.CreateAttribute(nStore, "ID", storeID);
-                MAPIHelper.CreateAttribute(nStore, "Name", storeName);
-                MAPIHelper.CreateAttribute(nStore, "ForMailboxes", forMailboxes);
+                Global.CreateAttribute(nStore, "ID", storeID);
+                Global.CreateAttribute(nStore, "Name", storeName);
+                Global.CreateAttribute(nStore, "ForMailboxes", forMailboxes);
 
                 // The folder number is the root's child count after the append, formatted with
                 // NAME_FORMAT, whose zeros are digit placeholders. The first store becomes
                 // 000-000-001 and the third 000-000-003; a count of 1234 gives 000-001-234.
                 // Numbers stay unique only while no store element is removed from the file.
                 string auxName = string.Format("{0:" + NAME_FORMAT + "}", root.ChildNodes.Count);
-                MAPIHelper.CreateAttribute(nStore, "FolderName", auxName);
+                Global.CreateAttribute(nStore, "FolderName", auxName);
                 update = true;
 
-                MAPIHelper.CreateAttribute(store, "FolderName", auxName);
+                Global.CreateAttribute(store, "FolderName", auxName);
             }
 
             // The file is rewritten only when a store was added. Runs that only reuse known stores
@@ -571,7 +568,7 @@ namespace GarneVio.Plugins.MAPI
         /// </summary>
         /// <param name="serverTn">Server node. Parent of the nodes to add.</param>
         public void Nodes_AddStoreNodes(TreeNode serverTn) {
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {serverTn},
                  System.Threading.Thread.CurrentThread.Name);
 
@@ -609,7 +606,7 @@ namespace GarneVio.Plugins.MAPI
         /// </summary>
         /// <param name="parentFolderTn">Folder parent node. Parent of the nodes to add.</param>
         public void Nodes_AddFolderNodes(TreeNode parentFolderTn) {
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {parentFolderTn},
                  System.Threading.Thread.CurrentThread.Name);
 
@@ -651,7 +648,7 @@ namespace GarneVio.Plugins.MAPI
         /// </summary>
         /// <param name="mailboxTn">Mailbox node. Parent of the nodes to add.</param>
         public void Nodes_AddMailboxFolderNodes(TreeNode mailboxTn) {
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {mailboxTn},
                  System.Threading.Thread.CurrentThread.Name);
 
@@ -708,7 +705,7 @@ namespace GarneVio.Plugins.MAPI
         /// <param name="publicFolderStoreTn">Public store folder node. Parent of the nodes to add.</param>
         public void Nodes_AddPublicFolderNodes(TreeNode publicFolderStoreTn)
         {
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {publicFolderStoreTn},
                  System.Threading.Thread.CurrentThread.Name);
 
@@ -754,7 +751,7 @@ namespace GarneVio.Plugins.MAPI
         /// <param name="mailboxStoreTn">Mailbox store node. Parent of the nodes to add.</param>
         public void Nodes_AddMailboxNodes(TreeNode mailboxStoreTn)
         {
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {mailboxStoreTn},
                  System.Threading.Thread.CurrentThread.Name);
 
@@ -799,7 +796,7 @@ namespace GarneVio.Plugins.MAPI
         /// <param name="node">Node.</param>
         /// <returns>Folder/Mailbox ID.</returns>
         private string GetParentFolderID(XmlNode node) {
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {node},
                  System.Threading.Thread.CurrentThread.Name);
 
@@ -825,7 +822,7 @@ namespace GarneVio.Plugins.MAPI
         /// <param name="node">Node.</param>
         /// <returns>ID of store.</returns>
         private string GetStoreID(XmlNode node) {
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {node},
                  System.Threading.Thread.CurrentThread.Name);
 
@@ -853,7 +850,7 @@ namespace GarneVio.Plugins.MAPI
         /// <param name="node">Node.</param>
         /// <returns>Folder/Mailbox ID.</returns>
         private long NodeGetItemsCount(XmlNode node, Mapi33Wrapper m33w) {
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {node, m33w},
                  System.Threading.Thread.CurrentThread.Name);
 
@@ -880,10 +877,10 @@ namespace GarneVio.Plugins.MAPI
                     // Message nodes are never expected in the selection, and a checked server or
                     // store falls into the default case. Both throw instead of counting zero.
                     case "message":
-                        throw new MapiException((int) ErrorCode.INVALID_INFO_ERROR,
+                        throw new MapiException(MapiErrorCodes.INVALIDARGUMENT,
                              string.Format("Argument 'node' defined an unexpected object type: '{0}'", node.Name));
                     default:
-                        throw new MapiException((int) ErrorCode.INVALID_INFO_ERROR,
+                        throw new MapiException(MapiErrorCodes.INVALIDARGUMENT,
                              string.Format("Argument 'node' defined an unhandled object type: '{0}'", node.Name));
                 }
             } else {
@@ -901,7 +898,7 @@ namespace GarneVio.Plugins.MAPI
         /// <returns>Elements to process.</returns>
         public long GetItemsTotalCount()
         {
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {},
                  System.Threading.Thread.CurrentThread.Name);
 
@@ -934,23 +931,23 @@ namespace GarneVio.Plugins.MAPI
         /// <param name="e">Mapi event data.</param>
         private void m33w_ObjectSignaled(object sender, ObjectEventArgs e) {
 
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] { sender, e },
                  System.Threading.Thread.CurrentThread.Name);
 
-            // Only message events are forwarded. Events for folders, mailboxes and other objects
-            // are dropped before any action check.
-            if (e.ObjectType != OBJECT_TYPE.MESSAGE) { return; }
+            // Only events of the backed-up items (PST folders) are forwarded. Events for mailboxes
+            // and other objects are dropped before any action check.
+            if (e.ObjectType != OBJECT_TYPE.MAPI_PST_FOLDER) { return; }
 
             switch (e.ActionType) {
-                case ACTION_TYPE.PROCESS:
-                case ACTION_TYPE.SUCCESS:
-                case ACTION_TYPE.WARNING:
-                case ACTION_TYPE.NOTIFY:
-                    // PROCESS events are forwarded only when the event is marked IsBackup, while
-                    // SUCCESS, WARNING and NOTIFY always are. Nothing is raised when no listener
+                case ACTION_TYPE.BACKED_UP:
+                case ACTION_TYPE.RESTORED:
+                case ACTION_TYPE.NOT_FOUND:
+                case ACTION_TYPE.NOTIFIED:
+                    // BACKED_UP events are forwarded only when the event is marked IsBackup, while
+                    // RESTORED, NOT_FOUND and NOTIFIED always are. Nothing is raised when no listener
                     // is attached.
-                    if (e.ActionType == ACTION_TYPE.PROCESS && !e.IsBackup) { return; }
+                    if (e.ActionType == ACTION_TYPE.BACKED_UP && !e.IsBackup) { return; }
                     if (ObjectSignaled == null) { return; }
 
                     MAPIEventArgs mea = new MAPIEventArgs(e);
@@ -959,7 +956,7 @@ namespace GarneVio.Plugins.MAPI
                     try {
                         ObjectSignaled(this, mea);
                     } catch (Exception ex) {
-                        IDiagnosticsService ds2 = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+                        DiagnosticsService ds2 = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
                         ds2.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {},
                              System.Threading.Thread.CurrentThread.Name, ex.Message, ex.StackTrace);
                     }
@@ -987,7 +984,7 @@ namespace GarneVio.Plugins.MAPI
         /// </returns>
         public int Backup(GarneVio.Interfaces.INotifier subject)
         {
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {},
                  System.Threading.Thread.CurrentThread.Name);
 
@@ -1029,7 +1026,7 @@ namespace GarneVio.Plugins.MAPI
         /// </summary>
         /// <returns></returns>
         public TreeNode GetRestoreRootItem() {
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] { },
                  System.Threading.Thread.CurrentThread.Name);
 
@@ -1042,7 +1039,7 @@ namespace GarneVio.Plugins.MAPI
                 node = new MAPIRootNode(null);
                 root = node.AddNode(null, true);
             } catch (Exception ex) {
-                IDiagnosticsService ds2 = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+                DiagnosticsService ds2 = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
                 ds2.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] { },
                      System.Threading.Thread.CurrentThread.Name, ex.Message, ex.StackTrace);
                 Logging.EventLogWriter.WriteError("Error getting root item for MS Exchange folder level items", ex,
@@ -1059,7 +1056,7 @@ namespace GarneVio.Plugins.MAPI
         /// <param name="explorerTree"></param>
         /// <returns></returns>
         public TreeNode GetRestoreItems(XmlDocument explorerTree) {
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {explorerTree},
                  System.Threading.Thread.CurrentThread.Name);
 
@@ -1100,7 +1097,7 @@ namespace GarneVio.Plugins.MAPI
                 // Any failure discards the partly built tree. The error is written to the event
                 // log with the Restore action, and an error root built from the exception replaces
                 // the tree.
-                IDiagnosticsService ds2 = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+                DiagnosticsService ds2 = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
                 ds2.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {},
                      System.Threading.Thread.CurrentThread.Name, ex.Message, ex.StackTrace);
                 Logging.EventLogWriter.WriteError("Error retrieving root items for MS Exchange folder level items", ex,
@@ -1122,7 +1119,7 @@ namespace GarneVio.Plugins.MAPI
         /// <param name="restoreDirectory"></param>
         /// <returns></returns>
         public bool Restore(string backupDirectory, string serverName, bool clearMailbox, bool overwrite, GarneVio.Interfaces.INotifier subject, string restoreDirectory) {
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {backupDirectory, serverName, clearMailbox,
                 overwrite, restoreDirectory}, System.Threading.Thread.CurrentThread.Name);
 
@@ -1240,7 +1237,7 @@ namespace GarneVio.Plugins.MAPI
         /// <param name="folder">Folder.</param>
         /// <param name="parent">Parent node.</param>
         private void AddFolderNodes(FOLDER folder, TreeNode parent) {
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {folder, parent},
                  System.Threading.Thread.CurrentThread.Name);
 
@@ -1258,7 +1255,7 @@ namespace GarneVio.Plugins.MAPI
         /// <param name="folder">Folder.</param>
         /// <param name="parent">Parent node.</param>
         private void AddFolderNodes(XmlNode folder, TreeNode parent) {
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {folder, parent},
                  System.Threading.Thread.CurrentThread.Name);
 
@@ -1279,7 +1276,7 @@ namespace GarneVio.Plugins.MAPI
         /// <param name="messages">Messages.</param>
         /// <param name="parent">Parent node.</param>
         private void AddMessageNodes(MESSAGE[] messages, TreeNode parent) {
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {messages, parent},
                  System.Threading.Thread.CurrentThread.Name);
 
@@ -1297,7 +1294,7 @@ namespace GarneVio.Plugins.MAPI
         /// <param name="messages">Messages.</param>
         /// <param name="parent">Parent node.</param>
         private void AddMessageNodes(XmlNodeList messages, TreeNode parent) {
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {messages, parent},
                  System.Threading.Thread.CurrentThread.Name);
 
@@ -1337,7 +1334,7 @@ namespace GarneVio.Plugins.MAPI
         /// <returns>TreeNode with the backup's tree selection.</returns>
         public TreeNode GetBackupItems()
         {
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] { },
                  System.Threading.Thread.CurrentThread.Name);
 
@@ -1375,7 +1372,7 @@ namespace GarneVio.Plugins.MAPI
                     m33w.Uninitialize();
                 }
             } catch (Exception ex) {
-                IDiagnosticsService ds2 = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+                DiagnosticsService ds2 = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
                 ds2.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {},
                      System.Threading.Thread.CurrentThread.Name, ex.Message, ex.StackTrace);
                 // Any failure replaces the whole tree with an error root, even after some servers
@@ -1395,7 +1392,7 @@ namespace GarneVio.Plugins.MAPI
         /// <param name="root">Root node of the backup's tree selection.</param>
         public void GetBackupItems(ref TreeNode root)
         {
-            IDiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+            DiagnosticsService ds = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
             ds.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] { },
                  System.Threading.Thread.CurrentThread.Name);
 
@@ -1426,7 +1423,7 @@ namespace GarneVio.Plugins.MAPI
                     m33w.Uninitialize();
                 }
             } catch (Exception ex) {
-                IDiagnosticsService ds2 = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
+                DiagnosticsService ds2 = GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance;
                 ds2.ReportDiagnosticsInfo(DiagnosticLevel.VERBOSE, new object[] {},
                      System.Threading.Thread.CurrentThread.Name, ex.Message, ex.StackTrace);
                 Logging.EventLogWriter.WriteError("Error getting MS Exchange folder level items that can be backed up",

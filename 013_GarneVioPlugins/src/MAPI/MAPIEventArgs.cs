@@ -16,7 +16,7 @@ namespace GarneVio.Plugins.MAPI
         public MAPIEventArgs(ObjectEventArgs e)
         {
             this.Timestamp = DateTime.Now;
-            this.ActionType = e.ActionType;
+            this.ActionType = (MAPI_ACTION_TYPE)e.ActionType;
             this.Info = e.Info;
             this.ObjectName = e.ObjectName;
             this.ObjectFileSize = e.ObjectFileSize;

@@ -22,7 +22,7 @@ namespace GarneVio.Plugins.MAPI
 
         public MAPIFolderNode(MAPIPlugin.Wrapper.FOLDER folder)
         {
-            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose1, new object[] { folder }, System.Threading.Thread.CurrentThread.Name);
+            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose, new object[] { folder }, System.Threading.Thread.CurrentThread.Name);
             _name = folder.Name;
             _type = folder.Type;
             _isSystem = folder.IsSystem;
@@ -40,7 +40,7 @@ namespace GarneVio.Plugins.MAPI
         public MAPIFolderNode(XmlNode node)
             : base(node)
         {
-            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose1, new object[] { node }, System.Threading.Thread.CurrentThread.Name);
+            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose, new object[] { node }, System.Threading.Thread.CurrentThread.Name);
             if (!Boolean.Parse(node.Attributes["IsTop"].Value))
             {//1. this is node for MAPI folder
                 _name = node.Attributes["Name"].Value;
@@ -60,7 +60,7 @@ namespace GarneVio.Plugins.MAPI
 
         private MAPIPlugin.Wrapper.FOLDER_TYPE StringToEnum(string value)
         {
-            Type folderType = MAPIPlugin.Wrapper.FOLDER_TYPE.Contacts.GetType();
+            Type folderType = MAPIPlugin.Wrapper.FOLDER_TYPE.CONTACTS.GetType();
             return (MAPIPlugin.Wrapper.FOLDER_TYPE)Enum.Parse(folderType, value);
         }
 
@@ -103,37 +103,37 @@ namespace GarneVio.Plugins.MAPI
             {
                 switch (_type)
                 {
-                    case MAPIPlugin.Wrapper.FOLDER_TYPE.Calendar:
+                    case MAPIPlugin.Wrapper.FOLDER_TYPE.CALENDAR:
                         index = IMAGE_INDEX.Calendar;
                         break;
-                    case MAPIPlugin.Wrapper.FOLDER_TYPE.Contacts:
+                    case MAPIPlugin.Wrapper.FOLDER_TYPE.CONTACTS:
                         index = IMAGE_INDEX.Contacts;
                         break;
-                    case MAPIPlugin.Wrapper.FOLDER_TYPE.DeletedItems:
+                    case MAPIPlugin.Wrapper.FOLDER_TYPE.DELETED_ITEMS:
                         index = IMAGE_INDEX.DeletedItems;
                         break;
-                    case MAPIPlugin.Wrapper.FOLDER_TYPE.Drafts:
+                    case MAPIPlugin.Wrapper.FOLDER_TYPE.DRAFTS:
                         index = IMAGE_INDEX.Drafts;
                         break;
-                    case MAPIPlugin.Wrapper.FOLDER_TYPE.Inbox:
+                    case MAPIPlugin.Wrapper.FOLDER_TYPE.INBOX:
                         index = IMAGE_INDEX.Inbox;
                         break;
-                    case MAPIPlugin.Wrapper.FOLDER_TYPE.Journal:
+                    case MAPIPlugin.Wrapper.FOLDER_TYPE.JOURNAL:
                         index = IMAGE_INDEX.Journal;
                         break;
-                    case MAPIPlugin.Wrapper.FOLDER_TYPE.Junk:
+                    case MAPIPlugin.Wrapper.FOLDER_TYPE.JUNK:
                         index = IMAGE_INDEX.Junk;
                         break;
-                    case MAPIPlugin.Wrapper.FOLDER_TYPE.Notes:
+                    case MAPIPlugin.Wrapper.FOLDER_TYPE.NOTES:
                         index = IMAGE_INDEX.Notes;
                         break;
-                    case MAPIPlugin.Wrapper.FOLDER_TYPE.Outbox:
+                    case MAPIPlugin.Wrapper.FOLDER_TYPE.OUTBOX:
                         index = IMAGE_INDEX.Outbox;
                         break;
-                    case MAPIPlugin.Wrapper.FOLDER_TYPE.SentItems:
+                    case MAPIPlugin.Wrapper.FOLDER_TYPE.SENT_ITEMS:
                         index = IMAGE_INDEX.SentItems;
                         break;
-                    case MAPIPlugin.Wrapper.FOLDER_TYPE.Tasks:
+                    case MAPIPlugin.Wrapper.FOLDER_TYPE.TASKS:
                         index = IMAGE_INDEX.Tasks;
                         break;
                     default:

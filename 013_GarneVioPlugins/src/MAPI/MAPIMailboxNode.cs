@@ -21,7 +21,7 @@ namespace GarneVio.Plugins.MAPI
         public MAPIMailboxNode(MAPIPlugin.Wrapper.MAILBOX mailbox)
             : base(mailbox.IsAccessible && mailbox.IsLinkedToUser && !mailbox.HasError)
         {
-            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose1, new object[] { mailbox }, System.Threading.Thread.CurrentThread.Name);
+            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose, new object[] { mailbox }, System.Threading.Thread.CurrentThread.Name);
             _IsErrorNode = mailbox.HasError;
             _name = mailbox.Name;
             _hasMessages = mailbox.HasMessages;
@@ -39,7 +39,7 @@ namespace GarneVio.Plugins.MAPI
         public MAPIMailboxNode(XmlNode node)
             : base(node)
         {
-            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose1, new object[] { node }, System.Threading.Thread.CurrentThread.Name);
+            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose, new object[] { node }, System.Threading.Thread.CurrentThread.Name);
             _name = node.Attributes["Name"].Value;
             _accessible = true;//assume true
             _linkedToUser = true;//assume true
@@ -129,7 +129,7 @@ namespace GarneVio.Plugins.MAPI
             get { return _linkedToUser; }
             set
             {
-                DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose1, new object[0], System.Threading.Thread.CurrentThread.Name);
+                DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose, new object[0], System.Threading.Thread.CurrentThread.Name);
                 if (value == this._linkedToUser)
                 {
                     return;
@@ -151,7 +151,7 @@ namespace GarneVio.Plugins.MAPI
             get { return _accessible; }
             set
             {
-                DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose1, new object[0], System.Threading.Thread.CurrentThread.Name);
+                DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose, new object[0], System.Threading.Thread.CurrentThread.Name);
                 if (value == this._accessible)
                 {
                     return;

@@ -17,7 +17,7 @@ namespace GarneVio.Plugins.MAPI
         public MAPIMailboxStoreNode(MAPIPlugin.Wrapper.MAILBOX_STORE_INFO mailboxStoreInfo)
             : base(false)
         {
-            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose1, new object[] { mailboxStoreInfo }, System.Threading.Thread.CurrentThread.Name);
+            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose, new object[] { mailboxStoreInfo }, System.Threading.Thread.CurrentThread.Name);
             _name = mailboxStoreInfo.Name;
             _mounted = mailboxStoreInfo.IsMounted;
             _mailboxesCount = 0;
@@ -31,7 +31,7 @@ namespace GarneVio.Plugins.MAPI
         public MAPIMailboxStoreNode(XmlNode node)
             : base(false)
         {
-            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose1, new object[] { node }, System.Threading.Thread.CurrentThread.Name);
+            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose, new object[] { node }, System.Threading.Thread.CurrentThread.Name);
             _name = node.Attributes["Name"].Value;
             _mounted = true;//assume true
             Type = PluginBackupItemType.Mapi_MailboxStore;

@@ -53,7 +53,7 @@ namespace GarneVio.Plugins.MAPI
             this.SizeBytes = publicFolder.Size;
             this.Text = this._name;
             this.Type = PluginBackupItemType.Mapi_PublicFolder;
-            this.ImageIndex = (int)IMAGE_INDEX.Folder;
+            this.ImageIndex = (int)IMAGE_INDEX.UserFolder;
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace GarneVio.Plugins.MAPI
 
             this.Text = this._name;
             this.Type = PluginBackupItemType.Mapi_PublicFolder;
-            this.ImageIndex = (int)IMAGE_INDEX.Folder;
+            this.ImageIndex = (int)IMAGE_INDEX.UserFolder;
         }
         #endregion constructors
 

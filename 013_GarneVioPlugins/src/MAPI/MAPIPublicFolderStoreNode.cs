@@ -18,7 +18,7 @@ namespace GarneVio.Plugins.MAPI
         public MAPIPublicFolderStoreNode(MAPIPlugin.Wrapper.PUBLIC_FOLDER_STORE_INFO publicFolderStoreInfo)
             : base(false)
         {
-            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose1, new object[] { publicFolderStoreInfo }, System.Threading.Thread.CurrentThread.Name);
+            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose, new object[] { publicFolderStoreInfo }, System.Threading.Thread.CurrentThread.Name);
             _name = publicFolderStoreInfo.Name;
             _mounted = publicFolderStoreInfo.IsMounted;
             _hasMessages = publicFolderStoreInfo.MessagesCount > 0;
@@ -35,7 +35,7 @@ namespace GarneVio.Plugins.MAPI
         public MAPIPublicFolderStoreNode(XmlNode node)
             : base(false)
         {
-            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose1, new object[] { node }, System.Threading.Thread.CurrentThread.Name);
+            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose, new object[] { node }, System.Threading.Thread.CurrentThread.Name);
             _name = node.Attributes["Name"].Value;
             _mounted = true;//assume true
             _hasMessages = node.SelectNodes("message").Count > 0;
@@ -95,7 +95,7 @@ namespace GarneVio.Plugins.MAPI
             get { return _mounted; }
             set
             {
-                DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose1, new object[0], System.Threading.Thread.CurrentThread.Name);
+                DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose, new object[0], System.Threading.Thread.CurrentThread.Name);
                 if (value == this._mounted)
                 {
                     return;

@@ -48,11 +48,11 @@ namespace GarneVio.Plugins.MAPI
 
         public int Add(XmlNode node)
         {
-            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose1, new object[] { node }, System.Threading.Thread.CurrentThread.Name);
+            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose, new object[] { node }, System.Threading.Thread.CurrentThread.Name);
             VERSION version = new VERSION();
             version.Number = uint.Parse(node.Attributes["Number"].Value);
-            version.Created = MAPIHelper.StringToDateTime(node.Attributes["Created"].Value);
-            version.Modified = MAPIHelper.StringToDateTime(node.Attributes["Modified"].Value);
+            version.Created = MAPIPlugin.Helpers.Global.StringToDateTime(node.Attributes["Created"].Value);
+            version.Modified = MAPIPlugin.Helpers.Global.StringToDateTime(node.Attributes["Modified"].Value);
             version.Size = long.Parse(node.Attributes["Size"].Value);
             version.ComputerName = node.OwnerDocument.FirstChild.Attributes["ServerName"].Value;
             version.StoreFolderName = node.Attributes["StoreFolderName"].Value;

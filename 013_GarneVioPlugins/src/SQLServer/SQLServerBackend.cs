@@ -16,7 +16,6 @@ using GarneVio.Logging;
 using GarneVio.KnownObjects;
 using GarneVio.Client.Shared.SystemCore.Win32;
 using GarneVio.Resources;
-using GarneVio.Plugins.Configs;
 using GarneVio.Plugins.Interfaces;
 using GarneVio.Plugins.Enums;
 

@@ -518,7 +518,7 @@ namespace GarneVio.Plugins.SystemState
         /// <returns></returns>
         public bool Backup()
         {        
-			this.WorkingDirectory = "C:";
+			this.WorkingDirectory = Path.GetPathRoot(Environment.CurrentDirectory);
 			this.Program = "ntbackup";
 			this.Arguments = "backup systemstate";
 

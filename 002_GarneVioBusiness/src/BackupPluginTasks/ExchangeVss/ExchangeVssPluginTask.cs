@@ -84,17 +84,17 @@ namespace GarneVio.Business.BackupPluginTasks.ExchangeVss
 		{
 			switch (type)
 			{
-					case PluginConstants.ExchangeVssStores:
+					case PluginPropertyConstants.ExchangeVssStores:
 					return SerializeObject(ExchangeVssStores);
 					
-					case PluginConstants.ForceFullBackupMethod:
+					case PluginPropertyConstants.ForceFullBackupMethod:
 					if (ExchangePluginTaskDo.ExchangeVssResources.Any())
 					{
 						return SerializeObject(ExchangePluginTaskDo.ExchangeVssResources.First().ForceBackupMethod);
 					}
-					return SerializeObject(ForceFullBackupType.DoNotForce);
+					return SerializeObject(ForceFullBackupType.Never);
 					
-					case PluginConstants.ExchangeTruncateLogs:
+					case PluginPropertyConstants.ExchangeTruncateLogs:
 					return SerializeObject(ExchangeTruncateLogs);
 			}
 
@@ -115,18 +115,18 @@ namespace GarneVio.Business.BackupPluginTasks.ExchangeVss
 		{
 			switch (type)
 			{
-				case PluginConstants.ExchangeVssStores:
+				case PluginPropertyConstants.ExchangeVssStores:
 					ExchangeVssStores.Add(DeserializeObject<ClientExchangeStore>(jsonObject));
 					break;
 
-				case PluginConstants.ForceFullBackupMethod:
+				case PluginPropertyConstants.ForceFullBackupMethod:
 					ForceFullBackupType forceFullBackup = DeserializeObject<ForceFullBackupType>(jsonObject);
 					foreach (ExchangeResourceDo exchangeResourceDo in ExchangePluginTaskDo.ExchangeVssResources)
 					{
 						exchangeResourceDo.ForceBackupMethod = forceFullBackup;
 					}
 					break;
-				case PluginConstants.ExchangeTruncateLogs:
+				case PluginPropertyConstants.ExchangeTruncateLogs:
 					ExchangeTruncateLogs = DeserializeObject<bool>(jsonObject);
 					break;
 			}

@@ -30,10 +30,10 @@ namespace GarneVio.Business.BackupPluginTasks.File
             {
                 switch (this.FilterType)
                 {
-                    case DataFilterType.Except:
+                    case DataFilterType.ExceptFiles:
                         return this.ExceptFilesFilter;
 
-                    case DataFilterType.Only:
+                    case DataFilterType.OnlyFiles:
                         return this.OnlyFilesFilter;
 
                     default:

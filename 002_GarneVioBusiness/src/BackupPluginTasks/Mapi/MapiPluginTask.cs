@@ -70,10 +70,10 @@ namespace GarneVio.Business.BackupPluginTasks.Mapi
 		{
 			switch (type)
 			{
-				case PluginConstants.MAPIResources:
+				case PluginPropertyConstants.MAPIResources:
 					MAPIResources.Add(DeserializeObject<ClientMAPIResource>(jsonObject));
 					break;
-				case PluginConstants.MAPIResourceString:
+				case PluginPropertyConstants.MAPIResourceString:
 					MAPIResources.Add(new Resource(DeserializeObject<string>(jsonObject)));
 					break;
 			}
@@ -83,7 +83,7 @@ namespace GarneVio.Business.BackupPluginTasks.Mapi
 		{
 			switch (type)
 			{
-				case PluginConstants.MAPIResources:
+				case PluginPropertyConstants.MAPIResources:
 					return SerializeObject(MAPIResources);
 			}
 

@@ -89,7 +89,7 @@ namespace GarneVio.Business.BackupPluginTasks.Sql
                     return this.SerializeObject(this.SqlDatabases);
 
                 case PluginPropertyConstants.ForceFullBackupMethod:
-                    ForceFullBackupType result = ForceFullBackupType.None;
+                    ForceFullBackupType result = ForceFullBackupType.Always;
                     
                     if (this.SqlPluginTaskDo.SqlResources.Any())
                     {

@@ -1,4 +1,3 @@
-using GarneVio.Business.Sender.SenderService;
 using GarneVio.KnownObjects;
 
 namespace GarneVio.Business.Backuper.CheckSum

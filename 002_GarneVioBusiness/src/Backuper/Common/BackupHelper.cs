@@ -186,7 +186,7 @@ namespace GarneVio.Business.Backuper.Common
             return information;
         }
 
-        public static int CompareVersions(string version1, int[] version2)
+        public static int CompareVersions(string version1, params int[] version2)
         {
             int num = 1;
             try

@@ -38,7 +38,7 @@ namespace GarneVio.Business.Backuper.Common
         /// of SQL differential backups.
         /// </summary>
         /// <param name="database"></param>
-        /// <returns>PluginBackupMethod.Full or PluginBackupMethod.Patch</returns>
+        /// <returns>PluginBackupMethod.FULL or PluginBackupMethod.Patch</returns>
         public PluginBackupMethod AdviseOnMethod(ClientSQLDatabase database)
         {
 
@@ -69,10 +69,10 @@ namespace GarneVio.Business.Backuper.Common
 
             switch (database.ForeBackupMethod)
             {
-                case ForceFullBackupType.Full:
-                    sqlDatabase.BackupMethod = PluginBackupMethod.Full;
+                case ForceFullBackupType.Always:
+                    sqlDatabase.BackupMethod = PluginBackupMethod.FULL;
                     break;
-                case ForceFullBackupType.Differential:
+                case ForceFullBackupType.Never:
                     sqlDatabase.BackupMethod = PluginBackupMethod.Patch;
                     break;
                 case ForceFullBackupType.Auto:
@@ -87,13 +87,13 @@ namespace GarneVio.Business.Backuper.Common
                 var localDatabaseLastBackupDate = backend.GetLastBackupDateForDatabase(sqlDatabase.Name);
                 if (localDatabaseLastBackupDate == DateTime.MinValue || serverStoredFullBackupDate == DateTime.MinValue)
                 {
-                    sqlDatabase.BackupMethod = PluginBackupMethod.Full;
+                    sqlDatabase.BackupMethod = PluginBackupMethod.FULL;
                     EventLogWriter.WriteInformation(MessageFormat.DoFormat(ResourceStrings.
                                                         GetString("NO_FULL_BACKUP_AVALIBLE"), sqlDatabase.Name),LogAction.Backup, LogType.SQLPlugin);
                 }
                 else if (localDatabaseLastBackupDate != serverStoredFullBackupDate)
                 {
-                    sqlDatabase.BackupMethod = PluginBackupMethod.Full;
+                    sqlDatabase.BackupMethod = PluginBackupMethod.FULL;
                     EventLogWriter.WriteInformation(MessageFormat.DoFormat(ResourceStrings.
                                                         GetString("INVALID_FULL_BACKUP_AVALIBLE"), sqlDatabase.Name),
                                                      LogAction.Backup, LogType.SQLPlugin);
@@ -147,7 +147,7 @@ namespace GarneVio.Business.Backuper.Common
 
             if (allFileVersionsOnServer.Length == 0)
             {
-                methodToUse = PluginBackupMethod.Full; // File does not yet exist on server.
+                methodToUse = PluginBackupMethod.FULL; // File does not yet exist on server.
             }
 
             //One ore multiple files exist, LAST and LAST...
@@ -177,7 +177,7 @@ namespace GarneVio.Business.Backuper.Common
 
                             if (latestServerVersionSize < 1024)
                             {
-                                methodToUse = PluginBackupMethod.Full;
+                                methodToUse = PluginBackupMethod.FULL;
                                 DiagnosticsService.Instance.
                                    ReportDiagnosticsInfo(DiagnosticLevel.Low, new object[] { localFile, resourceFileType }, "Plugin Backup Method => FULL (no file or file too small for diff)");
                             }
@@ -190,7 +190,7 @@ namespace GarneVio.Business.Backuper.Common
                             {
                                 DiagnosticsService.Instance.
                                 ReportDiagnosticsInfo(DiagnosticLevel.Low, new object[] { localFile, resourceFileType }, "Must not happen (differential exists without => FULL).");
-                                methodToUse = PluginBackupMethod.Full;
+                                methodToUse = PluginBackupMethod.FULL;
                             }
                             else
                             {
@@ -216,11 +216,11 @@ namespace GarneVio.Business.Backuper.Common
 
                                 if (latestServerVersionSize == 0)
                                 {
-                                    methodToUse = PluginBackupMethod.Full;
+                                    methodToUse = PluginBackupMethod.FULL;
                                 }
                                 else if (latestServerVersionSize > (ServiceSettingsEngine.Instance.Settings.ThresholdFullBackup / 100d) * sourceFileSize)
                                 {
-                                    methodToUse = PluginBackupMethod.Full;
+                                    methodToUse = PluginBackupMethod.FULL;
                                 }
                                 else
                                 {
@@ -239,7 +239,7 @@ namespace GarneVio.Business.Backuper.Common
                             {
                                 DiagnosticsService.Instance.
                                 ReportDiagnosticsInfo(DiagnosticLevel.Low, new object[] { localFile, resourceFileType }, "Must not happen (differential exists without => FULL).");
-                                methodToUse = PluginBackupMethod.Full;
+                                methodToUse = PluginBackupMethod.FULL;
                             }
                             else
                             {
@@ -265,11 +265,11 @@ namespace GarneVio.Business.Backuper.Common
 
                                 if (latestServerVersionSize == 0)
                                 {
-                                    methodToUse = PluginBackupMethod.Full;
+                                    methodToUse = PluginBackupMethod.FULL;
                                 }
                                 else if (latestServerVersionSize > (ServiceSettingsEngine.Instance.Settings.ThresholdFullBackup / 100d) * sourceFileSize)
                                 {
-                                    methodToUse = PluginBackupMethod.Full;
+                                    methodToUse = PluginBackupMethod.FULL;
                                 }
                                 else
                                 {

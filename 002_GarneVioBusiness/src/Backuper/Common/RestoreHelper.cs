@@ -22,7 +22,7 @@ namespace GarneVio.Business.Backuper.Common
                 if (information != null)
                 {
                     if (neverOverwrite
-                        || BackupHelper.ShouldSkipFile(subject, information, finalFile.FullName, ResourceFileType.LocalFile))
+                        || Backuper.BackupHelper.ShouldSkipFile(subject, information, finalFile.FullName, ResourceFileType.LocalFile))
                     {
                         return null;
                     }
@@ -41,7 +41,7 @@ namespace GarneVio.Business.Backuper.Common
                     return new CustomFileInfo(path);
                 }
 
-                if (BackupHelper.ShouldOverwriteFile(information, finalFile.FullName, ResourceFileType.LocalFile)
+                if (Backuper.BackupHelper.ShouldOverwriteFile(information, finalFile.FullName, ResourceFileType.LocalFile)
                     && System.IO.File.Exists(finalFile.FullName))
                 {
                     System.IO.File.Delete(finalFile.FullName);

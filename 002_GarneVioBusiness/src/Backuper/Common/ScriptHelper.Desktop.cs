@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using GarneVio.Business.Backuper.Common;
 using GarneVio.Business.BackupPluginTasks;
-using GarneVio.Business.Real;
 using GarneVio.Business.RestoreTask;
 using GarneVio.Business.Scheduler.Abstract;
 using GarneVio.Business.Scripts;
@@ -109,7 +108,7 @@ namespace GarneVio.Business.Backuper.Common
                   
                 }
 
-                if (Framework.Singleton<ServiceSettingsEngine>.Instance.Settings.LogReports)
+                if (KnownObjects.Framework.Singleton<ServiceSettingsEngine>.Instance.Settings.LogReports)
                 {
                     if (isFailed)
                     {
@@ -158,7 +157,7 @@ namespace GarneVio.Business.Backuper.Common
                 {
                     infoMsg = String.Format(RestoreFailedTemplate, scriptName, result.StandardError);
 
-                    if (Framework.Singleton<ServiceSettingsEngine>.Instance.Settings.LogReports)
+                    if (KnownObjects.Framework.Singleton<ServiceSettingsEngine>.Instance.Settings.LogReports)
                     {
                         EventLogWriter.Write(infoMsg, KnownObjects.LogAction.ScriptRun,
                         KnownObjects.LogType.GarneVio, KnownObjects.LogResult.Error);
@@ -166,7 +165,7 @@ namespace GarneVio.Business.Backuper.Common
 
                     throw new Exception(infoMsg);
                 }
-                if (Framework.Singleton<ServiceSettingsEngine>.Instance.Settings.LogReports)
+                if (KnownObjects.Framework.Singleton<ServiceSettingsEngine>.Instance.Settings.LogReports)
                 {
                     EventLogWriter.Write(infoMsg, KnownObjects.LogAction.ScriptRun,
                         KnownObjects.LogType.GarneVio, KnownObjects.LogResult.Success);

@@ -12,9 +12,7 @@ using GarneVio.Business.Backuper.Versioning;
 using GarneVio.Business.RestoreTask;
 using GarneVio.Business.ResourceModel;
 using GarneVio.Client.Shared.IO;
-using GarneVio.DomainObjects.Entities;
 using GarneVio.Entities;
-using GarneVio.Entities.Backup.Entities;
 using GarneVio.Interfaces;
 using GarneVio.Logging;
 using GarneVio.KnownObjects.Framework;
@@ -41,7 +39,7 @@ namespace GarneVio.Business.Backuper.Common
             FileSystemHelper.DeleteDirectory(tempDirectoryPath, true, unclearedFiles.Add);
 
 			if (unclearedFiles.Any())
-				EventLogWriter.WriteInformation(string.Format("The temp folder '{0}' contains remains from previous backups. Please clean the temp folder manually.", tempDirectoryPath), action);
+				EventLogWriter.WriteInformation(string.Format("The temp folder '{0}' contains remains from previous backups. Please clean the temp folder manually.", tempDirectoryPath), action, KnownObjects.LogType.Application);
 		}
 
         #region Refresh Utility Methods
@@ -112,7 +110,7 @@ namespace GarneVio.Business.Backuper.Common
 				}
 				else
 				{
-					if (BackupHelper.ShouldSkipFile(subject, information, finalFile.FullName, ResourceFileType.LocalFile))
+					if (Backuper.BackupHelper.ShouldSkipFile(subject, information, finalFile.FullName, ResourceFileType.LocalFile))
 					{
 						result = null;
 					}
@@ -164,7 +162,7 @@ namespace GarneVio.Business.Backuper.Common
                 {
                     var clientLog = new ClientLog();
                     clientLog.Message = XmlEncoder.Encode(events[i].MessageForServer);
-                    clientLog.Severity = events[i].Severity;
+                    clientLog.Severity = (int)events[i].Severity;
                     if (events[i].EventDate == DateTime.MinValue)
                     {
                         clientLog.Date = lastDate;

@@ -8,6 +8,7 @@
  */
 namespace GarneVio.Business.Backuper.LocalTransfer
 {
+    using GarneVio.Business.Backuper.BackupEntities;
     using GarneVio.Entities.Settings;
     using GarneVio.KnownObjects.Framework;
     using GarneVio.Interfaces;

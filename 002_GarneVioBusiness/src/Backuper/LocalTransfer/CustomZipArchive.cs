@@ -12,7 +12,6 @@ namespace GarneVio.Business.Backuper.LocalTransfer
     using GarneVio.Business.Backuper.BackupEntities;
     using GarneVio.Client.Shared.IO;
     using GarneVio.Business.Common;
-    using GarneVio.Business.Common.RemoteFileSystem;
     using GarneVio.Diagnostics.Interfaces;
     using GarneVio.Entities.Settings;
     using GarneVio.KnownObjects.Framework;

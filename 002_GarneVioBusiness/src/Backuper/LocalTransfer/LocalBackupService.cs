@@ -7,7 +7,6 @@ using GarneVio.Business.Backuper.Plugins.ExchangeVss;
 using GarneVio.Business.Backuper.Service;
 using GarneVio.Business.Common;
 using GarneVio.Client.Shared.IO;
-using GarneVio.Client.Shared.IO.Archives;
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
 using GarneVio.Entities.Settings;
 using GarneVio.KnownObjects.Framework;
@@ -249,7 +248,7 @@ namespace GarneVio.Business.Backuper.LocalTransfer
             byte[] buffer = new byte[blockSizeByte];
             int maxCounter = (int)(fileLength / blockSizeByte);
             int counter = 0;
-            BackupCryptography instance = BackupCryptography.GetInstance(null, SecretKeyService.GenerateSecretKeyBytes(((SettingsEngine<ServiceSettingsEngine, ServiceSettings>)Singleton<ServiceSettingsEngine>.Instance).Settings.Account, EncryptionTypeDefinition.Aes256));
+            BackupCryptography instance = BackupCryptography.GetInstance(null, SecretKeyService.GenerateSecretKeyBytes(((SettingsEngine<ServiceSettingsEngine, ServiceSettings>)Singleton<ServiceSettingsEngine>.Instance).Settings.Account, EncryptionTypeDefinition.AES256));
             #region write
             inputStream.Seek(0, SeekOrigin.Begin);
             long ts;
@@ -325,7 +324,7 @@ namespace GarneVio.Business.Backuper.LocalTransfer
 
             using (FileStream fileStream = File.Create(remoteFileName))
             {
-                BackupCryptography.GetInstance(null, SecretKeyService.GenerateSecretKeyBytes(((SettingsEngine<ServiceSettingsEngine, ServiceSettings>)Singleton<ServiceSettingsEngine>.Instance).Settings.Account, EncryptionTypeDefinition.Aes256));
+                BackupCryptography.GetInstance(null, SecretKeyService.GenerateSecretKeyBytes(((SettingsEngine<ServiceSettingsEngine, ServiceSettings>)Singleton<ServiceSettingsEngine>.Instance).Settings.Account, EncryptionTypeDefinition.AES256));
                 while (length > 0)
                 {
                     ts = Environment.TickCount;

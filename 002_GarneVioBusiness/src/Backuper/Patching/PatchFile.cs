@@ -1,3 +1,4 @@
+using GarneVio.ZipLib;
 using System;
 using System.IO;
 using System.Xml;

@@ -1,5 +1,6 @@
 namespace GarneVio.Business.Backuper.Patching
 {
+    using GarneVio.ZipLib;
     using System.IO;
     using GarneVio.ZipLib.Common;
 

@@ -1,5 +1,6 @@
 namespace GarneVio.Business.Backuper.Patching
 {
+    using GarneVio.ZipLib;
     using System;
     using System.IO;
     using GarneVio.Business.Backuper.Service;
@@ -93,7 +94,7 @@ namespace GarneVio.Business.Backuper.Patching
                 fs.Position = 0;
                 using (var pr = new PatchReader(patch))
                 {
-                    foreach (var patchBlock in patch.Header)
+                    foreach (PatchBlock patchBlock in patch.Header)
                     {
                         outputStream.Seek(0, SeekOrigin.End);
                         if (patchBlock.skipped)

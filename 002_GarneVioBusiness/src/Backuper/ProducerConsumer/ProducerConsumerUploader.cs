@@ -153,7 +153,7 @@ namespace GarneVio.Business.Backuper.ProducerConsumer
                     var exception = new UploadException(string.Format("Failed to upload: {0} mark file for retry.", structure.LocalFile), ex);
                     if (structure.RetryCount > ProducerConsumerStructure.MaxRetryCount)
                     {
-                        Logging.EventLogWriter.WriteWarning(string.Format("Failed to upload: {0}. Max boundary for retries reached, mark file for skipping.", structure.LocalFile), ex);
+                        Logging.EventLogWriter.WriteWarning(string.Format("Failed to upload: {0}. Max boundary for retries reached, mark file for skipping.", structure.LocalFile), ex, KnownObjects.LogAction.Backup, KnownObjects.LogType.Backup);
                         exception.SkipFile = true;
                     }
                     else

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using GarneVio.Client.Shared.Generic;
 using Alphaleonis.Win32.Filesystem;
+using FileAttributes = System.IO.FileAttributes;
 
 namespace GarneVio.Business.Backuper.ReparsePoints
 {

@@ -79,7 +79,7 @@ namespace GarneVio.Business.Backuper.Retention
             }
 
             long fileId = long.Parse(parts[parts.Length - 1]);
-            string folder = string.Join(Path.DirectorySeparatorChar, parts, 0, parts.Length - 1);
+            string folder = string.Join(Path.DirectorySeparator, parts, 0, parts.Length - 1);
 
             this.AddItem(folder, fileId);
         }

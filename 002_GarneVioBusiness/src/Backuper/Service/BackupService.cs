@@ -40,6 +40,7 @@ using GarneVio.Diagnostics.Interfaces;
 
 namespace GarneVio.Business.Backuper.Service
 {
+  using Resources = GarneVio.Business.ResourceModel.Resources;
   public class BackupService : IBackupState, IBackupService
   {
 
@@ -564,7 +565,7 @@ namespace GarneVio.Business.Backuper.Service
       }
       else
       {
-        DiagnosticsService.GetDiagnosticsService(LoggerInstance.UserLinux).Log(DiagnosticLevel.Debug, message);
+        DiagnosticsService.GetDiagnosticsService(LoggerInstance.main4NetLogger).Log(DiagnosticLevel.Debug, message);
       }
     }
 
@@ -584,7 +585,7 @@ namespace GarneVio.Business.Backuper.Service
 
     public void StartBackup(AbstractSchedulePluginTask task, string computerName)
     {
-      BackupStorageType storageType = task.LocalBackupActive ? BackupStorageType.Local : BackupStorageType.Remote;
+      BackupStorageType storageType = task.LocalBackupActive ? BackupStorageType.Local : BackupStorageType.Online;
       this.BackupResources(task, true, new BackupType(storageType));
     }
     
@@ -677,7 +678,7 @@ namespace GarneVio.Business.Backuper.Service
         {
           tempServerResource.Name = (resource as Computer).Name;
           tempServerResource.Path = string.Empty;
-          tempServerResource.Type = ServerResourceType.computer;
+          tempServerResource.Type = ServerResourceType.Computer;
         }
 
         else if (resource is ServerFolder)
@@ -685,7 +686,7 @@ namespace GarneVio.Business.Backuper.Service
           ServerFolder folder = resource as ServerFolder;
           tempServerResource.Name = folder.Name;
           tempServerResource.Path = folder.FullPath;
-          tempServerResource.Type = ServerResourceType.folder;
+          tempServerResource.Type = ServerResourceType.Folder;
         }
 
         else if (resource is ServerFile)
@@ -693,14 +694,14 @@ namespace GarneVio.Business.Backuper.Service
           ServerFile file = resource as ServerFile;
           tempServerResource.Name = file.FileName;
           tempServerResource.Path = file.Computer + file.Directory;
-          tempServerResource.Type = ServerResourceType.file;
+          tempServerResource.Type = ServerResourceType.File;
         }
         else if (resource is ClientMAPIResource)
         {
           ClientMAPIResource mapiResource = resource as ClientMAPIResource;
           tempServerResource.Name = mapiResource.DisplayPath;
           tempServerResource.Path = mapiResource.DisplayPath;
-          tempServerResource.Type = ServerResourceType.folder;
+          tempServerResource.Type = ServerResourceType.Folder;
         }
 
         if (!selectedServerResources.Contains(tempServerResource))
@@ -791,6 +792,11 @@ namespace GarneVio.Business.Backuper.Service
       restoreEngine.RestoreLocalFile(version, task, sourcePath, originalPath, destinationFolder, zipFileName, neverOverwrite, information);
     }
 
+    public void RestoreTask(RestoreTask.RestoreTask task)
+    {
+      this.RestoreTask(task, false);
+    }
+
     public void RestoreTask(RestoreTask.RestoreTask task, bool runInThread)
     {
       long processId = DateTime.Now.Ticks;
@@ -852,7 +858,7 @@ namespace GarneVio.Business.Backuper.Service
               throw new Exception(string.Format("Unexpected type: '{0}'", resources[0].GetType().Name));
             }
 
-            MAPIRootNode mapiRootNode = (MAPIRootNode)resources[0];
+            MAPIRootNode mapiRootNode = (MAPIRootNode)(object)resources[0];
             string mapiFolderPath = MAPIHelper.Server_GetMAPIDirectory();
             RemoteMap tempStoragePath = RetryProcessHelper.GetFolderObject(mapiFolderPath, mapiRootNode.ServerName);
 

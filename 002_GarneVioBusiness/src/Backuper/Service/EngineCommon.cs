@@ -1,9 +1,8 @@
 #region
+using GarneVio.Business.Backuper.BackupEntities;
 using GarneVio.Business.Scheduler.Abstract;
 using GarneVio.Business.RestoreTask;
 using GarneVio.Business.Backuper.Cryptor;
-using GarneVio.Business.Shared.Providers.Common;
-using GarneVio.Business.Scheduler.Concrete.FilesAndFolders;
 using GarneVio.Client.Shared.SystemCore.Win32;
 using GarneVio.Entities.Settings;
 using GarneVio.Diagnostics.Interfaces;
@@ -12,13 +11,10 @@ using GarneVio.KnownObjects;
 using GarneVio.Resources;
 using GarneVio.Logging;
 using GarneVio.Business.ResourceModel;
-using GarneVio.Business.Scheduler.JobStorage;
 using GarneVio.Entities.Logging.Groups;
 using GarneVio.Entities.Logging;
 using GarneVio.KnownObjects.Framework;
 using GarneVio.Business.Common;
-using GarneVio.Business.Common.IO;
-using GarneVio.Business.IO;
 using GarneVio.Business.Scripts;
 #endregion
 

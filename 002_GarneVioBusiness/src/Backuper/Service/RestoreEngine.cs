@@ -2,6 +2,7 @@ namespace GarneVio.Business.Backuper.Service
 {
     #region Imports
 
+    using GarneVio.ZipLib;
     using System;
     using System.Collections;
     using System.Collections.Generic;
@@ -70,10 +71,10 @@ namespace GarneVio.Business.Backuper.Service
     using Directory = Alphaleonis.Win32.Filesystem.Directory;
     using DirectoryInfo = Alphaleonis.Win32.Filesystem.DirectoryInfo;
     using File = Alphaleonis.Win32.Filesystem.File;
-    using FileAccess = Alphaleonis.Win32.Filesystem.FileAccess;
+    using FileAccess = System.IO.FileAccess;
     using FileInfo = Alphaleonis.Win32.Filesystem.FileInfo;
-    using FileMode = Alphaleonis.Win32.Filesystem.FileMode;
-    using FileShare = Alphaleonis.Win32.Filesystem.FileShare;
+    using FileMode = System.IO.FileMode;
+    using FileShare = System.IO.FileShare;
     using FileVersion = GarneVio.GarneVioWebService.GarneVioServiceReference.FileVersion;
     using Path = Alphaleonis.Win32.Filesystem.Path;
 
@@ -208,7 +209,7 @@ namespace GarneVio.Business.Backuper.Service
 
             ApplicationStatus.Instance.IsRestoring = false;
 
-            this.Subject.Notify("restore-finished");
+            this.Subject.Notify("restore-finished", null);
             BackupService.Instance.OnRestoreFinished(BackupReportSystem.Instance.ProcessId, BackupReportSystem.Instance.ReportStatus);
         }
 
@@ -1181,7 +1182,7 @@ namespace GarneVio.Business.Backuper.Service
 
             this.Subject.Notify("restoring-folder", searchedFolder);
 
-            var indexOfDirSeparator = realFolderFullname.LastIndexOf(Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
+            var indexOfDirSeparator = realFolderFullname.LastIndexOf(Path.DirectorySeparator, StringComparison.OrdinalIgnoreCase);
             var childFolderName = realFolderFullname.Substring(indexOfDirSeparator + 1);
             var destinationDirectoryFolder = destinationFolder;
             if (restoreTask.LocationType != RestoreLocation.Original)
@@ -1197,7 +1198,7 @@ namespace GarneVio.Business.Backuper.Service
                     splitedFolders[0] = splitedFolders[0].Replace("_Root", ":").Replace("_root", ":");
                 }
 
-                destinationDirectoryFolder = string.Join(Path.DirectorySeparatorChar, splitedFolders);
+                destinationDirectoryFolder = string.Join(Path.DirectorySeparator, splitedFolders);
             }
 
             if (destinationDirectoryFolder.EndsWith("VHDX", StringComparison.InvariantCultureIgnoreCase))
@@ -1420,7 +1421,7 @@ namespace GarneVio.Business.Backuper.Service
             string localBackupRootDestination = this.GetLocalBackupRootDestionation(sourcePath);
 
             var resList = new Dictionary<string, List<LocalFileVersion>>();
-            resList = BackupHelper.ReadMetadata(sourcePath, localBackupRootDestination, userName);
+            resList = Backuper.BackupHelper.ReadMetadata(sourcePath, localBackupRootDestination, userName);
 
             var searchedFullFileName = SQLServerDatabase.GetDatabaseSerializedFileName(originalFileName);
             if (resList.ContainsKey(searchedFullFileName))
@@ -1778,7 +1779,7 @@ namespace GarneVio.Business.Backuper.Service
                                 memStream.Seek(0, SeekOrigin.Begin);
                                 if (fileVersion.Compressed == 1)
                                 {
-                                    this.Subject.Notify("unzipping-notification");
+                                    this.Subject.Notify("unzipping-notification", null);
                                     ZipHelper.UnzipStream64(memStream, outputStream, fileVersion.ClientVersion, fileVersion.Name.EndsWith(".src") ? fileVersion.Size : -1);
                                 }
                                 else
@@ -2153,7 +2154,7 @@ namespace GarneVio.Business.Backuper.Service
                                 unpackFile.Seek(0, SeekOrigin.Begin);
                                 if (compressed)
                                 {
-                                    this.Subject.Notify("unzipping-notification");
+                                    this.Subject.Notify("unzipping-notification", null);
                                     ZipHelper.UnzipStream64(unpackFile, outputStream, clientVersion, isSource ? size : -1);
                                 }
                                 else
@@ -2443,7 +2444,7 @@ namespace GarneVio.Business.Backuper.Service
                         neverOverwrite, 
                         information);
 
-                    using (Stream filestream = new CustomStream(origFileInfo.FullName, CustomStreamMode.Read, SettingsEngine<ServiceSettingsEngine, ServiceSettings>.Instance.Settings.UsePrivileges, false, SettingsEngine<ServiceSettingsEngine, ServiceSettings>.Instance.Settings.TempDirectoryPath).FileStream)
+                    using (Stream filestream = new CustomStream(origFileInfo.FullName, CustomStreamMode.Backup, SettingsEngine<ServiceSettingsEngine, ServiceSettings>.Instance.Settings.UsePrivileges, false, SettingsEngine<ServiceSettingsEngine, ServiceSettings>.Instance.Settings.TempDirectoryPath).FileStream)
                     {
                         var finalRestorationFileName = originalFolder + "\\" + newFileName1;
                         this.Subject.Notify("repatching-file", string.Empty);
@@ -2501,7 +2502,7 @@ namespace GarneVio.Business.Backuper.Service
 
                 try
                 {
-                    BackupHelper.ValidateEncryptionKey(CommunicationService.Service, LogAction.Restore);
+                    Backuper.BackupHelper.ValidateEncryptionKey(CommunicationService.Service, LogAction.Restore);
                     this.EngineCommon.SetRestoreState(BackuperState.Restoring, BackuperStateStatus.SuccessfullyCompleted, task);
 
                     // preScript running
@@ -2544,7 +2545,7 @@ namespace GarneVio.Business.Backuper.Service
                                         for (var i = 0; i < count; i++)
                                         {
                                             this.RestoreLocalFolder(
-                                                task.LocationPath, new CustomDirectoryInfo(task.LocalFolders[i]), task.LocalFolderRealNames[i], computerDirectory, task, restoreInformation);
+                                                task.LocationPath, new CustomDirectoryInfo(task.LocalFolders[i].FullName), task.LocalFolderRealNames[i], computerDirectory, task, restoreInformation);
                                         }
                                     }
 
@@ -2823,7 +2824,7 @@ namespace GarneVio.Business.Backuper.Service
 
                 try
                 {
-                    BackupHelper.ValidateEncryptionKey(CommunicationService.Service, LogAction.Restore);
+                    Backuper.BackupHelper.ValidateEncryptionKey(CommunicationService.Service, LogAction.Restore);
                     this.EngineCommon.SetRestoreState(BackuperState.Restoring, BackuperStateStatus.SuccessfullyCompleted, task);
 
                     task.PreScriptRunResult = ScriptHelper.ExecuteScript(task.preScript, "pre_script_running", this.Subject);
@@ -2862,7 +2863,7 @@ namespace GarneVio.Business.Backuper.Service
                         this.CalculateResourcesSize(task, information, resources);
                     }
 
-                    this.Subject.Notify("restorecounting-finished");
+                    this.Subject.Notify("restorecounting-finished", null);
 
                     if (task.RestoreFileVersion != null && task.RestoreType == RestoreMethod.SpecificVersion)
                     {
@@ -3194,7 +3195,7 @@ namespace GarneVio.Business.Backuper.Service
                 if (path.StartsWith(pluginPrefix))
                 {
                     originalPath = path.Replace(pluginPrefix, string.Empty);
-                    if (!originalPath.StartsWith(Path.DirectorySeparatorChar))
+                    if (!originalPath.StartsWith(Path.DirectorySeparator))
                     {
                         break;
                     }
@@ -3231,9 +3232,9 @@ namespace GarneVio.Business.Backuper.Service
                     + Path.DirectorySeparatorChar
                     + pluginData.LocalPath.Replace(":\\", "_Root\\");
                 var pluginSpecificFolder = pluginSpecificPath.Substring(
-                        0, pluginSpecificPath.LastIndexOf(Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase));
+                        0, pluginSpecificPath.LastIndexOf(Path.DirectorySeparator, StringComparison.OrdinalIgnoreCase));
                 var pluginSpecificFile = pluginSpecificPath.Substring(
-                        pluginSpecificPath.LastIndexOf(Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase) + 1);
+                        pluginSpecificPath.LastIndexOf(Path.DirectorySeparator, StringComparison.OrdinalIgnoreCase) + 1);
                 if (!dictionary.ContainsKey(pluginSpecificFolder))
                 {
                     dictionary.Add(pluginSpecificFolder, new List<string>());
@@ -3362,7 +3363,7 @@ namespace GarneVio.Business.Backuper.Service
             var currentBackupState = this.ProcessState.State;
             try
             {
-                this.Subject.Notify("restorecounting-started");
+                this.Subject.Notify("restorecounting-started", null);
                 this.ProcessState.State = BackuperState.RestoreCounting;
                 var versionOfAlgorithm = BackupAlgorithmVersion.Version_2004_01;
 

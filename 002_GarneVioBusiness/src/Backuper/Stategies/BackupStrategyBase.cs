@@ -1,4 +1,5 @@
 using System;
+using static GarneVio.Business.Common.NotificationConstants;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -14,7 +15,6 @@ using GarneVio.Business.Backuper.Common;
 using GarneVio.Business.Backuper.ProducerConsumer;
 using GarneVio.Business.Backuper.Service;
 using GarneVio.Business.Common;
-using GarneVio.Business.Common.NotificationConstants;
 using GarneVio.Business.Exceptions;
 using GarneVio.Business.ResourceModel;
 using GarneVio.Business.RestoreTask;
@@ -33,8 +33,6 @@ using GarneVio.Interfaces;
 using GarneVio.KnownObjects.Framework;
 using GarneVio.KnownObjects;
 using GarneVio.Logging;
-using GarneVio.Logging.Exceptions;
-using GarneVio.Logging.TraceWriters;
 using GarneVio.Resources;
 using GarneVio.Service.Communication;
 using GarneVio.Business.Backuper.Transfer;
@@ -525,12 +523,12 @@ namespace GarneVio.Business.Backuper.Stategies
 				    nullState = (state.FileVersion == null);
 
 					// write warning only for non Exchange restore
-					if (nullState && RestoreInformation.PluginType == PluginType.None)
+					if (nullState && RestoreInformation.PluginType != null)
 					{
 						string message = String.Format(
 							"No version found for the file '{0}{1}\\{2}' at the selected restore date ({3})",
 							serverFile.Computer, serverFile.Directory.ToLower().Replace("_root", ":"), serverFile.FileName, restoreDate.ToShortDateString());
-						EventLogWriter.WriteInformation(message, LogAction.RestoreResources);
+						EventLogWriter.WriteInformation(message, LogAction.RestoreResources, LogType.Restore);
 						Subject.Notify("restore-warning", message);
 					}
 				}
@@ -557,13 +555,13 @@ namespace GarneVio.Business.Backuper.Stategies
 
                     using (var encryptedFileFinalStream = new CustomStream(
                             restoreFile.FullName,
-                            CustomStreamMode.Write,
+                            CustomStreamMode.Restore,
 						   Singleton<ServiceSettingsEngine>.Instance.Settings.UsePrivileges,
                            false, Singleton<ServiceSettingsEngine>.Instance.Settings.TempDirectoryPath).FileStream)
                     {
                         using (var encryptedFileTempStream = new CustomStream(
                                       restoreFile.FullName + ".1",
-                                      CustomStreamMode.Write,
+                                      CustomStreamMode.Restore,
 							          Singleton<ServiceSettingsEngine>.Instance.Settings.UsePrivileges,
                                       false, Singleton<ServiceSettingsEngine>.Instance.Settings.TempDirectoryPath).FileStream)
                         {
@@ -930,7 +928,7 @@ namespace GarneVio.Business.Backuper.Stategies
 
         protected bool VerifyUpload(long newSize)
         {
-			if (BackupHelper.CompareVersions
+			if (Common.BackupHelper.CompareVersions
 				(KnownObjects.Framework.Singleton<ServerService>.Instance.Version.ToString(), 3, 10, 2, 0) < 0)
 			{
 				return CommunicationService.Service.VerifyUpload(0, newSize);

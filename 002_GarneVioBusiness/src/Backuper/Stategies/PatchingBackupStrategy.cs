@@ -1,3 +1,4 @@
+using GarneVio.ZipLib;
 using System;
 using System.IO;
 using System.Xml;
@@ -14,7 +15,6 @@ using GarneVio.GarneVioWebService;
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
 using GarneVio.Entities;
 using GarneVio.Entities.Logging;
-using GarneVio.Entities.ServiceEntity;
 using GarneVio.Entities.Settings;
 using GarneVio.Plugins.Enums;
 using GarneVio.Business.Backuper.Service;
@@ -37,10 +37,7 @@ using GarneVio.Client.Shared.IO;
 using GarneVio.Client.Shared.Text;
 using GarneVio.Client.Shared.Exceptions;
 using GarneVio.Client.Shared.Generic;
-using GarneVio.Client.Shared.Backup;
 using GarneVio.Client.Shared.SystemCore.Win32;
-using GarneVio.Client.Shared.Backup.Context;
-using GarneVio.Client.Shared.Backup.Event;
 
 using GarneVio.ZipLib.Common;
 
@@ -275,7 +272,7 @@ namespace GarneVio.Business.Backuper.Stategies
             {
                 try
                 {
-                    CustomStream cs = new CustomStream(fileName, CustomStreamMode.ReadOnly,
+                    CustomStream cs = new CustomStream(fileName, CustomStreamMode.Backup,
                         ServiceSettingsEngine.Instance.Settings.UsePrivileges,
                         false,
                         ServiceSettingsEngine.Instance.Settings.TempDirectoryPath);
@@ -308,7 +305,7 @@ namespace GarneVio.Business.Backuper.Stategies
                 }
                 else
                 {
-                    inputStream = new CustomStream(customFileInfo.FullName, CustomStreamMode.ReadOnly,
+                    inputStream = new CustomStream(customFileInfo.FullName, CustomStreamMode.Backup,
                                                    ServiceSettingsEngine.Instance.Settings.UsePrivileges,
                                                    useVSS,
                                                    ServiceSettingsEngine.Instance.Settings.TempDirectoryPath).FileStream;
@@ -400,7 +397,7 @@ namespace GarneVio.Business.Backuper.Stategies
                 // closes it before the outer finally deletes the temp files.
                 try
                 {
-                    LocalBackupService.EncryptAndWriteFileEx(zipStream, metadata.FolderPath, metaInfo, processState, BackupInformation, Subject);
+                    LocalBackupService.EncryptAndWriteFileEx(zipStream, metadata.FolderPath, metaInfo, processState, BackupInformation, Subject, false);
                 }
                 finally
                 {
@@ -445,7 +442,7 @@ namespace GarneVio.Business.Backuper.Stategies
                     //add meta-data to existing bunch
                     metadata.AddMetadata(metaInfo);
 
-                    LocalBackupService.EncryptAndWriteFileEx(zipMemStream, metadata.FolderPath, metaInfo, processState, BackupInformation, Subject);
+                    LocalBackupService.EncryptAndWriteFileEx(zipMemStream, metadata.FolderPath, metaInfo, processState, BackupInformation, Subject, false);
                 }
             }
         }
@@ -523,7 +520,7 @@ namespace GarneVio.Business.Backuper.Stategies
                     zippedCS = new FileStream(csZippedFile, FileMode.Open, FileAccess.Read);
                     try
                     {
-                        LocalBackupService.EncryptAndWriteFile(zippedCS, fileVersion, ComputerName, BackupInformation, processState, Subject);
+                        LocalBackupService.EncryptAndWriteFile(zippedCS, fileVersion, ComputerName, BackupInformation, processState, Subject, false);
                     }
                     finally
                     {
@@ -572,7 +569,7 @@ namespace GarneVio.Business.Backuper.Stategies
 
                     if (null != fileVersion)
                     {
-                        LocalBackupService.EncryptAndWriteFile(memStream, fileVersion, ComputerName, BackupInformation, processState, Subject);
+                        LocalBackupService.EncryptAndWriteFile(memStream, fileVersion, ComputerName, BackupInformation, processState, Subject, false);
                     }
                     else
                     {
@@ -652,7 +649,7 @@ namespace GarneVio.Business.Backuper.Stategies
                     zippedCS = new FileStream(csZippedFile, FileMode.Open, FileAccess.Read);
                     try
                     {
-                        LocalBackupService.EncryptAndWriteFile(zippedCS, fileVersion, ComputerName, BackupInformation, ProcessState, Subject);
+                        LocalBackupService.EncryptAndWriteFile(zippedCS, fileVersion, ComputerName, BackupInformation, ProcessState, Subject, false);
                     }
                     finally
                     {
@@ -700,7 +697,7 @@ namespace GarneVio.Business.Backuper.Stategies
 
                     if (null != fileVersion)
                     {
-                        LocalBackupService.EncryptAndWriteFile(memStream, fileVersion, ComputerName, BackupInformation, ProcessState, Subject);
+                        LocalBackupService.EncryptAndWriteFile(memStream, fileVersion, ComputerName, BackupInformation, ProcessState, Subject, false);
                     }
                     else
                     {
@@ -2260,7 +2257,7 @@ namespace GarneVio.Business.Backuper.Stategies
 
             Subject.Notify("backup-warning", new SkipInfo(BackupInformation.CurrentFileBeingProcessed.Fullname,
                 EventLogHelper.GetResourceType(resourceFileType), ResourceStrings.GetString("FILE_TOO_LARGE"),
-                Groups.SkipGroup.VerifyUploadFailed));
+                Entities.Logging.Groups.SkipGroup.VerifyUploadFailed));
         }
 
         #region File Restore

@@ -2,7 +2,6 @@ using System;
 using GarneVio.Business.Common;
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
 using GarneVio.Logging;
-using File = GarneVio.GarneVioWebService.GarneVioServiceReference.File;
 
 namespace GarneVio.Business.Backuper.Stategies
 {
@@ -37,7 +36,7 @@ namespace GarneVio.Business.Backuper.Stategies
                 catch (Exception ex)
                 {
                     EventLogWriter.WriteWarning(
-                        string.Format("Failed to get resource type {0}", ((FileInformation) this.FileVersion).Path), ex);
+                        string.Format("Failed to get resource type {0}", ((FileInformation) this.FileVersion).Path), ex, KnownObjects.LogAction.Restore, KnownObjects.LogType.Restore);
                 }
                 return type;
             }

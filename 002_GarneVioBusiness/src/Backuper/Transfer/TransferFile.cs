@@ -3,7 +3,6 @@ using GarneVio.Business.Backuper.Common;
 using GarneVio.Business.Backuper.BackupEntities;
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
 using GarneVio.Logging;
-using File = GarneVio.GarneVioWebService.GarneVioServiceReference.File;
 
 namespace GarneVio.Business.Backuper.Transfer
 {

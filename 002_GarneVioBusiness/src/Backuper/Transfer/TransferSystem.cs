@@ -1,9 +1,9 @@
 using System;
+using static GarneVio.Business.Common.NotificationConstants;
 using System.IO;
 using System.ServiceModel;
 using System.Threading;
 using GarneVio.Business.Common;
-using GarneVio.Business.Common.NotificationConstants;
 using GarneVio.Client.Shared.IO;
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
 using GarneVio.Entities.Settings;
@@ -345,7 +345,7 @@ namespace GarneVio.Business.Backuper.Transfer
                         this.PatchFile.SaveHeader(content);
                         using (var compressedContent = new MemoryStream())
                         {
-                            ZipLib.Common.ZipHelper.ZipStream64(content, string.Empty, compressedContent);
+                            ZipLib.ZipHelper.ZipStream64(content, string.Empty, compressedContent, 5, 32768);
                             Streaming.CopyStreamData(compressedContent, this.patchWriter.patchStream, 0,
                                                      this.patchWriter.patchStream.Position, compressedContent.Length);
                         }

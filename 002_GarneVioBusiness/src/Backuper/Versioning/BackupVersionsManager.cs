@@ -1,3 +1,4 @@
+using GarneVio.Business.Backuper.BackupEntities;
 using System;
 using System.Collections;
 using System.Diagnostics;

@@ -202,7 +202,7 @@ namespace GarneVio.Business.Backuper.Versioning
 		/// <param name="fileName">Source file name.</param>
 		/// <param name="clearVersion">If true the result doesn't contain file version.</param>
 		/// <returns>Simple file name.</returns>
-		public static string GetUsualFileName(string fileName, bool clearVersion)
+		public static string GetUsualFileName(string fileName, bool clearVersion = false)
 		{
 			string usualFileName = fileName;
 			SpecialFileNameData d;

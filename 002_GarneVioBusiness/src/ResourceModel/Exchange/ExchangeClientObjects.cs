@@ -7,12 +7,7 @@ using Xceed.Zip;
 using Xceed.FileSystem;
 
 //commom utilities
-using GarneVio.Xml;
 using GarneVio.Diagnostics;
-using GarneVio.Common.Extensions;
-using GarneVio.Common.Extension.Xml;
-using GarneVio.Cryptography;
-using GarneVio.Common.Utility.IO;
 
 //garnevio objects
 using GarneVio.Plugins;
@@ -23,8 +18,6 @@ using GarneVio.Common.XML;
 using GarneVio.Business.Backuper;
 using GarneVio.Business.Common;
 using GarneVio.DomainObjects;
-using GarneVio.Business.File;
-using GarneVio.Business.Utility;
 
 namespace GarneVio.Business.ResourceModel.Exchange
 {
@@ -91,14 +84,14 @@ namespace GarneVio.Business.ResourceModel.Exchange
 				{
 					switch (value)
 					{
-						case PluginBackupMethod.Full:
-							_databaseBackupInfo.Method = Plugins.ExchangeServer.BackupMethod.Full;
+						case PluginBackupMethod.FULL:
+							_databaseBackupInfo.Method = Plugins.ExchangeServer.BackupMethod.FULL;
 							break;
 						case PluginBackupMethod.Continuous:
-							_databaseBackupInfo.Method = Plugins.ExchangeServer.BackupMethod.Incremental;
+							_databaseBackupInfo.Method = Plugins.ExchangeServer.BackupMethod.INCREMENTAL;
 							break;
-						case PluginBackupMethod.Differential:
-							_databaseBackupInfo.Method = Plugins.ExchangeServer.BackupMethod.Differential;
+						case PluginBackupMethod.DIFFERENTIAL:
+							_databaseBackupInfo.Method = Plugins.ExchangeServer.BackupMethod.DIFFERENTIAL;
 							break;
                         case PluginBackupMethod.Log:
                             _databaseBackupInfo.Method = Plugins.ExchangeServer.BackupMethod.LogDifferential;
@@ -186,7 +179,7 @@ namespace GarneVio.Business.ResourceModel.Exchange
 		private ArrayList _storeelements = new ArrayList();
 		private ArrayList _backupFiles = new ArrayList();
         private bool _truncateLogs = true;
-        private ForceFullBackupType _foreBackupType = ForceFullBackupType.None;
+        private ForceFullBackupType _foreBackupType = ForceFullBackupType.Always;
 		private long _exchangeServerSize;
 		#endregion
 

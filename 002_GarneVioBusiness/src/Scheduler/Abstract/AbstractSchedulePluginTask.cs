@@ -2,7 +2,6 @@ using System;
 using GarneVio.Business.BackupPluginTasks.Sql;
 using GarneVio.Business.BackupPluginTasks.SystemState;
 using GarneVio.Business.BackupPluginTasks;
-using GarneVio.Business.QuotaState;
 using GarneVio.Business.ResourceModel;
 using GarneVio.Business.Scheduler.Schedulers.Base;
 using GarneVio.Business.Scripts;
@@ -13,6 +12,7 @@ using Helper = GarneVio.Client.Shared.Common.Helper;
 
 namespace GarneVio.Business.Scheduler.Abstract
 {
+    using Resources = GarneVio.Business.ResourceModel.Resources;
     /// <summary>
     /// Abstract task entity.
     /// </summary>

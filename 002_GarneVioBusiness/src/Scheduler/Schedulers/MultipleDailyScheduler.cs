@@ -49,7 +49,7 @@ namespace GarneVio.Business.Scheduler.Schedulers
                 LogMessage(true, "CanStart NotStartedAtThisTimeYet: " + NotStartedAtThisTimeYet);
                 LogMessage(true, "CanStart result: " + canStart);
                 
-                DiagnosticsService.GetDiagnosticsService(LoggerInstance.RootLogger).Log(DiagnosticLevel.Debug, "Multiple daily schedule - Get CanStart: result: " + canStart + " NotStartedAtThisTimeYet: " + NotStartedAtThisTimeYet.ToString());
+                DiagnosticsService.GetDiagnosticsService(LoggerInstance.main4NetLogger).Log(DiagnosticLevel.Debug, "Multiple daily schedule - Get CanStart: result: " + canStart + " NotStartedAtThisTimeYet: " + NotStartedAtThisTimeYet.ToString());
                 return (canStart && NotStartedAtThisTimeYet);
             }
         }
@@ -139,7 +139,7 @@ namespace GarneVio.Business.Scheduler.Schedulers
             }
             else
             {
-                DiagnosticsService.GetDiagnosticsService(LoggerInstance.RootLogger).Log(DiagnosticLevel.Debug, message);
+                DiagnosticsService.GetDiagnosticsService(LoggerInstance.main4NetLogger).Log(DiagnosticLevel.Debug, message);
             }
         }
         private DateTime NextRunDueMoment(DateTime momentTime)

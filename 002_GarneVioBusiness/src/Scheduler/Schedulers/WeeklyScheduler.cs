@@ -39,7 +39,7 @@ namespace GarneVio.Business.Scheduler.Schedulers
         {
             get
             {
-                DiagnosticsService.GetDiagnosticsService(LoggerInstance.RootLogger).Log(DiagnosticLevel.Debug,
+                DiagnosticsService.GetDiagnosticsService(LoggerInstance.main4NetLogger).Log(DiagnosticLevel.Debug,
                                                                                         "Weekly schedule - Get IsTimeToStart: " +
                                                                                         IsTimeToStart +
                                                                                         " GetDayOfWeek: " +

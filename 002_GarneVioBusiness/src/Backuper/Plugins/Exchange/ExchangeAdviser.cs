@@ -12,7 +12,6 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
     using GarneVio.Business.Backuper.Common;
     using GarneVio.Business.Backuper.Service;
     using GarneVio.Business.Common;
-    using GarneVio.Business.ResourceModel.Common;
     using GarneVio.Business.ResourceModel.Exchange;
     using GarneVio.DomainObjects;
     using GarneVio.KnownObjects;
@@ -36,7 +35,7 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
 
         private void AdviseExchangeElementBackupMethod(ClientExchangeDatabaseElement element, ForceFullBackupType forceBackupMethod)
         {
-            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose, new object[] { element });
+            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose, new object[] { element }, string.Empty);
 
 			ExchangeServerBackend exchange = PluginConstants.ExchServBackend;
             ESEDatabaseBackupInfo backupInfo = element.BackupDatabaseInfo;
@@ -52,17 +51,17 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
 
             // Circular logging together with any forced setting other than None gives a full
             // backup and writes an event log warning naming the element.
-            if (exchange.IsCircular(backupInfo.Parent.Name) && forceBackupMethod != ForceFullBackupType.None)
+            if (exchange.IsCircular(backupInfo.Parent.Name) && forceBackupMethod != ForceFullBackupType.Always)
             {
                 element.BackupMethod = BackupMethodBase.PluginBackupMethodFull;
                 EventLogWriter.WriteWarning(string.Format(ResourceStrings.GetString("EXCH_CIRCULAR_LOGGING"), element.Name), LogAction.LocalBackupError, LogType.Eventlog);
             }
             // force full backup
-            else if (forceBackupMethod == ForceFullBackupType.None)
+            else if (forceBackupMethod == ForceFullBackupType.Always)
             {
                 element.BackupMethod = BackupMethodBase.PluginBackupMethodFull;
             }
-            else if (forceBackupMethod == ForceFullBackupType.Incremental)
+            else if (forceBackupMethod == ForceFullBackupType.Never)
             {
                 element.BackupMethod = BackupMethodBase.PluginBackupMethodIncremental;
             }
@@ -73,15 +72,15 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
                 element.BackupMethod = commonAdviser.AdviseOnMethod(file, ResourceFileType.PluginExchange);
             }
 
-            if (backupInfo.BackupMethod == PluginBackupMethod.Full && !element.TruncateLogs)
+            if (backupInfo.BackupMethod == PluginBackupMethod.FULL && !element.TruncateLogs)
             {
-                element.BackupMethod = PluginBackupMethod.CopyBackup;
+                element.BackupMethod = PluginBackupMethod.COPY;
             }
         }
 
         public PluginBackupMethod AdviseOnMethod(ClientExchangeServer serverelements)
         {
-            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose, new object[] { serverelements });
+            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose, new object[] { serverelements }, string.Empty);
 
             foreach (ClientExchangeStoreElement storeElement in serverelements.ExchangeStoreElement)
             {
@@ -96,11 +95,11 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
                     // Full; a later CopyBackup would still replace that.
                     if (storeageGroup.BackupMethod != dbInfo.BackupMethod)
                     {
-                        if (dbInfo.BackupMethod == PluginBackupMethod.CopyBackup)
+                        if (dbInfo.BackupMethod == PluginBackupMethod.COPY)
                         {
                             storeageGroup.BackupMethod = dbInfo.BackupMethod;
                         }
-                        else if (dbInfo.BackupMethod == PluginBackupMethod.Full)
+                        else if (dbInfo.BackupMethod == PluginBackupMethod.FULL)
                         {
                             storeageGroup.BackupMethod = dbInfo.BackupMethod;
                         }

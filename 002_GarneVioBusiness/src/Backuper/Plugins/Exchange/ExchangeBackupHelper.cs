@@ -43,7 +43,7 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
 			DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Info,
 				new object[] { file.FullName }, "");
 			string serverPath = BackupPathController.GetPluginServerPath(file, "MSExchange");
-			return BackupHelper.GetFileInformation(file, serverPath);
+			return Common.BackupHelper.GetFileInformation(file, serverPath);
 		}
 	}
 }

@@ -12,6 +12,8 @@ using System.Threading;
 
 namespace GarneVio.Business.Backuper.Plugins.Exchange
 {
+    using BackupType = GarneVio.Business.Backuper.Service.BackupType;
+    using Resources = GarneVio.Business.ResourceModel.Resources;
     internal class ExchangeBackupPlugin : IBackupPlugin
     {
         private ExchangeBackupPreparer exchangePreparer;

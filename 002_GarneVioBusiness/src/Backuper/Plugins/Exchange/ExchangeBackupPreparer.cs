@@ -1,3 +1,4 @@
+using GarneVio.Business.Backuper.BackupEntities;
 using GarneVio.Business.Backuper.Service;
 using GarneVio.Business.Backuper.Versioning;
 using GarneVio.Business.Common;
@@ -89,7 +90,7 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
                         }, "Exchange needs full backup");
                         if (exchangeNeeedfullBackup.EndInstanceRequired)
                         {
-                            exchServBackend.BackupInstanceEnd(complete: false);
+                            exchServBackend.BackupInstanceEnd(successfull: false);
                         }
                         try
                         {
@@ -97,11 +98,11 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
                             totalBytesBefore = information.TotalBytes;
                             if (exchangeServer.TruncateLogs)
                             {
-                                clientExchangeStoreElement.StoreageGroupInfo.BackupMethod = PluginBackupMethod.Full;
+                                clientExchangeStoreElement.StoreageGroupInfo.BackupMethod = PluginBackupMethod.FULL;
                             }
                             else
                             {
-                                clientExchangeStoreElement.StoreageGroupInfo.BackupMethod = PluginBackupMethod.Copy;
+                                clientExchangeStoreElement.StoreageGroupInfo.BackupMethod = PluginBackupMethod.COPY;
                             }
                             PrepareForBackupExchangeDatabaseAndLogs(exchangeServer, clientExchangeStoreElement, information);
                         }
@@ -163,10 +164,10 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
             ClientExchangeServer clientExchangeServer = resource as ClientExchangeServer;
             if (clientExchangeServer != null)
             {
-                PluginBackupMethod backupInstanceMethod = PluginBackupMethod.Full;
+                PluginBackupMethod backupInstanceMethod = PluginBackupMethod.FULL;
                 if (!clientExchangeServer.TruncateLogs)
                 {
-                    backupInstanceMethod = PluginBackupMethod.Copy;
+                    backupInstanceMethod = PluginBackupMethod.COPY;
                 }
                 foreach (ClientExchangeStoreElement storeElement in clientExchangeServer.ExchangeStoreElement)
                 {
@@ -188,7 +189,7 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
             {
                 localinformation.TotalBytes = totalBytesBefore + exchServBackend.TotalBytesRead;
             }
-            BackupService.Instance.OnProgressUpdate(new BackupService.ProgressUpdateNotificationArgs(localinformation, isCount: true, BackupService.ProcessType.Counting));
+            BackupService.Instance.OnProgressUpdate(new BackupService.ProgressUpdateNotificationArgs(localinformation, forceProgress: true, BackupService.ProcessType.Counting));
         }
 
         private void HandleStorageGroupException(Exception ex, ArrayList exchangeDatabases)
@@ -222,8 +223,8 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
                     databaseFiles.AddRange(exchServBackend.BackupExchangeDatabase(eseDatabaseBackupInfo));
                     exchangeServer.ExchangeBackupSize += eseDatabaseBackupInfo.Length;
                     information.TotalFiles += 1L;
-                    BackupService.Instance.OnProgressUpdate(new BackupService.ProgressUpdateNotificationArgs(information, isCount: true, BackupService.ProcessType.Counting));
-                    if (exchangeStoreElement.StoreageGroupInfo.BackupMethod == PluginBackupMethod.Incremental)
+                    BackupService.Instance.OnProgressUpdate(new BackupService.ProgressUpdateNotificationArgs(information, forceProgress: true, BackupService.ProcessType.Counting));
+                    if (exchangeStoreElement.StoreageGroupInfo.BackupMethod == PluginBackupMethod.INCREMENTAL)
                     {
                         GetLastExchangeStoreFullBackupXmlInfo(exchangeDatabaseElement, information);
                         XmlNodeList logNodes = exchangeDatabaseElement.FullBackupInfo.GetElementsByTagName("log");
@@ -270,7 +271,7 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
             exchangeServer.BackupFiles.AddRange(exchangeStoreElement.StoreageGroupLogFiles);
             exchangeServer.ExchangeBackupSize += exchangeStoreElement.StoreageGroupInfo.Length;
             totalBytesBefore = information.TotalBytes;
-            BackupService.Instance.OnProgressUpdate(new BackupService.ProgressUpdateNotificationArgs(information, isCount: true, BackupService.ProcessType.Counting));
+            BackupService.Instance.OnProgressUpdate(new BackupService.ProgressUpdateNotificationArgs(information, forceProgress: true, BackupService.ProcessType.Counting));
         }
 
         private void GetLastExchangeStoreFullBackupXmlInfo(ClientExchangeDatabaseElement exchangeDb, BackupMemento information)

@@ -90,7 +90,7 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
 
 							try
 							{
-								if (!BackupHelper.BackupFile(file.filename, strategy, information, resourceFileType, file.filesize, isLocalBackup, processState))
+								if (!Common.BackupHelper.BackupFile(file.filename, strategy, information, resourceFileType, file.filesize, isLocalBackup, processState))
 								{
 									ReportAboutSkipedFile(subject, report, fileUserFileName);
 									break;
@@ -103,7 +103,7 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
 								if (isLocalBackup)
 								{
 									var extensions = ".1";
-									if (file.method == PluginBackupMethod.SourceFile || file.method == PluginBackupMethod.PartDocumentAndDiff)
+									if (file.method == PluginBackupMethod.Source || file.method == PluginBackupMethod.PartDocumentAndDiff)
 									{
 										extensions += BackupFileTypeConstants.SOURCE_FILE_EXT;
 									}
@@ -143,7 +143,7 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
 						{
 							report.AddSkippedFile(fileUserFileName);
 							subject.Notify("backup-warning",
-										   new SkipInfo(fileUserFileName, store.GetType(), Groups.SkipGroup.UploadExchangeStore));
+										   new SkipInfo(fileUserFileName, store.GetType(), Entities.Logging.Groups.SkipGroup.UploadExchangeStore));
 						}
 					}
 
@@ -172,7 +172,7 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
 						{
 							information.IsExchangeStoreXMLFile = true;
 
-							bool backuped = BackupHelper.BackupFile(databse.xmlFileLocation, strategy, information, resourceFileType, totalsize, isLocalBackup, processState);
+							bool backuped = Common.BackupHelper.BackupFile(databse.xmlFileLocation, strategy, information, resourceFileType, totalsize, isLocalBackup, processState);
 							
 							if (backuped)
 							{
@@ -204,7 +204,7 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
 					else
 					{
 						report.AddSkippedFile(databaseBackupFileName);
-						subject.Notify("backup-warning", new SkipInfo(databaseBackupFileName, store.GetType(), Groups.SkipGroup.UploadExchangeStore));
+						subject.Notify("backup-warning", new SkipInfo(databaseBackupFileName, store.GetType(), Entities.Logging.Groups.SkipGroup.UploadExchangeStore));
 					}
 
 					if (report.SkippedFilesCount > 0)
@@ -225,7 +225,7 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
 
 						try
 						{
-							fileFailedToUpload = !BackupHelper.BackupFile(nodeInfo.filename, strategy, information, resourceFileType, unknownTotalSize, isLocalBackup, processState);
+							fileFailedToUpload = !Common.BackupHelper.BackupFile(nodeInfo.filename, strategy, information, resourceFileType, unknownTotalSize, isLocalBackup, processState);
 						}
 						catch { fileFailedToUpload = true; }
 
@@ -245,7 +245,7 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
 
 							subject.Notify("backup-warning",
 							               new SkipInfo(fileUserFileName, store.GetType(),
-							                            Groups.SkipGroup.UploadExchangeStore));
+							                            Entities.Logging.Groups.SkipGroup.UploadExchangeStore));
 						}
 						else
 						{
@@ -264,7 +264,7 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
 
 						subject.Notify("backup-warning",
 							           new SkipInfo(fileUserFileName, store.GetType(),
-							                        Groups.SkipGroup.UploadExchangeStore));
+							                        Entities.Logging.Groups.SkipGroup.UploadExchangeStore));
 					}
 				}
 			}
@@ -345,7 +345,7 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
 		private void ReportAboutSkipedFile(INotifier subject, ExchangeStoreReportInfo report, string databaseUserFileName)
 		{
 			report.SetFileFailedToUpload(databaseUserFileName, false);
-			subject.Notify("backup-warning", new SkipInfo(databaseUserFileName, typeof(ClientExchangeStore), Groups.SkipGroup.UploadExchangeStore));
+			subject.Notify("backup-warning", new SkipInfo(databaseUserFileName, typeof(ClientExchangeStore), Entities.Logging.Groups.SkipGroup.UploadExchangeStore));
 		}
 
 		/// <summary>

@@ -11,7 +11,6 @@ using GarneVio.Common.XML;
 using GarneVio.Business.Common;
 using GarneVio.Business.Backuper.BackupEntities;
 using GarneVio.Business.ResourceModel.Exchange;
-using GarneVio.Entities.SysInfo;
 using KnownObjects = GarneVio.KnownObjects;
 
 namespace GarneVio.Business.Backuper.Plugins.Exchange
@@ -71,7 +70,7 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
                         information.TotalFiles += exchangeDatabaseElement.BackupDatabaseInfo.BackupDBFiles.Count + 1;
                         foreach (string filename in exchangeDatabaseElement.BackupDatabaseInfo.BackupDBFiles)
                         {
-                            backupFiles.Add(PrepareExchangeBackupGenerateFileInfo(filename, ref databaseUploadSize, PluginBackupMethod.Full));
+                            backupFiles.Add(PrepareExchangeBackupGenerateFileInfo(filename, ref databaseUploadSize, PluginBackupMethod.FULL));
                             newExchangeInfoNode = PrepareExchangeBackupGenerateXmlNode(filename, xmlDocument, false);
                             databaseNode.AppendChild(newExchangeInfoNode);
                         }
@@ -179,7 +178,7 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
             string tmpname = file.Name;
             thisfile.filename = file.FullName;
             thisfile.filesize = file.Length;
-            thisfile.method = PluginBackupMethod.Full; // because log files are always full and dbs can also accept full
+            thisfile.method = PluginBackupMethod.FULL; // because log files are always full and dbs can also accept full
             return thisfile;
         }
 
@@ -226,7 +225,7 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
 
             foreach (string logfile in exchangeStoreElement.StoreageGroupInfo.BackupLogFiles)
             {
-                logFilesInfo.Add(PrepareExchangeBackupGenerateFileInfo(logfile, ref uploadsize, PluginBackupMethod.Full));
+                logFilesInfo.Add(PrepareExchangeBackupGenerateFileInfo(logfile, ref uploadsize, PluginBackupMethod.FULL));
             }
 
             return logFilesNode;

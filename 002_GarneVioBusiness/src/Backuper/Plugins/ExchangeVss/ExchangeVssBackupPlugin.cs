@@ -3,7 +3,6 @@ using GarneVio.Business.Backuper.Common;
 using GarneVio.Business.Backuper.LocalTransfer;
 using GarneVio.Business.Backuper.Stategies;
 using GarneVio.Business.Exceptions;
-using GarneVio.Business.Resources.ServiceResources;
 using GarneVio.Business.ResourceModel;
 using GarneVio.Business.Scheduler.Abstract;
 using GarneVio.Client.Shared.IO;
@@ -16,10 +15,8 @@ using GarneVio.ExchangeVssHelper.Wrappers;
 using GarneVio.KnownObjects.Framework;
 using GarneVio.Logging;
 using GarneVio.Plugins.ExchangeVss;
-using GarneVio.VssHelper;
 using GarneVio.Business.Backuper.Service;
 using GarneVio.Business.Backuper;
-using Microsoft.Exchange.VssProvider.Utils;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -132,7 +129,7 @@ namespace GarneVio.Business.Backuper.Plugins.ExchangeVss
                 {
                     LoggerService.LogInformation("Exchange backup mode failed: " + currentBackupType);
                     wrapper.FinalizeExchangeBackup(shadowCopySetId, false);
-                    currentBackupType = VSS_BACKUP_TYPE.FULL_BACKUP;
+                    currentBackupType = VSS_BACKUP_TYPE.VSS_BT_FULL;
 
                     wasAvailable = wrapper.CreateExchangeBackup(out shadowCopySetId, out mappedDrives, backupComponents, writerMetadata, currentBackupType);
                 }
@@ -154,7 +151,7 @@ namespace GarneVio.Business.Backuper.Plugins.ExchangeVss
 
                 List<string> extensions = new List<string> { ".log" };
 
-                if ((currentBackupType != VSS_BACKUP_TYPE.INCREMENTAL) && (currentBackupType != VSS_BACKUP_TYPE.DIFFERENTIAL))
+                if ((currentBackupType != VSS_BACKUP_TYPE.VSS_BT_INCREMENTAL) && (currentBackupType != VSS_BACKUP_TYPE.VSS_BT_DIFFERENTIAL))
                 {
                     //Exchange full or copy backup.
                     extensions.Add(".edb");
@@ -231,7 +228,7 @@ namespace GarneVio.Business.Backuper.Plugins.ExchangeVss
 
         private VSS_BACKUP_TYPE GetLastBackupType(ClientExchangeStore exchangeData)
         {
-            VSS_BACKUP_TYPE lastBackupType = VSS_BACKUP_TYPE.UNDEFINED;
+            VSS_BACKUP_TYPE lastBackupType = VSS_BACKUP_TYPE.VSS_BT_UNDEFINED;
 
             ServerFolder exchangesFolder = new ServerFolder(String.Format("{0}\\{1}", BackupService.Instance.ComputerName, BackupPathController.PluginVssExchangeServerPath));
             exchangesFolder.Refresh(false, null);
@@ -258,7 +255,7 @@ namespace GarneVio.Business.Backuper.Plugins.ExchangeVss
                 }
                 catch (Exception ex)
                 {
-                    lastBackupType = VSS_BACKUP_TYPE.FULL_BACKUP;
+                    lastBackupType = VSS_BACKUP_TYPE.VSS_BT_FULL;
                     LoggerService.LogError(ex);
                 }
             }
@@ -270,22 +267,22 @@ namespace GarneVio.Business.Backuper.Plugins.ExchangeVss
         {
             ForceFullBackupType forceFullBackup = ObjectSerializer.DeserializeObject<ForceFullBackupType>(task.PluginTask.Get("ForceFullBackupMethod"));
 
-            VSS_BACKUP_TYPE backupType = VSS_BACKUP_TYPE.INCREMENTAL;
+            VSS_BACKUP_TYPE backupType = VSS_BACKUP_TYPE.VSS_BT_INCREMENTAL;
 
-            if (previousBackupType == VSS_BACKUP_TYPE.UNDEFINED)
+            if (previousBackupType == VSS_BACKUP_TYPE.VSS_BT_UNDEFINED)
             {
-                backupType = VSS_BACKUP_TYPE.FULL_BACKUP;
+                backupType = VSS_BACKUP_TYPE.VSS_BT_FULL;
             }
-            else if (forceFullBackup == ForceFullBackupType.AlwaysFull)
+            else if (forceFullBackup == ForceFullBackupType.Always)
             {
                 bool truncateLogs = ObjectSerializer.DeserializeObject<bool>(task.PluginTask.Get("ExchangeTruncateLogs"));
-                backupType = (truncateLogs ? VSS_BACKUP_TYPE.FULL_BACKUP : VSS_BACKUP_TYPE.COPY_BACKUP);
+                backupType = (truncateLogs ? VSS_BACKUP_TYPE.VSS_BT_FULL : VSS_BACKUP_TYPE.VSS_BT_COPY);
             }
-            else if (forceFullBackup == ForceFullBackupType.AlwaysIncremental)
+            else if (forceFullBackup == ForceFullBackupType.Never)
             {
-                backupType = VSS_BACKUP_TYPE.INCREMENTAL;  //niezbedne dla poprawnego dzialania ExchangeVssHelpera
+                backupType = VSS_BACKUP_TYPE.VSS_BT_INCREMENTAL;  //niezbedne dla poprawnego dzialania ExchangeVssHelpera
             }
-            else if (forceFullBackup == ForceFullBackupType.IfLogsAreBigger)
+            else if (forceFullBackup == ForceFullBackupType.Auto)
             {
 
                 List<FileInfo> allFiles = new List<FileInfo>();
@@ -317,11 +314,11 @@ namespace GarneVio.Business.Backuper.Plugins.ExchangeVss
                 if (logsSize > dbSize * 0.25f)
                 {
                     bool truncateLogs = ObjectSerializer.DeserializeObject<bool>(task.PluginTask.Get("ExchangeTruncateLogs"));
-                    backupType = (truncateLogs ? VSS_BACKUP_TYPE.FULL_BACKUP : VSS_BACKUP_TYPE.COPY_BACKUP);
+                    backupType = (truncateLogs ? VSS_BACKUP_TYPE.VSS_BT_FULL : VSS_BACKUP_TYPE.VSS_BT_COPY);
                 }
                 else
                 {
-                    backupType = VSS_BACKUP_TYPE.INCREMENTAL;
+                    backupType = VSS_BACKUP_TYPE.VSS_BT_INCREMENTAL;
                 }
             }
 

@@ -2,22 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Alphaleonis.Win32.Filesystem;
+using FileAttributes = System.IO.FileAttributes;
 using GarneVio.Business.Backuper.BackupEntities;
 using GarneVio.Business.Backuper.Common;
 using GarneVio.Business.Backuper.LocalTransfer;
-using GarneVio.Business.Backuper.Metadata;
-using GarneVio.Business.Backuper.Pools;
 using GarneVio.Business.Backuper.Service;
 using GarneVio.Business.Backuper.Stategies;
 using GarneVio.Business.Exceptions;
 using GarneVio.Business.Scheduler.Abstract;
 using GarneVio.Client.Shared.IO;
-using GarneVio.Constants.Configuration;
-using GarneVio.Constants.Configuration.Key;
-using GarneVio.Constants.Configuration.Key.PluginTaskKey;
 using GarneVio.Diagnostics.Interfaces;
 using GarneVio.DomainObjects.Filters;
-using GarneVio.Entities.Configuration;
 using GarneVio.Entities.Filtering;
 using GarneVio.Entities.Logging;
 using GarneVio.Entities.Logging.Groups;
@@ -25,8 +20,6 @@ using GarneVio.Entities.Settings;
 using GarneVio.KnownObjects;
 using GarneVio.KnownObjects.Framework;
 using GarneVio.Plugins.Common;
-using GarneVio.VssHelper;
-using VssPluginManager = GarneVio.Plugins.Management.VssPluginManager;
 
 namespace GarneVio.Business.Backuper.Plugins.File
 {
@@ -107,7 +100,7 @@ namespace GarneVio.Business.Backuper.Plugins.File
                 information.TotalBytes += fileInfo.Length;
 
                 BackupService.OnProgressUpdate(new BackupService.ProgressUpdateNotificationArgs(information, true,
-                                                                                    BackupService.ProcessType.Counting));
+                                                                                    Service.BackupService.ProcessType.Counting));
             }
         }
 
@@ -266,7 +259,7 @@ namespace GarneVio.Business.Backuper.Plugins.File
             if (!information.SkipProgressNotifications)
             {
                 BackupService.OnProgressUpdate(new BackupService.ProgressUpdateNotificationArgs(information, true,
-                                                                                    BackupService.ProcessType.Backup));
+                                                                                    Service.BackupService.ProcessType.Backup));
             }
         }
 

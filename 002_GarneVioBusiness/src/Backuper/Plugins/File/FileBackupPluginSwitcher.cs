@@ -1,6 +1,5 @@
 using GarneVio.Business.Backuper.Common;
 using GarneVio.Business.Scheduler.Abstract;
-using GarneVio.Client.Shared.Technologies.Serializer;
 using GarneVio.Client.Shared.Technologies.UsnJournal;
 using GarneVio.DomainObjects.UserJournal;
 using GarneVio.KnownObjects.Framework;

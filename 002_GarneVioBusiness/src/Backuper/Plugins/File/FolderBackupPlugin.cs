@@ -49,7 +49,7 @@ namespace GarneVio.Business.Backuper.Plugins.File
                 this.LogMessage(string.Format("Prepare Backup Folder: {0}", directory.FullName), new object[] { task, incremental, originalStatus });
                 var filterType = ObjectSerializer.DeserializeObject<DataFilterType>(task.PluginTask.Get("FilterType"));
                 var filter = ObjectSerializer.DeserializeObject<List<FilterItem>>(task.PluginTask.Get("Filter"));
-                BackupHelper.GetDirectorySize(directory, true, false, information, this.BackupService.Subject, this.BackupService.ProcessState, filterType, filter, task.ShowHiddenFiles);
+                Backuper.BackupHelper.GetDirectorySize(directory, true, false, information, this.BackupService.Subject, this.BackupService.ProcessState, filterType, filter, task.ShowHiddenFiles);
             }
         }
 

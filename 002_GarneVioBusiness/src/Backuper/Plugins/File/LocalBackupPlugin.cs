@@ -15,6 +15,7 @@ using GarneVio.Entities.Settings;
 using GarneVio.Logging;
 using GarneVio.Resources;
 using Alphaleonis.Win32.Filesystem;
+using FileAttributes = System.IO.FileAttributes;
 using GarneVio.Diagnostics.Interfaces;
 using System.Threading;
 

@@ -2,7 +2,6 @@ using GarneVio.Business.Backuper.BackupEntities;
 using GarneVio.Business.Backuper.Common;
 using GarneVio.Business.Backuper.Service;
 using GarneVio.Business.Scheduler.Abstract;
-using GarneVio.Client.Shared.Technologies.Serializer;
 using GarneVio.Client.Shared.Technologies.UsnJournal;
 using GarneVio.KnownObjects.Framework;
 

@@ -11,9 +11,7 @@ using System;
 using System.Collections.Generic;
 using Alphaleonis.Win32.Filesystem;
 using GarneVio.Business.Backuper.BackupEntities;
-using GarneVio.Business.Backuper.Services;
 using GarneVio.Business.Backuper.Service;
-using GarneVio.Business.Backuper.Tools;
 using GarneVio.Business.Scheduler.Abstract;
 using GarneVio.Client.Shared.Technologies.UsnJournal;
 using GarneVio.DomainObjects.Filters;
@@ -163,7 +161,7 @@ namespace GarneVio.Business.Backuper.Plugins.File
                                 }
                                 else
                                 {
-                                    result &= FileBackupPlugin.BackupFile(fileInfo, information);
+                                    result &= FileBackupPlugin.BackupFile(fileInfo, information, true);
                                 }
                             }
                         }

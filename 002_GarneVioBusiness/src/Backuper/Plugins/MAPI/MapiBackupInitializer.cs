@@ -19,6 +19,7 @@ using GarneVio.Service.Communication;
 
 namespace GarneVio.Business.Backuper.Plugins.MAPI
 {
+    using File = System.IO.File;
     internal class MapiBackupInitializer
     {
         public MapiBackupInitializer(DiagnosticsService diagnosticsService, IBackupService backupService, ServiceSettings settings)
@@ -219,10 +220,10 @@ namespace GarneVio.Business.Backuper.Plugins.MAPI
             BackupMemento information = (BackupMemento)this.BackupService.ProcessState.ProcessInformation;
             switch (e.ActionType)
             {
-                case MAPI_ACTION_TYPE.Folder:
+                case MAPI_ACTION_TYPE.NOTIFIED:
                     this.BackupService.Subject.Notify("counting-file", string.Format("'{0}'", e.FullDisplayPath));
                     break;
-                case MAPI_ACTION_TYPE.Object_Not_Found:
+                case MAPI_ACTION_TYPE.NOT_FOUND:
                     {
                         information.SkippedFileProcessedFiles++;
 
@@ -233,11 +234,11 @@ namespace GarneVio.Business.Backuper.Plugins.MAPI
 
                         break;
                     }
-                case MAPI_ACTION_TYPE.Object:
+                case MAPI_ACTION_TYPE.BACKED_UP:
                     this.BackupStragegyBase.BackupInformation.mapiFileNames.Add(e.ObjectFilePath, e.FullDisplayPath);
                     information.TotalFiles += 1L;
                     information.TotalBytes += e.ObjectFileSize;
-                    this.BackupService.OnProgressUpdate(new BackupService.ProgressUpdateNotificationArgs(information, true, BackupService.ProcessType.Counting));
+                    this.BackupService.OnProgressUpdate(new BackupService.ProgressUpdateNotificationArgs(information, true, Service.BackupService.ProcessType.Counting));
                     break;
                 default:
                     throw new Exception(String.Format("Unhandled MAPI_ACTION_TYPE: {0}", e.ActionType));

@@ -120,7 +120,7 @@ namespace GarneVio.Business.Backuper.Plugins.MAPI
 				// If LOCAL - Perform a local backup
 				else
 				{
-					result = LocalBackupPlugin.BackupFolderLocally(new CustomDirectoryInfo(mapiBackend.MAPITempDirectory), task, information, DataFilterType.None, new List<FilterItem>(), false);
+					result = LocalBackupPlugin.BackupFolderLocally(new CustomDirectoryInfo(mapiBackend.MAPITempDirectory), task, information, DataFilterType.AllFiles, new List<FilterItem>(), false);
 				}
 			}
 			catch (Exception ex)
@@ -170,7 +170,7 @@ namespace GarneVio.Business.Backuper.Plugins.MAPI
 			BackupService.ProcessState.ProcessInformation.SkipInitialNotifications = true;
 			information.ForcePatchingForMAPIFile = false;
 
-			Backuper.BackupFile(storesXml, information, ResourceFileType.PluginMAPI);
+			Backuper.BackupFile(storesXml, information, ResourceFileType.PluginMAPI, true);
 
 			System.Collections.Hashtable storesMapping = null;
 			foreach (var storeFolder in storesFolder.GetDirectories())
@@ -211,7 +211,7 @@ namespace GarneVio.Business.Backuper.Plugins.MAPI
 			BackupService.ProcessState.ProcessInformation.SkipInitialNotifications = true;
 			information.ForcePatchingForMAPIFile = false;
 
-			Backuper.BackupFile(mailboxesXml, information, ResourceFileType.PluginMAPI);
+			Backuper.BackupFile(mailboxesXml, information, ResourceFileType.PluginMAPI, true);
 
 			// Loop through mailboxes
 			System.Collections.Hashtable mailboxesMapping = null;
@@ -278,7 +278,7 @@ namespace GarneVio.Business.Backuper.Plugins.MAPI
 			information.ForcePatchingForMAPIFile = false;
 
 			// Upload the mailbox catalog.xml
-			Backuper.BackupFile(catalogXml, information, ResourceFileType.PluginMAPI);
+			Backuper.BackupFile(catalogXml, information, ResourceFileType.PluginMAPI, true);
 
 			// Templates Subfolder
 			BackupMapiFolder(new CustomDirectoryInfo(mailbox.FullName + "Templates"), information);
@@ -317,7 +317,7 @@ namespace GarneVio.Business.Backuper.Plugins.MAPI
 						BackupService.ProcessState.ProcessInformation.SkipInitialNotifications = false;
 					}
 
-					Backuper.BackupFile(file, information, ResourceFileType.PluginMAPI);
+					Backuper.BackupFile(file, information, ResourceFileType.PluginMAPI, true);
 					information.ForcePatchingForMAPIFile = false;
 				}
 				else

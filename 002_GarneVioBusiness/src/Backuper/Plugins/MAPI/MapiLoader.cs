@@ -1,3 +1,4 @@
+using GarneVio.ZipLib;
 using System;
 using System.IO;
 using System.Threading;
@@ -13,7 +14,6 @@ using GarneVio.Client.Shared.IO;
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
 using GarneVio.Diagnostics.Interfaces;
 using GarneVio.Entities.Settings;
-using GarneVio.Interfaces.Common.Connection;
 using GarneVio.Service.Communication;
 using GarneVio.ZipLib.Common;
 

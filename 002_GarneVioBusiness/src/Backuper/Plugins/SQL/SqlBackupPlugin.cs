@@ -1,7 +1,6 @@
 using System;
 using GarneVio.Business.Backuper.BackupEntities;
 using GarneVio.Business.Backuper.Common;
-using GarneVio.Business.Backuper.PluginsImpl;
 using GarneVio.Business.Backuper.Service;
 using GarneVio.Business.Backuper.Stategies;
 using GarneVio.Business.Common;

@@ -1,5 +1,4 @@
 using GarneVio.Business.Backuper.Common;
-using GarneVio.Business.Backuper.PluginsImpl;
 using GarneVio.Business.Backuper.Service;
 using GarneVio.Business.Backuper.Stategies;
 using GarneVio.Business.Common;

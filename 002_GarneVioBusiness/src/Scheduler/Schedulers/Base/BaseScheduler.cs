@@ -54,7 +54,7 @@ namespace GarneVio.Business.Scheduler.Schedulers.Base
             get
             {
                 var now = DateTime.Now;
-                DiagnosticsService.GetDiagnosticsService(LoggerInstance.RootLogger).Log(DiagnosticLevel.Debug, "Base scheduler - NotStartedAtThisTimeYet: LastStart " + LastStart);
+                DiagnosticsService.GetDiagnosticsService(LoggerInstance.main4NetLogger).Log(DiagnosticLevel.Debug, "Base scheduler - NotStartedAtThisTimeYet: LastStart " + LastStart);
                 return !((LastStart.Day == now.Day) && (LastStart.Year == now.Year) && (LastStart.Month == now.Month) && (LastStart.Hour == now.Hour) && (LastStart.Minute == now.Minute));
             }
         }
