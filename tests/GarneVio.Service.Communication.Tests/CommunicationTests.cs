@@ -82,7 +82,7 @@ namespace GarneVio.Service.Communication.Tests
 
     public class ServiceSettingsTests
     {
-        [Fact(Skip = "AlphaFS cannot run under Mono on Linux (NativeMethods: GetNativeSystemInfo missing); needs an AlphaFS stand-in")]
+        [Fact]
         public void SettingsAreSavedAndLoadedBack()
         {
             var folder = Win32Helper.GetClientApplicationData();
