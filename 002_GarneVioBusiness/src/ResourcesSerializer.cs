@@ -143,6 +143,12 @@ namespace GarneVio.Business
                 throw exc;
             }
 
+            // Mono on Unix cannot lock a stream opened for reading only ("Lock violation").
+            if (access == FileAccess.Read && Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                return stream;
+            }
+
             for (tryCount = 0; tryCount < 50; tryCount++)
             {
                 try

@@ -220,12 +220,7 @@ namespace GarneVio.Business.Backuper
 
         private string PathCombine(string computerName, string path)
         {
-            string result = computerName + path;
-            if ((path[0] != @"\"[0]) && (path[0] != "/"[0]))
-            {
-                result = computerName + @"\" + path;
-            }
-            return result;
+            return computerName + @"\" + path.TrimStart('\\', '/');
         }
 
         private void ProcessResults(List<RestoreBatchFileDataResult> results, BatchRestoreFileInfo[] batchfiles, RestoreMemento information)

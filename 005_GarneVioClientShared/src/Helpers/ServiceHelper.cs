@@ -1,6 +1,6 @@
 /*
  * The Windows service's start mode, read and changed in its registry entry, and a mark that the
- * service has finished starting.
+ * service has finished starting, which the client waits for.
  */
 using System;
 using System.ServiceProcess;
@@ -38,6 +38,20 @@ namespace GarneVio.Client.Shared.Helpers
             {
                 key.SetValue(ServiceStartedValue, DateTime.Now.ToString("o"));
             }
+        }
+
+        /// <summary>Waits until the service has marked itself started: tries attempts times, delay milliseconds apart.</summary>
+        public static bool WaitServiceForStart(int attempts, int delay)
+        {
+            for (int i = 0; i < attempts; i++)
+            {
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(ProductKey))
+                {
+                    if (key != null && key.GetValue(ServiceStartedValue) != null) return true;
+                }
+                System.Threading.Thread.Sleep(delay);
+            }
+            return false;
         }
     }
 }

@@ -23,6 +23,14 @@ namespace GarneVio.Client.Shared.IO
         public CustomStream(string path, CustomStreamMode mode, bool useBackupAndRestorePriveleges, bool vssEnabled, string tempPath)
         {
             Mode = mode;
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                // No Win32 file API here (Mono on Linux): open the file through System.IO.
+                FileStream = mode == CustomStreamMode.Restore
+                    ? new FileStream(path, FileMode.Create, FileAccess.Write)
+                    : new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                return;
+            }
 
             switch (Mode)
             {

@@ -1,4 +1,4 @@
 namespace GarneVio.Diagnostics.Interfaces
 {
-    public enum LoggerInstance { Scheduler, main4NetLogger, ServiceState }
+    public enum LoggerInstance { Scheduler, main4NetLogger, ServiceState, LocalFile, FTP }
 }

@@ -5,6 +5,7 @@ using System.Threading;
 using GarneVio.Business.Backuper.BackupEntities;
 using GarneVio.Business.Backuper.Common;
 using GarneVio.Business.Backuper.Plugins.File;
+using GarneVio.Business.Backuper.ProducerConsumer;
 using GarneVio.Business.Backuper.Retention;
 using GarneVio.Business.Backuper.Stategies;
 using GarneVio.Business.BackupPluginTasks.SystemState;
@@ -16,6 +17,7 @@ using GarneVio.Business.Scheduler;
 using GarneVio.Business.Scheduler.Abstract;
 using GarneVio.Client.Shared.SystemCore.Win32;
 using GarneVio.Diagnostics.Interfaces;
+using GarneVio.Entities.Filtering;
 using GarneVio.Entities.Settings;
 using GarneVio.KnownObjects;
 using GarneVio.Logging;
@@ -109,6 +111,8 @@ namespace GarneVio.Business.Backuper.Service
                     BackupService.InitializeLoopDetector();
                     BatchProcessor.InitializeBatch();
                     BatchProcessor.SetBackupMemento(information);
+                    BatchProcessor.SetFilters(ObjectSerializer.DeserializeObject<List<FilterItem>>(task.PluginTask.Get("Filter")));
+                    ProducerConsumerUploader.Initialize(NewPatchingStrategy(), information);
 
                     BackupService.Subject.Notify("counting-started", task);
                     foreach (var resource in resources)
@@ -130,6 +134,7 @@ namespace GarneVio.Business.Backuper.Service
 
                     BackupPluginContexts(task, information, backupType);
                     BatchProcessor.UploadBatch(information, null);
+                    ProducerConsumerUploader.WaitForBackupIsFinished();
                     var skipped = BackupService.SkipResouresCollector as SkipResourcesBackuper;
                     if (skipped != null)
                     {
@@ -174,8 +179,7 @@ namespace GarneVio.Business.Backuper.Service
                 return;
             }
 
-            var strategy = (PatchingBackupStrategy)new BackupStrategyFactory(BackupService.Subject, ProcessState).GetBackupStrategy(new CustomFileInfo());
-            var contexts = PluginsContextManager.Instance.GetContext(pluginTask.CommonPluginTaskDo.PluginResourcesScope, new RemoteStorage(BackupService.ComputerName, strategy));
+            var contexts = PluginsContextManager.Instance.GetContext(pluginTask.CommonPluginTaskDo.PluginResourcesScope, new RemoteStorage(BackupService.ComputerName, NewPatchingStrategy()));
             foreach (var context in contexts.Where(c => c.CanBackup()))
             {
                 bool succeeded = true;
@@ -197,6 +201,11 @@ namespace GarneVio.Business.Backuper.Service
 
                 context.FinishBackup(succeeded);
             }
+        }
+
+        private PatchingBackupStrategy NewPatchingStrategy()
+        {
+            return (PatchingBackupStrategy)new BackupStrategyFactory(BackupService.Subject, ProcessState).GetBackupStrategy(new CustomFileInfo());
         }
 
         private void FinishBackup(AbstractSchedulePluginTask task, BackupMemento information, long processId)

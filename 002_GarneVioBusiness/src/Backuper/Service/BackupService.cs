@@ -90,7 +90,11 @@ namespace GarneVio.Business.Backuper.Service
       BackupBatch,
       Counting,
       Restore,
-      RestoreBatch
+      RestoreBatch,
+      SpaceCheck,
+      CrcCheck,
+      ShadowCopy,
+      BackuperThread
     }
 
     public class ProgressUpdateNotificationArgs : EventArgs, IDisposable

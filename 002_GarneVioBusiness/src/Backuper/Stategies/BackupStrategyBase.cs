@@ -393,7 +393,7 @@ namespace GarneVio.Business.Backuper.Stategies
 
         private static bool IsWithinFolder(string folder, string path)
         {
-            var prefix = folder.TrimEnd('\\', '/') + "\\";
+            var prefix = folder.TrimEnd('\\', '/') + System.IO.Path.DirectorySeparatorChar;
             if (!path.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
             {
                 return false;

@@ -24,5 +24,7 @@ namespace GarneVio.Client.Shared.SystemCore.Enums
         Win2012R2,
         UnknownNT,
         UnknownWin32,
+        WinVistaPreRelease,
+        Win10,
     }
 }

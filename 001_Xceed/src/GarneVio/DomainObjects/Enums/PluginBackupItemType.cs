@@ -4,11 +4,15 @@ namespace GarneVio.Plugins.Enums
     {
         //GENERIC
         Unknown = 0,
+        File,
 
         //EXCHANGE
         ExchangeServerNode = 0x1000,
         ExchangeStorageGroup = 0x1001,
         ExchangeStore = 0x1002,
+        ExchangeServer,
+        ExchangeIS,
+        ExchangeToken,
 
         //EXCHANGE VSS
 		ExchangeVssBaseNode		 = 0x1100,
@@ -17,6 +21,9 @@ namespace GarneVio.Plugins.Enums
 		ExchangeVssStorageGroup  = 0x1103,
 		ExchangeVssPublicFolder	 = 0x1104,
 		ExchangeVssMailbox		 = 0x1105,
+		ExVssMailboxStoreCollection,
+		ExVssMailboxArchive,
+		ExVssMailboxLocalContent,
 
         //SQLSERVER BACKEND
         SQLServer = 0x2000,
@@ -36,5 +43,11 @@ namespace GarneVio.Plugins.Enums
         Mapi_Folder,
         Mapi_Message,
         Mapi_Attachment,
+        MAPIFolderMsg,
+        MAPIFolderCalendar,
+        MAPIInboxFolder,
+        MAPIOutboxFolder,
+        MAPISentItemsFolder,
+        MAPIDeletedItemsFolder,
     }
 }

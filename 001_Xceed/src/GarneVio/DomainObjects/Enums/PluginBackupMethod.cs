@@ -29,5 +29,8 @@ namespace GarneVio.Plugins.Enums
         /// Copy Backup
         /// </summary>
         COPY = 4,
+
+        // Methods of the backup strategies and the Exchange back end
+        Normal, Source, Patch, PatchIfPossible, PartDocumentAndDiff, Diff, Log, Continuous, MethodNotSpecified,
     }
 }

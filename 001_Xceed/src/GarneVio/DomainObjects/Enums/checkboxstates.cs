@@ -11,6 +11,17 @@ namespace GarneVio.Client.Shared.Common
         Unproc_Unchecked = 4,
         Unproc_Checked,
         Indeterminate,
-        Implicit_Checked
+        Implicit_Checked,
+        AccessDenied,
+        ChildrenChecked,
+        ChildrenUnchecked,
+        DiscretionaryChecked,
+        SelectedDirty,
+        UnselectedDirty,
+        Unav,
+        PartialOff,
+        PartialOnPending,
+        PartialOffPending,
+        TriStateChecked
     }
 }

@@ -120,6 +120,12 @@ namespace GarneVio.DomainObjects.ScheduleTime
 		/// </summary>
 		/// <returns>A <see cref="System.String" /> that represents this instance.</returns>
 		[ComVisible(false)]
+		public DateTime GetDateTime()
+		{
+			return DateTime.Today.AddHours(Hour).AddMinutes(Minute);
+		}
+
+		[ComVisible(false)]
 		public override string ToString()
 		{
 			DateTime time = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, Hour, Minute, 0);
