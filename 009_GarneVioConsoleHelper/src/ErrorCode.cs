@@ -22,4 +22,16 @@ namespace GarneVio.ConsoleHelper
         public const int ERROR_INACTIVE_ACCOUNT = 10;
         public const int ERROR_NOT_SUPPORTED_OS = 11;
     }
+
+    public enum ExitCodes
+    {
+        AccountAlreadyRegister = ErrorCode.ERROR_ALREADY_REGISTERED,
+        InvalidCredentialsException = ErrorCode.ERROR_AUTHENTICATION,
+        CommandException = ErrorCode.ERROR_VERIFY_PARAMETERS,
+        EncryptionKeyLenIncorrect = ErrorCode.ERROR_ENCRIPTION_KEY_VERIFY,
+        AccountIsNotRegisterYet = ErrorCode.ERROR_ACCOUNT_NOT_REGISTERED,
+        VerificationFailsException = ErrorCode.ERROR_ENCRIPTION_KEY_NOT_MATCH,
+        InactiveAccountException = ErrorCode.ERROR_INACTIVE_ACCOUNT,
+        NotSupportedOsException = ErrorCode.ERROR_NOT_SUPPORTED_OS
+    }
 }

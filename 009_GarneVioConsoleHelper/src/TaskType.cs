@@ -13,6 +13,7 @@ namespace GarneVio.ConsoleHelper
         Ping,
         Unknown,
         Register,
-        Signin
+        Signin,
+        Login
     }
 }

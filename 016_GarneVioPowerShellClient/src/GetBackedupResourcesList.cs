@@ -1,9 +1,7 @@
 using System;
 using System.Management.Automation;
 using GarneVio.PowerShell.Communication.Client;
-using GarneVio.PowerShell.Communication.Model.Snapshot;
 using GarneVio.DomainObjects.Resources;
-using GarneVio.PowerShell.Communication.Model.Destination;
 
 
 namespace GarneVio.PowerShell.Client

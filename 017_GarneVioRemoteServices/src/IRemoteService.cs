@@ -133,7 +133,7 @@ namespace GarneVio.RemoteServices
 
         [OperationContract]
         [FaultContract(typeof(RemoteServiceProxyFaultException))]
-        void StartDelete(Resources resources, string computerName, DeleteCriteria criteria);
+        void StartDelete(Business.ResourceModel.Resources resources, string computerName, DeleteCriteria criteria);
 
         [OperationContract]
         [FaultContract(typeof(RemoteServiceProxyFaultException))]
@@ -141,7 +141,7 @@ namespace GarneVio.RemoteServices
 
         [OperationContract]
         [FaultContract(typeof(RemoteServiceProxyFaultException))]
-        void StartAlterRetention(Resources resources, string computerName, int retentionValue);
+        void StartAlterRetention(Business.ResourceModel.Resources resources, string computerName, int retentionValue);
 
         [OperationContract]
         [FaultContract(typeof(RemoteServiceProxyFaultException))]

@@ -372,7 +372,7 @@ namespace GarneVio.RemoteServices
             Execute(() => SoftwareUpdater.SkipVersion(version), "Failed SkipUpdate");
         }
 
-        public void StartAlterRetention(Resources resources, String computerName, Int32 retentionValue)
+        public void StartAlterRetention(Business.ResourceModel.Resources resources, String computerName, Int32 retentionValue)
         {
             Execute(() => BackupService.StartAlterRetention(resources, computerName, retentionValue),
                     "Failed StartAlterRetention");
@@ -388,7 +388,7 @@ namespace GarneVio.RemoteServices
             Execute(() => BackupService.StartBackupByName(taskName), "Failed StartBackupByName");
         }
 
-        public void StartDelete(Resources resources, String computerName, DeleteCriteria criteria)
+        public void StartDelete(Business.ResourceModel.Resources resources, String computerName, DeleteCriteria criteria)
         {
             Execute(() => BackupService.StartDelete(resources, computerName, criteria), "Failed StartDelete");
         }
@@ -422,7 +422,7 @@ namespace GarneVio.RemoteServices
                 {
                     var result = Singleton<CommunicationService>.Instance.TryChangePassword(userName, oldPassword, newPassword);
 
-                    if (result == ChangePasswordResult.Successful ||
+                    if (result == ChangePasswordResult.Success ||
                         result == ChangePasswordResult.PasswordWasChangedFileWasNotSaved)
                     {
                         Singleton<CommunicationService>.Instance.SetNewPassword(newPassword);
@@ -435,6 +435,17 @@ namespace GarneVio.RemoteServices
         public Version GetServerVersion()
         {
             return Execute(() => Singleton<ServerService>.Instance.Version, "Failed GetServerVersion");
+        }
+
+        public string GetTestCompleteDataAsXml()
+        {
+            return Execute(
+                () => new System.Xml.Linq.XElement("TestCompleteData",
+                    new System.Xml.Linq.XElement("CurrentTask", GetCurrentTaskName()),
+                    new System.Xml.Linq.XElement("State", BackupService.State),
+                    new System.Xml.Linq.XElement("IsProcessing", BackupService.IsProcessing),
+                    new System.Xml.Linq.XElement("IsConnected", ApplicationStatus.Instance.IsConnected)).ToString(),
+                "Failed GetTestCompleteDataAsXml");
         }
 
         public String TryMapDrive(MapDriveInfo mapInfo)

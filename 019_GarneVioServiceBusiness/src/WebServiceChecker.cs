@@ -6,9 +6,8 @@ using GarneVio.KnownObjects;
 using GarneVio.KnownObjects.Framework;
 using GarneVio.Logging;
 using GarneVio.Service.Communication;
-using GarneVio.Service.Interfaces;
 using GarneVio.Resources;
-using GarneVio.GarneVioWebService.TimeoutOverrideExtension;
+using GarneVio.GarneVioWebService;
 using CBGarneVioService = GarneVio.GarneVioWebService.GarneVioServiceReference;
 using GarneVio.Diagnostics.Interfaces;
 

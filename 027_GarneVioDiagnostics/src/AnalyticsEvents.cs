@@ -6,5 +6,6 @@ namespace GarneVio.Diagnostics
         Tasks,
         BandwidthThrottling,
         DataUsage,
+        Application,
     }
 }

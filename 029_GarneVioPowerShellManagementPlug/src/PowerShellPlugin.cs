@@ -31,7 +31,15 @@ namespace GarneVio.PowerShell.ManagementPlugin
         public void Initialize(IServiceHelper serviceHelper)
         {
             this.ServiceHelper = serviceHelper;
-            ServiceHelper.RegisterMessageHandler(Singleton<PowerShellHandler>.Instance);
+            try
+            {
+                ServiceHelper.RegisterMessageHandler(Singleton<PowerShellHandler>.Instance);
+            }
+            catch (TypeInitializationException ex)
+            {
+                // A host without a PowerShell runspace (the service under Mono): event scripts are not run, the cmdlets are still served.
+                ServiceHelper.Diagnostics.Log(Diagnostics.Interfaces.DiagnosticLevel.Error, "PowerShell event handler not started: " + (ex.InnerException ?? ex).Message);
+            }
             PluginCommunicationServiceHelper<PluginCommunicationService>.Instance.Start();
         }
 

@@ -159,7 +159,7 @@ namespace GarneVio.Service
 
             //start the service with active settings
             if (ServiceSettingsEngine.Instance.Settings.UseTracing)
-                Tracing.Instance.Start(TraceModes.FileMode);
+                Tracing.Instance.Start(TraceModes.OneFile);
 
             InitCommunicationService();
 
@@ -231,14 +231,14 @@ namespace GarneVio.Service
                     RetryProcessHelper.LogMessage(computerName.MigrationStatus.ToString(CultureInfo.InvariantCulture));
 
                     //Stop if status is not initial
-                    if (computerName.MigrationStatus != (int)MigrationStatus.MigrationStatusImported)
+                    if (computerName.MigrationStatus != (int)MigrationStatus.Imported)
                     {
                         AlnotroLogging.Instance.Log = null;
                         RetryProcessHelper.LogMessage("Cleaning alnotro logs");
                         throw new StatusNotImportedExceptoin(string.Format("Migration status {0} computer {1} ", (MigrationStatus)computerName.MigrationStatus, computerName.Name));
                     }
 
-                    BaasClient.SetMigrationStatus(MigrationStatus.MigrationStatusEnrolledFolderSelectionAwaits);
+                    BaasClient.SetMigrationStatus(MigrationStatus.Migrating);
 
                     
                     RetryProcessHelper.LogMessage("Validate user has TCP ports open");
@@ -262,7 +262,7 @@ namespace GarneVio.Service
                     SendSuccessfullMigrationConfirmationEmail(userInfo, login);
 
                     RegistryHelper.SetUserMigrated(true);
-                    BaasClient.SetMigrationStatus(MigrationStatus.MigrationStatusDone);
+                    BaasClient.SetMigrationStatus(MigrationStatus.Migrated);
 
                     Callbacks.RaiseServiceSettingsChanged(ServiceSettingsEngine.Instance.Settings);
                 }
@@ -298,7 +298,7 @@ namespace GarneVio.Service
                 RetryProcessHelper.LogMessage("Stacktrace: " + exception.StackTrace);
                 if (BaasClient != null)
                 {
-                    BaasClient.SetMigrationStatusErrorSafe(MigrationStatus.MigrationStatusError);
+                    BaasClient.SetMigrationStatusErrorSafe(MigrationStatus.Failed);
                 }
             }
             finally
@@ -322,7 +322,7 @@ namespace GarneVio.Service
                 {
                     var baasClient = GetBaasClient(borisReference, userInfo, computerInfoEx, ref username, ref password, key);
                     var migrationInfo = baasClient.GetComputerMigrationStatus();
-                    if (migrationInfo.MigrationStatus == (int)MigrationStatus.MigrationStatusImported)
+                    if (migrationInfo.MigrationStatus == (int)MigrationStatus.Imported)
                     {
                         RegistryHelper.SetUserMigrated(false);
                         Callbacks.RaiseServiceSettingsChanged(ServiceSettingsEngine.Instance.Settings);
@@ -695,7 +695,7 @@ namespace GarneVio.Service
 
             StopEvent.Set();
 
-            BackupService.Instance.CancelProcess(BackuperCancelReason.ServiceStopped);
+            BackupService.Instance.CancelProcess(BackuperCancelReason.ApplicationTerminated);
 
             NotificationManager.Instance.PublishMessage(
                     new BaseMessage(EventCode.ServiceStopped));
@@ -713,10 +713,10 @@ namespace GarneVio.Service
                 {
                     lock (BaasClient.MigrationStatusChangedLocker)
                     {
-                        if (BaasClient.MigrationStatus == MigrationStatus.MigrationStatusEnrolledFolderSelectionAwaits)
+                        if (BaasClient.MigrationStatus == MigrationStatus.Migrating)
                         {
                             RetryProcessHelper.LogMessage("Stoppting Online Backup Service");
-                            BaasClient.SetMigrationStatusErrorSafe(MigrationStatus.MigrationStatusError);
+                            BaasClient.SetMigrationStatusErrorSafe(MigrationStatus.Failed);
                             AlnotroLogging.Instance.LogInfo("Stoppting Online Backup Service");
                             SendLogs(BaasClient, AlnotroLogging.Instance.Log);
                         }

@@ -39,5 +39,11 @@ namespace GarneVio.Business.Common
             }
             return true;
         }
+
+        public static bool IsAccountAllowedUnderCurrentWindowds(GarneVio.Entities.IAccountInfo accountInfo)
+        {
+            return accountInfo.UserProfile != UserProfileTypes.Workstation
+                || !osRestrictedForWorkstationAccount.Contains(Win32Helper.FullOsVersion);
+        }
     }
 }

@@ -8,7 +8,9 @@ namespace GarneVio.Business.Common
         ExchangeVss,
         Mapi,
         SystemState,
-        HyperV
+        HyperV,
+        VSS_COMPONENTS,
+        VSSAwareData
     }
 
     public enum PluginType

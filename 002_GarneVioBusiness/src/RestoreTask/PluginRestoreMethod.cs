@@ -16,6 +16,9 @@ namespace GarneVio.Business.RestoreTask
         /// <summary>
         /// DiskOnly
         /// </summary>
-        DiskOnly=3
+        DiskOnly=3,
+        MapiIS,
+        PstOriginalLocation,
+        PstNewDir
     }
 }

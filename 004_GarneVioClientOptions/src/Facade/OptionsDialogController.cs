@@ -96,7 +96,7 @@ namespace GarneVio.Client.Options.Facade
                     InitializeViews();
 
                     this.Options.Attach(this);
-                    dialogResult = true;
+                    dialogResult = this.Options.ShowDialog();
                     #endregion
                 }
                 finally

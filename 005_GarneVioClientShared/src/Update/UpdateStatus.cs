@@ -8,6 +8,8 @@ namespace GarneVio.Client.Shared.Update
         None,
         Downloading,
         Decompressing,
-        Stopped
+        Stopped,
+        Releasing,
+        Error
     }
 }

@@ -1,6 +1,5 @@
 using System.Management.Automation;
 using GarneVio.PowerShell.Communication.Client;
-using GarneVio.PowerShell.Communication.Model.Destination;
 using GarneVio.DomainObjects.Destination;
 
 namespace GarneVio.PowerShell.Client.Destination

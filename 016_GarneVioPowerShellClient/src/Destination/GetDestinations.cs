@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using System.Management.Automation;
 using GarneVio.PowerShell.Communication.Client;
-using GarneVio.PowerShell.Communication.Model.Destination;
 using GarneVio.DomainObjects.Destination;
 
 namespace GarneVio.PowerShell.Client.Destination
 {
+    [Cmdlet(VerbsCommon.Get, "Destinations")]
     public class GetDestinations : Cmdlet
     {
         protected override void ProcessRecord()

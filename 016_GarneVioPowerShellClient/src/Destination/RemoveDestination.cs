@@ -1,10 +1,10 @@
 using System.Management.Automation;
 using GarneVio.PowerShell.Communication.Client;
-using GarneVio.PowerShell.Communication.Model.Destination;
 using GarneVio.DomainObjects.Destination;
 
 namespace GarneVio.PowerShell.Client.Destination
 {
+    [Cmdlet(VerbsCommon.Remove, "Destination")]
     public class RemoveDestination : Cmdlet
     {
         [Parameter(Mandatory = true, ValueFromPipeline = true, ValueFromPipelineByPropertyName = true), ValidateNotNullOrEmpty]

@@ -7,6 +7,7 @@ namespace GarneVio.PowerShell.Client.TasksManager
     /// <summary>
     /// Task to get all available background task.
     /// </summary>
+    [Cmdlet(VerbsCommon.Get, "TaskList")]
     [OutputType(typeof(BackupTaskInfo), typeof(BackupPluginInfo))]
     public class GetTaskList : Cmdlet
     {

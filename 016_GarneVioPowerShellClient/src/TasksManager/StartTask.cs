@@ -8,6 +8,7 @@ namespace GarneVio.PowerShell.Client.TasksManager
     /// <summary>
     /// Task to start background task by its name (or id).
     /// </summary>
+    [Cmdlet(VerbsLifecycle.Start, "Task")]
     [OutputType(typeof(bool))]
     public class StartTask : PSCmdlet
     {

@@ -4,7 +4,6 @@ namespace GarneVio.Service.Business.BaasConversion
     using System.IO;
     using System.Net;
     using System.Text;
-    using GarneVio.Interfaces.BusinessLogic;
 
     public class BaasRequest
     {

@@ -8,8 +8,6 @@ using GarneVio.Business.BackupPluginTasks.ExchangeVss;
 using GarneVio.Business.BackupPluginTasks.Sql;
 using GarneVio.Business.Scheduler;
 using GarneVio.Business.Scheduler.Abstract;
-using GarneVio.Client.Shared.Activator;
-using GarneVio.Client.Shared.Managers;
 using GarneVio.GarneVioWebService;
 using GarneVio.DomainObjects;
 using GarneVio.DomainObjects.Filters;
@@ -22,16 +20,15 @@ using GarneVio.KnownObjects.Framework;
 using GarneVio.Logging;
 using GarneVio.Plugins.Common.Implementation.Base;
 using GarneVio.Plugins.Common.Interfaces;
-using GarneVio.Plugins.Common.Misc;
 using GarneVio.Plugins.HyperV;
 using GarneVio.Plugins.HyperV.Nodes;
 using GarneVio.Plugins.Management;
 using GarneVio.Service.Business.BaasConversion.Exceptions;
 using GarneVio.Service.Business.BaasConversion.JsonObjects;
 using GarneVio.Service.Business.BaasConversion.JsonObjects.BackupPlan;
+using BackupPlan = GarneVio.Service.Business.BaasConversion.JsonObjects.BackupPlan.BackupPlan;
 using GarneVio.Service.Business.BaasConversion.JsonObjects.BackupPlanv4;
 using GarneVio.Service.Business.BaasConversion.JsonObjects.Scheme;
-using GarneVio.Service.Business.UIService;
 using GarneVio.Service.Communication;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -1022,15 +1019,14 @@ namespace GarneVio.Service.Business.BaasConversion
         {
             switch (filePluginTaskDo.FilterType)
             {
-                case DataFilterType.None:
+                case DataFilterType.AllFiles:
                     break;
-                case DataFilterType.Include:
+                case DataFilterType.OnlyFiles:
                     postBackupPlan.Data.Options.BackupOptions.Exclusions.InclusionMasks = GetInclusionFilterCollection(filePluginTaskDo);
                     break;
-                case DataFilterType.Exclude:
+                case DataFilterType.ExceptFiles:
                     postBackupPlan.Data.Options.BackupOptions.Exclusions.ExclusionMasks = GetExclusionFilterCollection(filePluginTaskDo);
                     break;
-                case DataFilterType.IncludeExclude:
                 default:
                     throw new ApplicationException("Unknown filter type: " + filePluginTaskDo.FilterType);
             }
@@ -1043,7 +1039,7 @@ namespace GarneVio.Service.Business.BaasConversion
             {
                 switch (filterItem.Type)
                 {
-                    case FilterItemType.Ext:
+                    case FilterItemType.Folder:
                         var ext = filterItem.Content;
                         if (!ext.StartsWith("*"))
                         {
@@ -1055,14 +1051,13 @@ namespace GarneVio.Service.Business.BaasConversion
                         }
                         result.Add(ext);
                         break;
-                    case FilterItemType.Any:
+                    case FilterItemType.AnyType:
                         var anyFileTypeFilter = GetAnyTypeFilters(filterItem.Content);
                         result.AddRange(anyFileTypeFilter);
                         break;
-                    case FilterItemType.Mask:
+                    case FilterItemType.Pattern:
                         result.Add(filterItem.Content);
                         break;
-                    case FilterItemType.Undefined:
                     default:
                         throw new ApplicationException(string.Format("Filter unknown type: {0} {1}", filterItem.Type, filterItem.Content));
                 }

@@ -1,7 +1,7 @@
 using System;
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
 using GarneVio.Entities;
-using GarneVio.Service.Business.Utils;
+using GarneVio.Business.Common;
 
 namespace GarneVio.Service.Business.Impl
 {

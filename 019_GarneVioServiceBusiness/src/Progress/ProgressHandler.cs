@@ -5,9 +5,11 @@ using GarneVio.Client.Shared.SystemCore.Win32;
 using GarneVio.Entities;
 using GarneVio.Entities.Progress;
 using GarneVio.Interfaces;
+using GarneVio.KnownObjects;
 using GarneVio.KnownObjects.Framework;
 using GarneVio.Logging;
 using GarneVio.Resources;
+using GarneVio.Resources.Constants;
 
 namespace GarneVio.Service.Business.Progress
 {
@@ -75,119 +77,117 @@ namespace GarneVio.Service.Business.Progress
             data = VssNameCorrector.CorrectLongPath(data);
             switch (mode)
             {
-                case BackupService.ProgressModes.RestoreStarted:
+                case NotificationContents.RESTORE_STARTED_NOTIFICATION:
                     dataCollector.Clear();
                     break;
-                case BackupService.ProgressModes.BackupStarted:
+                case NotificationContents.BACKUP_STARTED_NOTIFICATION:
                     dataCollector.Clear();
                     dataCollector.FolderText = new FileProgressText("BACKUP_PERFORM_TASK", ((AbstractSchedulePluginTask)data).TaskName);
                     break;
-                case BackupService.ProgressModes.RestoreCountingStarted:
-                    dataCollector.FolderText = ResourceStrings.GetString(Statics.RESTORECOUNTING);
+                case NotificationContents.RESTORECOUNTING_STARTED_NOTIFICATION:
+                    dataCollector.FolderText = new ProgressText(ResourceStrings.GetString(Messages.RESTORECOUNTING), string.Empty);
                     break;
-                case BackupService.ProgressModes.CountingStarted:
-                case BackupService.ProgressModes.CountingFinished:
+                case NotificationContents.COUNTING_STARTED_NOTIFICATION:
+                case NotificationContents.COUNTING_FINISHED_NOTIFICATION:
                     break;
-                case BackupService.ProgressModes.RestoreFinished:
-                case BackupService.ProgressModes.BackupFinished:
+                case NotificationContents.RESTORE_FINISHED_NOTIFICATION:
+                case NotificationContents.BACKUP_FINISHED_NOTIFICATION:
                     dataCollector.Clear();
                     CheckForShutdown();
                     break;
-                case BackupService.ProgressModes.RestoringFile:
-                    dataCollector.FileText = new FileProgressText(ResourceStrings.GetString(Statics.RESTORING_RESOURCE), (string)data);
+                case NotificationContents.RESTORING_FILE_NOTIFICATION:
+                    dataCollector.FileText = new FileProgressText(ResourceStrings.GetString(Messages.RESTORING_RESOURCE), (string)data);
                     break;
-                case BackupService.ProgressModes.RestoringFolder:
-                    dataCollector.FolderText = new ProgressText(ResourceStrings.GetString(Statics.RESTORING_RESOURCE), (string)data);
+                case NotificationContents.RESTORING_FOLDER_NOTIFICATION:
+                    dataCollector.FolderText = new ProgressText(ResourceStrings.GetString(Messages.RESTORING_RESOURCE), (string)data);
                     break;
-                case BackupService.ProgressModes.RestoreStore:
+                case NotificationContents.RESTORING_EXCHANGE_STORE_NOTIFICATION:
                     dataCollector.FileText = new FileProgressText("Restoring Exchange store", (string)data);
                     break;
-                case BackupService.ProgressModes.BackupingExchangeStore:
+                case NotificationContents.BACKUPING_EXCHANGE_STORE_NOTIFICATION:
                     dataCollector.FileText = new FileProgressText("Backuping Exchange store", (string)data);
                     break;
-                case BackupService.ProgressModes.BackupingSqlDatabase:
+                case NotificationContents.BACKUPING_SQL_DATABASE_NOTIFICATION:
                     dataCollector.FileText = new FileProgressText("Backuping SQL database", (string)data);
                     break;
-                case BackupService.ProgressModes.BackupingFile:
-                    dataCollector.FileText = new FileProgressText(ResourceStrings.GetString(Statics.BACKUPING_RESOURCE), (string)data);
+                case NotificationContents.BACKUPING_FILE_NOTIFICATION:
+                    dataCollector.FileText = new FileProgressText(ResourceStrings.GetString(Messages.BACKUPING_RESOURCE), (string)data);
                     break;
-                case BackupService.ProgressModes.PatchingFile:
-                    dataCollector.FileText = new FileProgressText(ResourceStrings.GetString(Statics.PATCHING_RESOURCE), (string)data);
+                case NotificationContents.PATCHING_FILE_NOTIFICATION:
+                    dataCollector.FileText = new FileProgressText(ResourceStrings.GetString(Messages.PATCHING_RESOURCE), (string)data);
                     break;
-                case BackupService.ProgressModes.BackupingFolder:
-                    dataCollector.FolderText = ResourceStrings.GetString(Statics.BACKUPING_RESOURCE);
+                case NotificationContents.BACKUPING_FOLDER_NOTIFICATION:
+                    dataCollector.FolderText = new ProgressText(ResourceStrings.GetString(Messages.BACKUPING_RESOURCE), string.Empty);
                     break;
-                case BackupService.ProgressModes.IndexingFile:
-                    dataCollector.FileText = new FileProgressText(ResourceStrings.GetString(Statics.INDEXING_FILE), (string)data);
+                case NotificationContents.INDEXING_FILE_NOTIFICATION:
+                    dataCollector.FileText = new FileProgressText(ResourceStrings.GetString(Messages.INDEXING_FILES), (string)data);
                     break;
-                case BackupService.ProgressModes.ZippingFile:
-                    dataCollector.FileText = new FileProgressText(ResourceStrings.GetString(Statics.ZIPPING_FILE), (string)data);
+                case NotificationContents.ZIPPING_FILE_NOTIFICATION:
+                    dataCollector.FileText = new FileProgressText(ResourceStrings.GetString(Messages.ZIPPING_FILES), (string)data);
                     break;
-                case BackupService.ProgressModes.CountingFolder:
-                case BackupService.ProgressModes.CountingFile:
-                    dataCollector.FileText = new FileProgressText(ResourceStrings.GetString(Statics.COUNTING_RESOURCE), (string)data);
+                case NotificationContents.COUNTING_FOLDER_NOTIFICATION:
+                case NotificationContents.COUNTING_FILE_NOTIFICATION:
+                    dataCollector.FileText = new FileProgressText(ResourceStrings.GetString(Messages.COUNTING_RESOURCE), (string)data);
                     break;
-                case BackupService.ProgressModes.RestoredFolder:
-                case BackupService.ProgressModes.BackupedFolder:
+                case NotificationContents.RESTORED_FOLDER_NOTIFICATION:
+                case NotificationContents.BACKUPED_FOLDER_NOTIFICATION:
                     dataCollector.FolderText = ProgressText.Empty;
                     break;
-                case BackupService.ProgressModes.RestoredStore:
-                case BackupService.ProgressModes.BackupedExchangeStore:
-                case BackupService.ProgressModes.BackupedSqlDatabase:
-                case BackupService.ProgressModes.RestoredNewFile:
-                case BackupService.ProgressModes.RestoredPatchFile:
+                case NotificationContents.RESTORED_EXCHANGE_STORE_NOTIFICATION:
+                case NotificationContents.BACKUPED_EXCHANGE_STORE_NOTIFICATION:
+                case NotificationContents.BACKUPED_SQL_DATABASE_NOTIFICATION:
+                case NotificationContents.RESTORED_FILE_NOTIFICATION:
                     dataCollector.FileText = FileProgressText.Empty;
                     break;
-                case BackupService.ProgressModes.MapiItemNotFound:
-                    EventLogWriter.Write(Statics.RessourceNotFound, Statics.Restore, Statics.Service,
-                                         Statics.Exception, Statics.Error);
+                case NotificationContents.MAPI_ITEM_NOT_FOUND:
+                    EventLogWriter.Write(ResourceStrings.GetString(Messages.RESOURCE_NOT_EXIST), LogAction.Restore, LogType.Service, LogResult.Error);
                     break;
-                case BackupService.ProgressModes.ShadowCopy:
+                case NotificationContents.SHADOW_COPY_NOTIFICATION:
                     dataCollector.FileText = SharedAction.ShadowCopy;
                     break;
-                case BackupService.ProgressModes.PreScriptRunning:
+                case NotificationContents.PRE_SCRIPT_RUNNING_NOTIFICATION:
                     dataCollector.FileText = SharedAction.PreScriptRunning;
                     break;
-                case BackupService.ProgressModes.PostScriptRunning:
+                case NotificationContents.POST_SCRIPT_RUNNING_NOTIFICATION:
                     dataCollector.FileText = SharedAction.PostScriptRunning;
                     break;
-                case BackupService.ProgressModes.MapNetworkSource:
+                case NotificationContents.MAP_NETWORK_SOURCE:
                     dataCollector.FileText = SharedAction.MapNetworkSource;
                     break;
-                case BackupService.ProgressModes.UnMapNetworkSource:
-                    dataCollector.FileText = SharedAction.UnMapNetworkSource;
+                case NotificationContents.UNMAP_NETWORK_SOURCE:
+                    dataCollector.FileText = SharedAction.UnmapNetworkSource;
                     break;
-                case BackupService.ProgressModes.VssServiceStart:
+                case NotificationContents.VSS_SERVICE_START:
                     dataCollector.FileText = SharedAction.VssServiceStart;
                     break;
-                case BackupService.ProgressModes.VssSnapshotCreate:
+                case NotificationContents.VSS_SNAPSHOT_CREATE:
                     dataCollector.FileText = SharedAction.VssSnapshotCreate;
                     break;
-                case BackupService.ProgressModes.VssSnapshotDelete:
+                case NotificationContents.VSS_SNAPSHOT_DELETE:
                     dataCollector.FileText = SharedAction.VssSnapshotDelete;
                     break;
-                case BackupService.ProgressModes.RepatchingFile:
-                    dataCollector.FileText = SharedAction.RepatchingFile;
+                case NotificationContents.REPATCHING_FILE_NOTIFICATION:
+                    dataCollector.FileText = SharedAction.RepatchingResource;
                     break;
-                case BackupService.ProgressModes.UnzippingResource:
-                    dataCollector.FileText = SharedAction.UnzippingResource;
+                case NotificationContents.UNZIPPING_NOTIFICATION:
+                    dataCollector.FileText = SharedAction.UnzippingFile;
                     break;
-                case BackupService.ProgressModes.DeletingFolder:
+                case NotificationContents.DELETING_FOLDER:
                     object[] dataFolder = (object[])data;
-                    dataCollector.FolderText = new ProgressText(ResourceStrings.GetString(Statics.DELETING_FOLDER), dataFolder[0] as string);
+                    dataCollector.FolderText = new ProgressText(ResourceStrings.GetString(Messages.DELETING_FOLDER), dataFolder[0] as string);
                     dataCollector.SizeProgress = new ProcessedSizeProgressData { TotalFiles = (int)dataFolder[1] };
                     break;
-                case BackupService.ProgressModes.DeletingFile:
+                case NotificationContents.DELETING_FILE:
                     object[] dataFile = (object[])data;
-                    dataCollector.FileText = new FileProgressText(ResourceStrings.GetString(Statics.DELETING_FILE), dataFile[0] as string);
+                    dataCollector.FileText = new FileProgressText(ResourceStrings.GetString(Messages.DELETING_FILE), dataFile[0] as string);
                     dataCollector.SizeProgress = new ProcessedSizeProgressData { TotalFiles = (int)dataFile[1] };
                     break;
-                case BackupService.ProgressModes.DeletingMultiple:
-                    dataCollector.FolderText = new ProgressText(ResourceStrings.GetString(Statics.DELETING_MULTIPLE), string.Empty);
-                    dataCollector.FileText = string.Empty;
+                case NotificationContents.DELETING_MULTIPLE:
+                    dataCollector.FolderText = new ProgressText(ResourceStrings.GetString(Messages.DELETING_MULTIPLE), string.Empty);
+                    dataCollector.FileText = FileProgressText.Empty;
                     dataCollector.SizeProgress = new ProcessedSizeProgressData { TotalFiles = (int)data };
                     break;
-                case BackupService.ProgressModes.PreparingData:
+                case NotificationContents.PREPARING_DATA:
                     dataCollector.FileText = SharedAction.PreparingData;
                     break;
                 default:

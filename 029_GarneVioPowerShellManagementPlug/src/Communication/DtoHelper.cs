@@ -5,7 +5,6 @@ using System.Linq;
 using GarneVio.Business.Reporter;
 using GarneVio.Business.Scheduler.Abstract;
 using GarneVio.DomainObjects.Destination;
-using GarneVio.KnownObjects.Destinations;
 using GarneVio.PowerShell.Communication.Model.Monitoring;
 using GarneVio.PowerShell.Communication.Model.Tasks;
 using GarneVio.Service.ManagementFramework.Notifications;

@@ -2,27 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Management.Automation;
-using System.Security.Authentication;
 using System.ServiceModel;
 using System.ServiceProcess;
 
-using Microsoft.Web.Services2.Security.Tokens;
 using GarneVio.Business.Backuper;
 using GarneVio.Business.Backuper.Service;
 using GarneVio.Business.Common;
-using GarneVio.Business.Directory.Utils;
 using GarneVio.Business.Helpers;
 using GarneVio.Service.Communication;
 using GarneVio.PowerShell.Communication.Model;
-using GarneVio.PowerShell.Communication.Model.Destination;
 using GarneVio.PowerShell.Communication.Model.Monitoring;
-using GarneVio.PowerShell.Communication.Model.Restore;
 using GarneVio.PowerShell.Communication.Model.Tasks;
 using GarneVio.GarneVioWebService;
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
 using GarneVio.Business.Reporter;
-using GarneVio.Business.Restore;
-using GarneVio.Business.Restore.DestinationApi;
 using GarneVio.Business.Scheduler;
 using GarneVio.Business.Scheduler.Abstract;
 using GarneVio.ConsoleHelper.Exceptions;
@@ -479,7 +472,7 @@ namespace GarneVio.PowerShell.ManagementPlugin.Communication {
                                        {
                                            AbstractSchedulePluginTask nextTask = null;
                                            if (Singleton<SchedulerService>.Instance.IsTasksLoaded) {
-                                               Singleton<SchedulerService>.Instance.Tasks.GetNextStartedTask(ref nextTask);
+                                               Singleton<SchedulerService>.Instance.Tasks.GetNextStartedTask(out nextTask);
                                            }
                                            return nextTask;
                                        },

@@ -68,9 +68,10 @@ namespace GarneVio.PowerShell.ManagementPlugin.Notifications
         private void RunPowerShell(IMessage message, Command psCommand)
         {
             StringBuilder output = new StringBuilder();
-            using (var psPipeline = runSpace.CreatePipeline())
+            using (var psPipeline = System.Management.Automation.PowerShell.Create())
             {
-                psPipeline.Commands.Add(psCommand);
+                psPipeline.Runspace = runSpace;
+                psPipeline.Commands.AddCommand(psCommand);
 
                 try
                 {

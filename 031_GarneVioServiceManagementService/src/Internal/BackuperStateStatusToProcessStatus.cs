@@ -17,19 +17,17 @@ namespace GarneVio.Service.ManagementService.Internal
 		{
 			switch (status)
 			{
-				case BackuperStateStatus.New:
-					return ProcessStatus.NotStarted;
-				case BackuperStateStatus.Active:
-					return ProcessStatus.Active;
-				case BackuperStateStatus.Aborted:
-					return ProcessStatus.Aborted;
-				case BackuperStateStatus.Finished:
-					return ProcessStatus.Finished;
-				case BackuperStateStatus.Error:
-					return ProcessStatus.Error;
+				case BackuperStateStatus.SuccessfullyCompleted:
+					return ProcessStatus.SuccessfullyCompleted;
+				case BackuperStateStatus.Failed:
+					return ProcessStatus.Failed;
+				case BackuperStateStatus.Completed:
+					return ProcessStatus.Completed;
+				case BackuperStateStatus.UserCanceled:
+					return ProcessStatus.UserCanceled;
 			}
 
-			return ProcessStatus.NotStarted;
+			return ProcessStatus.Unknown;
 		}
 
 		#endregion

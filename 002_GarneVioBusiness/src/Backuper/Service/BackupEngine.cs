@@ -94,7 +94,7 @@ namespace GarneVio.Business.Backuper.Service
                 }
 
                 BackupReportSystem.Instance.InitReport(settings.Account.ToString(), BackupService.MachineName, Win32Helper.GetOsName(), task,
-                    backupType.IsLocal ? task.LocalBackupPath : settings.Account.WebReference, false, processId);
+                    string.Join(", ", resources.Select(r => r.Name)), false, processId);
                 try
                 {
                     if (backupType.IsOnline)

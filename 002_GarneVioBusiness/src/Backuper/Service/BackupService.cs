@@ -735,7 +735,7 @@ namespace GarneVio.Business.Backuper.Service
       LogMessage(false, "BackupResources task Starts here");
 
       BackupToArchive = task.CompressionEnabled;
-      IsFilesOnlyBackup = false;
+      IsFilesOnlyBackup = task.PluginTask is BackupPluginTasks.File.FilePluginTask;
 
       if (isLocalBackup)
       {

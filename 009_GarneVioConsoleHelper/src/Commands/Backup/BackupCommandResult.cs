@@ -23,7 +23,7 @@ namespace GarneVio.ConsoleHelper.Commands.Backup
         {
             get
             {
-                return (backupStatus == BackuperStateStatus.Success);
+                return (backupStatus == BackuperStateStatus.SuccessfullyCompleted);
             }
         }
 

@@ -35,7 +35,7 @@ namespace GarneVio.ConsoleHelper.Commands.Dir
         {
             // Создаем обёртку для компьютера, что бы получить обёртки для файлов и папки.
             var computer = new Computer(computerName);
-            computer.Folders.Refresh();
+            computer.Folders.Refresh(false, null);
 
             // Получаем обёртки для папок и файлов.
             ServerFolders folders = computer.Folders;
@@ -77,7 +77,7 @@ namespace GarneVio.ConsoleHelper.Commands.Dir
             {
                 try
                 {
-                    browseFolder.Refresh();
+                    browseFolder.Refresh(false, null);
                 }
                 catch (ServerFileException e)
                 {
@@ -117,7 +117,7 @@ namespace GarneVio.ConsoleHelper.Commands.Dir
             // Выводим все файлы.
             foreach (ServerFile file in files)
             {
-                if (browseParameters.ShowType == ShowType.BrowseFull)
+                if (browseParameters.ShowType == ShowType.BrowseLong)
                 {
                     // Выводим все версии файла.
                     var versions = new List<GarneVioWebService.GarneVioServiceReference.FileVersion>(file.Versions);

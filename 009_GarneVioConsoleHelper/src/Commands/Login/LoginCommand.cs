@@ -35,12 +35,12 @@ namespace GarneVio.ConsoleHelper.Commands.Login
 
 
             if (caughtException != null 
-				&& caughtException.Message.IndexOf(LoginConstants.ErrorCode) > 0)
+				&& caughtException.Message.IndexOf(LoginConstants.ErrorCode) >= 0)
             {
                 throw new AuthenticationException();
             }
 			if ( caughtException != null
-				&& caughtException.Message.IndexOf( LoginConstants.ErrorCodeInactiveAccount, StringComparison.Ordinal ) > 0 ) {
+				&& caughtException.Message.IndexOf( LoginConstants.ErrorCodeInactiveAccount, StringComparison.Ordinal ) >= 0 ) {
 				throw new InactiveAccountException();
 			}
             if (caughtException != null

@@ -64,12 +64,12 @@ namespace GarneVio.ConsoleHelper.Commands.Restore
         {
             if(Helper.IsContainsData(dest))
             {
-                task.LocationType = RestoreLocation.CustomFolder;
+                task.LocationType = RestoreLocation.Alternative;
                 task.LocationPath = dest;
             }
             else
             {
-                task.LocationType = RestoreLocation.OriginalLocation;
+                task.LocationType = RestoreLocation.Original;
                 task.LocationPath = String.Empty;
             }
         }
@@ -114,9 +114,9 @@ namespace GarneVio.ConsoleHelper.Commands.Restore
             RestoreTask task = new RestoreTask();
             
             task.RestoreDate = DateTime.MinValue;
-            task.RestoreType = RestoreMethod.Delayed;
-            task.Rules = Business.Common.OverwriteStatus.OverwriteWithNewest;
-            task.RestoreRequestor = RestoreRequestor.User;
+            task.RestoreType = RestoreMethod.Default;
+            task.Rules = Business.Common.OverwriteStatus.Overwrite;
+            task.RestoreRequestor = RestoreRequestor.Console;
 
             return task;
         }
@@ -127,9 +127,9 @@ namespace GarneVio.ConsoleHelper.Commands.Restore
                 file.Size = file.LatestVersion.Size;
             }
         }
-        private Resources GetResources(RestoreTask task, ServerItemType type, FileVersionParameters v)
+        private Business.ResourceModel.Resources GetResources(RestoreTask task, ServerItemType type, FileVersionParameters v)
         {
-            Resources resources = new Resources();
+            var resources = new Business.ResourceModel.Resources();
 
             switch (type) 
             {
@@ -149,7 +149,7 @@ namespace GarneVio.ConsoleHelper.Commands.Restore
                             if (v.VersionNumder <= versions.Count)
                             {
                                 task.RestoreFileVersion = versions[v.VersionNumder - 1];
-                                task.RestoreType = RestoreMethod.ByFileVersion;
+                                task.RestoreType = RestoreMethod.SpecificVersion;
                             }
                         }
                         else
@@ -230,7 +230,7 @@ namespace GarneVio.ConsoleHelper.Commands.Restore
             {
                 try
                 {
-                    folder.Refresh();
+                    folder.Refresh(false, null);
                 }
                 catch (ServerFileException e)
                 {
@@ -323,7 +323,7 @@ namespace GarneVio.ConsoleHelper.Commands.Restore
 
             try
             {
-                if (type == ServerItemType.File && v.VersionType == VersionType.AllVersions)
+                if (type == ServerItemType.File && v.VersionType == VersionType.All)
                 {
                     observer = new RestoreVersionMessageObserver();
                     BackupService.Instance.Subject.Attach(observer);
