@@ -69,6 +69,7 @@ namespace GarneVio.Business.Scheduler
         /// <summary>
         /// PluginResource
         /// </summary>
-        PluginResource
+        PluginResource,
+        SystemState
     }
 }
