@@ -44,8 +44,8 @@ namespace GarneVio.Client.Explorer
 
                 if (instance.FullPath != resource)
                 {
-                    isSelected =   isSelected   && ( !instance.IsBackupable || instance.CheckBoxState == CheckBoxStates.Selected );
-                    isUnselected = isUnselected && ( !instance.IsBackupable || instance.CheckBoxState == CheckBoxStates.Unselected );
+                    isSelected =   isSelected   && ( !instance.IsBackupable || instance.CheckBoxState == CheckBoxStates.Checked );
+                    isUnselected = isUnselected && ( !instance.IsBackupable || instance.CheckBoxState == CheckBoxStates.Unchecked );
 
                     if (!isSelected && !isUnselected)
                         break;
@@ -63,7 +63,7 @@ namespace GarneVio.Client.Explorer
                 TaskModified = true;
 
                 folderView.BeginUpdate();
-                SetSqlNodeState(parentNode, CheckBoxStates.SelectedPartial, false);
+                SetSqlNodeState(parentNode, CheckBoxStates.Indeterminate, false);
                 folderView.EndUpdate();
             }
             else if (isUnselected)
@@ -73,7 +73,7 @@ namespace GarneVio.Client.Explorer
                 TaskModified = true;
 
                 folderView.BeginUpdate();
-                SetSqlNodeState(parentNode, CheckBoxStates.Unselected, false);
+                SetSqlNodeState(parentNode, CheckBoxStates.Unchecked, false);
                 folderView.EndUpdate();
             }
             else
@@ -166,19 +166,19 @@ namespace GarneVio.Client.Explorer
             switch (mbn.Type)
             {
                 case PluginBackupItemType.ExchangeServer:
-                case PluginBackupItemType.ExchangeStoresRoot:
-                case PluginBackupItemType.ExchangeMailboxStore:
-                case PluginBackupItemType.ExchangeMailbox:
-                case PluginBackupItemType.ExchangePublicFolderStore:
-                case PluginBackupItemType.ExchangePublicFolder:
-                case PluginBackupItemType.ExchangeFolder:
-                case PluginBackupItemType.ExchangeMessage:
-                case PluginBackupItemType.ExchangeAttachment:
+                case PluginBackupItemType.Mapi_Server:
+                case PluginBackupItemType.Mapi_MailboxStore:
+                case PluginBackupItemType.Mapi_Mailbox:
+                case PluginBackupItemType.Mapi_PublicFolderStore:
+                case PluginBackupItemType.Mapi_PublicFolder:
+                case PluginBackupItemType.Mapi_Folder:
+                case PluginBackupItemType.Mapi_Message:
+                case PluginBackupItemType.Mapi_Attachment:
 
                     node.ImageIndex = PluginConstants.MAPIImgIndexes[mbn.ImageIndex];
 
                     break;
-                case PluginBackupItemType.ExchangeRoot:
+                case PluginBackupItemType.Mapi_Root:
                     break;
                 default:
                     throw new Exception($"Unhandled MAPIBaseNode.Type: {mbn.Type}");
@@ -200,11 +200,11 @@ namespace GarneVio.Client.Explorer
                     case CheckBoxStates.SelectedDirty:
                     case CheckBoxStates.UnselectedDirty:
                         break;
-                    case CheckBoxStates.Selected:
-                    case CheckBoxStates.SelectedPartial:
+                    case CheckBoxStates.Checked:
+                    case CheckBoxStates.Indeterminate:
                         state = CheckBoxStates.SelectedDirty;
                         break;
-                    case CheckBoxStates.Unselected:
+                    case CheckBoxStates.Unchecked:
                         state = CheckBoxStates.UnselectedDirty;
                         break;
                     default:
@@ -215,14 +215,14 @@ namespace GarneVio.Client.Explorer
             switch (state)
             {
                 case CheckBoxStates.SelectedDirty:
-                    state = CheckBoxStates.Selected;
+                    state = CheckBoxStates.Checked;
                     break;
                 case CheckBoxStates.UnselectedDirty:
-                    state = CheckBoxStates.Unselected;
+                    state = CheckBoxStates.Unchecked;
                     break;
-                case CheckBoxStates.Unselected:
-                case CheckBoxStates.Selected:
-                case CheckBoxStates.SelectedPartial:
+                case CheckBoxStates.Unchecked:
+                case CheckBoxStates.Checked:
+                case CheckBoxStates.Indeterminate:
                 case CheckBoxStates.Unav:
                     break;
                 default:
@@ -264,14 +264,14 @@ namespace GarneVio.Client.Explorer
 
             switch (mbn.CheckBoxState)
             {
-                case CheckBoxStates.Unselected:
+                case CheckBoxStates.Unchecked:
                 case CheckBoxStates.Unav:
-                    newState = CheckBoxStates.Selected;
+                    newState = CheckBoxStates.Checked;
                     break;
-                case CheckBoxStates.Selected:
+                case CheckBoxStates.Checked:
                 case CheckBoxStates.SelectedDirty:
-                case CheckBoxStates.SelectedPartial:
-                    newState = CheckBoxStates.Unselected;
+                case CheckBoxStates.Indeterminate:
+                    newState = CheckBoxStates.Unchecked;
                     break;
                 default:
                     throw new Exception($"Unhandled PluginBackupItem.CheckBoxState: {mbn.CheckBoxState}");
@@ -311,7 +311,7 @@ namespace GarneVio.Client.Explorer
 
                     if (mbn.IsBackupable)
                     {
-                        if (mbn.CheckBoxState != CheckBoxStates.Unselected)
+                        if (mbn.CheckBoxState != CheckBoxStates.Unchecked)
                         {
                             result = true;
                             break;
@@ -352,11 +352,11 @@ namespace GarneVio.Client.Explorer
 
                 switch (mbn1.CheckBoxState)
                 {
-                    case CheckBoxStates.Selected:
-                    case CheckBoxStates.SelectedPartial:
-                        newState = CheckBoxStates.Unselected;
+                    case CheckBoxStates.Checked:
+                    case CheckBoxStates.Indeterminate:
+                        newState = CheckBoxStates.Unchecked;
                         break;
-                    case CheckBoxStates.Unselected:
+                    case CheckBoxStates.Unchecked:
                     case CheckBoxStates.UnselectedDirty:
                     case CheckBoxStates.SelectedDirty:
                     case CheckBoxStates.Unav:
@@ -437,25 +437,25 @@ namespace GarneVio.Client.Explorer
                 
                 switch (mbn.CheckBoxState)
                 {
-                    case CheckBoxStates.Selected:
+                    case CheckBoxStates.Checked:
                     case CheckBoxStates.SelectedDirty:
-                    case CheckBoxStates.SelectedPartial:
-                        CheckBoxStates state = Helper.IIf(parentMbi.IsBackupable, CheckBoxStates.SelectedPartial, CheckBoxStates.SelectedDirty);
+                    case CheckBoxStates.Indeterminate:
+                        CheckBoxStates state = Helper.IIf(parentMbi.IsBackupable, CheckBoxStates.Indeterminate, CheckBoxStates.SelectedDirty);
 
                         if (parentMbi.CheckBoxState != state)
                         {
-                            if (parentMbi.CheckBoxState == CheckBoxStates.Selected)
+                            if (parentMbi.CheckBoxState == CheckBoxStates.Checked)
                                 MAPIResources.Remove(mbn.TreeParent);
 
-                            bool includeSiblings = (state == CheckBoxStates.SelectedPartial);
+                            bool includeSiblings = (state == CheckBoxStates.Indeterminate);
 
                             SetMapiNodeState(mbn.TreeParent, state, true, false, includeSiblings);
                         }
                         break;
-                    case CheckBoxStates.Unselected:
+                    case CheckBoxStates.Unchecked:
                     case CheckBoxStates.UnselectedDirty:
                         if (HasDirtySiblings(node) == false)
-                            SetMapiNodeState(mbn.TreeParent, CheckBoxStates.Unselected, true, false, false);
+                            SetMapiNodeState(mbn.TreeParent, CheckBoxStates.Unchecked, true, false, false);
                         break;
                     default:
                         throw new Exception($"Unhandled PluginBackupItem.CheckBoxState: {mbn.CheckBoxState}");
@@ -536,13 +536,13 @@ namespace GarneVio.Client.Explorer
                 switch (relation)
                 {
                     case RelationType.Resource:
-                        stateToSet = CheckBoxStates.Selected;
+                        stateToSet = CheckBoxStates.Checked;
                         break;
                     case RelationType.Parent:
-                        stateToSet = CheckBoxStates.SelectedPartial;
+                        stateToSet = CheckBoxStates.Indeterminate;
                         break;
                     case RelationType.Child:
-                        stateToSet = CheckBoxStates.Selected;
+                        stateToSet = CheckBoxStates.Checked;
                         break;
                     case RelationType.None:
                         break;
@@ -607,11 +607,11 @@ namespace GarneVio.Client.Explorer
             {
                 case PluginBackupItemType.ExchangeServer:
                     throw new Exception($"Unexpected MAPIBaseNode.Type: {mbn.Type}");
-                case PluginBackupItemType.ExchangeStoresRoot:
+                case PluginBackupItemType.Mapi_Server:
                     MAPIServerNode mbn1 = (MAPIServerNode) mbn;
                     values = MakeListViewItemStringArray(mbn1.StoresCount);
                     break;
-                case PluginBackupItemType.ExchangeMailboxStore:
+                case PluginBackupItemType.Mapi_MailboxStore:
                     MAPIMailboxStoreNode mbn2 = (MAPIMailboxStoreNode)mbn;
 
                     if (mbn2.IsMounted)
@@ -619,7 +619,7 @@ namespace GarneVio.Client.Explorer
                     else
                         values = MakeListViewItemStringArray();
                     break;
-                case PluginBackupItemType.ExchangeMailbox:
+                case PluginBackupItemType.Mapi_Mailbox:
                     MAPIMailboxNode mbn3 = (MAPIMailboxNode) mbn;
                     
                     if (mbn3.IsBackupable)
@@ -627,7 +627,7 @@ namespace GarneVio.Client.Explorer
                     else
                         values = MakeListViewItemStringArray();
                     break;
-                case PluginBackupItemType.ExchangePublicFolderStore:
+                case PluginBackupItemType.Mapi_PublicFolderStore:
                     MAPIPublicFolderStoreNode mbn4 = (MAPIPublicFolderStoreNode) mbn;
 
                     if (mbn4.IsMounted)
@@ -635,19 +635,19 @@ namespace GarneVio.Client.Explorer
                     else
                         values = MakeListViewItemStringArray();
                     break;
-                case PluginBackupItemType.ExchangePublicFolder:
+                case PluginBackupItemType.Mapi_PublicFolder:
                     MAPIPublicFolderNode mbn5 = (MAPIPublicFolderNode) mbn;
                     values = MakeListViewItemStringArray(mbn5.FormattedSize, mbn5.TotalItemsCount, mbn5.SubfoldersCount, mbn5.MessagesCount);
                     break;
-                case PluginBackupItemType.ExchangeFolder:
+                case PluginBackupItemType.Mapi_Folder:
                     MAPIFolderNode mbn6 = (MAPIFolderNode) mbn;
                     values = MakeListViewItemStringArray(mbn6.FormattedSize, mbn6.TotalItemsCount, mbn6.SubfoldersCount, mbn6.MessagesCount);
                     break;
-                case PluginBackupItemType.ExchangeMessage:
+                case PluginBackupItemType.Mapi_Message:
                     MAPIMessageNode mbn7 = (MAPIMessageNode) mbn;
                     values = MakeListViewItemStringArray(mbn7.FormattedSize, null, null, null, mbn7.AttachmentsCount);
                     break;
-                case PluginBackupItemType.ExchangeAttachment:
+                case PluginBackupItemType.Mapi_Attachment:
                     MAPIAttachmentNode mbn8 = (MAPIAttachmentNode) mbn;
                     values = MakeListViewItemStringArray(mbn8.FormattedSize);
                     break;
@@ -706,40 +706,40 @@ namespace GarneVio.Client.Explorer
 
             switch (mbn.Type)
             {
-                case PluginBackupItemType.ExchangeAttachment:
+                case PluginBackupItemType.Mapi_Attachment:
                     throw new Exception($"Unexpected MAPIBaseNode.Type: {mbn.Type}");
                 case PluginBackupItemType.ExchangeServer:
                     AddColumnHeader(columnStoresCount);
                     break;
-                case PluginBackupItemType.ExchangeStoresRoot:
+                case PluginBackupItemType.Mapi_Server:
                     AddColumnHeader(ColumnHeaderSize);
                     AddColumnHeader(columnItemsTotalCount);
                     AddColumnHeader(columnMailboxesCount);
                     AddColumnHeader(columnPublicFoldersCount);
                     AddColumnHeader(columnMessagesCount);
                     break;
-                case PluginBackupItemType.ExchangeMailboxStore:
+                case PluginBackupItemType.Mapi_MailboxStore:
                     AddColumnHeader(ColumnHeaderSize); 
                     AddColumnHeader(columnItemsTotalCount);
                     AddColumnHeader(columnFoldersCount);
                     AddColumnHeader(columnMessagesCount);
                     break;
-                case PluginBackupItemType.ExchangeMailbox:
-                case PluginBackupItemType.ExchangePublicFolderStore:
-                case PluginBackupItemType.ExchangePublicFolder:
+                case PluginBackupItemType.Mapi_Mailbox:
+                case PluginBackupItemType.Mapi_PublicFolderStore:
+                case PluginBackupItemType.Mapi_PublicFolder:
                     AddColumnHeader(ColumnHeaderSize);
                     AddColumnHeader(columnItemsTotalCount);
                     AddColumnHeader(columnSubfoldersCount);
                     AddColumnHeader(columnMessagesCount);
                     break;
-                case PluginBackupItemType.ExchangeFolder:
+                case PluginBackupItemType.Mapi_Folder:
                     AddColumnHeader(ColumnHeaderSize);
                     AddColumnHeader(columnItemsTotalCount);
                     AddColumnHeader(columnSubfoldersCount);
                     AddColumnHeader(columnMessagesCount);
                     AddColumnHeader(columnAttachmtensCount);
                     break;
-                case PluginBackupItemType.ExchangeMessage:
+                case PluginBackupItemType.Mapi_Message:
                     AddColumnHeader(ColumnHeaderSize);
                     break;
                 default:

@@ -7,19 +7,12 @@ namespace GarneVio.Client.Explorer
     using System.Linq;
     using System.Windows.Forms;
     using GarneVio.Business.Common;
-    using GarneVio.Business.Services.Base;
     using GarneVio.Client.Explorer.Entities;
-    using GarneVio.Client.Forms.Tasks;
     using GarneVio.Client.Shared.Common;
-    using GarneVio.Client.Shared.Common.ClickableLinkBar;
-    using GarneVio.Client.Shared.Framework;
     using GarneVio.GarneVioWebService;
     using GarneVio.ExchangeVssHelper;
     using GarneVio.KnownObjects;
     using GarneVio.Plugins;
-    using GarneVio.Plugins.Catalog;
-    using GarneVio.Plugins.Common.Entities;
-    using GarneVio.Plugins.Common.Helpers;
     using GarneVio.Plugins.Common.Interfaces;
     using GarneVio.Plugins.Enums;
     using GarneVio.Plugins.ExchangeVss;
@@ -55,11 +48,11 @@ namespace GarneVio.Client.Explorer
                         Common.CheckBoxStates state;
                         switch (((PluginBackupItem)msgMetadata).CheckBoxState)
                         {
-                            case Common.CheckBoxStates.On:
+                            case Common.CheckBoxStates.Checked:
                             case Common.CheckBoxStates.PartialOffPending:
                                 state = Common.CheckBoxStates.PartialOnPending;
                                 break;
-                            case Common.CheckBoxStates.Off:
+                            case Common.CheckBoxStates.Unchecked:
                                 state = Common.CheckBoxStates.PartialOff;
                                 break;
                             default:
@@ -188,14 +181,14 @@ namespace GarneVio.Client.Explorer
                     {
                         TreeNode tempNode = (TreeNode)item1.Tag;
                         MAPIBaseNode tempInfo = (MAPIBaseNode)tempNode.Tag;
-                        if (node != tempNode && tempInfo.CheckBoxState == Common.CheckBoxStates.On)
+                        if (node != tempNode && tempInfo.CheckBoxState == Common.CheckBoxStates.Checked)
                         {
                             children = true;
                             this.AddMapiResourceToSchedule(tempNode);
                         }
                     }
 
-                    this.SetMapiNodeState(parentNode, children ? Common.CheckBoxStates.PartialOn : Common.CheckBoxStates.Off, false, false, false);
+                    this.SetMapiNodeState(parentNode, children ? Common.CheckBoxStates.Indeterminate : Common.CheckBoxStates.Unchecked, false, false, false);
                 }
             }
         }
@@ -211,24 +204,24 @@ namespace GarneVio.Client.Explorer
                 MAPIBaseNode infoItem = (MAPIBaseNode)node.Tag;
                 switch (infoItem.Type)
                 {
-                    case PluginBackupItemType.MAPIRoot:
+                    case PluginBackupItemType.Mapi_Root:
                         if (!infoItem.IsContentsLoaded && node.Nodes.Count == 1
                             && node.Nodes[0].Tag != null && node.Nodes[0].Tag.GetType() == typeof(MAPIDummyNode))
                         {
                             // This is a TreeViewRootNode that has a dummy node;
                             PluginConstants.MapiBackend.GetBackupItems(ref node);
                             this.SetMapiImages(node);
-                            this.SetMapiNodeState(this.MapiRoot, Common.CheckBoxStates.On, false, true, false);
+                            this.SetMapiNodeState(this.MapiRoot, Common.CheckBoxStates.Checked, false, true, false);
                             this.MapMapiResourcesToNodes();
                         }
 
                         break;
 
-                    case PluginBackupItemType.MAPIStore:
-                    case PluginBackupItemType.MAPIMailbox:
+                    case PluginBackupItemType.Mapi_MailboxStore:
+                    case PluginBackupItemType.Mapi_Mailbox:
                     case PluginBackupItemType.MAPIFolderMsg:
-                    case PluginBackupItemType.MAPIFolder:
-                    case PluginBackupItemType.MAPIPublic:
+                    case PluginBackupItemType.Mapi_Folder:
+                    case PluginBackupItemType.Mapi_PublicFolder:
                     case PluginBackupItemType.MAPIFolderCalendar:
                         if (infoItem.IsContentsLoaded)
                         {
@@ -241,7 +234,7 @@ namespace GarneVio.Client.Explorer
                             dtList[0] = DateTime.Now;
 
                             // This is TreeViewFolderNode of some sort and we haven't expanded it out yet
-                            if (infoItem.Type == PluginBackupItemType.MAPIPublic)
+                            if (infoItem.Type == PluginBackupItemType.Mapi_PublicFolder)
                             {
                                 if (infoItem.ChildCollection.Count != 1)
                                 {
@@ -270,34 +263,34 @@ namespace GarneVio.Client.Explorer
 
                             switch (infoItem.Type)
                             {
-                                case PluginBackupItemType.MAPIRoot:
+                                case PluginBackupItemType.Mapi_Root:
                                     PluginConstants.MapiBackend.Nodes_AddStoreNodes(node);
                                     break;
-                                case PluginBackupItemType.MAPIStore:
+                                case PluginBackupItemType.Mapi_MailboxStore:
                                     PluginConstants.MapiBackend.Nodes_AddMailboxNodes(node);
                                     break;
-                                case PluginBackupItemType.MAPIMailbox:
+                                case PluginBackupItemType.Mapi_Mailbox:
                                     PluginConstants.MapiBackend.Nodes_AddMailboxFolderNodes(node);
                                     break;
-                                case PluginBackupItemType.MAPIPublic:
+                                case PluginBackupItemType.Mapi_PublicFolder:
                                     PluginConstants.MapiBackend.Nodes_AddPublicFolderNodes(node);
                                     break;
                                 case PluginBackupItemType.MAPIFolderMsg:
-                                case PluginBackupItemType.MAPIFolder:
+                                case PluginBackupItemType.Mapi_Folder:
                                     PluginConstants.MapiBackend.Nodes_AddFolderNodes(node);
                                     break;
                                 default:
                                     return;
                             }
 
-                            if (infoItem.Type == PluginBackupItemType.MAPIPublic)
+                            if (infoItem.Type == PluginBackupItemType.Mapi_PublicFolder)
                             {
                                 foreach (TreeNode tn in ((MAPIBaseNode)node.Tag).ChildCollection)
                                 {
                                     SetMapiImages(tn);
                                     if (!MapMapiResourcesToNodes(tn, false))
                                     {
-                                        SetMapiNodeState(tn, Common.CheckBoxStates.On, false, false, false);
+                                        SetMapiNodeState(tn, Common.CheckBoxStates.Checked, false, false, false);
                                     }
                                 }
                             }
@@ -308,7 +301,7 @@ namespace GarneVio.Client.Explorer
                                     SetMapiImages(tn);
                                     if (!MapMapiResourcesToNodes(tn, false))
                                     {
-                                        SetMapiNodeState(tn, Common.CheckBoxStates.On, false, false, false);
+                                        SetMapiNodeState(tn, Common.CheckBoxStates.Checked, false, false, false);
                                     }
                                 }
                             }
@@ -368,15 +361,15 @@ namespace GarneVio.Client.Explorer
         {
             switch (state)
             {
-                case Common.CheckBoxStates.On:
-                    lvi.StateImageIndex = (int)Common.CheckBoxStates.On;
+                case Common.CheckBoxStates.Checked:
+                    lvi.StateImageIndex = (int)Common.CheckBoxStates.Checked;
                     break;
 
-                case Common.CheckBoxStates.Off:
-                    lvi.StateImageIndex = (int)Common.CheckBoxStates.Off;
+                case Common.CheckBoxStates.Unchecked:
+                    lvi.StateImageIndex = (int)Common.CheckBoxStates.Unchecked;
                     break;
 
-                case Common.CheckBoxStates.PartialOn:
+                case Common.CheckBoxStates.Indeterminate:
                     lvi.StateImageIndex = 3;
                     break;
 
@@ -454,7 +447,7 @@ namespace GarneVio.Client.Explorer
             {
                 foreach (ExchangeVssItem vssItem in item.Children)
                 {
-                    if (vssItem.CheckBoxState == Common.CheckBoxStates.On)
+                    if (vssItem.CheckBoxState == Common.CheckBoxStates.Checked)
                     {
                         selectedItems++;
                     }
@@ -480,14 +473,14 @@ namespace GarneVio.Client.Explorer
 
             if (updateState)
             {
-                Common.CheckBoxStates state = Common.CheckBoxStates.On;
+                Common.CheckBoxStates state = Common.CheckBoxStates.Checked;
                 if (selectedItems == 0)
                 {
-                    state = Common.CheckBoxStates.Off;
+                    state = Common.CheckBoxStates.Unchecked;
                 }
                 else if (selectedItems != totalItems)
                 {
-                    state = Common.CheckBoxStates.PartialOn;
+                    state = Common.CheckBoxStates.Indeterminate;
                 }
 
                 item.CheckBoxState = state;
@@ -522,17 +515,17 @@ namespace GarneVio.Client.Explorer
                 {
                     Common.CheckBoxStates state = currentItem.CheckBoxState;
 
-                    if (state != Common.CheckBoxStates.PartialOn)
+                    if (state != Common.CheckBoxStates.Indeterminate)
                     {
                         int selectedItems = 0;
                         foreach (ExchangeVssItem vssItem in parentItem.Children)
                         {
-                            if (vssItem.CheckBoxState == Common.CheckBoxStates.Undefined)
+                            if (vssItem.CheckBoxState == Common.CheckBoxStates.Unknown)
                             {
                                 vssItem.CheckBoxState = this.GetExchangeVssCheckBoxState(vssItem);
                             }
 
-                            if (vssItem.CheckBoxState == Common.CheckBoxStates.On)
+                            if (vssItem.CheckBoxState == Common.CheckBoxStates.Checked)
                             {
                                 selectedItems++;
                             }
@@ -540,15 +533,15 @@ namespace GarneVio.Client.Explorer
 
                         if (selectedItems == 0)
                         {
-                            state = Common.CheckBoxStates.Off;
+                            state = Common.CheckBoxStates.Unchecked;
                         }
                         else if (selectedItems == parentItem.Children.Count)
                         {
-                            state = Common.CheckBoxStates.On;
+                            state = Common.CheckBoxStates.Checked;
                         }
                         else
                         {
-                            state = Common.CheckBoxStates.PartialOn;
+                            state = Common.CheckBoxStates.Indeterminate;
                         }
                     }
 
@@ -595,7 +588,7 @@ namespace GarneVio.Client.Explorer
                 {
                     var exchangeItemType = item.Type;
 
-                    if (item.Metadata == null || exchangeItemType == PluginBackupItemType.ExchangeMailboxStore || (item.Metadata != null && exchangeItemType == PluginBackupItemType.ExchangeStorageGroup))
+                    if (item.Metadata == null || exchangeItemType == PluginBackupItemType.Mapi_MailboxStore || (item.Metadata != null && exchangeItemType == PluginBackupItemType.ExchangeStorageGroup))
                     {
                         TreeNode newNode;
 
@@ -617,7 +610,7 @@ namespace GarneVio.Client.Explorer
         /// <param name="item">Exchagne metadata item.</param>
         private void SetExchnageVssTreeNodeState(TreeNode newNode, ExchangeVssItem item)
         {
-            Common.CheckBoxStates uncheckedState = item.CheckBoxState == Common.CheckBoxStates.Undefined ? this.GetExchangeVssCheckBoxState(item) : item.CheckBoxState;
+            Common.CheckBoxStates uncheckedState = item.CheckBoxState == Common.CheckBoxStates.Unknown ? this.GetExchangeVssCheckBoxState(item) : item.CheckBoxState;
             this.SetTreeNodeState(newNode, uncheckedState, false);
         }
 
@@ -628,7 +621,7 @@ namespace GarneVio.Client.Explorer
         /// <returns>CheckState of the checkbox.</returns>
         private Common.CheckBoxStates GetExchangeVssCheckBoxState(ExchangeVssItem item)
         {
-            var checkedState = Common.CheckBoxStates.Off;
+            var checkedState = Common.CheckBoxStates.Unchecked;
 
             if ((int)item.Type <= (int)PluginBackupItemType.ExchangeIS)
             {
@@ -640,7 +633,7 @@ namespace GarneVio.Client.Explorer
                     {
                         if (storeItem.LogicalPath.StartsWith(item.FullPath) && GarneVio.Business.Common.PluginConstants.ExchangeVssBackend.IsStoreExist(storeItem.Name))
                         {
-                            checkedState = Common.CheckBoxStates.PartialOn;
+                            checkedState = Common.CheckBoxStates.Indeterminate;
                             break;
                         }
                     }
@@ -653,7 +646,7 @@ namespace GarneVio.Client.Explorer
                 {
                     if (item.FullPath != null && storeItem.LogicalPath.StartsWith(item.FullPath) && GarneVio.Business.Common.PluginConstants.ExchangeVssBackend.IsStoreExist(storeItem.Name))
                     {
-                        checkedState = Common.CheckBoxStates.PartialOn;
+                        checkedState = Common.CheckBoxStates.Indeterminate;
 
                         // check if the number of stores selected is equal to the stores in the SG.
                         var storeCount = this.ExchangeVssStores.FindAll(storeItem2 => GarneVio.Business.Common.PluginConstants.ExchangeVssBackend.IsStoreExist(storeItem2.Name));
@@ -663,12 +656,12 @@ namespace GarneVio.Client.Explorer
                             break;
                         }
 
-                        checkedState = Common.CheckBoxStates.On;
+                        checkedState = Common.CheckBoxStates.Checked;
                         break;
                     }
                 }
             }
-            else if (item.Type == PluginBackupItemType.ExchangeMailboxStore || (PluginBackupItemType.ExchangeMailbox == item.Type && new ExchangeVersionHelper().InstalledExchangeVersion >= ExchangeVersion.Exchange2000))
+            else if (item.Type == PluginBackupItemType.Mapi_MailboxStore || (PluginBackupItemType.Mapi_Mailbox == item.Type && new ExchangeVersionHelper().InstalledExchangeVersion >= ExchangeVersion.Exchange2000))
             {
                 if (item.Metadata != null && item.Metadata.Mailboxes.Count > 0)
                 {
@@ -697,23 +690,23 @@ namespace GarneVio.Client.Explorer
                     if (mailboxCount == 0)
                     {
                         // All mailboxes in this store are in un-selected state
-                        checkedState = Common.CheckBoxStates.Off;
+                        checkedState = Common.CheckBoxStates.Unchecked;
 
                         // if the current item is un-selected and if the parent is selected Display on state.
-                        if (item.CheckBoxState == Common.CheckBoxStates.Undefined && item.Parent.CheckBoxState == Common.CheckBoxStates.On)
+                        if (item.CheckBoxState == Common.CheckBoxStates.Unknown && item.Parent.CheckBoxState == Common.CheckBoxStates.Checked)
                         {
-                            checkedState = Common.CheckBoxStates.On;
+                            checkedState = Common.CheckBoxStates.Checked;
                         }
                     }
                     else if (mailboxCount == item.Metadata.Mailboxes.Count)
                     {
                         // All of the mailboxes in this store are selected
-                        checkedState = Common.CheckBoxStates.On;
+                        checkedState = Common.CheckBoxStates.Checked;
                     }
                     else
                     {
                         // Some (but not all) mailboxes in the store are selected
-                        checkedState = Common.CheckBoxStates.PartialOn;
+                        checkedState = Common.CheckBoxStates.Indeterminate;
                     }
                 }
             }
@@ -743,11 +736,11 @@ namespace GarneVio.Client.Explorer
                     imageIndex = GarneVio.Business.Common.PluginConstants.ExchImgIndexes[(int)ExchangeImageIndex.PrivateStore];
                     break;
 
-                case PluginBackupItemType.ExchangeMailboxStore:
+                case PluginBackupItemType.Mapi_MailboxStore:
                     imageIndex = GarneVio.Business.Common.PluginConstants.ExchImgIndexes[(int)ExchangeImageIndex.PrivateStore];
                     break;
 
-                case PluginBackupItemType.ExchangeMailbox:
+                case PluginBackupItemType.Mapi_Mailbox:
                     imageIndex = GarneVio.Business.Common.PluginConstants.ExchImgIndexes[(int)ExchangeImageIndex.Mailbox];
                     break;
 
@@ -766,16 +759,16 @@ namespace GarneVio.Client.Explorer
         /// <returns>Check box state of the item.</returns>
         private Common.CheckBoxStates GetExchangeCheckBoxState(string fullPath)
         {
-            var uncheckedState = Common.CheckBoxStates.Off;
+            var uncheckedState = Common.CheckBoxStates.Unchecked;
             foreach (ExchangeStoreMetadata storeItem in this.ExchangeVssStores)
             {
                 var path = storeItem.LogicalPath.EndsWith(storeItem.Name) ? storeItem.LogicalPath : storeItem.LogicalPath + @"\" + storeItem.Name;
                 if (path.StartsWith(fullPath))
                 {
-                    uncheckedState = Common.CheckBoxStates.PartialOn;
+                    uncheckedState = Common.CheckBoxStates.Indeterminate;
                     if (path == fullPath)
                     {
-                        uncheckedState = Common.CheckBoxStates.On;
+                        uncheckedState = Common.CheckBoxStates.Checked;
                     }
 
                     break;
@@ -792,15 +785,15 @@ namespace GarneVio.Client.Explorer
         /// <returns>Check box state of the item.</returns>
         private Common.CheckBoxStates GetExchangeCheckBoxState(ExchangeVssItem item)
         {
-            var uncheckedState = Common.CheckBoxStates.Off;
+            var uncheckedState = Common.CheckBoxStates.Unchecked;
             foreach (ExchangeStoreMetadata storeItem in this.ExchangeVssStores)
             {
                 if (item.FullPath != null && storeItem.LogicalPath.StartsWith(item.FullPath))
                 {
-                    uncheckedState = Common.CheckBoxStates.PartialOn;
+                    uncheckedState = Common.CheckBoxStates.Indeterminate;
                     if (storeItem.LogicalPath == item.FullPath && item.Metadata != null && storeItem.Name == item.Metadata.Name)
                     {
-                        uncheckedState = Common.CheckBoxStates.On;
+                        uncheckedState = Common.CheckBoxStates.Checked;
                     }
 
                     break;

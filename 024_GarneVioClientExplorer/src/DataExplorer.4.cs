@@ -8,37 +8,25 @@ using System.Security.Principal;
 using System.Windows.Forms;
 using GarneVio.Business;
 using GarneVio.Business.Common;
-using GarneVio.Business.Plugin;
 using GarneVio.Business.Scheduler;
-using GarneVio.Client.Explorer.Converters;
 using GarneVio.Client.Explorer.Entities;
-using GarneVio.Client.Explorer.Helpers;
-using GarneVio.Client.Explorer.Utils;
-using GarneVio.Client.Explorer.Win32API;
 using GarneVio.Client.Forms.Facade;
-using GarneVio.Client.Forms.MainWindow;
 using GarneVio.Client.Shared.Common;
 using GarneVio.Client.Shared.IO;
-using GarneVio.Client.Shared.Metrics;
-using GarneVio.Client.Shared.Metrics.UserMetrics;
-using GarneVio.Client.Shared.Metrics.UserMetrics.Events;
 using GarneVio.Client.Shared.SystemCore;
 using GarneVio.Client.Shared.SystemCore.Enums;
 using GarneVio.Client.Shared.SystemCore.Win32;
-using GarneVio.Client.WpfForms.Controls.DataExplorer;
 using GarneVio.Diagnostics;
 using GarneVio.Entities.Settings;
 using GarneVio.KnownObjects.Framework;
 using GarneVio.Logging;
 using GarneVio.Plugins;
-using GarneVio.Plugins.Common.Events;
 using GarneVio.Plugins.Common.Implementation;
 using GarneVio.Plugins.Common.Interfaces;
 using GarneVio.Plugins.ExchangeServer;
 using GarneVio.Plugins.ExchangeVss;
 using GarneVio.Plugins.HyperV;
 using GarneVio.Plugins.MAPI;
-using GarneVio.Plugins.SQL;
 using GarneVio.Plugins.SystemState;
 using GarneVio.Resources;
 
@@ -492,7 +480,7 @@ namespace GarneVio.Client.Explorer
                     this.AddSpecialFolder(baseNode, PluginConstants.OutlookImgIndexes[0], path, "Microsoft Outlook");
                 }
             }
-            if (Win32Helper.GetOSVersion() == OSVersion.Windows8)
+            if (Win32Helper.GetOSVersion() == OSVersion.Win8)
             {
                 if (Win32Helper.MSWindowsMailExist())
                 {
@@ -599,7 +587,7 @@ namespace GarneVio.Client.Explorer
         {
             if (!resource.EndsWith("/") && !resource.EndsWith("\\"))
             {
-                resource += "\\";
+                resource += Path.DirectorySeparatorChar;
             }
 
             foreach (ResourceItem item in resources)
@@ -629,7 +617,7 @@ namespace GarneVio.Client.Explorer
             {
                 if (!string.IsNullOrEmpty(path))
                 {
-                    if (path.IndexOf(@":\") > -1 || path.IndexOf(@"\\") > -1)
+                    if (path.IndexOf(@":\") > -1 || path.IndexOf(@"\\") > -1 || path.StartsWith("/"))
                     {
                         retValue = !path.StartsWith(@":") &&
                                    (File.Exists(path) || FileSystemHelper.IsPathExist(path));
@@ -660,13 +648,13 @@ namespace GarneVio.Client.Explorer
 
             CheckBoxStates newState;
 
-            if (eCheckBoxState != CheckBoxStates.NotSet)
+            if (eCheckBoxState != CheckBoxStates.Unknown)
             {
                 newState = eCheckBoxState;
             }
             else
             {
-                if (cShItem.CheckBoxState == CheckBoxStates.NotSet || forceUpdate)
+                if (cShItem.CheckBoxState == CheckBoxStates.Unknown || forceUpdate)
                 {
                     newState = SetCheckBoxStates(cShItem);
                 }
@@ -682,13 +670,13 @@ namespace GarneVio.Client.Explorer
             {
                 foreach (TreeNode childNode in treeNode.Nodes)
                 {
-                    if (newState == CheckBoxStates.Selected || newState == CheckBoxStates.SelectedIncremental)
+                    if (newState == CheckBoxStates.Checked || newState == CheckBoxStates.Implicit_Checked)
                     {
                         SetTreeNodeState(childNode, newState, true, forceUpdate);
                     }
                     else
                     {
-                        SetTreeNodeState(childNode, CheckBoxStates.NotSet, true, forceUpdate);
+                        SetTreeNodeState(childNode, CheckBoxStates.Unknown, true, forceUpdate);
                     }
                 }
             }
@@ -749,26 +737,26 @@ namespace GarneVio.Client.Explorer
 
             switch (eCheckBoxState)
             {
-                case CheckBoxStates.NotProcessible:
+                case CheckBoxStates.Unproc_Unchecked:
                     if (cShItem != null)
                     {
-                        cShItem.CheckBoxState = CheckBoxStates.NotProcessible;
+                        cShItem.CheckBoxState = CheckBoxStates.Unproc_Unchecked;
                     }
                     image = (int)CBCheckBoxImageIndexes.Disabled;
                     break;
-                case CheckBoxStates.NotSet:
+                case CheckBoxStates.Unknown:
                     if (cShItem != null)
                     {
-                        cShItem.CheckBoxState = CheckBoxStates.NotSet;
+                        cShItem.CheckBoxState = CheckBoxStates.Unknown;
                     }
                     image = (int)CBCheckBoxImageIndexes.None;
                     break;
-                case CheckBoxStates.Selected:
+                case CheckBoxStates.Checked:
                     if (processible)
                     {
                         if (cShItem != null)
                         {
-                            cShItem.CheckBoxState = CheckBoxStates.Selected;
+                            cShItem.CheckBoxState = CheckBoxStates.Checked;
                         }
                         image = (int)CBCheckBoxImageIndexes.CheckedBlack;
                     }
@@ -781,12 +769,12 @@ namespace GarneVio.Client.Explorer
                         image = (int)CBCheckBoxImageIndexes.UncheckedWhite;
                     }
                     break;
-                case CheckBoxStates.SelectedIncremental:
+                case CheckBoxStates.Implicit_Checked:
                     if (processible)
                     {
                         if (cShItem != null)
                         {
-                            cShItem.CheckBoxState = CheckBoxStates.SelectedIncremental;
+                            cShItem.CheckBoxState = CheckBoxStates.Implicit_Checked;
                         }
                         image = (int)CBCheckBoxImageIndexes.CheckedGrey;
                     }
@@ -813,12 +801,12 @@ namespace GarneVio.Client.Explorer
                     }
                     image = (int)CBCheckBoxImageIndexes.UncheckedGrey;
                     break;
-                case CheckBoxStates.Partial:
+                case CheckBoxStates.Indeterminate:
                     if (processible)
                     {
                         if (cShItem != null)
                         {
-                            cShItem.CheckBoxState = CheckBoxStates.Partial;
+                            cShItem.CheckBoxState = CheckBoxStates.Indeterminate;
                         }
                         image = (int)CBCheckBoxImageIndexes.Partial;
                     }
@@ -1004,16 +992,16 @@ namespace GarneVio.Client.Explorer
 
             switch (checkBoxState)
             {
-                case CheckBoxStates.Selected:
-                    SetTreeNodeAndChildrenStateRecursively(cItem, treeNode, CheckBoxStates.SelectedIncremental);
+                case CheckBoxStates.Checked:
+                    SetTreeNodeAndChildrenStateRecursively(cItem, treeNode, CheckBoxStates.Implicit_Checked);
                     SetParentTreeNodeStateRecursively(treeNode.Parent, true);
                     break;
-                case CheckBoxStates.SelectedIncremental:
-                    SetTreeNodeAndChildrenStateRecursively(cItem, treeNode, CheckBoxStates.Selected);
+                case CheckBoxStates.Implicit_Checked:
+                    SetTreeNodeAndChildrenStateRecursively(cItem, treeNode, CheckBoxStates.Checked);
                     SetParentTreeNodeStateRecursively(treeNode.Parent, true);
                     break;
-                case CheckBoxStates.Partial:
-                    SetTreeNodeAndChildrenStateRecursively(cItem, treeNode, CheckBoxStates.Selected);
+                case CheckBoxStates.Indeterminate:
+                    SetTreeNodeAndChildrenStateRecursively(cItem, treeNode, CheckBoxStates.Checked);
                     SetParentTreeNodeStateRecursively(treeNode.Parent, true);
                     break;
                 default:
@@ -1108,7 +1096,7 @@ namespace GarneVio.Client.Explorer
                 }
                 CheckBoxStates childNodeState = ((CShItem) childTreeNodes[index]).CheckBoxState;
 
-                if (childNodeState == CheckBoxStates.NotSet)
+                if (childNodeState == CheckBoxStates.Unknown)
                 {
                     childNodeState = SetCheckBoxStates((CShItem) childTreeNodes[index]);
                 }
@@ -1116,8 +1104,8 @@ namespace GarneVio.Client.Explorer
                 if ((childNodeState != CheckBoxStates.AccessDenied && childNodeState != CheckBoxStates.Unchecked) ||
                     (checkForMyComputer && ((CShItem) childTreeNodes[index]).Path == cShMyComputerItem.Path))
                 {
-                    allChildNodesChecked = allChildNodesChecked && (childNodeState == CheckBoxStates.SelectedIncremental);
-                    someChildNodesChecked = someChildNodesChecked && (childNodeState == CheckBoxStates.Selected || childNodeState == CheckBoxStates.Unchecked);
+                    allChildNodesChecked = allChildNodesChecked && (childNodeState == CheckBoxStates.Implicit_Checked);
+                    someChildNodesChecked = someChildNodesChecked && (childNodeState == CheckBoxStates.Checked || childNodeState == CheckBoxStates.Unchecked);
                     if (!allChildNodesChecked && !someChildNodesChecked)
                     {
                         break;//no need to check each item  - we know that partial or nothing
@@ -1126,15 +1114,15 @@ namespace GarneVio.Client.Explorer
             }
             if (allChildNodesChecked) //If all the child nodes are checked the parent node will be too
             {
-                SetTreeNodeState(parentTreeNode, CheckBoxStates.SelectedIncremental, false, false);
+                SetTreeNodeState(parentTreeNode, CheckBoxStates.Implicit_Checked, false, false);
             }
             else if (someChildNodesChecked)
             {
-                SetTreeNodeState(parentTreeNode, CheckBoxStates.Selected, false, false);
+                SetTreeNodeState(parentTreeNode, CheckBoxStates.Checked, false, false);
             }
             else //If only some of the child nodes are checked the parent node will only be partially checked
             {
-                SetTreeNodeState(parentTreeNode, CheckBoxStates.Partial, false, false);
+                SetTreeNodeState(parentTreeNode, CheckBoxStates.Indeterminate, false, false);
             }
 
             if (parentTreeNode.Parent != null)

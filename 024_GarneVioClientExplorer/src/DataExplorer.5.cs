@@ -4,25 +4,19 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using GarneVio.Business.Common;
 using GarneVio.Business.Scheduler;
-using GarneVio.Client.Explorer.Delegates;
 using GarneVio.Client.Explorer.Entities;
 using GarneVio.Client.Explorer.Enums;
 using GarneVio.Client.Forms;
 using GarneVio.Client.Forms.Common;
 using GarneVio.Client.Shared;
 using GarneVio.Client.Shared.Common;
-using GarneVio.Client.Shared.Mapi;
 using GarneVio.Client.Shared.SystemCore;
-using GarneVio.Client.Shared.SystemCore.ShellDll;
 using GarneVio.Client.Shared.SystemCore.Win32;
-using GarneVio.Client.Shared.Wpf;
 using GarneVio.Client.WpfForms.SimpleControls;
-using GarneVio.Exchange.AdminApi;
 using GarneVio.KnownObjects;
 using GarneVio.Logging;
 using GarneVio.Plugins;
 using GarneVio.Plugins.Common.Interfaces;
-using GarneVio.Plugins.Common.Mapi;
 using GarneVio.Plugins.HyperV;
 using GarneVio.Plugins.MAPI;
 using GarneVio.Plugins.SQLServer;
@@ -31,11 +25,9 @@ using Microsoft.VisualBasic;
 using GarneVio.Entities;
 using GarneVio.Client.Shared.IO;
 using GarneVio.Plugins.ExchangeVss;
-using GarneVio.Plugins.SQLServer.SQLServerObjects;
 using GarneVio.ExchangeVssHelper;
 using GarneVio.GarneVioWebService;
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
-using GarneVio.Client.Shared.Wpf.Common;
 
 namespace GarneVio.Client.Explorer
 {
@@ -49,7 +41,7 @@ namespace GarneVio.Client.Explorer
             BackupPlugins.Clear();
             updateCursors = false;
             isHomeProfile = Settings.UserProfile ==
-                UserProfileTypes.MyProfile;
+                UserProfileTypes.Home;
 
             folderView.BeginUpdate();
 
@@ -79,7 +71,7 @@ namespace GarneVio.Client.Explorer
 
             folderView.Nodes.Add(Root);
             Root.Expand();
-            SetTreeNodeState(Root, CheckBoxStates.None, true, ForceResourcesRefresh);
+            SetTreeNodeState(Root, CheckBoxStates.Unknown, true, ForceResourcesRefresh);
 
             var osVersion = Win32Helper.GetOSVersion();
             ExchangeVersionHelper exchversion = new ExchangeVersionHelper();
@@ -93,7 +85,7 @@ namespace GarneVio.Client.Explorer
                     TreeNode tNode = new TreeNode(exchTreeNode.Text);
                     tNode.Tag = exchTreeNode;
                     folderView.Nodes.Add(tNode);
-                    BackupPlugins.Add(new BackupPlugin(ExchangePluginName, tNode, PluginTaskResourceType.Exchange));
+                    BackupPlugins.Add(new BackupPlugin(ExchangePluginName, tNode, PluginTaskResourceType.ExchangeVss));
                     BuildExchangeVssNode(tNode);
                     ExchangeVssRoot = tNode;
                 }
@@ -116,7 +108,7 @@ namespace GarneVio.Client.Explorer
                             tNode.Nodes.Add(tempNode);
                             folderView.Nodes.Add(tempNode);
                             SetSqlImages(tempNode);
-                            SetSqlNodeState(tempNode, CheckBoxStates.None, ForceResourcesRefresh);
+                            SetSqlNodeState(tempNode, CheckBoxStates.Unknown, ForceResourcesRefresh);
                             bSuccessfullyFilled = true;
                         }
                     }
@@ -179,12 +171,12 @@ namespace GarneVio.Client.Explorer
             if (ExchangeVssStores.Count > 0 && GotExchangeVss != false)
             {
                 exchangeVss.StateImageIndex = 3;
-                SetTreeNodeState(exchangeVss, CheckBoxStates.Mixed, false);
+                SetTreeNodeState(exchangeVss, CheckBoxStates.Indeterminate, false);
             }
             else
             {
                 exchangeVss.StateImageIndex = 4;
-                SetTreeNodeState(exchangeVss, CheckBoxStates.Disabled, false);
+                SetTreeNodeState(exchangeVss, CheckBoxStates.Unproc_Unchecked, false);
             }
             exchangeVss.Collapse();
         }
@@ -209,7 +201,7 @@ namespace GarneVio.Client.Explorer
 
         private CheckBoxStates SetCheckBoxStates(CShItem cItem)
         {
-            CheckBoxStates state = CheckBoxStates.NotChecked;
+            CheckBoxStates state = CheckBoxStates.Unchecked;
             string cItemPath = cItem.Path;
             if (cItem.IsFileSystem && !cItemPath.StartsWith(":"))
             {
@@ -218,13 +210,13 @@ namespace GarneVio.Client.Explorer
                     state = CheckBoxStates.Checked;
                 }
             }
-            if (state == CheckBoxStates.NotChecked)
+            if (state == CheckBoxStates.Unchecked)
             {
                 if( cItem.IsFileSystem)
                 {
                     if (IsResourceChildScheduled(cItemPath))
                     {
-                        state =CheckBoxStates.Mixed;
+                        state =CheckBoxStates.Indeterminate;
                     }
                 }
                 else
@@ -235,7 +227,7 @@ namespace GarneVio.Client.Explorer
                         {
                             if (IsResourceChildScheduled(tCsh.Path))
                             {
-                                state = CheckBoxStates.Mixed;
+                                state = CheckBoxStates.Indeterminate;
                                 break;
                             }
                         }
@@ -247,7 +239,7 @@ namespace GarneVio.Client.Explorer
                                 {
                                     if (tempCsh.IsFileSystem && IsResourceChildScheduled(tempCsh.Path))
                                     {
-                                        state = CheckBoxStates.Mixed;
+                                        state = CheckBoxStates.Indeterminate;
                                         break;
                                     }
                                 }
@@ -265,7 +257,7 @@ namespace GarneVio.Client.Explorer
         {
             CShItem cItemInListItem = (CShItem)listItem.Tag;
             CheckBoxStates listItemState;
-            if (treeItemState == CheckBoxStates.NotChecked || treeItemState == CheckBoxStates.Checked)
+            if (treeItemState == CheckBoxStates.Unchecked || treeItemState == CheckBoxStates.Checked)
             {
                 listItemState = treeItemState;
             }
@@ -278,12 +270,12 @@ namespace GarneVio.Client.Explorer
             int stateIndex = 0;
             switch (listItemState)
             {
-                case CheckBoxStates.NotChecked:
+                case CheckBoxStates.Unchecked:
                     if (isObjectProcessible)
                         stateIndex = 1;
                     else
                     {
-                        listItemState = CheckBoxStates.Disabled;
+                        listItemState = CheckBoxStates.Unproc_Unchecked;
                         stateIndex = 4;
                     }
                     break;
@@ -292,16 +284,16 @@ namespace GarneVio.Client.Explorer
                         stateIndex = 2;
                     else
                     {
-                        listItemState = CheckBoxStates.CheckedDisabled;
+                        listItemState = CheckBoxStates.Unproc_Checked;
                         stateIndex = 5;
                     }
                     break;
-                case CheckBoxStates.Mixed:
+                case CheckBoxStates.Indeterminate:
                     if (isObjectProcessible)
                         stateIndex = 3;
                     else
                     {
-                        listItemState = CheckBoxStates.CheckedDisabled;
+                        listItemState = CheckBoxStates.Unproc_Checked;
                         stateIndex = 5;
                     }
                     break;
@@ -703,7 +695,7 @@ namespace GarneVio.Client.Explorer
                 }
                 else if (searchedResource == checkedNode)
                 {
-                    SetTreeNodeAndChildrenStateRecursively(cItem, treeNode, CheckBoxStates.NotChecked);
+                    SetTreeNodeAndChildrenStateRecursively(cItem, treeNode, CheckBoxStates.Unchecked);
                     return;
                 }
             }
@@ -712,21 +704,21 @@ namespace GarneVio.Client.Explorer
                 if (cItem.DisplayName == CShItem.strMyComputer && treeNode.Parent != null 
                     && ((CShItem)(treeNode.Parent.Tag)).Path == "::{" + ShellDll.DesktopGUID + "}" )
                 {
-                    SetTreeNodeState(treeNode, (resources.Count > 0 ? CheckBoxStates.Mixed : CheckBoxStates.NotChecked)
+                    SetTreeNodeState(treeNode, (resources.Count > 0 ? CheckBoxStates.Indeterminate : CheckBoxStates.Unchecked)
                         , false , true);
                 }
                 else if (addResource)
                 {
                     if (IsResourceChildScheduled(checkedNode))
-                        SetTreeNodeState(treeNode, CheckBoxStates.Mixed, false , true);
+                        SetTreeNodeState(treeNode, CheckBoxStates.Indeterminate, false , true);
                 }
                 else if (IsResourceChildScheduled(cItem.Path)) 
                 {
-                    SetTreeNodeState(treeNode, CheckBoxStates.Mixed, false , true);
+                    SetTreeNodeState(treeNode, CheckBoxStates.Indeterminate, false , true);
                 }
                 else
                 {
-                    SetTreeNodeAndChildrenStateRecursively(cItem, treeNode, CheckBoxStates.NotChecked);
+                    SetTreeNodeAndChildrenStateRecursively(cItem, treeNode, CheckBoxStates.Unchecked);
                 }
                 TreeNodeCollection tempNodes = treeNode.Nodes;
                 int tmpNodNum = tempNodes.Count;

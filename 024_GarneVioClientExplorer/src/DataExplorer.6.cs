@@ -12,7 +12,6 @@ using GarneVio.Client.Shared;
 using GarneVio.Client.Shared.Common;
 using GarneVio.Client.Shared.SystemCore.Win32;
 using GarneVio.Client.Shared.IO;
-using GarneVio.Client.Shared.SystemCore.Controls;
 using GarneVio.Client.Shared.SystemCore;
 using GarneVio.Logging;
 using GarneVio.Plugins;
@@ -26,6 +25,8 @@ using GarneVio.Plugins.ExchangeVss;
 using GarneVio.ExchangeVssHelper;
 using GarneVio.Plugins.Enums;
 using GarneVio.Plugins.MAPI;
+using TreeViewHitTestInfo = GarneVio.Client.Explorer.Entities.TreeViewHitTestInfo;
+using ListViewHitTestInfo = GarneVio.Client.Explorer.Entities.ListViewHitTestInfo;
 
 namespace GarneVio.Client.Explorer
 {
@@ -126,7 +127,7 @@ namespace GarneVio.Client.Explorer
                     case CheckBoxStates.Checked:
                         RemoveResourceToSchedule(folderView.SelectedNode, null, currentPath, true, true);
                         break;
-                    case CheckBoxStates.GreyChecked:
+                    case CheckBoxStates.Implicit_Checked:
                         RemoveResourceToSchedule(folderView.SelectedNode, null, currentPath, false, true);
                         break;
                 }
@@ -179,7 +180,7 @@ namespace GarneVio.Client.Explorer
             var using_Node = (TreeNode) browseMe.Tag;
 
             var type = ((PluginBackupItem)using_Node.Tag).Type;
-            if (type == PluginBackupItemType.ExchangeDb)
+            if (type == PluginBackupItemType.ExchangeStore)
             {
                 ProcessListItemClick(browseMe);
                 return;
@@ -296,7 +297,7 @@ namespace GarneVio.Client.Explorer
                     if (original.CheckBoxState == CheckBoxStates.Checked || original.CheckBoxState == CheckBoxStates.Unchecked)
                         SetTreeNodeState(e.Node, original.CheckBoxState, true, false);
                     else
-                        SetTreeNodeState(e.Node, CheckBoxStates.None, true, false);
+                        SetTreeNodeState(e.Node, CheckBoxStates.Unknown, true, false);
                 }
             }
             else if (e.Node.Tag is ExchangeVssItem)
@@ -372,7 +373,7 @@ namespace GarneVio.Client.Explorer
                             case CheckBoxStates.Checked:
                                 RemoveResourceToSchedule(e.Node.Parent, e.Node, ((CShItem) e.Node.Tag).Path, true, true);
                                 break;
-                            case CheckBoxStates.GreyChecked:
+                            case CheckBoxStates.Implicit_Checked:
                                 RemoveResourceToSchedule(e.Node.Parent, e.Node, ((CShItem) e.Node.Tag).Path, false, true);
                                 break;
                             case CheckBoxStates.Unchecked:
@@ -398,7 +399,7 @@ namespace GarneVio.Client.Explorer
                         case CheckBoxStates.Checked:
                             RemoveExchangeResourceToSchedule(e.Node.Parent, ((PluginBackupItem)e.Node.Tag).FullPath);
                             break;
-                        case CheckBoxStates.GreyChecked:
+                        case CheckBoxStates.Implicit_Checked:
                             RemoveExchangeResourceToSchedule(e.Node.Parent, ((PluginBackupItem)e.Node.Tag).FullPath);
                             break;
                         case CheckBoxStates.Unchecked:
@@ -421,7 +422,7 @@ namespace GarneVio.Client.Explorer
                             AddSqlResourceToSchedule(e.Node.Parent, itemSql.FullPath);
                             break;
                         case CheckBoxStates.Checked:
-                        case CheckBoxStates.GreyChecked:
+                        case CheckBoxStates.Implicit_Checked:
                             RemoveSqlResourceToSchedule(e.Node.Parent, itemSql.FullPath);
                             break;
                     }
@@ -448,7 +449,7 @@ namespace GarneVio.Client.Explorer
                             AddSystemStateResourceToSchedule(((PluginBackupItem)e.Node.Tag).FullPath);
                             break;
                         case CheckBoxStates.Checked:
-                        case CheckBoxStates.GreyChecked:
+                        case CheckBoxStates.Implicit_Checked:
                             RemoveSystemStateResourceToSchedule();
                             break;
                     }
@@ -461,7 +462,7 @@ namespace GarneVio.Client.Explorer
                 else if (e.Node.Tag.GetType().BaseType == typeof(MAPIBaseNode))
                 {
                     var mapiNode = (MAPIBaseNode)e.Node.Tag;
-                    if (!mapiNode.IsBackupable && mapiNode.CheckBoxState == CheckBoxStates.Disable)
+                    if (!mapiNode.IsBackupable && mapiNode.CheckBoxState == CheckBoxStates.Unproc_Unchecked)
                     {
                         e.Cancel = true;
                         return;
@@ -469,20 +470,20 @@ namespace GarneVio.Client.Explorer
 
                     switch (mapiNode.Type)
                     {
-                        case PluginBackupItemType.MAPIMsgStore:
-                        case PluginBackupItemType.MAPIMailboxAccount:
-                        case PluginBackupItemType.MAPIPublicFolderAccount:
+                        case PluginBackupItemType.Mapi_MailboxStore:
+                        case PluginBackupItemType.Mapi_Mailbox:
+                        case PluginBackupItemType.Mapi_PublicFolder:
                         case PluginBackupItemType.MAPIInboxFolder:
                         case PluginBackupItemType.MAPIOutboxFolder:
                         case PluginBackupItemType.MAPISentItemsFolder:
                         case PluginBackupItemType.MAPIDeletedItemsFolder:
-                        case PluginBackupItemType.MAPIUserFolder:
+                        case PluginBackupItemType.Mapi_Folder:
                             #region Msg store/account/folder backupable item checkbox state change
                             switch (mapiNode.CheckBoxState)
                             {
                                 case CheckBoxStates.Checked:
                                 case CheckBoxStates.ChildrenChecked:
-                                case CheckBoxStates.GreyChecked:
+                                case CheckBoxStates.Implicit_Checked:
                                     RemoveMapiResourceFromSchedule(e.Node, false, e.Node.Parent);
                                     break;
 
@@ -500,7 +501,7 @@ namespace GarneVio.Client.Explorer
                         #endregion
 
                         #region Unsupported MAPIMessageNode
-                        case PluginBackupItemType.MAPIMessage:
+                        case PluginBackupItemType.Mapi_Message:
                             throw new Exception(string.Format("Unsupported MAPIBaseNode.Type: {0}", mapiNode.Type));
                         #endregion
 
@@ -526,7 +527,7 @@ namespace GarneVio.Client.Explorer
                     var exchangeVssItem = e.Node.Tag as ExchangeVssItem;
                     if (exchangeVssItem.IsBackupable)
                     {
-                        var selected = exchangeVssItem.CheckBoxState == CheckBoxStates.None ||
+                        var selected = exchangeVssItem.CheckBoxState == CheckBoxStates.Unknown ||
                                        exchangeVssItem.CheckBoxState == CheckBoxStates.Unchecked;
                         exchangeVssItem.CheckBoxState = selected ? 
                             CheckBoxStates.Checked : CheckBoxStates.Unchecked;
@@ -662,7 +663,7 @@ namespace GarneVio.Client.Explorer
                         if (item.CheckBoxState == CheckBoxStates.Checked || item.CheckBoxState == CheckBoxStates.Unchecked)
                             SetTreeNodeState(e.Node, item.CheckBoxState, true, false);
                         else
-                            SetTreeNodeState(e.Node, CheckBoxStates.None, true, false);
+                            SetTreeNodeState(e.Node, CheckBoxStates.Unknown, true, false);
                     }
                 }
 

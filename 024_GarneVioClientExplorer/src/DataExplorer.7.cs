@@ -2,14 +2,12 @@ namespace GarneVio.Client.Explorer
 {
     using GarneVio.Business.Common;
     using GarneVio.Business.Scheduler;
-    using GarneVio.Client.Common;
     using GarneVio.Client.Explorer.Entities;
     using GarneVio.Client.Explorer.Enums;
     using GarneVio.Client.Explorer.Resources;
     using GarneVio.Client.Shared.Common;
     using GarneVio.ExchangeVssHelper;
     using GarneVio.Plugins;
-    using GarneVio.Plugins.Common.Entities;
     using GarneVio.Plugins.Common.Enums;
     using GarneVio.Plugins.Common.Interfaces;
     using GarneVio.Plugins.Enums;
@@ -293,14 +291,14 @@ namespace GarneVio.Client.Explorer
                     {
                         this.folderView.Nodes.Add(node as TreeNode);
                         
-                        this.SetSqlNodeState(node as TreeNode, CheckBoxStates.Unselected, true);
+                        this.SetSqlNodeState(node as TreeNode, CheckBoxStates.Unchecked, true);
                     }
                 }
                 else if (plugin.Name.Equals(ExchangePluginName))
                 {
                     this.folderView.Nodes.Add(plugin.RootPluginNode);
 
-                    var checkState = ExchangeVssStores.Count > 0 ? CheckBoxStates.Selected : CheckBoxStates.Partial;
+                    var checkState = ExchangeVssStores.Count > 0 ? CheckBoxStates.Checked : CheckBoxStates.Indeterminate;
 
                     this.SetTreeNodeState(plugin.RootPluginNode as TreeNode, checkState, true);
                     UpdateExchangeVssTreeNodes(plugin.RootPluginNode as TreeNode);
@@ -311,18 +309,18 @@ namespace GarneVio.Client.Explorer
 
                     if (MAPIResources.Count == 0)
                     {
-                        this.SetMapiNodeState(plugin.RootPluginNode as TreeNode, CheckBoxStates.Partial, true, true, true);
+                        this.SetMapiNodeState(plugin.RootPluginNode as TreeNode, CheckBoxStates.Indeterminate, true, true, true);
                     }
                     else
                     {
-                        this.SetMapiNodeState(plugin.RootPluginNode as TreeNode, CheckBoxStates.PartialSelected,
+                        this.SetMapiNodeState(plugin.RootPluginNode as TreeNode, CheckBoxStates.Indeterminate,
                             true, true, true);
                     }
                 }
                 else
                 {
                     this.folderView.Nodes.Add(plugin.RootPluginNode);
-                    this.SetTreeNodeState(this.Root, CheckBoxStates.Unselected, true, true);
+                    this.SetTreeNodeState(this.Root, CheckBoxStates.Unchecked, true, true);
                 }
 
 

@@ -48,10 +48,10 @@ namespace GarneVio.Client.Explorer
                     }
                     else
                     {
-                        if (exchNode.Type == PluginBackupItemType.ExVssMailbox ||
+                        if (exchNode.Type == PluginBackupItemType.ExchangeVssMailbox ||
                             (
                                 new ExchangeVssHelper.ExchangeVersionHelper().InstalledExchangeVersion >= ExchangeVssHelper.ExchangeVersion.Exchange2010 
-                                && exchNode.Type == PluginBackupItemType.ExVssStorageGroup
+                                && exchNode.Type == PluginBackupItemType.ExchangeVssStorageGroup
                             ))
                         {
                             foreach (var item in exchNode.Metadata.Mailboxes)
@@ -80,7 +80,7 @@ namespace GarneVio.Client.Explorer
             {
                 Client.Shared.Common.CheckBoxStates exCheckState = exchangeVssItem.CheckBoxState;
 
-                if(exCheckState == Client.Shared.Common.CheckBoxStates.Undefined)
+                if(exCheckState == Client.Shared.Common.CheckBoxStates.Unknown)
                 {
                     exCheckState = this.GetExchangeVssCheckBoxState(exchangeVssItem);
                 }
@@ -95,7 +95,7 @@ namespace GarneVio.Client.Explorer
 
                                 break;
                             }
-                        case Client.Shared.Common.CheckBoxStates.CheckedChild:
+                        case Client.Shared.Common.CheckBoxStates.ChildrenChecked:
                             {
                                 lvItem.StateImageIndex = 3;
 
@@ -112,7 +112,7 @@ namespace GarneVio.Client.Explorer
                 else
                 {
                     if (exCheckState == Client.Shared.Common.CheckBoxStates.Checked
-                        || exCheckState == Client.Shared.Common.CheckBoxStates.CheckedChild)
+                        || exCheckState == Client.Shared.Common.CheckBoxStates.ChildrenChecked)
                     {
                         lvItem.StateImageIndex = 5;
                     }
@@ -122,7 +122,7 @@ namespace GarneVio.Client.Explorer
                     }
                 }
 
-                if (exchangeVssItem.CheckBoxState == Client.Shared.Common.CheckBoxStates.Undefined)
+                if (exchangeVssItem.CheckBoxState == Client.Shared.Common.CheckBoxStates.Unknown)
                 {
                     exchangeVssItem.CheckBoxState = exCheckState;
                 }
@@ -151,7 +151,7 @@ namespace GarneVio.Client.Explorer
                 && item.Metadata != null)
             {                    
                 if (item.CheckBoxState == Client.Shared.Common.CheckBoxStates.Checked
-                    || item.CheckBoxState == Client.Shared.Common.CheckBoxStates.CheckedChild)
+                    || item.CheckBoxState == Client.Shared.Common.CheckBoxStates.ChildrenChecked)
                 {
                     this.AddExchangeVssItemToResources(item.Metadata);
                 }
@@ -169,7 +169,7 @@ namespace GarneVio.Client.Explorer
                     }
                 }
             }
-            else if (item != null && item.Type == PluginBackupItemType.ExVssStorageGroup && item.Metadata == null)
+            else if (item != null && item.Type == PluginBackupItemType.ExchangeVssStorageGroup && item.Metadata == null)
             {
                 if (!item.Loaded)
                 {
@@ -355,7 +355,7 @@ namespace GarneVio.Client.Explorer
             PluginBackupItem exItem = exchNode.Tag as PluginBackupItem;
             switch (exItem.Type)
             {
-                case PluginBackupItemType.ExServer:
+                case PluginBackupItemType.ExchangeServerNode:
                     {
                         ESEBackupNodeTree eseTree = (ESEBackupNodeTree)exchNode.Tag;
                         if (eseTree.Child == null)
@@ -368,7 +368,7 @@ namespace GarneVio.Client.Explorer
                         }
                         break;
                     }
-                case PluginBackupItemType.ExSg:
+                case PluginBackupItemType.ExchangeStorageGroup:
                     {
                         exchNode.ImageIndex = PluginConstants.ExchImgIndexes[2];
                         string key = ((ESEBackupInfo)exchNode.Tag).FullPath;
@@ -382,7 +382,7 @@ namespace GarneVio.Client.Explorer
                         exchNode.Nodes.Clear();
                         break;
                     }
-                case PluginBackupItemType.ExDb:
+                case PluginBackupItemType.ExchangeStore:
                     {
                         ESEDatabaseBackupInfo db = (ESEDatabaseBackupInfo)exchNode.Tag;
                         if (db.IconIndex == 2)
@@ -395,19 +395,19 @@ namespace GarneVio.Client.Explorer
                         }
                         break;
                     }
-                case PluginBackupItemType.ExVssMailboxStore:
+                case PluginBackupItemType.ExchangeVssStore:
                         exchNode.ImageIndex = PluginConstants.ExchImgIndexes[0];
                         break;
                 case PluginBackupItemType.ExVssMailboxStoreCollection:
                     // Exchange 2007 SP1
                     exchNode.ImageIndex = PluginConstants.ExchImgIndexes[2];
                     break;
-                case PluginBackupItemType.ExVssStorageGroup:
+                case PluginBackupItemType.ExchangeVssStorageGroup:
                     // Exchange 2003
                     exchNode.ImageIndex = PluginConstants.ExchImgIndexes[1];
                     break;
 
-                case PluginBackupItemType.ExVssMailbox:
+                case PluginBackupItemType.ExchangeVssMailbox:
                     // Exchange 2007 SP1
                     exchNode.ImageIndex = PluginConstants.ExchImgIndexes[2];
                     break;
@@ -437,7 +437,7 @@ namespace GarneVio.Client.Explorer
         {
             GarneVio.Client.Shared.Common.CheckBoxStates checkStateValue = Client.Shared.Common.CheckBoxStates.Unchecked;
 
-            if (eCheckBoxState == Client.Shared.Common.CheckBoxStates.Undefined)
+            if (eCheckBoxState == Client.Shared.Common.CheckBoxStates.Unknown)
             {
                 if (((PluginBackupItem)node.Tag).IsBackupable)
                 {
@@ -450,7 +450,7 @@ namespace GarneVio.Client.Explorer
                     {
                         if (this.IsExchangeResourceChildScheduled(fullPath))
                         {
-                            checkStateValue = Client.Shared.Common.CheckBoxStates.CheckedChild;
+                            checkStateValue = Client.Shared.Common.CheckBoxStates.ChildrenChecked;
                         }
                         else
                         {
@@ -479,7 +479,7 @@ namespace GarneVio.Client.Explorer
                     else
                     {
                         checkState = ((PluginBackupItem)childNode.Tag).CheckBoxState;
-                        if (checkState == Client.Shared.Common.CheckBoxStates.Undefined || forceUpdate)
+                        if (checkState == Client.Shared.Common.CheckBoxStates.Unknown || forceUpdate)
                         {
                             fullPath = ((PluginBackupItem)childNode.Tag).FullPath;
                             if (this.IsExchangeResourceScheduled(fullPath))
@@ -490,7 +490,7 @@ namespace GarneVio.Client.Explorer
                             {
                                 if (this.IsExchangeResourceChildScheduled(fullPath))
                                 {
-                                    checkState = Client.Shared.Common.CheckBoxStates.CheckedChild;
+                                    checkState = Client.Shared.Common.CheckBoxStates.ChildrenChecked;
                                 }
                                 else
                                 {
@@ -579,7 +579,7 @@ namespace GarneVio.Client.Explorer
             }
             else
             {
-                SetExchangeNodeState(parentTreeNode, Client.Shared.Common.CheckBoxStates.CheckedChild, false, false, true);
+                SetExchangeNodeState(parentTreeNode, Client.Shared.Common.CheckBoxStates.ChildrenChecked, false, false, true);
             }
             if (parentTreeNode.Parent != null)
             {
@@ -608,7 +608,7 @@ namespace GarneVio.Client.Explorer
                     this.SetExchangeNodeState(objTreeNode, Client.Shared.Common.CheckBoxStates.Checked, false, true, true);
                     break;
                 case Client.Shared.Common.CheckBoxStates.Checked:
-                case Client.Shared.Common.CheckBoxStates.CheckedChild:
+                case Client.Shared.Common.CheckBoxStates.ChildrenChecked:
                     this.SetExchangeNodeState(objTreeNode, Client.Shared.Common.CheckBoxStates.Unchecked, false, true, true);
                     break;
             }
@@ -664,7 +664,7 @@ namespace GarneVio.Client.Explorer
                     {
                         if (this.IsExchangeResourceChildScheduled(item.FullPath))
                         {
-                            checkStateValue = Client.Shared.Common.CheckBoxStates.CheckedChild;
+                            checkStateValue = Client.Shared.Common.CheckBoxStates.ChildrenChecked;
                         }
                         else
                         {
@@ -685,7 +685,7 @@ namespace GarneVio.Client.Explorer
                             lvItem.StateImageIndex = 1;
                             break;
                         }
-                    case Client.Shared.Common.CheckBoxStates.CheckedChild:
+                    case Client.Shared.Common.CheckBoxStates.ChildrenChecked:
                         {
                             lvItem.StateImageIndex = 3;
                             break;

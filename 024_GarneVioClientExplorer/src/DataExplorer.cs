@@ -12,10 +12,7 @@ namespace GarneVio.Client.Explorer
 
     #region External
     using GarneVio.Business.Common;
-    using GarneVio.Business.Plugin;
-    using GarneVio.Client.Explorer.Commands;
     using GarneVio.Client.Explorer.Entities;
-    using GarneVio.Client.Explorer.IO;
     using GarneVio.Client.Forms.Controls;
     using GarneVio.Client.Shared;
     using GarneVio.Client.Shared.Common;
@@ -78,7 +75,7 @@ namespace GarneVio.Client.Explorer
         private System.Windows.Forms.ContextMenu TreeViewContextPopup;
         private System.Windows.Forms.ContextMenu parentViewMenu;
         private System.Windows.Forms.TableLayoutPanel tableLayoutPanel1;
-        private System.Windows.Forms.Integration.ElementHost hostCbPlugins;
+        private System.Windows.Forms.Control hostCbPlugins;
         private System.Windows.Forms.Panel pnlMain;
         private System.Windows.Forms.Panel pnlExplorer;
         private System.Windows.Forms.Panel pnlSelectResource;
@@ -89,7 +86,7 @@ namespace GarneVio.Client.Explorer
         private System.Windows.Forms.Button btnUndo;
         private System.Windows.Forms.ComboBox cbUrl;
         private System.Windows.Forms.ImageList stateImageList;
-        private GarneVio.Client.WpfForms.SimpleControls.ComboBox cbPlugins;
+        private dynamic cbPlugins;
 
         #endregion Controls
 
@@ -116,7 +113,7 @@ namespace GarneVio.Client.Explorer
                     }
                     else
                     {
-                        BackupPlugins.Add(new BackupPlugin(rootNode.Title, node, PluginTaskResourceType.FilesAndFolders));
+                        BackupPlugins.Add(new BackupPlugin(rootNode.Title, node, PluginTaskResourceType.File));
                     }
 
                     node.Tag = rootNode;
@@ -385,14 +382,14 @@ namespace GarneVio.Client.Explorer
                     state = CheckBoxStates.Checked;
                     break;
                 case CheckBoxState.CheckedDisabled:
-                    state = CheckBoxStates.CheckedDisabled;
+                    state = CheckBoxStates.Unproc_Checked;
                     break; ;
                 case CheckBoxState.UncheckedDisabled:
-                    state = CheckBoxStates.UncheckedDisabled;
+                    state = CheckBoxStates.Unproc_Unchecked;
                     break;
                 case CheckBoxState.MixedNormal:
                 case CheckBoxState.MixedDisabled:
-                    state = CheckBoxStates.MixedNormal;
+                    state = CheckBoxStates.Indeterminate;
                     break;
             }
 
@@ -452,7 +449,7 @@ namespace GarneVio.Client.Explorer
                     SetSystemStateNodeState(treeNode, CheckBoxStates.Checked, false);
                     break;
                 case CheckBoxStates.Checked:
-                case CheckBoxStates.MixedNormal:
+                case CheckBoxStates.Indeterminate:
                     SetSystemStateNodeState(treeNode, CheckBoxStates.Unchecked, false);
                     break;
             }
@@ -465,7 +462,7 @@ namespace GarneVio.Client.Explorer
         {
             UpdateListView(ListViews.SystemState);
 
-            var state = isChecked ? CheckBoxStates.CheckedDisabled : CheckBoxStates.UncheckedDisabled;
+            var state = isChecked ? CheckBoxStates.Unproc_Checked : CheckBoxStates.Unproc_Unchecked;
             filesView.BeginUpdate();
             try
             {
@@ -583,7 +580,7 @@ namespace GarneVio.Client.Explorer
 
             switch (pluginBackupItem.Type)
             {
-                case PluginBackupItemType.SqlServer:
+                case PluginBackupItemType.SQLServer:
                     sqlNode.ImageIndex = PluginConstants.SQLServerImgIndexes[0];
 
                     // Replace the SQLServerBackend object with SqlDbServer
@@ -600,7 +597,7 @@ namespace GarneVio.Client.Explorer
                     // Remove all child nodes
                     sqlNode.Nodes.Clear();
                     break;
-                case PluginBackupItemType.Database:
+                case PluginBackupItemType.SQLDatabase:
                     sqlNode.ImageIndex = PluginConstants.SQLServerImgIndexes[1];
                     break;
             }
@@ -624,7 +621,7 @@ namespace GarneVio.Client.Explorer
                 }
                 else if (IsSqlResourceChildScheduled(key))
                 {
-                    newState = CheckBoxStates.MixedNormal;
+                    newState = CheckBoxStates.Indeterminate;
                 }
             }
 
@@ -644,7 +641,7 @@ namespace GarneVio.Client.Explorer
                     SetSqlNodeState(objTreeNode, CheckBoxStates.Checked, false);
                     break;
                 case CheckBoxStates.Checked:
-                case CheckBoxStates.MixedNormal:
+                case CheckBoxStates.Indeterminate:
                     SetSqlNodeState(objTreeNode, CheckBoxStates.Unchecked, false);
                     break;
             }
@@ -753,7 +750,7 @@ namespace GarneVio.Client.Explorer
                     TaskModified = true;
 
                     folderView.BeginUpdate();
-                    SetSqlNodeState(parentNode, CheckBoxStates.MixedNormal, false);
+                    SetSqlNodeState(parentNode, CheckBoxStates.Indeterminate, false);
                     folderView.EndUpdate();
                 }
                 else

@@ -47,3 +47,29 @@ namespace GarneVio.Client.Explorer.Entities
         }
     }
 }
+
+namespace GarneVio.Client.Explorer.Entities
+{
+    using System.Windows.Forms;
+    using GarneVio.Business.Common;
+
+    /// <summary>A data source the user can back up (files and folders or a plug-in), with the root of its tree.</summary>
+    public class BackupPlugin
+    {
+        public BackupPlugin(string name, TreeNode rootPluginNode, PluginTaskResourceType pluginTaskResourceType)
+        {
+            Name = name;
+            RootPluginNode = rootPluginNode;
+            PluginTaskResourceType = pluginTaskResourceType;
+        }
+
+        public string Name { get; private set; }
+        public TreeNode RootPluginNode { get; private set; }
+        public PluginTaskResourceType PluginTaskResourceType { get; private set; }
+
+        public override string ToString()
+        {
+            return Name;
+        }
+    }
+}
