@@ -97,12 +97,12 @@ namespace GarneVio.Client
             model.RefreshSettings();
             currentViewIndex = 0;
             wizardState = WizardState.FirstStep;
-            UpdateRules.Instance.SetRegistrationWizardState(WizardStateEnum.On);
+            UpdateRules.Instance.SetRegistrationWizardState(WizardStateEnum.Opened);
         }
 
         private void InitializeWizardMainView()
         {
-            wizardMainView = Facade.Controller.WizardFormRefactored as IWizardMainView;
+            wizardMainView = Forms.Facade.Controller.WizardFormRefactored as IWizardMainView;
             WizardMainViewPresenter presenter = new WizardMainViewPresenter(this);
             WizardInfoMessageChanged += presenter.OnWizardInfoMessageChanged;
             WizardStateChanged += presenter.OnWizardStateChanged;
@@ -115,7 +115,7 @@ namespace GarneVio.Client
             wizardViewsPresenterDictionary = new WizardViewPresenterDictionary();
             foreach (string viewName in RegistrationViewsNavigation)
             {
-                IWizardViewRefactored view = Facade.Controller.GetViewInstance(viewName) as IWizardViewRefactored;
+                IWizardViewRefactored view = Forms.Facade.Controller.GetViewInstance(viewName) as IWizardViewRefactored;
                 if (view != null)
                 {
                     view.Presenter.Model = model;
@@ -180,7 +180,7 @@ namespace GarneVio.Client
             if (WizardStateChanged != null)
                 WizardStateChanged(this, new WizardStateChangedEventArgs(wizardState));
 
-            Facade.Controller.GoTo(viewName, "initialization", null);
+            Forms.Facade.Controller.GoTo(viewName, "initialization", null);
         }
 
         private bool ValidateDataBeforeNextStep()
@@ -204,7 +204,7 @@ namespace GarneVio.Client
         public void CancelRegistration()
         {
             WizardClosedForUpdateRules();
-            Facade.Controller.WizardFormRefactored.Close();
+            Forms.Facade.Controller.WizardFormRefactored.Close();
             IsInProgress = false;
         }
 
@@ -221,7 +221,7 @@ namespace GarneVio.Client
 
         private void WizardClosedForUpdateRules()
         {
-            UpdateRules.Instance.SetRegistrationWizardState(WizardStateEnum.Off);
+            UpdateRules.Instance.SetRegistrationWizardState(WizardStateEnum.Closed);
         }
 
         private void SaveSettingsToServer()
@@ -267,31 +267,31 @@ namespace GarneVio.Client
                 }
             }
 
-            SystemView remoteView = (SystemView)Facade.Controller.GetViewInstance("remote");
+            SystemView remoteView = (SystemView)Forms.Facade.Controller.GetViewInstance("remote");
             remoteView.UserHasBeenChanged();
-            OptionsTabView optionsView = (OptionsTabView)Facade.Controller.GetViewInstance("options");
+            OptionsTabView optionsView = (OptionsTabView)Forms.Facade.Controller.GetViewInstance("options");
             optionsView.UserHasBeenChanged();
         }
 
         private void CloseWizard()
         {
-            Facade.Controller.WizardFormRefactored.Hide();
-            Facade.Controller.WizardFormRefactored.Close();
+            Forms.Facade.Controller.WizardFormRefactored.Hide();
+            Forms.Facade.Controller.WizardFormRefactored.Close();
         }
 
         private void BeginUpdate()
         {
-            Facade.Controller.WizardFormRefactored.Invoke((Action)(() =>
+            Forms.Facade.Controller.WizardFormRefactored.Invoke((Action)(() =>
             {
-                Facade.Controller.WizardFormRefactored.Cursor = Cursors.WaitCursor;
+                Forms.Facade.Controller.WizardFormRefactored.Cursor = Cursors.WaitCursor;
             }));
         }
 
         private void EndUpdate()
         {
-            Facade.Controller.WizardFormRefactored.Invoke((Action)(() =>
+            Forms.Facade.Controller.WizardFormRefactored.Invoke((Action)(() =>
             {
-                Facade.Controller.WizardFormRefactored.Cursor = Cursors.Default;
+                Forms.Facade.Controller.WizardFormRefactored.Cursor = Cursors.Default;
             }));
         }
 
@@ -304,7 +304,7 @@ namespace GarneVio.Client
             InitializeController();
             ActivateViewByName(GetCurrentViewName());
             IsInProgress = true;
-            return Facade.Controller.WizardFormRefactored.ShowDialog();
+            return Forms.Facade.Controller.WizardFormRefactored.ShowDialog();
         }
 
         public void NavigateNextView()

@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Linq;
 using GarneVio.Resources;
 
-namespace GarneVio.Client
+namespace GarneVio.Client.Facade
 {
     public static class Style
     {

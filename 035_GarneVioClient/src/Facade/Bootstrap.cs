@@ -262,11 +262,11 @@ namespace GarneVio.Client.Facade
             }
             catch (FaultException<RemoteServiceProxyFaultException>)
             {
-                Singleton<GarneVio.Client.ApplicationManager>.Instance.ReconnectToService();
+                Singleton<ApplicationManager>.Instance.ReconnectToService();
             }
             catch (Exception)
             {
-                Singleton<GarneVio.Client.ApplicationManager>.Instance.ReconnectToService();
+                Singleton<ApplicationManager>.Instance.ReconnectToService();
             }
         }
 

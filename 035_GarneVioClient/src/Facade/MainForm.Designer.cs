@@ -552,7 +552,7 @@ namespace GarneVio.Client.Facade
             if (res == DialogResult.OK)
             {
                 ServiceManager.Instance.Restart();
-                GarneVio.Business.Common.ServiceHelper.WaitServiceForStart(30, 6000);
+                GarneVio.Client.Shared.Helpers.ServiceHelper.WaitServiceForStart(30, 6000);
                 GarneVio.KnownObjects.Framework.Singleton<AccountInfoEngineClient>.Instance.RefreshAccount();
 
                 Controller.MainForm.Refresh();
@@ -669,7 +669,7 @@ namespace GarneVio.Client.Facade
 
         private GarneVio.Business.Common.OverwriteState SelectOverwriteStatus(string fileName, GarneVio.Business.Backuper.ResourceFileType resourceFileType)
         {
-            var data = new GarneVio.Business.Common.NotificationConstants.OverwriteData(fileName, new GarneVio.Business.Common.OverwriteState(GarneVio.Business.Common.OverwriteStatus.Prompt, false), resourceFileType);
+            var data = new GarneVio.Business.Common.NotificationConstants.OverwriteData(fileName, new GarneVio.Business.Common.OverwriteState(GarneVio.Business.Common.OverwriteStatus.Ask, false), resourceFileType);
             if (this.IsHandleCreated)
             {
                 this.Invoke(new Action<GarneVio.Business.Common.NotificationConstants.OverwriteData>(this.PromptOverWriteInThread), data);
@@ -683,7 +683,7 @@ namespace GarneVio.Client.Facade
             var wording = ResourceStrings.GetString("PROMPT_OVERWRITE");
             try {
                 var overwriteStatus = data.Overwrite;
-                if (data.ResourceFileType == GarneVio.Business.Backuper.ResourceFileType.SqlDatabase)
+                if (data.ResourceFileType == GarneVio.Business.Backuper.ResourceFileType.PluginSQL)
                     wording = ResourceStrings.GetString("PROMPT_OVERWRITE_SQL_DATABASE");
                 if (this.dialog != null) this.dialog.Close();
                 dialog = new GarneVio.Client.Wpf.Facade.Dialogs.WpfYesNoAllDlg();
@@ -1238,7 +1238,7 @@ namespace GarneVio.Client.Facade
             var result = MessageBox.Show(this, message, GarneVio.Resources.ResellerResources.Instance.Title, MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
             if (result == DialogResult.Yes)
             {
-                GarneVio.Client.Shared.SystemCore.Win32.Win32Helper.ShutdownSystem(GarneVio.Client.Shared.SystemCore.Enums.ShutdownFlags.Reboot);
+                GarneVio.Client.Shared.SystemCore.Win32.Win32Helper.ShutdownSystem(GarneVio.Client.Shared.SystemCore.Enums.ShutdownFlags.REBOOT);
             }
         }
 

@@ -15,6 +15,7 @@ using GarneVio.KnownObjects.Framework;
 using GarneVio.Logging;
 using GarneVio.Resources;
 using GarneVio.Business.Common;
+using GarneVio.Client.Shared.Helpers;
 
 namespace GarneVio.Client.Facade
 {

@@ -98,6 +98,8 @@ namespace GarneVio.Client.Views
         /// without asking again.
         /// </summary>
         private MissResoucesResult missResourcesResult;
+
+        private enum MissResoucesResult { Undefined, Delete, Retain }
         /// <summary>
         /// A navigation request posted by the address box and consumed by CheckGoToFolderRequest on
         /// idle; null or empty means nothing is pending.
@@ -800,18 +802,18 @@ namespace GarneVio.Client.Views
         {
             switch (pluginType)
             {
-                case PluginTaskResourceType.FileSystemResources:
+                case PluginTaskResourceType.File:
                 {
                     if (!(ReflectedTask.PluginTask is FilePluginTask) || ReflectedTask.IsNewTask)
                     {
                         ReflectedTask.PluginTask = new FilePluginTask();
                         // New file tasks start with an Except filter filled with the default
                         // filters from the remote settings.
-                        ReflectedTask.PluginTask.Set("FilterType", ObjectSerializer.SerializeObject(DataFilterType.Except));
+                        ReflectedTask.PluginTask.Set("FilterType", ObjectSerializer.SerializeObject(DataFilterType.ExceptFiles));
                         ReflectedTask.PluginTask.Set("ExceptFilesFilter", ObjectSerializer.SerializeObject(RemoteServiceSettings.Settings.DefaultFilters));
                     }
                 } break;
-                case PluginTaskResourceType.SQL:
+                case PluginTaskResourceType.Sql:
                 {
                     if (!(ReflectedTask.PluginTask is SqlPluginTask) || ReflectedTask.IsNewTask)
                     {
@@ -827,7 +829,7 @@ namespace GarneVio.Client.Views
                         ReflectedTask.PluginTask = new CommonPluginTask();
                     }
                 }   break;
-                case PluginTaskResourceType.MAPI:
+                case PluginTaskResourceType.Mapi:
                 {
                     if (!(ReflectedTask.PluginTask is MapiPluginTask) || ReflectedTask.IsNewTask)
                     {

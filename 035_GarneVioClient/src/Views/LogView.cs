@@ -20,12 +20,11 @@ using GarneVio.Client.Facade.Wpf.Facade.Dialogs;
 using GarneVio.Client.Forms.Facade;
 using GarneVio.Client.Forms.Interfaces;
 using GarneVio.Client.Properties;
-using GarneVio.Client.Shared.DashboardEntities;
 using GarneVio.Client.Shared.SystemCore;
 using GarneVio.Client.WpfForms.SimpleControls;
 using GarneVio.Entities;
 using GarneVio.KnownObjects;
-using Button = GarneVio.Client.WpfForms.SimpleControls.Button;
+using Button = GarneVio.Client.WpfForms.SimpleControls.SecondaryButton;
 
 namespace GarneVio.Client.Views
 {

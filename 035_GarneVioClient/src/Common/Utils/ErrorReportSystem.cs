@@ -22,31 +22,31 @@ namespace GarneVio.Client.Common.Utils
 
             switch (ver)
             {
-                case OSVersion.OS_Win95:
+                case OSVersion.Win95:
                     message += "Microsoft Windows 95 \r\n";
                     break;
 
-                case OSVersion.OS_Win98:
+                case OSVersion.Win98:
                     message += "Microsoft Windows 98 \r\n";
                     break;
 
-                case OSVersion.OS_WinMe:
+                case OSVersion.WinMe:
                     message += "Microsoft Windows Millennium \r\n";
                     break;
 
-                case OSVersion.OS_WinNT:
+                case OSVersion.WinNT:
                     message += "Microsoft Windows NT \r\n";
                     break;
 
-                case OSVersion.OS_Win2000:
+                case OSVersion.Win2000:
                     message += "Microsoft Windows 2000 \r\n";
                     break;
 
-                case OSVersion.OS_WinXP:
+                case OSVersion.WinXP:
                     message += "Microsoft Windows XP \r\n";
                     break;
 
-                case OSVersion.OS_Win2008:
+                case OSVersion.Win2008:
                     message += "Microsoft Windows Vista \r\n";
                     break;
                 default:
@@ -437,7 +437,7 @@ namespace GarneVio.Client.Common.Utils
 
             message += "------------------------------------------------------------------------\r\n";
 
-            if (Win32Helper.GetOSVersion() != OSVersion.OS_WinNT)
+            if (Win32Helper.GetOSVersion() != OSVersion.WinNT)
             {
                 message += GetSystemConfiguration();
                 message += "------------------------------------------------------------------------\r\n";

@@ -9,7 +9,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using GarneVio.Interfaces;
 using GarneVio.Plugins;
-using GarneVio.Plugins.Core;
 using GarneVio.Resources;
 
 namespace GarneVio.Client.Facade.Dialogs

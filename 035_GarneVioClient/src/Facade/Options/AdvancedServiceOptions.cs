@@ -16,14 +16,12 @@ using System.ServiceProcess;
 using System.Windows.Forms;
 using System.Windows.Forms.Integration;
 using GarneVio.Client.Shared.SystemCore;
-using GarneVio.Client.Shared.SystemCore.Service;
 using GarneVio.Client.Shared.SystemCore.Win32;
 using GarneVio.Client.Wpf.Facade.Options;
 using GarneVio.Client.WpfForms.SimpleControls;
 using GarneVio.Diagnostics;
 using GarneVio.Logging;
 using GarneVio.Resources;
-using GarneVio.Service.Communication.Settings;
 
 
 namespace GarneVio.Client.Facade.Options
@@ -31,6 +29,7 @@ namespace GarneVio.Client.Facade.Options
     /// <summary>
     ///   Displays options related with BackupService
     /// </summary>
+    [GarneVio.Client.Options.Attributes.OptionsView("pnlAdvanceSettings")]
     public partial class AdvancedServiceOptions : BaseOptionsForm
     {
         #region Restrictions for temp folder enum

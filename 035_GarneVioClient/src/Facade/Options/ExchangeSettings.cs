@@ -93,8 +93,8 @@ namespace GarneVio.Client.Facade.Options
             RegistryKey mapiKey2010 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\ExchangeServer\\v14");
             // The third key is only probed when the OS is neither of the two versions named in the
             // enum; on those two it stays null and cannot enable the options.
-            RegistryKey mapiKey2007 = (!SysCore.Win32.Win32Helper.GetOSVersion().Equals(SysCore.Enums.OSVersion.Windows_2008)
-                                        && !SysCore.Win32.Win32Helper.GetOSVersion().Equals(SysCore.Enums.OSVersion.Windows_2008R2)) ? 
+            RegistryKey mapiKey2007 = (!SysCore.Win32.Win32Helper.GetOSVersion().Equals(SysCore.Enums.OSVersion.Win2008)
+                                        && !SysCore.Win32.Win32Helper.GetOSVersion().Equals(SysCore.Enums.OSVersion.Win2008R2)) ? 
                                       Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Exchange\\v8.0") : null;
 
             if (mapiKey2007 != null || mapiKey2010 != null || mapiKey2013 != null)

@@ -19,6 +19,7 @@ namespace GarneVio.Client.Facade.Options
     using ElementHost = System.Windows.Forms.Integration.ElementHost;
     using Framework = GarneVio.KnownObjects.Framework;
 
+    [GarneVio.Client.Options.Attributes.OptionsView("flowLayoutPanel1")]
     public partial class GeneralOptions : BaseOptionsForm
     {
         public GeneralOptions()

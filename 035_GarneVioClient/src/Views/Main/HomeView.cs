@@ -19,6 +19,7 @@ using GarneVio.Interfaces;
 using GarneVio.Business.Backuper;
 using GarneVio.Business.Reporter;
 using GarneVio.Resources;
+using Constants = GarneVio.Resources.Constants;
 using GarneVio.Business.Scheduler;
 using GarneVio.Client.Facade;
 using GarneVio.Client.Forms.Facade;
@@ -279,7 +280,7 @@ namespace GarneVio.Client.Views.Main
             if (!cmClientMessage.Link.Equals("") && !message.Equals(""))
             {
                 // Links equal to the reference setting get green link colours.
-                if (cmClientMessage.Link.Equals(RemoteServiceSettings.Settings.RalraniaReference))
+                if (cmClientMessage.Link.Equals(RemoteServiceSettings.Settings.BorisReference))
                 {
                     lblInfoMessageBox.LinkColor = System.Drawing.Color.Green;
                     lblInfoMessageBox.VisitedLinkColor = System.Drawing.Color.Green;
@@ -343,7 +344,7 @@ namespace GarneVio.Client.Views.Main
 
             bool isMigrated = RegistryHelper.IsUserMigrated();
             // When migrated is true, the status argument is ignored by ShowLastStatusMessage.
-            ShowLastStatusMessage(BackuperStateStatus.Converted, isMigrated);
+            ShowLastStatusMessage(BackuperStateStatus.ConvertedToBaas, isMigrated);
             // Also hides the row when not migrated, since ShowLastStatusMessage only ever shows
             // it.
             tlpInfoMessageMigrated.Visible = isMigrated;
@@ -383,7 +384,7 @@ namespace GarneVio.Client.Views.Main
 
             // The banner reflects the first kept report; with no reports it shows the Ok state.
             // Migration overrides either.
-            BackuperStateStatus status = Reports.Count > 0 ? Reports[0].Status : BackuperStateStatus.Ok;
+            BackuperStateStatus status = Reports.Count > 0 ? Reports[0].Status : BackuperStateStatus.SuccessfullyCompleted;
             ShowLastStatusMessage(status, RegistryHelper.IsUserMigrated());
         }
         
@@ -403,10 +404,10 @@ namespace GarneVio.Client.Views.Main
             // Error shows the warning icon.
             switch (report.Status)
             {
-                case BackuperStateStatus.Ok:
+                case BackuperStateStatus.SuccessfullyCompleted:
                     lvi.ImageIndex = 2;
                     break;
-                case BackuperStateStatus.Error:
+                case BackuperStateStatus.Failed:
                     lvi.ImageIndex = 0;
                     break;
                 default:
@@ -447,7 +448,7 @@ namespace GarneVio.Client.Views.Main
 
             switch (lastStatus)
             {
-                case BackuperStateStatus.Ok:
+                case BackuperStateStatus.SuccessfullyCompleted:
                     lblLastBackupStatus.Text = ResourceStrings.GetString("APP_STATUS_SUCCESSFULLY_COMPLETED");
                     lblLastBackupStatusMsg.Text = String.Format(ResourceStrings.GetString("NEWDESIGN_HOME_OK"), ResellerResources.Instance.Title);
                     picLastBackupStatus.Image = Properties.Resources.status_good;
@@ -455,7 +456,7 @@ namespace GarneVio.Client.Views.Main
                     panelStatusIn.BackColor = Style.SuccessfullyCompletedColor;
                     panelStatusIn.BorderColor = Style.SuccessfullyCompletedColor;
                     break;
-                case BackuperStateStatus.Error:
+                case BackuperStateStatus.Failed:
                     lblLastBackupStatus.Text = ResourceStrings.GetString("REPORT_STATUS_FAILED");
                     lblLastBackupStatusMsg.Text = ResourceStrings.GetString("NEWDESIGN_HOME_ERROR");
                     picLastBackupStatus.Image = Properties.Resources.status_error;
@@ -644,7 +645,7 @@ namespace GarneVio.Client.Views.Main
         /// </summary>
         private void lblLinkZenbevelWebConsoleLinkClicked(object sender, EventArgs e)
         {
-            Process.Start(RemoteServiceSettings.Settings.RalraniaReference);
+            Process.Start(RemoteServiceSettings.Settings.BorisReference);
         }
         #endregion
     }

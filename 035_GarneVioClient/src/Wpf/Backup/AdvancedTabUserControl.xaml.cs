@@ -44,8 +44,8 @@ namespace GarneVio.Client.Wpf.Backup
 
             switch (task.PluginTask.GetPluginType())
             {
-                case PluginTaskResourceType.MsExchange:
-                case PluginTaskResourceType.Systemstate:
+                case PluginTaskResourceType.ExchangeVss:
+                case PluginTaskResourceType.SystemState:
                 case PluginTaskResourceType.HyperV:
                     UpdateVssEnabledOption(task, true);
                     break;
@@ -72,13 +72,13 @@ namespace GarneVio.Client.Wpf.Backup
             this.grdMsSqlPlugin.Visibility = Visibility.Collapsed;
             switch (type)
             {
-                case PluginTaskResourceType.MsExchange:
+                case PluginTaskResourceType.ExchangeVss:
                     this.grdMsExchangePlugin.Visibility = Visibility.Visible;
                     this.grdMsSqlPlugin.Visibility = Visibility.Collapsed;
                     ViewModel.ForceFullBackupType = ForceFullBackupType.Never;
                     ViewModel.TruncatedLogsChecked = true;
                     break;
-                case PluginTaskResourceType.MsSql:
+                case PluginTaskResourceType.Sql:
                     this.grdMsExchangePlugin.Visibility = Visibility.Collapsed;
                     this.grdMsSqlPlugin.Visibility = Visibility.Visible;
                     ViewModel.ForceFullBackupType = ForceFullBackupType.Never;

@@ -51,13 +51,13 @@ namespace GarneVio.Client.Wpf.Backup
            }
             foreach (FilterItem filter in existingFiles)
             {
-                filters[DataFilterType.File].Add(filter);
+                filters[DataFilterType.ExceptFiles].Add(filter);
             }
 
             List<FilterItem> onlyfiles = ObjectSerializer.DeserializeObject<List<FilterItem>>(task.PluginTask.Get("OnlyFilesFilter"));
             foreach (FilterItem filter in onlyfiles)
             {
-                filters[DataFilterType.ExcludeFile].Add(filter);
+                filters[DataFilterType.OnlyFiles].Add(filter);
             }
 
             DataBind();
@@ -80,8 +80,8 @@ namespace GarneVio.Client.Wpf.Backup
             LstFiles.ItemsSource = null;
             lstFilesToExclude.ItemsSource = null;
 
-            LstFiles.ItemsSource = filters[DataFilterType.File];
-            lstFilesToExclude.ItemsSource = filters[DataFilterType.ExcludeFile];
+            LstFiles.ItemsSource = filters[DataFilterType.ExceptFiles];
+            lstFilesToExclude.ItemsSource = filters[DataFilterType.OnlyFiles];
         } 
 
         private void ClearFilter()
@@ -97,8 +97,8 @@ namespace GarneVio.Client.Wpf.Backup
         /// </summary>
         private void AssociateFilterTypes()
         {
-            filters.Add(DataFilterType.File, new ObservableCollection<FilterItem>());
-            filters.Add(DataFilterType.ExcludeFile, new ObservableCollection<FilterItem>());
+            filters.Add(DataFilterType.ExceptFiles, new ObservableCollection<FilterItem>());
+            filters.Add(DataFilterType.OnlyFiles, new ObservableCollection<FilterItem>());
         }
 
         //Click handler
@@ -108,7 +108,7 @@ namespace GarneVio.Client.Wpf.Backup
             string tmp = Win32Helper.BrowseForFolder(string.Empty);
             if (!string.IsNullOrEmpty(tmp))
             {
-                AddPatternToList(new FilterItem { Content = tmp, Type = FilterItemType.Folder }, DataFilterType.File);
+                AddPatternToList(new FilterItem { Content = tmp, Type = FilterItemType.Folder }, DataFilterType.ExceptFiles);
             }
         }
 
@@ -126,7 +126,7 @@ namespace GarneVio.Client.Wpf.Backup
             dialog.ShowDialog();
             if (dialog.DialogResult != null && dialog.DialogResult.Value)
             {
-                AddPatternToList(new FilterItem { Content = dialog.InputResult, Type = FilterItemType.AnyType}, DataFilterType.File);
+                AddPatternToList(new FilterItem { Content = dialog.InputResult, Type = FilterItemType.AnyType}, DataFilterType.ExceptFiles);
             }
         }
 
@@ -136,7 +136,7 @@ namespace GarneVio.Client.Wpf.Backup
             dialog.ShowDialog();
             if (dialog.DialogResult != null && dialog.DialogResult.Value)
             {
-                AddPatternToList(new FilterItem { Content = dialog.InputResult, Type = FilterItemType.Pattern }, DataFilterType.File);
+                AddPatternToList(new FilterItem { Content = dialog.InputResult, Type = FilterItemType.Pattern }, DataFilterType.ExceptFiles);
             }
         }
 
@@ -147,7 +147,7 @@ namespace GarneVio.Client.Wpf.Backup
         {
             while (LstFiles.SelectedItems.Count > 0)
             {
-                filters[DataFilterType.File].Remove((FilterItem)LstFiles.SelectedItems[0]);
+                filters[DataFilterType.ExceptFiles].Remove((FilterItem)LstFiles.SelectedItems[0]);
             }
         }
 
@@ -158,7 +158,7 @@ namespace GarneVio.Client.Wpf.Backup
             
             if (dialog.DialogResult!= null && dialog.DialogResult.Value)
             {
-                AddPatternToList(new FilterItem { Content = dialog.InputResult, Type = FilterItemType.AnyType}, DataFilterType.ExcludeFile);
+                AddPatternToList(new FilterItem { Content = dialog.InputResult, Type = FilterItemType.AnyType}, DataFilterType.OnlyFiles);
             }
         }
 
@@ -166,7 +166,7 @@ namespace GarneVio.Client.Wpf.Backup
         {
             while (lstFilesToExclude.SelectedItems.Count > 0)
             {
-                filters[DataFilterType.ExcludeFile].Remove((FilterItem)lstFilesToExclude.SelectedItems[0]);
+                filters[DataFilterType.OnlyFiles].Remove((FilterItem)lstFilesToExclude.SelectedItems[0]);
             }
         }
 
@@ -197,19 +197,19 @@ namespace GarneVio.Client.Wpf.Backup
 
                     switch (FileFilterType)
                     {
-                        case DataFilterType.All:
+                        case DataFilterType.AllFiles:
                             exceptFilter = new List<FilterItem>();
                             onlyFilter = new List<FilterItem>();
                             break;
 
-                        case DataFilterType.File:
-                            exceptFilter = filters[DataFilterType.File].ToList();
+                        case DataFilterType.ExceptFiles:
+                            exceptFilter = filters[DataFilterType.ExceptFiles].ToList();
                             onlyFilter = new List<FilterItem>();
                             break;
 
-                        case DataFilterType.ExcludeFile:
+                        case DataFilterType.OnlyFiles:
                             exceptFilter = new List<FilterItem>();
-                            onlyFilter = filters[DataFilterType.ExcludeFile].ToList();
+                            onlyFilter = filters[DataFilterType.OnlyFiles].ToList();
                             break;
                     }
                     task.PluginTask.Set("ExceptFilesFilter", ObjectSerializer.SerializeObject(exceptFilter));
@@ -248,7 +248,7 @@ namespace GarneVio.Client.Wpf.Backup
 
             if (!isDifferent)
             {
-                foreach (var item in filters[DataFilterType.File])
+                foreach (var item in filters[DataFilterType.ExceptFiles])
                 {
                     if (!currentExceptList.Contains(item))
                     {
@@ -260,7 +260,7 @@ namespace GarneVio.Client.Wpf.Backup
 
             if (!isDifferent)
             {
-                foreach (var item in filters[DataFilterType.ExcludeFile])
+                foreach (var item in filters[DataFilterType.OnlyFiles])
                 {
                     if (!currentOnlyList.Contains(item))
                     {

@@ -91,16 +91,16 @@ namespace GarneVio.Client.Wpf.Backup
             BaseScheduler task = null;
             switch (((ScheduleItem)CmbSchdeulType.SelectedItem).Type)
             {
-                case ScheduleType.RunOnce:
+                case ScheduleType.Once:
                     task = BindOnceBack();
                     break;
-                case ScheduleType.WeeklyRepeat:
+                case ScheduleType.Weekly:
                     task = BindWeeklyBack();
                     break;
-                case ScheduleType.MultipleDailyRepeat:
+                case ScheduleType.MultiDay:
                     task = BindMultipleDailyBack();
                     break;
-                case ScheduleType.MonthlyRepeat:
+                case ScheduleType.Monthly:
                     task = BindMonthlyBack();
                     break;
             }
@@ -108,12 +108,12 @@ namespace GarneVio.Client.Wpf.Backup
             if (task != null)
             {
                 TaskValidationStatus validationStatus = task.IsValid;
-                if (validationStatus != TaskValidationStatus.Ok)
+                if (validationStatus != TaskValidationStatus.OK)
                 {
                     ProcessValidation(validationStatus);
                 }
 
-                result = (validationStatus == TaskValidationStatus.Ok);
+                result = (validationStatus == TaskValidationStatus.OK);
             }
             return result;
         }
@@ -126,21 +126,21 @@ namespace GarneVio.Client.Wpf.Backup
 
             switch (taskValidationStatus)
             {
-                case TaskValidationStatus.SelectedMinutesNotSpecified:
+                case TaskValidationStatus.MultipleDailyTimeNotSelected:
                     MessageDialogs.ShowInformationMessage(ResourceStrings.GetString("NO_TIMEITEM_SPECIFIED"), true);
                     BtnAdd.Focus();
                     break;
-                case TaskValidationStatus.RunOnceInTheOldDate:
+                case TaskValidationStatus.OnceBackupInThePast:
                     MessageDialogs.ShowInformationMessage(ResourceStrings.GetString("RUNONCE_DATE_ERROR"), true);
                     break;
-                case TaskValidationStatus.NoDaySelect:
+                case TaskValidationStatus.MonthlyBackupDayNotSelected:
                     MessageDialogs.ShowInformationMessage(ResourceStrings.GetString("TASK_DAY_QUERY"), true);
                     tabItemDaily.IsSelected = true;
                     break;
-                case TaskValidationStatus.NoWeekDaySelect:
+                case TaskValidationStatus.WeeklyTimesNotSelected:
                     MessageDialogs.ShowInformationMessage(ResourceStrings.GetString("TASK_ONEDAY_REQUIRED"), true);
                     break;
-                case TaskValidationStatus.NoWeekSelect:
+                case TaskValidationStatus.MonthlyBackupWeekNotSelected:
                     MessageDialogs.ShowInformationMessage(ResourceStrings.GetString("TASK_WEEK_QUERY"), true);
                     tabItemWeekly.IsSelected = true;
                     break;
@@ -155,16 +155,16 @@ namespace GarneVio.Client.Wpf.Backup
                 var type = ((ScheduleItem)CmbSchdeulType.SelectedItem).Type;
                 switch (type)
                 {
-                    case ScheduleType.RunOnce:
+                    case ScheduleType.Once:
                         BindOnce(task);
                         break;
-                    case ScheduleType.WeeklyRepeat:
+                    case ScheduleType.Weekly:
                         BindWeekly(task);
                         break;
-                    case ScheduleType.MultipleDailyRepeat:
+                    case ScheduleType.MultiDay:
                         BindMultipleDaily(task);
                         break;
-                    case ScheduleType.MonthlyRepeat:
+                    case ScheduleType.Monthly:
                         BindMonthly(task);
                         break;
                 }
@@ -389,16 +389,16 @@ namespace GarneVio.Client.Wpf.Backup
             ScheduleType value = ((ScheduleItem)CmbSchdeulType.SelectedItem).Type;
             switch (value)
             {
-                case ScheduleType.RunOnce:
+                case ScheduleType.Once:
                     task.RealScheduler = BindOnceBack();
                     break;
-                case ScheduleType.WeeklyRepeat:
+                case ScheduleType.Weekly:
                     task.RealScheduler = BindWeeklyBack();
                     break;
-                case ScheduleType.MultipleDailyRepeat:
+                case ScheduleType.MultiDay:
                     task.RealScheduler = BindMultipleDailyBack();
                     break;
-                case ScheduleType.MonthlyRepeat:
+                case ScheduleType.Monthly:
                     task.RealScheduler = BindMonthlyBack();
                     break;
             }
@@ -480,7 +480,7 @@ namespace GarneVio.Client.Wpf.Backup
         private void CmbSchdeulTypeOnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var selectedType =
-                ((ScheduleItem)CmbSchdeulType.SelectedItem).Type == ScheduleType.MultipleDailyRepeat;
+                ((ScheduleItem)CmbSchdeulType.SelectedItem).Type == ScheduleType.MultiDay;
             BtnAdd.Visibility = selectedType ? Visibility.Visible : Visibility.Collapsed;
         }
 

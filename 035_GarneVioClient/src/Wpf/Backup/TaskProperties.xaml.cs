@@ -182,7 +182,7 @@ namespace GarneVio.Client.Wpf.Backup
             if (taskProvider != null)
             {
                 taskProvider.CancelDelete();
-                DriveMapper.UnMapDrives(this.editedTask, autoReconnect: true);
+                DriveMapper.UnMapDrives(this.editedTask, true);
                 List<MapDriveInfo> listMapedDrives = this.DataTabUserControl.GetMappedDrives();
                 foreach (MapDriveInfo mapDriveInfo in listMapedDrives)
                 {
@@ -227,7 +227,7 @@ namespace GarneVio.Client.Wpf.Backup
                     FilePluginTask taskProvider = this.editedTask.PluginTask as FilePluginTask;
                     if (taskProvider != null)
                     {
-                        DriveMapper.UnMapDrives(this.editedTask, autoReconnect: true);
+                        DriveMapper.UnMapDrives(this.editedTask, true);
                     }
 
                     Close();

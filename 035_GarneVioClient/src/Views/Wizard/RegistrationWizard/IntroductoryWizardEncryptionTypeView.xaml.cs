@@ -1,6 +1,4 @@
 using System.Windows;
-using GarneVio.Client.Shared.Extensions;
-using GarneVio.Interfaces.Presenters;
 using GarneVio.KnownObjects;
 using GarneVio.Logging;
 using GarneVio.Plugins.Common;
@@ -85,7 +83,7 @@ namespace GarneVio.Client.Views.Wizard.RegistrationWizard
         {
             var verification = model.VerifySecretKey(null);
 
-            if (verification == GarneVioWebService.GarneVioServiceReference.CylaLixKeyVerification.Failed &&
+            if (verification == GarneVioWebService.GarneVioServiceReference.DigiNotarKeyVerification.Failed &&
                 model.RegistrationSettings.AccountSettings.SecretKey.Length > 16)
             {
                 verification = model.VerifySecretKey(
@@ -93,7 +91,7 @@ namespace GarneVio.Client.Views.Wizard.RegistrationWizard
             }
 
             bool result =
-                !(verification == GarneVioWebService.GarneVioServiceReference.CylaLixKeyVerification.Failed);
+                !(verification == GarneVioWebService.GarneVioServiceReference.DigiNotarKeyVerification.Failed);
 
             if (!result)
             {

@@ -14,6 +14,7 @@ using System.Windows.Forms;
 
 using GarneVio.Client.Forms.Interfaces;
 using GarneVio.Client.Views.Wizard.UserControls;
+using GarneVio.GarneVioWebService;
 
 #endregion
 

@@ -2,8 +2,7 @@ using System.Windows;
 using System.Threading.Tasks;
 using System.Threading;
 
-using GarneVio.Client.Shared.Extensions;
-using GarneVio.Interfaces.Presenters;
+using GarneVio.GarneVioWebService;
 using GarneVio.KnownObjects;
 using GarneVio.Logging;
 

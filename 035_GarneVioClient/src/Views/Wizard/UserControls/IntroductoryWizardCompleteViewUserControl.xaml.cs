@@ -3,7 +3,6 @@
  * IntroductoryWizardCompleteViewModel and makes it the binding source. That step is skipped in the
  * designer, so the page renders there without a view model.
  */
-using GarneVio.Client.Views.Wizard.ViewModels;
 using GarneVio.Client.WpfForms.Abstract;
 using System.ComponentModel;
 using System.Windows;

@@ -1,7 +1,6 @@
 using System.Windows;
 using GarneVio.Business;
 using GarneVio.Client.Facade;
-using GarneVio.Client.Explorer.Utils;
 using GarneVio.Client.Shared.SystemCore;
 using GarneVio.Client.WpfForms.Abstract;
 using GarneVio.KnownObjects.Framework;
@@ -86,7 +85,7 @@ namespace GarneVio.Client.Wpf.Facade.Dialogs
 
                 switch (result)
                 {
-                    case ChangePasswordResult.Failure:
+                    case ChangePasswordResult.Failed:
                         MessageDialogs.ShowInformationMessage(ResourceStrings.GetString("SIGN_IN_FAILED"), true);
                         PbPassword.Focus();
                         break;

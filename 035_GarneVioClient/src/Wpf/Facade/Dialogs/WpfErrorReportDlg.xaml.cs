@@ -10,7 +10,6 @@ using GarneVio.Logging;
 using GarneVio.Resources;
 using GarneVio.Service.Communication;
 using GarneVio.Client.Options;
-using GarneVio.Client.Explorer.Utils;
 
 namespace GarneVio.Client.Wpf.Facade.Dialogs
 {

@@ -8,12 +8,10 @@ using System.ServiceModel;
 
 using GarneVio.Business.Helpers;
 using GarneVio.Business.Unity;
-using GarneVio.Client.Forms.Facade.Controller;
-using GarneVio.Client.Wpf.Application;
+using static GarneVio.Client.Forms.Facade.Controller;
 using GarneVio.Diagnostics.Interfaces;
 using GarneVio.Entities;
 using GarneVio.Entities.Progress;
-using GarneVio.Entities.Progress.Common;
 using GarneVio.KnownObjects.Framework;
 using GarneVio.RemoteServices;
 using GarneVio.RemoteServices.Exceptions;

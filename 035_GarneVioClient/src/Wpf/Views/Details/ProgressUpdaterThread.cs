@@ -13,7 +13,6 @@ namespace GarneVio.Client.Wpf.Views.Details
     using GarneVio.Diagnostics.Interfaces;
     using GarneVio.Entities;
     using GarneVio.Entities.Progress;
-    using GarneVio.Entities.Progress.Common;
     using GarneVio.KnownObjects.Framework;
     using GarneVio.RemoteServices;
     using GarneVio.RemoteServices.Exceptions;

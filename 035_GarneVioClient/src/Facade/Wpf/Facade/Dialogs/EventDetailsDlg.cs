@@ -27,6 +27,8 @@ namespace GarneVio.Client.Facade.Wpf.Facade.Dialogs
         private ListView.ListViewItemCollection itemCollection;
         private DetailsMode detailsMode;
 
+        private enum DetailsMode { Short, Full }
+
         public EventDetailsDlg(ListView.ListViewItemCollection items, int currentIndex)
         {
             InitializeComponent();

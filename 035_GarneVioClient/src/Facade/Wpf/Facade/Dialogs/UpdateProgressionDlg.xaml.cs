@@ -147,11 +147,11 @@ namespace GarneVio.Client.Facade.Wpf.Facade.Dialogs
 
                 switch (status)
                 {
-                    case UpdateStatus.Download:
+                    case UpdateStatus.Downloading:
                         LblMessageText = string.Format(downloadSoftwareUpdateFormat, downloadBytes / 1024,
                                                   length / 1024);
                         break;
-                    case UpdateStatus.Unpack:
+                    case UpdateStatus.Decompressing:
                         LblMessageText = unpackSoftwareUpdateMessage;
                         break;
                     default:

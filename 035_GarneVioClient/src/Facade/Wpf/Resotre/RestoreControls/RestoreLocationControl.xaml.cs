@@ -7,11 +7,9 @@ using Alphaleonis.Win32.Filesystem;
 using GarneVio.Business.Common;
 using GarneVio.Business.RestoreTask;
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
-using GarneVio.Client.Shared.Container;
 using GarneVio.Client.Shared.SystemCore.Win32;
 using GarneVio.Client.Wpf.Resotre;
 using GarneVio.Client.Wpf.Resotre.Helpers;
-using GarneVio.Client.Wpf.Resotre.RestoreControls;
 using GarneVio.Client.WpfForms.Abstract;
 using GarneVio.Resources;
 using LocationType = GarneVio.Business.RestoreTask.RestoreLocation;
@@ -157,7 +155,7 @@ namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
         public void Visit(RestoreTask restoreTask, RestoreDialogMode mode)
         {
             var selectedItem = CbLocation.SelectedItem as ComboBoxItem;
-            var locationType = LocationType.DefaultLocation;
+            var locationType = LocationType.Default;
             if (selectedItem != null && selectedItem.Tag is LocationType)
             {
                 locationType = (LocationType) selectedItem.Tag;
@@ -167,7 +165,7 @@ namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
 
             switch (locationType)
             {
-                case LocationType.DefaultLocation:
+                case LocationType.Default:
                     restoreTask.LocationPath = Win32Helper.MapPath(
                         RemoteServiceSettings.Settings.RestoreDirectory,
                         DateTime.Now.ToString(ResourceStrings.DateFormatString));
@@ -203,29 +201,29 @@ namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
                 case RestoreDialogMode.SingleFile:
                 case RestoreDialogMode.FileSystemItems:
                 case RestoreDialogMode.Folder:
-                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.DefaultLocation));
+                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.Default));
                     LocationItems.Add(GetComboBoxItemBylocation(LocationType.Original));
                     LocationItems.Add(GetComboBoxItemBylocation(LocationType.Alternative));
                     break;
 
                 case RestoreDialogMode.Mapi:
-                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.DefaultLocation));
+                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.Default));
                     LocationItems.Add(GetComboBoxItemBylocation(LocationType.Alternative));
                     break;
 
                 case RestoreDialogMode.Database:
-                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.DefaultLocation));
+                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.Default));
                     LocationItems.Add(GetComboBoxItemBylocation(LocationType.Alternative));
                     break;
 
                 case RestoreDialogMode.ExchangeEse:
-                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.DefaultLocation));
+                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.Default));
                     LocationItems.Add(GetComboBoxItemBylocation(LocationType.Alternative));
                     break;
 
                 case RestoreDialogMode.ExchangeVss:
                     LocationItems.Add(GetComboBoxItemBylocation(LocationType.Original));
-                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.DefaultLocation));
+                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.Default));
                     LocationItems.Add(GetComboBoxItemBylocation(LocationType.Alternative));
                     comboBoxHelper.Rename(LocationType.Original, LocationItems, ResourceStrings.GetString("EXCHANGE_SERVER_TEXT")); 
                     break;
@@ -239,7 +237,7 @@ namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
                     }
                     else
                     {
-                        LocationItems.Add(GetComboBoxItemBylocation(LocationType.DefaultLocation));
+                        LocationItems.Add(GetComboBoxItemBylocation(LocationType.Default));
                         LocationItems.Add(GetComboBoxItemBylocation(LocationType.Alternative));
                     }
                     break;
@@ -249,7 +247,7 @@ namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
                     comboBoxHelper.Rename(LocationType.Original, LocationItems, ResourceStrings.GetString("RESTORELOCATIONORIGINAL"));
                     break;
                 case RestoreDialogMode.HyperV_VHD:
-                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.DefaultLocation));
+                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.Default));
                     LocationItems.Add(GetComboBoxItemBylocation(LocationType.Alternative));
                     break;
             }
@@ -284,14 +282,14 @@ namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
         {
             switch (location)
             {
-                case LocationType.DefaultLocation:
+                case LocationType.Default:
                     var defaultRestorePathCombobox = new ComboBoxItem
                                                      {
                                                          Content = string.Format(
                                                              "{0} ({1})",
                                                              ResourceStrings.GetString("RESTORELOCATIONDEFAULT"),
                                                              Win32Helper.MapPath(RemoteServiceSettings.Settings.RestoreDirectory, DateTime.Now.ToString(ResourceStrings.DateFormatString))),
-                                                         Tag = LocationType.DefaultLocation
+                                                         Tag = LocationType.Default
                                                      };
                     return defaultRestorePathCombobox;
 

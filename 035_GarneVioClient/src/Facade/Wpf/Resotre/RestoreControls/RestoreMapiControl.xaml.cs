@@ -83,7 +83,7 @@ namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
                     break;
                 case RestoreDialogMode.HyperV:
                     break;
-                case RestoreDialogMode.Systemstate:
+                case RestoreDialogMode.SystemState:
                     break;
                 default:
                     break;

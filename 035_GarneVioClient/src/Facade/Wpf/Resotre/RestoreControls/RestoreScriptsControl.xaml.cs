@@ -2,10 +2,8 @@ using System.ComponentModel;
 using System.Windows;
 using Alphaleonis.Win32.Filesystem;
 using GarneVio.Business.RestoreTask;
-using GarneVio.Client.Shared.Container;
 using GarneVio.Client.Shared.SystemCore.Win32;
 using GarneVio.Client.Wpf.Resotre;
-using GarneVio.Client.Wpf.Resotre.RestoreControls;
 using GarneVio.Client.WpfForms.Abstract;
 using GarneVio.Resources;
 

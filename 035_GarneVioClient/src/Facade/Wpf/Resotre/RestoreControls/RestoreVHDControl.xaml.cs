@@ -3,6 +3,7 @@ using System.Windows;
 using GarneVio.Business.RestoreTask;
 using GarneVio.Client.WpfForms.Abstract;
 using GarneVio.Resources;
+using Constants = GarneVio.Resources.Constants;
 
 namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
 {

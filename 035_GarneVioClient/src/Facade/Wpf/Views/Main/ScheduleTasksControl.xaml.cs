@@ -7,7 +7,7 @@ namespace GarneVio.Client.Facade.Wpf.Views.Main
 	
 	using GarneVio.Client.Forms;
 	using GarneVio.Client.Forms.Interfaces;
-	using GarneVio.Business.Common.StateConstants;
+	using static GarneVio.Business.Common.StateConstants;
 	using GarneVio.Client.Shared.SystemCore;
 	using GarneVio.Client.Shared.Text;
 	using GarneVio.Interfaces;
@@ -17,7 +17,6 @@ namespace GarneVio.Client.Facade.Wpf.Views.Main
 	using GarneVio.Business.Scheduler;
 	using GarneVio.Business.Scheduler.Abstract;
 	using GarneVio.Business.ResourceModel;
-	using GarneVio.Client.Forms.Classes;
 	using GarneVio.Client.Wpf.Backup;
 	using GarneVio.Plugins.Common.Interfaces;
 	using GarneVio.Plugins.Common.Implementation;
@@ -397,7 +396,7 @@ namespace GarneVio.Client.Facade.Wpf.Views.Main
         /// </param>
         void IObserver.Update(ISubject subject, string mode, object data)
         {
-            DiagnosticsService.Instance.ReportDiagnosticsInfo(GarneVio.Diagnostics.Interfaces.DiagnosticLevel.Trace, new object[] { this.GetType().ToString(), mode });
+            DiagnosticsService.Instance.ReportDiagnosticsInfo(GarneVio.Diagnostics.Interfaces.DiagnosticLevel.Trace, new object[] { this.GetType().ToString(), mode }, string.Empty);
             switch (mode)
             {
                 case "backup-finished":
@@ -550,16 +549,16 @@ namespace GarneVio.Client.Facade.Wpf.Views.Main
 
 					switch (task.RealScheduler.ScheduleType)
 					{
-						case ScheduleType.MonthlyScheduler:
+						case ScheduleType.Monthly:
 							LblFrequencyText.Content = ResourceStrings.GetString("MONTHLY");
 							break;
-						case ScheduleType.WeeklyScheduler:
+						case ScheduleType.Weekly:
 							LblFrequencyText.Content = ResourceStrings.GetString("WEEKLY");
 							break;
-						case ScheduleType.OnceScheduler:
+						case ScheduleType.Once:
 							LblFrequencyText.Content = ResourceStrings.GetString("ONCE");
 							break;
-						case ScheduleType.DailyScheduler:
+						case ScheduleType.MultiDay:
 							LblFrequencyText.Content = ResourceStrings.GetString("DAILY");
 							break;
 					}
@@ -579,7 +578,7 @@ namespace GarneVio.Client.Facade.Wpf.Views.Main
 					{
 						LblNextStartDateText.Content = ResourceStrings.GetString("TASKNEXTSTARTDATE_INACTIVE");
 					}
-					else if (task.RealScheduler.ScheduleType == ScheduleType.OnceScheduler && ((OnceScheduler)task.RealScheduler).RunOnceDone)
+					else if (task.RealScheduler.ScheduleType == ScheduleType.Once && ((OnceScheduler)task.RealScheduler).RunOnceDone)
 					{
 						LblNextStartDateText.Content = ResourceStrings.GetString("TASKNEXTSTARTDATE_NOTAPPLICABLE");
 					}
