@@ -30,6 +30,7 @@ namespace GarneVio.Business.ResourceModel
 
         public override ResourceDo GetResourceDo()
         {
+            ExchangeResourceDo.Name = Name;
             return ExchangeResourceDo;
         }
 
@@ -44,7 +45,7 @@ namespace GarneVio.Business.ResourceModel
             if (useVss)
             {
                 Data = new ExchangeStoreMetadata();
-                char separator = Path.DirectorySeparatorChar;
+                char separator = '\\';
                 string[] path1 = path.Split(separator);
                 Data.LogicalPath = String.Format("{1}{0}{2}{0}{3}", separator, path1[0], ClientExchangeStore.ExchangeVssStoreName, path1[1]);
                 if (path1.Length == 2)
@@ -69,7 +70,7 @@ namespace GarneVio.Business.ResourceModel
 
         public ClientExchangeStore(ExchangeStoreMetadata data)
         {
-            char separator = Path.DirectorySeparatorChar;
+            char separator = '\\';
             string[] path1 = data.LogicalPath.Split(separator);
             Name = String.Format("{1}{0}{2}{0}{3}", separator, path1[0], path1[2], data.Name);
             Data = data;

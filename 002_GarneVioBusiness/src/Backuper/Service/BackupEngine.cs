@@ -13,6 +13,7 @@ using GarneVio.Business.Common;
 using GarneVio.Business.Framework;
 using GarneVio.Business.Reporter;
 using GarneVio.Business.ResourceModel;
+using GarneVio.Business.ResourceModel.Exchange;
 using GarneVio.Business.Scheduler;
 using GarneVio.Business.Scheduler.Abstract;
 using GarneVio.Client.Shared.SystemCore.Win32;
@@ -258,9 +259,31 @@ namespace GarneVio.Business.Backuper.Service
             return Get<ClientFile>(pluginTask, "Files").Select(f => (Resource)new CustomFileInfo(f.VssName ?? f.Name))
                 .Concat(Get<ClientFolder>(pluginTask, "Folders").Select(f => new CustomDirectoryInfo(f.VssName ?? f.Name)))
                 .Concat(Get<ClientSQLDatabase>(pluginTask, "SqlDatabases"))
-                .Concat(Get<ClientExchangeStore>(pluginTask, "ExchangeVssStores"))
+                .Concat(GetExchangeResources(pluginTask))
                 .Concat(Get<ClientMAPIResource>(pluginTask, "MAPIResources"))
                 .Concat(Get<ClientSystemstate>(pluginTask, "NtSystemstates"));
+        }
+
+        /// <summary>
+        /// The stores that the Exchange streaming back end knows by their path are joined, database by database, in one
+        /// server for its plug-in; the others are VSS stores.
+        /// </summary>
+        private static IEnumerable<Resource> GetExchangeResources(BackupPluginTasks.AbstractPluginTask pluginTask)
+        {
+            var stores = Get<ClientExchangeStore>(pluginTask, "ExchangeVssStores").ToList();
+            var backend = PluginConstants.ExchServBackend;
+            var server = new ClientExchangeServer { Name = Environment.MachineName, TruncateLogs = ObjectSerializer.DeserializeObject<bool>(pluginTask.Get("ExchangeTruncateLogs")),
+                ForeBackupMethod = ObjectSerializer.DeserializeObject<DomainObjects.ForceFullBackupType>(pluginTask.Get("ForceFullBackupMethod")) };
+            foreach (var store in stores.Where(s => backend != null && backend.GetItemFromPath(s.Name) != null).ToList())
+            {
+                stores.Remove(store);
+                foreach (string path in backend.GetValidPaths(store.Name))
+                {
+                    server.AddExchangeElement(new ClientExchangeDatabaseElement(path) { TruncateLogs = server.TruncateLogs });
+                }
+            }
+
+            return server.ExchangeStoreElement.Count > 0 ? stores.Concat(new[] { server }) : stores;
         }
 
         private static IEnumerable<Resource> Get<T>(BackupPluginTasks.AbstractPluginTask pluginTask, string property) where T : Resource

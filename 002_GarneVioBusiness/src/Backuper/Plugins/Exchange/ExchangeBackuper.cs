@@ -298,7 +298,7 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
 			if (includeMachineName)
 			{
 				tmpFolderPath = Path.Combine(tmpFolderPath, Environment.MachineName);
-				tmpFolderPath = string.Format("{0}\\", tmpFolderPath);
+				tmpFolderPath = string.Format("{0}{1}", tmpFolderPath, Path.DirectorySeparatorChar);
 			}
 
 			var result = source.Replace(tmpFolderPath, string.Empty);
