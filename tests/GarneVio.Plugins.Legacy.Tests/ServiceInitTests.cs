@@ -1,13 +1,16 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using GarneVio.Business;
 using GarneVio.Business.Backuper;
 using GarneVio.Business.Backuper.Service;
+using GarneVio.Business.BackupPluginTasks.ExchangeVss;
 using GarneVio.Business.BackupPluginTasks.SystemState;
 using GarneVio.Business.Common;
+using GarneVio.Business.ResourceModel;
 using GarneVio.Business.Scheduler;
 using GarneVio.Client.Shared.IO;
 using GarneVio.DomainObjects.SchedultTasks;
@@ -29,38 +32,49 @@ namespace GarneVio.Plugins.Legacy.Tests
             Environment.SetEnvironmentVariable("PATH", Path.Combine(root, "stubs", "ntbackup") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
         }
 
+        /// <summary>Starts the stand-in backup server, then the service's settings, account and plug-ins as the service does.</summary>
+        private static Process StartService(StandInStore store)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" --port {1} --data \"{2}\" --user dave:pw",
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BackupServer.exe"), port, Path.Combine(store.Root, "server"))) { UseShellExecute = false, RedirectStandardOutput = true });
+            Assert.StartsWith("Backup server listening", server.StandardOutput.ReadLine());
+            string url = string.Format("http://127.0.0.1:{0}/GarneVioService/BackupService.svc", port);
+            string settings = Directory.CreateDirectory(Path.Combine(store.Root, "settings")).FullName;
+            FilePathProvider.Init(settings);
+            ServiceSettingsEngine engine = ServiceSettingsEngine.Instance;
+            engine.SettingsLocation = () => () => settings;
+            engine.Load();
+            var account = new Account { Guid = "dave", UserName = "dave", Password = "pw", SecretKey = "key", WebReference = url };
+            engine.Settings.Users = new[] { account };
+            engine.Settings.SetComputerName("PC-SS");
+            engine.ChangeCurrentAccount(account);
+            engine.Settings.ActivateExchange = true;
+            engine.Settings.TempDirectory = store.Root;
+            CommunicationService.InitCommunicationService("dave", "pw", 60000, url, Path.Combine(store.Root, "logs"), false);
+            PutNtbackupOnPath();
+            BackupHelper.DoInitPlugins();
+            return server;
+        }
+
+        private static void Stop(Process server)
+        {
+            server.Kill();
+            server.WaitForExit();
+        }
+
         [Fact]
         public void ServiceSettingsSwitchTheBackEndsOnAndSystemStateIsBackedUp()
         {
             using (var store = new StandInStore())
             {
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
-                var server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" --port {1} --data \"{2}\" --user dave:pw",
-                    Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BackupServer.exe"), port, Path.Combine(store.Root, "server"))) { UseShellExecute = false, RedirectStandardOutput = true });
+                Process server = StartService(store);
                 try
                 {
-                    Assert.StartsWith("Backup server listening", server.StandardOutput.ReadLine());
-                    string url = string.Format("http://127.0.0.1:{0}/GarneVioService/BackupService.svc", port);
-                    string settings = Directory.CreateDirectory(Path.Combine(store.Root, "settings")).FullName;
-                    FilePathProvider.Init(settings);
-                    ServiceSettingsEngine engine = ServiceSettingsEngine.Instance;
-                    engine.SettingsLocation = () => () => settings;
-                    engine.Load();
-                    var account = new Account { Guid = "dave", UserName = "dave", Password = "pw", SecretKey = "key", WebReference = url };
-                    engine.Settings.Users = new[] { account };
-                    engine.Settings.SetComputerName("PC-SS");
-                    engine.ChangeCurrentAccount(account);
-                    engine.Settings.ActivateExchange = true;
-                    engine.Settings.TempDirectory = store.Root;
-                    CommunicationService.InitCommunicationService("dave", "pw", 60000, url, Path.Combine(store.Root, "logs"), false);
-                    PutNtbackupOnPath();
-
-                    BackupHelper.DoInitPlugins();
-
-                    Assert.True(engine.Settings.PluginsReady);
+                    Assert.True(ServiceSettingsEngine.Instance.Settings.PluginsReady);
                     Assert.Equal("First Storage Group", ((ESEBackupInfo)Assert.Single(PluginConstants.ExchServBackend.ServerList.GetStorageGroups())).Name);
                     Assert.Equal("Microsoft Exchange Server", PluginConstants.ExchangeVssBackend.GetRoot().Text);
 
@@ -73,8 +87,40 @@ namespace GarneVio.Plugins.Legacy.Tests
                 }
                 finally
                 {
-                    server.Kill();
-                    server.WaitForExit();
+                    Stop(server);
+                }
+            }
+        }
+
+        [Fact]
+        public void ExchangeStreamingTaskIsBackedUpThroughItsPluginToTheLicenceCheck()
+        {
+            using (var store = new StandInStore())
+            {
+                Process server = StartService(store);
+                try
+                {
+                    var group = (ESEBackupInfo)PluginConstants.ExchServBackend.ServerList.GetStorageGroups()[0];
+                    var made = new SchedulePluginTask { TaskName = "Exchange", Active = true, PluginTask = new ExchangeVssPluginTask() };
+                    made.PluginTask.Set("ExchangeVssStores", ObjectSerializer.SerializeObject(new ClientExchangeStore(group.FullPath)));
+                    made.PluginTask.Set("ExchangeTruncateLogs", ObjectSerializer.SerializeObject(true));
+                    var task = new SchedulePluginTask();
+                    task.SetSchedulePluginTaskDo(made.GetSchedulePluginTaskDo());
+                    // Files another test's backup skipped (and deleted since) would be retried at the end of this one.
+                    ((SkipResourcesBackuper)BackupService.Instance.SkipResouresCollector).Clear();
+                    BackupService.Instance.BackupResources(task, true, false);
+
+                    // ESE streamed the group (the older log generation truncated), then the upload met Xceed's licence check.
+                    string plugins = Path.Combine(ServiceSettingsEngine.Instance.Settings.TempDirectoryPath, "Plugins");
+                    Assert.Equal(File.ReadAllBytes(Path.Combine(store.Group, "Mailbox Database.edb")), File.ReadAllBytes(Directory.GetFiles(plugins, "*.edb", SearchOption.AllDirectories).Single()));
+                    Assert.Equal(new[] { "E00.log", "E0000000001.log" }, Directory.GetFiles(plugins, "*.log", SearchOption.AllDirectories).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+                    Assert.False(File.Exists(Path.Combine(store.Group, "E0000000001.log")));
+                    Assert.Equal(BackuperStateStatus.Completed, BackupReportSystem.Instance.ReportStatus);
+                    Assert.Contains("Deflate64 feature", BackupReportSystem.Instance.GetReport(true));
+                }
+                finally
+                {
+                    Stop(server);
                 }
             }
         }
