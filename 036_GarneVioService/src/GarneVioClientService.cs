@@ -796,7 +796,15 @@ namespace GarneVio.Service
             var startupType = ServiceSettingsEngine.Instance.Settings.OnlineBackupServiceIsExpired
                 ? ServiceStartMode.Manual
                 : ServiceStartMode.Automatic;
-            var serviceStartupMode = ServiceHelper.GetStartupType(serviceController);
+            ServiceStartMode serviceStartupMode;
+            try
+            {
+                serviceStartupMode = ServiceHelper.GetStartupType(serviceController);
+            }
+            catch (NotImplementedException)
+            {
+                return; // no service control manager (Mono): the start mode cannot be read or changed
+            }
 
             if (serviceStartupMode != startupType)
             {

@@ -256,7 +256,7 @@ namespace GarneVio.Stubs.BackupServer
         public ComputerInfoEx[] GetUserComputersInfo(string userName) =>
             Use(a => a.Computers.Select((c, i) => new ComputerInfoEx { Id = i + 1, Name = c }).ToArray());
 
-        public LicenseInfo GetLicenseInfo() => new LicenseInfo { isValid = true, isActive = true, productName = "GarneVio backup server stand-in" };
+        public LicenseInfo GetLicenseInfo() => new LicenseInfo { isValid = true, isActive = true, productName = "GarneVio backup server stand-in", registeredDNS = "127.0.0.1", SubLicenseHosts = new string[0], serverType = ServerLicenseTypes.Standard };
 
         public ResellerInfo GetResellerInfo(string resellerName) => new ResellerInfo { ResellerUserName = resellerName, serviceName = "GarneVio", isAllowedRestore = true };
 
