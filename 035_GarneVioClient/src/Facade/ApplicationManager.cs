@@ -5,6 +5,7 @@
  */
 using System;
 using System.Diagnostics;
+using System.Threading;
 using System.Windows.Forms;
 using GarneVio.Client.Forms.Facade;
 using GarneVio.Client.Shared.SystemCore;
@@ -56,9 +57,15 @@ namespace GarneVio.Client.Facade
         {
             var callbacks = new RemoteServiceCallbacks();
             callbacks.AppStatusChanged += status => ClientApplicationStatus.Status = status;
-            callbacks.ReportAdded += () => Subject.Notify("report-item-added", null);
-            callbacks.BackupProcessFinished += value => Subject.Notify("backup-finished", value);
+            callbacks.ReportAdded += () => Notify("report-item-added", null);
+            callbacks.BackupProcessFinished += value => Notify("backup-finished", value);
             return callbacks;
+        }
+
+        /// <summary>Off the channel's thread: the screens marshal to the UI thread, which may be waiting on the service.</summary>
+        private static void Notify(string mode, object data)
+        {
+            ThreadPool.QueueUserWorkItem(state => Subject.Notify(mode, data));
         }
 
         public void ReconnectToService()

@@ -1,5 +1,6 @@
 /*
- * The client's side of a software update: tells the screens that a new version is out, and on the
+ * The client's side of a software update: tells the screens that a new version is out (as the service
+ * reports it through its UpdateAvailable callback), and on the
  * user's request starts the client starter (the template GarneVio/Resources/ClientStarter.cs,
  * compiled here, which relaunches the client once the update signals it or after an hour) and then
  * the update in the service, with the progression dialog.
@@ -21,14 +22,16 @@ namespace GarneVio.Client.Facade
         private const string StarterEventName = @"Global\GarneVio.ClientStarter";
         private static Process clientStarter;
         private readonly Subject subject = new Subject(typeof(UpdateManager).FullName);
+        private Version availableVersion;
 
         private UpdateManager()
         {
         }
 
+        /// <summary>Whether the service has told of a new version (UpdateAvailable).</summary>
         public bool IsUpdateAvailable
         {
-            get { return ApplicationManager.Proxy.RemoteService.IsUpdateAvailable(); }
+            get { return availableVersion != null; }
         }
 
         public bool IsUpdateInProgress
@@ -43,6 +46,7 @@ namespace GarneVio.Client.Facade
 
         public void OnUpdateAvailable(Version version)
         {
+            availableVersion = version;
             subject.Notify("newversion-available", version);
         }
 

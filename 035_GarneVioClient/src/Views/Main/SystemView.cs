@@ -105,7 +105,7 @@ namespace GarneVio.Client.Views.Main
         public void StartRestore(RestoreTask restoreTask)
         {
             restoreTask.AddResources(GetSelectedResources());
-            ApplicationManager.Proxy.RemoteService.StartRestore(restoreTask, RemoteServiceSettings.Settings.ComputerName);
+            ApplicationManager.Proxy.RemoteService.StartRestore(restoreTask, string.Empty);
         }
 
         private void Restore()
