@@ -114,7 +114,7 @@ namespace GarneVio.Console
                     cmdResult = command.Execute();
                     consoleTracing.Trace("Login completed in: ");
 
-                    if (cmdResult.IsSuccessful() && parser.Task != TaskType.Login)
+                    if (cmdResult.IsSuccessful() && parser.Task != TaskType.Ping)
                     {
                         cmdResult = RunCommand(parser);
                         consoleTracing.Trace("Task completed in: ");

@@ -13,7 +13,6 @@ namespace GarneVio.ConsoleHelper
         Ping,
         Unknown,
         Register,
-        Signin,
-        Login
+        Signin
     }
 }

@@ -102,6 +102,13 @@ namespace GarneVio.Console.Tests
         }
 
         [Fact]
+        public void PingSignsInAndRunsNothingElse()
+        {
+            var run = f.Run("ann", "pw1", "PING");
+            Assert.Equal(new object[] { 0, "" }, new object[] { run.Item1, run.Item2.Trim() });
+        }
+
+        [Fact]
         public void SignInRefusesAWrongPassword()
         {
             var run = f.Run("ann", "wrong", "DIR");
