@@ -73,6 +73,18 @@ public class ClientUpdaterTests : IDisposable
     }
 
     [Fact]
+    public void AnInstallOfThisVersionIsLeftAsItIs()
+    {
+        File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "OnlineBackupService.exe"), Path.Combine(App, "OnlineBackupService.exe"));
+        string settings = File.ReadAllText(Path.Combine(Settings, "ServiceSettings.xml"));
+
+        Assert.Equal(0, RunUpdater(null));
+
+        Assert.Equal(settings, File.ReadAllText(Path.Combine(Settings, "ServiceSettings.xml")));
+        Assert.Null(Load(App, "OnlineBackupService.exe.config").SelectSingleNode("//section[@name='garnevio.service.management']"));
+    }
+
+    [Fact]
     public void XmlPatcherAppliesThePatchesBetweenTheTwoVersions()
     {
         string file = Write(App, "test.config", "<configuration><a x=\"1\" /><old /></configuration>");
