@@ -1,8 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using GarneVio.Business.Backuper.Cryptor;
 using GarneVio.Business.Common;
@@ -12,7 +9,7 @@ using GarneVio.Client.Shared.IO;
 using GarneVio.Entities.Settings;
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
 using GarneVio.Service.Communication;
-using Xunit;
+using GarneVio.Tests.Shared;
 
 namespace GarneVio.Business.Tests
 {
@@ -21,19 +18,12 @@ namespace GarneVio.Business.Tests
     {
         public const string User = "carol", Password = "pa55", Computer = "PC-BIZ";
         public readonly string Root = Path.Combine(Path.GetTempPath(), "garnevio-biz-" + Guid.NewGuid().ToString("N"));
-        private readonly Process server;
+        private readonly StandInBackupServer server;
 
         public BusinessFixture()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BackupServer.exe");
-            server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" --port {1} --data \"{2}\" --user {3}:{4}", exe, port, Path.Combine(Root, "server"), User, Password))
-                                   { UseShellExecute = false, RedirectStandardOutput = true });
-            Assert.StartsWith("Backup server listening", server.StandardOutput.ReadLine());
-            var url = string.Format("http://127.0.0.1:{0}/GarneVioService/BackupService.svc", port);
+            server = new StandInBackupServer(Path.Combine(Root, "server"), User + ":" + Password);
+            var url = server.Url;
 
             var settings = Directory.CreateDirectory(Path.Combine(Root, "settings")).FullName;
             FilePathProvider.Init(settings);
@@ -78,8 +68,7 @@ namespace GarneVio.Business.Tests
 
         public void Dispose()
         {
-            server.Kill();
-            server.WaitForExit();
+            server.Dispose();
             Directory.Delete(Root, true);
         }
     }

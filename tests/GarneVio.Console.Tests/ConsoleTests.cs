@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using GarneVio.Business.Backuper.Cryptor;
 using GarneVio.Business.Common;
 using GarneVio.Entities;
@@ -11,6 +9,7 @@ using GarneVio.Entities.Settings;
 using GarneVio.GarneVioWebService;
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
 using GarneVio.Service.Communication;
+using GarneVio.Tests.Shared;
 using Xunit;
 
 namespace GarneVio.Console.Tests
@@ -21,20 +20,14 @@ namespace GarneVio.Console.Tests
         public const string Key = "secret123";
         public readonly string Root = Path.Combine(Path.GetTempPath(), "garnevio-console-" + Guid.NewGuid().ToString("N"));
         public readonly string Server, Settings = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings");
-        private readonly Process server;
+        private readonly StandInBackupServer server;
 
         public ConsoleFixture()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
             Directory.CreateDirectory(Path.Combine(Root, "server"));
             File.WriteAllLines(Path.Combine(Root, "server", "users.txt"), new[] { "ann pw1", "ben pw2", "cat pw3" });
-            server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" --port {1} --data \"{2}\"", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BackupServer.exe"), port, Path.Combine(Root, "server")))
-                                   { UseShellExecute = false, RedirectStandardOutput = true });
-            Assert.StartsWith("Backup server listening", server.StandardOutput.ReadLine());
-            Server = "http://127.0.0.1:" + port;
+            server = new StandInBackupServer(Path.Combine(Root, "server"));
+            Server = "http://127.0.0.1:" + server.Port;
             if (Directory.Exists(Settings)) Directory.Delete(Settings, true);
             Directory.CreateDirectory(Settings);
             // The business layer in this process, for Store only.
@@ -78,8 +71,7 @@ namespace GarneVio.Console.Tests
 
         public void Dispose()
         {
-            server.Kill();
-            server.WaitForExit();
+            server.Dispose();
             Directory.Delete(Root, true);
         }
     }

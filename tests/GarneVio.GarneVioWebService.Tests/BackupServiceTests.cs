@@ -1,12 +1,10 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel;
 using GarneVio.GarneVioWebService;
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
+using GarneVio.Tests.Shared;
 using Xunit;
 
 namespace GarneVio.GarneVioWebService.Tests
@@ -16,19 +14,12 @@ namespace GarneVio.GarneVioWebService.Tests
     {
         public const string User = "alice", Password = "secret";
         public readonly string Url, Data = Path.Combine(Path.GetTempPath(), "garnevio-server-" + Guid.NewGuid().ToString("N"));
-        private readonly Process server;
+        private readonly StandInBackupServer server;
 
         public BackupServerFixture()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BackupServer.exe");
-            server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" --port {1} --data \"{2}\" --user {3}:{4}:alice@example.com", exe, port, Data, User, Password))
-                                   { UseShellExecute = false, RedirectStandardOutput = true });
-            Assert.StartsWith("Backup server listening", server.StandardOutput.ReadLine());
-            Url = string.Format("http://127.0.0.1:{0}/GarneVioService/BackupService.svc", port);
+            server = new StandInBackupServer(Data, User + ":" + Password + ":alice@example.com");
+            Url = server.Url;
         }
 
         public IGarneVioServiceClient Client(string user = User, string password = Password)
@@ -38,8 +29,7 @@ namespace GarneVio.GarneVioWebService.Tests
 
         public void Dispose()
         {
-            server.Kill();
-            server.WaitForExit();
+            server.Dispose();
             Directory.Delete(Data, true);
         }
     }

@@ -1,9 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using GarneVio.Business;
 using GarneVio.Business.Backuper;
 using GarneVio.Business.Backuper.Service;
@@ -17,6 +14,7 @@ using GarneVio.DomainObjects.SchedultTasks;
 using GarneVio.Entities.Settings;
 using GarneVio.Plugins.ExchangeServer;
 using GarneVio.Service.Communication;
+using GarneVio.Tests.Shared;
 using Xunit;
 
 namespace GarneVio.Plugins.Legacy.Tests
@@ -33,16 +31,10 @@ namespace GarneVio.Plugins.Legacy.Tests
         }
 
         /// <summary>Starts the stand-in backup server, then the service's settings, account and plug-ins as the service does.</summary>
-        private static Process StartService(StandInStore store)
+        private static StandInBackupServer StartService(StandInStore store)
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" --port {1} --data \"{2}\" --user dave:pw",
-                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BackupServer.exe"), port, Path.Combine(store.Root, "server"))) { UseShellExecute = false, RedirectStandardOutput = true });
-            Assert.StartsWith("Backup server listening", server.StandardOutput.ReadLine());
-            string url = string.Format("http://127.0.0.1:{0}/GarneVioService/BackupService.svc", port);
+            var server = new StandInBackupServer(Path.Combine(store.Root, "server"), "dave:pw");
+            string url = server.Url;
             string settings = Directory.CreateDirectory(Path.Combine(store.Root, "settings")).FullName;
             FilePathProvider.Init(settings);
             ServiceSettingsEngine engine = ServiceSettingsEngine.Instance;
@@ -60,18 +52,12 @@ namespace GarneVio.Plugins.Legacy.Tests
             return server;
         }
 
-        private static void Stop(Process server)
-        {
-            server.Kill();
-            server.WaitForExit();
-        }
-
         [Fact]
         public void ServiceSettingsSwitchTheBackEndsOnAndSystemStateIsBackedUp()
         {
             using (var store = new StandInStore())
             {
-                Process server = StartService(store);
+                StandInBackupServer server = StartService(store);
                 try
                 {
                     Assert.True(ServiceSettingsEngine.Instance.Settings.PluginsReady);
@@ -87,7 +73,7 @@ namespace GarneVio.Plugins.Legacy.Tests
                 }
                 finally
                 {
-                    Stop(server);
+                    server.Dispose();
                 }
             }
         }
@@ -97,7 +83,7 @@ namespace GarneVio.Plugins.Legacy.Tests
         {
             using (var store = new StandInStore())
             {
-                Process server = StartService(store);
+                StandInBackupServer server = StartService(store);
                 try
                 {
                     var group = (ESEBackupInfo)PluginConstants.ExchServBackend.ServerList.GetStorageGroups()[0];
@@ -120,7 +106,7 @@ namespace GarneVio.Plugins.Legacy.Tests
                 }
                 finally
                 {
-                    Stop(server);
+                    server.Dispose();
                 }
             }
         }

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
 using GarneVio.Business;
@@ -20,6 +18,7 @@ using GarneVio.PowerShell.ManagementPlugin;
 using GarneVio.Service.Communication;
 using GarneVio.Service.ManagementFramework;
 using GarneVio.Service.ManagementFramework.Notifications;
+using GarneVio.Tests.Shared;
 using Xunit;
 
 namespace GarneVio.PowerShell.Tests
@@ -33,16 +32,12 @@ namespace GarneVio.PowerShell.Tests
         public const string User = "dave", Password = "pa55";
         public readonly string Root = Path.Combine(Path.GetTempPath(), "garnevio-ps-" + Guid.NewGuid().ToString("N"));
         public readonly SchedulePluginTask Task = new SchedulePluginTask { TaskName = "PS task", Active = true };
-        private readonly Process server;
+        private readonly StandInBackupServer server;
 
         public PluginFixture()
         {
-            int port = FreePort();
-            server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" --port {1} --data \"{2}\" --user {3}:{4}",
-                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BackupServer.exe"), port, Path.Combine(Root, "server"), User, Password))
-                { UseShellExecute = false, RedirectStandardOutput = true });
-            Assert.StartsWith("Backup server listening", server.StandardOutput.ReadLine());
-            var url = string.Format("http://127.0.0.1:{0}/GarneVioService/BackupService.svc", port);
+            server = new StandInBackupServer(Path.Combine(Root, "server"), User + ":" + Password);
+            var url = server.Url;
 
             ServiceSettingsFolder = Directory.CreateDirectory(Path.Combine(Root, "settings")).FullName;
             FilePathProvider.Init(ServiceSettingsFolder);
@@ -61,7 +56,7 @@ namespace GarneVio.PowerShell.Tests
             SpinWait.SpinUntil(() => SchedulerService.Instance.IsTasksLoaded, 30000);
             SchedulerService.Instance.Tasks.Add(Task);
 
-            ClientHelper.ServiceAddress = new Uri(string.Format("http://127.0.0.1:{0}/GarneVio/PowerShell", FreePort()));
+            ClientHelper.ServiceAddress = new Uri(string.Format("http://127.0.0.1:{0}/GarneVio/PowerShell", StandInBackupServer.FreePort()));
             PowerShellPlugin.Instance.Initialize(this);
         }
 
@@ -83,20 +78,10 @@ namespace GarneVio.PowerShell.Tests
             public IList<IMessagePropertyInfo> Properties { get; } = new List<IMessagePropertyInfo>();
         }
 
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         public void Dispose()
         {
             PowerShellPlugin.Instance.Dispose();
-            server.Kill();
-            server.WaitForExit();
+            server.Dispose();
             Directory.Delete(Root, true);
         }
     }

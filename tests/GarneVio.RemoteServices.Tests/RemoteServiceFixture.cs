@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
 using GarneVio.Business.Scheduler;
 using GarneVio.Client.Shared.IO;
 using GarneVio.Entities.Settings;
 using GarneVio.Service.Communication;
-using Xunit;
+using GarneVio.Tests.Shared;
 
 namespace GarneVio.RemoteServices.Tests
 {
@@ -21,17 +18,13 @@ namespace GarneVio.RemoteServices.Tests
         public readonly string Root = Path.Combine(Path.GetTempPath(), "garnevio-remote-" + Guid.NewGuid().ToString("N"));
         public readonly CallbackRecorder Callbacks = new CallbackRecorder();
         public readonly IRemoteService Client;
-        private readonly Process server;
+        private readonly StandInBackupServer server;
         private readonly ServiceHost host;
 
         public RemoteServiceFixture()
         {
-            int port = FreePort();
-            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BackupServer.exe");
-            server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" --port {1} --data \"{2}\" --user {3}:{4}:dave@example.com", exe, port, Path.Combine(Root, "server"), User, Password))
-                                   { UseShellExecute = false, RedirectStandardOutput = true });
-            Assert.StartsWith("Backup server listening", server.StandardOutput.ReadLine());
-            var url = string.Format("http://127.0.0.1:{0}/GarneVioService/BackupService.svc", port);
+            server = new StandInBackupServer(Path.Combine(Root, "server"), User + ":" + Password + ":dave@example.com");
+            var url = server.Url;
 
             var settings = Directory.CreateDirectory(Path.Combine(Root, "settings")).FullName;
             FilePathProvider.Init(settings);
@@ -45,7 +38,7 @@ namespace GarneVio.RemoteServices.Tests
             for (int i = 0; i < 100 && !SchedulerService.Instance.IsTasksLoaded; i++) Thread.Sleep(50);
 
             var binding = new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = int.MaxValue };
-            var address = string.Format("net.tcp://127.0.0.1:{0}/OnlineBackupService/RemoteService", FreePort());
+            var address = string.Format("net.tcp://127.0.0.1:{0}/OnlineBackupService/RemoteService", StandInBackupServer.FreePort());
             host = new ServiceHost(typeof(RemoteService));
             host.AddServiceEndpoint(typeof(IRemoteService), binding, address).Behaviors.Add(new KnownTypesBehavior());
             host.Open();
@@ -55,21 +48,11 @@ namespace GarneVio.RemoteServices.Tests
             Client.Ping();
         }
 
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         public void Dispose()
         {
             ((ICommunicationObject)Client).Abort();
             host.Abort();
-            server.Kill();
-            server.WaitForExit();
+            server.Dispose();
             Directory.Delete(Root, true);
         }
     }

@@ -1,13 +1,11 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using GarneVio.Client.Shared.SystemCore.Win32;
 using GarneVio.Entities.Settings;
 using GarneVio.KnownObjects.Framework;
 using GarneVio.Service.Communication;
+using GarneVio.Tests.Shared;
 using Xunit;
 
 namespace GarneVio.Service.Communication.Tests
@@ -17,26 +15,18 @@ namespace GarneVio.Service.Communication.Tests
     {
         public const string User = "bob", Password = "pa55";
         public readonly string Url, Data = Path.Combine(Path.GetTempPath(), "garnevio-comm-" + Guid.NewGuid().ToString("N"));
-        private readonly Process server;
+        private readonly StandInBackupServer server;
 
         public ServerFixture()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BackupServer.exe");
-            server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" --port {1} --data \"{2}\" --user {3}:{4}:bob@example.com", exe, port, Data, User, Password))
-                                   { UseShellExecute = false, RedirectStandardOutput = true });
-            Assert.StartsWith("Backup server listening", server.StandardOutput.ReadLine());
-            Url = string.Format("http://127.0.0.1:{0}/GarneVioService/BackupService.svc", port);
+            server = new StandInBackupServer(Data, User + ":" + Password + ":bob@example.com");
+            Url = server.Url;
             CommunicationService.InitCommunicationService(User, Password, 30000, Url, Data, false);
         }
 
         public void Dispose()
         {
-            server.Kill();
-            server.WaitForExit();
+            server.Dispose();
             Directory.Delete(Data, true);
         }
     }

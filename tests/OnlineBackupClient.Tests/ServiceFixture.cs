@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -10,6 +9,7 @@ using GarneVio.Business.Scheduler;
 using GarneVio.Business.Scheduler.Abstract;
 using GarneVio.Client.Facade;
 using GarneVio.Business;
+using GarneVio.Tests.Shared;
 using Xunit;
 
 namespace OnlineBackupClient.Tests
@@ -24,22 +24,17 @@ namespace OnlineBackupClient.Tests
         public const string User = "alice", Password = "secret", RemotePort = "8744";
         public readonly string Root = Path.Combine(Path.GetTempPath(), "garnevio-client-" + Guid.NewGuid().ToString("N"));
         public readonly string ServerData;
-        private readonly Process server, service;
+        private readonly StandInBackupServer server;
+        private readonly Process service;
 
         public ServiceFixture()
         {
             string bin = AppDomain.CurrentDomain.BaseDirectory;
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
             ServerData = Path.Combine(Root, "server");
-            server = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" --port {1} --data \"{2}\" --user {3}:{4}:alice@example.com", Path.Combine(bin, "BackupServer.exe"), port, ServerData, User, Password))
-                                   { UseShellExecute = false, RedirectStandardOutput = true });
-            Assert.StartsWith("Backup server listening", server.StandardOutput.ReadLine());
+            server = new StandInBackupServer(ServerData, User + ":" + Password + ":alice@example.com");
 
             string settings = Directory.CreateDirectory(Path.Combine(Root, "settings")).FullName;
-            File.WriteAllText(Path.Combine(settings, "ServiceSettings.xml"), File.ReadAllText(Path.Combine(bin, "ServiceSettings.xml")).Replace("127.0.0.1:8733", "127.0.0.1:" + port));
+            File.WriteAllText(Path.Combine(settings, "ServiceSettings.xml"), File.ReadAllText(Path.Combine(bin, "ServiceSettings.xml")).Replace("127.0.0.1:8733", "127.0.0.1:" + server.Port));
             string config = Path.Combine(bin, "OnlineBackupService.exe.config");
             File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), @"net\.tcp://127\.0\.0\.1:\d+", "net.tcp://127.0.0.1:" + RemotePort));
             var start = new ProcessStartInfo("unshare", string.Format("-m --propagation private sh -c \"mount --bind '{0}' /usr/share/OnlineBackup && exec mono OnlineBackupService.exe console\"", settings))
@@ -91,7 +86,7 @@ namespace OnlineBackupClient.Tests
 
         public void Dispose()
         {
-            server.Kill();
+            server.Dispose();
             service.StandardInput.WriteLine();
             if (!service.WaitForExit(10000)) service.Kill();
             try
@@ -102,7 +97,6 @@ namespace OnlineBackupClient.Tests
             {
             }
 
-            server.WaitForExit();
             Directory.Delete(Root, true);
         }
     }
