@@ -3,6 +3,7 @@
  * Hosts IGarneVioService on a Mono ServiceHost at http://127.0.0.1:<port>/GarneVioService/BackupService.svc
  * with the secured binding the client expects (user name over the server certificate, SOAP 1.2).
  * Accounts are the lines "name password [e-mail]" of <data>/users.txt; everything else stays in <data>.
+ * It also stands in for the update host: the files of <data>/updates under http://127.0.0.1:<port>/updates/.
  * Usage: mono BackupServer.exe [--port 8733] [--data backup-server-data] [--user name:password[:e-mail]]
  */
 using System;
@@ -10,13 +11,13 @@ using System.Diagnostics;
 using System.IdentityModel.Selectors;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Security;
 using System.Text;
-using System.Threading;
 using GarneVio.GarneVioWebService;
 using GarneVio.GarneVioWebService.ExceptionHelpers;
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
@@ -61,8 +62,30 @@ namespace GarneVio.Stubs.BackupServer
 
             host.Open();
             Console.WriteLine("Backup server listening on {0}, data in {1}", address, store.Folder);
-            Thread.Sleep(Timeout.Infinite);
+            ServeUpdates(port, Path.Combine(store.Folder, "updates"));
             return 0;
+        }
+
+        /// <summary>Serves the plain files of the folder under /updates/ (404 when missing), for good.</summary>
+        private static void ServeUpdates(int port, string folder)
+        {
+            var listener = new HttpListener();
+            listener.Prefixes.Add(string.Format("http://+:{0}/updates/", port));
+            listener.Start();
+            while (true)
+            {
+                var context = listener.GetContext();
+                var file = Path.Combine(folder, Path.GetFileName(context.Request.Url.LocalPath));
+                if (File.Exists(file))
+                {
+                    var body = File.ReadAllBytes(file);
+                    context.Response.ContentLength64 = body.Length;
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                }
+                else
+                    context.Response.StatusCode = 404;
+                context.Response.Close();
+            }
         }
 
         /// <summary>

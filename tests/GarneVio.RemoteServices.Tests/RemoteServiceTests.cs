@@ -13,6 +13,7 @@ using GarneVio.Entities.Settings;
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
 using GarneVio.KnownObjects;
 using GarneVio.Service.Communication;
+using GarneVio.Tests.Shared;
 using Xunit;
 
 namespace GarneVio.RemoteServices.Tests
@@ -113,6 +114,21 @@ namespace GarneVio.RemoteServices.Tests
             Assert.Equal(45, ServiceSettingsEngine.Instance.Settings.RetentionValue);
             new RemoteServiceCallbacks().RaiseServiceSettingsChanged(ServiceSettingsEngine.Instance.Settings);
             Assert.Equal(45, ((ServiceSettings)fixture.Callbacks.WaitFor("ServiceSettingsChanged")).RetentionValue);
+        }
+
+        [Fact]
+        public void AnUpdateOfferedOnTheUpdateHostIsFound()
+        {
+            // The branding's update address is the stand-in server's: http://127.0.0.1:8733/updates/<version>.xml.
+            var host = Path.Combine(fixture.Root, "update-host");
+            var description = Path.Combine(Directory.CreateDirectory(Path.Combine(host, "updates")).FullName, "5.0.0.0.xml");
+            using (new StandInBackupServer(host, port: 8733))
+            {
+                File.WriteAllText(description, "<update version=\"5.1.0.0\" package=\"GarneVio-5.1.0.0.msi\"/>");
+                Assert.True(Service.IsUpdateAvailable());
+                File.WriteAllText(description, "<update version=\"5.0.0.0\" package=\"GarneVio-5.0.0.0.msi\"/>");
+                Assert.False(Service.IsUpdateAvailable());
+            }
         }
 
         [Fact]
