@@ -66,7 +66,7 @@ namespace GarneVio.Stubs.BackupServer
             return 0;
         }
 
-        /// <summary>Serves the plain files of the folder under /updates/ (404 when missing), for good.</summary>
+        /// <summary>Serves the plain files of the folder under /updates/ (404 when missing), for good; "+" shares the port with the service host's listener.</summary>
         private static void ServeUpdates(int port, string folder)
         {
             var listener = new HttpListener();
