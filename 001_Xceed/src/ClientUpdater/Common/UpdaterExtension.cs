@@ -34,16 +34,23 @@ namespace ClientUpdater.Common
                 ServicePointManager.ServerCertificateValidationCallback = myRemoteCertificateValidationCallback;
                 // Get the to the request.
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                // Display the content.                
-                XmlDocument xmlDocument = new XmlDocument();
-                xmlDocument.LoadXml(new StreamReader(response.GetResponseStream()).ReadToEnd());
-                XmlNode xmlNode = xmlDocument.DocumentElement;
-                if (xmlNode != null)
+                try
                 {
-                    Version version = new Version(xmlNode.InnerText);
-                    result = version <= new Version(5, 0, 2);
+                    // Display the content.                
+                    XmlDocument xmlDocument = new XmlDocument();
+                    using (StreamReader reader = new StreamReader(response.GetResponseStream()))
+                        xmlDocument.LoadXml(reader.ReadToEnd());
+                    XmlNode xmlNode = xmlDocument.DocumentElement;
+                    if (xmlNode != null)
+                    {
+                        Version version = new Version(xmlNode.InnerText);
+                        result = version <= new Version(5, 0, 2);
+                    }
                 }
-                response.Close();
+                finally
+                {
+                    response.Close();
+                }
             }
             catch (Exception)
             {
