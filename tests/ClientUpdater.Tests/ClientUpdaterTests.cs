@@ -110,7 +110,9 @@ public class ClientUpdaterTests : IDisposable
             writer.Write("new version");
         var content = new Dictionary<string, byte[]>
         {
-            { "/VersionConfig.xml", System.Text.Encoding.UTF8.GetBytes("<VersionConfig><Updates><Update><AvailableVersion>5.1.0</AvailableVersion>" +
+            { "/VersionConfig.xml", System.Text.Encoding.UTF8.GetBytes("<VersionConfig><Updates>" +
+                "<Update><AvailableVersion>5.2.0</AvailableVersion><AppFileURL>" + prefix + "missing.zip</AppFileURL></Update>" +
+                "<Update><AvailableVersion>5.1.0</AvailableVersion>" +
                 "<Framework>4.0</Framework><AppFileURL>" + prefix + "update.zip</AppFileURL></Update></Updates></VersionConfig>") },
             { "/update.zip", package.ToArray() }
         };

@@ -93,10 +93,17 @@ namespace ClientUpdater.Common
                     int id = 0;
                     foreach (XmlNode xmlNode in xmlNodeList)
                     {
-                        UpdaterSettings updaterAttributes = XmlHelper.ConvertNode<UpdaterSettings>(xmlNode);
-                        updaterAttributes.IsAvalable = EnvironmentEx.CurrentDotNetFramework >= new Version(updaterAttributes.Framework);
-                        updaterAttributes.Id = id++;
-                        updates.Add(updaterAttributes);
+                        try
+                        {
+                            UpdaterSettings updaterAttributes = XmlHelper.ConvertNode<UpdaterSettings>(xmlNode);
+                            updaterAttributes.IsAvalable = EnvironmentEx.CurrentDotNetFramework >= new Version(updaterAttributes.Framework);
+                            updaterAttributes.Id = id++;
+                            updates.Add(updaterAttributes);
+                        }
+                        catch (Exception ex)
+                        {
+                            LoggingHelper.WriteEventLogError(ex, "Error occurred during GetUpdates method");
+                        }
                     }
                 }
             }
@@ -179,6 +186,7 @@ namespace ClientUpdater.Common
             finally
             {
                 downloadCompletedEvent.Reset();
+                downloadCompletedEvent.Close();
                 downloadCompletedEvent = null;
             }
             return result;
