@@ -15,17 +15,20 @@ namespace ClientUpdater.Tasks
             RemoveBlacklistedCertificates();
 
             // Install latest certificates
-            ImportCertificateChain(
+            bool imported = ImportCertificateChain(
                 Resources.BackupAgentPublicCertificate,
                 StoreLocation.LocalMachine, StoreName.My);
 
             // Install GarneVio Root CA
-            ImportCertificateChain(
+            imported &= ImportCertificateChain(
                 Resources.GarneVioCA,
                 StoreLocation.LocalMachine, StoreName.Root);                        
+
+            if (!imported)
+                throw new ApplicationException("Failed to import certificate chain");
         }
 
-        private void ImportCertificateChain(byte[] certificateRawData, StoreLocation storeLocation, StoreName storeName)
+        private bool ImportCertificateChain(byte[] certificateRawData, StoreLocation storeLocation, StoreName storeName)
         {            
             X509Certificate2Collection collection = new X509Certificate2Collection();
             collection.Import(certificateRawData);
@@ -39,11 +42,13 @@ namespace ClientUpdater.Tasks
                     if (!store.Certificates.Contains(cert))
                         store.Add(cert);
                 }
+                return true;
             }
             catch (Exception ex)
             {
                 Report.WriteLine("Failed to import certificate chain:");
                 Report.WriteLine(ex.Message);
+                return false;
             }
             finally
             {
