@@ -29,7 +29,8 @@ namespace ClientUpdater.Tasks
 
                     try
                     {
-                        srcParentKey = srcParentKey.CreateSubKey("OnlineBackupClient");
+                        using (RegistryKey softwareKey = srcParentKey)
+                            srcParentKey = softwareKey.CreateSubKey("OnlineBackupClient");
                     }
                     catch (Exception ex)
                     {
@@ -43,7 +44,11 @@ namespace ClientUpdater.Tasks
 
                         srcParentKey.SetValue(valueName, value, kind);                        
                     }
+                    srcParentKey.Close();
+                    srcRootKey.Close();
                 }
+                else
+                    srcRootKey.Close();
             }
             catch (Exception ex)
             {
