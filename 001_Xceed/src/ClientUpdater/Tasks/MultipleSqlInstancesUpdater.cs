@@ -140,7 +140,7 @@ namespace ClientUpdater.Tasks
 
 			foreach (var key in registryKeys)
 			{
-				RegistryKey sqlInstancesKey = Registry.LocalMachine.OpenSubKey(key);
+				using (RegistryKey sqlInstancesKey = Registry.LocalMachine.OpenSubKey(key))
 
 				if (sqlInstancesKey != null)
 				{
