@@ -73,6 +73,17 @@ public class ClientUpdaterTests : IDisposable
     }
 
     [Fact]
+    public void MigrationGoesOnWithoutServiceSettings()
+    {
+        File.Delete(Path.Combine(Settings, "ServiceSettings.xml"));
+
+        Assert.NotEqual(1, RunUpdater(null));
+
+        Assert.Equal(Settings, Load(App, "BackupAgentConsoleApp.exe.config").SelectSingleNode("//add[@key='SettingsFolder']/@value").Value);
+        Assert.Equal(Path.Combine(Settings, "Logs", "OnlineBackupService.log"), Load(App, "OnlineBackupService.exe.config").SelectSingleNode("//appender/file/@value").Value);
+    }
+
+    [Fact]
     public void AnInstallOfThisVersionIsLeftAsItIs()
     {
         File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "OnlineBackupService.exe"), Path.Combine(App, "OnlineBackupService.exe"));

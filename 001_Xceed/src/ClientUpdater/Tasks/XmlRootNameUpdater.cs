@@ -54,6 +54,9 @@ namespace ClientUpdater.Tasks
 
 		private void UpdateServiceName( string xmlFilePath )
 		{
+			if( !File.Exists( xmlFilePath ) )
+				return;
+
 			var doc = new XmlDocument();
 			doc.XmlResolver = null;
 			doc.Load( xmlFilePath );
