@@ -16,7 +16,7 @@ namespace GarneVio.DomainObjects.MapDrives.Encriptor
 		public static string EncodeTo64(string toEncode)
 		{
 			byte[] toEncodeAsBytes
-			  = System.Text.Encoding.ASCII.GetBytes(toEncode);
+			  = System.Text.Encoding.UTF8.GetBytes(toEncode);
 			string returnValue
 			  = System.Convert.ToBase64String(toEncodeAsBytes);
 			return returnValue;
@@ -31,7 +31,7 @@ namespace GarneVio.DomainObjects.MapDrives.Encriptor
 			byte[] encodedDataAsBytes
 				= System.Convert.FromBase64String(encodedData);
 			string returnValue =
-			   System.Text.Encoding.ASCII.GetString(encodedDataAsBytes);
+			   System.Text.Encoding.UTF8.GetString(encodedDataAsBytes);
 			return returnValue;
 		}
 
