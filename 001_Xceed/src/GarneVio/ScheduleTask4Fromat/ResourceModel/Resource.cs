@@ -49,8 +49,14 @@ namespace GarneVio.ScheduleTask4Fromat.ResourceModel
         /// </summary>
         public virtual Resource Clone()
         {
-            try { return (Resource)Activator.CreateInstance(GetType(), Name); }
-            catch { return new Resource(Name); }
+            Resource clone;
+            try { clone = (Resource)Activator.CreateInstance(GetType(), Name); }
+            catch { clone = new Resource(Name); }
+            clone.VssName = VssName;
+            clone.IDPath = _idPath;
+            clone.ID = _id;
+            clone.type = type;
+            return clone;
         }
     }
 }
