@@ -50,6 +50,8 @@ namespace GarneVio.ScheduleTask4Fromat.ResourceModel
 		{            
 			XmlDocument objDoc = SerializeObject(instance);
 			XmlElement resultNode = document.CreateElement(nodeName);            
+			foreach (XmlAttribute attr in objDoc.DocumentElement.Attributes)
+				resultNode.Attributes.Append((XmlAttribute)document.ImportNode(attr, true));
 			resultNode.InnerXml = objDoc.DocumentElement.InnerXml;
 			root.AppendChild(resultNode);
 			return resultNode;
