@@ -57,10 +57,12 @@ namespace GarneVio.Updater.Shared
         {
             get
             {
-                RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP");
-                string[] versions = key.GetSubKeyNames();
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP"))
+                {
+                    string[] versions = key.GetSubKeyNames();
 
-                return new Version(versions[versions.Length - 1].Remove(0, 1));
+                    return new Version(versions[versions.Length - 1].Remove(0, 1));
+                }
             }
         }
 
@@ -111,7 +113,10 @@ namespace GarneVio.Updater.Shared
         {
             get
             {
-                return (Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v3.5") != null);
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v3.5"))
+                {
+                    return (key != null);
+                }
             }
         }
 
@@ -119,7 +124,10 @@ namespace GarneVio.Updater.Shared
         {
             get
             {
-                return (Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4.0") != null);
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4.0"))
+                {
+                    return (key != null);
+                }
             }
         }
     }
