@@ -472,13 +472,14 @@ namespace Xceed.Compression
 					// lie past that end.
 					m_decompressedCount = m_decompressor.Decompress( m_compressed, m_compressedOffset, compressedToDecompress, ref m_endOfData, out m_decompressed, out remaining );
 					
-					// Bytes past the end are the tail of the current slice and are kept for
-					// GetRemainingStream. For example, a 1024-byte slice at offset 2048 with 10
-					// remaining copies bytes 3062 to 3071.
-					if( remaining > 0 )
+					// Bytes past the end, in the current slice and in the rest of the buffer, are
+					// kept for GetRemainingStream. For example, a 1024-byte slice at offset 2048
+					// with 10 remaining and nothing buffered after it copies bytes 3062 to 3071.
+					if( remaining > 0 || ( m_endOfData && m_compressedCount > compressedToDecompress ) )
 					{
-            m_remainingBytes = new byte[ remaining ];
-            Buffer.BlockCopy( m_compressed, m_compressedOffset + compressedToDecompress - remaining, m_remainingBytes, 0, remaining );
+            int tailCount = remaining + m_compressedCount - compressedToDecompress;
+            m_remainingBytes = new byte[ tailCount ];
+            Buffer.BlockCopy( m_compressed, m_compressedOffset + compressedToDecompress - remaining, m_remainingBytes, 0, tailCount );
 					}
 				
 					m_compressedOffset += compressedToDecompress;
@@ -687,7 +688,8 @@ namespace Xceed.Compression
             throw new CompressionInternalException( ex );
           }
         }
-
+        finally
+        {
         if( disposing )
         {
           // A transient inner stream is left open because further data may follow the compressed
@@ -714,6 +716,7 @@ namespace Xceed.Compression
         // InnerStream returns null.
         m_stream = null;
         m_disposed = true;
+        }
       }
     }
 
