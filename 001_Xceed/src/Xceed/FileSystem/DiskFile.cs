@@ -542,7 +542,7 @@ namespace Xceed.FileSystem
         return false;
 
       if( target is DiskFile )
-        return m_fullName == target.FullName;
+        return string.Equals( m_fullName, target.FullName, StringComparison.OrdinalIgnoreCase );
 
       return false;
     }
