@@ -104,9 +104,12 @@ namespace Xceed.FileSystem
             // the item just disappeared...wtf?
             // we continue and rename anyway
           }
-          catch( IOException )
+          catch( IOException ex )
           {
-            throw new ItemAlreadyExistsException( this );
+            if( Directory.Exists( head + value ) || File.Exists( head + value ) )
+              throw new ItemAlreadyExistsException( this );
+
+            throw new FileSystemIOException( "The file could not be renamed because it is currently in use.", this, ex );
           }
         }
 

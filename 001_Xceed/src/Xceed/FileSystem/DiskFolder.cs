@@ -132,9 +132,12 @@ namespace Xceed.FileSystem
             // the item just disappeared...wtf?
             // we continue and rename anyway
           }
-          catch( IOException )
+          catch( IOException ex )
           {
-            throw new ItemAlreadyExistsException( this );
+            if( Directory.Exists( head + value ) || File.Exists( head + value ) )
+              throw new ItemAlreadyExistsException( this );
+
+            throw new FileSystemIOException( "The folder could not be renamed because it is currently in use.", this, ex );
           }
         }
 
@@ -570,7 +573,8 @@ namespace Xceed.FileSystem
       // Except when using the \\?\ prefix, the "/" character must be converted into "\: because it is not supported anywhere by Windows
       path = path.Replace( Path.AltDirectorySeparatorChar, Path.DirectorySeparatorChar );
 
-      if( path.StartsWith( Path.DirectorySeparatorChar.ToString() ) )
+      if( path.StartsWith( Path.DirectorySeparatorChar.ToString() )
+        && !path.StartsWith( Path.DirectorySeparatorChar.ToString() + Path.DirectorySeparatorChar ) )
         return false;
 
       try
@@ -647,8 +651,7 @@ namespace Xceed.FileSystem
         m_fullName = m_fullNameForIO + Path.DirectorySeparatorChar;
 
       m_isRoot = info.Parent == null;
-      if( !m_isRoot )
-        m_name = info.Name;
+      m_name = m_isRoot ? string.Empty : info.Name;
 
       this.SetDirectoryInfo( info );
     }
