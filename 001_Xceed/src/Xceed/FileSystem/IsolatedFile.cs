@@ -115,6 +115,7 @@ namespace Xceed.FileSystem
 
 						m_fullName = newFile.FullName;
 						m_name = newFile.Name;
+						RefreshSize();
 					}
 					catch(System.Exception e)
 					{
