@@ -48,18 +48,24 @@ namespace Xceed.FileSystem
     public MemoryHandler[] GetChildItems()
     {
       ArrayList tmpList = new ArrayList( m_files.Count + m_folders.Count );
-      foreach( DictionaryEntry child in m_folders )
+      lock(m_folders.SyncRoot)
       {
-        MemoryHandler mfh = (MemoryHandler)child.Value;
-        if ( mfh.Exists )
-          tmpList.Add( mfh );
+        foreach( DictionaryEntry child in m_folders )
+        {
+          MemoryHandler mfh = (MemoryHandler)child.Value;
+          if ( mfh.Exists )
+            tmpList.Add( mfh );
+        }
       }
 
-      foreach( DictionaryEntry child in m_files )
+      lock(m_files.SyncRoot)
       {
-        MemoryHandler mfh = (MemoryHandler)child.Value;
-        if ( mfh.Exists )
-          tmpList.Add( mfh );
+        foreach( DictionaryEntry child in m_files )
+        {
+          MemoryHandler mfh = (MemoryHandler)child.Value;
+          if ( mfh.Exists )
+            tmpList.Add( mfh );
+        }
       }
 
       return (MemoryHandler[])tmpList.ToArray( typeof( MemoryHandler ) );
@@ -127,17 +133,39 @@ namespace Xceed.FileSystem
     {
       if(handler is MemoryFolderHandler)
       {
-        if(! m_folders.Contains(handler.Name) )
-          throw new FileSystemInternalException("Attempting to rename a folder not in its parent's list.");
-        m_folders.Remove( handler.Name );
-        m_folders.Add( newName, handler );
+        lock(m_folders.SyncRoot)
+        {
+          if(! m_folders.Contains(handler.Name) )
+            throw new FileSystemInternalException("Attempting to rename a folder not in its parent's list.");
+          m_folders.Remove( handler.Name );
+          try
+          {
+            m_folders.Add( newName, handler );
+          }
+          catch
+          {
+            m_folders[ handler.Name ] = handler;
+            throw;
+          }
+        }
       }
       else
       {
-        if( ! m_files.Contains(handler.Name) )
-          throw new FileSystemInternalException("Attempting to rename a file not in its parent's list.");
-        m_files.Remove( handler.Name );
-        m_files.Add( newName, handler );
+        lock(m_files.SyncRoot)
+        {
+          if( ! m_files.Contains(handler.Name) )
+            throw new FileSystemInternalException("Attempting to rename a file not in its parent's list.");
+          m_files.Remove( handler.Name );
+          try
+          {
+            m_files.Add( newName, handler );
+          }
+          catch
+          {
+            m_files[ handler.Name ] = handler;
+            throw;
+          }
+        }
       }
     }
 
