@@ -288,7 +288,8 @@ namespace Xceed.FileSystem
           }
           catch
           {
-            //Failed to truncate the stream to 0. Most certainly because it is not seekable, then nevermind.
+            //Failed to truncate the stream to 0. Overwriting would leave old trailing data behind.
+            throw new FileSystemNotSupportedException("The attached stream does not support truncation for overwriting.", this);
           }
         }
         else
