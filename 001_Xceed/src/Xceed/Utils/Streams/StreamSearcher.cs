@@ -239,10 +239,12 @@ namespace Xceed.Utils.Streams
             while( ( read = m_stream.Read( buffer, 0, buffer.Length ) ) > 0 )
             {
                 j = 0;
+                // Positions before the buffer hold the i pattern bytes matched in earlier reads.
+                int carried = i;
 
                 while( j < read )
                 {
-                    if( buffer[ j ] == value[ i ] )
+                    if( ( j >= 0 ? buffer[ j ] : value[ j + carried ] ) == value[ i ] )
                         i++;
                     else if( i > 0 )
                     {
@@ -297,13 +299,16 @@ namespace Xceed.Utils.Streams
                 else
                     m_stream.Seek( 0 - buffer.Length, SeekOrigin.Current );
 
-                while( ( read = m_stream.Read( buffer, 0, length < buffer.Length ? ( int )length : buffer.Length ) ) > 0 )
+                if( ( read = m_stream.Read( buffer, 0, length < buffer.Length ? ( int )length : buffer.Length ) ) > 0 )
                 {
-                    j = buffer.Length;
+                    j = read;
+                    // Positions from read on hold the pattern bytes from i on, matched in the
+                    // window after this one.
+                    int carried = i;
                     
                     while( j > 0 )
                     {
-                        byte b = buffer[ --j ];
+                        byte b = ( --j < read ) ? buffer[ j ] : value[ carried + j - read ];
 
                         if( b == value[ --i ] )
                         {
@@ -331,7 +336,7 @@ namespace Xceed.Utils.Streams
                     length = length - read;
                 }
 
-                if( length > buffer.Length )
+                if( length >= buffer.Length )
                     m_stream.Seek( 0 - buffer.Length, SeekOrigin.Current );
 
                 // After the first window a withinRange search gives up; otherwise the larger
