@@ -22,10 +22,12 @@ namespace Xceed.Utils.Strings
                     // Open the Codepages key and get the default OEM code page.
                     try
                     {
-                        Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey( @"SYSTEM\CurrentControlSet\Control\Nls\CodePage" );
-                        // A missing key or value, a failed cast or parse, or denied access all
-                        // land in the empty catch, which keeps codePage at its default.
-                        codePage = int.Parse( ( string )key.GetValue( "OEMCP" ) );
+                        using( Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey( @"SYSTEM\CurrentControlSet\Control\Nls\CodePage" ) )
+                        {
+                            // A missing key or value, a failed cast or parse, or denied access all
+                            // land in the empty catch, which keeps codePage at its default.
+                            codePage = int.Parse( ( string )key.GetValue( "OEMCP" ) );
+                        }
                     }
                     catch
                     {
