@@ -306,6 +306,8 @@ namespace Xceed.Zip
             if( m_disposed == true )
                 return;
 
+            bool codeMismatch = false;
+
             if( disposing == true )
             {
                 // Writing direction: every Write has already been hashed, so the hash can be
@@ -339,12 +341,12 @@ namespace Xceed.Zip
                     if( footer.Length < footerRecord.Length )
                         throw new FileSystemInternalException( "Unexpected HMACSHA1 authentication value length." );
 
-                    // Compared byte by byte and the first difference throws, so data already
-                    // returned by Read is known to be intact only once Close succeeds.
+                    // Compared byte by byte and any difference throws once the stream is released,
+                    // so data already returned by Read is known to be intact only once Close succeeds.
                     for( int ii = 0; ii < footerRecord.Length; ii++ )
                     {
                         if( footer[ ii ] != footerRecord[ ii ] )
-                            throw new ZipIOException( "The calculated authentication value does not match the reported value." );
+                            codeMismatch = true;
                     }
                 }
 
@@ -354,6 +356,7 @@ namespace Xceed.Zip
                 // The cipher is released only on an explicit Close; the finalizer path just drops
                 // the references below.
                 m_rijndael.Dispose();
+                ( ( IDisposable )m_hmacSha1 ).Dispose();
             }
 
             // Cleared on both paths; m_disposed then makes any later Close return at once.
@@ -361,6 +364,9 @@ namespace Xceed.Zip
             m_rijndael = null;
             m_hmacSha1 = null;
             m_disposed = true;
+
+            if( codeMismatch )
+                throw new ZipIOException( "The calculated authentication value does not match the reported value." );
         }
 
         private void CheckIfDisposed()
