@@ -172,10 +172,12 @@ namespace Xceed.Zip
       [System.Runtime.InteropServices.ComVisible( false )]
       set
       {
-        if( value.Length > 0xFFFF )
-          throw new System.ArgumentException( @"The zip comment can not exceed 65535 characters." );
+        int byteCount = System.Text.Encoding.Default.GetByteCount( value );
 
-        m_zipCommentLength = checked( ( ushort )value.Length );
+        if( byteCount > 0xFFFF )
+          throw new System.ArgumentException( @"The zip comment can not exceed 65535 bytes." );
+
+        m_zipCommentLength = checked( ( ushort )byteCount );
         m_zipComment = value;
       }
     }
