@@ -879,7 +879,7 @@ namespace Xceed.Zip
 
 					// Read the ID and the length of the block.
 					short id = BitConverter.ToInt16( extraField, offset );
-					short length = BitConverter.ToInt16( extraField, checked( offset + 2 ) );
+					int length = BitConverter.ToUInt16( extraField, checked( offset + 2 ) );
 					offset = checked( offset + 4 );
 
 					if( checked( extraFieldLength - offset ) < length )
