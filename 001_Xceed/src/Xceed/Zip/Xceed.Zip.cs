@@ -134,7 +134,7 @@ namespace Xceed.Zip
 		[ComVisible(false)]
 		Deflated64 = 9,
 		[ComVisible(false)]
-		BurrowWheeler = 18,
+		BurrowWheeler = 12,
 		[ComVisible(false)]
 		Unknown = 99
 	}
