@@ -76,7 +76,17 @@ namespace Xceed.Zip
 
 		private void ReadHeader( Stream stream )
 		{
-			stream.Read( this.m_zcrypt.Header, 0, System.Convert.ToInt32( HeaderLength ) );
+			int totalRead = 0;
+
+			while( totalRead < HeaderLength )
+			{
+				int bytesRead = stream.Read( this.m_zcrypt.Header, totalRead, System.Convert.ToInt32( HeaderLength ) - totalRead );
+
+				if( bytesRead <= 0 )
+					break;
+
+				totalRead += bytesRead;
+			}
 
 			this.InitializeKeys();
 
