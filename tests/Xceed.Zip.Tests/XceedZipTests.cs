@@ -73,6 +73,13 @@ namespace Xceed.Zip.Tests
             read.CopyFilesTo(new DiskFolder(target), true, true);
             Assert.Equal(Data, File.ReadAllBytes(Path.Combine(target, "a.bin")));
             Assert.Equal("second file", File.ReadAllText(Path.Combine(target, "docs", "b.txt")));
+
+            // An entry added through another ZipArchive on the same file is kept when this one
+            // adds its own.
+            new ZipArchive(new DiskFile(zipPath)).GetFile("c.txt").Create();
+            read.GetFile("d.txt").Create();
+            names = new ZipArchive(new DiskFile(zipPath)).GetFiles(true).Select(f => f.Name).OrderBy(n => n).ToArray();
+            Assert.Equal(new[] { "a.bin", "b.txt", "c.txt", "d.txt" }, names);
             Directory.Delete(root, true);
         }
     }

@@ -466,9 +466,9 @@ namespace Xceed.Zip
       this.AddRef( session );
       try
       {
-        this.m_modifyRefCount++;
-        if( this.m_modifyRefCount == 1 )
+        if( this.m_modifyRefCount == 0 )
           this.Refresh( session );
+        this.m_modifyRefCount++;
       }
       catch
       {
@@ -492,6 +492,7 @@ namespace Xceed.Zip
       }
       catch
       {
+        this.m_openStreams--;
         this.Release( session );
         throw;
       }
