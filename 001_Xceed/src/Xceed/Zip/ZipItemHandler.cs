@@ -752,6 +752,7 @@ namespace Xceed.Zip
         {
           // Create the temporary storage
           m_tempFile = m_zipHandler.TempFolder.CreateTempFile();
+          currentTempFile = m_tempFile;
         }
         FileSystemEventsSession session = FileSystemEvents.Empty.CreateSession( this, null );
         // This modify reference stays held while the write stream is open, and
@@ -812,6 +813,8 @@ namespace Xceed.Zip
           }
           m_tempFile = null;
         }
+
+        m_isOpenWrite = false;
 
         // I/O failures are rewrapped with the current zip file; anything else is rethrown as is.
         if( ( exception is FileSystemIOException ) || ( exception is IOException ) )
@@ -953,8 +956,8 @@ namespace Xceed.Zip
       int headerSize;
       // The returned offset is where this central header starts. The first header written records
       // it as the central directory offset.
-      long centralDirectoryOffset = this.m_header.WriteCentralHeader( stream, out headerSize );
       uint saveCurrentDiskNumber  = m_zipHandler.CurrentDiskNumber;
+      long centralDirectoryOffset = this.m_header.WriteCentralHeader( stream, out headerSize );
 
       // Update the end header accordingly
       if( endHeader.CentralHeadersTotal == 0 )
