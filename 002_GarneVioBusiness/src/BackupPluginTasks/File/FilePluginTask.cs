@@ -101,14 +101,14 @@ namespace GarneVio.Business.BackupPluginTasks.File
                 this.onlyFilesFilter = this.filePluginTaskDo.OnlyFilesFilter.Select(
                     filterItemDo => new FilterItem(filterItemDo)).ToList();
 
-                this.files.AddRange(
-                    this.filePluginTaskDo.Files.Select(file => new ClientFile(file.Name)).ToList());
+                this.files = this.filePluginTaskDo.Files.Select(
+                    file => new ClientFile(file.Name)).ToList();
 
-                this.folders.AddRange(
-                    this.filePluginTaskDo.Folders.Select(folder => new ClientFolder(folder.Name)).ToList());
+                this.folders = this.filePluginTaskDo.Folders.Select(
+                    folder => new ClientFolder(folder.Name)).ToList();
 
-                this.mappedDrives.AddRange(
-                    this.filePluginTaskDo.MappedDrives.Select(mappedDrive => new MapDriveInfo(mappedDrive)));
+                this.mappedDrives = this.filePluginTaskDo.MappedDrives.Select(
+                    mappedDrive => new MapDriveInfo(mappedDrive)).ToList();
             }        
         }
 
