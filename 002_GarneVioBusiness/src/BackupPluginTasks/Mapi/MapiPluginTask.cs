@@ -55,6 +55,7 @@ namespace GarneVio.Business.BackupPluginTasks.Mapi
 			set
 			{
 				mapiPluginTaskDo = value;
+				MAPIResources.Clear();
 				MAPIResources.AddRange(
 					mapiPluginTaskDo.MapiResources.Select(file => new ClientMAPIResource(file)).ToList());
 			}
