@@ -24,6 +24,7 @@ namespace GarneVio.Business.BackupPluginTasks.SystemState
         public NtSystemStatePluginTask()
         {
             Systemstates = new ClientSystemstates();
+            ntSystemStatePluginTaskDo = new NtSystemStatePluginTaskDo();
         }
 
         public override sealed string Description
@@ -56,6 +57,7 @@ namespace GarneVio.Business.BackupPluginTasks.SystemState
             set
             {
                 ntSystemStatePluginTaskDo = value;
+                Systemstates.Clear();
                 Systemstates.AddRange((from file in ntSystemStatePluginTaskDo.NtSystemStates
                                        select new ClientSystemstate(file.Name)).ToList());
             }
