@@ -42,7 +42,7 @@ namespace GarneVio.Business.Backuper
 
             DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Debug, new object[] { info }, Thread.CurrentThread.Name);
 
-            string pathDirectory = info.FullName.Replace(info.Name, "");
+            string pathDirectory = info.FullName.EndsWith(info.Name) ? info.FullName.Substring(0, info.FullName.Length - info.Name.Length) : info.FullName.Replace(info.Name, "");
 
             return MAPIHelper.GetPathForServer(SettingsEngine<ServiceSettingsEngine, ServiceSettings>.Instance.Settings.TempDirectoryPath, pathDirectory);
         }
