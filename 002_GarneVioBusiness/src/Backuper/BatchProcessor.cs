@@ -902,7 +902,6 @@ namespace GarneVio.Business.Backuper
 								ProcessState.Canceled = true;
 								throw;
 							case ProcessExceptionAction.RETRY:
-                                ProcessState.RetryCount++;
 								step = 28;
 								var message = string.Format("Retry sending batch. Retry: {0}", ProcessState.RetryCount);
 								Diagnostics.Log(message);
