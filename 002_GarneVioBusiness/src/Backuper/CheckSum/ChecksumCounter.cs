@@ -51,8 +51,8 @@ namespace GarneVio.Business.Backuper.CheckSum
 
         public static byte[] CalculateStrongChecksum(byte[] content)
         {
-            HashAlgorithm sa = StrongChecksumAlgorithm();
-            return sa.ComputeHash(content);
+            using (HashAlgorithm sa = StrongChecksumAlgorithm())
+                return sa.ComputeHash(content);
         }
 
         public static fileCheckSum CalculateChecksum(byte[] content)
@@ -67,8 +67,8 @@ namespace GarneVio.Business.Backuper.CheckSum
         public static long CalculateRollingChecksum(long rollingChecksum, byte byteToRemove, byte byteToAdd, int bufferSize)
         {
             int chsBasis = BackupConstants.WeakCSBasis;
-            int a1 = (int)((rollingChecksum + byteToAdd - byteToRemove) % chsBasis);
-            int a2 = (int)((rollingChecksum / chsBasis + a1 - bufferSize * byteToRemove) % chsBasis);
+            int a1 = (int)(((rollingChecksum + byteToAdd - byteToRemove) % chsBasis + chsBasis) % chsBasis);
+            int a2 = (int)(((rollingChecksum / chsBasis + a1 - bufferSize * byteToRemove) % chsBasis + chsBasis) % chsBasis);
             return a1 + a2 * chsBasis;
         }
 
