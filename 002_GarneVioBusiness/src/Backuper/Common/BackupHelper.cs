@@ -181,8 +181,8 @@ namespace GarneVio.Business.Backuper.Common
                 return information;
             }
             information.Size = -1L;
-            information.dateChanged = DateTime.Now;
-            information.dateCreated = DateTime.Now;
+            information.dateChanged = DateTime.Now.ToUniversalTime();
+            information.dateCreated = DateTime.Now.ToUniversalTime();
             return information;
         }
 

@@ -1988,8 +1988,8 @@ namespace GarneVio.Business.Backuper.Stategies
 			else
 			{
 				result.Size = -1;
-                result.dateChanged = DateTime.Now;
-                result.dateCreated = DateTime.Now;
+                result.dateChanged = DateTime.Now.ToUniversalTime();
+                result.dateCreated = DateTime.Now.ToUniversalTime();
 			}
 
             return result;
