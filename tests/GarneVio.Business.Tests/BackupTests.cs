@@ -100,6 +100,13 @@ namespace GarneVio.Business.Tests
             var restored = Path.Combine(dest, Path.GetFileName(folder));
             Assert.Equal(second, File.ReadAllBytes(Path.Combine(restored, "a.bin")));
             Assert.Equal(big, File.ReadAllBytes(Path.Combine(restored, "big.bin")));
+            for (int i = 0; i < 2; i++)
+            {
+                var rename = new RestoreTask.RestoreTask { LocationType = RestoreLocation.Alternative, LocationPath = dest, Rules = OverwriteStatus.Rename };
+                rename.AddResources(new ResourceModel.Resources { new ServerFolder(BusinessFixture.Computer + folder) });
+                BackupService.Instance.RestoreTask(rename);
+            }
+            Assert.Equal(second, File.ReadAllBytes(Path.Combine(restored, "[Restored]a (1).bin")));
 
             var versions = RetryProcessHelper.GetFileObject(new FileInformation { Name = "a.bin", Path = folder }, BusinessFixture.Computer);
             var one = new RestoreTask.RestoreTask { LocationType = RestoreLocation.Alternative, LocationPath = fixture.NewFolder("one"), Rules = OverwriteStatus.Overwrite,

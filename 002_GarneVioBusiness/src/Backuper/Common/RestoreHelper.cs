@@ -35,7 +35,7 @@ namespace GarneVio.Business.Backuper.Common
                     var path = Win32Helper.MapPath(finalFile.DirectoryName, "[Restored]" + finalFile.Name);
                     while (File.Exists(path))
                     {
-                        path = Win32Helper.MapPath(finalFile.DirectoryName, "[Restored]" + newName + @" (" + i + ") " + finalFile.Extension);
+                        path = Win32Helper.MapPath(finalFile.DirectoryName, "[Restored]" + newName + @" (" + i + ")" + finalFile.Extension);
                         i++;
                     }
                     return new CustomFileInfo(path);
