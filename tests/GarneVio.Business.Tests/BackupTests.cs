@@ -107,6 +107,7 @@ namespace GarneVio.Business.Tests
                 BackupService.Instance.RestoreTask(rename);
             }
             Assert.Equal(second, File.ReadAllBytes(Path.Combine(restored, "[Restored]a (1).bin")));
+            Assert.Equal(big, File.ReadAllBytes(Path.Combine(restored, "[Restored]big (1).bin")));
 
             var versions = RetryProcessHelper.GetFileObject(new FileInformation { Name = "a.bin", Path = folder }, BusinessFixture.Computer);
             var one = new RestoreTask.RestoreTask { LocationType = RestoreLocation.Alternative, LocationPath = fixture.NewFolder("one"), Rules = OverwriteStatus.Overwrite,

@@ -90,7 +90,7 @@ namespace GarneVio.Business.Backuper.Common
 			while (File.Exists(restoredFile))
 			{
 				restoredFile = Win32Helper.MapPath(file.DirectoryName, string.Format(
-					"{0}{1} ({2}) {3}", "[Restored]", fileNameWithoutExtension, restoredFolderIndex, file.Extension));
+					"{0}{1} ({2}){3}", "[Restored]", fileNameWithoutExtension, restoredFolderIndex, file.Extension));
 
 				restoredFolderIndex++;
 			}
