@@ -65,15 +65,15 @@ namespace GarneVio.Business.Backuper.Cryptor
         public static byte[] EncryptBlockEx(byte[] data, int dataLength, bool finalBlock)
         {
             int block = BackupService.Instance.GetBlockSizeByte();
-            byte[] buf = new byte[block];
-            byte[] result = new byte[block];
+            byte[] buf = new byte[Math.Max(block, dataLength)];
+            byte[] result = new byte[buf.Length];
             if (finalBlock)
             {
-                result = encryptor.TransformFinalBlock(data, 0, data.Length);
+                result = encryptor.TransformFinalBlock(data, 0, dataLength);
             }
             else
             {
-                encryptor.TransformBlock(data, 0, data.Length, buf, 0);
+                encryptor.TransformBlock(data, 0, dataLength, buf, 0);
                 Array.Copy(buf, 0, result, 0, result.Length);
             }
             return result;
