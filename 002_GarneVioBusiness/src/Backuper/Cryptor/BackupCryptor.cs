@@ -96,7 +96,8 @@ namespace GarneVio.Business.Backuper.Cryptor
                     int multOf16Length = (numRead/16)*16;
                     if(numRead < BufferSize)
                     {
-                        buffer = Cryptor.TransformFinalBlock(destBuf, 0, multOf16Length);
+                        buffer = Cryptor.TransformFinalBlock(destBuf, 0, numRead);
+                        multOf16Length = buffer.Length;
                     }
                     else
                     {
