@@ -66,6 +66,7 @@ namespace GarneVio.Business.Backuper.Cryptor
                 else if (previousBlock != null)
                 {
                     sourceStream = previousBlock;
+                    sourceStream.Seek(0, SeekOrigin.End);
                     currentBlock.WriteTo(sourceStream);
                 }
                 if (sourceStream.Length > trimBlockLength)
