@@ -46,7 +46,7 @@ namespace GarneVio.Business.Backuper
         public int? GetRetentionValue(string filePath, string fileName)
         {
             var fileVersion = GetFileVersion<LocalFileVersion>(filePath, fileName);
-            return fileVersion.RetentionValue;
+            return fileVersion != null ? fileVersion.RetentionValue : null;
         }
 
         public IList<string> GetDirectories(string path)
@@ -65,7 +65,8 @@ namespace GarneVio.Business.Backuper
 
         public string DownloadFile(string filePath, string fileName, int version = -1)
         {
-            return DownloadFile(filePath, fileName, GetFileVersion<LocalFileVersion>(filePath, fileName, version));
+            var fileVersion = GetFileVersion<LocalFileVersion>(filePath, fileName, version);
+            return fileVersion == null ? null : DownloadFile(filePath, fileName, fileVersion);
         }
 
         public string GetFileVersionContent(string filePath, string fileName, int version = -1, Encoding encoding = null)
@@ -76,6 +77,10 @@ namespace GarneVio.Business.Backuper
                 ZipHelper.UnzipLocalBackupFile(LocalBackupFullName, LocalBackupRootPath,
                     Path.Combine(Path.Combine(Path.Combine(UserName, ComputerName), filePath), fileVersion.fileID),
                     TempFolder);
+            }
+            if (fileVersion == null)
+            {
+                return null;
             }
             var downloadFile = DownloadFile(filePath, fileName, fileVersion);
             if (downloadFile == null)
@@ -161,6 +166,10 @@ namespace GarneVio.Business.Backuper
         private T GetFileVersion<T>(string filePath, string fileName, int version = -1)
         {
             var fileVersions = GetFileVersions<T>(filePath, fileName);
+            if (fileVersions.Count == 0)
+            {
+                return default(T);
+            }
             return fileVersions[(version != -1 ? (version - 1) : (fileVersions.Count - 1))];
         }
     }
