@@ -67,7 +67,7 @@ namespace GarneVio.Business.Backuper.LocalTransfer
             // Integer division gives the index of the block that gets the final flag. For 2500
             // bytes in 1000-byte blocks it is 2: blocks 0, 1 and 2 hold 1000, 1000 and 500 bytes,
             // and only block 2 is encrypted as final.
-            int guessedBlockCount = (int)(bytesLeftInFile / this.BlockSizeBytes);
+            int guessedBlockCount = (int)((bytesLeftInFile - 1) / this.BlockSizeBytes);
             int totalBlockCount = 0;
 
             //actual block count may be 
@@ -137,7 +137,7 @@ namespace GarneVio.Business.Backuper.LocalTransfer
             string localBackupPath = FileSystemHelper.NormalizePath(information.LocalBackupLocation);
             string backup = localBackupPath + Singleton<ServiceSettingsEngine>.Instance.Settings.Account.UserName + @"\" + computerName + @"\";
             long bytesLeftInFile = inputStream.Length;
-            int guessedBlockCount = (int)(bytesLeftInFile / this.BlockSizeBytes);
+            int guessedBlockCount = (int)((bytesLeftInFile - 1) / this.BlockSizeBytes);
             int totalBlockCount = 0;
             byte[] content = new byte[this.BlockSizeBytes];
 
