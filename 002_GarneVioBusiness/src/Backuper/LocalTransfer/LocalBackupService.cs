@@ -246,7 +246,7 @@ namespace GarneVio.Business.Backuper.LocalTransfer
             int blockSizeByte = BackupService.Instance.GetBlockSizeByte();
             long fileLength = inputStream.Length;
             byte[] buffer = new byte[blockSizeByte];
-            int maxCounter = (int)(fileLength / blockSizeByte);
+            int maxCounter = (int)((fileLength - 1) / blockSizeByte);
             int counter = 0;
             BackupCryptography instance = BackupCryptography.GetInstance(null, SecretKeyService.GenerateSecretKeyBytes(((SettingsEngine<ServiceSettingsEngine, ServiceSettings>)Singleton<ServiceSettingsEngine>.Instance).Settings.Account, EncryptionTypeDefinition.AES256));
             #region write
@@ -305,7 +305,7 @@ namespace GarneVio.Business.Backuper.LocalTransfer
 
             int blockSizeByte = BackupService.Instance.GetBlockSizeByte();
             long length = inputStream.Length;
-            int maxCounter = (int)(length / blockSizeByte);
+            int maxCounter = (int)((length - 1) / blockSizeByte);
             int counter = 0;
             byte[] buffer = new byte[blockSizeByte];
 
