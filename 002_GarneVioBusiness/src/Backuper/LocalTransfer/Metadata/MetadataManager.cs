@@ -162,6 +162,7 @@ namespace GarneVio.Business.Backuper.LocalTransfer.Metadata
 
         public void Clear()
         {
+            deleted.AddRange(list);
             list.Clear();
         }
 
@@ -251,6 +252,8 @@ namespace GarneVio.Business.Backuper.LocalTransfer.Metadata
             {
                 if (inputFileInfo == null)
                     inputFileInfo = new FileInfo(GetMetadataFileFullName());
+                else
+                    inputFileInfo.Refresh();
                 return inputFileInfo;
             }
         }
@@ -386,7 +389,7 @@ namespace GarneVio.Business.Backuper.LocalTransfer.Metadata
 
         protected IMetadataReader GetMetadataReader()
         {
-            return new MetadataBinaryReader(InputStream);
+            return new MetadataBinaryReader(OpenInputStream());
         }
 
         protected IMetadataWriter GetMetadataWriter()
@@ -404,9 +407,9 @@ namespace GarneVio.Business.Backuper.LocalTransfer.Metadata
 
         public void SaveMetadata(MetadataList list)
         {
-            if (list.Count > 0)
+            if (list.Count > 0 || list.Deleted.Count > 0)
             {
-                if (OutputStream == null)
+                if (OutputStream == null || !OutputStream.CanWrite)
                 {
                     OutputStream = OpenOutputStream();
                 }
