@@ -94,6 +94,10 @@ namespace GarneVio.Business.Backuper.Patching
                         break;
                     }
                 }
+                if (blocks.Count == 0)
+                {
+                    return result;
+                }
                 PatchBlock block = (PatchBlock)blocks[firstNotSkiped];
                 for (int i = firstNotSkiped + 1; i < blocks.Count; i++)
                 {
