@@ -31,6 +31,7 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
 
         private BackupMemento localinformation;
         private long totalBytesBefore;
+        private readonly object progressLock = new object();
 
         public ExchangeBackupPreparer()
         {
@@ -94,8 +95,11 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
                         }
                         try
                         {
-                            information.TotalBytes = totalBytes;
-                            totalBytesBefore = information.TotalBytes;
+                            lock (progressLock)
+                            {
+                                information.TotalBytes = totalBytes;
+                                totalBytesBefore = information.TotalBytes;
+                            }
                             if (exchangeServer.TruncateLogs)
                             {
                                 clientExchangeStoreElement.StoreageGroupInfo.BackupMethod = PluginBackupMethod.FULL;
@@ -185,9 +189,12 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
         private void MonitorExchangeBackupProgress(object source, ElapsedEventArgs e)
         {
             ExchangeServerBackend exchServBackend = PluginConstants.ExchServBackend;
-            if (localinformation != null)
+            lock (progressLock)
             {
-                localinformation.TotalBytes = totalBytesBefore + exchServBackend.TotalBytesRead;
+                if (localinformation != null)
+                {
+                    localinformation.TotalBytes = totalBytesBefore + exchServBackend.TotalBytesRead;
+                }
             }
             BackupService.Instance.OnProgressUpdate(new BackupService.ProgressUpdateNotificationArgs(localinformation, forceProgress: true, BackupService.ProcessType.Counting));
         }
