@@ -93,7 +93,7 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
 								if (!Common.BackupHelper.BackupFile(file.filename, strategy, information, resourceFileType, file.filesize, isLocalBackup, processState))
 								{
 									ReportAboutSkipedFile(subject, report, fileUserFileName);
-									break;
+									continue;
 								}
 
 								var serverFileName = RemoveTempFolderPath(file.filename, false);
@@ -199,6 +199,10 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
 						finally
 						{
 							information.IsExchangeStoreXMLFile = false;
+
+							information.forceNoEncryption = false;
+							information.forceNoCompression = false;
+							information.UseOriginalSize = false;
 						}
 					}
 					else
