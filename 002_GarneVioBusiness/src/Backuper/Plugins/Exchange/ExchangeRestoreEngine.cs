@@ -44,7 +44,8 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
                 }
                 catch
                 {
-                    return;
+                    FileSystemHelper.DeleteFile(store.Name);
+                    throw;
                 }
                 try
                 {
