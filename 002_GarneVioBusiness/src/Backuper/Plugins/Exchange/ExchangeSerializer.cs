@@ -53,9 +53,11 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
             foreach (ClientExchangeStoreElement storeElement in exchangeserver.ExchangeStoreElement)
             {
                 uploadsize = 0;
+                int filesBefore = alBackupFiles.Count;
                 logNode = PrepareExchangeLogFiles(alBackupFiles, storeElement, xmlDocument, out uploadsize);
+                exchangeInfoNode = xmlDocument.CreateElement("exchange");
                 exchangeInfoNode.AppendChild(logNode);
-                information.TotalFiles += alBackupFiles.Count;
+                information.TotalFiles += alBackupFiles.Count - filesBefore;
                 foreach (ClientExchangeDatabaseElement exchangeDatabaseElement in storeElement.ExchangeDatabaseElement)
                 {
                     newRootNode = exchangeInfoNode.Clone();
