@@ -196,11 +196,19 @@ namespace GarneVio.Business.Backuper.Plugins.ExchangeVss
 
                 if (allOk)
                 {
-                    BackupExchangeFile(new CustomFileInfo(backupComponents), backupedFiles);
-                    BackupExchangeFile(new CustomFileInfo(writerMetadata), backupedFiles);
+                    if (!BackupExchangeFile(new CustomFileInfo(backupComponents), backupedFiles) ||
+                        !BackupExchangeFile(new CustomFileInfo(writerMetadata), backupedFiles))
+                    {
+                        wasAvailable = false;
+                        throw new ExchangeBackupFailedException("Failed to backup file.", this.Strategy.BackupInformation.CurrentFileBeingProcessed.Name);
+                    }
 
                     IOHelper.SaveSerialized<BackupedVssExchangeFiles>(backupedFiles, pathBackup);
-                    BackupExchangeFile(new CustomFileInfo(pathBackup), TotalSize, backupedFiles, false);
+                    if (!BackupExchangeFile(new CustomFileInfo(pathBackup), TotalSize, backupedFiles, false))
+                    {
+                        wasAvailable = false;
+                        throw new ExchangeBackupFailedException("Failed to backup file.", this.Strategy.BackupInformation.CurrentFileBeingProcessed.Name);
+                    }
                 }
                 else
                 {
@@ -214,6 +222,7 @@ namespace GarneVio.Business.Backuper.Plugins.ExchangeVss
             }
             catch (Exception ex)
             {
+                wasAvailable = false;
                 BackupService.Instance.Subject.Notify("backup-warning", new GarneVio.Entities.Logging.SkipInfo(String.Format("{0}\\{1}", exchangeData.Data.LogicalPath, exchangeData.Data.Name), exchangeData.Data.GetType(), SkipGroup.Exception));
                 LoggerService.LogError(ex);
             }
