@@ -73,13 +73,16 @@ namespace GarneVio.Business.Tests
             var target = fixture.NewFolder("local");
             foreach (var zip in new[] { false, true })
             {
-                var task = fixture.NewTask("Local", SourceFolder());
+                var source = SourceFolder();
+                Directory.CreateDirectory(Path.Combine(source, "empty"));
+                var task = fixture.NewTask("Local", source);
                 task.LocalBackupActive = true;
                 task.LocalBackupLocation = target;
                 task.CompressionEnabled = zip;
                 BackupService.Instance.BackupResources(task, true, false);
                 Assert.Equal(zip ? ".zip" : string.Empty, Path.GetExtension(task.LocalBackupPath));
                 Assert.True(zip ? File.Exists(task.LocalBackupPath) : Directory.Exists(task.LocalBackupPath));
+                Assert.True(zip || Directory.GetDirectories(task.LocalBackupPath, "empty", SearchOption.AllDirectories).Length == 1);
                 AssertStoppedAtLicenceCheck(4);
             }
         }

@@ -213,11 +213,11 @@ namespace GarneVio.Business.Backuper.Plugins.File
                 }
             }
 
-            if (isFolderEmpty)
+            if (isFolderEmpty && !BackupService.IsDirectCompressionBackup)
             {
-                string root = Directory.GetDirectoryRoot(Settings.TempDirectoryPath);
-                string path = root;
-                path += Settings.Account.UserName + "\\" + MachineName + "\\" + folder.ServerPath;
+                string root = task.LocalBackupPath;
+                string path = Alphaleonis.Win32.Filesystem.Path.Combine(root, Settings.Account.UserName);
+                path += "\\" + MachineName + "\\" + folder.ServerPath;
 
                 string directory = LocalBackupService.CreateFolderEx(path, information);
 
