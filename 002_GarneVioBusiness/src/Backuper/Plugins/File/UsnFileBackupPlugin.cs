@@ -46,9 +46,12 @@ namespace GarneVio.Business.Backuper.Plugins.File
                         var vssMappings = ObjectSerializer.DeserializeObject<System.Collections.Generic.Dictionary<string, string>>(task.PluginTask.Get("VssMappings"));
                         var isFileChanged = Singleton<UsnJournalProcessor>.Instance.ProcessFile(
                             FileBackupPlugin.ReMapVssPath(customFileInfo.FullName, vssMappings, vssEnabled));
-                        if (isFileChanged && FileBackupPlugin.IsFileFitToBackup(customFileInfo, task))
+                        if (isFileChanged)
                         {
-                            ok = FileBackupPlugin.BackupFileOnline(customFileInfo, information, task, incremental, originalStatus);
+                            if (FileBackupPlugin.IsFileFitToBackup(customFileInfo, task))
+                            {
+                                ok = FileBackupPlugin.BackupFileOnline(customFileInfo, information, task, incremental, originalStatus);
+                            }
                         }
                         else
                         {
