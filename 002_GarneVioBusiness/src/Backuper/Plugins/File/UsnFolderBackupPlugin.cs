@@ -70,6 +70,7 @@ namespace GarneVio.Business.Backuper.Plugins.File
                         object[] parameters = { task, incremental, originalStatus };
 
                         FileBackupPlugin.AlterManager.Alter(directoryInfo);
+                        IsFullBackupRequired = false;
 
                         result = ProcessDirectory(directoryInfo.FullName, information, task, message => LogMessage(message, parameters));
                         // A false result caused only by failed single-file uploads leaves the flag
