@@ -159,7 +159,7 @@ namespace GarneVio.Business.Backuper.Plugins.MAPI
                         FileVersion version = catalog_versions[catalog_versions.Length - 1];
 
                         FileSystemHelper.CreateDirectory(catalog_path);
-                        catalog_filepath = this.MapiLoader.DownloadMapiFile(catalog_info.Path, catalog_path, version, null);
+                        catalog_filepath = this.MapiLoader.DownloadMapiFile(templates_info.Path, catalog_path, version, null);
                         File.SetLastWriteTime(catalog_filepath, version.dateChanged);
                         File.SetCreationTime(catalog_filepath, version.dateCreated);
 
