@@ -159,6 +159,8 @@ namespace GarneVio.Business.Backuper.Plugins.MAPI
                 {
                     string pstTempFileName = Settings.TempDirectoryPath + @"\" + Guid.NewGuid();
 
+                    try
+                    {
                     using (Stream pstStream = GetPstStream(fileInfo.Size, pstTempFileName))
                     {
                         FileBlock block = CommunicationService.Service.DownloadFile(fileInfo.fullName, 0, BackupService.Instance.GetBlockSizeByte(), false, false);
@@ -188,8 +190,11 @@ namespace GarneVio.Business.Backuper.Plugins.MAPI
                             GarneVio.Client.Shared.IO.Streaming.CopyStream(pstStream, localFile, BackupService.Instance.GetBlockSizeByte());
                         }
                     }
-
-                    FileSystemHelper.DeleteFile(pstTempFileName);
+                    }
+                    finally
+                    {
+                        FileSystemHelper.DeleteFile(pstTempFileName);
+                    }
                 }
 
         }
