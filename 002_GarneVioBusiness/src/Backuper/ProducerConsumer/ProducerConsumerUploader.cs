@@ -189,7 +189,7 @@ namespace GarneVio.Business.Backuper.ProducerConsumer
 
                 if (UploaderTask != null)
                 {
-                    if (UploaderTask.Status == TaskStatus.Running)
+                    if (!UploaderTask.IsCompleted)
                     {
                          Task.WaitAll(UploaderTask);
                     }
