@@ -264,7 +264,7 @@ namespace GarneVio.Business.Backuper
 
                 try
                 {
-                    using (var outputFile = new FileStream(destinationFullFile.FullName, FileMode.OpenOrCreate, FileAccess.Write))
+                    using (var outputFile = new FileStream(destinationFullFile.FullName, FileMode.Create, FileAccess.Write))
                     {
                         if (result.FileVersion.Compressed == 1)
                         {
@@ -319,7 +319,7 @@ namespace GarneVio.Business.Backuper
             {
                 if (restoreDate != DateTime.MinValue)
                 {
-                    fileVersion = serverFile.Versions.FirstOrDefault(v => v.dateChanged < restoreDate);
+                    fileVersion = serverFile.Versions.LastOrDefault(v => v.dateChanged < restoreDate);
                 }
                 else
                 {
