@@ -629,6 +629,7 @@ namespace GarneVio.Business.Backuper.Service
     {
       SchedulerService.Instance.ResetAllUsnJournalData();
       long processId = DateTime.Now.Ticks;
+      BackuperStateStatus deleteStatus = BackuperStateStatus.Completed;
       try
       {
         ApplicationStatus.Instance.IsDeleting = true;
@@ -661,10 +662,11 @@ namespace GarneVio.Business.Backuper.Service
       catch (Exception e)
       {
         GarneVio.Logging.LoggerService.LogError("Error during System state deletion", e);
+        deleteStatus = BackuperStateStatus.Failed;
       }
       finally
       {
-        OnDeleteFinished(processId, BackuperStateStatus.Completed);
+        OnDeleteFinished(processId, deleteStatus);
         ApplicationStatus.Instance.IsDeleting = false;
       }
     }
@@ -826,6 +828,7 @@ namespace GarneVio.Business.Backuper.Service
 
       ApplicationStatus.Instance.IsDeleting = true;
       OnDeleteStarted(processId);
+      BackuperStateStatus deleteStatus = BackuperStateStatus.Completed;
 
       try
       {
@@ -834,10 +837,11 @@ namespace GarneVio.Business.Backuper.Service
       catch (Exception e)
       {
         GarneVio.Logging.LoggerService.LogError("Failed to delete resource", e);
+        deleteStatus = BackuperStateStatus.Failed;
       }
       finally
       {
-        OnDeleteFinished(processId, BackuperStateStatus.Completed);
+        OnDeleteFinished(processId, deleteStatus);
         ApplicationStatus.Instance.IsDeleting = false;
       }
     }
