@@ -1242,7 +1242,7 @@ namespace GarneVio.Business.Backuper.Service
                     {
                         if (storedFileVersion == null)
                         {
-                            allow = localFileVersion.dateCreated < restoreTask.RestoreDate|| localFileVersion.dateChanged < restoreTask.RestoreDate;
+                            allow = localFileVersion.dateCreated < restoreTask.RestoreDate && localFileVersion.dateChanged < restoreTask.RestoreDate;
                         }
                         else
                         {
@@ -1564,7 +1564,7 @@ namespace GarneVio.Business.Backuper.Service
             this.RestoreLocalFile(version, task, sourcePath, originalPath, destinationFolder, zipFileName, false, information);
 
             var fullPath = destinationFolder;
-            FileSystemHelper.NormalizePath(fullPath);
+            fullPath = FileSystemHelper.NormalizePath(fullPath);
             fullPath += LocalBackupHelpers.GetOriginalFileNameFromName(version.Name);
 
             try
@@ -1655,7 +1655,7 @@ namespace GarneVio.Business.Backuper.Service
         private void ExtractExchangeStoreSubfolderFiles(Hashtable files, string subFolderName, string sourcePath, string originalPath, string destinationFolder, RestoreTask task, string zipFileName, RestoreMemento information, bool neverOverwrite = false)
         {
             var path = sourcePath;
-            FileSystemHelper.NormalizePath(path);
+            path = FileSystemHelper.NormalizePath(path);
 
             path = path + subFolderName + "\\";
             var resList = this.ReadMetadata(path);
@@ -2676,6 +2676,7 @@ namespace GarneVio.Business.Backuper.Service
 
                     EventLogWriter.WriteError(errorMessage, ex, LogAction.Restore, LogType.Restore);
                     this.Subject.Notify("restore-warning", ex.Message);
+                    this.ProcessState.Status = BackuperStateStatus.Failed;
                 }
                 finally
                 {
@@ -3005,6 +3006,9 @@ namespace GarneVio.Business.Backuper.Service
                 {
                     try
                     {
+                        context.ProcessLogging -= this.PluginContextProcessLogging;
+                        context.ProcessItemFailed -= this.PluginContextProcessItemFailed;
+                        context.RebootRequired -= RaiseRebootRequired;
                         context.ProcessLogging += this.PluginContextProcessLogging;
                         context.ProcessItemFailed += this.PluginContextProcessItemFailed;
                         context.RebootRequired += RaiseRebootRequired;
@@ -3014,6 +3018,11 @@ namespace GarneVio.Business.Backuper.Service
                     {
                         var message = string.Format("Finalizing plugin restore process failed.{0} Exception{0}{1}", Environment.NewLine, exc);
                         this.PluginContextProcessLogging(context, null, LoggingEventType.Error, message);
+                    }
+                    finally
+                    {
+                        context.ProcessLogging -= this.PluginContextProcessLogging;
+                        context.ProcessItemFailed -= this.PluginContextProcessItemFailed;
                     }
                 }
             }
@@ -3465,7 +3474,7 @@ namespace GarneVio.Business.Backuper.Service
                     var parsedFolder = folder.FullPath;
                     var xPosition = parsedFolder.ToLower().IndexOf("_root", StringComparison.OrdinalIgnoreCase) - 1;
                     parsedFolder = parsedFolder.Substring(xPosition, folder.FullPath.Length - xPosition);
-                    parsedFolder = parsedFolder.ToLower().Replace("_root", @":");
+                    parsedFolder = parsedFolder.Remove(1, 5).Insert(1, @":");
                     this.RestoreFolder(parsedFolder, folder, information, false, task);
                 }
                 else
@@ -3546,8 +3555,9 @@ namespace GarneVio.Business.Backuper.Service
                 // if original location, remove part of path from the beginning
                 if (FilterProcessor.MatchPattern(@"\?_Root\", directory))
                 {
-                    var restorePath = directory.Substring(1, directory.Length - 1).ToLower();
-                    restorePath = restorePath.Replace("_root", ":");
+                    var restorePath = directory.Substring(1, directory.Length - 1);
+                    var rootPosition = restorePath.IndexOf("_root", StringComparison.OrdinalIgnoreCase);
+                    restorePath = restorePath.Remove(rootPosition, 5).Insert(rootPosition, ":");
                     this.RestoreFile(restorePath, file, information, false, restoreDate, task);
                 }
                 else
@@ -3614,7 +3624,7 @@ namespace GarneVio.Business.Backuper.Service
                         var parsedFolder = serverFolder.FullPath;
                         var xPosition = parsedFolder.ToLower().IndexOf("_root", StringComparison.OrdinalIgnoreCase) - 1;
                         parsedFolder = parsedFolder.Substring(xPosition, serverFolder.FullPath.Length - xPosition);
-                        parsedFolder = parsedFolder.ToLower().Replace("_root", @":\");
+                        parsedFolder = parsedFolder.Remove(1, 5).Insert(1, @":\");
                         this.RestoreFolder(parsedFolder, serverFolder, information, false, task);
                     }
                     else
@@ -3690,11 +3700,20 @@ namespace GarneVio.Business.Backuper.Service
                 try
                 {
                     this.EngineCommon.SetRestoreState(BackuperState.Restoring, BackuperStateStatus.SuccessfullyCompleted, task);
+                    this.InitializeRestoreBatch(information);
+                    if (task != null && task.RestoreType == RestoreMethod.ByDate)
+                    {
+                        this.RestoreBatch.RestoreDate = task.RestoreDate;
+                    }
+
                     this.RestoreComputer(localRootPath, computer, information, task);
+                    this.RestoreBatch.RestoreLocation = localRootPath;
+                    this.RestoreBatch.DownloadBatch(information);
                 }
                 catch (Exception ex)
                 {
                     DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.FunctionsInput, new object[] { string.Empty }, "Thread name: " + Thread.CurrentThread.Name, ex.ToString(), ex.StackTrace);
+                    this.ProcessState.Status = BackuperStateStatus.Failed;
                 }
                 finally
                 {
