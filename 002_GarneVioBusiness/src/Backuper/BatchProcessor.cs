@@ -1125,7 +1125,7 @@ namespace GarneVio.Business.Backuper
 			ProcessExceptionAction exceptionType;			
 			if (exception is SoapException)
 			{
-				if (exception.Message.IndexOf("SecurityFault", StringComparison.OrdinalIgnoreCase) > 0)
+				if (exception.Message.IndexOf("SecurityFault", StringComparison.OrdinalIgnoreCase) >= 0)
 				{
 					exceptionType = ProcessExceptionAction.RETRY;
 				}

@@ -728,6 +728,7 @@ namespace GarneVio.Business.Backuper.Stategies
                                     decryptor.DecodeDataBlockRSA(ms);
                                 }
                             }
+                            failedTryCount = 0;
 
                             ticks = Environment.TickCount - ticks;
                             processNext = false;
@@ -1092,7 +1093,7 @@ namespace GarneVio.Business.Backuper.Stategies
 						{
 							BackupInformation.CurrentFileBeingUploaded.TotalBytes = totalBlocks - currentBlock;
 						}
-						BackupInformation.CurrentFileBeingUploaded.ProcessedBytes = currentBlock - (totalBlocks - BackupInformation.CurrentFileBeingProcessed.TotalBytes);
+						BackupInformation.CurrentFileBeingUploaded.ProcessedBytes = currentBlock - (totalBlocks - BackupInformation.CurrentFileBeingUploaded.TotalBytes);
 					}
 					else
 					{
@@ -1198,7 +1199,7 @@ namespace GarneVio.Business.Backuper.Stategies
 
             if (exception is FaultException<System.ServiceModel.ExceptionDetail>)
             {
-                if (exception.Message.IndexOf("SecurityFault", StringComparison.OrdinalIgnoreCase) > 0)
+                if (exception.Message.IndexOf("SecurityFault", StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     action = ProcessExceptionAction.RETRY;
                 }
@@ -1822,7 +1823,7 @@ namespace GarneVio.Business.Backuper.Stategies
 				var checkSumResult = new ChecksumInfo();
 				try
 				{
-					checkSumResult = GetFileChecksum(serverFileName);
+					checkSumResult = GetFileChecksum(serverFileName) ?? new ChecksumInfo();
 				}
 				catch (Exception e)
 				{
