@@ -130,6 +130,7 @@ namespace GarneVio.Business.Backuper.Stategies{
                     }
 
                     Subject.Notify("backup-warning", new Entities.Logging.SkipInfo(BackupInformation.CurrentFileBeingProcessed.Fullname, typeof(CustomFileInfo), SkipGroup.VerifyUploadFailed));
+                    isFileOverLimit = true;
                 }
             }
 
