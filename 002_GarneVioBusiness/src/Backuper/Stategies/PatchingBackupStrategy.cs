@@ -276,6 +276,7 @@ namespace GarneVio.Business.Backuper.Stategies
                         ServiceSettingsEngine.Instance.Settings.UsePrivileges,
                         false,
                         ServiceSettingsEngine.Instance.Settings.TempDirectoryPath);
+                    cs.FileStream.Close();
                 }
                 catch (Win32Exception)
                 {
@@ -1694,7 +1695,8 @@ namespace GarneVio.Business.Backuper.Stategies
                     BackupInformation.CurrentFileBeingProcessed.TotalBytes = new CustomFileInfo(tempOriginalFile).Length;
                 }
 
-                outputStream = new FileStream(tempOriginalFile, FileMode.Open, FileAccess.ReadWrite);
+                outputStream = new FileStream(tempOriginalFile, FileMode.Open, FileAccess.ReadWrite,
+                                              FileShare.Read | FileShare.Delete, 4096, FileOptions.DeleteOnClose);
             }
             catch (Exception e)
             {
@@ -1913,6 +1915,7 @@ namespace GarneVio.Business.Backuper.Stategies
                         }
                         finally
                         {
+                            Streaming.Zipping = false;
                             ZipHelper.Subject.Detach(this);    
                         }
                     }
