@@ -43,6 +43,7 @@ namespace GarneVio.Business.Backuper.Transfer
         public void AddFileBlock(FileBlock block)
         {
             this.blocks.Add(block);
+            this.currentBlock++;
         }
         #endregion
     }
