@@ -206,9 +206,10 @@ namespace GarneVio.Business.Backuper.Versioning
 		{
 			string usualFileName = fileName;
 			SpecialFileNameData d;
-			if (IsSpecialFile(fileName, out d))
+			int version;
+			if (IsSpecialFile(fileName, out d) && GetFileStoreType(fileName) != BackupFileStoreType.Normal && int.TryParse(d.VersionPart, out version))
 			{
-				usualFileName = GetSpecialFileName(d.NamePart, BackupFileStoreType.Normal, int.Parse(d.VersionPart), !clearVersion);
+				usualFileName = GetSpecialFileName(d.NamePart, BackupFileStoreType.Normal, version, !clearVersion);
 			}
 			return usualFileName;
 		}
