@@ -196,6 +196,7 @@ namespace GarneVio.Business.ExceptionHandling
                     Exception _instance = (Exception)_constructor.Invoke(new object[] { string.Empty, exceptionInstance });
                     throw _instance;
                 }
+                DefaultExceptionHandler(exceptionInstance, message, args);
             }
             else
             {
