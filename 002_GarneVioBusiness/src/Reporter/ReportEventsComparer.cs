@@ -9,7 +9,7 @@ namespace GarneVio.Business.Reporter
 
         public ReportEventsComparer(IList list) 
         {
-			this.List = list;
+			this.List = new ArrayList(list);
         }
 
 		#region IComparer Members
@@ -25,7 +25,13 @@ namespace GarneVio.Business.Reporter
 				{
 					return 0;
 				}
-				if (List.IndexOf(master) < List.IndexOf(slave))
+				int masterIndex = List.IndexOf(master);
+				int slaveIndex = List.IndexOf(slave);
+				if (masterIndex == slaveIndex)
+				{
+					return 0;
+				}
+				if (masterIndex < slaveIndex)
 				{
 					return 1;
 				}
