@@ -21,7 +21,6 @@ namespace GarneVio.Business.Reporter
 
         private const int MaxEntries = 200;
         public ReportEvents Items = new ReportEvents();
-        private readonly ReportEventsComparer reportsComparer;
 
         public static ReporterService Instance
         {
@@ -35,7 +34,6 @@ namespace GarneVio.Business.Reporter
             DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Debug,new object[0],"Thread name: "+Thread.CurrentThread.Name);
 
             subject = new Subject(GetType().ToString());
-            reportsComparer = new ReportEventsComparer(Items);
             Load();
         }
 
@@ -52,7 +50,7 @@ namespace GarneVio.Business.Reporter
                 try
                 {
                     ReportSettings.LoadReports(Items);
-                    Items.Sort(reportsComparer);
+                    Items.Sort(new ReportEventsComparer(Items));
 
                     for (int i = Items.Count; i > MaxEntries; i--)
                         Items.RemoveAt(i - 1);
@@ -61,7 +59,7 @@ namespace GarneVio.Business.Reporter
                 {
                     EventLogWriter.WriteWarning("Unable to load reports", e, LogAction.Load, LogType.DeffaultFile);
                     DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Debug,new object[0],"Thread name: "+Thread.CurrentThread.Name,e.ToString(),e.StackTrace);
-                    Items = new ReportEvents();
+                    Items.Clear();
                 }
             }
             DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Debug,new object[0],"Thread name: "+Thread.CurrentThread.Name+" - Nb reports after load: "+Items.Count);
@@ -137,7 +135,7 @@ namespace GarneVio.Business.Reporter
                     if (Items.Count == MaxEntries)
                     {
                         Items[Instance.Items.Count - 1] = reportEvent;
-                        Items.Sort(Instance.reportsComparer);
+                        Items.Sort(new ReportEventsComparer(Items));
                     }
                     else
                     {
@@ -157,7 +155,10 @@ namespace GarneVio.Business.Reporter
 
         public ReportEvent GetReportByProcessId(long processId)
         {
-            return Items.Cast<ReportEvent>().FirstOrDefault(report => report.ProcessId == processId);
+            lock (Items)
+            {
+                return Items.Cast<ReportEvent>().FirstOrDefault(report => report.ProcessId == processId);
+            }
         }
     }
 }
