@@ -42,6 +42,7 @@ namespace GarneVio.Business.ResourceModel
 
         public ClientExchangeStore(string path, bool useVss)
         {
+            Name = path;
             if (useVss)
             {
                 Data = new ExchangeStoreMetadata();
