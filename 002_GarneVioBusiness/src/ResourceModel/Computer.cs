@@ -14,6 +14,7 @@ namespace GarneVio.Business.ResourceModel
         public Computer(string name) : base(name)
         {
             Folders = new ServerFolders(name);
+            ExchangeServer = new ServerExchangeServer(name);
             _mapiResource = new ServerMAPIResources(name);
         }
 
