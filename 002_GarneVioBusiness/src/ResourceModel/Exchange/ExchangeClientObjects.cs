@@ -104,7 +104,7 @@ namespace GarneVio.Business.ResourceModel.Exchange
 
         public ESEBackupInfo BackupInfo
         { 
-            get{ return _databaseBackupInfo.Parent;} 
+            get{ return _databaseBackupInfo != null ? _databaseBackupInfo.Parent : null;} 
         }
 
 
@@ -243,6 +243,9 @@ namespace GarneVio.Business.ResourceModel.Exchange
 		/// <param name="databaseelement"></param>
 		public void AddExchangeElement(ClientExchangeDatabaseElement databaseelement)
 		{
+            if (null == databaseelement.BackupInfo)
+                return;
+
             ClientExchangeStoreElement exisitingElement = FindExchangeStoreGroup(databaseelement);
 
             if (null == exisitingElement)
