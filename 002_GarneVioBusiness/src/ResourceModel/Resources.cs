@@ -43,7 +43,7 @@ namespace GarneVio.Business.ResourceModel
                 {
                     return ResourceList[GetResourceIndexByName(name)];
                 }
-                catch (IndexOutOfRangeException toCatch)
+                catch (ArgumentOutOfRangeException toCatch)
                 {
                     string error = MessageFormat.DoFormat(ResourceStrings.GetString("RESOURCE_NOT_EXIST"),
                                                           ResourceStrings.GetString("RESOURCE"), name);
