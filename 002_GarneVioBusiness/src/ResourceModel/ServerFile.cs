@@ -118,7 +118,12 @@ namespace GarneVio.Business.ResourceModel
             {
                 node.Attributes["Checked"].Value = false.ToString();
                 
-                foreach (XmlNode child in node.ParentNode.SelectNodes(node.Name))
+                System.Collections.ArrayList siblings = new System.Collections.ArrayList();
+                foreach (XmlNode sibling in node.ParentNode.SelectNodes(node.Name))
+                {
+                    siblings.Add(sibling);
+                }
+                foreach (XmlNode child in siblings)
                 {
                     if (child.Attributes["ID"].Value != node.Attributes["ID"].Value)
                     {
@@ -194,6 +199,16 @@ namespace GarneVio.Business.ResourceModel
                     this._folderFileNames = new string[this._folderFiles.Count];
                     this._folderFiles.CopyTo(this._folderFileNames);
                 }
+                if (this._messageFiles.Count > 0)
+                {
+                    this._messageFileNames = new string[this._messageFiles.Count];
+                    this._messageFiles.CopyTo(this._messageFileNames);
+                }
+                if (this._attachmentFiles.Count > 0)
+                {
+                    this._attachmentFileNames = new string[this._attachmentFiles.Count];
+                    this._attachmentFiles.CopyTo(this._attachmentFileNames);
+                }
             }
             public void DownloadResourceInfo(UInt32 versionNumber)
             {
@@ -248,6 +263,16 @@ namespace GarneVio.Business.ResourceModel
                     {
                         this._folderFileNames = new string[this._folderFiles.Count];
                         this._folderFiles.CopyTo(this._folderFileNames);
+                    }
+                    if (this._messageFiles.Count > 0)
+                    {
+                        this._messageFileNames = new string[this._messageFiles.Count];
+                        this._messageFiles.CopyTo(this._messageFileNames);
+                    }
+                    if (this._attachmentFiles.Count > 0)
+                    {
+                        this._attachmentFileNames = new string[this._attachmentFiles.Count];
+                        this._attachmentFiles.CopyTo(this._attachmentFileNames);
                     }
                 }
                 finally
@@ -467,7 +492,7 @@ namespace GarneVio.Business.ResourceModel
             }
             catch (Exception exception_)
             {
-                if (exception_.Message.IndexOf("BAWS009004", System.StringComparison.OrdinalIgnoreCase) > 0)
+                if (exception_.Message.IndexOf("BAWS009004", System.StringComparison.OrdinalIgnoreCase) >= 0)
                 {
                     MessageDialogs.ShowInformationMessage(ResourceStrings.GetString("CANNOT_DELETE_SOURCEFILE"));
                 }
@@ -481,7 +506,13 @@ namespace GarneVio.Business.ResourceModel
 
         public override Resource Clone()
         {
-            return new ServerFile(Name, Size, Versions);
+            ServerFile clone = new ServerFile(Name, Size, Versions);
+            clone.forMAPI = this.forMAPI;
+            clone.mapiInfo = this.mapiInfo;
+            clone.PluginPrefix = this.PluginPrefix;
+            clone.RetentionValue = this.RetentionValue;
+            clone.numberOfVersions = this.numberOfVersions;
+            return clone;
         }
 
         private bool IsExchangeItem
