@@ -179,7 +179,7 @@ namespace GarneVio.Business.ResourceModel
                     }
                     catch (Exception ex)
                     {
-                        if (ex.Message.IndexOf("BAWS009004", StringComparison.OrdinalIgnoreCase) > 0)
+                        if (ex.Message.IndexOf("BAWS009004", StringComparison.OrdinalIgnoreCase) >= 0)
                         {
                             MessageDialogs.ShowInformationMessage(ResourceStrings.GetString("CANNOT_DELETE_SOURCEFILE"));
                         }
