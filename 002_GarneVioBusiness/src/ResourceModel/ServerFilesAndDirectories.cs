@@ -74,7 +74,7 @@ namespace GarneVio.Business.ResourceModel
             }
             catch (System.Exception exception)
             {
-                if (exception.Message.IndexOf("BAWS009004") > 0)
+                if (exception.Message.IndexOf("BAWS009004") >= 0)
                 {
                     GarneVio.Client.Shared.SystemCore.MessageDialogs.ShowInformationMessage(GarneVio.Resources.ResourceStrings.GetString("CANNOT_DELETE_SOURCEFILE"));
                 }
@@ -88,7 +88,7 @@ namespace GarneVio.Business.ResourceModel
 
         public override Resource Clone()
         {
-            return new ServerFile(Name, Size, Versions);
+            return new ServerExchangeStore(Name, Size, versions);
         }
 
         public Int64 Size
