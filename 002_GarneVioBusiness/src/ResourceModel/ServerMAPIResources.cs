@@ -205,7 +205,7 @@ namespace GarneVio.Business.ResourceModel {
 					
 					foreach (FileMetadata metadata in foldersInfo)
 					{
-						if(metadata.Source.FileName == fileName)
+						if(metadata.Source != null && metadata.Source.FileName == fileName)
 						{
 							catalogCianVal = metadata.Source.Retention;
 							break;
@@ -587,7 +587,8 @@ namespace GarneVio.Business.ResourceModel {
 
 			if(MapiObjectsDescription == null)
 				MapiObjectsDescription = new Dictionary<string, ServerItemFolderDescription>();
-			MapiObjectsDescription.Clear();
+			if(_isLocal)
+				MapiObjectsDescription.Clear();
 
 			for(int i = 0; i < stores.Count; i++)
 			{
