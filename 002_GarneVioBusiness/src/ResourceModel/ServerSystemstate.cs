@@ -49,7 +49,7 @@ namespace GarneVio.Business.ResourceModel
             }
             catch (Exception ex)
             {
-                if (ex.Message.IndexOf("BAWS009004") > 0)
+                if (ex.Message.IndexOf("BAWS009004") >= 0)
                 {
                     MessageDialogs.ShowInformationMessage(GarneVio.Resources.ResourceStrings.GetString("CANNOT_DELETE_SOURCEFILE"));
                 }
@@ -62,7 +62,7 @@ namespace GarneVio.Business.ResourceModel
 
         public override Resource Clone()
         {
-            return new ServerFile(Name, Size, Versions);
+            return new ServerSystemstate(Name, Size, Versions);
         }
 
         public long Size
