@@ -178,7 +178,7 @@ namespace GarneVio.Business.Scheduler
     public void BackupTask(AbstractSchedulePluginTask task, bool addReport, bool runInThread)
     {
       LogMessage(false, "Calling BackupTask; task = " + task.TaskName);
-      BackupService.Instance.BackupResources(task, true, runInThread);
+      BackupService.Instance.BackupResources(task, addReport, runInThread);
     }
 
     public void BackupTask(AbstractSchedulePluginTask task, bool addReport)
@@ -345,7 +345,10 @@ namespace GarneVio.Business.Scheduler
         {
           using (Mutex clientRunningMutex = new Mutex(false, "Global\\GarneVio.SingleMutex"))
           {
-            return !clientRunningMutex.WaitOne(100, false);
+            bool acquired = clientRunningMutex.WaitOne(100, false);
+            if (acquired)
+              clientRunningMutex.ReleaseMutex();
+            return !acquired;
           }
         }
         catch (AbandonedMutexException)
@@ -552,13 +555,14 @@ namespace GarneVio.Business.Scheduler
       {
         LogMessage(false, "Start loading.........");
         DateTime timeBeforeLoading = DateTime.Now;
-        new SchedulerSerializer().LoadTasks(out tasks);
+        ScheduleTasks loadedTasks;
+        new SchedulerSerializer().LoadTasks(out loadedTasks);
         DateTime timeAfterLoading = DateTime.Now;
         LogMessage(false, "Loading finished. Load time - " + timeAfterLoading.Subtract(timeBeforeLoading));
 
         try
         {
-          foreach (AbstractSchedulePluginTask task in tasks)
+          foreach (AbstractSchedulePluginTask task in loadedTasks)
           {
             task.DecryptMapDrivesInfo();
             task.Started = false;
@@ -574,6 +578,7 @@ namespace GarneVio.Business.Scheduler
             ex.ToString(),
             ex.StackTrace);
         }
+        tasks = loadedTasks;
         isTasksLoaded = true;
       }
 
@@ -675,16 +680,19 @@ namespace GarneVio.Business.Scheduler
 
     public void SetRunningTask(string taskName)
     {
-      //first - stop all task in collection
-      foreach (AbstractSchedulePluginTask task in tasks)
-        task.Started = false;
-
-      foreach (AbstractSchedulePluginTask task in tasks)
+      lock (tasks)
       {
-        if (task.TaskName == taskName)
+        //first - stop all task in collection
+        foreach (AbstractSchedulePluginTask task in tasks)
+          task.Started = false;
+
+        foreach (AbstractSchedulePluginTask task in tasks)
         {
-          task.Started = true;
-          break;
+          if (task.TaskName == taskName)
+          {
+            task.Started = true;
+            break;
+          }
         }
       }
     }
