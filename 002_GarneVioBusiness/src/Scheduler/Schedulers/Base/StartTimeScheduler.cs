@@ -11,7 +11,7 @@ namespace GarneVio.Business.Scheduler.Schedulers.Base
             get
             {
                 var now = DateTime.Now;
-                return (now.Hour == StartHour) && (DateTime.Now.Minute == StartMinute);
+                return (now.Hour == StartHour) && (now.Minute == StartMinute);
             }
         }
 
