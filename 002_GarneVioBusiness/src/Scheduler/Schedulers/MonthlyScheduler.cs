@@ -161,7 +161,7 @@ namespace GarneVio.Business.Scheduler.Schedulers
 
             var monthlyScheduler = (MonthlyScheduler)item;
 
-            result = monthlyScheduler.StartDay == StartDay && IsTimeSame(monthlyScheduler);
+            result = monthlyScheduler.StartDay == StartDay && monthlyScheduler.StartWeek == StartWeek && IsTimeSame(monthlyScheduler);
 
             return result;
         }

@@ -116,7 +116,7 @@ namespace GarneVio.Business.Scheduler.Schedulers
             {
                 result = false;
             }
-            return result;
+            return result && IsTimeSame(weeklyScheduler);
         }
 
         #endregion Public Override Methods
