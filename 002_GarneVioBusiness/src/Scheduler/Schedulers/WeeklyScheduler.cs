@@ -145,7 +145,7 @@ namespace GarneVio.Business.Scheduler.Schedulers
                 {
                     nextDueMoment = startDateTime;
                 }
-                if (currentDayOfWeek < scheduleDay)
+                if (currentDayOfWeek < scheduleDay || startDateTime >= DateTime.Now)
                 {
                     startDateTime = startDateTime.AddDays(-7);
                 }
