@@ -40,7 +40,8 @@ namespace GarneVio.Business.Scheduler
         Dictionary<string, TaskCountingData> countingThreads = new Dictionary<string, TaskCountingData>();
         Dictionary<string, DateTime> taskSizeProgress = new Dictionary<string, DateTime>();
 
-        private Hashtable hashForMap = Hashtable.Synchronized(new Hashtable());
+        [ThreadStatic]
+        private static Hashtable hashForMap;
 
         private TaskSizeCounting()
         {
@@ -86,10 +87,15 @@ namespace GarneVio.Business.Scheduler
 
         public void StartCounting(AbstractSchedulePluginTask task)
         {
-            if (countingThreads.ContainsKey(task.TaskName))
+            TaskCountingData value;
+            bool found;
+            lock (countingThreads)
             {
-                TaskCountingData value = countingThreads[task.TaskName];
+                found = countingThreads.TryGetValue(task.TaskName, out value);
+            }
 
+            if (found)
+            {
                 if (value.ResourcesModified != task.ResourcesModifiedTime)
                 {
                     StopCounting(task);
@@ -100,7 +106,13 @@ namespace GarneVio.Business.Scheduler
                 }
             }
 
-            if (!countingThreads.ContainsKey(task.TaskName))
+            bool running;
+            lock (countingThreads)
+            {
+                running = countingThreads.ContainsKey(task.TaskName);
+            }
+
+            if (!running)
             {
                 task.CountingUpdate(-1, -1);
 
@@ -119,11 +131,18 @@ namespace GarneVio.Business.Scheduler
 
         public void StopCounting(AbstractSchedulePluginTask task)
         {
-            if (countingThreads.ContainsKey(task.TaskName))
+            TaskCountingData value;
+            bool found;
+            lock (countingThreads)
+            {
+                found = countingThreads.TryGetValue(task.TaskName, out value);
+            }
+
+            if (found)
             {
                 try
                 {
-                    StopCounting(countingThreads[task.TaskName].Thread);
+                    StopCounting(value.Thread);
                 }
                 finally
                 {
@@ -240,7 +259,7 @@ namespace GarneVio.Business.Scheduler
         {
             if (shouldMap)
             {
-                hashForMap.Clear();
+                hashForMap = Hashtable.Synchronized(new Hashtable());
                 RemapDrives(task);
             }
 
@@ -301,7 +320,10 @@ namespace GarneVio.Business.Scheduler
                 TimeSpan difTime = DateTime.Now.Subtract(lastProgressUpdate);
                 if (difTime.TotalMilliseconds > 333) //real updates happen every 0.333 seconds
                 {
-                    taskSizeProgress[task.TaskName] = DateTime.Now;
+                    lock (taskSizeProgress)
+                    {
+                        taskSizeProgress[task.TaskName] = DateTime.Now;
+                    }
 
                     Action<string, long, long> a = new Action<string, long, long>(FireTaskCountingProgress);
                     a.BeginInvoke(task.TaskName, size, filesCount, null, null);
@@ -437,6 +459,8 @@ namespace GarneVio.Business.Scheduler
                 try
                 {
                     Mapi33Wrapper mapi = new Mapi33Wrapper(Singleton<ServiceSettingsEngine>.Instance.Settings.Exchange2007AdminAccount, false, Singleton<ServiceSettingsEngine>.Instance.Settings.FolderLevelMailBatchSize);
+                    try
+                    {
                     mapi.Initialize(Singleton<ServiceSettingsEngine>.Instance.Settings.RemoteMAPI, Singleton<ServiceSettingsEngine>.Instance.Settings.RemoteExchangeServer);
 
                     if (Singleton<ServiceSettingsEngine>.Instance.Settings.RemoteMAPI && Singleton<ServiceSettingsEngine>.Instance.Settings.RemoteExchangeServer != string.Empty)
@@ -488,8 +512,18 @@ namespace GarneVio.Business.Scheduler
                             UpdateCountingProgress(task, size, filesCount);
                         }
                     }
-                    mapi.Uninitialize();
-                    mapi.Dispose();
+                    }
+                    finally
+                    {
+                        try
+                        {
+                            mapi.Uninitialize();
+                        }
+                        finally
+                        {
+                            mapi.Dispose();
+                        }
+                    }
                 }
                 catch
                 {
@@ -576,7 +610,13 @@ namespace GarneVio.Business.Scheduler
 
                 foreach (DirectoryInfo di in inf.GetDirectories())
                 {
-                    CountFolder(task, di, ref size, ref filesCount, loopDetector);
+                    try
+                    {
+                        CountFolder(task, di, ref size, ref filesCount, loopDetector);
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
             }
         }
