@@ -19,16 +19,20 @@ namespace GarneVio.Business.Scripts
     {
         private static bool isCanceled;
         private static Process running = null;
+        private static readonly object runningLock = new object();
 
         /// <summary>
         /// Interrupts execution of bat script
         /// </summary>
         public static void CancelRunningProcess()
         {
-            if (running != null && !running.HasExited)
+            lock (runningLock)
             {
-                isCanceled = true;
-                KillProcessTree(running);
+                if (running != null && !running.HasExited)
+                {
+                    isCanceled = true;
+                    KillProcessTree(running);
+                }
             }
         }
 
@@ -64,6 +68,7 @@ namespace GarneVio.Business.Scripts
                                                      }
                                                  };
                 running.Start();
+                running.StandardInput.Close();
                 running.BeginErrorReadLine();
                 var output = running.StandardOutput.ReadToEnd();
                 running.WaitForExit();
@@ -78,6 +83,17 @@ namespace GarneVio.Business.Scripts
             {
                 isCanceled = true;
                 return new ScriptRunResult(string.Empty, ex.Message, -1, isCanceled);
+            }
+            finally
+            {
+                lock (runningLock)
+                {
+                    if (running != null)
+                    {
+                        running.Dispose();
+                        running = null;
+                    }
+                }
             }
         }
 
@@ -117,13 +133,17 @@ namespace GarneVio.Business.Scripts
                 {
                     uint bytesWritten;
                     int val = NtQueryInformationProcess(p.Handle, 0, ref pbi, (uint)Marshal.SizeOf(pbi), out bytesWritten);
-                    if (pbi.InheritedFromUniqueProcessId == processId)
+                    if (pbi.InheritedFromUniqueProcessId.ToInt64() == processId)
                     {
-                        TerminateProcessTree(p.Handle, pbi.UniqueProcessId, exitCode);
+                        TerminateProcessTree(p.Handle, (uint)pbi.UniqueProcessId.ToInt64(), exitCode);
                     }
                 }
                 catch (Exception)
                 {
+                }
+                finally
+                {
+                    p.Dispose();
                 }
             }
             Win32Native.TerminateProcess((uint) (int)hProcess, exitCode);
@@ -132,12 +152,12 @@ namespace GarneVio.Business.Scripts
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
         private struct PROCESS_BASIC_INFORMATION
         {
-            public int AffinityMask;
-            public int BasePriority;
             public int ExitStatus;
-            public uint InheritedFromUniqueProcessId;
-            public int PebBaseAddress;
-            public uint UniqueProcessId;
+            public IntPtr PebBaseAddress;
+            public IntPtr AffinityMask;
+            public int BasePriority;
+            public IntPtr UniqueProcessId;
+            public IntPtr InheritedFromUniqueProcessId;
         }
 
         [DllImport("ntdll.dll", CharSet = CharSet.Unicode)]
