@@ -51,6 +51,7 @@ namespace GarneVio.Business.Scripts
             }
             catch (Exception)
             {
+                throw;
             }
         }
     }
