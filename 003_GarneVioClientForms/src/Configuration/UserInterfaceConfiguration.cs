@@ -31,7 +31,7 @@ namespace GarneVio.Client.Forms.Configuration
 		/// <param name="optionLabel">Label of the options task</param>
 		public static void SetViewDescription(string viewName, string description, string optionLabel)
 		{
-			ViewSettings view = currentConfig.GetView(viewName);
+			ViewSettings view = Config.GetView(viewName);
 
 			if (view == null)
 				return;
@@ -63,10 +63,11 @@ namespace GarneVio.Client.Forms.Configuration
 			if (initiliazed == PluginsInitiliazed)
 				return;
 
-			PluginsInitiliazed = initiliazed;
+			ViewSettings viewSettings = Config.GetView("local");
+			if (viewSettings != null)
+				viewSettings.Description = backupTasksDescription;
 
-			ViewSettings viewSettings = currentConfig.GetView("local");
-			viewSettings.Description = backupTasksDescription;
+			PluginsInitiliazed = initiliazed;
 		}
 		#endregion
 
