@@ -359,13 +359,14 @@ namespace GarneVio.Client.Forms.Facade
         {
 			var currentMainForm = GetCurrentMainForm();
 
-			if(--updateCount <= 0)
+			if (currentMainForm.InvokeRequired)
 			{
-				if (currentMainForm.InvokeRequired)
-					currentMainForm.Invoke(new Action<Form>(EndUpdateBody), currentMainForm);
-				else
-					EndUpdateBody(currentMainForm);
+				currentMainForm.Invoke(new Action(EndUpdate));
+				return;
 			}
+
+			if(--updateCount <= 0)
+				EndUpdateBody(currentMainForm);
 		}
 
 		private static void EndUpdateBody(Form currentMainForm)
