@@ -42,6 +42,7 @@ namespace GarneVio.Client.Forms.Facade
         }
         public Task(string view, string url, string description)
         {
+            this.View = view;
             this.Url = url;
             this.description = description;
         }
