@@ -100,7 +100,11 @@ namespace GarneVio.Client.Forms.Facade
 		{
 			FillingCommonTasks = true;
 			Control taskBar = TasksContainerAttribute.GetContainer(Controller.MainForm);
-			if (taskBar == null) return;
+			if (taskBar == null)
+			{
+				FillingCommonTasks = false;
+				return;
+			}
 			taskBar.Visible = taskBar.Visible && taskMappings.Count > 0;
 
 			FillingCommonTasks = false;
