@@ -26,6 +26,7 @@ namespace GarneVio.Client.Forms.Factories
 			catch (Exception ex)
 			{
 				Trace.Fail("Cannot create Controller of type " + objectTypeSettings.Type, ex.ToString());
+				throw;
 			}
 			return controller;
 		}
