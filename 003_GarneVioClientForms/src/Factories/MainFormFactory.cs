@@ -27,6 +27,7 @@ namespace GarneVio.Client.Forms.Factories
 			catch (Exception ex)
 			{
 				Trace.Fail("Cannot create MainForm of type " + objectTypeSettings.Type, ex.ToString());
+				throw;
 			}
 			return (Form) mainForm;
 		}
