@@ -23,6 +23,7 @@ namespace GarneVio.Client.Forms.Factories
             catch (Exception ex)
             {
                 Trace.Fail("Cannot create WizardForm of type " + objectTypeSettings.Type, ex.ToString());
+                throw;
             }
             return (Form)wizardForm;
         }
@@ -40,6 +41,7 @@ namespace GarneVio.Client.Forms.Factories
 			catch (Exception ex)
 			{
 				Trace.Fail("Cannot create WizardForm of type " + objectTypeSettings.Type, ex.ToString());
+				throw;
 			}
 			return (Form)wizardForm;
 		}
