@@ -91,6 +91,10 @@ namespace GarneVio.Common.XML
                     // that the recursive call looks up or builds.
                     string nodeName = Path.GetFileName(path);
                     path = Path.GetDirectoryName(path);
+                    if (path != null)
+                    {
+                        path = path.Replace(Path.DirectorySeparatorChar, '/');
+                    }
 
                     result = document.CreateElement(nodeName);
 
@@ -100,13 +104,17 @@ namespace GarneVio.Common.XML
 
                     }
                     // Go to up
+                    XmlElement oldRoot = root;
                     XmlElement newRoot = CreateElement(document, path, parent, useExisting, false, ref root);
 
                     // For b/c with b already under parent, b is returned here and receives c, then
                     // is appended to parent again, which moves it to the end of parent's children.
                     if (newRoot != null)
                     {
-                        root = newRoot;
+                        if (root == oldRoot)
+                        {
+                            root = newRoot;
+                        }
                         newRoot.AppendChild(result);
                     }
 
