@@ -165,11 +165,13 @@ namespace GarneVio.Client.Shared.Generic
 
                     tr.Close();
                 }
+
+                tw.Close();
+                File.Copy(tempFile, fileName, true);
             }
             finally
             {
                 tw.Close();
-                File.Copy(tempFile, fileName, true);
                 File.Delete(tempFile);
             }
         }
@@ -207,6 +209,8 @@ namespace GarneVio.Client.Shared.Generic
                     return;
 
                 string className = caller.ToString().Substring(caller.ToString().LastIndexOf(".") + 1);
+                foreach (char invalidChar in Path.GetInvalidFileNameChars())
+                    className = className.Replace(invalidChar, '_');
                 int callerHashCode = caller.GetHashCode();
                 string fileName = Win32Helper.MapPath(Win32Helper.GetClientApplicationData(), SubFolderName + TraceFilePrefix + className + "_" + callerHashCode.ToString() + TraceFileExtension);
                 this.traceFiles.Add(callerHashCode, fileName);
