@@ -59,6 +59,7 @@ namespace GarneVio.Client.Shared.IO
             {
                 FileStream.Close();
                 FileStream = null;
+                FileHandle = IntPtr.Zero;
             }
 
             if (FileHandle != IntPtr.Zero)
@@ -99,9 +100,10 @@ namespace GarneVio.Client.Shared.IO
             {
                 return handle;
             }
+            int lastError = Marshal.GetLastWin32Error();
             IntPtr newHandle = IntPtr.Zero;
             
-            if (useVSS && Marshal.GetLastWin32Error() == UsedByAnotherProcessErrorCode)
+            if (useVSS && lastError == UsedByAnotherProcessErrorCode)
             {
                 try
                 {
@@ -121,7 +123,7 @@ namespace GarneVio.Client.Shared.IO
             {
                 DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Debug, new object[] { fileName, useBackupAndRestorePriveleges }, "File not available: Invalid handle: " + handle + " File exists: " + System.IO.File.Exists(fileName));
 
-                Win32Exception e = new Win32Exception(Marshal.GetLastWin32Error());
+                Win32Exception e = new Win32Exception(lastError);
                 throw e;
             }
 
