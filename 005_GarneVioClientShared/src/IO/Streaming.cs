@@ -41,7 +41,7 @@ namespace GarneVio.Client.Shared.IO
 			{
 				int len;
 				try { len = inputStream.Read(buffer, 0, buffer.Length); }
-				catch (Exception ex) { DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Critical, new object[] { inputStream, outputStream, bufferSize }, ex.Message); break; }
+				catch (Exception ex) { DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Critical, new object[] { inputStream, outputStream, bufferSize }, ex.Message); throw; }
 
 				// Если достигнут конец входного потока, выйти из цикла
 				if (len > 0)
