@@ -38,28 +38,28 @@ namespace GarneVio.Client.Shared.Network
 				req.Credentials = !string.IsNullOrEmpty(loginUserName) ? new NetworkCredential(loginUserName, loginUserPassword) : CredentialCache.DefaultCredentials;
 
 				// Получаем ответ от сервера
-				HttpWebResponse response = (HttpWebResponse)req.GetResponse();
-
+				using (HttpWebResponse response = (HttpWebResponse)req.GetResponse())
 				// будем получать этот поток байт
-				Stream stream = response.GetResponseStream();
-
-				// и сохранять их в этот файл
-				long length = response.ContentLength;
-				byte[] buf = new byte[4096];
-
-				// основной цикл
-				using (FileStream file = File.Open(path, FileMode.Create, FileAccess.Write))
+				using (Stream stream = response.GetResponseStream())
 				{
-					int read = stream.Read(buf, 0, 4096);
-					while (read > 0)
-					{
-						file.Write(buf, 0, read);
-						read = stream.Read(buf, 0, 4096);
+					// и сохранять их в этот файл
+					long length = response.ContentLength;
+					byte[] buf = new byte[4096];
 
-						// Отправка события о прогрессе закачки данных
-						if (downloadObserver != null)
+					// основной цикл
+					using (FileStream file = File.Open(path, FileMode.Create, FileAccess.Write))
+					{
+						int read = stream.Read(buf, 0, 4096);
+						while (read > 0)
 						{
-							downloadObserver.OnUpdateProgress(UpdateStatus.Downloading, file.Position, length);
+							file.Write(buf, 0, read);
+							read = stream.Read(buf, 0, 4096);
+
+							// Отправка события о прогрессе закачки данных
+							if (downloadObserver != null)
+							{
+								downloadObserver.OnUpdateProgress(UpdateStatus.Downloading, file.Position, length);
+							}
 						}
 					}
 				}
