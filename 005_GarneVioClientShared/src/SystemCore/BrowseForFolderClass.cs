@@ -9,6 +9,10 @@ namespace GarneVio.Client.Shared.SystemCore
 		private FolderBrowserDialog folderBrowser;
 		public string BrowseForFolder(string title, string startPath)
 		{
+			if (folderBrowser != null)
+			{
+				folderBrowser.Dispose();
+			}
 			folderBrowser = new FolderBrowserDialog();
 			if (!String.IsNullOrEmpty(title))
 			{
@@ -21,6 +25,8 @@ namespace GarneVio.Client.Shared.SystemCore
 			}
 			folderBrowser.ShowDialog();
 			string selectPath = folderBrowser.SelectedPath;
+			folderBrowser.Dispose();
+			folderBrowser = null;
 			return selectPath;
 		}
 
