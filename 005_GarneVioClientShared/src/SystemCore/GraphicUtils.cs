@@ -30,14 +30,18 @@ namespace GarneVio.Client.Shared.SystemCore
 
 		public static Icon CreateIcon(Image image, Color transparentColor)
 		{
-			Bitmap bitmap = MakeTransparent(image, transparentColor);
-			return Icon.FromHandle(bitmap.GetHicon());
+			using (Bitmap bitmap = MakeTransparent(image, transparentColor))
+			{
+				return Icon.FromHandle(bitmap.GetHicon());
+			}
 		}
 
 		public static Icon CreateIcon(Image image)
 		{
-			Bitmap bitmap = MakeTransparent(image);
-			return Icon.FromHandle(bitmap.GetHicon());
+			using (Bitmap bitmap = MakeTransparent(image))
+			{
+				return Icon.FromHandle(bitmap.GetHicon());
+			}
 		}
 
 		public static void FixImageList(ImageList images)
