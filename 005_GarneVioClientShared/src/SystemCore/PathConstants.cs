@@ -30,7 +30,7 @@ namespace GarneVio.Client.Shared.SystemCore
 
 		static PathConstants()
 		{
-			WinPathSeparator = Path.PathSeparator.ToString();
+			WinPathSeparator = Path.DirectorySeparatorChar.ToString();
 			WinVolumeSeparator = Path.VolumeSeparatorChar.ToString();
 			WinRootSeparator = WinVolumeSeparator + WinPathSeparator;
 			WebPathSeparator = "/";
