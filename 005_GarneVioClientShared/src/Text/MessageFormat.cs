@@ -163,7 +163,7 @@ namespace GarneVio.Client.Shared.Text
         int index = Math.Min((maxWidth * pr) / (fullWidth + 1), pr);
 
         // The loop runs until the bounds are adjacent; with two characters or fewer it never runs,
-        // and the full text is returned.
+        // and the result is checked after the loop.
         while (pl < pr - 1)
         {
           result = text.Substring(0, index) + CutTextEnding;
@@ -184,16 +184,26 @@ namespace GarneVio.Client.Shared.Text
             }
 
             // Fits: the lower bound rises, and the next guess is the smaller of double the guess
-            // or halfway up toward pr.
+            // (at least one more) or halfway up toward pr.
             pl = index;
             index = Math.Min(
-                index << 1,
+                Math.Max(index << 1, index + 1),
                 (pr + index) >> 1);
+          }
+        }
+
+        if (gp.MeasureString(result, font).ToSize().Width > maxWidth)
+        {
+          // The last candidate is too wide: the longest fitting prefix is used, or nothing.
+          result = text.Substring(0, pl) + CutTextEnding;
+          if (gp.MeasureString(result, font).ToSize().Width > maxWidth)
+          {
+            result = string.Empty;
           }
         }
       }
 
-      // Returns the last candidate built in the loop.
+      // Returns the last fitting candidate.
       return result;
     }
 
@@ -212,18 +222,19 @@ namespace GarneVio.Client.Shared.Text
     
     /// <summary>
     /// Measures with the first typeface of the TextBlock's font family at its size and brush, and
-    /// cuts the middle out of the name until its width is below query.Width.
+    /// cuts the middle out of the name until its width is below query.Width or it cannot get shorter.
     /// </summary>
     public static string GetTrimmedName(TextBlock query, string filename)
     {
       var trimmedFileName = filename;
       var formattedText = new FormattedText(trimmedFileName, System.Globalization.CultureInfo.CurrentCulture, query.FlowDirection, query.FontFamily.GetTypefaces().First(),
                                          query.FontSize, query.Foreground);
-      var validSize = formattedText.Width < query.Width;
+      var validSize = double.IsNaN(query.Width) || formattedText.Width < query.Width;
       try
       {
         while (!validSize)
         {
+          var previousName = trimmedFileName;
           // Any earlier ellipsis is removed before each cut, so only one remains; an ellipsis that
           // was part of the original name is removed too.
           trimmedFileName = trimmedFileName.Replace(CutTextEnding, string.Empty);
@@ -231,6 +242,10 @@ namespace GarneVio.Client.Shared.Text
           // ellipsis, and keeps 8 characters starting at index 12, giving 19 characters.
           trimmedFileName = string.Format("{0}{1}{2}", trimmedFileName.Substring(0, trimmedFileName.Length / 2 - trimmedFileName.Length/10), CutTextEnding, trimmedFileName.Substring(trimmedFileName.Length / 2 + trimmedFileName.Length/10,
                                                                            trimmedFileName.Length - trimmedFileName.Length / 2 - trimmedFileName.Length/10));
+          if (trimmedFileName == previousName)
+          {
+            break;
+          }
           formattedText = new FormattedText(trimmedFileName, System.Globalization.CultureInfo.CurrentCulture, query.FlowDirection, query.FontFamily.GetTypefaces().First(),
                                            query.FontSize, query.Foreground);
 
