@@ -84,6 +84,7 @@ namespace GarneVio.GarneVioWebService
                 using (var mtomWriter = XmlDictionaryWriter.CreateMtomWriter(ms, Encoding.UTF8, 10485760, "application/xop+xml"))
                 {
                     message.WriteMessage(mtomWriter);
+                    mtomWriter.Flush();
                     // The stream position here is taken as the reply size, and it replaces any
                     // earlier value for the action.
                     long messageSize = ms.Position;
