@@ -70,7 +70,7 @@ namespace GarneVio.GarneVioWebService {
         bootstrapSecurityBindingElement.LocalClientSettings.MaxClockSkew = clockSkew;
         bootstrapSecurityBindingElement.LocalServiceSettings.SessionKeyRenewalInterval = clockSkew;
         bootstrapSecurityBindingElement.LocalClientSettings.SessionKeyRenewalInterval = clockSkew;
-        sbe.LocalClientSettings.CookieRenewalThresholdPercentage = 100;
+        bootstrapSecurityBindingElement.LocalClientSettings.CookieRenewalThresholdPercentage = 100;
       }
       // The edits went into the collection returned by CreateBindingElements, so the endpoint's
       // binding is rebuilt from it for them to take effect.
