@@ -175,6 +175,9 @@ namespace GarneVio.Console.Tests
             // Every file stops at the Xceed licence check (Deflate64), so the task does not complete.
             Assert.Equal(new object[] { 1, "Error: Task was not completed successfully! Turn logs on for more information." }, new object[] { run.Item1, run.Item2.Trim() });
             Assert.Contains("<LastStart>" + DateTime.Now.ToString("yyyy-MM-dd"), File.ReadAllText(schedule));
+            // An error before the task runs is shown as it is.
+            run = f.Run("ann", "pw1", "BACKUP", "/TASK", "Nope", "/KEY", ConsoleFixture.Key);
+            Assert.Equal(new object[] { 1, "Error: the specified task Nope could not be found." }, new object[] { run.Item1, run.Item2.Trim() });
         }
 
         [Fact]

@@ -13,7 +13,7 @@ namespace GarneVio.ConsoleHelper.Commands.Backup
         {
             this.backupStatus = backupStatus;
 
-            if (!IsStatusOk)
+            if (!IsStatusOk && e == null)
             {   
                 Exception = new Exception("Task was not completed successfully! Turn logs on for more information.");
             }
