@@ -137,6 +137,9 @@ namespace GarneVio.Console.Tests
                 var run = f.Run("ann", "pw1", "DELETE", "/VERSION", "LAST", "PC-DEL/data/docs/a.txt");
                 Assert.Equal(0, run.Item1);
                 Assert.Single(client.GetFileObject(new FileInformation { Name = "a.txt", Path = "/data/docs" }, "PC-DEL"));
+                // A version the file does not have is not deleted, and the command says so.
+                run = f.Run("ann", "pw1", "DELETE", "/VERSION", "5", "PC-DEL/data/docs/a.txt");
+                Assert.Equal(new object[] { 1, "Error: Delete failed, no resources could be deleted." }, new object[] { run.Item1, run.Item2.Trim() });
                 run = f.Run("ann", "pw1", "DELETE", "PC-DEL/data/old");
                 Assert.Equal(0, run.Item1);
                 Assert.Equal(new[] { "docs" }, client.GetFolderObject("/data", "PC-DEL").listOfSubDirs);

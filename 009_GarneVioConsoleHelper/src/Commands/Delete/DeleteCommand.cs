@@ -12,17 +12,20 @@ namespace GarneVio.ConsoleHelper.Commands.Delete
     public class DeleteCommand : AbstractCommand
     {
         private List<string> notDeletedItems;
+        private int failedResources;
 
         protected override ICommandResult DoExecute()
         {
 
             this.notDeletedItems = new List<string>();
+            this.failedResources = 0;
 
             DeleteParameters param = CommandParameters as DeleteParameters;
             foreach (object it in param.Resources)
             {
                 FileVersionParameters item = it as FileVersionParameters;
                 ServerItemType type = ServerHelper.GetItemType(item.FullPath, true);
+                int before = this.notDeletedItems.Count;
                 switch (type)
                 {
                     case ServerItemType.Computer:
@@ -39,6 +42,10 @@ namespace GarneVio.ConsoleHelper.Commands.Delete
                         this.notDeletedItems.Add(item.FullPath);
                         break;
                 }
+                if (this.notDeletedItems.Count > before)
+                {
+                    this.failedResources++;
+                }
             }
             return ProcessDeleteResult();
         }
@@ -48,7 +55,7 @@ namespace GarneVio.ConsoleHelper.Commands.Delete
             Exception exc = null;
 
             DeleteParameters param = CommandParameters as DeleteParameters;
-            if (this.notDeletedItems.Count == param.Resources.Count)
+            if (this.failedResources == param.Resources.Count)
             {
                 exc = new Exception("Delete failed, no resources could be deleted.");
             }
@@ -145,6 +152,11 @@ namespace GarneVio.ConsoleHelper.Commands.Delete
                             FileVersion version = versions[versions.Count - 1];
                             CommunicationService.Service.DeleteVersionEx(version, true);
                         }
+                        else
+                        {
+                            this.notDeletedItems.Add(p.FullPath);
+                            return;
+                        }
                         break;
                     case VersionType.Number:
                         versions = new List<FileVersion>(file.Versions);
@@ -152,6 +164,11 @@ namespace GarneVio.ConsoleHelper.Commands.Delete
                         {
                             FileVersion version = versions[p.VersionNumder - 1];
                             GarneVio.Service.Communication.CommunicationService.Service.DeleteVersionEx(version, true);
+                        }
+                        else
+                        {
+                            this.notDeletedItems.Add(p.FullPath);
+                            return;
                         }
                         break;
                 }
