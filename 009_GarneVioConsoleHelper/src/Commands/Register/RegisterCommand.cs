@@ -41,30 +41,38 @@ namespace GarneVio.ConsoleHelper.Commands.Register
                         throw new Exception();
                     }
 
-                    ServiceController service = new ServiceController("OnlineBackupService");
-                    bool mustStart = false;
-
-                    if (service.Status != ServiceControllerStatus.Stopped)
+                    using (ServiceController service = new ServiceController("OnlineBackupService"))
                     {
-                        mustStart = true;
-                        service.Stop();
-                        Helper.WaitForStatus(service, ServiceControllerStatus.Stopped);
-                    }
+                        bool mustStart = false;
 
-                    SecretKeyService.StoreSecretKey(parameters.Key);
+                        if (service.Status != ServiceControllerStatus.Stopped)
+                        {
+                            mustStart = true;
+                            service.Stop();
+                            Helper.WaitForStatus(service, ServiceControllerStatus.Stopped);
+                        }
 
-                    ServiceSettingsEngine.Instance.IsReadOnly = false;
-                    ServiceSettingsEngine.Instance.Settings.Account.SecretKey = parameters.Key;
-                    ServiceSettingsEngine.Instance.Settings.Account.UserName = parameters.Login;
-                    ServiceSettingsEngine.Instance.Settings.Account.Password = parameters.Password;
-                    ServiceSettingsEngine.Instance.Settings.RedepositeEncryptionKey = false;
-                    ServiceSettingsEngine.Instance.Save();
-                    ServiceSettingsEngine.Instance.IsReadOnly = true;
+                        try
+                        {
+                            SecretKeyService.StoreSecretKey(parameters.Key);
 
-                    if (mustStart == true)
-                    {
-                        service.Start();
-                        Helper.WaitForStatus(service, ServiceControllerStatus.Running);
+                            ServiceSettingsEngine.Instance.IsReadOnly = false;
+                            ServiceSettingsEngine.Instance.Settings.Account.SecretKey = parameters.Key;
+                            ServiceSettingsEngine.Instance.Settings.Account.UserName = parameters.Login;
+                            ServiceSettingsEngine.Instance.Settings.Account.Password = parameters.Password;
+                            ServiceSettingsEngine.Instance.Settings.RedepositeEncryptionKey = false;
+                            ServiceSettingsEngine.Instance.Save();
+                        }
+                        finally
+                        {
+                            ServiceSettingsEngine.Instance.IsReadOnly = true;
+
+                            if (mustStart == true)
+                            {
+                                service.Start();
+                                Helper.WaitForStatus(service, ServiceControllerStatus.Running);
+                            }
+                        }
                     }
                 }
                 else
