@@ -40,26 +40,34 @@ namespace GarneVio.ConsoleHelper.Commands.Signin
                     ServiceController service = new ServiceController("OnlineBackupService");
                     bool mustStart = false;
 
-                    if (service.Status != ServiceControllerStatus.Stopped)
+                    try
                     {
-                        mustStart = true;
-                        service.Stop();
-                        Helper.WaitForStatus(service, ServiceControllerStatus.Stopped);
+                        if (service.Status != ServiceControllerStatus.Stopped)
+                        {
+                            mustStart = true;
+                            service.Stop();
+                            Helper.WaitForStatus(service, ServiceControllerStatus.Stopped);
+                        }
+
+                        ServiceSettingsEngine.Instance.IsReadOnly = false;
+                        ServiceSettingsEngine.Instance.Settings.Account.SecretKey = parameters.Key;
+                        ServiceSettingsEngine.Instance.Settings.Account.UserName = parameters.Login;
+                        ServiceSettingsEngine.Instance.Settings.Account.Password = parameters.Password;
+                        GarneVio.Business.Backuper.BackupHelper.ValidateEncryptionKey(CommunicationService.Service, LogAction.Signin);
+                        ServiceSettingsEngine.Instance.Settings.RedepositeEncryptionKey = false;
+                        ServiceSettingsEngine.Instance.Save();
                     }
-
-                    ServiceSettingsEngine.Instance.IsReadOnly = false;
-                    ServiceSettingsEngine.Instance.Settings.Account.SecretKey = parameters.Key;
-                    ServiceSettingsEngine.Instance.Settings.Account.UserName = parameters.Login;
-                    ServiceSettingsEngine.Instance.Settings.Account.Password = parameters.Password;
-                    GarneVio.Business.Backuper.BackupHelper.ValidateEncryptionKey(CommunicationService.Service, LogAction.Signin);
-                    ServiceSettingsEngine.Instance.Settings.RedepositeEncryptionKey = false;
-                    ServiceSettingsEngine.Instance.Save();
-                    ServiceSettingsEngine.Instance.IsReadOnly = true;
-
-                    if (mustStart == true)
+                    finally
                     {
-                        service.Start();
-                        Helper.WaitForStatus(service, ServiceControllerStatus.Running);
+                        ServiceSettingsEngine.Instance.IsReadOnly = true;
+
+                        if (mustStart == true)
+                        {
+                            service.Start();
+                            Helper.WaitForStatus(service, ServiceControllerStatus.Running);
+                        }
+
+                        service.Dispose();
                     }
                 }
                 else
