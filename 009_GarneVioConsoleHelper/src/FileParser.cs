@@ -46,8 +46,15 @@ namespace GarneVio.ConsoleHelper
         public ArrayList GetItemsFromFile(string file)
         {
             StreamReader reader = File.OpenText(file);
-            ArrayList items =  this.GetItemsFromStream(reader);
-            reader.Close();
+            ArrayList items;
+            try
+            {
+                items =  this.GetItemsFromStream(reader);
+            }
+            finally
+            {
+                reader.Close();
+            }
 
             return items;
         }
