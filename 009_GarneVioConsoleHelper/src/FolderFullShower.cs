@@ -1,5 +1,6 @@
 namespace GarneVio.ConsoleHelper
 {
+    using System.Globalization;
     using GarneVio.Business.ResourceModel;
     using GarneVio.GarneVioWebService.GarneVioServiceReference;
 
@@ -27,7 +28,10 @@ namespace GarneVio.ConsoleHelper
 
         public string Render(ServerFile file, FileInformation fileVersion, int version)
         {
-            return string.Format(FileFormat, FileSymbol, GetName(file), fileVersion.Size, fileVersion.dateCreated, fileVersion.dateChanged, version);
+            return string.Format(FileFormat, FileSymbol, GetName(file), fileVersion.Size,
+                string.Format(CultureInfo.InvariantCulture, "{0:" + DateFormat + "}", fileVersion.dateCreated),
+                string.Format(CultureInfo.InvariantCulture, "{0:" + DateFormat + "}", fileVersion.dateChanged),
+                version);
         }
 
         #endregion
