@@ -9,7 +9,7 @@ namespace GarneVio.ConsoleHelper
         private const string SymbolForEncode = "SymbolForEncode";
         private static string starReplacer = @"[\w~,.!@$#%^&()\-_+=\[\]]{0,}";
         private static string questionReplacer = @".";
-        private static string symbolsForEncode = @"[].";
+        private static string symbolsForEncode = @"[].()+^${}|";
 
         static RegexConverter()
         {
