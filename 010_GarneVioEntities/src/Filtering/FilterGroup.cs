@@ -108,6 +108,10 @@ namespace GarneVio.Entities.Filtering
                 {
                     var splitList = filterItem.Content.Split('\\', '/', '*', '?', ':').ToList();
                     splitList.RemoveAll(string.IsNullOrEmpty);
+                    if (splitList.Count == 0)
+                    {
+                        continue;
+                    }
 
                     var firstToken = splitList[0].ToLower();
 
