@@ -640,7 +640,9 @@ namespace GarneVio.Entities.Settings
 							WindowStyle = ProcessWindowStyle.Hidden
 						};
 
-						Process.Start(psi);
+						using (Process.Start(psi))
+						{
+						}
 						IsDomainController = true;
 					}
 					catch
