@@ -20,8 +20,9 @@ namespace GarneVio.Entities.Settings
 
         public void ChangeCurrentAccount(Account account)
         {
-            settingsInstance.Account = account;
-            UpdateSettings(settingsInstance);
+            var settings = Settings;
+            settings.Account = account;
+            UpdateSettings(settings);
         }
 
         public void UpdateSettings(ServiceSettings value)
