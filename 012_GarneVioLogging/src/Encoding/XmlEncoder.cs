@@ -13,7 +13,7 @@ namespace GarneVio.Logging.Encoding
 			
 			ranges.Add(new CharRange(0, 8));
 			ranges.Add(new CharRange(11, 12));
-			ranges.Add(new CharRange(14, 25));
+			ranges.Add(new CharRange(14, 31));
 			ranges.Add(new CharRange(127, 132));
 			ranges.Add(new CharRange(134, 159));
 			ranges.Add(new CharRange(64976, 64991));
