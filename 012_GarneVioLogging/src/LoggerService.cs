@@ -19,6 +19,8 @@ namespace GarneVio.Logging
 	{
 		public LogEvents Items = new LogEvents();
 
+		private readonly object itemsLock = new object();
+
 		private int maxEntries = 200;
 		
 		public static LogsQueueChanged LogsQueueChanged
@@ -31,6 +33,7 @@ namespace GarneVio.Logging
 
 		private static ILoggerService instance;
 		private static ILogsSaver saver;
+		private static readonly object instanceLock = new object();
 
 		#region properties
 
@@ -44,7 +47,13 @@ namespace GarneVio.Logging
 			{
 				if (instance == null)
 				{
-					Init(new LogsSaver());
+					lock (instanceLock)
+					{
+						if (instance == null)
+						{
+							Init(new LogsSaver());
+						}
+					}
 				}
 				return instance;
 			}
@@ -98,7 +107,7 @@ namespace GarneVio.Logging
 		{
 			DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Trace, new object[] { logEvent }, "Thread name: " + Thread.CurrentThread.Name);
 
-            lock (Items)
+            lock (itemsLock)
             {
                 Items.Add(logEvent);
                 DeleteOverheadLogs();
@@ -114,7 +123,7 @@ namespace GarneVio.Logging
 		public void Clear()
 		{
 			DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Trace, new object[0], "Thread name: " + Thread.CurrentThread.Name);
-            lock (Items)
+            lock (itemsLock)
             {
                 Items.Clear();
                 saver.Save(Items, FilePathProvider.LogsFilePath);
@@ -126,13 +135,16 @@ namespace GarneVio.Logging
 		{
 			DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Trace, new object[] { date.ToUniversalTime().ToString(), "ref string[] logMessages", "ref DateTime[] logDates" }, "Thread name: " + Thread.CurrentThread.Name);
 			List<LogShortInfo> resultList = new List<LogShortInfo>();
-			for (int i = Items.Count - 1; i >= 0; i--)
+			lock (itemsLock)
 			{
-				var item = Items[i];
-				if (item.EventDate >= date)
+				for (int i = Items.Count - 1; i >= 0; i--)
 				{
-					LogShortInfo resultItem = new LogShortInfo(XmlEncoder.Encode(item.MessageForServer), item.EventDate);
-					resultList.Add(resultItem);
+					var item = Items[i];
+					if (item.EventDate >= date)
+					{
+						LogShortInfo resultItem = new LogShortInfo(XmlEncoder.Encode(item.MessageForServer), item.EventDate);
+						resultList.Add(resultItem);
+					}
 				}
 			}
 			resultList.Reverse();
@@ -170,7 +182,7 @@ namespace GarneVio.Logging
 		public void Load()
 		{
 			DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Trace, new object[0], "Thread name: " + Thread.CurrentThread.Name);
-            lock (Items)
+            lock (itemsLock)
             {
                 try
                 {
@@ -192,14 +204,17 @@ namespace GarneVio.Logging
 		/// <param name="log">The log called for remove.</param>
 		public void RemoveLog(LogEvent log)
 		{
-			foreach (LogEvent item in Items)
+			lock (itemsLock)
 			{
-				if (item.EventDate == log.EventDate &&
-					item.Severity == log.Severity &&
-					item.Message == log.Message)
+				foreach (LogEvent item in Items)
 				{
-					Items.Remove(item);
-					break;
+					if (item.EventDate == log.EventDate &&
+						item.Severity == log.Severity &&
+						item.Message == log.Message)
+					{
+						Items.Remove(item);
+						break;
+					}
 				}
 			}
 		}
@@ -210,7 +225,7 @@ namespace GarneVio.Logging
 		public void Save()
 		{
 			DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Trace, new object[0], "Thread name: " + Thread.CurrentThread.Name);
-            lock (Items)
+            lock (itemsLock)
             {
                 saver.Save(Items, FilePathProvider.LogsFilePath);
             }
@@ -219,7 +234,10 @@ namespace GarneVio.Logging
 		public void SetMaxEntries(int newValue)
 		{
 			this.maxEntries = newValue;
-			DeleteOverheadLogs();
+			lock (itemsLock)
+			{
+				DeleteOverheadLogs();
+			}
 		}
 
 		#endregion
