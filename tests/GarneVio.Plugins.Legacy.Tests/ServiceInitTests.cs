@@ -103,6 +103,12 @@ namespace GarneVio.Plugins.Legacy.Tests
                     Assert.False(File.Exists(Path.Combine(store.Group, "E0000000001.log")));
                     Assert.Equal(BackuperStateStatus.Completed, BackupReportSystem.Instance.ReportStatus);
                     Assert.Contains("Deflate64 feature", BackupReportSystem.Instance.GetReport(true));
+
+                    // The database shrank (e.g. defragmented): the next backup's copy holds no tail of the last one.
+                    File.WriteAllBytes(Path.Combine(store.Group, "Mailbox Database.edb"), new byte[50000]);
+                    ((SkipResourcesBackuper)BackupService.Instance.SkipResouresCollector).Clear();
+                    BackupService.Instance.BackupResources(task, true, false);
+                    Assert.Equal(File.ReadAllBytes(Path.Combine(store.Group, "Mailbox Database.edb")), File.ReadAllBytes(Directory.GetFiles(plugins, "*.edb", SearchOption.AllDirectories).Single()));
                 }
                 finally
                 {

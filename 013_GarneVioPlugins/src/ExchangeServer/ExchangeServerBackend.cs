@@ -105,16 +105,19 @@ namespace GarneVio.Plugins.ExchangeServer
 
                 if (rkLocals != null)
                 {
+                    rkLocals.Close();
                     return ExchangeVersion.Exchange2013;
                 }
                 rkLocals = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\ExchangeServer\v14");
                 if (rkLocals != null)
                 {
+                    rkLocals.Close();
                     return ExchangeVersion.Exchange2010;
                 }
                 rkLocals = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Exchange\v8.0");
                 if (rkLocals != null)
                 {
+                    rkLocals.Close();
                     return ExchangeVersion.Exchange2003;
                 }
 
@@ -373,6 +376,7 @@ namespace GarneVio.Plugins.ExchangeServer
             DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Trace, new object[] { }, "Thread name: " + Thread.CurrentThread.Name);
 
             ExchangeServerConfig esCfg = new ExchangeServerConfig();
+            esCfg.Active = this.ExchangeActive;
             esCfg.HostName = this.ExchangeHost;
             esCfg.TempDir = this.TempDirectory;
             return esCfg;
@@ -1130,26 +1134,34 @@ namespace GarneVio.Plugins.ExchangeServer
 
             FileStream output = null;
 
-            if (outputFile != null)
-                output = outputFile.OpenWrite();
-
-            for (Int32 i = 0; (i < 10000000) && (0 == this.ESEHelper.LastResult()) && (this.CurrentBackupFileBytesRead < fileSize); i++)
+            try
             {
+                if (outputFile != null)
+                    output = outputFile.Create();
 
-                fixed (Byte* pBuff = abBuff)
+                for (Int32 i = 0; (i < 10000000) && (0 == this.ESEHelper.LastResult()) && (this.CurrentBackupFileBytesRead < fileSize); i++)
                 {
-                    dwAdvance = this.ESEHelper.BackupReadFile(pBuff, nRead);
 
-                    if (outputFile != null)
-                        output.Write(abBuff, 0, (int)dwAdvance);
+                    fixed (Byte* pBuff = abBuff)
+                    {
+                        dwAdvance = this.ESEHelper.BackupReadFile(pBuff, nRead);
+
+                        if (outputFile != null)
+                            output.Write(abBuff, 0, (int)dwAdvance);
+                    }
+
+                    this.CurrentBackupFileBytesRead += dwAdvance;
+                    this.TotalBytesRead += dwAdvance;
                 }
 
-                this.CurrentBackupFileBytesRead += dwAdvance;
-                this.TotalBytesRead += dwAdvance;
+                if (outputFile != null)
+                    output.Close();
             }
-
-            if (outputFile != null)
-                output.Close();
+            finally
+            {
+                if (output != null)
+                    output.Close();
+            }
 
             return this.ESEHelper.LastResult();
         }
@@ -1344,8 +1356,8 @@ namespace GarneVio.Plugins.ExchangeServer
             Int32 hr = S_OK;
 
             // truncate logfiles if asked to do it..
-            if (storeagegroup.BackupMethod == PluginBackupMethod.FULL ||
-                storeagegroup.BackupMethod == PluginBackupMethod.INCREMENTAL)
+            if (successfull && (storeagegroup.BackupMethod == PluginBackupMethod.FULL ||
+                storeagegroup.BackupMethod == PluginBackupMethod.INCREMENTAL))
             {
                 // Get log list.
                 ArrayList _truncateLogFileNames = this.GetTruncateLogFiles();
@@ -1685,7 +1697,7 @@ namespace GarneVio.Plugins.ExchangeServer
                         Console.WriteLine("Copying [{0}] to [{1}]..", input.FullName, output.FullName);
 
                     inputStream = input.OpenRead();
-                    outputStream = output.OpenWrite();
+                    outputStream = output.Create();
 
                     int b = inputStream.ReadByte();
                     while (b >= 0)
