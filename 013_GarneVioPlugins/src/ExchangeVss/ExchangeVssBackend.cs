@@ -45,6 +45,20 @@ namespace GarneVio.Plugins.ExchangeVss
           return result;
         }
 
+        private bool IsPathBelow(string path, string parentPath)
+        {
+            string[] pathParts = path.Split(splitters);
+            string[] parentParts = parentPath.Split(splitters);
+            if (pathParts.Length < parentParts.Length)
+                return false;
+            for (int i = 0; i < parentParts.Length; i++)
+            {
+                if (pathParts[i] != parentParts[i])
+                    return false;
+            }
+            return true;
+        }
+
         public bool IsStoreExist(string name)
         {
             bool flag = false;
@@ -66,7 +80,7 @@ namespace GarneVio.Plugins.ExchangeVss
             //collect the stores below the parent into a new list
             foreach (var store in Stores)
             {
-                if (store.LogicalPath.Contains(parent.FullPath))
+                if (IsPathBelow(store.LogicalPath, parent.FullPath))
                 {
                     storesCopy.Add(store);
                 }
