@@ -588,6 +588,7 @@ namespace GarneVio.Plugins.MAPI
 
                 // color node names..
                 newNode.Tag = this;
+                this._owner = newNode;
 
                 #region determine properties
 
