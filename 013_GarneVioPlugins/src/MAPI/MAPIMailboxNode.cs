@@ -141,7 +141,7 @@ namespace GarneVio.Plugins.MAPI
 
                 if (Owner != null)
                 {
-                    Owner.ForeColor = Helper.IIf<System.Drawing.Color>(_linkedToUser, System.Drawing.Color.Black, System.Drawing.Color.Red);
+                    Owner.ForeColor = Helper.IIf<System.Drawing.Color>(_accessible && _linkedToUser, System.Drawing.Color.Black, System.Drawing.Color.Red);
                     Owner.Text = this.Text;
                 }
             }
@@ -163,7 +163,7 @@ namespace GarneVio.Plugins.MAPI
 
                 if (Owner != null)
                 {
-                    Owner.ForeColor = Helper.IIf<System.Drawing.Color>(_accessible, System.Drawing.Color.Black, System.Drawing.Color.Red);
+                    Owner.ForeColor = Helper.IIf<System.Drawing.Color>(_accessible && _linkedToUser, System.Drawing.Color.Black, System.Drawing.Color.Red);
                     Owner.Text = this.Text;
                 }
             }
