@@ -194,7 +194,9 @@ namespace GarneVio.Plugins.SQLServer
 				UserName = SqlUserId,
 				UserPass = SqlUserPass,
 				TempDir = tempLocation,
-				ServerName = ServerName
+				ServerName = ServerName,
+				Active = SqlActive,
+				UseIntegratedSecurity = SqlUseIntegratedSecurity
 			};
 			
 			return c;
@@ -303,6 +305,7 @@ namespace GarneVio.Plugins.SQLServer
 				{
 					(item as SQLServerBackend).GetDatabases(false);
 				}
+				if ((item as SQLServerBackend).Databases != null)
 				foreach (SQLServerDatabase db in (item as SQLServerBackend).Databases)
 				{
 					if (db.IsBackupable)
@@ -656,10 +659,12 @@ namespace GarneVio.Plugins.SQLServer
 			
 			try
 			{
-				FileStream s = new FileStream(database.SerializedFilename, FileMode.Create);
-				IFormatter formatter = new BinaryFormatter();
-				formatter.Serialize(s, database);
-				s.Close();
+				using (FileStream s = new FileStream(database.SerializedFilename, FileMode.Create))
+				{
+					IFormatter formatter = new BinaryFormatter();
+					formatter.Serialize(s, database);
+					s.Close();
+				}
 			}
 			catch (Exception e)
 			{
@@ -668,6 +673,7 @@ namespace GarneVio.Plugins.SQLServer
 				{
 					Console.WriteLine("Could not serialize!\n{0}", e);
 				}
+				throw;
 			}
 		}
 
@@ -899,6 +905,10 @@ namespace GarneVio.Plugins.SQLServer
 			{
 				Diagnostics.Interfaces.DiagnosticsService.Instance.ReportDiagnosticsInfo(Diagnostics.Interfaces.DiagnosticLevel.Error, new object[0], string.Empty, e.ToString(), e.StackTrace);
 				result = false;
+			}
+			finally
+			{
+				sqlCon.Dispose();
 			}
 			
 			return result;
