@@ -220,6 +220,11 @@ namespace GarneVio.Plugins.SystemState
 				runProgramSuccess = false;
 			}
 
+			if (proc != null)
+			{
+				proc.Dispose();
+			}
+
 			return runProgramSuccess;
 		}
 
@@ -393,6 +398,10 @@ namespace GarneVio.Plugins.SystemState
             // and then it will be uploaded along with the .bkf file
             this.Serialize(this);
             temp = new FileInfo(this.SerializedFilename);
+            if (!temp.Exists)
+            {
+                return null;
+            }
             backupFiles.Add(temp.FullName);
 
             return backupFiles;
@@ -460,13 +469,15 @@ namespace GarneVio.Plugins.SystemState
         {
             try
             {
-                FileStream fs = new FileStream(systemstate.SerializedFilename, FileMode.Create);
-                IFormatter formatter = new BinaryFormatter();
-                formatter.Serialize(fs, systemstate);
-                fs.Close();
+                using (FileStream fs = new FileStream(systemstate.SerializedFilename, FileMode.Create))
+                {
+                    IFormatter formatter = new BinaryFormatter();
+                    formatter.Serialize(fs, systemstate);
+                }
             }
             catch
             {
+                try { File.Delete(systemstate.SerializedFilename); } catch { }
             }
         }
 
@@ -534,6 +545,7 @@ namespace GarneVio.Plugins.SystemState
                                dt.Minute.ToString("d2") +
                                dt.Second.ToString("d2") +
                                ".bkf";
+            this.serializedFilename = null;
             
             String tempLocation = Win32Helper.MapPath(this.TempDir, "systemstate", this.TempFile);
             FileInfo temp = new FileInfo(tempLocation);
