@@ -20,7 +20,7 @@ namespace GarneVio.Plugins.Common.Implementation
         {
             if (IsDependent)
             {
-                base.ChangeState(state);
+                base.ChangeState(state, changeChildrenAndParentState);
                 return;
             }
 
