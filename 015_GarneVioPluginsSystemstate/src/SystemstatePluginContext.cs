@@ -319,6 +319,11 @@ namespace GarneVio.Plugins.Systemstate
             {
                 RaiseProcessLogging(null, LoggingEventType.Warning, String.Format(VssComponentsSetFileRestoreStatusFailed, Environment.NewLine, exception));
             }
+            finally
+            {
+                VssComponents.Dispose();
+                VssComponents = null;
+            }
 
             if (succeeded)
             {
@@ -327,7 +332,7 @@ namespace GarneVio.Plugins.Systemstate
                 foreach (IPluginData file in Files)
                 {
                     var localPath = file.LocalPath;
-                    if (localPath.StartsWith("Volume") && localPath.Contains(@"*\Boot\BCD"))
+                    if (localPath.StartsWith("Volume") && localPath.Contains(@"\Boot\BCD"))
                     {
                         if (Path.GetFileName(localPath).Equals(@"BCD"))
                         {
@@ -700,9 +705,10 @@ namespace GarneVio.Plugins.Systemstate
 
                 foreach (var kvp in volumeToSnapshotVolume)
                 {
-                    if (localPath.ToUpper().Contains(kvp.Key))
+                    var keyIndex = localPath.IndexOf(kvp.Key, StringComparison.OrdinalIgnoreCase);
+                    if (keyIndex >= 0)
                     {
-                        localPath = localPath.Replace(kvp.Key, kvp.Value + Path.DirectorySeparatorChar);
+                        localPath = localPath.Substring(0, keyIndex) + kvp.Value + Path.DirectorySeparatorChar + localPath.Substring(keyIndex + kvp.Key.Length);
                         break;
                     }
                 }
