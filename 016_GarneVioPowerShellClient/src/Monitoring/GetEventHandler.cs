@@ -32,7 +32,7 @@ namespace GarneVio.PowerShell.Client.Monitoring
                     }
                     catch (Exception e)
                     {
-                        WriteObject(e);
+                        WriteError(new ErrorRecord(e, "GetEventHandlerFailed", ErrorCategory.NotSpecified, EventMask));
                     }
                     break;
                 case GetAllHandlersParamSetName:
@@ -51,7 +51,7 @@ namespace GarneVio.PowerShell.Client.Monitoring
                     }
                     catch (Exception e)
                     {
-                        WriteObject(e);
+                        WriteError(new ErrorRecord(e, "GetAllEventHandlersFailed", ErrorCategory.NotSpecified, null));
                     }
                     break;
                 default:
