@@ -148,6 +148,7 @@ namespace GarneVio.PowerShell.Tests
             var pwsh = Environment.GetEnvironmentVariable("PWSH") ?? "/opt/pwsh/pwsh";
             Assert.True(File.Exists(pwsh), "no pwsh: dotnet tool install --tool-path /opt/pwsh PowerShell --version 7.6.10");
             var script = Path.Combine(fixture.Root, "try.ps1");
+            File.WriteAllText(Path.Combine(fixture.Root, "handler.ps1"), "Write-Output file");
             File.WriteAllLines(script, new[]
             {
                 "Import-Module '" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GarneVio.PowerShell.Client.dll") + "'",
@@ -158,12 +159,16 @@ namespace GarneVio.PowerShell.Tests
                 "(Get-TaskList).TaskName",
                 "Start-Task -Id no-such-id -ErrorAction SilentlyContinue",
                 "Remove-EventHandler -EventMask 11",
+                "Set-Location '" + fixture.Root + "'",
+                "Set-EventHandler -EventMask 12 -ScriptFile handler.ps1",
+                "Get-EventHandler -EventMask 12",
+                "Remove-EventHandler -EventMask 12",
             });
             var run = Process.Start(new ProcessStartInfo(pwsh, "-NoProfile -NonInteractive -File \"" + script + "\"")
                 { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
             string output = run.StandardOutput.ReadToEnd(), errors = run.StandardError.ReadToEnd();
             run.WaitForExit();
-            Assert.True(new[] { "True", "Write-Output done", "PS task", "False", "True" }.SequenceEqual(
+            Assert.True(new[] { "True", "Write-Output done", "PS task", "False", "True", "True", "Write-Output file", "True" }.SequenceEqual(
                 output.Split('\n').Select(line => line.Trim()).Where(line => line.Length > 0)), output + errors);
         }
 

@@ -60,7 +60,7 @@ namespace GarneVio.PowerShell.Client.Monitoring
         {
             try
             {
-                return File.ReadAllText(fileName);
+                return File.ReadAllText(SessionState.Path.GetUnresolvedProviderPathFromPSPath(fileName));
             }
             catch (Exception e)
             {
