@@ -491,7 +491,7 @@ namespace GarneVio.RemoteServices
             {
                 DiagnosticsService.Instance.Log(e.Message);
                 DiagnosticsService.Instance.Log(new object[] { message }, e);
-                throw new FaultException<RemoteServiceProxyFaultException>(new RemoteServiceProxyFaultException(message), message);
+                throw new FaultException<RemoteServiceProxyFaultException>(new RemoteServiceProxyFaultException(e.Message), message);
             }
         }
     }
