@@ -17,10 +17,18 @@ namespace GarneVio.RemoteServices
     public class RemoteServiceCallbacks : IRemoteServiceCallbacks, IDisposable
     {
         private static readonly HashSet<IRemoteServiceCallbacks> Subscribers = new HashSet<IRemoteServiceCallbacks>();
+
+        private static List<IRemoteServiceCallbacks> GetSubscribersSnapshot()
+        {
+            lock (Subscribers)
+            {
+                return new List<IRemoteServiceCallbacks>(Subscribers);
+            }
+        }
  
         public void RaiseAccountInfoChanged(IAccountInfo accountInfo)
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseAccountInfoChanged(accountInfo);
             }
@@ -28,7 +36,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseAppStatusChanged(IAppStatus appStatus)
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseAppStatusChanged(appStatus);
             }
@@ -36,7 +44,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseRebootRequired()
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseRebootRequired();
             }
@@ -44,7 +52,7 @@ namespace GarneVio.RemoteServices
 
         public void RaisePasswordByEmailSent()
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaisePasswordByEmailSent();
             }
@@ -52,7 +60,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseKeyByEmailSent()
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseKeyByEmailSent();
             }
@@ -60,7 +68,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseLogQueueChanged()
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseLogQueueChanged();
             }
@@ -68,7 +76,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseClientMessageReceived(ClientMessage message)
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseClientMessageReceived(message);
             }
@@ -76,7 +84,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseReportAdded()
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseReportAdded();
             }
@@ -84,7 +92,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseServiceSettingsChanged(ServiceSettings changed)
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseServiceSettingsChanged(changed);
             }
@@ -92,7 +100,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseUpdateAvailable(Version version)
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseUpdateAvailable(version);
             }
@@ -100,7 +108,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseUpdateProcessChanged(UpdateStatus status, long downloadBytes, long length)
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseUpdateProcessChanged(status, downloadBytes, length);
             }
@@ -108,7 +116,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseUpdateNotificationOccurred(string message)
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseUpdateNotificationOccurred(message);
             }
@@ -116,7 +124,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseUpdateErrorOccurred()
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseUpdateErrorOccurred();
             }
@@ -124,7 +132,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseTasksSaved()
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseTasksSaved();
             }
@@ -132,7 +140,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseTasksLoaded()
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseTasksLoaded();
             }
@@ -140,7 +148,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseTaskCounted(AbstractSchedulePluginTask task)
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseTaskCounted(task);
             }
@@ -148,7 +156,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseTaskCounting(string taskName, long size, long filesCount)
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseTaskCounting(taskName, size, filesCount);
             }
@@ -156,7 +164,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseTestCompleteDataUpdated(Dictionary<string, object> data)
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseTestCompleteDataUpdated(data);
             }
@@ -164,7 +172,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseBackupProcessStarted(object value)
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseBackupProcessStarted(value);
             }
@@ -172,7 +180,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseBackupProcessFinished(object value)
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseBackupProcessFinished(value);
             }
@@ -180,7 +188,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseBackupProgressUpdated(object value)
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseBackupProgressUpdated(value);
             }
@@ -188,7 +196,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseRestoreProcessStarted(object value)
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseRestoreProcessStarted(value);
             }
@@ -196,7 +204,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseRestoreProcessFinished(object value)
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseRestoreProcessFinished(value);
             }
@@ -204,7 +212,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseRestoreProgressUpdated(object value)
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseRestoreProgressUpdated(value);
             }
@@ -212,7 +220,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseDeleteProcessStarted(object value)
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseDeleteProcessStarted(value);
             }
@@ -220,7 +228,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseDeleteProcessFinished(object value)
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseDeleteProcessFinished(value);
             }
@@ -228,7 +236,7 @@ namespace GarneVio.RemoteServices
 
         public void RaiseDeleteProgressUpdated(object value)
         {
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 subscriber.RaiseDeleteProgressUpdated(value);
             }
@@ -237,7 +245,7 @@ namespace GarneVio.RemoteServices
         public BackupRunAnswers GetRunExpiredTaskAnswer(string taskName)
         {
             BackupRunAnswers result = default(BackupRunAnswers);
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 result = subscriber.GetRunExpiredTaskAnswer(taskName);
             }
@@ -247,7 +255,7 @@ namespace GarneVio.RemoteServices
         public OverwriteState GetOverwriteResourceState(string fileName, ResourceFileType resourceFileType)
         {
             OverwriteState state = default(OverwriteState);
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 state = subscriber.GetOverwriteResourceState(fileName, resourceFileType);
             }
@@ -257,7 +265,7 @@ namespace GarneVio.RemoteServices
         public bool IsShutdownNeeded()
         {
             bool result = false;
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 result = subscriber.IsShutdownNeeded();
             }
@@ -268,7 +276,7 @@ namespace GarneVio.RemoteServices
         public bool IsShutdownChecked()
         {
             bool result = false;
-            foreach (IRemoteServiceCallbacks subscriber in Subscribers)
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 result = subscriber.IsShutdownChecked();
             }
@@ -304,7 +312,7 @@ namespace GarneVio.RemoteServices
 
         public void Dispose()
         {
-            foreach (IRemoteServiceCallbacks subscriber in new List<IRemoteServiceCallbacks>(Subscribers))
+            foreach (IRemoteServiceCallbacks subscriber in GetSubscribersSnapshot())
             {
                 Unsubscribe(subscriber);
             }
