@@ -702,6 +702,7 @@ namespace GarneVio.Resources
 
         public ImageList GetViewImageList(string key)
         {
+            Image[] cachedImages;
             lock (imageLists)
             {
                 if (!imageLists.ContainsKey(key))
@@ -717,10 +718,11 @@ namespace GarneVio.Resources
                     }
                     imageLists.Add(key, images);
                 }
+                cachedImages = imageLists[key].ToArray();
             }
             ImageList result = new ImageList();
             ResourceManager.Instance.SetImageListProperties(key, result);
-            result.Images.AddRange(imageLists[key].ToArray());
+            result.Images.AddRange(cachedImages);
 
             return result;
         }
