@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Resources;
 using System.Windows.Forms;
 using System.Security;
+using System.Runtime.InteropServices;
 
 using GarneVio.Resources.Interfaces;
 
@@ -42,6 +43,24 @@ namespace GarneVio.Resources
         readonly ResourceSet resourceSet;
         readonly Assembly executingAssembly = Assembly.GetExecutingAssembly();
 
+        [DllImport("mscoree.dll", CharSet = CharSet.Unicode)]
+        [return: MarshalAs(UnmanagedType.U1)]
+        private static extern bool StrongNameSignatureVerificationEx(string wszFilePath, [MarshalAs(UnmanagedType.U1)] bool fForceVerification, [MarshalAs(UnmanagedType.U1)] ref bool pfWasVerified);
+
+        // Verifies the strong-name signature where the runtime offers the check (mscoree.dll); Mono has none.
+        private static bool IsSignatureValid(string path)
+        {
+            try
+            {
+                var wasVerified = false;
+                return StrongNameSignatureVerificationEx(path, true, ref wasVerified);
+            }
+            catch (DllNotFoundException)
+            {
+                return true;
+            }
+        }
+
         #endregion Private Fields
 
         #region Constructors
@@ -65,7 +84,7 @@ namespace GarneVio.Resources
             var authenticationKey = Convert.ToBase64String(resourceLibraryKey);
 
             //make sure we are loading an authenticated resource library assembly
-            if(!authenticationKey.Equals(resourceKey))
+            if(!authenticationKey.Equals(resourceKey) || !IsSignatureValid(resourceLibraryPath))
                 throw new SecurityException("Resources assembly cannot be authenticated.");
 
             var resourceLibraryAssembly = Assembly.LoadFrom(resourceLibraryPath);
