@@ -113,9 +113,10 @@ namespace GarneVio.Service.Business.BaasConversion
 			var loginData = new PostLoginJson(username, password);
 			request.WriteData(loginData.ToString());
 
-			var response = (HttpWebResponse)request.GetResponse();
-
-			return response.Cookies;
+			using (var response = (HttpWebResponse)request.GetResponse())
+			{
+				return response.Cookies;
+			}
 		}
 
 		public CookieCollection PostActivateOrLoginRequest(int userId, string username, string password,
@@ -130,6 +131,7 @@ namespace GarneVio.Service.Business.BaasConversion
 				var httpWebResponse = e.Response as HttpWebResponse;
 				if (httpWebResponse != null && httpWebResponse.StatusCode == LockedStatusCode)
 				{
+					httpWebResponse.Close();
 					PostActivateRequest(userId, username, password);
 					return PostLoginRequest(username, password);
 				}
@@ -390,9 +392,10 @@ namespace GarneVio.Service.Business.BaasConversion
 			var loginData = new PostLoginJson(username, password);
 			request.WriteData(loginData.ToString());
 
-			var response = (HttpWebResponse)request.GetResponse();
-
-			return response.Cookies;
+			using (var response = (HttpWebResponse)request.GetResponse())
+			{
+				return response.Cookies;
+			}
 		}
 
 		public ComputerMigrationInfo GetComputerMigrationStatus()
@@ -635,13 +638,15 @@ namespace GarneVio.Service.Business.BaasConversion
 
 			request.WriteData(bpa.ToString());
 
-			request.GetResponse();
+			using (request.GetResponse())
+			{
+			}
 		}
 
 		public GetResourcesJson GetReoueces()
 		{
 			string url = String.Format(@"/api/ams/{0}/resources?recursive=5", Host);
-			url = string.Format(@"{0}/{1}", BackupConsoleUri, url);
+			url = string.Format(@"{0}{1}", BackupConsoleUri, url);
 			var request = new BaasRequest(url, @"GET", "*/*");
 			request.AddCookie("session", Session);
 
