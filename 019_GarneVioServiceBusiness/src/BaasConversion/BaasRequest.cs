@@ -49,7 +49,7 @@ namespace GarneVio.Service.Business.BaasConversion
         {
             Payload = postData;
 
-            byte[] byteArray = Encoding.ASCII.GetBytes(postData);
+            byte[] byteArray = Encoding.UTF8.GetBytes(postData);
 
             HttpWebRequest.ContentLength = byteArray.Length;
 
