@@ -76,12 +76,12 @@ namespace GarneVio.Service.Business.BaasConversion
                 }
             }
 
-            sqlTaskConversion.SetSource(planId);
-            
             if (planId == null)
             {
                 throw new ApplicationException("Plan is null for the task: ");
             }
+
+            sqlTaskConversion.SetSource(planId);
         }
 
         /// <summary>
@@ -217,7 +217,7 @@ namespace GarneVio.Service.Business.BaasConversion
                         var orderedStart = orderedTimes.First().GetDateTime();
                         var orderedEnd = orderedTimes.Last().GetDateTime();
                         var diffSecinds = (orderedEnd - orderedStart).TotalSeconds;
-                        var intervalSeconds = (int)(diffSecinds / scheduler.MultiTimes.Count);
+                        var intervalSeconds = (int)(diffSecinds / (scheduler.MultiTimes.Count - 1));
 
                         ////Rounding because utils uses minutes and number of minutes should be dividable by 60 
                         //so we will use round interval to 1 min = 60 seconds and if equal or more to 60 seconds then rounded to hour
@@ -228,7 +228,7 @@ namespace GarneVio.Service.Business.BaasConversion
                         }
 
                         scheme.Schedule.Type = "hourly";
-                        scheme.Schedule.RepeatInterval = new RepeatInterval { Type = "minutues", Value = intervalSeconds };
+                        scheme.Schedule.RepeatInterval = new RepeatInterval { Type = "minutes", Value = intervalSeconds / 60 };
                         scheme.Schedule.From = new SchemeTime { Hour = orderedStart.Hour, Minute = orderedStart.Minute };
                         scheme.Schedule.To = new SchemeTime { Hour = orderedEnd.Hour, Minute = orderedEnd.Minute };
                     }
@@ -398,13 +398,20 @@ namespace GarneVio.Service.Business.BaasConversion
             {
                 var fileRootMergedId = HttpUtility.UrlEncode(computerId) + "\\" + HttpUtility.UrlEncode(resultId);
                 var datum = baasClient.GetResources(fileRootMergedId, "children", username, password);
+                var found = false;
                 foreach (var d in datum.Data)
                 {
                     if (d.Name.Equals(pathPart, StringComparison.OrdinalIgnoreCase))
                     {
                         resultId = d.Id;
+                        found = true;
                         break;
                     }
+                }
+
+                if (!found)
+                {
+                    throw new ApplicationException(string.Format("Path part not found: {0}", pathPart));
                 }
             }
 
