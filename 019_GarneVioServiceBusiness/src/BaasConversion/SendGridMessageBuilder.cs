@@ -68,10 +68,10 @@ namespace GarneVio.Service.Business.BaasConversion
            string subject = "{\"filters\" : {\"templates\" : {\"settings\" : {\"enable\" : \"1\",\"template_id\" : \"[TEMPLATEID]\"}}},\"sub\" : {\"%userFullName%\" : [\"[FULLNAME]\"],\"%login%\" : [\"[LOGIN]\"],\"%url%\" : [\"[BORISURI]\"],\"%serviceName%\" : [\"[SERVICENAME]\"]}}";
 
             subject = subject.Replace("[TEMPLATEID]", "<SENDGRID_TEMPLATE_ID>").
-                              Replace("[FULLNAME]", userFullname).
-                              Replace("[LOGIN]", login).
-                              Replace("[BORISURI]", uri).
-                              Replace("[SERVICENAME]", serviceName);
+                              Replace("[FULLNAME]", EscapeJson(userFullname)).
+                              Replace("[LOGIN]", EscapeJson(login)).
+                              Replace("[BORISURI]", EscapeJson(uri)).
+                              Replace("[SERVICENAME]", EscapeJson(serviceName));
 
            AddFormData(guid, "x-smtpapi", subject);
 
@@ -113,7 +113,7 @@ namespace GarneVio.Service.Business.BaasConversion
         /// </summary>
         private void WritePayloadToRequest()
         {
-            var buffer = Encoding.ASCII.GetBytes(payload.ToString());
+            var buffer = Encoding.UTF8.GetBytes(payload.ToString());
             httpWebRequest.ContentLength = buffer.Length;
 
             using (var reqStream = httpWebRequest.GetRequestStream())
@@ -141,6 +141,16 @@ namespace GarneVio.Service.Business.BaasConversion
             payload.AppendLine(string.Format("Content-Disposition: form-data; name={0}", formdataName));
             payload.AppendLine(string.Empty);
             payload.AppendLine(data);
+        }
+
+        /// <summary>
+        /// Escapes a value for use inside a JSON string literal.
+        /// </summary>
+        /// <param name="value">The value to escape.</param>
+        /// <returns>The escaped value.</returns>
+        private static string EscapeJson(string value)
+        {
+            return value == null ? null : value.Replace("\\", "\\\\").Replace("\"", "\\\"");
         }
     }
 }
