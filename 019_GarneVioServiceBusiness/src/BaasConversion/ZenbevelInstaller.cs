@@ -262,11 +262,14 @@ namespace GarneVio.Service.Business.BaasConversion
             LoggerService.LogInformation("Run: " + maskedArguments);
             RetryProcessHelper.LogMessage("Run: " + maskedArguments);
             Singleton<AlnotroLogging>.Instance.LogInfo("Run: " + maskedArguments);
-            proc.StartInfo.Arguments = arguments;
-            proc.Start();
-            proc.WaitForExit();
-            RetryProcessHelper.LogMessage("Exit code: " + proc.ExitCode);
-            return proc.ExitCode;
+            using (proc)
+            {
+                proc.StartInfo.Arguments = arguments;
+                proc.Start();
+                proc.WaitForExit();
+                RetryProcessHelper.LogMessage("Exit code: " + proc.ExitCode);
+                return proc.ExitCode;
+            }
         }
 
         private static string EscapeMsiPropertyValue(string value)
@@ -292,7 +295,7 @@ namespace GarneVio.Service.Business.BaasConversion
             var items = updatePackageUri.Split('/').ToList();
             if (items.Count > 0)
             {
-                items.Remove(items.Last());
+                items.RemoveAt(items.Count - 1);
             }
             items.Add(packageFilename);
             var res = String.Join("/", items);
