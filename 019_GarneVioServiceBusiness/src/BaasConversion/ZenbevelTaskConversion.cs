@@ -107,7 +107,14 @@ namespace GarneVio.Service.Business.BaasConversion
                 RetryProcessHelper.LogMessage($"Exception Failed to convert task: {taskName}");
                 Singleton<AlnotroLogging>.Instance.LogInfo($"Exception Failed to convert task: {taskName}");
 
-				Rollback(baasClient, Singleton<SchedulerService>.Instance.Tasks);
+				try
+				{
+					Rollback(baasClient, Singleton<SchedulerService>.Instance.Tasks);
+				}
+				catch (Exception)
+				{
+					// already logged inside Rollback; continue with plugin task rollback
+				}
 
 			    Rollback(baasClient, createdPluginTasks);
 
@@ -422,10 +429,19 @@ namespace GarneVio.Service.Business.BaasConversion
 
         private static bool MmsServiceRunning()
         {
-            var sc = new ServiceController("MMS");
-            RetryProcessHelper.LogMessage("MmsServiceRunning: Status: " + sc.Status);
-            Singleton<AlnotroLogging>.Instance.LogInfo("MmsServiceRunning: Status: " + sc.Status);
-            return sc.Status == ServiceControllerStatus.Running;
+            try
+            {
+                using (var sc = new ServiceController("MMS"))
+                {
+                    RetryProcessHelper.LogMessage("MmsServiceRunning: Status: " + sc.Status);
+                    Singleton<AlnotroLogging>.Instance.LogInfo("MmsServiceRunning: Status: " + sc.Status);
+                    return sc.Status == ServiceControllerStatus.Running;
+                }
+            }
+            catch (InvalidOperationException)
+            {
+                return false;
+            }
         }
 
         private static PostBackupPlanJson CreateBackupPlanInBaaS(BaasClient baasClient, string encryptionKey, SchedulePluginTaskDo task, string computerName)
@@ -839,7 +855,7 @@ namespace GarneVio.Service.Business.BaasConversion
                         var sortedTimes = multipleDailyScheduler.MultiTimes.OrderBy(time => time.GetDateTime()).ToList();
                         var minTime = sortedTimes.First().GetDateTime();
                         var maxTime = sortedTimes.Last().GetDateTime();
-                        var timeInterval = (int)((maxTime - minTime).TotalSeconds / multipleDailyScheduler.MultiTimes.Count);
+                        var timeInterval = (int)((maxTime - minTime).TotalSeconds / (multipleDailyScheduler.MultiTimes.Count - 1));
                         timeInterval = timeInterval - timeInterval % 60;
                         if (timeInterval > 3600)
                         {
@@ -936,9 +952,25 @@ namespace GarneVio.Service.Business.BaasConversion
                     {6, BackupPlan.Enums.Days.Saturday},
                 };
 
+                Dictionary<int, BackupPlan.Enums.Weeks> weekMap = new Dictionary<int, BackupPlan.Enums.Weeks>()
+                {
+                    {0, BackupPlan.Enums.Weeks.First},
+                    {1, BackupPlan.Enums.Weeks.Second},
+                    {2, BackupPlan.Enums.Weeks.Third},
+                    {3, BackupPlan.Enums.Weeks.Fourth},
+                };
+
                 postBackupPlan.Data.Scheme.Parameters.BackupSchedule.Schedule.Alarms = new[]
                 {
                     new BackupPlan.Alarm((int)dayMap[(byte)monthlyScheduler.StartDay], monthlyScheduler.StartHour, monthlyScheduler.StartMinute)
+                    {
+                        Calendar = new BackupPlan.Calendar
+                        {
+                            Days = (int)dayMap[(byte)monthlyScheduler.StartDay],
+                            Weeks = (int)weekMap[monthlyScheduler.StartWeek],
+                            Type = "monthlyDayOfWeek"
+                        }
+                    }
                 };
             }
 
@@ -969,7 +1001,7 @@ namespace GarneVio.Service.Business.BaasConversion
                     var sortedTimes = multipleDailyScheduler.MultiTimes.OrderBy(t => t.GetDateTime()).ToList();
                     var minTime = sortedTimes.First().GetDateTime();
                     var maxTime = sortedTimes.Last().GetDateTime();
-                    var timeInterval = (int)((maxTime - minTime).TotalSeconds / multipleDailyScheduler.MultiTimes.Count);
+                    var timeInterval = (int)((maxTime - minTime).TotalSeconds / (multipleDailyScheduler.MultiTimes.Count - 1));
                     timeInterval = timeInterval - timeInterval % 60;
                     if (timeInterval > 3600)
                     {
