@@ -58,6 +58,7 @@ namespace GarneVio.Service.Business
             {
                 ApplicationStatus.Instance.IsConnected = false;
                 EventLogWriter.WriteWarning("Error during execution of the threaded method 'DoCheckOnlineStatus'", exception, LogAction.DoCheckOnlineStatus, LogType.UNHANDLED_EXCEPTION);
+                this.checkOnlineStatusTimer.Change(waitTime > 0 ? waitTime : 1000 * 5, -1);
             }
         }
 
@@ -78,7 +79,7 @@ namespace GarneVio.Service.Business
                     case 3 :
                         timeToWait = 1000 * 60 * 5; break;
                     default:
-                        timeToWait = waitTime * 2; break;
+                        timeToWait = waitTime > int.MaxValue / 2 ? waitTime : waitTime * 2; break;
                 }
             return timeToWait;
         }
@@ -130,7 +131,7 @@ namespace GarneVio.Service.Business
             }
         }
 
-        public void RefreshAccountInfo(bool retry = true)
+        public void RefreshAccountInfo(bool retry = true, bool throwOnFailure = false)
         {
             try
             {
@@ -146,8 +147,10 @@ namespace GarneVio.Service.Business
                     Singleton<CommunicationService>.Instance.RefreshService(
                         Singleton<ServiceSettingsEngine>.Instance.Settings.Account.UserName,
                         Singleton<ServiceSettingsEngine>.Instance.Settings.Account.Password);
-                    this.RefreshAccountInfo(false);
+                    this.RefreshAccountInfo(false, throwOnFailure);
                 }
+                else if (throwOnFailure)
+                    throw;
             }
         }
 
@@ -176,7 +179,7 @@ namespace GarneVio.Service.Business
                     timeoutOverride.Value = 4000 * (i + 1);
                     try
                     {
-                        this.RefreshAccountInfo();
+                        this.RefreshAccountInfo(true, true);
                         this.DoCheckMessage();
                         isConnected = true;
                     }
