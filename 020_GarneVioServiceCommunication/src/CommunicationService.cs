@@ -63,6 +63,7 @@ namespace GarneVio.Service.Communication
         public void SetNewPassword(string newPassword)
         {
             UserPassword = newPassword;
+            Interlocked.Increment(ref credentialsVersion);
         }
 
         public bool RefreshService(bool force)
@@ -98,6 +99,7 @@ namespace GarneVio.Service.Communication
 
             UserName = userName;
             UserPassword = userPassword;
+            Interlocked.Increment(ref credentialsVersion);
             
             this.RestartService();
 
@@ -211,7 +213,9 @@ namespace GarneVio.Service.Communication
                 Exception exception = null;
                 if (!TrySignIn(userName, password, false, out exception))
                 {
-                    result = ChangePasswordResult.WrongCurrentPassword;
+                    result = exception is TimeoutException || exception is EndpointNotFoundException || exception is WebException
+                                 ? ChangePasswordResult.Failed
+                                 : ChangePasswordResult.WrongCurrentPassword;
                 }
                 else
                 {
@@ -259,6 +263,8 @@ namespace GarneVio.Service.Communication
         }
 
         [ThreadStatic] private static IGarneVioServiceClient service;
+        [ThreadStatic] private static int serviceCredentialsVersion;
+        private static int credentialsVersion;
         public static IGarneVioServiceClient Service
         {
             get
@@ -267,11 +273,13 @@ namespace GarneVio.Service.Communication
                 {
                     service = GarneVioServiceFactory.Instance.NewGarneVioServiceClient(ServerUrl, UserName, UserPassword);
                     service.InitResponseTracking(LogsFolder, TrackResponses);
+                    serviceCredentialsVersion = Thread.VolatileRead(ref credentialsVersion);
                     
                 }
                 else
                 {
-                    if (service.State == CommunicationState.Faulted || service.State == CommunicationState.Closed)
+                    if (service.State == CommunicationState.Faulted || service.State == CommunicationState.Closed ||
+                        serviceCredentialsVersion != Thread.VolatileRead(ref credentialsVersion))
                     {
                         try
                         {
@@ -291,6 +299,7 @@ namespace GarneVio.Service.Communication
                         {
                             service = GarneVioServiceFactory.Instance.NewGarneVioServiceClient(ServerUrl, UserName, UserPassword);
                             service.InitResponseTracking(LogsFolder, TrackResponses);
+                            serviceCredentialsVersion = Thread.VolatileRead(ref credentialsVersion);
                         }
                     }
                 }
@@ -315,6 +324,7 @@ namespace GarneVio.Service.Communication
             LogsFolder = logsFolder;
             TrackResponses = trackResponses;
             ServerUrl = url;
+            Interlocked.Increment(ref credentialsVersion);
             ServerService.InitServerService(url, timeout);
 
             CommunicationService.Instance.RestartService();
@@ -347,11 +357,11 @@ namespace GarneVio.Service.Communication
             float dataRate = 0;
             for (int i = 0; i < 10; i++)
             {
-                long startTicks = Environment.TickCount;
+                long startTicks = System.Diagnostics.Stopwatch.GetTimestamp();
                 long bytes = Service.GetRequestSize(new byte[30000]);
-                long ticks = Environment.TickCount;
+                long ticks = System.Diagnostics.Stopwatch.GetTimestamp();
                 bytes += Service.GetResponseLength("GetRequestSize");
-                dataRate += (float)bytes / (ticks - startTicks);
+                dataRate += (float)bytes / ((ticks - startTicks) * 1000f / System.Diagnostics.Stopwatch.Frequency);
             }
             
             

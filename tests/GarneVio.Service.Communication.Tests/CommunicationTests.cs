@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using GarneVio.Client.Shared.SystemCore.Win32;
 using GarneVio.Entities.Settings;
 using GarneVio.KnownObjects.Framework;
@@ -47,6 +48,23 @@ namespace GarneVio.Service.Communication.Tests
             Assert.True(Singleton<CommunicationService>.Instance.TrySignIn(ServerFixture.User, ServerFixture.Password, false, out error));
             Assert.False(Singleton<CommunicationService>.Instance.TrySignIn(ServerFixture.User, "wrong", false, out error));
             Assert.Contains("BAWS015002", error.Message);
+        }
+
+        [Fact]
+        public void NewCredentialsReachTheClientOfAnotherThread()
+        {
+            Assert.True(CommunicationService.Service.CheckServer("5.0.0.0"));
+            var other = new Thread(() => Singleton<CommunicationService>.Instance.RefreshService(ServerFixture.User, "wrong"));
+            other.Start();
+            other.Join();
+            try
+            {
+                Assert.Contains("BAWS015002", Assert.ThrowsAny<Exception>(() => CommunicationService.Service.CheckServer("5.0.0.0")).Message);
+            }
+            finally
+            {
+                Singleton<CommunicationService>.Instance.RefreshService(ServerFixture.User, ServerFixture.Password);
+            }
         }
 
         [Fact]
