@@ -25,7 +25,7 @@ namespace GarneVio.Service.Communication
         /// <param name="message">Message to write</param>
         public static void LogMessage(string message)
         {
-            Log.InfoFormat(message);
+            Log.Info(message);
         }
 
         /// <summary>
