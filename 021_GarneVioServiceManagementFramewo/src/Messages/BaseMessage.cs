@@ -36,8 +36,20 @@ namespace GarneVio.Service.ManagementFramework.Notifications.Messages
         public BaseMessage(EventCode code)
         {
             EventDate = DateTime.Now;
-            Id = EventDate.Ticks;
+            Id = NextId(EventDate.Ticks);
             EventCode = code;
+        }
+
+        private static readonly object _idLock = new object();
+        private static long _lastId;
+
+        private static long NextId(long ticks)
+        {
+            lock (_idLock)
+            {
+                _lastId = Math.Max(ticks, _lastId + 1);
+                return _lastId;
+            }
         }
         
     }
