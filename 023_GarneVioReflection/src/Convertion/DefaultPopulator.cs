@@ -29,7 +29,7 @@ namespace GarneVio.Reflection.Convertion
 			object value= null;
 			if(type != null)
 			{
-				value = ((IConvertible) control.Text).ToType(type, CultureInfo.InvariantCulture);
+				value = ((IConvertible) control.Text).ToType(type, CultureInfo.CurrentCulture);
 			}
 			return value;
 		}
