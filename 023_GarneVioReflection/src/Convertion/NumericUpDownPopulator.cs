@@ -25,24 +25,24 @@ namespace GarneVio.Reflection.Convertion
 				}
 				if((control as NumericUpDown).DecimalPlaces == 0)
 				{
-					if(convertible.ToInt32(CultureInfo.CurrentCulture) > (control as NumericUpDown).Maximum)
+					if(Decimal.Round(convertible.ToDecimal(CultureInfo.CurrentCulture)) > (control as NumericUpDown).Maximum)
 					{
 						number= (control as NumericUpDown).Maximum;
 					}
-					else if(convertible.ToInt32(CultureInfo.CurrentCulture) < (control as NumericUpDown).Minimum)
+					else if(Decimal.Round(convertible.ToDecimal(CultureInfo.CurrentCulture)) < (control as NumericUpDown).Minimum)
 					{
 						number= (control as NumericUpDown).Minimum;
 					}
 					else
 					{
-						number = convertible.ToInt32(CultureInfo.CurrentCulture);
+						number = Decimal.Round(convertible.ToDecimal(CultureInfo.CurrentCulture));
 					}
 				}
 				else
 				{
 					string groupSeparator = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyGroupSeparator;
 					string decimalSeparator = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
-					decimal dec= Decimal.Parse( value.ToString().Replace(groupSeparator, decimalSeparator));
+					decimal dec= Decimal.Parse( value.ToString().Replace(groupSeparator, string.Empty));
 					if(dec > (control as NumericUpDown).Maximum)
 					{
 						number= (control as NumericUpDown).Maximum;
@@ -57,7 +57,7 @@ namespace GarneVio.Reflection.Convertion
 					}
 				}
 			}
-			(control as NumericUpDown).Value= number;
+			(control as NumericUpDown).Value= Math.Max((control as NumericUpDown).Minimum, Math.Min((control as NumericUpDown).Maximum, number));
 		}
 
 		object IPopulator.Retreave(Control control, Type type)
