@@ -428,6 +428,7 @@ namespace GarneVio.Reflection.Serialization
             ReflectingMembers oldReflectionFlags = this.ReflectionFlags;
             try
             {
+                this.ReflectionFlags = ClassStorageAttribute.GetObjectStorageReflectionFlags(instance);
                 if (((short)(this.ReflectionFlags & ReflectingMembers.Fields)) > 0)
                 {
                     this.ReadObjectFields(instance, instance.GetType().GetFields(this.BindingFlags), root);                    
@@ -520,7 +521,14 @@ namespace GarneVio.Reflection.Serialization
                 SerializationKeyContainer[] keys;
                 if (!this.StorageProvider.SelectSubKeys(this.RootKey, storagePath, out keys)) return false;
 
-                return this.DoReadMembers(obj, member, elementType, keys);
+                try
+                {
+                    return this.DoReadMembers(obj, member, elementType, keys);
+                }
+                finally
+                {
+                    foreach (SerializationKeyContainer key in keys) key.Dispose();
+                }
             }
 
             protected virtual bool WriteMembers(object obj, MemberInfo member)
@@ -540,7 +548,14 @@ namespace GarneVio.Reflection.Serialization
                 SerializationKeyContainer[] keys;
                 if (!this.StorageProvider.CreateSubKeys(this.RootKey, storagePath, out keys, collection.Count)) return false;
                 
-                return this.DoWriteMembers(obj, member, elementType, keys, collection);
+                try
+                {
+                    return this.DoWriteMembers(obj, member, elementType, keys, collection);
+                }
+                finally
+                {
+                    foreach (SerializationKeyContainer key in keys) key.Dispose();
+                }
             }
 
             protected virtual bool DoWriteMembers(object obj, MemberInfo member, Type elementType, SerializationKeyContainer[] keys, ICollection collection)
@@ -560,7 +575,7 @@ namespace GarneVio.Reflection.Serialization
                         txtVal = (val != null ? val.ToString() : string.Empty);
                         this.ParentSerializer.DoWriteInlineValue(member, txtVal, key);
                     }
-                    else
+                    else if (val != null)
                     {
                         this.ParentSerializer.DoWriteObjectMembers(val, key);
                     }
