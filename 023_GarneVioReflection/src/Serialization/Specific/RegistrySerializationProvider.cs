@@ -72,7 +72,7 @@ namespace GarneVio.Reflection.Serialization.Specific
             if (xParentKey == null)
                 return false;
 
-            xParentKey.DeleteSubKeyTree(subPath);
+            xParentKey.DeleteSubKeyTree(subPath, false);
 
             return (xParentKey.OpenSubKey(subPath, false) == null);
         }
