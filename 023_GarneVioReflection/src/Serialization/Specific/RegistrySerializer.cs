@@ -26,8 +26,11 @@ namespace GarneVio.Reflection.Serialization.Specific
             if (xKey == null)
                 return;
 
-            RegistrySerializer xSerializer = new RegistrySerializer(xKey);
-            xSerializer.DoReadObject(obj);
+            using (xKey)
+            {
+                RegistrySerializer xSerializer = new RegistrySerializer(xKey);
+                xSerializer.DoReadObject(obj);
+            }
         }
 
         public static void WriteObject(object obj)
@@ -37,9 +40,11 @@ namespace GarneVio.Reflection.Serialization.Specific
             RegistryKey xRootKey = RegistryStorageAttribute.GetObjectStorageKey(obj);
             string xStoragePath = RegistryStorageAttribute.GetObjectStoragePath(obj);
 
-            RegistryKey xKey = xRootKey.CreateSubKey(xStoragePath);
-            RegistrySerializer xSerializer = new RegistrySerializer(xKey);
-            xSerializer.DoWriteObject(obj);
+            using (RegistryKey xKey = xRootKey.CreateSubKey(xStoragePath))
+            {
+                RegistrySerializer xSerializer = new RegistrySerializer(xKey);
+                xSerializer.DoWriteObject(obj);
+            }
         }
 
         #endregion
