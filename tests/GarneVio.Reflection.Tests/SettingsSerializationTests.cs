@@ -17,6 +17,12 @@ namespace GarneVio.Reflection.Tests
         [ElementStorage("Folder", "System.String")] public List<string> Folders = new List<string>();
     }
 
+    [XmlClassStorage("Test.xml", "GarneVio/Other")]
+    public class XmlOtherSettings
+    {
+        public string Name;
+    }
+
     [RegistryStorage("ReflectionTests", @"Software\GarneVioTests", RootRegistryKey.CurrentUser)]
     public class RegistryTestSettings : BaseSettings
     {
@@ -37,6 +43,7 @@ namespace GarneVio.Reflection.Tests
             var saved = new XmlTestSettings { Server = "http://127.0.0.1", Port = 8080, Password = "secret", Folders = { @"C:\Data", @"D:\Docs" } };
             XmlSerializer.WriteObject(saved, file);
             Assert.DoesNotContain("secret", File.ReadAllText(file));
+            XmlSerializer.WriteObject(new XmlOtherSettings { Name = "other" }, file);
 
             var read = new XmlTestSettings();
             XmlSerializer.ReadObject(read, file);

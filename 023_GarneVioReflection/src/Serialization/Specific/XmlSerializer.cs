@@ -116,6 +116,18 @@ namespace GarneVio.Reflection.Serialization.Specific
                         try
                         {
                             XmlDocument xDocument = new XmlDocument();
+                            xDocument.XmlResolver = null;
+                            if (fs.Length > 0)
+                            {
+                                try
+                                {
+                                    xDocument.Load(fs);
+                                }
+                                catch (XmlException)
+                                {
+                                    xDocument = new XmlDocument();
+                                }
+                            }
                             XmlElement xElement = WriteObject(obj, xDocument);
                             if (xElement != null)
                             {
