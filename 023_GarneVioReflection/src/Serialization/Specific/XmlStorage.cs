@@ -169,6 +169,7 @@ namespace GarneVio.Reflection.Serialization.Specific
         {
             this.FileName = fileName;
             this.RootPath = rootPath;
+            this.fileFolderPath = Win32Helper.GetClientApplicationData();
         }
 
         public static XmlClassStorageAttribute GetObjectStorageAttribute(object obj)
@@ -200,7 +201,7 @@ namespace GarneVio.Reflection.Serialization.Specific
             if (xAttribute == null)
                 return obj.GetType().Name;
 
-            return xAttribute.RootPath;
+            return xAttribute.RootPath ?? obj.GetType().Name;
         }
 
         public static bool IsObjectStoragePathRelative(object obj)
