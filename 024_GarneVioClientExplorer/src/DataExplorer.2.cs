@@ -52,7 +52,7 @@ namespace GarneVio.Client.Explorer
                 }
             }
 
-            if (isSelected)
+            if (isSelected && !isUnselected)
             {
                 DeleteAllSqlResourcesRelatedToSqlServer(resource);
 
@@ -92,7 +92,7 @@ namespace GarneVio.Client.Explorer
             string cleanResource = cleanPath[0] + "\\"+ cleanPath[1] + "\\" + cleanPath[2];
 
             for (int i = sqlServerResources.Count - 1; i >= 0; i--)
-                if (sqlServerResources[i].ToString().StartsWith(cleanResource))
+                if (sqlServerResources[i].ToString() == cleanResource || sqlServerResources[i].ToString().StartsWith(cleanResource + "\\"))
                     sqlServerResources.RemoveAt(i);
         }
 

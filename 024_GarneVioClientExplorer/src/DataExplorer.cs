@@ -556,7 +556,7 @@ namespace GarneVio.Client.Explorer
                         ret = i;
                     }
                 }
-                else if (sqlServerResources[i].ToString().StartsWith(fullPath))
+                else if (sqlServerResources[i].ToString().StartsWith(fullPath + "\\"))
                 {
                     ret = i;
                 }
