@@ -457,7 +457,7 @@ namespace GarneVio.Client.Explorer
                 updateState = true;
             }
 
-            if (!updateState && item != null && item.Metadata.Mailboxes.Count > 0)
+            if (!updateState && item != null && item.Metadata != null && item.Metadata.Mailboxes.Count > 0)
             {
                 foreach (ExchangeStoreMetadataItem mailBox in item.Metadata.Mailboxes)
                 {
