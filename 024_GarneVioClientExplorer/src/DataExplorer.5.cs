@@ -380,8 +380,8 @@ namespace GarneVio.Client.Explorer
                     }
                 
                         lvi.SubItems.Add(child.TypeName);
-                        lvi.SubItems.Add(item.IsDisk ? string.Empty : child.CreationTime.ToString());
-                        lvi.SubItems.Add(item.IsDisk ? string.Empty : child.LastWriteTime.ToString());
+                        lvi.SubItems.Add(child.IsDisk ? string.Empty : child.CreationTime.ToString());
+                        lvi.SubItems.Add(child.IsDisk ? string.Empty : child.LastWriteTime.ToString());
                         // Add a pointer to the data structure
                         lvi.Tag = child;
 
@@ -615,7 +615,7 @@ namespace GarneVio.Client.Explorer
             }
             if (addParent && !parentCsh.Path.StartsWith(":"))
             {
-                string parentCshPath = parentCsh.Path + "\\";
+                string parentCshPath = parentCsh.Path.EndsWith("\\") ? parentCsh.Path : parentCsh.Path + "\\";
                 int resourcesNum = resources.Count;
                 for (int i = resourcesNum - 1; i > -1; i--)
                 {
