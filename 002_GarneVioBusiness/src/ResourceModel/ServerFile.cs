@@ -169,26 +169,8 @@ namespace GarneVio.Business.ResourceModel
                     };
                 }
             }
-            public void LoadResourceInfoFromFile(UInt32 versionNumber, string catalogXmlFilePath)
+            private void CollectFileNames(XmlNode node)
             {
-                VERSION version = this._mbn.Versions[versionNumber - 1];
-
-                this._computerName = version.ComputerName;
-                this._storeFolderName = version.StoreFolderName;
-
-                this._forMailboxes = version.ForMailboxes;
-                if (this._forMailboxes)
-                {
-                    this._mailboxFolderName = version.MailboxFolderName;
-                }
-                else
-                {
-                    this._publicFolderFolderName = version.PublicFolderFolderName;
-                }
-
-                this._catalogXmlDoc.Document.Load(catalogXmlFilePath);
-                XmlNode node = TrimCatalog(this._catalogXmlDoc.Document);
-
                 this._attachmentFiles = new System.Collections.ArrayList();
                 this._messageFiles = new System.Collections.ArrayList();
                 this._folderFiles = new System.Collections.ArrayList();
@@ -209,6 +191,28 @@ namespace GarneVio.Business.ResourceModel
                     this._attachmentFileNames = new string[this._attachmentFiles.Count];
                     this._attachmentFiles.CopyTo(this._attachmentFileNames);
                 }
+            }
+            public void LoadResourceInfoFromFile(UInt32 versionNumber, string catalogXmlFilePath)
+            {
+                VERSION version = this._mbn.Versions[versionNumber - 1];
+
+                this._computerName = version.ComputerName;
+                this._storeFolderName = version.StoreFolderName;
+
+                this._forMailboxes = version.ForMailboxes;
+                if (this._forMailboxes)
+                {
+                    this._mailboxFolderName = version.MailboxFolderName;
+                }
+                else
+                {
+                    this._publicFolderFolderName = version.PublicFolderFolderName;
+                }
+
+                this._catalogXmlDoc.Document.Load(catalogXmlFilePath);
+                XmlNode node = TrimCatalog(this._catalogXmlDoc.Document);
+
+                CollectFileNames(node);
             }
             public void DownloadResourceInfo(UInt32 versionNumber)
             {
@@ -254,26 +258,7 @@ namespace GarneVio.Business.ResourceModel
 
                     XmlNode node = TrimCatalog(this._catalogXmlDoc.Document);
 
-                    this._attachmentFiles = new System.Collections.ArrayList();
-                    this._messageFiles = new System.Collections.ArrayList();
-                    this._folderFiles = new System.Collections.ArrayList();
-                    CollectFiles(node);
-
-                    if (this._folderFiles.Count > 0)
-                    {
-                        this._folderFileNames = new string[this._folderFiles.Count];
-                        this._folderFiles.CopyTo(this._folderFileNames);
-                    }
-                    if (this._messageFiles.Count > 0)
-                    {
-                        this._messageFileNames = new string[this._messageFiles.Count];
-                        this._messageFiles.CopyTo(this._messageFileNames);
-                    }
-                    if (this._attachmentFiles.Count > 0)
-                    {
-                        this._attachmentFileNames = new string[this._attachmentFiles.Count];
-                        this._attachmentFiles.CopyTo(this._attachmentFileNames);
-                    }
+                    CollectFileNames(node);
                 }
                 finally
                 {
