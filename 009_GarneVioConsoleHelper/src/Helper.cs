@@ -5,6 +5,7 @@ namespace GarneVio.ConsoleHelper
     using System.Threading;
 
     using GarneVio.ConsoleHelper.Commands;
+    using GarneVio.Entities.Settings;
 
     public class Helper
     {
@@ -72,6 +73,40 @@ namespace GarneVio.ConsoleHelper
             }
 
             Thread.Sleep(8000);
+        }
+
+        /// <summary>
+        /// Stops the backup service while the settings are changed, makes them read-only again, and starts the
+        /// service again if it was running.
+        /// </summary>
+        public static void ChangeSettingsWithServiceStopped(Action change)
+        {
+            using (ServiceController service = new ServiceController("OnlineBackupService"))
+            {
+                bool mustStart = false;
+
+                if (service.Status != ServiceControllerStatus.Stopped)
+                {
+                    mustStart = true;
+                    service.Stop();
+                    WaitForStatus(service, ServiceControllerStatus.Stopped);
+                }
+
+                try
+                {
+                    change();
+                }
+                finally
+                {
+                    ServiceSettingsEngine.Instance.IsReadOnly = true;
+
+                    if (mustStart == true)
+                    {
+                        service.Start();
+                        WaitForStatus(service, ServiceControllerStatus.Running);
+                    }
+                }
+            }
         }
 
     }

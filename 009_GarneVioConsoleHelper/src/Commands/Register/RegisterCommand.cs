@@ -1,7 +1,6 @@
 namespace GarneVio.ConsoleHelper.Commands.Register
 {
     using System;
-    using System.ServiceProcess;
 
     using GarneVio.Business.Common;
     using GarneVio.ConsoleHelper.Base;
@@ -41,39 +40,17 @@ namespace GarneVio.ConsoleHelper.Commands.Register
                         throw new Exception();
                     }
 
-                    using (ServiceController service = new ServiceController("OnlineBackupService"))
+                    Helper.ChangeSettingsWithServiceStopped(() =>
                     {
-                        bool mustStart = false;
+                        SecretKeyService.StoreSecretKey(parameters.Key);
 
-                        if (service.Status != ServiceControllerStatus.Stopped)
-                        {
-                            mustStart = true;
-                            service.Stop();
-                            Helper.WaitForStatus(service, ServiceControllerStatus.Stopped);
-                        }
-
-                        try
-                        {
-                            SecretKeyService.StoreSecretKey(parameters.Key);
-
-                            ServiceSettingsEngine.Instance.IsReadOnly = false;
-                            ServiceSettingsEngine.Instance.Settings.Account.SecretKey = parameters.Key;
-                            ServiceSettingsEngine.Instance.Settings.Account.UserName = parameters.Login;
-                            ServiceSettingsEngine.Instance.Settings.Account.Password = parameters.Password;
-                            ServiceSettingsEngine.Instance.Settings.RedepositeEncryptionKey = false;
-                            ServiceSettingsEngine.Instance.Save();
-                        }
-                        finally
-                        {
-                            ServiceSettingsEngine.Instance.IsReadOnly = true;
-
-                            if (mustStart == true)
-                            {
-                                service.Start();
-                                Helper.WaitForStatus(service, ServiceControllerStatus.Running);
-                            }
-                        }
-                    }
+                        ServiceSettingsEngine.Instance.IsReadOnly = false;
+                        ServiceSettingsEngine.Instance.Settings.Account.SecretKey = parameters.Key;
+                        ServiceSettingsEngine.Instance.Settings.Account.UserName = parameters.Login;
+                        ServiceSettingsEngine.Instance.Settings.Account.Password = parameters.Password;
+                        ServiceSettingsEngine.Instance.Settings.RedepositeEncryptionKey = false;
+                        ServiceSettingsEngine.Instance.Save();
+                    });
                 }
                 else
                 {

@@ -8,7 +8,6 @@ namespace GarneVio.ConsoleHelper.Commands.Signin
     using GarneVio.GarneVioWebService.GarneVioServiceReference;
     using GarneVio.Business.Backuper;
     using GarneVio.Service.Communication;
-    using System.ServiceProcess;
     using GarneVio.KnownObjects;
     using System;
 
@@ -37,18 +36,8 @@ namespace GarneVio.ConsoleHelper.Commands.Signin
                         throw new Exception("Your Encryption Key needs to be minimum 6 and maximum 20 characters long!");
                     }
 
-                    ServiceController service = new ServiceController("OnlineBackupService");
-                    bool mustStart = false;
-
-                    try
+                    Helper.ChangeSettingsWithServiceStopped(() =>
                     {
-                        if (service.Status != ServiceControllerStatus.Stopped)
-                        {
-                            mustStart = true;
-                            service.Stop();
-                            Helper.WaitForStatus(service, ServiceControllerStatus.Stopped);
-                        }
-
                         ServiceSettingsEngine.Instance.IsReadOnly = false;
                         ServiceSettingsEngine.Instance.Settings.Account.SecretKey = parameters.Key;
                         ServiceSettingsEngine.Instance.Settings.Account.UserName = parameters.Login;
@@ -56,19 +45,7 @@ namespace GarneVio.ConsoleHelper.Commands.Signin
                         GarneVio.Business.Backuper.BackupHelper.ValidateEncryptionKey(CommunicationService.Service, LogAction.Signin);
                         ServiceSettingsEngine.Instance.Settings.RedepositeEncryptionKey = false;
                         ServiceSettingsEngine.Instance.Save();
-                    }
-                    finally
-                    {
-                        ServiceSettingsEngine.Instance.IsReadOnly = true;
-
-                        if (mustStart == true)
-                        {
-                            service.Start();
-                            Helper.WaitForStatus(service, ServiceControllerStatus.Running);
-                        }
-
-                        service.Dispose();
-                    }
+                    });
                 }
                 else
                 {
