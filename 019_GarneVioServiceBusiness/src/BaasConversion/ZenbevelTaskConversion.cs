@@ -766,6 +766,14 @@ namespace GarneVio.Service.Business.BaasConversion
             return taskName + taskId;
         }
 
+        private static readonly Dictionary<int, BackupPlan.Enums.Weeks> WeekMap = new Dictionary<int, BackupPlan.Enums.Weeks>()
+        {
+            {0, BackupPlan.Enums.Weeks.First},
+            {1, BackupPlan.Enums.Weeks.Second},
+            {2, BackupPlan.Enums.Weeks.Third},
+            {3, BackupPlan.Enums.Weeks.Fourth},
+        };
+
         private static void AddLocalBackupSchedule(PostBackupPlanJson postBackupPlan, SchedulePluginTaskDo task)
         {
             var hour = 0;
@@ -791,18 +799,10 @@ namespace GarneVio.Service.Business.BaasConversion
                     {6, BackupPlan.Enums.Days.Saturday}
                 };
 
-                Dictionary<int, BackupPlan.Enums.Weeks> weekMap = new Dictionary<int, BackupPlan.Enums.Weeks>()
-                {
-                    {0, BackupPlan.Enums.Weeks.First},
-                    {1, BackupPlan.Enums.Weeks.Second},
-                    {2, BackupPlan.Enums.Weeks.Third},
-                    {3, BackupPlan.Enums.Weeks.Fourth},
-                };
-
                 hour = monthlyScheduler.StartHour;
                 minute = monthlyScheduler.StartMinute;
                 calendar.Days = (int)dayMap[monthlyScheduler.StartDay];
-                calendar.Weeks = (int)weekMap[monthlyScheduler.StartWeek];
+                calendar.Weeks = (int)WeekMap[monthlyScheduler.StartWeek];
                 calendar.Type = "monthlyDayOfWeek";
             }
 
@@ -952,14 +952,6 @@ namespace GarneVio.Service.Business.BaasConversion
                     {6, BackupPlan.Enums.Days.Saturday},
                 };
 
-                Dictionary<int, BackupPlan.Enums.Weeks> weekMap = new Dictionary<int, BackupPlan.Enums.Weeks>()
-                {
-                    {0, BackupPlan.Enums.Weeks.First},
-                    {1, BackupPlan.Enums.Weeks.Second},
-                    {2, BackupPlan.Enums.Weeks.Third},
-                    {3, BackupPlan.Enums.Weeks.Fourth},
-                };
-
                 postBackupPlan.Data.Scheme.Parameters.BackupSchedule.Schedule.Alarms = new[]
                 {
                     new BackupPlan.Alarm((int)dayMap[(byte)monthlyScheduler.StartDay], monthlyScheduler.StartHour, monthlyScheduler.StartMinute)
@@ -967,7 +959,7 @@ namespace GarneVio.Service.Business.BaasConversion
                         Calendar = new BackupPlan.Calendar
                         {
                             Days = (int)dayMap[(byte)monthlyScheduler.StartDay],
-                            Weeks = (int)weekMap[monthlyScheduler.StartWeek],
+                            Weeks = (int)WeekMap[monthlyScheduler.StartWeek],
                             Type = "monthlyDayOfWeek"
                         }
                     }
