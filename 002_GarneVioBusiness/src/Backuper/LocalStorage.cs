@@ -72,15 +72,15 @@ namespace GarneVio.Business.Backuper
         public string GetFileVersionContent(string filePath, string fileName, int version = -1, Encoding encoding = null)
         {
             var fileVersion = GetFileVersion<LocalFileVersion>(filePath, fileName, version);
-            if (LocalBackupFullName != null && File.Exists(LocalBackupFullName) && fileVersion != null)
+            if (fileVersion == null)
+            {
+                return null;
+            }
+            if (LocalBackupFullName != null && File.Exists(LocalBackupFullName))
             {
                 ZipHelper.UnzipLocalBackupFile(LocalBackupFullName, LocalBackupRootPath,
                     Path.Combine(Path.Combine(Path.Combine(UserName, ComputerName), filePath), fileVersion.fileID),
                     TempFolder);
-            }
-            if (fileVersion == null)
-            {
-                return null;
             }
             var downloadFile = DownloadFile(filePath, fileName, fileVersion);
             if (downloadFile == null)

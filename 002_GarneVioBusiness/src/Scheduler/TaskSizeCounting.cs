@@ -259,7 +259,7 @@ namespace GarneVio.Business.Scheduler
         {
             if (shouldMap)
             {
-                hashForMap = Hashtable.Synchronized(new Hashtable());
+                hashForMap = new Hashtable();
                 RemapDrives(task);
             }
 

@@ -1153,9 +1153,6 @@ namespace GarneVio.Plugins.ExchangeServer
                     this.CurrentBackupFileBytesRead += dwAdvance;
                     this.TotalBytesRead += dwAdvance;
                 }
-
-                if (outputFile != null)
-                    output.Close();
             }
             finally
             {

@@ -196,21 +196,16 @@ namespace GarneVio.Business.Backuper.Plugins.ExchangeVss
 
                 if (allOk)
                 {
-                    if (!BackupExchangeFile(new CustomFileInfo(backupComponents), backupedFiles) ||
-                        !BackupExchangeFile(new CustomFileInfo(writerMetadata), backupedFiles))
+                    allOk = BackupExchangeFile(new CustomFileInfo(backupComponents), backupedFiles) &&
+                            BackupExchangeFile(new CustomFileInfo(writerMetadata), backupedFiles);
+                    if (allOk)
                     {
-                        wasAvailable = false;
-                        throw new ExchangeBackupFailedException("Failed to backup file.", this.Strategy.BackupInformation.CurrentFileBeingProcessed.Name);
-                    }
-
-                    IOHelper.SaveSerialized<BackupedVssExchangeFiles>(backupedFiles, pathBackup);
-                    if (!BackupExchangeFile(new CustomFileInfo(pathBackup), TotalSize, backupedFiles, false))
-                    {
-                        wasAvailable = false;
-                        throw new ExchangeBackupFailedException("Failed to backup file.", this.Strategy.BackupInformation.CurrentFileBeingProcessed.Name);
+                        IOHelper.SaveSerialized<BackupedVssExchangeFiles>(backupedFiles, pathBackup);
+                        allOk = BackupExchangeFile(new CustomFileInfo(pathBackup), TotalSize, backupedFiles, false);
                     }
                 }
-                else
+
+                if (!allOk)
                 {
                     wasAvailable = false;
                     throw new ExchangeBackupFailedException("Failed to backup file.", this.Strategy.BackupInformation.CurrentFileBeingProcessed.Name);
