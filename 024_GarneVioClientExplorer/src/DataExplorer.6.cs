@@ -198,8 +198,23 @@ namespace GarneVio.Client.Explorer
             else if (item.IsLink)
             {
                 ShellShortcut link = new ShellShortcut(item.Path);
-                FileInfo fLink = new FileInfo(link.GetLinkPath());
-                link.Dispose();
+                string linkPath;
+                try
+                {
+                    linkPath = link.GetLinkPath();
+                }
+                finally
+                {
+                    link.Dispose();
+                }
+                if (string.IsNullOrEmpty(linkPath))
+                    return;
+                FileInfo fLink = new FileInfo(linkPath);
+                if (fLink.Directory == null)
+                {
+                    GoToFolder(fLink.FullName);
+                    return;
+                }
                 GoToFolder(fLink.Directory.FullName);
                 GoToFile(fLink.Name);
             }
@@ -290,7 +305,7 @@ namespace GarneVio.Client.Explorer
                     BuildTree(dirs, e.Node);
 
                     //must be the desktop
-                    if (original.Path == ((CShItem)GetDesktopNode().Tag).Path)
+                    if (GetDesktopNode() != null && original.Path == ((CShItem)GetDesktopNode().Tag).Path)
                         AddSpecialFolders(Root);
 
                     //Mark new folder nodes with parents checkbox state

@@ -138,5 +138,38 @@ namespace GarneVio.Client.Forms.Tests
                 Directory.Delete(root, true);
             }
         }
+
+        [Fact]
+        public void OpeningAShortcutWithoutALocalTargetLeavesTheExplorerInItsFolder()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "explorer" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            Directory.CreateDirectory(root);
+            File.WriteAllBytes(Path.Combine(root, "printers.lnk"), new byte[0x4C]);
+            var explorer = new DataExplorer(new SettingsAdapter(() => UserProfileTypes.Professional, () => false, () => false, () => false, () => false)) { Dock = DockStyle.Fill };
+            var form = new Form();
+            form.Controls.Add(explorer);
+            form.Show();
+            try
+            {
+                explorer.PluginResourceTypeChanged += type => { };
+                explorer.Resources = new List<ResourceItem>();
+                explorer.Url = new ComboBox();
+                explorer.AddNetworkPlace(ShellDll.CSIDL.NETWORK);
+                explorer.ForceResourcesRefresh = true;
+                explorer.StartUpDirectory = StartupFolder.DesktopDirectory;
+                explorer.GoToFolder(root);
+                var filesView = (ListView)explorer.Controls.Find("filesView", true)[0];
+                filesView.Items.Cast<ListViewItem>().Single(i => i.Text.StartsWith("printers")).Selected = true;
+
+                typeof(Control).GetMethod("OnDoubleClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(filesView, new object[] { EventArgs.Empty });
+
+                Assert.Equal(root, explorer.GetSelectedPath());
+            }
+            finally
+            {
+                form.Close();
+                Directory.Delete(root, true);
+            }
+        }
     }
 }
