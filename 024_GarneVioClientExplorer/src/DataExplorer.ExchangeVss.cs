@@ -283,7 +283,7 @@ namespace GarneVio.Client.Explorer
             {
                 if (findChild)
                 {
-                    if (exchangeStoreResources[i].ToString().StartsWith(fullPath))
+                    if (exchangeStoreResources[i].ToString().StartsWith(fullPath + "\\"))
                     {
                         itemIndex = i;
                     }
@@ -778,28 +778,20 @@ namespace GarneVio.Client.Explorer
                     }
                 }
             }
-            if (allChildNodesChecked)
+            if (allChildNodesChecked && parentNode.Parent != null)
             {
                 size = this.exchangeStoreResources.Count;
                 string fullPath = ((PluginBackupItem)parentNode.Tag).FullPath;
                 for (int i = size - 1; i > -1; i--)
                 {
-                    if (((string)this.exchangeStoreResources[i]).StartsWith(fullPath))
+                    if (((string)this.exchangeStoreResources[i]).StartsWith(fullPath + "\\") || (string)this.exchangeStoreResources[i] == fullPath)
                     {
                         this.exchangeStoreResources.RemoveAt(i);
                         this.TaskModified = true;
                     }
                 }
 
-                if (parentNode.Parent != null)
-                {
-                    AddExchangeResourceToSchedule(parentNode.Parent, fullPath);
-                }
-                else
-                {
-                    this.exchangeStoreResources.Add(resource);
-                    this.TaskModified = true;
-                }                
+                AddExchangeResourceToSchedule(parentNode.Parent, fullPath);
             }
             else
             {

@@ -13,6 +13,8 @@ using GarneVio.Client.Options.Facade;
 using GarneVio.Client.Shared.Common;
 using GarneVio.Client.XPTaskBar;
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
+using GarneVio.Plugins;
+using GarneVio.Plugins.ExchangeServer;
 using Xunit;
 
 namespace GarneVio.Client.Forms.Tests
@@ -169,6 +171,43 @@ namespace GarneVio.Client.Forms.Tests
             {
                 form.Close();
                 Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
+        public void CheckingTheLastExchangeStoreOfAGroupKeepsTheOtherGroupsScheduled()
+        {
+            var explorer = new DataExplorer(new SettingsAdapter(() => UserProfileTypes.Professional, () => true, () => false, () => false, () => false)) { Dock = DockStyle.Fill };
+            var form = new Form();
+            form.Controls.Add(explorer);
+            form.Show();
+            try
+            {
+                Func<PluginBackupItem, string, CheckBoxStates, TreeNode> node = (item, path, state) =>
+                {
+                    item.FullPath = path;
+                    item.CheckBoxState = state;
+                    return new TreeNode(path) { Tag = item };
+                };
+                TreeNode server = node(new ESEBackupNodeTree(), "EX", CheckBoxStates.AccessDenied);
+                TreeNode group = node(new ESEBackupInfo(), @"EX\SG1", CheckBoxStates.ChildrenChecked);
+                group.Nodes.Add(node(new ESEDatabaseBackupInfo { Flags = 16 }, @"EX\SG1\S1", CheckBoxStates.Checked));
+                TreeNode store = node(new ESEDatabaseBackupInfo { Flags = 16 }, @"EX\SG1\S2", CheckBoxStates.Unchecked);
+                group.Nodes.Add(store);
+                server.Nodes.Add(group);
+                server.Nodes.Add(node(new ESEBackupInfo(), @"EX\SG10", CheckBoxStates.Checked));
+                explorer.ExchangeStoreResources = new ArrayList { @"EX\SG1\S1", @"EX\SG10" };
+                var folderView = (TreeView)explorer.Controls.Find("folderView", true)[0];
+                folderView.Nodes.Add(server);
+                folderView.SelectedNode = group;
+
+                store.Checked = true;
+
+                Assert.Equal(new[] { @"EX\SG1", @"EX\SG10" }, explorer.ExchangeStoreResources.Cast<string>().OrderBy(p => p));
+            }
+            finally
+            {
+                form.Close();
             }
         }
     }
