@@ -395,7 +395,7 @@ namespace GarneVio.Client.Explorer
             else 
             {
                 // This is the first time we call this method, so store the key.
-                deduplicatedIcons.Add(hImgLarge + "::" + hImgSmall, extension);
+                deduplicatedIcons.Add(shinfo.iIcon + "::" + shinfo2.iIcon, extension);
             }
 
             // We add the icon only if the serverIconIndex is still 0 (which means it is a new icon).
@@ -532,6 +532,8 @@ namespace GarneVio.Client.Explorer
                 IntPtr hLargeIcon = ShellDll.ImageList_GetIcon(m_lgImgList, hSmall, 0);
                 m_imgLargeList.Images.Add(Icon.FromHandle(hLargeIcon));
 
+                ShellDll.DestroyIcon(hIcon);
+                ShellDll.DestroyIcon(hLargeIcon);
                 m_IconIndexesForRestore.Add(hash, maxIconIndexForRestore);
                 maxIconIndexForRestore++;
             }
@@ -548,6 +550,8 @@ namespace GarneVio.Client.Explorer
                 IntPtr hLargeIcon = ShellDll.ImageList_GetIcon(m_lgImgList, hSmall, 0);
                 m_imgLargeList.Images.Add(Icon.FromHandle(hLargeIcon));
 
+                ShellDll.DestroyIcon(hIcon);
+                ShellDll.DestroyIcon(hLargeIcon);
                 m_IconIndexes.Add(hash, maxIconIndex);
                 maxIconIndex++;
             }
