@@ -36,8 +36,6 @@ namespace GarneVio.Interfaces
 		public void Attach(IObserver observer)
 		{
 			DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose, new object[] { "Subject: " + this.parentClassName, "Observer: " + observer.GetType() }, "Thread name: " + Thread.CurrentThread.Name);
-			this.observers.Remove(observer);
-
 			foreach (IObserver obj in this.observers)
 			{
 				if (obj.Equals(observer))

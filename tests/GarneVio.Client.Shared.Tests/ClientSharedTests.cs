@@ -44,6 +44,32 @@ namespace GarneVio.Client.Shared.Tests
             }
         }
 
+        private class ReattachingObserver : IObserver
+        {
+            public int Updates;
+
+            public void Update(ISubject subject, string mode, object data)
+            {
+                Updates++;
+                subject.Attach(this);
+            }
+        }
+
+        [Fact]
+        public void ObserverAttachingAgainDuringNotifyLeavesEveryObserverNotifiedOnce()
+        {
+            var subject = new Subject("test");
+            var first = new ReattachingObserver();
+            var second = new ReattachingObserver();
+            subject.Attach(first);
+            subject.Attach(second);
+
+            subject.Notify("mode", null);
+
+            Assert.Equal(1, first.Updates);
+            Assert.Equal(1, second.Updates);
+        }
+
         [Fact]
         public void FilePathProviderGivesSettingsPathsInClientDataFolder()
         {
