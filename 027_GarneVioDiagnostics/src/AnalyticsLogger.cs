@@ -18,9 +18,15 @@ namespace GarneVio.Diagnostics
 
         public void SendDataAsync()
         {
-            this.Stop();
-            this.Start();
-            System.Threading.Thread thread = new System.Threading.Thread(new System.Threading.ThreadStart(this.SendDataAsyncThreaded));
+            System.Threading.Thread thread = new System.Threading.Thread(new System.Threading.ThreadStart(() =>
+            {
+                lock (lockObject)
+                {
+                    this.StopThreaded();
+                    this.StartThreaded();
+                    this.SendDataAsyncThreaded();
+                }
+            }));
             thread.Start();
         }
 
@@ -92,7 +98,7 @@ namespace GarneVio.Diagnostics
                 try
                 {
                     var data = (TrackCustomDataInput)customData;
-                    string param = string.Format("\"{0}\": \"{1}\"", "value", data.CustomDataValue);
+                    string param = string.Format("\"{0}\": \"{1}\"", "value", (data.CustomDataValue ?? string.Empty).Replace("\\", "\\\\").Replace("\"", "\\\""));
                     param = "{" + param + "}";
                     DeskMetrics.DeskMetricsTrackEvent(data.CustomDataName, param);
                 }
