@@ -139,6 +139,10 @@ namespace GarneVio.Diagnostics
             DiagnosticsInfo derivedInfo = null;
             //Get Class name and function name
             StackFrame sf = new StackFrame(2, true);
+            for (int depth = 3; sf.GetMethod() != null && sf.GetMethod().DeclaringType == typeof(Log4NetDiagnosticImpl); depth++)
+            {
+                sf = new StackFrame(depth, true);
+            }
             Type sfClass = sf.GetMethod().ReflectedType;
             string sfName = sf.GetMethod().Name;
 
@@ -146,9 +150,9 @@ namespace GarneVio.Diagnostics
             if (level >= DiagnosticLevel.BelowLow && level <= DiagnosticLevel.Events
                 && !sfClass.Equals(string.Empty) && !sfName.Equals(string.Empty))
             {
-                if (!string.IsNullOrEmpty(exceptions) && !string.IsNullOrEmpty(stacktraces))
+                if (!string.IsNullOrEmpty(exceptions))
                 {
-                    derivedInfo = new DiagnosticsInfo(level, sfClass, sfName, parameters, extraInformation, exceptions, stacktraces);
+                    derivedInfo = new DiagnosticsInfo(level, sfClass, sfName, parameters, extraInformation, exceptions, stacktraces ?? string.Empty);
                 }
                 else
                 {
@@ -166,8 +170,7 @@ namespace GarneVio.Diagnostics
 
         public bool ReportDiagnosticsInfo(DiagnosticLevel diagnosticLevel, DiagnosticsInfo diagnosticsInfo)
         {
-            this.Log(diagnosticLevel, diagnosticsInfo);
-            return true;
+            return this.Log(diagnosticLevel, diagnosticsInfo);
         }
 
         public override bool ReportDiagnosticsInfo(DiagnosticLevel diagnosticLevel, object[] parameter, string exstraInformation, string exceptions, string stacktraces)
