@@ -11,6 +11,11 @@ namespace GarneVio.RemoteServiceProxy
   public sealed class RemoteServiceDefaultProxy : IDisposable
   {
     /// <summary>
+    /// The channel factory that created the remote service's channel.
+    /// </summary>
+    private DuplexChannelFactory<IRemoteServiceClient> factory;
+
+    /// <summary>
     /// Initializes the proxy using the given service callbacks.
     /// </summary>
     /// <param name="callbacks">The service callbacks to use.</param>
@@ -23,7 +28,8 @@ namespace GarneVio.RemoteServiceProxy
       }
 
       this.Callbacks = callbacks;
-      this.RemoteService = new DuplexChannelFactory<IRemoteServiceClient>(callbacks, "*").CreateChannel();
+      this.factory = new DuplexChannelFactory<IRemoteServiceClient>(callbacks, "*");
+      this.RemoteService = this.factory.CreateChannel();
     }
 
     /// <summary>
@@ -52,6 +58,15 @@ namespace GarneVio.RemoteServiceProxy
         {
           this.RemoteService.Abort();
         }
+      }
+
+      try
+      {
+        this.factory.Close();
+      }
+      catch (Exception)
+      {
+        this.factory.Abort();
       }
     }
   }
