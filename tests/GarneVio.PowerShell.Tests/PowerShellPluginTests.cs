@@ -60,6 +60,7 @@ namespace GarneVio.PowerShell.Tests
             PowerShellPlugin.Instance.Initialize(this);
         }
 
+        public string Url { get { return server.Url; } }
         public string ServiceSettingsFolder { get; private set; }
         public DiagnosticsService Diagnostics { get { return DiagnosticsService.Instance; } }
         public void RegisterMessageHandler(IMessageHandler handler) { }
@@ -170,6 +171,15 @@ namespace GarneVio.PowerShell.Tests
             run.WaitForExit();
             Assert.True(new[] { "True", "Write-Output done", "PS task", "False", "True", "True", "Write-Output file", "True" }.SequenceEqual(
                 output.Split('\n').Select(line => line.Trim()).Where(line => line.Length > 0)), output + errors);
+        }
+
+        [Fact]
+        public void AddUserAndSetUserKeyKeepTheirResultCodes()
+        {
+            var service = new GarneVio.PowerShell.ManagementPlugin.Communication.PluginCommunicationService();
+            var server = "http://127.0.0.1:" + new Uri(fixture.Url).Port;
+            Assert.Equal(7, service.AddUser(PluginFixture.User, PluginFixture.Password, "my secret key", server).Key);
+            Assert.Equal(6, service.SetUserKey(PluginFixture.User, PluginFixture.Password, "short", server, "reminder").Key);
         }
 
         [Fact]

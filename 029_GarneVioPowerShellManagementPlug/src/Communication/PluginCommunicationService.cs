@@ -178,30 +178,24 @@ namespace GarneVio.PowerShell.ManagementPlugin.Communication {
                         throw new Exception(resultMessage);
                     }
 
-                    ServiceController psbackup = new ServiceController("OnlineBackupService");
-                    bool wasEnabled = false;
+                    string previousKey = Singleton<ServiceSettingsEngine>.Instance.Settings.Account.SecretKey;
+                    string previousName = Singleton<ServiceSettingsEngine>.Instance.Settings.Account.UserName;
+                    string previousPass = Singleton<ServiceSettingsEngine>.Instance.Settings.Account.Password;
 
-                    if (psbackup.Status != ServiceControllerStatus.Stopped) {
-                        wasEnabled = true;
-                        psbackup.Stop();
-                        GarneVio.Business.Helpers.ConsoleHelper.WaitForStatus(psbackup, ServiceControllerStatus.Stopped);
-                    }
+                    ChangeSettingsWithServiceStopped(() => {
+                        Singleton<ServiceSettingsEngine>.Instance.Settings.Account.SecretKey = key;
+                        Singleton<ServiceSettingsEngine>.Instance.Settings.Account.UserName = name;
+                        Singleton<ServiceSettingsEngine>.Instance.Settings.Account.Password = pass;
 
-                    Singleton<ServiceSettingsEngine>.Instance.IsReadOnly = false;
-                    Singleton<ServiceSettingsEngine>.Instance.Settings.Account.SecretKey = key;
-                    Singleton<ServiceSettingsEngine>.Instance.Settings.Account.UserName = name;
-                    Singleton<ServiceSettingsEngine>.Instance.Settings.Account.Password = pass;
-
-                    BackupHelper.ValidateEncryptionKey(CommunicationService.Service, LogAction.AddAccount);
-
-                    Singleton<ServiceSettingsEngine>.Instance.Settings.RedepositeEncryptionKey = false;
-                    Singleton<ServiceSettingsEngine>.Instance.Save();
-                    Singleton<ServiceSettingsEngine>.Instance.IsReadOnly = true;
-
-                    if (wasEnabled) {
-                        psbackup.Start();
-                        GarneVio.Business.Helpers.ConsoleHelper.WaitForStatus(psbackup, ServiceControllerStatus.Running);
-                    }
+                        try {
+                            BackupHelper.ValidateEncryptionKey(CommunicationService.Service, LogAction.AddAccount);
+                        } catch {
+                            Singleton<ServiceSettingsEngine>.Instance.Settings.Account.SecretKey = previousKey;
+                            Singleton<ServiceSettingsEngine>.Instance.Settings.Account.UserName = previousName;
+                            Singleton<ServiceSettingsEngine>.Instance.Settings.Account.Password = previousPass;
+                            throw;
+                        }
+                    });
 
                     DestinationSettingManager.AddDestination(account);
                     resultCode = 0;
@@ -230,8 +224,8 @@ namespace GarneVio.PowerShell.ManagementPlugin.Communication {
                 resultCode = 11;
                 resultMessage = exception.Message;
             } catch (Exception exception) {
-                resultCode = 1;
                 resultMessage = !resultCode.HasValue ? "The Unknown Error" : exception.Message;
+                resultCode = resultCode ?? 1;
             }
 
             return new KeyValuePair<int, string>(resultCode ?? 0, resultMessage);
@@ -286,30 +280,12 @@ namespace GarneVio.PowerShell.ManagementPlugin.Communication {
                         throw new Exception();
                     }
 
-                    var psbackup = new ServiceController("OnlineBackupService");
-                    bool wasEnabled = false;
-
-                    if (psbackup.Status != ServiceControllerStatus.Stopped) {
-                        wasEnabled = true;
-                        psbackup.Stop();
-                        GarneVio.Business.Helpers.ConsoleHelper.WaitForStatus(psbackup, ServiceControllerStatus.Stopped);
-                    }
-
-                    SecretKeyService.StoreSecretKey(key);
-                    Singleton<ServiceSettingsEngine>.Instance.IsReadOnly = false;
-                    Singleton<ServiceSettingsEngine>.Instance.Settings.Account.SecretKey = key;
-                    Singleton<ServiceSettingsEngine>.Instance.Settings.Account.UserName = name;
-                    Singleton<ServiceSettingsEngine>.Instance.Settings.Account.Password = pass;
-                    Singleton<ServiceSettingsEngine>.Instance.Settings.RedepositeEncryptionKey = false;
-                    Singleton<ServiceSettingsEngine>.Instance.Save();
-
-                    if (wasEnabled) {
-                        psbackup.Start();
-                        GarneVio.Business.Helpers.ConsoleHelper.WaitForStatus(psbackup, ServiceControllerStatus.Running);
-                    } else {
-                        result = 2;
-                        throw new Exception("An account has been already registered");
-                    }
+                    ChangeSettingsWithServiceStopped(() => {
+                        SecretKeyService.StoreSecretKey(key);
+                        Singleton<ServiceSettingsEngine>.Instance.Settings.Account.SecretKey = key;
+                        Singleton<ServiceSettingsEngine>.Instance.Settings.Account.UserName = name;
+                        Singleton<ServiceSettingsEngine>.Instance.Settings.Account.Password = pass;
+                    });
                     result = 0;
                     resultMessage = string.Format("Secret Key for user with GUID {0} successfully added.", account.Guid);
                 } else {
@@ -335,7 +311,7 @@ namespace GarneVio.PowerShell.ManagementPlugin.Communication {
                 result = 11;
                 resultMessage = exception.Message;
             } catch (Exception exception) {
-                result = 1;
+                result = result ?? 1;
                 resultMessage = exception.Message;
             }
 
@@ -459,8 +435,10 @@ namespace GarneVio.PowerShell.ManagementPlugin.Communication {
         /// <param name="name">a task name</param>
         /// <returns>a task</returns>
         public KeyValuePair<string, string> GetTaskByName(string name) {
-            AbstractSchedulePluginTask task = Singleton<SchedulerService>.Instance.Tasks.GetTask(name);
-            return new KeyValuePair<string, string>(task.TaskName, task.DestinationId);
+            return Execute<KeyValuePair<string, string>>(() => {
+                AbstractSchedulePluginTask task = Singleton<SchedulerService>.Instance.Tasks.GetTask(name);
+                return new KeyValuePair<string, string>(task.TaskName, task.DestinationId);
+            }, "GetTaskByName");
         }
 
         /// <summary>
@@ -522,10 +500,16 @@ namespace GarneVio.PowerShell.ManagementPlugin.Communication {
             var actualResult = string.Format("Task {0} is successfully enabled", taskName);
             try {
                 SetEditingStatus(taskName, true);
-                AbstractSchedulePluginTask task = Singleton<SchedulerService>.Instance.Tasks.GetTask(taskName);
-                task.Active = true;
-                AddOrUpdateTask(task, task.TaskName);
-                SetEditingStatus(taskName, false);
+                try {
+                    AbstractSchedulePluginTask task = Singleton<SchedulerService>.Instance.Tasks.GetTask(taskName);
+                    if (task == null) {
+                        throw new Exception(string.Format("Task {0} was not found!", taskName));
+                    }
+                    task.Active = true;
+                    AddOrUpdateTask(task, task.TaskName);
+                } finally {
+                    SetEditingStatus(taskName, false);
+                }
             }
             catch (Exception exception) {
                 actualResult = exception.Message;
@@ -543,10 +527,16 @@ namespace GarneVio.PowerShell.ManagementPlugin.Communication {
             var actualResult = string.Format("Task {0} is successfully disabled", taskName);
             try {
                 SetEditingStatus(taskName, true);
-                AbstractSchedulePluginTask task = Singleton<SchedulerService>.Instance.Tasks.GetTask(taskName);
-                task.Active = false;
-                AddOrUpdateTask(task, task.TaskName);
-                SetEditingStatus(taskName, false);
+                try {
+                    AbstractSchedulePluginTask task = Singleton<SchedulerService>.Instance.Tasks.GetTask(taskName);
+                    if (task == null) {
+                        throw new Exception(string.Format("Task {0} was not found!", taskName));
+                    }
+                    task.Active = false;
+                    AddOrUpdateTask(task, task.TaskName);
+                } finally {
+                    SetEditingStatus(taskName, false);
+                }
             }
             catch (Exception exception) {
                 actualResult = exception.Message;
@@ -608,6 +598,38 @@ namespace GarneVio.PowerShell.ManagementPlugin.Communication {
                     },
                     "Failed ResetUsnJournalData"
             );
+        }
+
+        /// <summary>
+        /// Stops the backup service, makes the change, saves the settings and sets them back to read-only, then starts the service again if it was running.
+        /// </summary>
+        /// <param name="change">sets the account</param>
+        private static void ChangeSettingsWithServiceStopped(Action change) {
+            var psbackup = new ServiceController("OnlineBackupService");
+            bool wasEnabled = false;
+
+            try {
+                if (psbackup.Status != ServiceControllerStatus.Stopped) {
+                    wasEnabled = true;
+                    psbackup.Stop();
+                    GarneVio.Business.Helpers.ConsoleHelper.WaitForStatus(psbackup, ServiceControllerStatus.Stopped);
+                }
+
+                Singleton<ServiceSettingsEngine>.Instance.IsReadOnly = false;
+                try {
+                    change();
+                    Singleton<ServiceSettingsEngine>.Instance.Settings.RedepositeEncryptionKey = false;
+                    Singleton<ServiceSettingsEngine>.Instance.Save();
+                } finally {
+                    Singleton<ServiceSettingsEngine>.Instance.IsReadOnly = true;
+                }
+            } finally {
+                if (wasEnabled) {
+                    psbackup.Start();
+                    GarneVio.Business.Helpers.ConsoleHelper.WaitForStatus(psbackup, ServiceControllerStatus.Running);
+                }
+                psbackup.Dispose();
+            }
         }
 
         private void Execute(Action action, string actionName) {
