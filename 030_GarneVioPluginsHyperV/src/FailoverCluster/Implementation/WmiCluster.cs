@@ -35,7 +35,7 @@ namespace GarneVio.Plugins.HyperV.FailoverCluster.Implementation
         /// </summary>
         private void Initialize()
         {
-            this.managementScope = new ManagementScope(@"root\MSCluster");
+            this.managementScope = new ManagementScope(String.Format(@"\\{0}\root\MSCluster", this.MachineName));
             this.managementScope.Connect();
 
             var path = new ManagementPath("MSCluster_Cluster");
