@@ -41,8 +41,9 @@ namespace GarneVio.Plugins.HyperV.FailoverCluster.Implementation
             var path = new ManagementPath("MSCluster_Cluster");
 
             using (ManagementClass managementClass = new ManagementClass(this.managementScope, path, null))
+            using (ManagementObjectCollection instances = managementClass.GetInstances())
             {
-                this.LoadProperties(managementClass.GetInstances().Cast<ManagementObject>().FirstOrDefault());
+                this.LoadProperties(instances.Cast<ManagementObject>().FirstOrDefault());
                 this.Name = this.Properties[NamePropertyName] as String;
             }
         }
@@ -77,7 +78,8 @@ namespace GarneVio.Plugins.HyperV.FailoverCluster.Implementation
                     {
                         managementClass.Get();
 
-                        foreach (ManagementObject managementObject in managementClass.GetInstances())
+                        using (ManagementObjectCollection instances = managementClass.GetInstances())
+                        foreach (ManagementObject managementObject in instances)
                         {
                             managementObject.Get();
                             var groupType = (ResourceGroupType)Convert.ToInt32(managementObject.InvokeMethod(GetGroupTypeMethodName, new Object[0]));

@@ -40,13 +40,15 @@ namespace GarneVio.Plugins.HyperV.FailoverCluster.Implementation
         /// <param name="parentType">Type of the parent.</param>
         protected void LoadResources(String parentType)
         {
-            foreach (ManagementObject resourceObject in this.GetResourceCollection(parentType))
+            using (ManagementObjectCollection resourceObjects = this.GetResourceCollection(parentType))
+            foreach (ManagementObject resourceObject in resourceObjects)
             {
-                String path = resourceObject[PartComponentPropertyName].ToString().Split('=')[1];
+                String path = resourceObject[PartComponentPropertyName].ToString().Split(new[] { '=' }, 2)[1];
                 String resourceName = path.Trim(' ', '\"');
 
-                SelectQuery resourceQuery = new SelectQuery("MSCluster_Resource", String.Format("Name='{0}'", resourceName));
-                ManagementObjectCollection resourceCollection = new ManagementObjectSearcher(this.ManagementScope, resourceQuery).Get();
+                SelectQuery resourceQuery = new SelectQuery("MSCluster_Resource", String.Format("Name='{0}'", resourceName.Replace("'", "\\'")));
+                using (ManagementObjectSearcher resourceSearcher = new ManagementObjectSearcher(this.ManagementScope, resourceQuery))
+                using (ManagementObjectCollection resourceCollection = resourceSearcher.Get())
 
                 foreach (ManagementObject resourceItem in resourceCollection)
                 {
@@ -61,7 +63,8 @@ namespace GarneVio.Plugins.HyperV.FailoverCluster.Implementation
         /// <param name="parentType">Type of the parent.</param>
         protected void LoadProperties(String parentType)
         {
-            foreach (ManagementObject resourceObject in this.GetResourceCollection(parentType))
+            using (ManagementObjectCollection resourceObjects = this.GetResourceCollection(parentType))
+            foreach (ManagementObject resourceObject in resourceObjects)
             {
                 this.LoadCollection(resourceObject.Properties, out this.properties);
                 this.LoadCollection(resourceObject.SystemProperties, out this.systemProperties);
@@ -91,8 +94,10 @@ namespace GarneVio.Plugins.HyperV.FailoverCluster.Implementation
                 string.Format("MSCluster_{0}ToResource", parentType),
                 string.Format("GroupComponent='MSCluster_{0}.Name=\"{1}\"'", parentType, this.Name));
 
-            var objectSearcher = new ManagementObjectSearcher(this.ManagementScope, query);
-            return objectSearcher.Get();
+            using (var objectSearcher = new ManagementObjectSearcher(this.ManagementScope, query))
+            {
+                return objectSearcher.Get();
+            }
         }
 
         #region IResourceGroup Members
