@@ -59,8 +59,10 @@ namespace GarneVio.Plugins.HyperV
 
                         // Perform the base image management query.
                         var imageManagementService = new ManagementPath("Msvm_ImageManagementService");
-                        var imageManagementClass = new ManagementClass(scope, imageManagementService, null);
-                        imageManagementClass.GetInstances(); // this will raise an exception if not supported
+                        using (var imageManagementClass = new ManagementClass(scope, imageManagementService, null))
+                        {
+                            imageManagementClass.GetInstances().Dispose(); // this will raise an exception if not supported
+                        }
 
                         isV1NamespaceSupported = true;
                     }

@@ -118,13 +118,15 @@ namespace GarneVio.Plugins.HyperV
                 var managementScope = new ManagementScope(@"\\.\root\cimv2", connectionOptions);
                 managementScope.Connect();
                 var query = new ObjectQuery("SELECT * FROM Win32_ServerFeature WHERE ID=20");
-                var searcher = new ManagementObjectSearcher(managementScope, query);
-                var searchResults = searcher.Get();
-                if (searchResults != null && searchResults.Count > 0)
+                using (var searcher = new ManagementObjectSearcher(managementScope, query))
+                using (var searchResults = searcher.Get())
                 {
-                    return true;
+                    if (searchResults != null && searchResults.Count > 0)
+                    {
+                        return true;
+                    }
+                    return false;
                 }
-                return false;
             }
             catch (Exception ex)
             {

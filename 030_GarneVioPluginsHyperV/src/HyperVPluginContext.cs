@@ -196,8 +196,9 @@ namespace GarneVio.Plugins.HyperV
         private static IList<ManagementBaseObject> Query(string query)
         {
             using (var searcher = new ManagementObjectSearcher(new ManagementScope(HyperVHelper.WmiNamespace), new ObjectQuery(query)))
+            using (var results = searcher.Get())
             {
-                return searcher.Get().Cast<ManagementBaseObject>().ToList();
+                return results.Cast<ManagementBaseObject>().ToList();
             }
         }
 
@@ -226,7 +227,8 @@ namespace GarneVio.Plugins.HyperV
         {
             var scope = new ManagementScope(HyperVHelper.WmiNamespace);
             using (var serviceClass = new ManagementClass(scope, new ManagementPath("Msvm_ImageManagementService"), null))
-            using (ManagementObject service = serviceClass.GetInstances().Cast<ManagementObject>().First())
+            using (var instances = serviceClass.GetInstances())
+            using (ManagementObject service = instances.Cast<ManagementObject>().First())
             {
                 ManagementBaseObject parameters = service.GetMethodParameters(method);
                 setParameters(parameters);
