@@ -49,6 +49,7 @@ namespace GarneVio.Service.ManagementService
 				} catch( Exception e )
 				{
 					Console.WriteLine(e.Message);
+					DiagnosticsService.Instance.Log(DiagnosticLevel.Error, string.Format("Management plugin '{0}' from '{1}' could not be loaded: {2}", plugin.Class, plugin.Assembly, e));
 				}
 			}
 		}
