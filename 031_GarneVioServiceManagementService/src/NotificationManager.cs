@@ -76,15 +76,21 @@ namespace GarneVio.Service.ManagementService
 		public void RegisterMessageHandler(IMessageHandler handler)
 		{
 			DiagnosticsService.Instance.Log(DiagnosticLevel.Info, "Registering event handler: " + handler.GetType().FullName);
-			if (!handlers.Contains(handler))
+			lock (handlers)
 			{
-				handlers.Add(handler);
+				if (!handlers.Contains(handler))
+				{
+					handlers.Add(handler);
+				}
 			}
 		}
 
 		public void UnregisterHandler(IMessageHandler handler)
 		{
-			handlers.Remove(handler);
+			lock (handlers)
+			{
+				handlers.Remove(handler);
+			}
 		}
 
 		#endregion
@@ -93,11 +99,24 @@ namespace GarneVio.Service.ManagementService
 
 		private void DispatchMessage(IMessage message)
 		{
+			List<IMessageHandler> snapshot;
+			lock (handlers)
+			{
+				snapshot = new List<IMessageHandler>(handlers);
+			}
+
 			Parallel.ForEach(
-				(IEnumerable<IMessageHandler>)handlers, 
+				(IEnumerable<IMessageHandler>)snapshot, 
 				(Action<IMessageHandler>)(handler =>
 				{
-					handler.HandleMessage(message);
+					try
+					{
+						handler.HandleMessage(message);
+					}
+					catch (Exception ex)
+					{
+						DiagnosticsService.Instance.Log(DiagnosticLevel.Info, "Message handler failed: " + handler.GetType().FullName + ": " + ex);
+					}
 				}));
 		}
 
@@ -127,7 +146,10 @@ namespace GarneVio.Service.ManagementService
 						{
 							lock (messageQueue)
 							{
-								Monitor.Wait(messageQueue);
+								if (messageQueue.IsEmpty)
+								{
+									Monitor.Wait(messageQueue);
+								}
 							}
 						}
 					}
