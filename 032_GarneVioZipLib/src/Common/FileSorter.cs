@@ -37,9 +37,9 @@ namespace GarneVio.ZipLib.Common
                 FileInfo otherInfo = new FileInfo(otherFileName);
                 long length = info.Length;
                 long otherLength = otherInfo.Length;
-                // Only the sign matters to Sort. A larger first file gives 10, and any other case
-                // gives -10. A file that can't be read leaves 0 through the empty catch.
-                result = (length > otherLength) ? 10 : -10;
+                // Only the sign matters to Sort. A larger first file gives 10, a smaller one
+                // gives -10, and equal sizes give 0. A file that can't be read leaves 0 through the empty catch.
+                result = (length > otherLength) ? 10 : ((length < otherLength) ? -10 : 0);
             }
             catch
             {
