@@ -60,21 +60,32 @@ namespace GarneVio.ZipLib.Common
             DiskFolder folder = new DiskFolder(this.FolderName);
             bool moved = false;
             // Each failed MoveTo is logged and the whole move of the same folder is tried again.
-            // The loop ends only when one attempt completes, so items deleted by the exception
-            // handler are absent from the next attempt.
-            while (!moved)
+            // The loop ends when one attempt completes, or rethrows when a failed attempt deleted
+            // nothing; items deleted by the exception handler are absent from the next attempt.
+            try
             {
-                try
+                while (!moved)
                 {
-                    folder.MoveTo(fileSystemEvents, "archiving", archive, true);
-                    moved = true;
-                }
-                catch (Exception ex)
-                {
-                    DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Info, new object[0], "Error occurred, when creatong zip zrchive", ex.Message, ex.StackTrace);
+                    int skippedBefore = this.skippedSupFolders.Count;
+                    try
+                    {
+                        folder.MoveTo(fileSystemEvents, "archiving", archive, true);
+                        moved = true;
+                    }
+                    catch (Exception ex)
+                    {
+                        DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Info, new object[0], "Error occurred, when creatong zip zrchive", ex.Message, ex.StackTrace);
+                        if (this.skippedSupFolders.Count == skippedBefore)
+                        {
+                            throw;
+                        }
+                    }
                 }
             }
-            archive.EndUpdate();
+            finally
+            {
+                archive.EndUpdate();
+            }
             return this.skippedSupFolders;
         }
 
