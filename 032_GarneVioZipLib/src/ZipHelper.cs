@@ -255,36 +255,42 @@ namespace GarneVio.ZipLib
 
             writeArchive.BeginUpdate();
             ZipHelper.zipFilesProgressionOffset = 0;
-            foreach (string filename in filenames)
+            try
             {
-                DiskFile sourceFile = new DiskFile(filename);
-                // Size is read before the move because MoveTo removes the source file from disk.
-                long filesize = sourceFile.Size;
+                foreach (string filename in filenames)
+                {
+                    DiskFile sourceFile = new DiskFile(filename);
+                    // Size is read before the move because MoveTo removes the source file from disk.
+                    long filesize = sourceFile.Size;
 
-                // add file my moving it to the zip volume
-                try
-                {
-                    // Reflection wrappers are unwrapped so that callers see the underlying
-                    // exception. Any error stops the loop.
-                    sourceFile.MoveTo(fileSystemEvents, "compressing", writeArchive, true);
-                }
-                catch (TargetInvocationException ex)
-                {
-                    if (ex.InnerException != null)
+                    // add file my moving it to the zip volume
+                    try
                     {
-                        throw ex.InnerException;
+                        // Reflection wrappers are unwrapped so that callers see the underlying
+                        // exception. Any error stops the loop.
+                        sourceFile.MoveTo(fileSystemEvents, "compressing", writeArchive, true);
                     }
-                    throw;
+                    catch (TargetInvocationException ex)
+                    {
+                        if (ex.InnerException != null)
+                        {
+                            throw ex.InnerException;
+                        }
+                        throw;
+                    }
+
+                    // Example: after a 10 MB file and a 20 MB file the offset is 30 MB, so 5 MB
+                    // processed of the third file is reported as 35 MB.
+                    ZipHelper.zipFilesProgressionOffset += filesize;
                 }
-
-                // Example: after a 10 MB file and a 20 MB file the offset is 30 MB, so 5 MB
-                // processed of the third file is reported as 35 MB.
-                ZipHelper.zipFilesProgressionOffset += filesize;
             }
-
-            // BeginUpdate and EndUpdate bracket all the moves so that the archive is updated as
-            // one batch.
-            writeArchive.EndUpdate();
+            finally
+            {
+                // BeginUpdate and EndUpdate bracket all the moves so that the archive is updated as
+                // one batch.
+                writeArchive.EndUpdate();
+                ZipHelper.zipFilesProgressionOffset = 0;
+            }
             
         }
 
@@ -364,14 +370,14 @@ namespace GarneVio.ZipLib
             // progress through OnByteProgression.
             archive.CopyFilesTo(events, "decompressing", outputFolder, true, true, null);
 
-            // The archive is listed again recursively after extraction. Each item name is mapped
-            // onto destinationPath and appended to result. The list is never cleared, so its
+            // The archive is listed again recursively after extraction. Each item's path inside the
+            // archive is mapped onto destinationPath and appended to result. The list is never cleared, so its
             // earlier contents stay.
             FileSystemItem[] items = archive.GetItems(true);
             string path;
             foreach (FileSystemItem item in items)
             {
-                path = Win32Helper.MapPath(destinationPath, item.Name);
+                path = Win32Helper.MapPath(destinationPath, item.FullName.TrimStart('\\', '/'));
                 result.Add(path);
             }
         }
@@ -478,8 +484,14 @@ namespace GarneVio.ZipLib
             DiskFolder folder = new DiskFolder(folderName);
             // The move gets its own ZipEvents with no handlers. OnByteProgression is attached only
             // to the events passed to the archive constructor.
-            folder.MoveTo(new ZipEvents(), "archiving", writeArchive, true);
-            writeArchive.EndUpdate();
+            try
+            {
+                folder.MoveTo(new ZipEvents(), "archiving", writeArchive, true);
+            }
+            finally
+            {
+                writeArchive.EndUpdate();
+            }
 
         }
 
@@ -500,7 +512,7 @@ namespace GarneVio.ZipLib
             string folderName = Path.GetDirectoryName(path);
             string onlyFileName = Path.GetFileNameWithoutExtension(path);
             string extension = Path.GetExtension(path);
-            string baseFileName = folderName + @"\" + onlyFileName;
+            string baseFileName = Path.Combine(folderName, onlyFileName);
 
             string uniqueFileName = String.Format(fileFormat, baseFileName, index, extension);
             while (File.Exists(uniqueFileName))

@@ -18,5 +18,24 @@ namespace GarneVio.ZipLib.Tests
 
             Assert.Throws<LicenseException>(() => ZipHelper.ZipStream64(new MemoryStream(Data), "", new MemoryStream(), ZipHelper.CompressionLevelIndex, 32768));
         }
+
+        [Fact]
+        public void UniqueNameOfABareFileNameStaysInTheWorkingFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            string previous = Directory.GetCurrentDirectory();
+            try
+            {
+                Directory.SetCurrentDirectory(folder);
+                File.WriteAllText("backup.zip", "");
+                Assert.Equal("backup (2).zip", ZipHelper.CreateUniqueFileName("backup.zip"));
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(previous);
+                Directory.Delete(folder, true);
+            }
+        }
     }
 }
