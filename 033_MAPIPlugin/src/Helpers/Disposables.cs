@@ -439,6 +439,17 @@ namespace MAPIPlugin.Helpers
 		}
 
 
+		private bool IsNullOrTracked(object obj)
+		{
+			if (obj == null)
+				return true;
+			foreach (ITEM existing in _disposed)
+				if (object.ReferenceEquals(existing.Object, obj))
+					return true;
+			return false;
+		}
+
+
 		private void AddObject(object obj)
 		{
 			ITEM item;
@@ -453,7 +464,7 @@ namespace MAPIPlugin.Helpers
 			item.Timestamp = Global.GetFormattedDateTime();
 			item.Ordinal = GetNextOrdinal();
 
-			if (_disposed.Contains(item))
+			if (IsNullOrTracked(obj))
 				return;
 
 			_disposed.Add(item);
@@ -462,6 +473,8 @@ namespace MAPIPlugin.Helpers
 
 		public void Add(IMAPISession session)
 		{
+			if (IsNullOrTracked(session))
+				return;
 			AddObject(session);
 			_sessionsCount ++;
 		}
@@ -469,6 +482,8 @@ namespace MAPIPlugin.Helpers
 
 		public void Add(IMsgStore store)
 		{
+			if (IsNullOrTracked(store))
+				return;
 			AddObject(store);
 			_storesCount++;
 		}
@@ -476,6 +491,8 @@ namespace MAPIPlugin.Helpers
 
 		public void Add(IMAPIFolder folder)
 		{
+			if (IsNullOrTracked(folder))
+				return;
 			AddObject(folder);
 			_foldersCount++;
 		}
@@ -483,6 +500,8 @@ namespace MAPIPlugin.Helpers
 
 		public void Add(IMAPITable table)
 		{
+			if (IsNullOrTracked(table))
+				return;
 			AddObject(table);
 			_tablesCount++;
 		}
@@ -490,6 +509,8 @@ namespace MAPIPlugin.Helpers
 
 		public void Add(IMessage message)
 		{
+			if (IsNullOrTracked(message))
+				return;
 			AddObject(message);
 			_messagesCount++;
 		}
@@ -497,6 +518,8 @@ namespace MAPIPlugin.Helpers
 
 		public void Add(IAttachment attachment)
 		{
+			if (IsNullOrTracked(attachment))
+				return;
 			AddObject(attachment);
 			_attachmentsCount ++;
 		}
@@ -504,6 +527,8 @@ namespace MAPIPlugin.Helpers
 
 		public void Add(IAddrBook addressBook)
 		{
+			if (IsNullOrTracked(addressBook))
+				return;
 			AddObject(addressBook);
 			_addressBooksCount ++;
 		}
@@ -511,6 +536,8 @@ namespace MAPIPlugin.Helpers
 
 		public void Add(IMailUser recipient)
 		{
+			if (IsNullOrTracked(recipient))
+				return;
 			AddObject(recipient);
 			_recipientsCount ++;
 		}
@@ -518,6 +545,8 @@ namespace MAPIPlugin.Helpers
 
 		public void Add(IABContainer addressList)
 		{
+			if (IsNullOrTracked(addressList))
+				return;
 			AddObject(addressList);
 			_addressListsCount ++;
 		}
@@ -525,6 +554,8 @@ namespace MAPIPlugin.Helpers
 
 		public void Add(IProfSect section)
 		{
+			if (IsNullOrTracked(section))
+				return;
 			AddObject(section);
 			_sectionsCount ++;
 		}
@@ -532,6 +563,8 @@ namespace MAPIPlugin.Helpers
 
 		public void Add(IMsgServiceAdmin service)
 		{
+			if (IsNullOrTracked(service))
+				return;
 			AddObject(service);
 			_servicesCount ++;
 		}
