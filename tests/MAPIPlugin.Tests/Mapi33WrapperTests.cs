@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Xml;
 using MAPI33;
 using MAPIPlugin.Wrapper;
 using __MAPI33__INTERNALS__;
@@ -70,5 +71,24 @@ public class Mapi33WrapperTests : IDisposable
         using (var subtree = (IMAPIFolder)Call("GetStoreSubtreeFolder", new[] { typeof(ENTRYID), typeof(bool) }, ENTRYID.Create(Alice.ID), true))
             Call("FolderLoadFromPst", new[] { typeof(IMAPIFolder), typeof(string), typeof(string), typeof(bool) }, subtree, pst, "Inbox", false);
         Assert.Equal(new[] { "Hello", "Again" }, Subjects);
+    }
+
+    [Fact]
+    public void BacksUpACheckedFolderThatAnEarlierBackupListedWithoutAPstFile()
+    {
+        // A folder left unchecked in an earlier selection backup is in the catalog without a FileName.
+        var globals = typeof(Mapi33Wrapper).GetField("_g", Fields);
+        object g = globals.GetValue(wrapper);
+        Set(g, "FoldersDirectory", dir + Path.DirectorySeparatorChar);
+        Set(g, "TemplatesDirectory", Directory.CreateDirectory(Path.Combine(dir, "Templates")).FullName + Path.DirectorySeparatorChar);
+        Set(g, "Overwrite", true);
+        globals.SetValue(wrapper, g);
+        var catalog = new XmlDocument();
+        XmlNode mailbox = catalog.AppendChild(catalog.CreateElement("mailbox"));
+        var known = (XmlElement)mailbox.AppendChild(catalog.CreateElement("folder"));
+        known.SetAttribute("ID", Inbox.ID);
+
+        Call("FolderBackupAsPst_Complete", new[] { typeof(FOLDER).MakeByRefType(), typeof(ENTRYID), typeof(XmlNode) }, Inbox, ENTRYID.Create(Alice.ID), mailbox);
+        Assert.True(File.Exists(Path.Combine(dir, known.GetAttribute("FileName"))));
     }
 }

@@ -40,8 +40,10 @@ namespace MAPIPlugin.Wrapper {
             int index = 0;
             MAPI33.Tags[] newTags = new MAPI33.Tags[tags.Length - 1];
             foreach (MAPI33.Tags tag in tags) {
-                if (!removed && tag != tagToRemove) {
-                    newTags[index] = tag;
+                if (removed || tag != tagToRemove) {
+                    if (index < newTags.Length) {
+                        newTags[index] = tag;
+                    }
                     index++;
                 } else {
                     removed = true;
@@ -134,7 +136,6 @@ namespace MAPIPlugin.Wrapper {
         private FOLDER MessagesBackupAsPst(MAPI33.IMAPIFolder owner, MAPI33.ENTRYID storeID, System.Xml.XmlNode catalogParent) {
             GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance.ReportDiagnosticsInfo(GarneVio.Diagnostics.Interfaces.DiagnosticLevel.Verbose, new object[] { owner, storeID, catalogParent }, System.Threading.Thread.CurrentThread.Name);
             FOLDER folder = GetFOLDERfromIMAPIFolder(owner, null);
-            MAPI33.IMsgStore store = StoreGet(storeID);
             System.Xml.XmlNode knownFolder = catalogParent.SelectSingleNode(string.Format("//{0}[@ID='{1}']", folder.GetType().Name.ToLower(), folder.ID));
             // determine the ordinal of this processing output
             if (knownFolder != null) {
@@ -155,6 +156,7 @@ namespace MAPIPlugin.Wrapper {
                 }
                 RaiseEvent(EVENT_TYPE.OBJECT_SUCCESS, string.Format("Template file for folder '{0}' created", folder.Name));
             }
+            MAPI33.IMsgStore store = StoreGet(storeID);
             using (store) {
                 #region FolderSaveToPst block in try/catch
                 string pstPath = string.Format("{0}{1:000-000-000}.pst", _g.FoldersDirectory, _g.FolderOrdinal);
@@ -207,7 +209,7 @@ namespace MAPIPlugin.Wrapper {
             MAPI33.IMsgStore store;
             string tempPstPath;
             System.Xml.XmlNode knownFolder = catalogParent.SelectSingleNode(string.Format("//{0}[@ID='{1}']", folder.GetType().Name.ToLower(), folder.ID));
-            if (knownFolder == null)
+            if (knownFolder == null || knownFolder.Attributes["FileName"] == null)
                 _g.FolderOrdinal = (catalogParent.SelectNodes(string.Format("//{0}", folder.GetType().Name.ToLower()))).Count + 1;
             else
                 _g.FolderOrdinal = MAPIPlugin.Helpers.Global.GetOrdinalFromFormattedFileNameString(knownFolder.Attributes["FileName"].Value.Replace(".pst", ""));
@@ -255,9 +257,13 @@ namespace MAPIPlugin.Wrapper {
             store = StoreGet(storeID);
             using (store) {
                 // Add or update folder node
-                if (knownFolder != null)
+                if (knownFolder != null) {
                     UpdateFolderNode(folder, ref knownFolder);
-                else {
+                    if (knownFolder.Attributes["FileName"] == null) {
+                        MAPIPlugin.Helpers.Global.CreateAttribute(knownFolder, "FileName", System.IO.Path.GetFileName(tempPstPath));
+                        _g.CatalogIsDirty = true;
+                    }
+                } else {
                     knownFolder = AddFolderNode(folder, catalogParent);
                     string fileName = System.IO.Path.GetFileName(tempPstPath);
                     MAPIPlugin.Helpers.Global.CreateAttribute(knownFolder, "FileName", fileName);
