@@ -236,34 +236,47 @@ namespace MAPIPlugin.Wrapper
 			SERVER[] o_Servers = new SERVER[] {};
 
 			DirectoryEntry[] exchServers = MAPI33.Helpers.ActiveDirectory.ExchangeServers();
-			if (exchServers.Length >0)
+			try
 			{
-				SERVER server;
-				ArrayList aServers = new ArrayList();
-				string exchangeServerName;
-				foreach (DirectoryEntry exchangeServer in exchServers) 
+				if (exchServers.Length >0)
 				{
-					exchangeServerName = Environment.MachineName;
-					if (_exchangeServer != "" && _exchangeServer != null)
-					{						
-						exchangeServerName = _exchangeServer;
-					}				
-					if (exchangeServer.Name.ToLower().IndexOf("cn=" + exchangeServerName.ToLower()) > -1)
+					SERVER server;
+					ArrayList aServers = new ArrayList();
+					string exchangeServerName;
+					foreach (DirectoryEntry exchangeServer in exchServers) 
 					{
-						server = new SERVER();
-						server.Name = exchangeServer.Name.Replace("CN=", "");
-						server.DistinguishedName = exchangeServer.Name;					
+						exchangeServerName = Environment.MachineName;
+						if (_exchangeServer != "" && _exchangeServer != null)
+						{						
+							exchangeServerName = _exchangeServer;
+						}				
+						if (exchangeServer.Name.ToLower() == "cn=" + exchangeServerName.ToLower())
+						{
+							server = new SERVER();
+							server.Name = exchangeServer.Name.Replace("CN=", "");
+							server.DistinguishedName = exchangeServer.Name;					
 						
-						server.ID = MakeEntryID(server.Name);
-						server.Mailboxes = new MAILBOX[]{};
+							server.ID = MakeEntryID(server.Name);
+							server.Mailboxes = new MAILBOX[]{};
 
-						aServers.Add(server);
+							aServers.Add(server);
+						}
+					}
+					o_Servers = new SERVER[aServers.Count];
+					for (int i_serv=0; i_serv < aServers.Count; i_serv++) 
+					{
+						o_Servers[i_serv] = (SERVER)aServers[i_serv];						
 					}
 				}
-				o_Servers = new SERVER[aServers.Count];
-				for (int i_serv=0; i_serv < aServers.Count; i_serv++) 
+			}
+			finally
+			{
+				foreach (DirectoryEntry entry in exchServers)
 				{
-					o_Servers[i_serv] = (SERVER)aServers[i_serv];						
+					if (entry != null)
+					{
+						entry.Dispose();
+					}
 				}
 			}
 
