@@ -425,7 +425,7 @@ namespace MAPIPlugin.Wrapper
                         status =
                             version != null &&
                             string.Compare(fileName, "emsmdb32.dll") == 0 &&
-                            string.Compare(version, "6.5.7651.10") >= 0;
+                            new Version(version) >= new Version(6, 5, 7651, 10);
                     }
                 }
             }
