@@ -315,7 +315,7 @@ namespace MAPIPlugin.Wrapper
 
             MAPI33.Error hr = addressList.GetProps(new Tags[] { tag }
                                                                                             , 0, out values);
-            if (hr != 0)
+            if (hr != 0 && hr != WarningErrorsReturned)
                 throw new Helpers.MapiException(7, String.Format("GetProps on object {0} failed with hr={1}", "IABContainer", hr));
 
             retValue = GetValueByTag(tag, values);
@@ -408,7 +408,7 @@ namespace MAPIPlugin.Wrapper
 
             MAPI33.Error hr = recipient.GetProps(new Tags[] { tag }
                                                                                             , 0, out values);
-            if (hr != 0)
+            if (hr != 0 && hr != WarningErrorsReturned)
                 throw new Helpers.MapiException(7, String.Format("GetProps on object {0} failed with hr={1}", "IMailUser", hr));
 
             retValue = GetValueByTag(tag, values);
