@@ -471,8 +471,8 @@ namespace MAPIPlugin.Wrapper
                                 entry = col[count];
                                 properties = entry.Properties["distinguishedName"];
 
-                                using (DirectorySearcher dirSearch = new DirectorySearcher(
-                                    new DirectoryEntry(string.Format("LDAP://{0}", (string)properties[0]))))
+                                using (DirectoryEntry groupEntry = new DirectoryEntry(string.Format("LDAP://{0}", (string)properties[0])))
+                                using (DirectorySearcher dirSearch = new DirectorySearcher(groupEntry))
                                 {
                                     // validate our server is in the group
                                     dirSearch.Filter = LDAP_MakeFilter(
@@ -482,7 +482,13 @@ namespace MAPIPlugin.Wrapper
                                             (string)properties[0]) 
                                     });
 
-                                    if (dirSearch.FindAll().Count > 0)
+                                    bool serverFound;
+                                    using (SearchResultCollection serverResults = dirSearch.FindAll())
+                                    {
+                                        serverFound = serverResults.Count > 0;
+                                    }
+
+                                    if (serverFound)
                                     {
                                         ADMINISTRATIVE_GROUP administrativeGroup = new ADMINISTRATIVE_GROUP();
                                         administrativeGroup.DN = (string)properties[0];
