@@ -334,19 +334,20 @@ namespace MAPIPlugin.Wrapper
                         RaiseEvent(EVENT_TYPE.ACTION_SUCCESS, string.Format("Mailbox '{0}' backed up successfully({1}/{2}, duration: {3}, directory size: {4} bytes)", displayName, mailboxCurr, mailboxCount, Global.GetDuration(mailboxStartTime), Global.GetFormattedSize(Global.FolderGetSize(folderPath))));
                         catalogLoaded = true;
                     }
+
+                    if (!catalogLoaded || backupCreatedNow)
+                    {
+                        catalogXml.Save(newCatalogPath);
+                    }
+                    RaiseEvent(EVENT_TYPE.OBJECT_SUCCESS, string.Format("File '{0}' saved", newCatalogPath));
+                    backupCreatedNow = false;
                 }
 
                 RaiseEvent(EVENT_TYPE.UNDEFINED, string.Format("{0} store '{1}' processed({2}/{3})", Global.IIf(forMailboxes, "Mailbox", "Public folder"), store.Attributes["Name"].Value, currStore, storeCount));
             }
 
-            if (!catalogLoaded || backupCreatedNow)
-            {
-                catalogXml.Save(newCatalogPath);
-            }
-            RaiseEvent(EVENT_TYPE.OBJECT_SUCCESS, string.Format("File '{0}' saved", newCatalogPath));
-
             _g.LastBackupDirectory = backupDirectory;
-            _g.SomethingBackedUp = false;
+            _g.SomethingBackedUp = true;
 
             RaiseEvent(EVENT_TYPE.OBJECT_NOTIFY, string.Format("All data saved to directory '{0}'({1} bytes)", backupDirectory, Global.GetFormattedSize(Global.FolderGetSize(backupDirectory))));
             RaiseEvent(EVENT_TYPE.ACTION_SUCCESS, string.Format("Backup action completed successfully(duration: {0})", Global.GetDuration(taskStartTime)), true);
