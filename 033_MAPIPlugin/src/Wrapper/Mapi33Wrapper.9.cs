@@ -703,7 +703,7 @@ namespace MAPIPlugin.Wrapper
 
                 // estimated size = 150% of Folder size
                 estimatedSize = (long)Math.Floor(fromFldSize * 1.5 / (double)1);
-                if (fldFreeSizeOnDisk < fromFldSize)
+                if (fldFreeSizeOnDisk < estimatedSize)
                 {
                     throw new MapiException(MapiErrorCodes.FOLDERERROR, string.Format("Not enough free space on disk '({0})'; available: {1} bytes, required: {2} bytes", Path.GetPathRoot(_g.OutlookService.PstFilePath), Global.GetFormattedSize(fldFreeSizeOnDisk), Global.GetFormattedSize(estimatedSize)));
                 }
