@@ -91,4 +91,24 @@ public class Mapi33WrapperTests : IDisposable
         Call("FolderBackupAsPst_Complete", new[] { typeof(FOLDER).MakeByRefType(), typeof(ENTRYID), typeof(XmlNode) }, Inbox, ENTRYID.Create(Alice.ID), mailbox);
         Assert.True(File.Exists(Path.Combine(dir, known.GetAttribute("FileName"))));
     }
+
+    [Fact]
+    public void RestoresAFolderAsPstBesideAnEarlierRestore()
+    {
+        // The step Restore takes when the mailbox's user is not found in Active Directory: each folder becomes a pst.
+        var globals = typeof(Mapi33Wrapper).GetField("_g", Fields);
+        object g = globals.GetValue(wrapper);
+        string folders = Path.Combine(dir, "Folders") + Path.DirectorySeparatorChar, target = Path.Combine(dir, "Restored");
+        Directory.CreateDirectory(folders);
+        Directory.CreateDirectory(target);
+        File.WriteAllText(Path.Combine(folders, "1.pst"), "backup");
+        File.WriteAllText(Path.Combine(target, "Inbox.pst"), "earlier restore");
+        Set(g, "FoldersDirectory", folders);
+        globals.SetValue(wrapper, g);
+        var catalog = new XmlDocument();
+        catalog.LoadXml("<store><mailbox Name='Alice'><folder Name='Inbox' FileName='1.pst' IsTop='False'/></mailbox></store>");
+        Call("RestoreMailboxToPsts", new[] { typeof(XmlDocument), typeof(string) }, catalog, target);
+        Assert.Equal("earlier restore", File.ReadAllText(Path.Combine(target, "Inbox.pst")));
+        Assert.Equal("backup", File.ReadAllText(Path.Combine(target, "Inbox (1).pst")));
+    }
 }

@@ -312,7 +312,8 @@ namespace MAPIPlugin.Wrapper
                 new object[] { },
                 System.Threading.Thread.CurrentThread.Name, e.Message, e.StackTrace);
 
-                string folderName = xmlDoc.SelectNodes("//mailbox/folder[@IsTop='False']").Item(0).Attributes["Name"].Value;
+                XmlNode failedFolder = xmlDoc.SelectSingleNode("//mailbox/folder[@IsTop='False']");
+                string folderName = failedFolder != null ? failedFolder.Attributes["Name"].Value : mailboxSrcName;
                 Logging.EventLogWriter.WriteWarning(
                       String.Format("MS Exchange folder level folder '{0}' has been skipped for restore", folderName), e,
                       GarneVio.KnownObjects.LogAction.Restore,
@@ -433,6 +434,10 @@ namespace MAPIPlugin.Wrapper
                 folderName = xFolder.Attributes["Name"].Value;
 
                 newFolderFileName = EnsureWithinDirectory(restoreDirectory, Path.Combine(restoreDirectory, folderName + ".pst"));
+                for (int copyNo = 1; File.Exists(newFolderFileName); ++copyNo)
+                {
+                    newFolderFileName = EnsureWithinDirectory(restoreDirectory, Path.Combine(restoreDirectory, String.Format("{0} ({1}).pst", folderName, copyNo)));
+                }
 
                 GarneVio.Logging.EventLogWriter.Write(
                     String.Format("The folder '{0}' is restored as pst because the original mailbox or user cannot be found. The pst file is '{1}'.", folderName, newFolderFileName),
