@@ -257,7 +257,15 @@ namespace MAPIPlugin.Wrapper
                if (_g.Status == STATUS_TYPE.NOT_INITIALIZED)
                     return;
 
-               this.DisposeMAPI33Objects(force);
+               MapiException pending = null;
+               try
+               {
+                    this.DisposeMAPI33Objects(force);
+               }
+               catch (MapiException ex)
+               {
+                    pending = ex;
+               }
 
                if (this._g.TempFiles != null)
                {
@@ -285,6 +293,9 @@ namespace MAPIPlugin.Wrapper
 
                if (_g.Server.Name != null)
                    _g.Server = new SERVER();
+
+               if (pending != null)
+                    throw pending;
           }
 
           public struct ADDRESS_LIST
