@@ -95,7 +95,8 @@ namespace MAPIPlugin.Wrapper
 			_g.OutlookService.Name = ServiceGetName(_g.OutlookService.Type);
 
 			// Detect the Exchange Server version:
-			_g.IsExchange2007 = (Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Exchange\v8.0") != null);
+			using (RegistryKey exchangeKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Exchange\v8.0"))
+				_g.IsExchange2007 = (exchangeKey != null);
 
 			// Exchange administrator account and batch setting
 			_g.Exchange2007AdminAccount = exchange2007AdminAccount;
@@ -258,7 +259,7 @@ namespace MAPIPlugin.Wrapper
 								ResultPropertyValueCollection rpvc = null;
 								rpvc = results[i].Properties["homeMTA"];
 
-								if(rpvc[0].ToString().ToLower().IndexOf("cn=" + _g.Server.Name.ToLower()) > -1)
+								if(rpvc.Count > 0 && rpvc[0].ToString().ToLower().IndexOf("cn=" + _g.Server.Name.ToLower()) > -1)
 								{
 									resultIndex = i;
 									break;
@@ -307,7 +308,7 @@ namespace MAPIPlugin.Wrapper
 								ResultPropertyValueCollection rpvc = null;
 								rpvc = results[i].Properties["homeMTA"];
 
-								if (rpvc[0].ToString().IndexOf("CN=" + Environment.MachineName) > -1)
+								if (rpvc.Count > 0 && rpvc[0].ToString().IndexOf("CN=" + Environment.MachineName, StringComparison.OrdinalIgnoreCase) > -1)
 								{
 									resultIndex = i;
 									break;
