@@ -73,19 +73,26 @@ namespace MAPI33.Helpers.Restrictions.Stores
     }
     public static implicit operator Restriction ( Delegate restriction )
     {
-      return new Compare ( Tags.PR_MDB_PROVIDER,
-                           Compare.TYPES.Equal,
-                           new MapiTypes.MapiBinary ( Tags.PR_MDB_PROVIDER,
-                                                      PR_MDB_PROVIDER.DelegateGuid ) );
+      Restriction com = new Compare ( Tags.PR_MDB_PROVIDER,
+                                      Compare.TYPES.Equal,
+                                      new MapiTypes.MapiBinary ( Tags.PR_MDB_PROVIDER,
+                                                                 PR_MDB_PROVIDER.DelegateGuid ) );
+      if ( restriction.MailboxDn == null ) return com;
+
+      return new And ( new Restriction[] { com,
+                                   new Content ( Content.TYPES.Substring,
+                                                 Tags.PR_ENTRYID,
+                                                 new MapiTypes.MapiBinary ( Tags.PR_ENTRYID,
+                                                                            Encoding.Default.GetBytes ( restriction.MailboxDn ) ) ) } );
     }
   }
   public class Default
   {
     public static implicit operator Restriction ( Default restriction )
     {
-      return new Compare ( Tags.PR_DEFAULT_PROFILE,
+      return new Compare ( Tags.PR_DEFAULT_STORE,
                            Compare.TYPES.Equal,
-                           new MapiTypes.MapiBoolean ( Tags.PR_DEFAULT_PROFILE,
+                           new MapiTypes.MapiBoolean ( Tags.PR_DEFAULT_STORE,
                                                        true ) );
     }
   }
