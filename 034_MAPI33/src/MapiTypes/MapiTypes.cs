@@ -80,13 +80,21 @@ namespace MAPI33.MapiTypes
 		/// <returns>Value or null if the key is not supported.</returns>
 		public static Value Create(Tags tag, object value)
 		{
-			if(value == null) return null;
+			if(value == null && (tag & Tags.TYPEMASK) != Tags.PT_NULL && (tag & Tags.TYPEMASK) != Tags.PT_UNSPECIFIED) return null;
 			switch (tag & Tags.TYPEMASK)
 			{
 				case Tags.PT_UNSPECIFIED:
-					return new MapiUnspecified();
+				{
+					MapiUnspecified unspecified = new MapiUnspecified();
+					unspecified.PropTag = tag;
+					return unspecified;
+				}
 				case Tags.PT_NULL:
-					return new MapiNull();
+				{
+					MapiNull mapiNull = new MapiNull();
+					mapiNull.PropTag = tag;
+					return mapiNull;
+				}
 				case Tags.PT_SHORT:
 					return new MapiInt16(tag, (short) value);
 				case Tags.PT_LONG:
@@ -308,7 +316,7 @@ namespace MAPI33.MapiTypes
             base.ToNative(value, LastAllocatedBuffer);
 
             decimal v = this.Value.WrappedObject;
-            value->Value.cur = (long)v;
+            value->Value.cur = decimal.ToOACurrency(v);
         }
         
         /// <summary>
@@ -316,7 +324,7 @@ namespace MAPI33.MapiTypes
         /// </summary>
         public override System.String ToString()
         {
-            long c = (long)this.Value.WrappedObject;
+            decimal c = this.Value.WrappedObject;
             return c.ToString();
         }
     }
