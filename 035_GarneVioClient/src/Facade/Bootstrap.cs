@@ -148,7 +148,7 @@ namespace GarneVio.Client.Facade
 
             DiagnosticsService.ForceCreateDiagnosticsService(remoteSettings.Diagnostics);
 
-            if (Environment.Version.Major >= 6)
+            if (Environment.OSVersion.Version.Major >= 6)
             {
                 Win32Native.RegisterApplicationRestart(Environment.CommandLine, 0);
             }
@@ -223,7 +223,15 @@ namespace GarneVio.Client.Facade
             {
                 throw new ApplicationException(@"SOFTWARE\OnlineBackupClient key not found");
             }
-            string installationPath = key.GetValue("InstallationPath").ToString();            
+            string installationPath;
+            try
+            {
+                installationPath = key.GetValue("InstallationPath").ToString();
+            }
+            finally
+            {
+                key.Close();
+            }
             string fileName = Path.Combine(installationPath,"AlphaFS.dll");
 
             if (!File.Exists(fileName))
@@ -280,8 +288,11 @@ namespace GarneVio.Client.Facade
             
             if (registryKey != null)
             {   
-                registryKey = registryKey.OpenSubKey("OnlineBackupClient");
-                result = (registryKey != null ) && (registryKey.GetValue(NonFirstStartupKey) != null);
+                using (registryKey)
+                using (RegistryKey subKey = registryKey.OpenSubKey("OnlineBackupClient"))
+                {
+                    result = (subKey != null ) && (subKey.GetValue(NonFirstStartupKey) != null);
+                }
             }
 
             return result;
@@ -294,10 +305,13 @@ namespace GarneVio.Client.Facade
 
             if (registryKey != null)
             {
-                registryKey = registryKey.OpenSubKey("OnlineBackupClient",true);
-                if (registryKey != null)
+                using (registryKey)
+                using (RegistryKey subKey = registryKey.OpenSubKey("OnlineBackupClient",true))
                 {
-                    registryKey.SetValue(NonFirstStartupKey, 1);
+                    if (subKey != null)
+                    {
+                        subKey.SetValue(NonFirstStartupKey, 1);
+                    }
                 }
             }
         }
