@@ -104,6 +104,7 @@ namespace GarneVio.Client.Facade.Dialogs
             linkSupport.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             linkSupport.LinkClicked += new LinkLabelLinkClickedEventHandler(LinkSupportLinkClicked);
             linkSupport.MouseDown += new MouseEventHandler(LinkSupportMouseDown);
+            linkSupport.KeyDown += new KeyEventHandler(LinkSupportKeyDown);
             // 
             // chkNeverShow
             // 
@@ -172,12 +173,20 @@ namespace GarneVio.Client.Facade.Dialogs
         }
 
         /// <summary>
-        /// LinkClicked navigates only if the last press was a left-button MouseDown; other buttons
-        /// set the gate to false.
+        /// LinkClicked navigates only if the last press was a left-button MouseDown or the Enter key;
+        /// other buttons set the gate to false.
         /// </summary>
         private void LinkSupportMouseDown(object sender, MouseEventArgs e)
         {
             AcceptLinkClick = (e.Button == MouseButtons.Left);
+        }
+
+        private void LinkSupportKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.KeyCode == Keys.Enter)
+            {
+                AcceptLinkClick = true;
+            }
         }
 
         private void LinkSupportLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
@@ -186,7 +195,7 @@ namespace GarneVio.Client.Facade.Dialogs
             {
                 Win32Helper.Navigate(ResellerResources.Instance.Website);
             }
-            // Resetting the gate means each navigation needs a fresh left-button press.
+            // Resetting the gate means each navigation needs a fresh left-button or Enter press.
             AcceptLinkClick = false;
         }
 
