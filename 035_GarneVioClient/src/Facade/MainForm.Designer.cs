@@ -493,14 +493,12 @@ namespace GarneVio.Client.Facade
                 this.operationControl.ProgressCompleted += OperationControlProgressCompleted;
 
                 ApplicationManager.Subject.Attach(this);
-            }
-            catch(Exception)
-            {
-			}
-            finally
-            {
                 subscribed = true;
             }
+            catch(Exception exception)
+            {
+                GarneVio.Logging.LoggerService.LogError("Error in MakeSubscriptions", exception);
+			}
 
         }
 
@@ -791,7 +789,11 @@ namespace GarneVio.Client.Facade
         private void Dispose()
         {
             ApplicationManager.Proxy.Callbacks.AppStatusChanged -= this.ApplicationStatusChanged;
-            GarneVio.KnownObjects.Framework.Singleton<AccountInfoEngineClient>.Instance.AccountChanged -= this.AccountChanged;
+            ApplicationManager.Proxy.Callbacks.AccountInfoChanged -= this.AccountChanged;
+            ApplicationManager.Proxy.Callbacks.UpdateProcessChanged -= this.OnUpdateProcessChanged;
+            ApplicationManager.Proxy.Callbacks.UpdateErrorOccurred -= this.SoftwareUpdaterErrorOccurred;
+            ApplicationManager.Proxy.Callbacks.UpdateNotificationOccurred -= this.SoftwareUpdaterNotificationOccurred;
+            ApplicationManager.Proxy.Callbacks.RebootRequired -= this.ShowRebootRequiredMessage;
             ApplicationManager.Proxy.Callbacks.AppStatusChanged -= this.accountInformationControl.AppStatusChanged;
             ApplicationManager.Subject.Detach(this);
             this.detailsViewWindow.Close();
@@ -806,8 +808,9 @@ namespace GarneVio.Client.Facade
 
                 this.timer1_Tick(this.tmrUpdate, new EventArgs());
             }
-            catch
+            catch (Exception exception)
             {
+                GarneVio.Logging.LoggerService.LogError("Error in DoInitialize", exception);
             }
         }
 
@@ -836,15 +839,16 @@ namespace GarneVio.Client.Facade
                             ApplicationManager.Exit(true);
                             GarneVio.KnownObjects.Framework.Singleton<ApplicationManager>.Instance.RelaunchClient();
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            GarneVio.Business.ExceptionHandling.ExceptionHandler.Catch(ex, "MainForm.DoShowOptions");
                         }
                     }
 
                     GarneVio.KnownObjects.Framework.Singleton<GarneVio.Entities.Settings.ClientSettingsEngine>.Instance.Settings.LanguageChanged = false;
                     settings.SQLSettingsChanged = false;
                     settings.ExchangeSettingsChanged = false;
-                    settings.Diagnostics = false;
+                    settings.DiagnosticsChanged = false;
                     settings.MAPISettingsChanged = false;
                     settings.LogReportsChanged = false;
                 }
