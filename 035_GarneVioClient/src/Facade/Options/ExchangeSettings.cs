@@ -97,7 +97,21 @@ namespace GarneVio.Client.Facade.Options
                                         && !SysCore.Win32.Win32Helper.GetOSVersion().Equals(SysCore.Enums.OSVersion.Win2008R2)) ? 
                                       Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Exchange\\v8.0") : null;
 
-            if (mapiKey2007 != null || mapiKey2010 != null || mapiKey2013 != null)
+            bool mapiKeyFound = mapiKey2007 != null || mapiKey2010 != null || mapiKey2013 != null;
+            if (mapiKey2007 != null)
+            {
+                mapiKey2007.Close();
+            }
+            if (mapiKey2010 != null)
+            {
+                mapiKey2010.Close();
+            }
+            if (mapiKey2013 != null)
+            {
+                mapiKey2013.Close();
+            }
+
+            if (mapiKeyFound)
             {
                 chkActivateExchange.Checked = RemoteServiceSettings.Settings.ActivateExchange;
                 chkActivateMapiBackup.Checked = RemoteServiceSettings.Settings.ActivateMAPI;
@@ -179,14 +193,15 @@ namespace GarneVio.Client.Facade.Options
         /// <summary>
         /// Because of short-circuiting, the check runs only when the box differs from the stored
         /// value. When the box is unchecked, CheckMapiConfiguration itself clears ActivateMAPI and
-        /// returns false, so the flag and the event below are not reached on that path.
+        /// returns false, and the captured unchecked state still lets the flag and the event below run.
         /// </summary>
         private void ActivateMapiBackupCheckCheckedChanged(object sender,
                                                            EventArgs e)
         {
             Ent.Settings.ServiceSettings serviceSettings = RemoteServiceSettings.Settings;
+            bool mapiBackupChecked = chkActivateMapiBackup.Checked;
             if (serviceSettings.ActivateMAPI != chkActivateMapiBackup.Checked
-                && CheckMapiConfiguration(chkRemoteMapi.Checked, tbRemoteExchangeServer.Text))
+                && (CheckMapiConfiguration(chkRemoteMapi.Checked, tbRemoteExchangeServer.Text) || !mapiBackupChecked))
             {
                 serviceSettings.ActivateMAPI = chkActivateMapiBackup.Checked;
                 serviceSettings.MAPISettingsChanged = true;
@@ -274,6 +289,7 @@ namespace GarneVio.Client.Facade.Options
                     }
 
                     // The error text goes into the label inside the info box.
+                    grpInfoBox.Text = ResourceStrings.GetString("INFORMATION");
                     lblMapiComment.Text = message;
                     grpInfoBox.Visible = true;
                     return false;
