@@ -44,8 +44,7 @@ namespace GarneVio.Client.Facade.Options
             this.ScaleControls();
             
             // If there is no identity, the role check is skipped and the checkbox stays enabled.
-            WindowsIdentity identity = WindowsIdentity.GetCurrent();
-
+            using (WindowsIdentity identity = WindowsIdentity.GetCurrent())
             if (identity != null)
             {
                 WindowsPrincipal principal = new WindowsPrincipal(identity);
