@@ -158,9 +158,9 @@ namespace GarneVio.Client.Facade.Options
             this.pnlAvailableServers.Enabled = this.chkActivateSqlServer.Checked;
             this.lblNoServerSelected.Enabled = this.chkActivateSqlServer.Checked && (this.sqlServers.Count > 0);
             // These two lines run after the activation lines above, so the user and password hosts
-            // end up following only the integrated-security box.
-            this.tbSqlUserHost.Enabled = !this.chkUseIntegratedSecurity.Checked;
-            this.tbSqlPasswordHost.Enabled = !this.chkUseIntegratedSecurity.Checked;
+            // are enabled only when backup is active and integrated security is off.
+            this.tbSqlUserHost.Enabled = this.chkActivateSqlServer.Checked && !this.chkUseIntegratedSecurity.Checked;
+            this.tbSqlPasswordHost.Enabled = this.chkActivateSqlServer.Checked && !this.chkUseIntegratedSecurity.Checked;
         }
 
         /// <summary>
@@ -360,6 +360,7 @@ namespace GarneVio.Client.Facade.Options
                             }
                         }
                     }
+                    key.Close();
                 }
             }
             // Saved cluster entries that were not found in the registry are dropped here.
