@@ -63,6 +63,11 @@ namespace GarneVio.Client.Facade
 
         public void Dispose()
         {
+            if (serviceController != null)
+            {
+                serviceController.Dispose();
+                serviceController = null;
+            }
         }
 
         private ServiceController FindService()
@@ -71,13 +76,19 @@ namespace GarneVio.Client.Facade
             {
                 // The match is on display name and the first match wins. Any enumeration failure
                 // returns null, the same as an absent service.
+                ServiceController found = null;
                 foreach (ServiceController service in ServiceController.GetServices())
                 {
-                    if (service.DisplayName == "OnlineBackupService")
+                    if (found == null && service.DisplayName == "OnlineBackupService")
                     {
-                        return service;
+                        found = service;
+                    }
+                    else
+                    {
+                        service.Dispose();
                     }
                 }
+                return found;
             }
             catch
             {
@@ -88,7 +99,12 @@ namespace GarneVio.Client.Facade
 
         public void Refresh()
         {
+            ServiceController previous = serviceController;
             serviceController = FindService();
+            if (previous != null)
+            {
+                previous.Dispose();
+            }
         }
 
         /// <summary>
@@ -137,7 +153,10 @@ namespace GarneVio.Client.Facade
                     {
                         // This has no timeout, so a process that never exits blocks the restart
                         // here.
-                        process.WaitForExit();
+                        using (process)
+                        {
+                            process.WaitForExit();
+                        }
                     }
                 }
                 catch (Exception exc)
