@@ -115,6 +115,7 @@ namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
 
         public OverwriteControl()
         {
+            this.OverwriteStatusItems = new List<ComboBoxItem>();
             this.InitializeComponent();
             if (!DesignerProperties.GetIsInDesignMode(this))
             {
