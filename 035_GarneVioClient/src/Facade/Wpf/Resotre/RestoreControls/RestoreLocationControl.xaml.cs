@@ -194,7 +194,7 @@ namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
         /// <param name="versions">Versions used to retrieve system state date for ui Element</param>
         public void SetDialogMode(RestoreDialogMode mode, IList<FileVersion> versions, TreeNode treeNodeSelected, System.Windows.Forms.ListView.SelectedListViewItemCollection listViewSelectedItems)
         {
-            LocationItems.Clear();
+            LocationItems = new List<ComboBoxItem>();
 
             switch (mode)
             {
@@ -252,6 +252,7 @@ namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
                     break;
             }
 
+            LocationItems = new List<ComboBoxItem>(LocationItems);
             CbLocation.SelectedIndex = 0;
         }
 
