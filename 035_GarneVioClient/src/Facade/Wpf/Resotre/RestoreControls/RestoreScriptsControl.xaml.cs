@@ -174,7 +174,8 @@ namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
         /// <param name="e">Arguments that are passed through event</param>
         private void BtnPreScriptClick(object sender, RoutedEventArgs e)
         {
-            var start = !string.IsNullOrEmpty(PreScriptValue) && Directory.Exists(PreScriptValue) ? PreScriptValue : null;
+            var start = !string.IsNullOrEmpty(PreScriptValue) && Directory.Exists(PreScriptValue) ? PreScriptValue
+                : !string.IsNullOrEmpty(PreScriptValue) && File.Exists(PreScriptValue) ? Path.GetDirectoryName(PreScriptValue) : null;
             var selectedPath = !string.IsNullOrEmpty(start) ? Win32Helper.BrowseForFile(start, ExeceutableFile, string.Empty) : Win32Helper.BrowseForFile(string.Empty, ExeceutableFile, string.Empty);
 
             if (!string.IsNullOrEmpty(selectedPath))
@@ -192,7 +193,9 @@ namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
         {
             var start = !string.IsNullOrEmpty(PostScriptValue) && Directory.Exists(PostScriptValue)
                             ? PostScriptValue
-                            : null;
+                            : !string.IsNullOrEmpty(PostScriptValue) && File.Exists(PostScriptValue)
+                                  ? Path.GetDirectoryName(PostScriptValue)
+                                  : null;
             var selectedPath = !string.IsNullOrEmpty(start)
                                    ? Win32Helper.BrowseForFile(start, ExeceutableFile, string.Empty)
                                    : Win32Helper.BrowseForFile(string.Empty, ExeceutableFile, string.Empty);
