@@ -538,13 +538,13 @@ namespace GarneVio.Client.Facade.Wpf.Views.Details
             detailViewGrid.Files.Total = StringUtils.ChangeFiles(data.TotalFiles);
             detailViewGrid.Bytes.Total = StringUtils.BytesToStr(data.TotalBytes);
 
-            string filesPercent = GetPercentage(data.TotalFiles, data.TotalProcessedFiles, detailViewGrid.Files.Done, false);
+            string filesPercent = GetPercentage(data.TotalFiles, data.TotalProcessedFiles, detailViewGrid.Files.Percent, false);
             if (!string.IsNullOrEmpty(filesPercent))
             {
                 detailViewGrid.Files.Percent = filesPercent;
             }
 
-            string bytesPercent = GetPercentage(data.TotalBytes, data.TotalProcessedBytes, detailViewGrid.Bytes.Done, true);
+            string bytesPercent = GetPercentage(data.TotalBytes, data.TotalProcessedBytes, detailViewGrid.Bytes.Percent, true);
             if (!string.IsNullOrEmpty(bytesPercent))
             {
                 detailViewGrid.Bytes.Percent = bytesPercent;
