@@ -227,9 +227,13 @@ namespace GarneVio.Client.Facade.Wpf.Views.Main
 				{
 					editTaskDlg = this.ShowTaskPropertiesDialog(editedTask, () => UpdateSelectedTask(selectedTaskIndex, editedTask));
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					LoggerService.LogError("Failed to edit task", ex);
 			        Controller.MainForm.Cursor = System.Windows.Forms.Cursors.Default;
+					ApplicationManager.Proxy.RemoteService.SetEditingStatus(editedTask.TaskName, false);
+					Controller.State.Name = string.Empty;
+					Controller.State.Data = null;
 					return;
 				}
 
