@@ -96,6 +96,7 @@ namespace GarneVio.Client
 
             model.RefreshSettings();
             currentViewIndex = 0;
+            isRegistrationFinishing = false;
             wizardState = WizardState.FirstStep;
             UpdateRules.Instance.SetRegistrationWizardState(WizardStateEnum.Opened);
         }
@@ -349,7 +350,15 @@ namespace GarneVio.Client
                     if (!isRegistrationFinishing)
                     {
                         isRegistrationFinishing = true;
-                        FinishRegistration();
+                        try
+                        {
+                            FinishRegistration();
+                        }
+                        catch
+                        {
+                            isRegistrationFinishing = false;
+                            throw;
+                        }
                         MessageDialogs.ShowInformationMessage(ResourceStrings.GetString("APPLICATION_WILL_NOW_RESTART"));
                         wizardMainView.SetDialogResult(DialogResult.OK);
                     }
