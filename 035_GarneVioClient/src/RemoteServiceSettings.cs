@@ -22,8 +22,8 @@ namespace GarneVio.Client
     {
       // Fetched on first read, then cached until Update or Load.
       get { return serviceSettingsValue ?? (serviceSettingsValue = ApplicationManager.Proxy.RemoteService.GetServiceSettings()); }
-      // Sends the value straight to the service while the cache keeps its old object.
-      set { ApplicationManager.Proxy.RemoteService.UpdateServiceSettings(value); }
+      // Sends the value straight to the service and caches it.
+      set { ApplicationManager.Proxy.RemoteService.UpdateServiceSettings(value); serviceSettingsValue = value; }
     }
 
     public static void Update()

@@ -93,6 +93,17 @@ namespace OnlineBackupClient.Tests
         }
 
         [Fact]
+        public void SettingsSetThroughThePropertyAreNotUndoneByTheNextUpdate()
+        {
+            int retention = RemoteServiceSettings.Settings.RetentionValue + 1;
+            var edited = ApplicationManager.Proxy.RemoteService.GetServiceSettings();
+            edited.RetentionValue = retention;
+            RemoteServiceSettings.Settings = edited;
+            RemoteServiceSettings.Update();
+            Assert.Equal(retention, RemoteServiceSettings.Settings.RetentionValue);
+        }
+
+        [Fact]
         public void ChangePasswordGoesThroughTheService()
         {
             var remote = ApplicationManager.Proxy.RemoteService;
