@@ -29,6 +29,7 @@ namespace GarneVio.Client
             Font sf = new Font(Font.Name, fontSize);
 
             SizeF saSize = GetAutoScaleSize(sf);
+            sf.Dispose();
             SizeF formsSize = GetAutoScaleSize(Font);
 
             // For example, if the form font's scale width is twice the reference width, wScale is
