@@ -20,17 +20,23 @@ namespace GarneVio.Client
 
         public long this[string key]
         {
-            get { return cachedFoldersSize[key]; }
+            get { lock (cachedFoldersSize) { return cachedFoldersSize[key]; } }
         }
 
         public void Remove(string key)
         {
-            cachedFoldersSize.Remove(key);
+            lock (cachedFoldersSize)
+            {
+                cachedFoldersSize.Remove(key);
+            }
         }
 
         public void Reset()
         {
-            cachedFoldersSize.Clear();
+            lock (cachedFoldersSize)
+            {
+                cachedFoldersSize.Clear();
+            }
             if (CacheResetted != null)
             {
                 CacheResetted(this, EventArgs.Empty);
@@ -39,7 +45,10 @@ namespace GarneVio.Client
 
         public bool ContainsKey(string key)
         {
-            return cachedFoldersSize.ContainsKey(key);
+            lock (cachedFoldersSize)
+            {
+                return cachedFoldersSize.ContainsKey(key);
+            }
         }
 
         public void CalculateFolderSize(string folderPath, string computerName)
@@ -65,10 +74,13 @@ namespace GarneVio.Client
 
         public void CleanCacheForFolderAndParentFolders(string folderPath)
         {
-            while (!string.IsNullOrEmpty(folderPath))
+            lock (cachedFoldersSize)
             {
-                cachedFoldersSize.Remove(folderPath);
-                folderPath = GetParentFolderOrRemoveLastSlash(folderPath);
+                while (!string.IsNullOrEmpty(folderPath))
+                {
+                    cachedFoldersSize.Remove(folderPath);
+                    folderPath = GetParentFolderOrRemoveLastSlash(folderPath);
+                }
             }
         }
 
@@ -86,17 +98,20 @@ namespace GarneVio.Client
             if (calcualationResult.Length > 0)
             {
                 var parentFolderPath = GetParentFolderOrRemoveLastSlash(calcualationResult[calcualationResult.Length - 1].Key);
-                CleanCacheForFolderAndParentFolders(parentFolderPath);
-                foreach (var item in calcualationResult)
+                lock (cachedFoldersSize)
                 {
-                    var fullPath = computerName + "\\" + GetParentFolderOrRemoveLastSlash(item.Key);
-                    if (cachedFoldersSize.ContainsKey(fullPath))
+                    CleanCacheForFolderAndParentFolders(computerName + "\\" + parentFolderPath);
+                    foreach (var item in calcualationResult)
                     {
-                        cachedFoldersSize[fullPath] = item.Value;
-                    }
-                    else
-                    {
-                        cachedFoldersSize.Add(fullPath, item.Value);
+                        var fullPath = computerName + "\\" + GetParentFolderOrRemoveLastSlash(item.Key);
+                        if (cachedFoldersSize.ContainsKey(fullPath))
+                        {
+                            cachedFoldersSize[fullPath] = item.Value;
+                        }
+                        else
+                        {
+                            cachedFoldersSize.Add(fullPath, item.Value);
+                        }
                     }
                 }
             }
@@ -127,6 +142,10 @@ namespace GarneVio.Client
                             FolderSizeCalculationFinished(this, EventArgs.Empty);
                         }
                     }
+                }
+                catch (Exception)
+                {
+                    // A failed poll must not end the process.
                 }
                 finally
                 {
