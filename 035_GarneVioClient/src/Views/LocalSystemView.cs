@@ -383,8 +383,8 @@ namespace GarneVio.Client.Views
         /// <summary>
         /// Replaces the shared lists with the task's stored selection. Each key holds a serialized
         /// list, one element per item that SaveScheduledResources wrote. Only the "Systemstates"
-        /// list is checked for null before it is iterated. Plugins and mappedDrives are appended
-        /// to, not cleared.
+        /// list is checked for null before it is iterated. Plugins and mappedDrives are cleared
+        /// as well.
         /// </summary>
         private void LoadScheduledResources(AbstractSchedulePluginTask task)
         {
@@ -396,6 +396,8 @@ namespace GarneVio.Client.Views
             systemStateResources.Clear();
             mapiResources.Clear();
             vssExchangeResources.Clear();
+            plugins.Clear();
+            mappedDrives.Clear();
 
             if (null != task)
             {
@@ -742,8 +744,8 @@ namespace GarneVio.Client.Views
 
         /// <summary>
         /// Adds the drive unless an entry with the same drive, source and encrypted credentials
-        /// already exists. The task's "MappedDrives" entry is written even when the drive was a
-        /// duplicate. The view then refreshes from the Desktop.
+        /// already exists. The task's "MappedDrives" entry is written only when the drive was
+        /// added. The view then refreshes from the Desktop.
         /// </summary>
         public void UpdateReflectedTask(MapDriveInfo driveInfo)
         {
@@ -753,9 +755,9 @@ namespace GarneVio.Client.Views
                 {
                     driveInfo.CryptDataForSave();
                     mappedDrives.Add(driveInfo);
+                    ReflectedTask.PluginTask.Set("MappedDrives", ObjectSerializer.SerializeObject(driveInfo));
                 }
 
-                ReflectedTask.PluginTask.Set("MappedDrives", ObjectSerializer.SerializeObject(driveInfo));
                 RefreshRoot();
             }
         }
