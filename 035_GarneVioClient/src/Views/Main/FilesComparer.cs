@@ -48,7 +48,7 @@ namespace GarneVio.Client.Views.Main
                 case CompareType.FileToFile:
                         if (listItem1.Tag is MAPIBaseNode)
                         {
-                            if (listItem1.Tag is MAPIFolderNode)
+                            if (listItem1.Tag is MAPIFolderNode && listItem2.Tag is MAPIFolderNode)
                             {
                                 switch (SortColumn)
                                 {
