@@ -126,6 +126,7 @@ namespace GarneVio.Client.Wpf.Backup
                 Click += (a, b) =>
                 {
                     //This works only for dropping down, mot contextual.
+                    Menu.Placement = MenuPlacement == Placement.Right ? PlacementMode.Right : PlacementMode.Bottom;
                     Menu.IsOpen = true;
                 };
             }
