@@ -493,6 +493,10 @@ namespace GarneVio.Client.Wpf.Backup
                 keyEventArgs.Key != Key.Down &&
                 keyEventArgs.Key != Key.Left &&
                 keyEventArgs.Key != Key.Right &&
+                keyEventArgs.Key != Key.Back &&
+                keyEventArgs.Key != Key.Delete &&
+                keyEventArgs.Key != Key.Tab &&
+                (keyEventArgs.Key < Key.NumPad0 || keyEventArgs.Key > Key.NumPad9) &&
                 !int.TryParse(keyChar, out number))
             {
                 keyEventArgs.Handled = true;
