@@ -48,6 +48,7 @@ namespace GarneVio.Client.Wpf.Backup
             ApplicationManager.Proxy.Callbacks.TaskCounted += this.TasksManagerOnTaskCounted;
             ApplicationManager.Proxy.Callbacks.TaskCounting += this.TasksManagerOnTaskCounting;
             ApplicationManager.Proxy.Callbacks.AppStatusChanged += this.AppStatusChanged;
+            this.Closed += (sender, args) => this.WindowContextMenuClosing(sender, null);
             this.SetTask();
         }
 
@@ -102,11 +103,11 @@ namespace GarneVio.Client.Wpf.Backup
                 if (!this.BtnOkAndStart.Dispatcher.CheckAccess())
                 {
                     this.BtnOkAndStart.Dispatcher.BeginInvoke(
-                        new Action(() => this.BtnOkAndStart.IsEnabled = !this.IsProcessingBackupOrRestore));
+                        new Action(() => this.BtnOkAndStart.IsEnabled = !this.IsProcessingBackupOrRestore && this.BtnOk.IsEnabled));
                 }
                 else
                 {
-                    this.BtnOkAndStart.IsEnabled = !this.IsProcessingBackupOrRestore;
+                    this.BtnOkAndStart.IsEnabled = !this.IsProcessingBackupOrRestore && this.BtnOk.IsEnabled;
                 }
             }
             catch (Exception ex)
@@ -266,7 +267,7 @@ namespace GarneVio.Client.Wpf.Backup
             this.FilterTabUserControl.CmbFilterType.IsEnabled = !(this.editedTask.PluginTask as FilePluginTask == null);
             this.BtnOk.IsEnabled = !RegistryHelper.IsUserMigrated();
             this.BtnApply.IsEnabled = !RegistryHelper.IsUserMigrated();
-            this.BtnOkAndStart.IsEnabled = !RegistryHelper.IsUserMigrated(); 
+            this.BtnOkAndStart.IsEnabled = !this.IsProcessingBackupOrRestore && !RegistryHelper.IsUserMigrated(); 
         }
 
         #endregion
