@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows;
 using GarneVio.Client.WpfForms.Abstract;
+using GarneVio.Logging;
 using GarneVio.Resources;
 using DWindows = System.Windows.Forms;
 
@@ -25,6 +26,11 @@ namespace GarneVio.Client.Wpf.Facade.Dialogs
             DataContext = this;
             RemainingSeconds = 30;
             tmrCountDown.Tick += TmrCountDownTick;
+            Closed += (sender, e) =>
+            {
+                StopTimer();
+                tmrCountDown.Dispose();
+            };
             tmrCountDown.Start();
             LblTimeText = RemainingSeconds.ToString(CultureInfo.InvariantCulture);
         }
@@ -78,6 +84,8 @@ namespace GarneVio.Client.Wpf.Facade.Dialogs
             }
             catch (Exception ex)
             {
+                LoggerService.LogError(ex);
+                StopTimer();
             }
         }
 
