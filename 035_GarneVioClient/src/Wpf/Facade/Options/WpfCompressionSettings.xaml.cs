@@ -295,7 +295,7 @@ namespace GarneVio.Client.Wpf.Facade.Options
             }
 
             var textBox = (TextBox)sender;
-            var inputValue = textBox.Text.Insert(textBox.CaretIndex, e.Text);
+            var inputValue = textBox.Text.Remove(textBox.SelectionStart, textBox.SelectionLength).Insert(textBox.SelectionStart, e.Text);
 
             if (!long.TryParse(inputValue, out numValue))
             {

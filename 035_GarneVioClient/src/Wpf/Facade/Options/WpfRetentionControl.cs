@@ -171,6 +171,11 @@ namespace GarneVio.Client.Wpf.Facade.Options
 
         private void TextBoxTextChanged(object sender, TextChangedEventArgs e)
         {
+            var changedBox = sender as TextBox;
+            if (changedBox != null && string.IsNullOrEmpty(changedBox.Text))
+            {
+                return;
+            }
             if (OnRetentionValueChanged != null)
             {
                 OnRetentionValueChanged(RetentionValue);
@@ -195,7 +200,7 @@ namespace GarneVio.Client.Wpf.Facade.Options
 
             var textBox = (TextBox)sender;
 
-            string inputValue = textBox.Text.Insert(textBox.CaretIndex, e.Text);
+            string inputValue = textBox.Text.Remove(textBox.SelectionStart, textBox.SelectionLength).Insert(textBox.SelectionStart, e.Text);
 
             if (!int.TryParse(inputValue, out numValue) || numValue > 1000)
             {
