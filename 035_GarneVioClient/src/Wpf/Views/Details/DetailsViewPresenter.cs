@@ -42,6 +42,8 @@ namespace GarneVio.Client.Wpf.Views.Details
 
         public void Finilize()
         {
+            ApplicationManager.Proxy.Callbacks.AppStatusChanged -= AppStatusManagerAppStatusChanged;
+
             updaterThread.StopUpdating();
         }
 
@@ -138,11 +140,13 @@ namespace GarneVio.Client.Wpf.Views.Details
 
                 SetStatus(ApplicationManager.Proxy.RemoteService.GetAppStatus());
             }
-            catch (FaultException<RemoteServiceProxyFaultException>)
+            catch (FaultException<RemoteServiceProxyFaultException> e)
             {
+                DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Error, new object[0], e);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Error, new object[0], e);
             }
         }
 
