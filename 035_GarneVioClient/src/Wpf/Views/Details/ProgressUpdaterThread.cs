@@ -31,6 +31,8 @@ namespace GarneVio.Client.Wpf.Views.Details
 
         private readonly object syncObject = new object();
 
+        private readonly object callbackSyncObject = new object();
+
         private ActionType actionType;
 
         private Timer processProgressTimer;
@@ -136,6 +138,11 @@ namespace GarneVio.Client.Wpf.Views.Details
 
         private void ProcessProgressTimerCallback(object state)
         {
+            if (!System.Threading.Monitor.TryEnter(callbackSyncObject))
+            {
+                return;
+            }
+
             try
             {
                 var progressData = ApplicationManager.Proxy.RemoteService.GetProgressData(isFirstCall);
@@ -151,6 +158,10 @@ namespace GarneVio.Client.Wpf.Views.Details
             catch (Exception exception)
             {
                 DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Error, new object[0], exception);
+            }
+            finally
+            {
+                System.Threading.Monitor.Exit(callbackSyncObject);
             }
         }
 
