@@ -193,6 +193,10 @@ namespace GarneVio.Service
 
         private void UpdateClientToBaasThreaded(object state)
         {
+            if (Interlocked.CompareExchange(ref migrationRunning, 1, 0) != 0)
+            {
+                return;
+            }
             BaasClient = null;
             AlnotroLogging.Instance.Log = null;
             try
@@ -304,6 +308,7 @@ namespace GarneVio.Service
             finally
             {
                 SendLogs(BaasClient, AlnotroLogging.Instance.Log);
+                Interlocked.Exchange(ref migrationRunning, 0);
             }
         }
 
@@ -611,29 +616,30 @@ namespace GarneVio.Service
 
         private void CheckHeartbeat()
         {
-            if (StopEvent.WaitOne(10000, true))
+            while (true)
             {
-                DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Fatal, new object[0], "CheckHeartbeat: Service shutdown; exit heartbeat thread");
-                Tracing.Instance.TraceMessage("CheckHeartbeat: Service shutdown; exit heartbeat thread");
-                return; // time to shutdown
-            }
+                if (StopEvent.WaitOne(10000, true))
+                {
+                    DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Fatal, new object[0], "CheckHeartbeat: Service shutdown; exit heartbeat thread");
+                    Tracing.Instance.TraceMessage("CheckHeartbeat: Service shutdown; exit heartbeat thread");
+                    return; // time to shutdown
+                }
 
-            Thread.Sleep(60000);
-            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Fatal, new object[0], "CheckHeartbeat");
-            if (Entities.Global.SchedulerServiceThread == null || !Entities.Global.SchedulerServiceThread.IsAlive)
-            {
-                DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Fatal, new object[0], "CheckHeartbeat: RELOAD SchedulerServiceThread.IsAlive = false; try to restart");
-                DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Fatal, new object[0], "STARTING SchedulerServiceThread");
+                Thread.Sleep(60000);
+                DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Fatal, new object[0], "CheckHeartbeat");
                 if (Entities.Global.SchedulerServiceThread == null || !Entities.Global.SchedulerServiceThread.IsAlive)
                 {
-                    Entities.Global.SchedulerServiceThread = RunThread(DoRunScheduler, "SchedulerServiceThread");
-                    DiagnosticsService.Instance.Log(DiagnosticLevel.Fatal, "RESTARTED SchedulerServiceThread");
+                    DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Fatal, new object[0], "CheckHeartbeat: RELOAD SchedulerServiceThread.IsAlive = false; try to restart");
+                    DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Fatal, new object[0], "STARTING SchedulerServiceThread");
+                    if (Entities.Global.SchedulerServiceThread == null || !Entities.Global.SchedulerServiceThread.IsAlive)
+                    {
+                        Entities.Global.SchedulerServiceThread = RunThread(DoRunScheduler, "SchedulerServiceThread");
+                        DiagnosticsService.Instance.Log(DiagnosticLevel.Fatal, "RESTARTED SchedulerServiceThread");
+                    }
                 }
+                else
+                    DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Fatal, new object[0], "CheckHeartbeat: SchedulerServiceThread.IsAlive = true;");
             }
-            else
-                DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Fatal, new object[0], "CheckHeartbeat: SchedulerServiceThread.IsAlive = true;");
-
-            CheckHeartbeat();
         }
 
         private void OnStartImpl(object param)
@@ -822,7 +828,7 @@ namespace GarneVio.Service
                 }
             }
 
-            if (serviceStartupMode == ServiceStartMode.Manual &&
+            if (startupType == ServiceStartMode.Manual &&
                 !SchedulerService.IsClientRunning())
             {
                 service.OnStop();
@@ -1091,6 +1097,8 @@ namespace GarneVio.Service
         private ServiceHost serviceHost;
 
         private GarneVio.Service.Business.BaasConversion.BaasClient BaasClient { get; set; }
+
+        private int migrationRunning;
 
         private AnalyticsLogger analytics = new AnalyticsLogger();
     }
