@@ -66,6 +66,7 @@ namespace ServiceStopper {
 		/// </summary>
 		private static void StopService() {
 			bool restore = false;
+			Exception stopError = null;
 
 			if (service != null) {
 				Console.WriteLine("Stopping service ...");
@@ -76,13 +77,16 @@ namespace ServiceStopper {
 						}
 						service.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, 30));
 					}
-				} catch (Exception) {
+				} catch (Exception ex) {
 					restore = true;
+					stopError = ex;
 				}
 				if (restore) {
 					Process process = GetProcess();
 					if (process != null) {
 						process.Kill();
+					} else {
+						throw new InvalidOperationException("Unable to stop " + SERVICE_NAME + ".", stopError);
 					}
 					Thread.Sleep(5000);
 					GC.Collect();
