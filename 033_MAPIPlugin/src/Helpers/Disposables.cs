@@ -441,6 +441,7 @@ namespace MAPIPlugin.Helpers
 
 		private bool IsNullOrTracked(object obj)
 		{
+			// The Session object may return null after commiting the session changes automatically
 			if (obj == null)
 				return true;
 			foreach (ITEM existing in _disposed)
@@ -450,13 +451,12 @@ namespace MAPIPlugin.Helpers
 		}
 
 
-		private void AddObject(object obj)
+		private bool AddObject(object obj)
 		{
 			ITEM item;
 
-			// The Session object may return null after commiting the session changes automatically
-			if (obj == null)
-				return;
+			if (IsNullOrTracked(obj))
+				return false;
 
 			item = new ITEM();
 			item.Type = GetType(obj);
@@ -464,109 +464,85 @@ namespace MAPIPlugin.Helpers
 			item.Timestamp = Global.GetFormattedDateTime();
 			item.Ordinal = GetNextOrdinal();
 
-			if (IsNullOrTracked(obj))
-				return;
-
 			_disposed.Add(item);
+			return true;
 		}
 
 
 		public void Add(IMAPISession session)
 		{
-			if (IsNullOrTracked(session))
-				return;
-			AddObject(session);
-			_sessionsCount ++;
+			if (AddObject(session))
+				_sessionsCount ++;
 		}
 
 
 		public void Add(IMsgStore store)
 		{
-			if (IsNullOrTracked(store))
-				return;
-			AddObject(store);
-			_storesCount++;
+			if (AddObject(store))
+				_storesCount++;
 		}
 
 
 		public void Add(IMAPIFolder folder)
 		{
-			if (IsNullOrTracked(folder))
-				return;
-			AddObject(folder);
-			_foldersCount++;
+			if (AddObject(folder))
+				_foldersCount++;
 		}
 
 
 		public void Add(IMAPITable table)
 		{
-			if (IsNullOrTracked(table))
-				return;
-			AddObject(table);
-			_tablesCount++;
+			if (AddObject(table))
+				_tablesCount++;
 		}
 
 
 		public void Add(IMessage message)
 		{
-			if (IsNullOrTracked(message))
-				return;
-			AddObject(message);
-			_messagesCount++;
+			if (AddObject(message))
+				_messagesCount++;
 		}
 
 
 		public void Add(IAttachment attachment)
 		{
-			if (IsNullOrTracked(attachment))
-				return;
-			AddObject(attachment);
-			_attachmentsCount ++;
+			if (AddObject(attachment))
+				_attachmentsCount ++;
 		}
 
 
 		public void Add(IAddrBook addressBook)
 		{
-			if (IsNullOrTracked(addressBook))
-				return;
-			AddObject(addressBook);
-			_addressBooksCount ++;
+			if (AddObject(addressBook))
+				_addressBooksCount ++;
 		}
 
 
 		public void Add(IMailUser recipient)
 		{
-			if (IsNullOrTracked(recipient))
-				return;
-			AddObject(recipient);
-			_recipientsCount ++;
+			if (AddObject(recipient))
+				_recipientsCount ++;
 		}
 
 
 		public void Add(IABContainer addressList)
 		{
-			if (IsNullOrTracked(addressList))
-				return;
-			AddObject(addressList);
-			_addressListsCount ++;
+			if (AddObject(addressList))
+				_addressListsCount ++;
 		}
 
 
 		public void Add(IProfSect section)
 		{
-			if (IsNullOrTracked(section))
-				return;
-			AddObject(section);
-			_sectionsCount ++;
+			if (AddObject(section))
+				_sectionsCount ++;
 		}
 
 
 		public void Add(IMsgServiceAdmin service)
 		{
-			if (IsNullOrTracked(service))
-				return;
-			AddObject(service);
-			_servicesCount ++;
+			if (AddObject(service))
+				_servicesCount ++;
 		}
 
 
