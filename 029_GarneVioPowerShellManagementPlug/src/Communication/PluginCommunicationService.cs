@@ -497,25 +497,7 @@ namespace GarneVio.PowerShell.ManagementPlugin.Communication {
         /// <param name="taskName">a task name</param>
         /// <returns>Operation Result</returns>
         public string EnableTask(string taskName) {
-            var actualResult = string.Format("Task {0} is successfully enabled", taskName);
-            try {
-                SetEditingStatus(taskName, true);
-                try {
-                    AbstractSchedulePluginTask task = Singleton<SchedulerService>.Instance.Tasks.GetTask(taskName);
-                    if (task == null) {
-                        throw new Exception(string.Format("Task {0} was not found!", taskName));
-                    }
-                    task.Active = true;
-                    AddOrUpdateTask(task, task.TaskName);
-                } finally {
-                    SetEditingStatus(taskName, false);
-                }
-            }
-            catch (Exception exception) {
-                actualResult = exception.Message;
-            }
-
-            return actualResult;
+            return SetTaskActive(taskName, true, string.Format("Task {0} is successfully enabled", taskName));
         }
 
         /// <summary>
@@ -524,7 +506,18 @@ namespace GarneVio.PowerShell.ManagementPlugin.Communication {
         /// <param name="taskName">a task name</param>
         /// <returns>Operation Result</returns>
         public string DisableTask(string taskName) {
-            var actualResult = string.Format("Task {0} is successfully disabled", taskName);
+            return SetTaskActive(taskName, false, string.Format("Task {0} is successfully disabled", taskName));
+        }
+
+        /// <summary>
+        /// Enables or disables a task
+        /// </summary>
+        /// <param name="taskName">a task name</param>
+        /// <param name="active">whether the task runs</param>
+        /// <param name="successResult">the result when the task is updated</param>
+        /// <returns>Operation Result</returns>
+        private string SetTaskActive(string taskName, bool active, string successResult) {
+            var actualResult = successResult;
             try {
                 SetEditingStatus(taskName, true);
                 try {
@@ -532,7 +525,7 @@ namespace GarneVio.PowerShell.ManagementPlugin.Communication {
                     if (task == null) {
                         throw new Exception(string.Format("Task {0} was not found!", taskName));
                     }
-                    task.Active = false;
+                    task.Active = active;
                     AddOrUpdateTask(task, task.TaskName);
                 } finally {
                     SetEditingStatus(taskName, false);
