@@ -88,27 +88,17 @@ namespace GarneVio.Client.Facade.Options
         /// </summary>
         public void ApplyApplicationSettings()
         {
+            bool mapiKeyFound;
             // Mail options count as available if any of three version keys exists under HKLM.
-            RegistryKey mapiKey2013 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\ExchangeServer\\v15");
-            RegistryKey mapiKey2010 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\ExchangeServer\\v14");
+            using (RegistryKey mapiKey2013 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\ExchangeServer\\v15"))
+            using (RegistryKey mapiKey2010 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\ExchangeServer\\v14"))
             // The third key is only probed when the OS is neither of the two versions named in the
             // enum; on those two it stays null and cannot enable the options.
-            RegistryKey mapiKey2007 = (!SysCore.Win32.Win32Helper.GetOSVersion().Equals(SysCore.Enums.OSVersion.Win2008)
+            using (RegistryKey mapiKey2007 = (!SysCore.Win32.Win32Helper.GetOSVersion().Equals(SysCore.Enums.OSVersion.Win2008)
                                         && !SysCore.Win32.Win32Helper.GetOSVersion().Equals(SysCore.Enums.OSVersion.Win2008R2)) ? 
-                                      Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Exchange\\v8.0") : null;
-
-            bool mapiKeyFound = mapiKey2007 != null || mapiKey2010 != null || mapiKey2013 != null;
-            if (mapiKey2007 != null)
+                                      Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Exchange\\v8.0") : null)
             {
-                mapiKey2007.Close();
-            }
-            if (mapiKey2010 != null)
-            {
-                mapiKey2010.Close();
-            }
-            if (mapiKey2013 != null)
-            {
-                mapiKey2013.Close();
+                mapiKeyFound = mapiKey2007 != null || mapiKey2010 != null || mapiKey2013 != null;
             }
 
             if (mapiKeyFound)
