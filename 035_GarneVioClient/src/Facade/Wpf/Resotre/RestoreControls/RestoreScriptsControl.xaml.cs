@@ -174,9 +174,7 @@ namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
         /// <param name="e">Arguments that are passed through event</param>
         private void BtnPreScriptClick(object sender, RoutedEventArgs e)
         {
-            var start = !string.IsNullOrEmpty(PreScriptValue) && Directory.Exists(PreScriptValue) ? PreScriptValue
-                : !string.IsNullOrEmpty(PreScriptValue) && File.Exists(PreScriptValue) ? Path.GetDirectoryName(PreScriptValue) : null;
-            var selectedPath = !string.IsNullOrEmpty(start) ? Win32Helper.BrowseForFile(start, ExeceutableFile, string.Empty) : Win32Helper.BrowseForFile(string.Empty, ExeceutableFile, string.Empty);
+            var selectedPath = BrowseForScript(PreScriptValue);
 
             if (!string.IsNullOrEmpty(selectedPath))
             {
@@ -191,19 +189,25 @@ namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
         /// <param name="e">Arguments that are passed through event</param>
         private void BtnPostScriptClick(object sender, RoutedEventArgs e)
         {
-            var start = !string.IsNullOrEmpty(PostScriptValue) && Directory.Exists(PostScriptValue)
-                            ? PostScriptValue
-                            : !string.IsNullOrEmpty(PostScriptValue) && File.Exists(PostScriptValue)
-                                  ? Path.GetDirectoryName(PostScriptValue)
-                                  : null;
-            var selectedPath = !string.IsNullOrEmpty(start)
-                                   ? Win32Helper.BrowseForFile(start, ExeceutableFile, string.Empty)
-                                   : Win32Helper.BrowseForFile(string.Empty, ExeceutableFile, string.Empty);
+            var selectedPath = BrowseForScript(PostScriptValue);
 
             if (!string.IsNullOrEmpty(selectedPath))
             {
                 PostScriptValue = selectedPath;
             }
+        }
+
+        /// <summary>
+        /// Lets the user pick a script file, starting in the chosen folder or in the folder of the chosen file
+        /// </summary>
+        /// <param name="scriptValue">The script path chosen so far</param>
+        /// <returns>The selected path</returns>
+        private static string BrowseForScript(string scriptValue)
+        {
+            var start = string.IsNullOrEmpty(scriptValue) ? null
+                : Directory.Exists(scriptValue) ? scriptValue
+                : File.Exists(scriptValue) ? Path.GetDirectoryName(scriptValue) : null;
+            return Win32Helper.BrowseForFile(start ?? string.Empty, ExeceutableFile, string.Empty);
         }
 
         #endregion Private Methods
