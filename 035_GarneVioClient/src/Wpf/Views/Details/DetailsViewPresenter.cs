@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using System.ServiceModel;
 
 using GarneVio.Business.Helpers;
 using GarneVio.Business.Unity;
@@ -14,7 +13,6 @@ using GarneVio.Entities;
 using GarneVio.Entities.Progress;
 using GarneVio.KnownObjects.Framework;
 using GarneVio.RemoteServices;
-using GarneVio.RemoteServices.Exceptions;
 
 using Microsoft.Practices.Unity;
 
@@ -139,10 +137,6 @@ namespace GarneVio.Client.Wpf.Views.Details
                 ApplicationManager.Proxy.Callbacks.AppStatusChanged += AppStatusManagerAppStatusChanged;
 
                 SetStatus(ApplicationManager.Proxy.RemoteService.GetAppStatus());
-            }
-            catch (FaultException<RemoteServiceProxyFaultException> e)
-            {
-                DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Error, new object[0], e);
             }
             catch (Exception e)
             {
