@@ -56,19 +56,18 @@ namespace MAPIPlugin.Wrapper
 
                     if (e == Error.Success)
                     {
-                        IMAPITable t = table;
-                        using (t)
+                        using (table)
                         {
                             tags2 = new Tags[] { Tags.PR_EMAIL_ADDRESS, Tags.PR_CONTENT_COUNT, Tags.PR_MESSAGE_SIZE_EXTENDED };
-                            e = t.SetColumns(tags2, IMAPITable.FLAGS.Async);
+                            e = table.SetColumns(tags2, IMAPITable.FLAGS.Async);
                             if (e == Error.Success)
                             {
                                 int rows;
-                                e = t.GetRowCount(out rows);
+                                e = table.GetRowCount(out rows);
                                 if (e == Error.Success && rows > 0)
                                 {
                                     MapiTypes.Value[,] tab;
-                                    e = t.QueryRows(rows, IMAPITable.FLAGS.NoAdvance, out tab);
+                                    e = table.QueryRows(rows, IMAPITable.FLAGS.NoAdvance, out tab);
                                     if (e == Error.Success && rows == tab.GetLength(0))
                                     {
                                         name = null;
@@ -96,8 +95,7 @@ namespace MAPIPlugin.Wrapper
                                                 size += Convert.ToInt64(value);
 
                                                 IMAPIFolder root = GetStoreSubtreeFolder(_entryID);
-                                                IMAPIFolder f = root;
-                                                using (f)
+                                                using (root)
                                                 {
                                                     value = FolderPropertyGet(root, Tags.PR_CONTENT_COUNT);
                                                     if (Convert.ToUInt32(value) > 0)
@@ -149,15 +147,13 @@ namespace MAPIPlugin.Wrapper
                 mailboxMAPI = MailboxGet(ENTRYID.Create(mailboxEntryID), true);
                 IMAPIFolder root = GetStoreSubtreeFolder(mailboxMAPI.EID);
                 object value;
-                IMAPIFolder f = root;
-                using (f)
+                using (root)
                 {
                     value = FolderPropertyGet(root, Tags.PR_ENTRYID);
                     ENTRYID IPM_SUBTREE_EID = ENTRYID.Create((byte[])value);
                     store = StoreGet(ENTRYID.Create(storeEntryID));
                     IMAPIFolder rootFolder = FolderGet(IPM_SUBTREE_EID);
-                    IMAPIFolder rf = rootFolder;
-                    using (rf)
+                    using (rootFolder)
                     {
                         IMAPIFolder folder = FolderGet(ENTRYID.Create(folderEntryID), rootFolder, false);
                         using (folder)
