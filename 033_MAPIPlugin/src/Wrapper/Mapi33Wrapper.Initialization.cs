@@ -46,10 +46,10 @@ namespace MAPIPlugin.Wrapper
 
                 Tags[] tags = new Tags[] { Tags.PR_ENTRYID, Tags.PR_DISPLAY_NAME };
                 Tags[] tags2;
-                IExchangeManageStore4 interfac = IExchangeManageStore4.FromIMsgStore(store);
-                using (interfac)
+                IExchangeManageStore4 manageStore = IExchangeManageStore4.FromIMsgStore(store);
+                using (manageStore)
                 {
-                    Error e = interfac.GetMailboxTable(
+                    Error e = manageStore.GetMailboxTable(
                             _g.Server.DistinguishedName,
                             out IMAPITable table,
                             IExchangeManageStore.FLAGS.Unicode);
@@ -85,7 +85,7 @@ namespace MAPIPlugin.Wrapper
                                                 dn = MakeStoreDN(name);
                                             }
 
-                                            e = interfac.CreateStoreEntryID(dn, name,
+                                            e = manageStore.CreateStoreEntryID(dn, name,
                                                 IExchangeManageStore.FLAGS.USE_ADMIN_PRIVILEGE | IExchangeManageStore.FLAGS.TAKE_OWNERSHIP,
                                                 ref entry);
 
@@ -504,10 +504,10 @@ namespace MAPIPlugin.Wrapper
 
                     SERVICE service = mapi.ProfileAddService(_g.OutlookService.Type);
                     Error e;
-                    IMsgServiceAdmin interfac = service.Owner;
-                    using (interfac)
+                    IMsgServiceAdmin serviceAdmin = service.Owner;
+                    using (serviceAdmin)
                     {
-                        e = interfac.DeleteMsgService(service.ID);
+                        e = serviceAdmin.DeleteMsgService(service.ID);
                         switch (e)
                         {
                             case Error.Success: break;
