@@ -347,8 +347,8 @@ namespace MAPIPlugin.Wrapper
                     attachment.FileName = "";
                     attachment.Size = 0;
 
-                    object num = GetValueByTag(Tags.PR_ATTACH_NUM, values);
-                    attachment.Number = Convert.ToUInt32(num);
+                    object value = GetValueByTag(Tags.PR_ATTACH_NUM, values);
+                    attachment.Number = Convert.ToUInt32(value);
 
                     IAttachment attachmentObj;
 
@@ -390,13 +390,13 @@ namespace MAPIPlugin.Wrapper
                             }
                         }
 
-                        num = GetValueByTag(Tags.PR_ATTACH_LONG_FILENAME, attachProps);
-                        if(num != null)
+                        value = GetValueByTag(Tags.PR_ATTACH_LONG_FILENAME, attachProps);
+                        if(value != null)
                         {
-                            attachment.FileName = (string)num;
+                            attachment.FileName = (string)value;
                         }
-                        num = GetValueByTag(Tags.PR_ATTACH_SIZE, attachProps);
-                        attachment.Size = Convert.ToInt64(num);
+                        value = GetValueByTag(Tags.PR_ATTACH_SIZE, attachProps);
+                        attachment.Size = Convert.ToInt64(value);
                     }
 
                     list.Add(attachment);
