@@ -127,21 +127,21 @@ namespace MAPIPlugin.Wrapper
 			string[] ret = null;
 			try
 			{
-				string[] tmp = null;
+				string[] valueStrings = null;
 
 				if (values.Length == 0)
-					tmp = new string[0];
+					valueStrings = new string[0];
 				else
 				{
-                    tmp = new string[values.Length];
+                    valueStrings = new string[values.Length];
 					uint i = 0;
 					for( ; i < values.Length; i++)
 					{
                         MAPI33.MapiTypes.Value value = values[i];
-                        tmp[i] = String.Format("{0}=[{1}]", value.PropTag, value.ToString());
+                        valueStrings[i] = String.Format("{0}=[{1}]", value.PropTag, value.ToString());
 					}
 				}
-				ret = tmp;
+				ret = valueStrings;
 			}
 			catch (Exception ex)
 			{
@@ -232,7 +232,7 @@ namespace MAPIPlugin.Wrapper
 			ArrayList tmpRecipients = new ArrayList();
 
 			// 4.2.2.2.3.9.4
-			object tmp;
+			object value;
 			MAPI33.IUnknown recipientsTableAsIUnknown = null;
 			hr = message.OpenProperty(MAPI33.Tags.PR_MESSAGE_RECIPIENTS, MAPI33.IMAPITable.IID, 0, 0, out recipientsTableAsIUnknown);
 			if (hr != 0)
@@ -272,19 +272,19 @@ namespace MAPIPlugin.Wrapper
                     // 4.2.2.2.3.9.8.5
                     RECIPIENT recipient = new RECIPIENT();
                     recipient.EmailAddress = "";
-                    tmp = GetValueByTag(MAPI33.Tags.PR_ENTRYID, values);
-                    MAPI33.ENTRYID entryID = MAPI33.ENTRYID.Create((byte[])tmp);
-                    tmp = GetValueByTag(MAPI33.Tags.PR_DISPLAY_NAME_A, values);
-                    if (tmp != null)
-                        recipient.Name = (string)tmp;
+                    value = GetValueByTag(MAPI33.Tags.PR_ENTRYID, values);
+                    MAPI33.ENTRYID entryID = MAPI33.ENTRYID.Create((byte[])value);
+                    value = GetValueByTag(MAPI33.Tags.PR_DISPLAY_NAME_A, values);
+                    if (value != null)
+                        recipient.Name = (string)value;
                     else
                     {
                         recipient.Name = Global.GetUnknownName();
                     }
                     string addrType = null;
-                    tmp = GetValueByTag(MAPI33.Tags.PR_ADDRTYPE_A, values);
-                    if (tmp != null)
-                        addrType = (string)tmp;
+                    value = GetValueByTag(MAPI33.Tags.PR_ADDRTYPE_A, values);
+                    if (value != null)
+                        addrType = (string)value;
                     else
                     {
                         addrType = "";
@@ -295,8 +295,8 @@ namespace MAPIPlugin.Wrapper
                     switch (addrType)
                     {
                         case "EX":
-                            tmp = GetValueByTag(MAPI33.Tags.PR_SMTP_ADDRESS_A, values);
-                            recipient.EmailAddress = (string)tmp;
+                            value = GetValueByTag(MAPI33.Tags.PR_SMTP_ADDRESS_A, values);
+                            recipient.EmailAddress = (string)value;
                             recipient.FullName = String.Format("{0} ({1})", recipient.Name, recipient.EmailAddress);
                             break;
                         case "SMTP":
@@ -304,8 +304,8 @@ namespace MAPIPlugin.Wrapper
                             string[] namePieces = Global.Split(recipient.Name, " \\(");
                             if (namePieces.Length == 0)
                             {
-                                tmp = GetValueByTag(MAPI33.Tags.PR_EMAIL_ADDRESS_A, values);
-                                recipient.EmailAddress = Global.ExtractEmailAddressFromValue((string)tmp);
+                                value = GetValueByTag(MAPI33.Tags.PR_EMAIL_ADDRESS_A, values);
+                                recipient.EmailAddress = Global.ExtractEmailAddressFromValue((string)value);
                                 recipient.FullName = String.Format("{0} ({1})", recipient.Name, recipient.EmailAddress);
                             }
                             else if (namePieces.Length == 1)
@@ -324,8 +324,8 @@ namespace MAPIPlugin.Wrapper
                             // 4.2.2.2.3.9.8.7.7.9
                             break;
                         case "MAILTO":
-                            tmp = GetValueByTag(MAPI33.Tags.PR_EMAIL_ADDRESS_A, values);
-                            recipient.EmailAddress = (string)tmp;
+                            value = GetValueByTag(MAPI33.Tags.PR_EMAIL_ADDRESS_A, values);
+                            recipient.EmailAddress = (string)value;
                             recipient.FullName = String.Format("{0} ({1})", recipient.Name, recipient.EmailAddress);
                             break;
                         case "":
@@ -342,8 +342,8 @@ namespace MAPIPlugin.Wrapper
                         default:
                             throw new MapiException(21, String.Format("The adress type '{0}' of the message recipient is unhandled", addrType));
                     }
-                    tmp = GetValueByTag(MAPI33.Tags.PR_RECIPIENT_TYPE, values);
-                    int recipientType = (int)tmp;
+                    value = GetValueByTag(MAPI33.Tags.PR_RECIPIENT_TYPE, values);
+                    int recipientType = (int)value;
                     recipient.IsTo = (recipientType == 1);
                     // 4.2.2.2.3.9.8.9.4 7
                     tmpRecipients.Add(recipient);
