@@ -498,7 +498,7 @@ namespace MAPIPlugin.Wrapper
 			// now delete props
 			Tags[] foldPropList;
 			Error hr1 = folder.GetPropList(
-				(IMAPIProp.FLAGS) int.MinValue, 
+				IMAPIProp.FLAGS.Unicode, 
 				out foldPropList);
 			if(hr1 != Error.Success)
 				throw new MapiException(7, string.Format(@"GetPropList on object IMAPIFolder failed with hr={0}", hr1));

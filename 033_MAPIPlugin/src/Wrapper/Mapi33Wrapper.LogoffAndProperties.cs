@@ -174,7 +174,7 @@ namespace MAPIPlugin.Wrapper
 
                     MAPI33.Error hr = container.GetMailboxTable(_g.Server.DistinguishedName
                                                                             , out table
-                                                                            , unchecked((IExchangeManageStore.FLAGS)0x80000000));
+                                                                            , IExchangeManageStore.FLAGS.Unicode);
                     if (hr != 0)
                         throw new Helpers.MapiException(7, String.Format("GetMailboxTable on object IExchangeManageStore5 failed with hr={0}", hr));
 

@@ -196,7 +196,7 @@ namespace MAPIPlugin.Wrapper
             MAPI33.Error hr = store.GetProps(new MAPI33.Tags[] { tag }, 0, out values);
 			if (hr != 0)
 			{
-				if ((uint)hr == 0x00040380) /* 4.5.7.5.2 */
+				if (hr == WarningErrorsReturned) /* 4.5.7.5.2 */
 				{
 					if (failIfMissing)
 						throw new MapiException(13, String.Format("Property '{0}' is not available", tag));
