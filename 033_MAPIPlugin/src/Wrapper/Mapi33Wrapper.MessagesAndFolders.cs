@@ -31,7 +31,7 @@ namespace MAPIPlugin.Wrapper
 
             if(contentCount > 0)
             {
-                ArrayList marrayList = new ArrayList();
+                ArrayList messageList = new ArrayList();
 
                 Error hresult;
                 IUnknown unk;
@@ -238,7 +238,7 @@ namespace MAPIPlugin.Wrapper
                             }
                         }
 
-                        marrayList.Add(newMessage);
+                        messageList.Add(newMessage);
 
                         bufferIndex++;
                         toReadCount--;
@@ -254,10 +254,10 @@ namespace MAPIPlugin.Wrapper
                     }
                 }
 
-                messages = new MESSAGE[marrayList.Count];
-                for(int i = 0; i < marrayList.Count; i++)
+                messages = new MESSAGE[messageList.Count];
+                for(int i = 0; i < messageList.Count; i++)
                 {
-                    messages[i] = (MESSAGE)marrayList[i];
+                    messages[i] = (MESSAGE)messageList[i];
                 }
             }
 

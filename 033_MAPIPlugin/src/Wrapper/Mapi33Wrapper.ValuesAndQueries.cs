@@ -389,11 +389,11 @@ namespace MAPIPlugin.Wrapper
                 if ((_g.Status & STATUS_TYPE.LOGON_SUCCEDED) != STATUS_TYPE.LOGON_SUCCEDED) throw new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Not logged on yet");
                 if (!Global.IsFilled(id)) throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, "Argument 'id' not specified");
                 if (!Global.IsFilled(storeID)) throw new MapiException(MapiErrorCodes.INVALIDARGUMENT, "Argument 'storeID' not specified");
-                ENTRYID EntryID = ENTRYID.Create(id);
-                ENTRYID EntryID2 = ENTRYID.Create(parentFolderID);
-                ENTRYID EntryID3 = ENTRYID.Create(storeID);
-                store = StoreGet(EntryID3);
-                return FolderExists(EntryID, EntryID2, store);
+                ENTRYID folderEntryID = ENTRYID.Create(id);
+                ENTRYID parentEntryID = ENTRYID.Create(parentFolderID);
+                ENTRYID storeEntryID = ENTRYID.Create(storeID);
+                store = StoreGet(storeEntryID);
+                return FolderExists(folderEntryID, parentEntryID, store);
             }
             finally
             {
