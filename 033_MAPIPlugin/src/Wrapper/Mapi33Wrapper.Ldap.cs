@@ -306,16 +306,16 @@ namespace MAPIPlugin.Wrapper
             }
 
             bool valueFound = false;
-            string properyName = null;
+            string comparedName = null;
             foreach (string keyName in entry.Properties.PropertyNames)
             {
-                properyName = keyName;
+                comparedName = keyName;
                 if (caseSensitive == false)
                 {
-                    properyName = properyName.ToLower();
+                    comparedName = comparedName.ToLower();
                 }
 
-                if (properyName == findPropertyName)
+                if (comparedName == findPropertyName)
                 {
                     value.Value = new object[entry.Properties[propertyName].Count];
                     int index = 0;
