@@ -154,8 +154,8 @@ namespace MAPIPlugin.Wrapper
 							{
 								MapiTypes.Value[] vals = MakeValues(values, i);
 
-								object pval = GetValueByTag(MAPI33.Tags.PR_DISPLAY_NAME, vals);
-								mb_name = (string)pval;
+								object value = GetValueByTag(MAPI33.Tags.PR_DISPLAY_NAME, vals);
+								mb_name = (string)value;
 
 								if (IsIgnoredMailbox(mb_name))
 								{
@@ -178,33 +178,33 @@ namespace MAPIPlugin.Wrapper
 								mb.Modified = "";
 
 								mb.Name = mb_name;
-								pval = GetValueByTag(MAPI33.Tags.PR_EMAIL_ADDRESS, vals);
-								mb.LegacyExchangeDN = (string)pval;
-								pval = GetValueByTag(MAPI33.Tags.PR_CONTENT_COUNT, vals);
-								mb.TotalMessagesCount = Convert.ToUInt64(pval);
-								pval = GetValueByTag(MAPI33.Tags.PR_NT_USER_NAME, vals);
-								mb.NTuserName = (string)pval;
-								pval = GetValueByTag(MAPI33.Tags.PR_MESSAGE_SIZE_EXTENDED, vals);
-								mb.Size = Convert.ToInt64(pval);
-								pval = GetValueByTag(MAPI33.Tags.PR_LAST_LOGON_TIME, vals);
-								if (pval != null)
+								value = GetValueByTag(MAPI33.Tags.PR_EMAIL_ADDRESS, vals);
+								mb.LegacyExchangeDN = (string)value;
+								value = GetValueByTag(MAPI33.Tags.PR_CONTENT_COUNT, vals);
+								mb.TotalMessagesCount = Convert.ToUInt64(value);
+								value = GetValueByTag(MAPI33.Tags.PR_NT_USER_NAME, vals);
+								mb.NTuserName = (string)value;
+								value = GetValueByTag(MAPI33.Tags.PR_MESSAGE_SIZE_EXTENDED, vals);
+								mb.Size = Convert.ToInt64(value);
+								value = GetValueByTag(MAPI33.Tags.PR_LAST_LOGON_TIME, vals);
+								if (value != null)
 								{
-									mb.LastLogon = Global.GetFormattedDateTime((DateTime)pval);
+									mb.LastLogon = Global.GetFormattedDateTime((DateTime)value);
 								}
-								pval = GetValueByTag(MAPI33.Tags.PR_LAST_LOGOFF_TIME, vals);
-								if (pval != null)
+								value = GetValueByTag(MAPI33.Tags.PR_LAST_LOGOFF_TIME, vals);
+								if (value != null)
 								{
-									mb.LastLogoff = Global.GetFormattedDateTime((DateTime)pval);
+									mb.LastLogoff = Global.GetFormattedDateTime((DateTime)value);
 								}
-								pval = GetValueByTag(MAPI33.Tags.PR_COMMENT, vals);
-								if (pval != null)
+								value = GetValueByTag(MAPI33.Tags.PR_COMMENT, vals);
+								if (value != null)
 								{
-									mb.Comment = (string)pval;
+									mb.Comment = (string)value;
 								}
-								pval = GetValueByTag(MAPI33.Tags.PR_STORAGE_LIMIT_INFORMATION, vals);
-								mb.IsAccessible = (pval != null);
-								pval = GetValueByTag((Tags)0x67070102, vals);
-								mb.UserGUID = new Guid((byte[])pval);
+								value = GetValueByTag(MAPI33.Tags.PR_STORAGE_LIMIT_INFORMATION, vals);
+								mb.IsAccessible = (value != null);
+								value = GetValueByTag((Tags)0x67070102, vals);
+								mb.UserGUID = new Guid((byte[])value);
 
 								if (store_dn == null)
 								{
@@ -243,10 +243,10 @@ namespace MAPIPlugin.Wrapper
 									IMAPIFolder folder = GetStoreSubtreeFolder(mb.EID);
 									using (folder)
 									{
-										pval = FolderPropertyGet(folder, MAPI33.Tags.PR_CREATION_TIME);
-										mb.Created = Global.GetFormattedDateTime((DateTime)pval);
-										pval = FolderPropertyGet(folder, MAPI33.Tags.PR_LAST_MODIFICATION_TIME);
-										mb.Modified = Global.GetFormattedDateTime((DateTime)pval);
+										value = FolderPropertyGet(folder, MAPI33.Tags.PR_CREATION_TIME);
+										mb.Created = Global.GetFormattedDateTime((DateTime)value);
+										value = FolderPropertyGet(folder, MAPI33.Tags.PR_LAST_MODIFICATION_TIME);
+										mb.Modified = Global.GetFormattedDateTime((DateTime)value);
 										if (mb.Modified == mb.Created)
 										{
 											mb.Modified = ""; // as latest and created times are frequently the same and thus the latest time is not descriptive
@@ -334,18 +334,18 @@ namespace MAPIPlugin.Wrapper
 
 			FOLDER destFolder = new FOLDER();
 
-			object ovalue = FolderPropertyGet(srcFolder, MAPI33.Tags.PR_ENTRYID);
-			destFolder.EID = ENTRYID.Create((byte[])ovalue);
+			object value = FolderPropertyGet(srcFolder, MAPI33.Tags.PR_ENTRYID);
+			destFolder.EID = ENTRYID.Create((byte[])value);
 			destFolder.ID = destFolder.EID.ToString();
 
-			ovalue = FolderPropertyGet(srcFolder, MAPI33.Tags.PR_DISPLAY_NAME);
-			destFolder.Name = (string)ovalue;
+			value = FolderPropertyGet(srcFolder, MAPI33.Tags.PR_DISPLAY_NAME);
+			destFolder.Name = (string)value;
 
 			string parentFolderName = null;
 			if (parent != null)
 			{
-				ovalue = FolderPropertyGet(parent, MAPI33.Tags.PR_DISPLAY_NAME);
-				parentFolderName = (string)ovalue;
+				value = FolderPropertyGet(parent, MAPI33.Tags.PR_DISPLAY_NAME);
+				parentFolderName = (string)value;
 			}
 
 			if (destFolder.IsTop = IsTopFolder(parentFolderName, destFolder.Name))
@@ -358,19 +358,19 @@ namespace MAPIPlugin.Wrapper
 			}
 			destFolder.IsSystem = (destFolder.Type != FOLDER_TYPE.USER);
 			destFolder.Parent = parent;
-			ovalue = FolderPropertyGet(srcFolder, MAPI33.Tags.PR_CREATION_TIME, false, (destFolder.IsTop && destFolder.Name == TOP_OF_PERSONAL_FOLDERS));
-			if (ovalue != null)
+			value = FolderPropertyGet(srcFolder, MAPI33.Tags.PR_CREATION_TIME, false, (destFolder.IsTop && destFolder.Name == TOP_OF_PERSONAL_FOLDERS));
+			if (value != null)
 			{
-				destFolder.Created = Global.GetFormattedDateTime((DateTime)ovalue);
+				destFolder.Created = Global.GetFormattedDateTime((DateTime)value);
 			}
 			else
 			{
 				destFolder.Created = "";
 			}
-			ovalue = FolderPropertyGet(srcFolder, MAPI33.Tags.PR_LAST_MODIFICATION_TIME, false, (destFolder.IsTop == true));
-			if (ovalue != null)
+			value = FolderPropertyGet(srcFolder, MAPI33.Tags.PR_LAST_MODIFICATION_TIME, false, (destFolder.IsTop == true));
+			if (value != null)
 			{
-				destFolder.Modified = Global.GetFormattedDateTime((DateTime)ovalue);
+				destFolder.Modified = Global.GetFormattedDateTime((DateTime)value);
 			}
 			else
 			{
@@ -380,10 +380,10 @@ namespace MAPIPlugin.Wrapper
 			{
 				destFolder.Modified = ""; // as latest and created times are frequently the same and thus the latest time is not descriptive
 			}
-			ovalue = FolderPropertyGet(srcFolder, MAPI33.Tags.PR_MESSAGE_SIZE_EXTENDED, false, (destFolder.IsTop && destFolder.Name == TOP_OF_PERSONAL_FOLDERS));
-			if (ovalue != null)
+			value = FolderPropertyGet(srcFolder, MAPI33.Tags.PR_MESSAGE_SIZE_EXTENDED, false, (destFolder.IsTop && destFolder.Name == TOP_OF_PERSONAL_FOLDERS));
+			if (value != null)
 			{
-				destFolder.Size = Convert.ToInt64(ovalue);
+				destFolder.Size = Convert.ToInt64(value);
 			}
 
 			destFolder.Folders = new FOLDER[0];
@@ -399,8 +399,8 @@ namespace MAPIPlugin.Wrapper
 			DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Execution,
 				new object[] { folder }, System.Threading.Thread.CurrentThread.Name);
 
-			object ov = FolderPropertyGet(folder, MAPI33.Tags.PR_STORE_ENTRYID);
-			ENTRYID storeID = ENTRYID.Create((byte[])ov);
+			object value = FolderPropertyGet(folder, MAPI33.Tags.PR_STORE_ENTRYID);
+			ENTRYID storeID = ENTRYID.Create((byte[])value);
 
 			return StoreGetType(storeID);
 		}
@@ -434,8 +434,8 @@ namespace MAPIPlugin.Wrapper
 
 			STORE_TYPE type = STORE_TYPE.UNKNOWN;
 
-			object ov = StorePropertyGet(store, MAPI33.Tags.PR_MDB_PROVIDER);
-			byte[] provider_guid = (byte[])ov;
+			object value = StorePropertyGet(store, MAPI33.Tags.PR_MDB_PROVIDER);
+			byte[] provider_guid = (byte[])value;
 
 			if (Global.IsSameArray(provider_guid, MAPI33.WellKnownValues.PR_MDB_PROVIDER.PrimaryUserGuid)
 				||
@@ -611,8 +611,8 @@ namespace MAPIPlugin.Wrapper
 
 					MapiTypes.Value[] row = MakeValues(rows, rowsPopped);
 
-					object ov = GetValueByTag(MAPI33.Tags.PR_DISPLAY_NAME, row);
-					string folderName = (string)ov;
+					object value = GetValueByTag(MAPI33.Tags.PR_DISPLAY_NAME, row);
+					string folderName = (string)value;
 
 					folderNames.Add(folderName);
 
@@ -662,18 +662,18 @@ namespace MAPIPlugin.Wrapper
 					IMAPIFolder folder = GetStoreSubtreeFolder(mailboxStore);
 					using (folder)
 					{
-						object pval = FolderPropertyGet(folder, MAPI33.Tags.PR_CREATION_TIME);
-						mb.Created = Global.GetFormattedDateTime((DateTime)pval);
-						pval = FolderPropertyGet(folder, MAPI33.Tags.PR_LAST_MODIFICATION_TIME);
-						mb.Modified = Global.GetFormattedDateTime((DateTime)pval);
+						object value = FolderPropertyGet(folder, MAPI33.Tags.PR_CREATION_TIME);
+						mb.Created = Global.GetFormattedDateTime((DateTime)value);
+						value = FolderPropertyGet(folder, MAPI33.Tags.PR_LAST_MODIFICATION_TIME);
+						mb.Modified = Global.GetFormattedDateTime((DateTime)value);
 						if (mb.Modified == mb.Created)
 						{
 							mb.Modified = ""; // as latest and created times are frequently the same and thus the latest time is not descriptive
 						}
-						pval = FolderPropertyGet(folder, MAPI33.Tags.PR_SUBFOLDERS);
-						mb.HasFolders = Convert.ToBoolean(pval);
-						pval = FolderPropertyGet(folder, MAPI33.Tags.PR_CONTENT_COUNT);
-						mb.HasMessages = (Convert.ToUInt32(pval) != 0);
+						value = FolderPropertyGet(folder, MAPI33.Tags.PR_SUBFOLDERS);
+						mb.HasFolders = Convert.ToBoolean(value);
+						value = FolderPropertyGet(folder, MAPI33.Tags.PR_CONTENT_COUNT);
+						mb.HasMessages = (Convert.ToUInt32(value) != 0);
 					}
 				}
 				finally
