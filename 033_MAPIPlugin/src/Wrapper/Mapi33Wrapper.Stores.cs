@@ -427,20 +427,20 @@ namespace MAPIPlugin.Wrapper
         {
             GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance.ReportDiagnosticsInfo(GarneVio.Diagnostics.Interfaces.DiagnosticLevel.All, new object[] { folder }, System.Threading.Thread.CurrentThread.Name);
             MAPI33.IMAPITable table = null;
-            MAPI33.IUnknown tmptable = null;
+            MAPI33.IUnknown tableAsIUnknown = null;
             try
             {
-                MAPI33.Error hr = folder.OpenProperty(MAPI33.Tags.PR_CONTAINER_HIERARCHY, MAPI33.IMAPITable.IID, 0, 0, out tmptable);
+                MAPI33.Error hr = folder.OpenProperty(MAPI33.Tags.PR_CONTAINER_HIERARCHY, MAPI33.IMAPITable.IID, 0, 0, out tableAsIUnknown);
                 if (hr != MAPI33.Error.Success)
                     throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("OpenProperty on object IMAPIFolder failed with hr={0}", hr));
 
-                table = (MAPI33.IMAPITable)tmptable;
+                table = (MAPI33.IMAPITable)tableAsIUnknown;
                 _mo.Add(table);
             }
             finally
             {
-                if (tmptable != null)
-                    tmptable.Dispose();
+                if (tableAsIUnknown != null)
+                    tableAsIUnknown.Dispose();
             }
             return table;
         }
