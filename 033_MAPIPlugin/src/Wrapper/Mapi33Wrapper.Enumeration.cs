@@ -27,13 +27,11 @@ namespace MAPIPlugin.Wrapper
 			{
 				if ((_g.Status & STATUS_TYPE.INITIALIZED) != STATUS_TYPE.INITIALIZED)
 				{
-					MapiException me = new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Plug-in is not initialized yet");
-					throw me;
+					throw new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Plug-in is not initialized yet");
 				}
 				if ((_g.Status & STATUS_TYPE.LOGON_SUCCEDED) != STATUS_TYPE.LOGON_SUCCEDED)
 				{
-					MapiException me = new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Not logged on yet");
-					throw me;
+					throw new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Not logged on yet");
 				}
 
 				try
@@ -63,9 +61,8 @@ namespace MAPIPlugin.Wrapper
 				Error hr = store.GetProps(props, 0, out mvs);
 				if (hr != Error.Success)
 				{
-					MapiException me = new MapiException(MapiErrorCodes.MAPICALLFAILED,
+					throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
 						string.Format("GetProps on object IMsgStore failed with hr={0}", hr));
-					throw me;
 				}
 
 				IExchangeManageStore4 storeEmExtended = IExchangeManageStore4.FromIMsgStore(store);
@@ -75,9 +72,8 @@ namespace MAPIPlugin.Wrapper
 					hr = storeEmExtended.GetMailboxTable(_g.Server.DistinguishedName, out table, IExchangeManageStore5.FLAGS.Unicode);
 					if (hr != Error.Success)
 					{
-						MapiException me = new MapiException(MapiErrorCodes.MAPICALLFAILED,
+						throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
 							string.Format("GetMailboxTable on object IExchangeManageStore5 failed with hr={0}", hr));
-						throw me;
 					}
 
 					using (table)
@@ -97,9 +93,8 @@ namespace MAPIPlugin.Wrapper
 						hr = table.SetColumns(props, IMAPITable.FLAGS.Async);
 						if (hr != Error.Success)
 						{
-							MapiException me = new MapiException(MapiErrorCodes.MAPICALLFAILED,
+							throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
 								string.Format("SetColumns on object IMAPITable failed with hr={0}", hr));
-							throw me;
 						}
 						SortOrder so = new SortOrder();
 						so.Tag = MAPI33.Tags.PR_DISPLAY_NAME;
@@ -109,18 +104,16 @@ namespace MAPIPlugin.Wrapper
 						hr = table.SortTable(sos, IMAPITable.FLAGS.Async);
 						if (hr != Error.Success)
 						{
-							MapiException me = new MapiException(MapiErrorCodes.MAPICALLFAILED,
+							throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
 								string.Format("SortTable on object IMAPITable failed with hr={0}", hr));
-							throw me;
 						}
 
 						int rows_cnt = 0;
 						hr = table.GetRowCount(out rows_cnt);
 						if (hr != Error.Success)
 						{
-							MapiException me = new MapiException(MapiErrorCodes.MAPICALLFAILED,
+							throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
 								string.Format("GetRowCount on object IMAPITable failed with hr={0}", hr));
-							throw me;
 						}
 						if (rows_cnt == 0)
 						{
@@ -131,15 +124,13 @@ namespace MAPIPlugin.Wrapper
 						hr = table.QueryRows(rows_cnt, IMAPITable.FLAGS.NoAdvance, out values);
 						if (hr != Error.Success)
 						{
-							MapiException me = new MapiException(MapiErrorCodes.MAPICALLFAILED,
+							throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
 								string.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
-							throw me;
 						}
 						if (rows_cnt > values.GetLength(0))
 						{
-							MapiException me = new MapiException(MapiErrorCodes.INITIALIZATIONERROR,
+							throw new MapiException(MapiErrorCodes.INITIALIZATIONERROR,
 								string.Format("Rows counter contains more rows({0}) than buffer({1}): batch fetching must be used", rows_cnt, values.GetLength(0)));
-							throw me;
 						}
 
 						ArrayList _mbs = new ArrayList();
@@ -213,9 +204,8 @@ namespace MAPIPlugin.Wrapper
 								hr = storeEmExtended.CreateStoreEntryID(store_dn, mb.LegacyExchangeDN, IExchangeManageStore5.FLAGS.EMS_AB_ADDRESS_LOOKUP | IExchangeManageStore5.FLAGS.STORE_MAILBOX_ENTRYID, ref mb.EID);
 								if (hr != Error.Success)
 								{
-									MapiException me = new MapiException(MapiErrorCodes.MAPICALLFAILED,
+									throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
 										string.Format("CreateStoreEntryID on object IExchangeManageStore5 failed with hr={0}", hr));
-									throw me;
 								}
 
 								mb.ID = mb.EID.ToString();
@@ -472,13 +462,11 @@ namespace MAPIPlugin.Wrapper
 				}
 				else
 				{
-					MapiException me = new MapiException(MapiErrorCodes.STOREERROR,
+					throw new MapiException(MapiErrorCodes.STOREERROR,
 						string.Format("Unhandled GUID: '{0}'", new Guid(provider_guid).ToString("B")));
-					throw me;
 				}
-				MapiException me2 = new MapiException(MapiErrorCodes.STOREERROR,
+				throw new MapiException(MapiErrorCodes.STOREERROR,
 					string.Format("Unexpected GUID: 'PR_MDB_PROVIDER.{0}'", s));
-				throw me2;
 			}
 
 			return type;
@@ -497,26 +485,22 @@ namespace MAPIPlugin.Wrapper
 			{
 				if ((_g.Status & STATUS_TYPE.INITIALIZED) != STATUS_TYPE.INITIALIZED)
 				{
-                    MapiException me = new MapiException(MapiErrorCodes.INITIALIZATIONERROR,
+                    throw new MapiException(MapiErrorCodes.INITIALIZATIONERROR,
                         "Plug-in is not initialized yet");
-					throw me;
 				}
 				if ((_g.Status & STATUS_TYPE.LOGON_SUCCEDED) != STATUS_TYPE.LOGON_SUCCEDED)
 				{
-                    MapiException me = new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Not logged on yet");
-					throw me;
+                    throw new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Not logged on yet");
 				}
 				if (Global.IsFilled(storeID) == false)
 				{
-					MapiException me = new MapiException(MapiErrorCodes.INVALIDARGUMENT,
+					throw new MapiException(MapiErrorCodes.INVALIDARGUMENT,
 						"Argument 'storeID' is not specified");
-					throw me;
 				}
 				if (Global.IsFilled(folderID) == false)
 				{
-					MapiException me = new MapiException(MapiErrorCodes.INVALIDARGUMENT,
+					throw new MapiException(MapiErrorCodes.INVALIDARGUMENT,
 						"Argument 'folderID' is not specified");
-					throw me;
 				}
 
 				ENTRYID sid = ENTRYID.Create(storeID);
@@ -563,9 +547,8 @@ namespace MAPIPlugin.Wrapper
 				Error hr = children.GetRowCount(out rows_cnt);
 				if (hr != Error.Success)
 				{
-					MapiException me = new MapiException(MapiErrorCodes.MAPICALLFAILED,
+					throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
 						string.Format("GetRowCount on object IMAPITable failed with hr={0}", hr));
-					throw me;
 				}
 				if (rows_cnt == 0)
 				{
@@ -578,18 +561,16 @@ namespace MAPIPlugin.Wrapper
 				hr = children.SetColumns(propTags, IMAPITable.FLAGS.Async);
 				if (hr != Error.Success)
 				{
-					MapiException me = new MapiException(MapiErrorCodes.MAPICALLFAILED,
+					throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
 						string.Format("SetColumns on object IMAPITable failed with hr={0}", hr));
-					throw me;
 				}
 
 				MapiTypes.Value[,] rows;
 				hr = children.QueryRows(rows_cnt, IMAPITable.FLAGS.NoAdvance, out rows);
 				if (hr != Error.Success)
 				{
-					MapiException me = new MapiException(MapiErrorCodes.MAPICALLFAILED,
+					throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
 						string.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
-					throw me;
 				}
 
 				int rowsLeft = rows_cnt;
@@ -602,9 +583,8 @@ namespace MAPIPlugin.Wrapper
 						hr = children.QueryRows(rowsLeft, IMAPITable.FLAGS.NoAdvance, out rows);
 						if (hr != Error.Success)
 						{
-							MapiException me = new MapiException(MapiErrorCodes.MAPICALLFAILED,
+							throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
 								string.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
-							throw me;
 						}
 						rowsPopped = 0;
 					}
@@ -700,19 +680,16 @@ namespace MAPIPlugin.Wrapper
 			{
 				if ((_g.Status & STATUS_TYPE.INITIALIZED) != STATUS_TYPE.INITIALIZED)
 				{
-                    MapiException me = new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Plug-in is not initialized yet");
-					throw me;
+                    throw new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Plug-in is not initialized yet");
 				}
 				if ((_g.Status & STATUS_TYPE.LOGON_SUCCEDED) != STATUS_TYPE.LOGON_SUCCEDED)
 				{
-                    MapiException me = new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Not logged on yet");
-					throw me;
+                    throw new MapiException(MapiErrorCodes.INITIALIZATIONERROR, "Not logged on yet");
 				}
 				if (Global.IsFilled(id) == false)
 				{
-					MapiException me = new MapiException(MapiErrorCodes.INVALIDARGUMENT,
+					throw new MapiException(MapiErrorCodes.INVALIDARGUMENT,
 						"Argument 'id' is not specified");
-					throw me;
 				}
 
 				mailbox.ID = id;
