@@ -4,16 +4,16 @@ namespace ClientUpdater.Tasks
 {
     public class DeleteDefaultFiltersTask : ITask
     {
-        public string ApplicationFolder { get; set; }
+        public string SettingsFolder { get; set; }
 
-        public DeleteDefaultFiltersTask(string applicationFolder)
+        public DeleteDefaultFiltersTask(string settingsFolder)
         {
-            ApplicationFolder = applicationFolder;
+            SettingsFolder = settingsFolder;
         }
 
         public void Execute()
         {
-            File.Delete(Path.Combine(ApplicationFolder, "DefaultFilters.xml"));
+            File.Delete(Path.Combine(SettingsFolder, "DefaultFilters.xml"));
         }
     }
 }
