@@ -37,18 +37,18 @@ namespace ClientUpdater.Tasks
 		{
 			if( File.Exists( xmlFilePath ) )
 			{
-				var doc1 = new XmlDocument();
-				doc1.XmlResolver = null;
-				doc1.Load( xmlFilePath );
+				var oldDocument = new XmlDocument();
+				oldDocument.XmlResolver = null;
+				oldDocument.Load( xmlFilePath );
 
-			    XmlNode oldRootNode = doc1.DocumentElement;
+			    XmlNode oldRootNode = oldDocument.DocumentElement;
 
-				var doc2 = new XmlDocument();
-			    XmlNode newRootNode = doc2.CreateElement("GarneVio");
-				doc2.AppendChild( newRootNode );
+				var newDocument = new XmlDocument();
+			    XmlNode newRootNode = newDocument.CreateElement("GarneVio");
+				newDocument.AppendChild( newRootNode );
 
 			    newRootNode.InnerXml = oldRootNode.InnerXml;
-				doc2.Save( xmlFilePath );
+				newDocument.Save( xmlFilePath );
 			}
 		}
 
