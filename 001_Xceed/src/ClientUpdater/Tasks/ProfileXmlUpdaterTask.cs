@@ -17,12 +17,12 @@ namespace ClientUpdater.Tasks
 		public void Execute()
 		{
 			UpdateMyDocumentsProfileXml();
-			UpdateDeskopProfileXml();
+			UpdateDesktopProfileXml();
 		}
 
 		#endregion
 
-		private void UpdateDeskopProfileXml()
+		private void UpdateDesktopProfileXml()
 		{
 			string[] paths =
 				{
