@@ -164,7 +164,7 @@ namespace ClientUpdater.Common
                 {
                     using (WebClient client = new WebClient())
                     {
-                        client.DownloadFileCompleted += (param0, param1) => downloadCompletedEvent.Set();
+                        client.DownloadFileCompleted += (sender, e) => downloadCompletedEvent.Set();
                         client.DownloadFileAsync(new Uri(updatePackageUrl), updateFileName);
                     }
                     downloadCompletedEvent.WaitOne();
