@@ -89,10 +89,10 @@ namespace ClientUpdater.Common
         {
             string serviceSettingsFilePath = new LocationHelper().ServiceSettingsFilePath;
             string serviceName = GetServiceName(serviceSettingsFilePath);
-            bool flag = serviceName.EndsWith("BackupService.svc");
-            if (!flag)
-                flag = !UpdaterExtension.IsNotCompatible(serviceName);
-            return flag;
+            bool isWcfServer = serviceName.EndsWith("BackupService.svc");
+            if (!isWcfServer)
+                isWcfServer = !UpdaterExtension.IsNotCompatible(serviceName);
+            return isWcfServer;
         }
     }
 }
