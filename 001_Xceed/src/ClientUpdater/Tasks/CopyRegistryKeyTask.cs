@@ -17,10 +17,10 @@ namespace ClientUpdater.Tasks
                     if (srcRootKey == null)
                         throw new ApplicationException("Failed to open HKLM\\" + productsFolderPath);
 
-                    RegistryKey srcParentKey;
+                    RegistryKey destinationKey;
                     try
                     {
-                        srcParentKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE", true);
+                        destinationKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE", true);
                     }
                     catch (Exception ex)
                     {
@@ -29,8 +29,8 @@ namespace ClientUpdater.Tasks
 
                     try
                     {
-                        using (RegistryKey softwareKey = srcParentKey)
-                            srcParentKey = softwareKey.CreateSubKey("OnlineBackupClient");
+                        using (RegistryKey softwareKey = destinationKey)
+                            destinationKey = softwareKey.CreateSubKey("OnlineBackupClient");
                     }
                     catch (Exception ex)
                     {
@@ -42,9 +42,9 @@ namespace ClientUpdater.Tasks
                         object value = srcRootKey.GetValue(valueName);
                         RegistryValueKind kind = srcRootKey.GetValueKind(valueName);
 
-                        srcParentKey.SetValue(valueName, value, kind);                        
+                        destinationKey.SetValue(valueName, value, kind);                        
                     }
-                    srcParentKey.Close();
+                    destinationKey.Close();
                     srcRootKey.Close();
                 }
                 else
