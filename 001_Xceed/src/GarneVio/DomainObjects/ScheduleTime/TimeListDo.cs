@@ -10,12 +10,12 @@ namespace GarneVio.DomainObjects.ScheduleTime
     {
         private sealed class TimeDoComparer : IComparer<TimeDo>
         {
-            private const int smalSimpleNumber = 397;
+            private const int hourFactor = 397;
 
             [ComVisible(false)]
             public int Compare(TimeDo x, TimeDo y)
 			{
-				return (x.Hour * smalSimpleNumber + x.Minute).CompareTo(y.Hour * smalSimpleNumber + y.Minute);
+				return (x.Hour * hourFactor + x.Minute).CompareTo(y.Hour * hourFactor + y.Minute);
 			}
         }
 
