@@ -17,9 +17,7 @@ namespace GarneVio.DomainObjects.MapDrives.Encriptor
 		{
 			byte[] toEncodeAsBytes
 			  = System.Text.Encoding.UTF8.GetBytes(toEncode);
-			string returnValue
-			  = System.Convert.ToBase64String(toEncodeAsBytes);
-			return returnValue;
+			return System.Convert.ToBase64String(toEncodeAsBytes);
 		}
 
 		/// <summary>
@@ -30,9 +28,7 @@ namespace GarneVio.DomainObjects.MapDrives.Encriptor
 		{
 			byte[] encodedDataAsBytes
 				= System.Convert.FromBase64String(encodedData);
-			string returnValue =
-			   System.Text.Encoding.UTF8.GetString(encodedDataAsBytes);
-			return returnValue;
+			return System.Text.Encoding.UTF8.GetString(encodedDataAsBytes);
 		}
 
 		/// <summary>
