@@ -13,7 +13,7 @@ namespace GarneVio.ScheduleTask4Fromat.Code
             ServiceSettingsFilePath = Path.Combine(settingsFolder, "ServiceSettings.xml");
             ClientSettingsFilePath = Path.Combine(settingsFolder, "ClientSettings.xml");
             LogsFilePath = Path.Combine(settingsFolder, "Logs.xml");
-            ShedulerFilePath = Path.Combine(settingsFolder, "Schedule.xml");
+            SchedulerFilePath = Path.Combine(settingsFolder, "Schedule.xml");
             RestoreScriptsFilePath = Path.Combine(settingsFolder, "PrePostScript.xml");
             ReporterFilePath = Path.Combine(settingsFolder, "Reports.xml");
             BackupProfilesFilePath = Path.Combine(settingsFolder, "Profiles.xml");
@@ -50,7 +50,7 @@ namespace GarneVio.ScheduleTask4Fromat.Code
             set;
         }
         
-        public static string ShedulerFilePath
+        public static string SchedulerFilePath
         {
             get;
             set;
