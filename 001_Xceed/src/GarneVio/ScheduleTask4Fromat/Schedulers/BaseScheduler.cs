@@ -102,10 +102,10 @@ namespace GarneVio.ScheduleTask4Fromat.Schedulers
             get
             {
                 DateTime now = DateTime.Now;
-                bool d = LastStart.Day == now.Day && LastStart.Year == now.Year &&
+                bool startedThisMinute = LastStart.Day == now.Day && LastStart.Year == now.Year &&
                               LastStart.Month == now.Month && LastStart.Hour == now.Hour &&
                               LastStart.Minute == now.Minute;
-                return !d;
+                return !startedThisMinute;
             }
         }
 
