@@ -30,9 +30,9 @@ namespace GarneVio.ScheduleTask4Fromat.ResourceModel
 		/// <returns>System resource</returns>
         public ClientMAPIResource FindResource(string path)
 		{
-            foreach (ClientMAPIResource a_resource in this)
-				if (a_resource.Name == path)
-					return a_resource;
+            foreach (ClientMAPIResource resource in this)
+				if (resource.Name == path)
+					return resource;
 			return null;
 		}
 	}

@@ -25,9 +25,9 @@ namespace GarneVio.ScheduleTask4Fromat.ResourceModel
 		public ClientSQLDatabase Add(string databaseName)
 		{
 			string sqlServer = null;
-			string[] tmpList = databaseName.Split('\\');
-			if (tmpList.Length > 2)
-				sqlServer = tmpList[2];
+			string[] pathParts = databaseName.Split('\\');
+			if (pathParts.Length > 2)
+				sqlServer = pathParts[2];
 			ClientSQLDatabase resultDb = FindSQLDatabase(databaseName);
 			if (resultDb == null)
 			{
@@ -75,9 +75,9 @@ namespace GarneVio.ScheduleTask4Fromat.ResourceModel
 		public ClientSQLDatabase FindSQLDatabase(string name)
 		{
 			ClientSQLDatabase resultDb = null;
-			foreach (ClientSQLDatabase client_sqlDb in this)
-				if (client_sqlDb.Name == name) 
-					resultDb = client_sqlDb;
+			foreach (ClientSQLDatabase database in this)
+				if (database.Name == name) 
+					resultDb = database;
 			return resultDb;
 		}
 	}
