@@ -70,8 +70,7 @@ namespace GarneVio.ScheduleTask4Fromat.ResourceModel
                 document.Save(memStream);
                 XmlSerializer serializer = new XmlSerializer(type);
                 memStream.Position = 0;                
-                object result = serializer.Deserialize(memStream);
-                return result;
+                return serializer.Deserialize(memStream);
             }
         }
 
