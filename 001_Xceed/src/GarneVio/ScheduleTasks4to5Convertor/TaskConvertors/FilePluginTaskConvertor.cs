@@ -62,7 +62,7 @@ namespace GarneVio.ScheduleTasks4to5Convertor.TaskConvertors
                 var filterItemDo = new FilterItemDo
                 {
                     Content = filterItem.Content,
-                    Type = (FilterItemType) filterItem.Type
+                    Type = filterItem.Type
                 };
                 filePluginTaskDo.OnlyFilesFilter.Add(filterItemDo);
             }
@@ -75,7 +75,7 @@ namespace GarneVio.ScheduleTasks4to5Convertor.TaskConvertors
                 var filterItemDo = new FilterItemDo
                 {
                     Content = filterItem.Content,
-                    Type = (FilterItemType) filterItem.Type
+                    Type = filterItem.Type
                 };
                 filePluginTaskDo.ExceptFilesFilter.Add(filterItemDo);
             }
