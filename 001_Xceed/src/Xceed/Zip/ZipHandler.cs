@@ -1107,19 +1107,19 @@ namespace Xceed.Zip
     }
     private static SplitNameFormat DeduceSplitNameFormat( ref AbstractFile zipFile )
     {
-      string temp = Path.GetFileNameWithoutExtension( zipFile.Name );
+      string baseName = Path.GetFileNameWithoutExtension( zipFile.Name );
       string ext = Path.GetExtension( zipFile.Name );
 
       if( ext.Length > 1 )
       {
         AbstractFolder parentFolder = zipFile.ParentFolder;
-        if( parentFolder.GetFile( temp + ext.Substring( 0, 2 ) + "01" ).Exists )
+        if( parentFolder.GetFile( baseName + ext.Substring( 0, 2 ) + "01" ).Exists )
           return SplitNameFormat.WinZip;
 
         if( parentFolder.GetFile( zipFile.Name + ext.Substring( 0, 2 ) + "01" ).Exists )
           return SplitNameFormat.PkZip;
 
-        AbstractFile second = parentFolder.GetFile( temp + ext.Substring( 0, 2 ) + "02" );
+        AbstractFile second = parentFolder.GetFile( baseName + ext.Substring( 0, 2 ) + "02" );
         if( second.Exists )
         {
           bool validateFormat = true;
@@ -1136,14 +1136,14 @@ namespace Xceed.Zip
           //Verify we have the last disk...
           if( validateFormat )
           {
-            AbstractFile[] files = parentFolder.GetFiles( false, temp + ext.Substring( 0, 2 ) + "*" );
+            AbstractFile[] files = parentFolder.GetFiles( false, baseName + ext.Substring( 0, 2 ) + "*" );
             int maxDiskNumber = 2;
             AbstractFile lastDisk = second;
             foreach( AbstractFile file in files )
             {
               try
               {
-                int diskNumber = int.Parse( file.Name.Substring( temp.Length + 2 ) );
+                int diskNumber = int.Parse( file.Name.Substring( baseName.Length + 2 ) );
                 if( diskNumber > maxDiskNumber )
                 {
                   maxDiskNumber = diskNumber;
@@ -1554,7 +1554,7 @@ namespace Xceed.Zip
       if( splitNameFormat == SplitNameFormat.None )
         return zipFile;
 
-      string temp = Path.GetFileNameWithoutExtension( zipFile.Name );
+      string splitFileName = Path.GetFileNameWithoutExtension( zipFile.Name );
       string ext = Path.GetExtension( zipFile.Name );
       if( ext == null || ext.Length < 2 )
         ext = ".zip";
@@ -1564,7 +1564,7 @@ namespace Xceed.Zip
 
       if( ( currentDiskNumber == 1 ) && ( splitNameFormat == SplitNameFormat.XceedZipActiveX ) )
       {
-        temp += ".zip";
+        splitFileName += ".zip";
       }
       else
       {
@@ -1574,14 +1574,14 @@ namespace Xceed.Zip
 
         if( splitNameFormat == SplitNameFormat.PkZip )
           if( currentDiskNumber > 99 )
-            temp = temp + ext + '.' + currentDiskNumber.ToString( "D2" );
+            splitFileName = splitFileName + ext + '.' + currentDiskNumber.ToString( "D2" );
           else
-            temp = temp + ext + ext.Substring( 0, 2 ) + currentDiskNumber.ToString( "D2" );
+            splitFileName = splitFileName + ext + ext.Substring( 0, 2 ) + currentDiskNumber.ToString( "D2" );
         else
-          temp = temp + ext.Substring( 0, 2 ) + currentDiskNumber.ToString( "D2" );
+          splitFileName = splitFileName + ext.Substring( 0, 2 ) + currentDiskNumber.ToString( "D2" );
       }
 
-      return zipFile.ParentFolder.GetFile( temp );
+      return zipFile.ParentFolder.GetFile( splitFileName );
     }
     private void AddHandlerReference()
     {
