@@ -17,8 +17,8 @@ namespace Xceed.Compression
 
     public ManagedDeflateDecompressor(bool useZlibHeaders)
     {
-      this.m_zstream = (Xceed.Compression.CompressionEngine.Managed.z_stream_s) null;
-      this.m_decompressionBuffer = (byte[]) null;
+      this.m_zstream = null;
+      this.m_decompressionBuffer = null;
       try
       {
         this.m_zstream = new Xceed.Compression.CompressionEngine.Managed.z_stream_s();
@@ -63,11 +63,11 @@ namespace Xceed.Compression
       if (buffer == null)
         throw new ArgumentNullException("buffer", "The buffer parameter cannot be null.");
       if (offset < 0)
-        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException("offset", (object) offset, "The offset parameter must be zero.");
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException("offset", offset, "The offset parameter must be zero.");
       if (count < 0)
-        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException("count", (object) count, "The count parameter cannot be less than zero.");
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException("count", count, "The count parameter cannot be less than zero.");
       if (count > buffer.Length - offset)
-        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException("count", (object) count, "The count parameter exceeds the buffer's remaining length after offset.");
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException("count", count, "The count parameter exceeds the buffer's remaining length after offset.");
       if (count == 0 && (long) this.m_zstream.total_in == 0L)
       {
         endOfData = true;
@@ -95,7 +95,7 @@ namespace Xceed.Compression
         {
           byte[] destinationArray = new byte[count + 1];
           if (count > 0)
-            Array.Copy((Array) buffer, offset, (Array) destinationArray, 0, count);
+            Array.Copy(buffer, offset, destinationArray, 0, count);
           this.m_zstream.next_in = destinationArray;
           this.m_zstream.next_in_index = 0U;
           this.m_zstream.avail_in = (uint) (count + 1);
@@ -104,7 +104,7 @@ namespace Xceed.Compression
           {
             decompressionBufferSize += decompressionBufferSize >= 268435456 ? 134217728 : decompressionBufferSize;
             byte[] numArray = new byte[decompressionBufferSize];
-            this.m_decompressionBuffer.CopyTo((Array) numArray, 0);
+            this.m_decompressionBuffer.CopyTo(numArray, 0);
             this.m_decompressionBuffer = numArray;
             this.m_zstream.next_out = this.m_decompressionBuffer;
             this.m_zstream.next_out_index = (uint) ((long) this.m_zstream.total_out - (long) total_out);
@@ -130,7 +130,7 @@ namespace Xceed.Compression
           {
             decompressionBufferSize += decompressionBufferSize >= 268435456 ? 134217728 : decompressionBufferSize;
             byte[] numArray = new byte[decompressionBufferSize];
-            this.m_decompressionBuffer.CopyTo((Array) numArray, 0);
+            this.m_decompressionBuffer.CopyTo(numArray, 0);
             this.m_decompressionBuffer = numArray;
             this.m_zstream.next_out = this.m_decompressionBuffer;
             this.m_zstream.next_out_index = (uint) ((long) this.m_zstream.total_out - (long) total_out);
@@ -233,42 +233,42 @@ namespace Xceed.Compression
       if (buffer == null)
         throw new ArgumentNullException(nameof (buffer));
       if (offset < 0)
-        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (offset), (object) offset, "The offset parameter cannot be less than zero.");
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (offset), offset, "The offset parameter cannot be less than zero.");
       if (count < 0)
-        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (count), (object) count, "The count parameter cannot be less than zero.");
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (count), count, "The count parameter cannot be less than zero.");
       if (count > buffer.Length - offset)
-        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (count), (object) count, "The count parameter exceeds the buffer's remaining length after offset.");
-      if (!Enum.IsDefined(typeof (CompressionMethod), (object) method))
-        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (method), (object) method, "The compression method is not a valid CompressionMethod member.");
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (count), count, "The count parameter exceeds the buffer's remaining length after offset.");
+      if (!Enum.IsDefined(typeof (CompressionMethod), method))
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (method), method, "The compression method is not a valid CompressionMethod member.");
       switch (method)
       {
         case CompressionMethod.Deflated:
-          Compressor compressor1 = (Compressor) new ManagedDeflateCompressor((int) level);
+          Compressor compressor1 = new ManagedDeflateCompressor((int) level);
           byte[] compressed1;
           int byte_count1 = compressor1.Compress(buffer, offset, count, true, out compressed1);
           if (byte_count1 < compressed1.Length)
           {
             byte[] dst = new byte[byte_count1];
-            Buffer.BlockCopy((Array) compressed1, 0, (Array) dst, 0, byte_count1);
+            Buffer.BlockCopy(compressed1, 0, dst, 0, byte_count1);
             return dst;
           }
           else
             return compressed1;
         case CompressionMethod.Deflated64:
-          Compressor compressor2 = (Compressor) new ManagedDeflate64Compressor((int) level);
+          Compressor compressor2 = new ManagedDeflate64Compressor((int) level);
           byte[] compressed2;
           int byte_count2 = compressor2.Compress(buffer, offset, count, true, out compressed2);
           if (byte_count2 < compressed2.Length)
           {
             byte[] dst = new byte[byte_count2];
-            Buffer.BlockCopy((Array) compressed2, 0, (Array) dst, 0, byte_count2);
+            Buffer.BlockCopy(compressed2, 0, dst, 0, byte_count2);
             return dst;
           }
           else
             return compressed2;
         case CompressionMethod.Stored:
           byte[] destinationArray = new byte[count];
-          Array.Copy((Array) buffer, offset, (Array) destinationArray, 0, count);
+          Array.Copy(buffer, offset, destinationArray, 0, count);
           return destinationArray;
         default:
           throw new CompressionInternalException();
@@ -299,17 +299,17 @@ namespace Xceed.Compression
       if (buffer == null)
         throw new ArgumentNullException(nameof (buffer));
       if (offset < 0)
-        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (offset), (object) offset, "The offset parameter cannot be less than zero.");
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (offset), offset, "The offset parameter cannot be less than zero.");
       if (count < 0)
-        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (count), (object) count, "The count parameter cannot be less than zero.");
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (count), count, "The count parameter cannot be less than zero.");
       if (count > buffer.Length - offset)
-        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (count), (object) count, "The count parameter exceeds the buffer's remaining length after offset.");
-      if (!Enum.IsDefined(typeof (CompressionMethod), (object) method))
-        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (method), (object) method, "The compression method is not a valid DecompressionMethod member.");
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (count), count, "The count parameter exceeds the buffer's remaining length after offset.");
+      if (!Enum.IsDefined(typeof (CompressionMethod), method))
+        Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException(nameof (method), method, "The compression method is not a valid DecompressionMethod member.");
       switch (method)
       {
         case CompressionMethod.Deflated:
-          Decompressor decompressor1 = (Decompressor) new ManagedDeflateDecompressor();
+          Decompressor decompressor1 = new ManagedDeflateDecompressor();
           bool endOfData1 = true;
           int remaining1 = 0;
           byte[] decompressed1;
@@ -317,13 +317,13 @@ namespace Xceed.Compression
           if (byte_count1 < decompressed1.Length)
           {
             byte[] dst = new byte[byte_count1];
-            Buffer.BlockCopy((Array) decompressed1, 0, (Array) dst, 0, byte_count1);
+            Buffer.BlockCopy(decompressed1, 0, dst, 0, byte_count1);
             return dst;
           }
           else
             return decompressed1;
         case CompressionMethod.Deflated64:
-          Decompressor decompressor2 = (Decompressor) new ManagedDeflate64Decompressor();
+          Decompressor decompressor2 = new ManagedDeflate64Decompressor();
           bool endOfData2 = true;
           int remaining2 = 0;
           byte[] decompressed2;
@@ -331,14 +331,14 @@ namespace Xceed.Compression
           if (byte_count2 < decompressed2.Length)
           {
             byte[] dst = new byte[byte_count2];
-            Buffer.BlockCopy((Array) decompressed2, 0, (Array) dst, 0, byte_count2);
+            Buffer.BlockCopy(decompressed2, 0, dst, 0, byte_count2);
             return dst;
           }
           else
             return decompressed2;
         case CompressionMethod.Stored:
           byte[] destinationArray = new byte[count];
-          Array.Copy((Array) buffer, offset, (Array) destinationArray, 0, count);
+          Array.Copy(buffer, offset, destinationArray, 0, count);
           return destinationArray;
         default:
           throw new CompressionInternalException();
