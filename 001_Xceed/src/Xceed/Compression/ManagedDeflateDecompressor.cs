@@ -90,7 +90,7 @@ namespace Xceed.Compression
         this.m_zstream.next_out = this.m_decompressionBuffer;
         this.m_zstream.next_out_index = 0U;
         this.m_zstream.avail_out = (uint) decompressionBufferSize;
-        ulong total_out = this.m_zstream.total_out;
+        ulong totalOutAtStart = this.m_zstream.total_out;
         if (endOfData)
         {
           byte[] destinationArray = new byte[count + 1];
@@ -103,20 +103,20 @@ namespace Xceed.Compression
           while (returnCode == Xceed.Compression.CompressionEngine.Managed.ReturnCode.Z_OK || returnCode == Xceed.Compression.CompressionEngine.Managed.ReturnCode.Z_BUF_ERROR)
           {
             decompressionBufferSize += decompressionBufferSize >= 268435456 ? 134217728 : decompressionBufferSize;
-            byte[] numArray = new byte[decompressionBufferSize];
-            this.m_decompressionBuffer.CopyTo(numArray, 0);
-            this.m_decompressionBuffer = numArray;
+            byte[] largerBuffer = new byte[decompressionBufferSize];
+            this.m_decompressionBuffer.CopyTo(largerBuffer, 0);
+            this.m_decompressionBuffer = largerBuffer;
             this.m_zstream.next_out = this.m_decompressionBuffer;
-            this.m_zstream.next_out_index = (uint) ((long) this.m_zstream.total_out - (long) total_out);
-            this.m_zstream.avail_out = (uint) decompressionBufferSize - (uint) ((long) this.m_zstream.total_out - (long) total_out);
-            ulong total_out1 = this.m_zstream.total_out;
+            this.m_zstream.next_out_index = (uint) ((long) this.m_zstream.total_out - (long) totalOutAtStart);
+            this.m_zstream.avail_out = (uint) decompressionBufferSize - (uint) ((long) this.m_zstream.total_out - (long) totalOutAtStart);
+            ulong totalOutBeforeInflate = this.m_zstream.total_out;
             returnCode = Xceed.Compression.CompressionEngine.Managed.XZLib.Inflate(ref this.m_zstream, Xceed.Compression.CompressionEngine.Managed.FlushValue.Z_FINISH);
-            if ((long) total_out1 == (long) this.m_zstream.total_out)
+            if ((long) totalOutBeforeInflate == (long) this.m_zstream.total_out)
               returnCode = Xceed.Compression.CompressionEngine.Managed.ReturnCode.Z_DATA_ERROR;
           }
           --this.m_zstream.avail_in;
           if (returnCode == Xceed.Compression.CompressionEngine.Managed.ReturnCode.Z_STREAM_END)
-            decompressionBufferSize = (int) ((long) this.m_zstream.total_out - (long) total_out);
+            decompressionBufferSize = (int) ((long) this.m_zstream.total_out - (long) totalOutAtStart);
           else
             throw new CompressionException("Expected end of stream not found");
         }
@@ -129,21 +129,21 @@ namespace Xceed.Compression
           while (this.m_zstream.avail_out == 0U && this.m_zstream.avail_in != 0U)
           {
             decompressionBufferSize += decompressionBufferSize >= 268435456 ? 134217728 : decompressionBufferSize;
-            byte[] numArray = new byte[decompressionBufferSize];
-            this.m_decompressionBuffer.CopyTo(numArray, 0);
-            this.m_decompressionBuffer = numArray;
+            byte[] largerBuffer = new byte[decompressionBufferSize];
+            this.m_decompressionBuffer.CopyTo(largerBuffer, 0);
+            this.m_decompressionBuffer = largerBuffer;
             this.m_zstream.next_out = this.m_decompressionBuffer;
-            this.m_zstream.next_out_index = (uint) ((long) this.m_zstream.total_out - (long) total_out);
-            this.m_zstream.avail_out = (uint) decompressionBufferSize - (uint) ((long) this.m_zstream.total_out - (long) total_out);
+            this.m_zstream.next_out_index = (uint) ((long) this.m_zstream.total_out - (long) totalOutAtStart);
+            this.m_zstream.avail_out = (uint) decompressionBufferSize - (uint) ((long) this.m_zstream.total_out - (long) totalOutAtStart);
             returnCode = Xceed.Compression.CompressionEngine.Managed.XZLib.Inflate(ref this.m_zstream, flush);
           }
           switch (returnCode)
           {
             case Xceed.Compression.CompressionEngine.Managed.ReturnCode.Z_OK:
-              decompressionBufferSize = (int) ((long) this.m_zstream.total_out - (long) total_out);
+              decompressionBufferSize = (int) ((long) this.m_zstream.total_out - (long) totalOutAtStart);
               break;
             case Xceed.Compression.CompressionEngine.Managed.ReturnCode.Z_STREAM_END:
-              decompressionBufferSize = (int) ((long) this.m_zstream.total_out - (long) total_out);
+              decompressionBufferSize = (int) ((long) this.m_zstream.total_out - (long) totalOutAtStart);
               endOfData = true;
               break;
             default:
@@ -243,29 +243,29 @@ namespace Xceed.Compression
       switch (method)
       {
         case CompressionMethod.Deflated:
-          Compressor compressor1 = new ManagedDeflateCompressor((int) level);
-          byte[] compressed1;
-          int byte_count1 = compressor1.Compress(buffer, offset, count, true, out compressed1);
-          if (byte_count1 < compressed1.Length)
+          Compressor deflateCompressor = new ManagedDeflateCompressor((int) level);
+          byte[] deflateCompressed;
+          int deflateByteCount = deflateCompressor.Compress(buffer, offset, count, true, out deflateCompressed);
+          if (deflateByteCount < deflateCompressed.Length)
           {
-            byte[] dst = new byte[byte_count1];
-            Buffer.BlockCopy(compressed1, 0, dst, 0, byte_count1);
+            byte[] dst = new byte[deflateByteCount];
+            Buffer.BlockCopy(deflateCompressed, 0, dst, 0, deflateByteCount);
             return dst;
           }
           else
-            return compressed1;
+            return deflateCompressed;
         case CompressionMethod.Deflated64:
-          Compressor compressor2 = new ManagedDeflate64Compressor((int) level);
-          byte[] compressed2;
-          int byte_count2 = compressor2.Compress(buffer, offset, count, true, out compressed2);
-          if (byte_count2 < compressed2.Length)
+          Compressor deflate64Compressor = new ManagedDeflate64Compressor((int) level);
+          byte[] deflate64Compressed;
+          int deflate64ByteCount = deflate64Compressor.Compress(buffer, offset, count, true, out deflate64Compressed);
+          if (deflate64ByteCount < deflate64Compressed.Length)
           {
-            byte[] dst = new byte[byte_count2];
-            Buffer.BlockCopy(compressed2, 0, dst, 0, byte_count2);
+            byte[] dst = new byte[deflate64ByteCount];
+            Buffer.BlockCopy(deflate64Compressed, 0, dst, 0, deflate64ByteCount);
             return dst;
           }
           else
-            return compressed2;
+            return deflate64Compressed;
         case CompressionMethod.Stored:
           byte[] destinationArray = new byte[count];
           Array.Copy(buffer, offset, destinationArray, 0, count);
@@ -309,33 +309,33 @@ namespace Xceed.Compression
       switch (method)
       {
         case CompressionMethod.Deflated:
-          Decompressor decompressor1 = new ManagedDeflateDecompressor();
-          bool endOfData1 = true;
-          int remaining1 = 0;
-          byte[] decompressed1;
-          int byte_count1 = decompressor1.Decompress(buffer, offset, count, ref endOfData1, out decompressed1, out remaining1);
-          if (byte_count1 < decompressed1.Length)
+          Decompressor deflateDecompressor = new ManagedDeflateDecompressor();
+          bool deflateEndOfData = true;
+          int deflateRemaining = 0;
+          byte[] deflateDecompressed;
+          int deflateByteCount = deflateDecompressor.Decompress(buffer, offset, count, ref deflateEndOfData, out deflateDecompressed, out deflateRemaining);
+          if (deflateByteCount < deflateDecompressed.Length)
           {
-            byte[] dst = new byte[byte_count1];
-            Buffer.BlockCopy(decompressed1, 0, dst, 0, byte_count1);
+            byte[] dst = new byte[deflateByteCount];
+            Buffer.BlockCopy(deflateDecompressed, 0, dst, 0, deflateByteCount);
             return dst;
           }
           else
-            return decompressed1;
+            return deflateDecompressed;
         case CompressionMethod.Deflated64:
-          Decompressor decompressor2 = new ManagedDeflate64Decompressor();
-          bool endOfData2 = true;
-          int remaining2 = 0;
-          byte[] decompressed2;
-          int byte_count2 = decompressor2.Decompress(buffer, offset, count, ref endOfData2, out decompressed2, out remaining2);
-          if (byte_count2 < decompressed2.Length)
+          Decompressor deflate64Decompressor = new ManagedDeflate64Decompressor();
+          bool deflate64EndOfData = true;
+          int deflate64Remaining = 0;
+          byte[] deflate64Decompressed;
+          int deflate64ByteCount = deflate64Decompressor.Decompress(buffer, offset, count, ref deflate64EndOfData, out deflate64Decompressed, out deflate64Remaining);
+          if (deflate64ByteCount < deflate64Decompressed.Length)
           {
-            byte[] dst = new byte[byte_count2];
-            Buffer.BlockCopy(decompressed2, 0, dst, 0, byte_count2);
+            byte[] dst = new byte[deflate64ByteCount];
+            Buffer.BlockCopy(deflate64Decompressed, 0, dst, 0, deflate64ByteCount);
             return dst;
           }
           else
-            return decompressed2;
+            return deflate64Decompressed;
         case CompressionMethod.Stored:
           byte[] destinationArray = new byte[count];
           Array.Copy(buffer, offset, destinationArray, 0, count);
