@@ -32,26 +32,26 @@ namespace Xceed.FileSystem
     public FileSystemException(string message)
       : base(message)
     {
-      this.m_item = (FileSystemItem) null;
+      this.m_item = null;
     }
 
     public FileSystemException(string message, Exception inner)
       : base(message, inner)
     {
-      this.m_item = (FileSystemItem) null;
+      this.m_item = null;
     }
 
     public FileSystemException(string message, FileSystemItem item)
       : base(message)
     {
-      this.m_item = (FileSystemItem) null;
+      this.m_item = null;
       this.m_item = item;
     }
 
     public FileSystemException(string message, FileSystemItem item, Exception inner)
       : base(message, inner)
     {
-      this.m_item = (FileSystemItem) null;
+      this.m_item = null;
       this.m_item = item;
     }
 
@@ -310,21 +310,21 @@ namespace Xceed.FileSystem
         {
           Array array = (Array) filter;
           if (array.GetType() == typeof (Filter[]))
-            arrayList.AddRange((System.Collections.ICollection) array);
+            arrayList.AddRange(array);
           else
           {
             foreach (object element in array)
-              arrayList.AddRange((System.Collections.ICollection) Filter.GetFiltersFromParams(new object[] { element }));
+              arrayList.AddRange(Filter.GetFiltersFromParams(new object[] { element }));
           }
         }
         else if (filter is string)
         {
           string str = ((string) filter).TrimEnd((char[]) null);
           if (str.Length != 0)
-            arrayList.Add((object) new NameFilter(str));
+            arrayList.Add(new NameFilter(str));
         }
         else if (filter is FileAttributes)
-          arrayList.Add((object) new AttributeFilter((FileAttributes) filter));
+          arrayList.Add(new AttributeFilter((FileAttributes) filter));
         else if (filter is Filter)
           arrayList.Add(filter);
         else
@@ -469,7 +469,7 @@ namespace Xceed.FileSystem
     {
       get
       {
-        return (System.Collections.IEnumerable) this.m_filters;
+        return this.m_filters;
       }
     }
 
@@ -479,7 +479,7 @@ namespace Xceed.FileSystem
       this.m_filters = Filter.GetFiltersFromParams(filters);
       if (this.m_filters.Length >= 2)
         return;
-      Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException("filters", (object) this.m_filters.Length, "An AndFilter requires at least two filters.");
+      Xceed.Utils.Exceptions.ExceptionHelper.ThrowArgumentOutOfRangeException("filters", this.m_filters.Length, "An AndFilter requires at least two filters.");
     }
 
     [ComVisible(false)]
@@ -630,7 +630,7 @@ namespace Xceed.FileSystem
     {
       get
       {
-        return (System.Collections.IEnumerable) this.m_masks;
+        return this.m_masks;
       }
     }
 
@@ -651,7 +651,7 @@ namespace Xceed.FileSystem
     public NameFilter(string mask, FilterScope scope)
       : base(scope)
     {
-      this.m_masks = (string[]) null;
+      this.m_masks = null;
       this.m_caseSensitive = false;
       if (mask == null)
         throw new ArgumentNullException(nameof (mask));
