@@ -130,7 +130,7 @@ namespace Xceed.Zip
 
 		private void InitializeKeys()
 		{
-			byte[] b = System.Text.Encoding.ASCII.GetBytes( this.m_zcrypt.Password );
+			byte[] passwordBytes = System.Text.Encoding.ASCII.GetBytes( this.m_zcrypt.Password );
 			this.m_zcrypt.Keys = new uint[3];
 
 			this.m_zcrypt.Keys[ 0 ] = 0x12345678;
@@ -140,8 +140,8 @@ namespace Xceed.Zip
 			if( m_zcryptFast[ ( int )( this.m_zcrypt.Keys[ 1 ] % 0x10 ) ] == 0 )
 				throw new ZipException( "Cannot initialize random encryption header" );
 
-			for( int i = 0; i < b.Length; i++ )
-				UpdateKeys( b[ i ] );
+			for( int i = 0; i < passwordBytes.Length; i++ )
+				UpdateKeys( passwordBytes[ i ] );
 		}
 
 		private void UpdateKeys( byte b )
