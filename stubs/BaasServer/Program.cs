@@ -1,6 +1,6 @@
 /*
  * Stand-in for the backup-as-a-service REST API (account routing, management console, backup console) that the
- * service's migration (019 BaasClient) calls, up to the client installer: sign-in cookies, the computer's migration
+ * service's migration (GarneVio.Service.Business' BaasClient) calls, up to the client installer: sign-in cookies, the computer's migration
  * status (starts "Imported"), the log upload and the TCP endpoints to check. Plain HTTP/1.1 on a TcpListener bound to
  * 127.0.0.1 (Mono's HttpListener refuses the client's body-less POST and sends one cookie only).
  * Usage: mono BaasServer.exe [--port 8735] [--data baas-server-data]
