@@ -65,7 +65,7 @@ namespace ServiceStopper {
 		/// Stop the Online Backup service if is is running.
 		/// </summary>
 		private static void StopService() {
-			bool restore = false;
+			bool stopFailed = false;
 			Exception stopError = null;
 
 			if (service != null) {
@@ -78,10 +78,10 @@ namespace ServiceStopper {
 						service.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, 30));
 					}
 				} catch (Exception ex) {
-					restore = true;
+					stopFailed = true;
 					stopError = ex;
 				}
-				if (restore) {
+				if (stopFailed) {
 					Process process = GetProcess();
 					if (process != null) {
 						process.Kill();
