@@ -43,33 +43,33 @@ namespace GarneVio.VSSXP
 
         public int QueryWriters(ref int writerCount)
         {
-            var c = new List<string[]>(); // caption, name, logical path, folder
+            var componentRows = new List<string[]>(); // caption, name, logical path, folder
             string root = StoreFolder, logical = @"Microsoft Exchange Server\Microsoft Information Store\" + Environment.MachineName;
             if (Directory.Exists(root))
                 foreach (string group in Directory.GetDirectories(root).OrderBy(d => d))
                 {
                     string name = Path.GetFileName(group);
-                    c.Add(new[] { name, name, logical, group });
+                    componentRows.Add(new[] { name, name, logical, group });
                     foreach (string edb in Directory.GetFiles(group, "*.edb").OrderBy(f => f))
-                        c.Add(new[] { Path.GetFileNameWithoutExtension(edb), Path.GetFileNameWithoutExtension(edb), logical + @"\" + name, group });
+                        componentRows.Add(new[] { Path.GetFileNameWithoutExtension(edb), Path.GetFileNameWithoutExtension(edb), logical + @"\" + name, group });
                 }
-            writers = c.Count > 0 ? new[] { ExchangeWriter } : new string[0];
+            writers = componentRows.Count > 0 ? new[] { ExchangeWriter } : new string[0];
             writerCount = writers.Length;
-            n_exch_components = c.Count;
-            exch_comp_caption = c.Select(x => x[0]).ToArray();
-            exch_comp_name = c.Select(x => x[1]).ToArray();
-            exch_comp_logicpath = c.Select(x => x[2]).ToArray();
-            exch_comp_fullpath = c.Select(x => x[2] + @"\" + x[1]).ToArray();
-            exch_comp_affected_paths = c.Select(x => x[3]).ToArray();
-            exch_comp_affected_volumes = c.Select(x => VolumeOf(x[3])).ToArray();
+            n_exch_components = componentRows.Count;
+            exch_comp_caption = componentRows.Select(x => x[0]).ToArray();
+            exch_comp_name = componentRows.Select(x => x[1]).ToArray();
+            exch_comp_logicpath = componentRows.Select(x => x[2]).ToArray();
+            exch_comp_fullpath = componentRows.Select(x => x[2] + @"\" + x[1]).ToArray();
+            exch_comp_affected_paths = componentRows.Select(x => x[3]).ToArray();
+            exch_comp_affected_volumes = componentRows.Select(x => VolumeOf(x[3])).ToArray();
             return 0;
         }
 
         public uint CreateVssExchangeCopy(string volume, ref int index, ref string vssVolume, int backupType, string backupComponentsXml, string writerMetadataXml)
         {
-            int n = 0;
-            QueryWriters(ref n);
-            if (n == 0) return 0x800423F3; // VSS_E_WRITER_NOT_RESPONDING
+            int writerCount = 0;
+            QueryWriters(ref writerCount);
+            if (writerCount == 0) return 0x800423F3; // VSS_E_WRITER_NOT_RESPONDING
             AddVolume(volume);
             index = 1;
             vssVolume = volume;
