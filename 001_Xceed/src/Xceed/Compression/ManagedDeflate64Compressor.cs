@@ -40,7 +40,7 @@ namespace Xceed.Compression
       get
       {
         // The base constructor reads this value as the method it passes to DeflateInit2.
-        return 9;
+        return (int) CompressionMethod.Deflated64;
       }
     }
 

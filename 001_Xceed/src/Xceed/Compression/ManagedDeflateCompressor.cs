@@ -61,7 +61,7 @@ namespace Xceed.Compression
       [ComVisible(false)]
       get
       {
-        return 8;
+        return (int) CompressionMethod.Deflated;
       }
     }
 

@@ -44,7 +44,7 @@ namespace Xceed.Compression
     {
       get
       {
-        return 8;
+        return (int) CompressionMethod.Deflated;
       }
     }
 
@@ -189,7 +189,7 @@ namespace Xceed.Compression
     {
       get
       {
-        return 9;
+        return (int) CompressionMethod.Deflated64;
       }
     }
 
