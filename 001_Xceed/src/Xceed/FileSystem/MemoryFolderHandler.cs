@@ -47,14 +47,14 @@ namespace Xceed.FileSystem
 
     public MemoryHandler[] GetChildItems()
     {
-      ArrayList tmpList = new ArrayList( m_files.Count + m_folders.Count );
+      ArrayList existingChildren = new ArrayList( m_files.Count + m_folders.Count );
       lock(m_folders.SyncRoot)
       {
         foreach( DictionaryEntry child in m_folders )
         {
-          MemoryHandler mfh = (MemoryHandler)child.Value;
-          if ( mfh.Exists )
-            tmpList.Add( mfh );
+          MemoryHandler handler = (MemoryHandler)child.Value;
+          if ( handler.Exists )
+            existingChildren.Add( handler );
         }
       }
 
@@ -62,23 +62,23 @@ namespace Xceed.FileSystem
       {
         foreach( DictionaryEntry child in m_files )
         {
-          MemoryHandler mfh = (MemoryHandler)child.Value;
-          if ( mfh.Exists )
-            tmpList.Add( mfh );
+          MemoryHandler handler = (MemoryHandler)child.Value;
+          if ( handler.Exists )
+            existingChildren.Add( handler );
         }
       }
 
-      return (MemoryHandler[])tmpList.ToArray( typeof( MemoryHandler ) );
+      return (MemoryHandler[])existingChildren.ToArray( typeof( MemoryHandler ) );
     }
 
     public MemoryFileHandler GetFile()
     {
-      MemoryFileHandler mfh = new MemoryFileHandler(this);
-      if (m_files.Contains(mfh.Name))
+      MemoryFileHandler fileHandler = new MemoryFileHandler(this);
+      if (m_files.Contains(fileHandler.Name))
         throw new FileSystemInternalException("Failed to create a unique MemoryFile.");
 
-      m_files.Add( mfh.Name, mfh );
-      return mfh;
+      m_files.Add( fileHandler.Name, fileHandler );
+      return fileHandler;
     }
 
     public MemoryFileHandler GetFile( string name )
