@@ -303,10 +303,10 @@ namespace Xceed.FileSystem
 			try
 			{
 				IsolatedStorageFile isoStoreFile = Xceed.FileSystem.IsolatedFolder.m_domainStore;
-				IsolatedStorageFileStream sw = new IsolatedStorageFileStream( FullName, FileMode.CreateNew, isoStoreFile );
+				IsolatedStorageFileStream stream = new IsolatedStorageFileStream( FullName, FileMode.CreateNew, isoStoreFile );
 				// flush data and clean up resources by closing, because
 				// that simply maps to Dispose()
-				sw.Close();
+				stream.Close();
 
 				m_size = 0;
 			}
@@ -403,9 +403,9 @@ namespace Xceed.FileSystem
 			{
 				IsolatedStorageFile isoStoreFile = Xceed.FileSystem.IsolatedFolder.m_domainStore;
 				
-				using( IsolatedStorageFileStream sw = new IsolatedStorageFileStream( FullName, FileMode.Open, isoStoreFile ) )
+				using( IsolatedStorageFileStream stream = new IsolatedStorageFileStream( FullName, FileMode.Open, isoStoreFile ) )
 				{
-					m_size = sw.Length;
+					m_size = stream.Length;
 				}
 				// Is closed at end of using block
 			}
