@@ -424,19 +424,19 @@ namespace Xceed.Compression
 					// goes on to decompress more.
 					if( m_decompressedCount > 0 )
 					{
-						int decompresedToRead = ( count > m_decompressedCount ) ? m_decompressedCount : count;
+						int decompressedToRead = ( count > m_decompressedCount ) ? m_decompressedCount : count;
 						
-						if( decompresedToRead > 0 )
+						if( decompressedToRead > 0 )
 						{
-							Buffer.BlockCopy( m_decompressed, m_decompressedOffset, buffer, offset, decompresedToRead );
+							Buffer.BlockCopy( m_decompressed, m_decompressedOffset, buffer, offset, decompressedToRead );
 
-							m_decompressedOffset += decompresedToRead;
-							m_decompressedCount -= decompresedToRead;
+							m_decompressedOffset += decompressedToRead;
+							m_decompressedCount -= decompressedToRead;
 
-							offset += decompresedToRead;
-							count -= decompresedToRead;
+							offset += decompressedToRead;
+							count -= decompressedToRead;
 
-							totalBytesDecompressed += decompresedToRead;
+							totalBytesDecompressed += decompressedToRead;
 
 							// Dropping the consumed array makes the next pass see nothing pending.
 							if( m_decompressedCount == 0 )
@@ -575,9 +575,9 @@ namespace Xceed.Compression
 					// Dispose, which makes the compressor finish the stream. The managed
 					// compressors return their reused internal buffer, so it is written to the
 					// inner stream right away.
-					int totalBytestCompressed = m_compressor.Compress( buffer, offset, count, m_endOfData, out compressed );
-					if( totalBytestCompressed > 0 )
-						m_stream.Write( compressed, 0, totalBytestCompressed );
+					int totalBytesCompressed = m_compressor.Compress( buffer, offset, count, m_endOfData, out compressed );
+					if( totalBytesCompressed > 0 )
+						m_stream.Write( compressed, 0, totalBytesCompressed );
 				}
 			}
       catch( System.IO.IOException )
