@@ -49,10 +49,10 @@ namespace Xceed.Compression.CompressionEngine.Managed
   {
     public static ReturnCode DeflateInit2( z_stream_s strm, int level, int method, int windowBits, int memLevel, CompressionStrategy strategy )
     {
-      if( method == 9 && Math.Abs( windowBits ) == 16 )
+      if( method == ( int )CompressionMethod.Deflated64 && Math.Abs( windowBits ) == 16 )
         return ReturnCode.Z_OK;
 
-      if( method != 8 || level < -1 || level > 9 )
+      if( method != ( int )CompressionMethod.Deflated || level < -1 || level > 9 )
         return ReturnCode.Z_STREAM_ERROR;
 
       strm.deflater = new Deflater( level, windowBits < 0 );
@@ -100,10 +100,10 @@ namespace Xceed.Compression.CompressionEngine.Managed
 
     public static ReturnCode InflateInit2( ref z_stream_s strm, int method, int windowBits )
     {
-      if( method == 9 && Math.Abs( windowBits ) == 16 )
+      if( method == ( int )CompressionMethod.Deflated64 && Math.Abs( windowBits ) == 16 )
         return ReturnCode.Z_OK;
 
-      if( method != 8 )
+      if( method != ( int )CompressionMethod.Deflated )
         return ReturnCode.Z_STREAM_ERROR;
 
       strm.inflater = new Inflater( windowBits < 0 );
