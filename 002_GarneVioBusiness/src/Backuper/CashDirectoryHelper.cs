@@ -23,15 +23,14 @@ namespace GarneVio.Business.Backuper
             string cashDirectory = GetCashDirectory();
             if (Directory.Exists(cashDirectory))
             {
-                foreach (string str2 in Directory.GetFiles(cashDirectory))
+                foreach (string filePath in Directory.GetFiles(cashDirectory))
                 {
-                    File.Delete(Path.Combine(cashDirectory, str2));
+                    File.Delete(Path.Combine(cashDirectory, filePath));
                 }
                 string[] directories = Directory.GetDirectories(cashDirectory);
                 for (int i = 0; i < directories.Length; i++)
                 {
-                    string str3 = directories[i];
-                    Directory.Delete(Path.Combine(cashDirectory, str3), true);
+                    Directory.Delete(Path.Combine(cashDirectory, directories[i]), true);
                 }
             }
         }
