@@ -36,12 +36,12 @@ namespace GarneVio.Business.Backuper.Common
             localBackupLocation = localBackupLocation + task.TaskName;
             if (File.Exists(localBackupLocation + ".zip"))
             {
-                int num = 1;
-                while (File.Exists(localBackupLocation + "_" + num + ".zip"))
+                int fileNumber = 1;
+                while (File.Exists(localBackupLocation + "_" + fileNumber + ".zip"))
                 {
-                    num++;
+                    fileNumber++;
                 }
-                localBackupLocation = localBackupLocation + "_" + num + ".zip";
+                localBackupLocation = localBackupLocation + "_" + fileNumber + ".zip";
             }
             else
             {
@@ -54,7 +54,7 @@ namespace GarneVio.Business.Backuper.Common
             BackupMemento information, ResourceFileType resourceFileType, long originalSize,
             bool isLocalBackup, BackupProcessState processState)
         {
-            bool flag = false;
+            bool isBackedUp = false;
             processState.ResourceFileType = resourceFileType;
             CustomFileInfo file = new CustomFileInfo(zipFile);
             if (file.Exists)
@@ -67,14 +67,13 @@ namespace GarneVio.Business.Backuper.Common
                     {
                         FileInformation serverFileInformation = strategy.FormServerFileInformation(file, processState.ResourceFileType);
                         processState.ProcessInformation = information;
-                        flag = strategy.BackupFileLocally(file, originalSize, serverFileInformation, null, resourceFileType);
-                        return flag;
+                        return strategy.BackupFileLocally(file, originalSize, serverFileInformation, null, resourceFileType);
                     }
                     if (resourceFileType == ResourceFileType.PluginSystemstate)
                     {
                         information.forceNoCompression = true;
                     }
-                    flag = strategy.BackupFile(file, originalSize, true, resourceFileType);
+                    isBackedUp = strategy.BackupFile(file, originalSize, true, resourceFileType);
                     information.forceNoCompression = false;
                 }
                 catch (Exception exception)
@@ -88,13 +87,13 @@ namespace GarneVio.Business.Backuper.Common
                 {
                     processState.ProcessInformation.CurrentFileBeingProcessed.ProcessedBytes = 0L;
                 }
-                return flag;
+                return isBackedUp;
             }
             string message = string.Format("The temporary backup file could not be found. The file is: '{0}'", file.FullName);
             EventLogWriter.WriteError(message, LogAction.NONE, LogType.Server);
             DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose, new object[] { string.Empty },
                 "Thread name: " + System.Threading.Thread.CurrentThread.Name + " " + message);
-            return flag;
+            return isBackedUp;
         }
 
         public static FileInformation GetFileInformation(CustomFileInfo file, string path)
@@ -122,17 +121,16 @@ namespace GarneVio.Business.Backuper.Common
             DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose,
             new object[] { file.FullName, resourceFileType }, string.Empty);
             FileInformation information = new FileInformation();
-            BackupMemento information2 = (BackupMemento)processState.ProcessInformation;
-            ResourceFileType type = resourceFileType;
-            if (type == ResourceFileType.LocalFile)
+            BackupMemento backupMemento = (BackupMemento)processState.ProcessInformation;
+            if (resourceFileType == ResourceFileType.LocalFile)
             {
                 string start = file.FullName.Substring(0, 3);
-                if (information2.IsVssEnabled && (start.IndexOf(@":\", StringComparison.OrdinalIgnoreCase) > 0))
+                if (backupMemento.IsVssEnabled && (start.IndexOf(@":\", StringComparison.OrdinalIgnoreCase) > 0))
                 {
-                    string str2 = information2.VssMappings[start.ToUpper()];
-                    if (!string.IsNullOrEmpty(str2))
+                    string vssDrive = backupMemento.VssMappings[start.ToUpper()];
+                    if (!string.IsNullOrEmpty(vssDrive))
                     {
-                        information.Path = BackupPathController.GetFileServerPath(file.FullName.Replace(start.ToUpper(), str2));
+                        information.Path = BackupPathController.GetFileServerPath(file.FullName.Replace(start.ToUpper(), vssDrive));
                     }
                     else
                     {
@@ -145,22 +143,22 @@ namespace GarneVio.Business.Backuper.Common
                 }
                 information.Name = file.Name;
             }
-            else if (type == ResourceFileType.PluginExchange)
+            else if (resourceFileType == ResourceFileType.PluginExchange)
             {
                 information.Name = file.Name;
                 information.Path = BackupPathController.GetPluginServerPath(file, "MSExchange");
             }
-            else if (type == ResourceFileType.PluginSQL)
+            else if (resourceFileType == ResourceFileType.PluginSQL)
             {
                 information.Name = file.Name;
                 information.Path = BackupPathController.GetPluginServerPath(file.FullName, "MS SQL Server");
             }
-            else if (type == ResourceFileType.PluginSystemstate)
+            else if (resourceFileType == ResourceFileType.PluginSystemstate)
             {
                 information.Name = file.Name;
                 information.Path = BackupPathController.GetPluginServerPath(file, "System State");
             }
-            else if (type == ResourceFileType.PluginMAPI)
+            else if (resourceFileType == ResourceFileType.PluginMAPI)
             {
                 information.Name = file.Name;
                 information.Path = BackupPathController.GetPluginMAPIServerPath(file);
@@ -188,10 +186,10 @@ namespace GarneVio.Business.Backuper.Common
 
         public static int CompareVersions(string version1, params int[] version2)
         {
-            int num = 1;
+            int comparison = 1;
             try
             {
-                num = CompareVersions(GetVersionFromString(version1), version2);
+                comparison = CompareVersions(GetVersionFromString(version1), version2);
             }
             catch (Exception exception)
             {
@@ -199,7 +197,7 @@ namespace GarneVio.Business.Backuper.Common
                 DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose,
                     new object[] { version1, version2 }, exception);
             }
-            return num;
+            return comparison;
         }
 
         public static int CompareVersions(int[] version1, int[] version2)
@@ -223,16 +221,16 @@ namespace GarneVio.Business.Backuper.Common
         {
             try
             {
-                string[] strArray = version.Split(new char[] { '.' });
-                int length = strArray.Length;
-                int[] numArray = new int[length];
+                string[] parts = version.Split(new char[] { '.' });
+                int length = parts.Length;
+                int[] numbers = new int[length];
                 int index = 0;
                 while (index < length)
                 {
-                    numArray[index] = int.Parse(strArray[index]);
+                    numbers[index] = int.Parse(parts[index]);
                     index++;
                 }
-                return numArray;
+                return numbers;
             }
             catch
             {
