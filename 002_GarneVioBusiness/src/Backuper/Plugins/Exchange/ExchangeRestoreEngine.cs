@@ -184,19 +184,18 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
 
         private bool IsDatabaseFile(string serverFileName)
         {
-            string[] array = new string[3]
+            string[] databaseExtensions = new string[3]
             {
                 "edb",
                 "stm",
                 "serialized"
             };
-            bool flag = false;
-            string[] array2 = array;
-            foreach (string value in array2)
+            bool isDatabaseFile = false;
+            foreach (string extension in databaseExtensions)
             {
-                flag = (flag || serverFileName.EndsWith(value, StringComparison.InvariantCultureIgnoreCase));
+                isDatabaseFile = (isDatabaseFile || serverFileName.EndsWith(extension, StringComparison.InvariantCultureIgnoreCase));
             }
-            return flag;
+            return isDatabaseFile;
         }
     }
 }
