@@ -241,18 +241,18 @@ namespace GarneVio.Business.ResourceModel
                     }
                     System.IO.Directory.CreateDirectory(mapiBackend.MAPITempDirectory);
 
-                    string resourceDirecotry;
+                    string resourceDirectory;
 
                     if (this._forMailboxes)
                     {
-                        resourceDirecotry = MAPIHelper.Server_GetMailboxDirectory(this._storeFolderName, this._mailboxFolderName);
+                        resourceDirectory = MAPIHelper.Server_GetMailboxDirectory(this._storeFolderName, this._mailboxFolderName);
                     }
                     else
                     {
-                        resourceDirecotry = MAPIHelper.Server_GetPublicFolderDirectory(this._storeFolderName, this._publicFolderFolderName);
+                        resourceDirectory = MAPIHelper.Server_GetPublicFolderDirectory(this._storeFolderName, this._publicFolderFolderName);
                     }
                     MapiLoader mapiLoader = new MapiLoader(BackupService.Instance, ServiceSettingsEngine.Instance.Settings);
-                    string catalogXmlFilePath = mapiLoader.DownloadMapiFile(resourceDirecotry, "Catalog.xml", mapiBackend.MAPITempDirectory, this._computerName, null);
+                    string catalogXmlFilePath = mapiLoader.DownloadMapiFile(resourceDirectory, "Catalog.xml", mapiBackend.MAPITempDirectory, this._computerName, null);
                     this._catalogXmlDoc.Document.Load(catalogXmlFilePath);
                     File.Delete(catalogXmlFilePath);
 

@@ -648,13 +648,13 @@ namespace GarneVio.Business.Backuper.Service
         foreach (var context in contexts.Where(c => c.CanDelete()))
         {
           DateTime? dt = criteria == null ? (DateTime?)null : criteria.DeleteAllBefore;
-          bool leatest = criteria != null && criteria.KeepLatestVersion;
+          bool keepLatestVersion = criteria != null && criteria.KeepLatestVersion;
 
 
           context.ProcessLogging += handler;
           try
           {
-              context.Delete(version, dt, leatest);
+              context.Delete(version, dt, keepLatestVersion);
           }
           finally { context.ProcessLogging -= handler; }
         }

@@ -89,31 +89,31 @@ namespace GarneVio.Business.Backuper.Plugins.SQL
 
 			// Select SQL Server database
 			var item = (PluginBackupItem)PluginConstants.SqlServerPluginList[res.SqlServer].SqlServerBackend.GetItemFromPath(res.Name);
-			var sqlDabase = (SQLServerDatabase)item;
+			var sqlDatabase = (SQLServerDatabase)item;
 
-			var filePath = Win32Helper.MapPath(sqlDabase.TempLocation, sqlDabase.TempFile);
+			var filePath = Win32Helper.MapPath(sqlDatabase.TempLocation, sqlDatabase.TempFile);
 			var tempFile = new CustomFileInfo(filePath);
 
 			// Set forced date
 			information.ForcedDate = tempFile.CreationTimeUtc;
 
 			var errMessage = new StringBuilder();
-			if (sqlDabase.error != null)
+			if (sqlDatabase.error != null)
 			{
 				errMessage.Append(
 					ResourceStrings.GetString("DB_BACKUP_FAILED_DESC").DoFormat(res.Name)).
 					AppendLine();
 
-				errMessage.Append(LoggingHelper.RenderExceptionDetails(sqlDabase.error));
+				errMessage.Append(LoggingHelper.RenderExceptionDetails(sqlDatabase.error));
 			}
 			else
 			{
 				errMessage.Append(ResourceStrings.GetString("PLUGIN_BACKUPERROR_SQL"));
 			}
 
-			string pathOnServer = BackupPathController.GetPluginServerPath(sqlDabase.ZipFileName, "MS SQL Server");
-			plugins.ResetRetention(pathOnServer, task.RetentionValue, sqlDabase.Name);
-			plugins.ResetRetention(pathOnServer, task.RetentionValue, SQLServerDatabase.GetDatabaseSerializedFileName(sqlDabase.Name));
+			string pathOnServer = BackupPathController.GetPluginServerPath(sqlDatabase.ZipFileName, "MS SQL Server");
+			plugins.ResetRetention(pathOnServer, task.RetentionValue, sqlDatabase.Name);
+			plugins.ResetRetention(pathOnServer, task.RetentionValue, SQLServerDatabase.GetDatabaseSerializedFileName(sqlDatabase.Name));
 
 			bool result = plugins.BackupSqlDatabase(res, information, ResourceFileType.PluginSQL,
 				item, item.Length, backupType.IsLocal);
