@@ -722,18 +722,18 @@ namespace GarneVio.Business.Backuper.Stategies
         private int IsFileShouldBeZipped(CustomFileInfo sourceFile, ResourceFileType resourceFileType)
         {
             var compressionSetting = ServiceSettingsEngine.Instance.Settings.CompressionSettings;
-            var isFileCopressionBig = compressionSetting.Enabled;
+            var shouldZip = compressionSetting.Enabled;
             
-            if (isFileCopressionBig)
+            if (shouldZip)
             {
-                isFileCopressionBig = sourceFile.Length >= compressionSetting.MinimumSize && sourceFile.Length >= 300 * 1024;
-                if (isFileCopressionBig && compressionSetting.MaximumSize > 0)
+                shouldZip = sourceFile.Length >= compressionSetting.MinimumSize && sourceFile.Length >= 300 * 1024;
+                if (shouldZip && compressionSetting.MaximumSize > 0)
                 {
-                    isFileCopressionBig = sourceFile.Length <= compressionSetting.MaximumSize;
+                    shouldZip = sourceFile.Length <= compressionSetting.MaximumSize;
                 }
             }
 
-            if (isFileCopressionBig)
+            if (shouldZip)
             {
                 var upperFileExtension = sourceFile.Extension.ToUpper();
 
@@ -742,7 +742,7 @@ namespace GarneVio.Business.Backuper.Stategies
                 {
                     if (of.Equals(upperFileExtension, StringComparison.OrdinalIgnoreCase))
                     {
-                        isFileCopressionBig = false;
+                        shouldZip = false;
                         break;
                     }
                 }
@@ -752,10 +752,10 @@ namespace GarneVio.Business.Backuper.Stategies
                     ResourceFileType.PluginSQL == resourceFileType || ResourceFileType.PluginSystemstate == resourceFileType;
             if (alwaysZippedPlugins)
             {
-                isFileCopressionBig = true;
+                shouldZip = true;
             }
 
-            if (isFileCopressionBig)
+            if (shouldZip)
             {
                 return 1;
             }
@@ -1196,7 +1196,7 @@ namespace GarneVio.Business.Backuper.Stategies
             }
 
             // Pctching Rolling Process Starts
-            PatchingSystem transfer2 = new PatchingSystem(40960);
+            PatchingSystem patchingSystem = new PatchingSystem(40960);
             try
             {
                 // Patching is tried only when the stored size and the current size are within the
@@ -1210,9 +1210,9 @@ namespace GarneVio.Business.Backuper.Stategies
                     // Patch mode is the state CreatePatchFile checks when it switches progress to
                     // ZipPatch on the first unmatched block.
                     CurrentFileBackupMode = BackupMode.Patch;
-                    transfer2.Subject.Attach(this);
+                    patchingSystem.Subject.Attach(this);
 
-                    bool incorrentCheckSumFile = false;
+                    bool isCheckSumFileCorrupt = false;
                     RemoteCheckSums remoteCheckSum = null;
                     // The whole remote index is loaded before any comparison. A
                     // DecryptionFailedException marks the index as corrupt, which skips the
@@ -1228,7 +1228,7 @@ namespace GarneVio.Business.Backuper.Stategies
                         Diagnostics.ReportDiagnosticsInfo(DiagnosticLevel.Trace, null,
                                                           String.Format("Get checksum file '{0}' failed, block {1} is corrupted",
                                                                         transferFile.ServerInfo.Checksum.FileName, ex.BlockNumber));
-                        incorrentCheckSumFile = true;
+                        isCheckSumFileCorrupt = true;
                     }
 
                     if (null != remoteCheckSum) // checksum file was restored successfully for patching!
@@ -1281,42 +1281,42 @@ namespace GarneVio.Business.Backuper.Stategies
                             if (!fileFull)
                             {
                                 // Local File, Remote CheckSums, destination DataTransfer inetrface class, PluginState packing system parametes!
-                                CreatePatchFile(null, remoteCheckSum, transfer2, null, cs, 40960); // create patch file !
+                                CreatePatchFile(null, remoteCheckSum, patchingSystem, null, cs, 40960); // create patch file !
                                 long patchFileLength = 0;
                                 // The on-disk length is preferred; if the patch file cannot be
                                 // inspected, the length PatchingSystem tracked is used instead.
                                 try
                                 {
-                                    FileInfo patchFileInfo = new FileInfo(transfer2.PatchFile.FileName);
+                                    FileInfo patchFileInfo = new FileInfo(patchingSystem.PatchFile.FileName);
                                     patchFileLength = patchFileInfo.Length;
                                 }
                                 catch
                                 {
-                                    patchFileLength = transfer2.PatchFile.Length;
+                                    patchFileLength = patchingSystem.PatchFile.Length;
                                 }
                                 // A patch that fails VerifyUpload is counted as skipped, no
                                 // version is registered and result stays -1.
                                 if (!VerifyUpload(patchFileLength))
                                 {
-                                    NotifyVerifyUploadFailed(transfer2.PatchFile.Length, ResourceFileType.LocalFile);
+                                    NotifyVerifyUploadFailed(patchingSystem.PatchFile.Length, ResourceFileType.LocalFile);
                                 }
                                 else
                                 {
                                     // For non-MAPI items the patch is uploaded even when it holds
                                     // no changes; a MAPI item whose patch holds none is reported
                                     // as unchanged without a new version.
-                                    if (transfer2.PatchContainsChanges || !information.ForMAPI)
+                                    if (patchingSystem.PatchContainsChanges || !information.ForMAPI)
                                     {
                                         //Patch file bigger then 0.66 originalFile then clean it and send original cuz it's more faster
-                                        if (transfer2.PatchFile.Length >= 0.66f * localFile.Length)
+                                        if (patchingSystem.PatchFile.Length >= 0.66f * localFile.Length)
                                         {
                                             // Example: for a 10 MB local file, a patch of 6.6 MB
                                             // or more is deleted and the whole file is sent
                                             // through SendSourceFile, whose result is returned
                                             // directly; the finally block still disposes
-                                            // transfer2.
+                                            // patchingSystem.
                                             CurrentFileBackupMode = BackupMode.None;
-                                            FileSystemHelper.DeleteFile(transfer2.PatchFile.FileName);
+                                            FileSystemHelper.DeleteFile(patchingSystem.PatchFile.FileName);
 
                                             result = SendSourceFile(localFile, transferFile, null, information, resourceType);
                                             return result;
@@ -1336,7 +1336,7 @@ namespace GarneVio.Business.Backuper.Stategies
 
                                         information.Bandwidth_ByteReceived += CommunicationService.Service.GetResponseLength("AddVersionExWithByteInformation");
 
-                                        using (FileStream patchStream = new FileStream(transfer2.PatchFile.FileName, FileMode.Open, FileAccess.Read))
+                                        using (FileStream patchStream = new FileStream(patchingSystem.PatchFile.FileName, FileMode.Open, FileAccess.Read))
                                         {
                                             BackupInformation.CurrentFileBeingProcessed.ProcessedBytes = 0;
                                             BackupInformation.CurrentFileBeingProcessed.TotalBytes = patchStream.Length;
@@ -1388,7 +1388,7 @@ namespace GarneVio.Business.Backuper.Stategies
                     // first; then the whole file is uploaded.
                     CurrentFileBackupMode = BackupMode.None;
 
-                    if (!incorrentCheckSumFile)
+                    if (!isCheckSumFileCorrupt)
                     {
                         // Backup failed for some unknown reason, so first try to delete backeup invalid version
                         CleanInvalidPatchFiles(transferFile.LocalInfo);
@@ -1411,11 +1411,11 @@ namespace GarneVio.Business.Backuper.Stategies
             }
             finally
             {
-                transfer2.Subject.Detach(this);
+                patchingSystem.Subject.Detach(this);
 
                 CurrentFileBackupMode = BackupMode.None;
 
-                transfer2.Dispose();
+                patchingSystem.Dispose();
             }
         }
 
