@@ -30,7 +30,7 @@ namespace GarneVio.Business.Backuper.Plugins.MAPI
                 throw new ArgumentNullException("backupService");
             this.DiagnosticsService = diagnosticsService;
             this.BackupService = backupService;
-            this.BackupStragegyBase = new BackupStrategyBase(this.BackupService.Subject, this.BackupService.ProcessState, this.BackupService.SkipResouresCollector);
+            this.BackupStrategy = new BackupStrategyBase(this.BackupService.Subject, this.BackupService.ProcessState, this.BackupService.SkipResouresCollector);
             this.MapiLoader = new MapiLoader(this.BackupService, settings);
             this.TempDirectoryPath = settings.tempDirectoryPath;
         }
@@ -47,7 +47,7 @@ namespace GarneVio.Business.Backuper.Plugins.MAPI
             set;
         }
 
-        private BackupStrategyBase BackupStragegyBase { get; set; }
+        private BackupStrategyBase BackupStrategy { get; set; }
 
         private MapiLoader MapiLoader { get; set; }
 
@@ -235,7 +235,7 @@ namespace GarneVio.Business.Backuper.Plugins.MAPI
                         break;
                     }
                 case MAPI_ACTION_TYPE.BACKED_UP:
-                    this.BackupStragegyBase.BackupInformation.mapiFileNames.Add(e.ObjectFilePath, e.FullDisplayPath);
+                    this.BackupStrategy.BackupInformation.mapiFileNames.Add(e.ObjectFilePath, e.FullDisplayPath);
                     information.TotalFiles += 1L;
                     information.TotalBytes += e.ObjectFileSize;
                     this.BackupService.OnProgressUpdate(new BackupService.ProgressUpdateNotificationArgs(information, true, Service.BackupService.ProcessType.Counting));

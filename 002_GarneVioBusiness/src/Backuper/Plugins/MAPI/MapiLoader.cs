@@ -24,7 +24,7 @@ namespace GarneVio.Business.Backuper.Plugins.MAPI
         public MapiLoader(IBackupService backupService, ServiceSettings settings)
         {
             this.Diagnostics = DiagnosticsService.Instance;
-            this.BackupStragegyBase = new BackupStrategyBase(backupService.Subject, backupService.ProcessState, backupService.SkipResouresCollector);
+            this.BackupStrategy = new BackupStrategyBase(backupService.Subject, backupService.ProcessState, backupService.SkipResouresCollector);
             this.Settings = settings;
         }
 
@@ -34,7 +34,7 @@ namespace GarneVio.Business.Backuper.Plugins.MAPI
             set;
         }
 
-        private BackupStrategyBase BackupStragegyBase { get; set; }
+        private BackupStrategyBase BackupStrategy { get; set; }
 
         private ServiceSettings Settings { get; set;}
 
@@ -53,7 +53,7 @@ namespace GarneVio.Business.Backuper.Plugins.MAPI
 
             int currentVersion = (int)versionNumber;
             if (restoreDate != DateTime.MinValue)
-                currentVersion = this.BackupStragegyBase.SelectRestoreVersion(information, versions, restoreDate).versionNumber;
+                currentVersion = this.BackupStrategy.SelectRestoreVersion(information, versions, restoreDate).versionNumber;
 
             if (information.SpecificVersion != null)
                 currentVersion = information.SpecificVersion.versionNumber;
@@ -152,8 +152,8 @@ namespace GarneVio.Business.Backuper.Plugins.MAPI
                     fileInfo
                 }, Thread.CurrentThread.Name);
 
-            var state = this.BackupStragegyBase.CheckProcessCanceled();
-            if (!state)
+            var canContinue = this.BackupStrategy.CheckProcessCanceled();
+            if (!canContinue)
                 return;
             using (FileStream localFile = new FileStream(localFileFullName, FileMode.Create))
                 {
@@ -172,8 +172,8 @@ namespace GarneVio.Business.Backuper.Plugins.MAPI
                             dataBlock.Data = BackupCryptography.DecryptBlock(dataBlock.Data, index == block.blockCount, index == 1 && index != block.blockCount);
                             pstStream.Write(dataBlock.Data, 0, dataBlock.Data.Length);
 
-                            var state1 = this.BackupStragegyBase.CheckProcessCanceled();
-                            if (!state1)
+                            var canContinueAfterBlock = this.BackupStrategy.CheckProcessCanceled();
+                            if (!canContinueAfterBlock)
                                 return;
                         }
 
