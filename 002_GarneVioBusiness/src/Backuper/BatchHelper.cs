@@ -49,7 +49,7 @@ namespace GarneVio.Business.Backuper
                 DiagnosticLevel.Verbose,
                 new object[] { file },
                 "Thread name: " + Thread.CurrentThread.Name);
-            FileInformation information2 = new FileInformation
+            FileInformation fileInformation = new FileInformation
             {
                 Name = file.Name,
                 Path = BackupPathController.GetFileServerPath(file.OriginalPath)
@@ -57,19 +57,19 @@ namespace GarneVio.Business.Backuper
             PluginData pluginData = file.PluginData;
             if (((pluginData != null) && (pluginData.PluginPrefix != null)) && !string.IsNullOrWhiteSpace(pluginData.PluginPrefix))
             {
-                information2.Path = pluginData.PluginPrefix + @"\" + information2.Path;
+                fileInformation.Path = pluginData.PluginPrefix + @"\" + fileInformation.Path;
             }
             if (file.Exists)
             {
-                information2.Size = file.Length;
-                information2.dateChanged = file.LastWriteTimeUtc;
-                information2.dateCreated = file.CreationTimeUtc;
-                return information2;
+                fileInformation.Size = file.Length;
+                fileInformation.dateChanged = file.LastWriteTimeUtc;
+                fileInformation.dateCreated = file.CreationTimeUtc;
+                return fileInformation;
             }
-            information2.Size = -1L;
-            information2.dateChanged = DateTime.Now.ToUniversalTime();
-            information2.dateCreated = DateTime.Now.ToUniversalTime();
-            return information2;
+            fileInformation.Size = -1L;
+            fileInformation.dateChanged = DateTime.Now.ToUniversalTime();
+            fileInformation.dateCreated = DateTime.Now.ToUniversalTime();
+            return fileInformation;
         }
 
         public static byte[] GetChecksumStream(BackupMemento information, CustomFileInfo file, INotifier subject)

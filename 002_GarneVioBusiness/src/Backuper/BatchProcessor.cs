@@ -474,15 +474,15 @@ namespace GarneVio.Business.Backuper
 
 									try
 									{
-										FileInformation information1 = BatchHelper.GetFileInformation(file, information);
+										FileInformation fileInformation = BatchHelper.GetFileInformation(file, information);
 										long bytes;
-										var server1 = RetryProcessHelper.GetFileMetadata(information1, BackupService.Instance.MachineName, information1.Path, out bytes);
-										TransferFile transferInfo = new TransferFile(information1, server1);										
+										var fileMetadata = RetryProcessHelper.GetFileMetadata(fileInformation, BackupService.Instance.MachineName, fileInformation.Path, out bytes);
+										TransferFile transferInfo = new TransferFile(fileInformation, fileMetadata);										
 										
 										switch (storeType)
 										{
 											case BackupFileStoreType.Patch:                                        
-												mapiPatching.SendPatchFile(file, transferInfo, null, information, false, information1, server1, ResourceFileType.LocalFile);
+												mapiPatching.SendPatchFile(file, transferInfo, null, information, false, fileInformation, fileMetadata, ResourceFileType.LocalFile);
 												break;
 											case BackupFileStoreType.Source:
 												mapiPatching.SendSourceFile(file, transferInfo, transferInfo.ServerInfo, information, ResourceFileType.LocalFile);
