@@ -2413,8 +2413,8 @@ namespace GarneVio.Business.Backuper.Service
                     return;
                 }
 
-                var newFileName1 = Guid.NewGuid().ToString();
-                var newFileName2 = Guid.NewGuid().ToString();
+                var sourceTempFileName = Guid.NewGuid().ToString();
+                var patchTempFileName = Guid.NewGuid().ToString();
                 try
                 {
                     this.RestoreLocalFile(
@@ -2423,7 +2423,7 @@ namespace GarneVio.Business.Backuper.Service
                         sourceRoot, 
                         originalPath, 
                         destinationFolder, 
-                        newFileName2, 
+                        patchTempFileName, 
                         restoreLocation, 
                         false, 
                         restoreSource, 
@@ -2436,7 +2436,7 @@ namespace GarneVio.Business.Backuper.Service
                         sourceRoot, 
                         originalPath, 
                         destinationFolder, 
-                        newFileName1, 
+                        sourceTempFileName, 
                         restoreLocation, 
                         true, 
                         restoreSource, 
@@ -2446,11 +2446,11 @@ namespace GarneVio.Business.Backuper.Service
 
                     using (Stream filestream = new CustomStream(origFileInfo.FullName, CustomStreamMode.Backup, SettingsEngine<ServiceSettingsEngine, ServiceSettings>.Instance.Settings.UsePrivileges, false, SettingsEngine<ServiceSettingsEngine, ServiceSettings>.Instance.Settings.TempDirectoryPath).FileStream)
                     {
-                        var finalRestorationFileName = originalFolder + "\\" + newFileName1;
+                        var finalRestorationFileName = originalFolder + "\\" + sourceTempFileName;
                         this.Subject.Notify("repatching-file", string.Empty);
                         PatchingUtils.ApplyPatch(
                             ref finalRestorationFileName, 
-                            new PatchFile(originalFolder + "\\" + newFileName2), filestream, false, version.ClientVersion, version.sourceVersionOfPatch.Size);
+                            new PatchFile(originalFolder + "\\" + patchTempFileName), filestream, false, version.ClientVersion, version.sourceVersionOfPatch.Size);
                     }
 
                     try
@@ -2463,8 +2463,8 @@ namespace GarneVio.Business.Backuper.Service
                 }
                 finally
                 {
-                    FileSystemHelper.DeleteFile(originalFolder + "\\" + newFileName1);
-                    FileSystemHelper.DeleteFile(originalFolder + "\\" + newFileName2);
+                    FileSystemHelper.DeleteFile(originalFolder + "\\" + sourceTempFileName);
+                    FileSystemHelper.DeleteFile(originalFolder + "\\" + patchTempFileName);
                 }
             }
             else
@@ -2594,9 +2594,9 @@ namespace GarneVio.Business.Backuper.Service
                                         task.RestoreFileVersion = null;
                                     }
 
-                                    var count2 = task.LocalFilesVersions.Count;
+                                    var localFilesVersionsCount = task.LocalFilesVersions.Count;
 
-                                    for (var i = 0; i < count2; i++)
+                                    for (var i = 0; i < localFilesVersionsCount; i++)
                                     {
                                         if (task.RestoreDate != DateTime.MinValue)
                                         {
