@@ -102,7 +102,7 @@ namespace GarneVio.Business.Backuper.LocalTransfer
         /// </summary>
         public static FileVersion AddVersion(BackupMemento information, CustomFileInfo localFile, string computerName, string FileType, int keyUsedType, int compressed, int compressionType, int compressionLevel, int encryptionType, string clientVersion, string location, ResourceFileType resourceFileType)
         {
-            string d = Path.Combine(information.LocalBackupLocation, ((SettingsEngine<ServiceSettingsEngine, ServiceSettings>)Singleton<ServiceSettingsEngine>.Instance).Settings.Account.UserName + @"\" + computerName);
+            string d = Path.Combine(information.LocalBackupLocation, ServiceSettingsEngine.Instance.Settings.Account.UserName + @"\" + computerName);
             string empty = localFile.Directory.OriginalPath.Replace(":", "_Root");
 
             if (resourceFileType == ResourceFileType.PluginSystemstate)
@@ -125,7 +125,7 @@ namespace GarneVio.Business.Backuper.LocalTransfer
         /// </summary>
         public static FileVersion AddVersion(BackupMemento information, FileInformation backupedFile, string computerName, string FileType, int keyUsedType, int compressed, int compressionType, int compressionLevel, int encryptionType, string clientVersion, string location)
         {
-            string d = Path.Combine(information.LocalBackupLocation, ((SettingsEngine<ServiceSettingsEngine, ServiceSettings>)Singleton<ServiceSettingsEngine>.Instance).Settings.Account.UserName + @"\" + computerName);
+            string d = Path.Combine(information.LocalBackupLocation, ServiceSettingsEngine.Instance.Settings.Account.UserName + @"\" + computerName);
             string empty = backupedFile.Path;
             MetadataInfo metadataInfo = new MetadataInfo()
             {
@@ -248,7 +248,7 @@ namespace GarneVio.Business.Backuper.LocalTransfer
             byte[] buffer = new byte[blockSizeByte];
             int maxCounter = (int)((fileLength - 1) / blockSizeByte);
             int counter = 0;
-            BackupCryptography instance = BackupCryptography.GetInstance(null, SecretKeyService.GenerateSecretKeyBytes(((SettingsEngine<ServiceSettingsEngine, ServiceSettings>)Singleton<ServiceSettingsEngine>.Instance).Settings.Account, EncryptionTypeDefinition.AES256));
+            BackupCryptography instance = BackupCryptography.GetInstance(null, SecretKeyService.GenerateSecretKeyBytes(ServiceSettingsEngine.Instance.Settings.Account, EncryptionTypeDefinition.AES256));
             #region write
             inputStream.Seek(0, SeekOrigin.Begin);
             long ts;
@@ -301,7 +301,7 @@ namespace GarneVio.Business.Backuper.LocalTransfer
         public static void EncryptAndWriteFileToDisk(Stream inputStream, FileVersion fileVersion, string computerName, BackupMemento information, BackupProcessState processState, INotifier subject, bool countFileSize)
         {
             string backupLocation = FileSystemHelper.NormalizePath(information.LocalBackupLocation);
-            string fullFilePath = backupLocation + ((SettingsEngine<ServiceSettingsEngine, ServiceSettings>)Singleton<ServiceSettingsEngine>.Instance).Settings.Account.UserName + @"\" + computerName + @"\";
+            string fullFilePath = backupLocation + ServiceSettingsEngine.Instance.Settings.Account.UserName + @"\" + computerName + @"\";
 
             int blockSizeByte = BackupService.Instance.GetBlockSizeByte();
             long length = inputStream.Length;
@@ -324,7 +324,7 @@ namespace GarneVio.Business.Backuper.LocalTransfer
 
             using (FileStream fileStream = File.Create(remoteFileName))
             {
-                BackupCryptography.GetInstance(null, SecretKeyService.GenerateSecretKeyBytes(((SettingsEngine<ServiceSettingsEngine, ServiceSettings>)Singleton<ServiceSettingsEngine>.Instance).Settings.Account, EncryptionTypeDefinition.AES256));
+                BackupCryptography.GetInstance(null, SecretKeyService.GenerateSecretKeyBytes(ServiceSettingsEngine.Instance.Settings.Account, EncryptionTypeDefinition.AES256));
                 while (length > 0)
                 {
                     ts = Environment.TickCount;
@@ -401,7 +401,7 @@ namespace GarneVio.Business.Backuper.LocalTransfer
             {
                 var computerName = Environment.MachineName;
                 if (information.MAPI != null
-                    && ((SettingsEngine<ServiceSettingsEngine, ServiceSettings>)Singleton<ServiceSettingsEngine>.Instance).Settings.RemoteMAPI
+                    && ServiceSettingsEngine.Instance.Settings.RemoteMAPI
                     && information.ForMAPI
                     && information.MAPI.ComputerName != computerName
                     && information.MAPI.ComputerName != null)
