@@ -44,16 +44,16 @@ namespace GarneVio.Business.Backuper.LocalTransfer
                 filePath += @"\";
             }
             string effectiveServerDirectory = fileLocation + @"\" + filePath;
-            string d = CreateFolder(effectiveServerDirectory, information);
-            if (!d.EndsWith(@"\"))
+            string folder = CreateFolder(effectiveServerDirectory, information);
+            if (!folder.EndsWith(@"\"))
             {
-                d += @"\";
+                folder += @"\";
             }
-            if (!Directory.Exists(d))
+            if (!Directory.Exists(folder))
             {
-                Directory.CreateDirectory(d);
+                Directory.CreateDirectory(folder);
             }
-            using (MetadataManager manager = new MetadataManager(d))
+            using (MetadataManager manager = new MetadataManager(folder))
             {
                 FileVersionTypeConverter.FileTypeFromString(fileType);
                 metadataInfo.FileId = manager.GetNextFileId();
@@ -70,10 +70,10 @@ namespace GarneVio.Business.Backuper.LocalTransfer
                 metadataInfo.RetentionValue = BackupService.Instance.NewRetentionValue;
                 manager.AppendMetadata(metadataInfo);
             }
-            d = d.Replace(fileLocation + @"\", "");
+            folder = folder.Replace(fileLocation + @"\", "");
 
             FileVersion backupedFile = new FileVersion();
-            string relativePath = d + metadataInfo.FileId;
+            string relativePath = folder + metadataInfo.FileId;
             backupedFile.SizeOnServer = 0;
             string fullfilename = Path.Combine(fileLocation, relativePath);
             if (File.Exists(fullfilename))
@@ -102,13 +102,13 @@ namespace GarneVio.Business.Backuper.LocalTransfer
         /// </summary>
         public static FileVersion AddVersion(BackupMemento information, CustomFileInfo localFile, string computerName, string FileType, int keyUsedType, int compressed, int compressionType, int compressionLevel, int encryptionType, string clientVersion, string location, ResourceFileType resourceFileType)
         {
-            string d = Path.Combine(information.LocalBackupLocation, ServiceSettingsEngine.Instance.Settings.Account.UserName + @"\" + computerName);
-            string empty = localFile.Directory.OriginalPath.Replace(":", "_Root");
+            string computerRoot = Path.Combine(information.LocalBackupLocation, ServiceSettingsEngine.Instance.Settings.Account.UserName + @"\" + computerName);
+            string filePath = localFile.Directory.OriginalPath.Replace(":", "_Root");
 
             if (resourceFileType == ResourceFileType.PluginSystemstate)
-                empty = @"System State" + @"\";
+                filePath = @"System State" + @"\";
             else if (resourceFileType == ResourceFileType.PluginVssExchange)
-                empty = ExchangeVssBackupPlugin.CurrentFileServerPath + @"\";
+                filePath = ExchangeVssBackupPlugin.CurrentFileServerPath + @"\";
 
             MetadataInfo metadataInfo = new MetadataInfo()
             {
@@ -116,7 +116,7 @@ namespace GarneVio.Business.Backuper.LocalTransfer
                 CreationDate = localFile.CreationTimeUtc,
                 ModificationDate = localFile.LastWriteTimeUtc
             };
-            return AddVersionCore(empty, d, metadataInfo, information, localFile.Name, FileType, keyUsedType, compressed, compressionType, compressionLevel, encryptionType, clientVersion);
+            return AddVersionCore(filePath, computerRoot, metadataInfo, information, localFile.Name, FileType, keyUsedType, compressed, compressionType, compressionLevel, encryptionType, clientVersion);
 
         }
 
@@ -125,15 +125,15 @@ namespace GarneVio.Business.Backuper.LocalTransfer
         /// </summary>
         public static FileVersion AddVersion(BackupMemento information, FileInformation backupedFile, string computerName, string FileType, int keyUsedType, int compressed, int compressionType, int compressionLevel, int encryptionType, string clientVersion, string location)
         {
-            string d = Path.Combine(information.LocalBackupLocation, ServiceSettingsEngine.Instance.Settings.Account.UserName + @"\" + computerName);
-            string empty = backupedFile.Path;
+            string computerRoot = Path.Combine(information.LocalBackupLocation, ServiceSettingsEngine.Instance.Settings.Account.UserName + @"\" + computerName);
+            string filePath = backupedFile.Path;
             MetadataInfo metadataInfo = new MetadataInfo()
             {
                 Size = backupedFile.Size,
                 CreationDate = backupedFile.dateCreated,
                 ModificationDate = backupedFile.dateChanged
             };
-            return AddVersionCore(empty, d, metadataInfo, information, backupedFile.Name, FileType, keyUsedType, compressed, compressionType, compressionLevel, encryptionType, clientVersion);
+            return AddVersionCore(filePath, computerRoot, metadataInfo, information, backupedFile.Name, FileType, keyUsedType, compressed, compressionType, compressionLevel, encryptionType, clientVersion);
 
         }
 
@@ -248,7 +248,7 @@ namespace GarneVio.Business.Backuper.LocalTransfer
             byte[] buffer = new byte[blockSizeByte];
             int maxCounter = (int)((fileLength - 1) / blockSizeByte);
             int counter = 0;
-            BackupCryptography instance = BackupCryptography.GetInstance(null, SecretKeyService.GenerateSecretKeyBytes(ServiceSettingsEngine.Instance.Settings.Account, EncryptionTypeDefinition.AES256));
+            BackupCryptography.GetInstance(null, SecretKeyService.GenerateSecretKeyBytes(ServiceSettingsEngine.Instance.Settings.Account, EncryptionTypeDefinition.AES256));
             #region write
             inputStream.Seek(0, SeekOrigin.Begin);
             long ts;
