@@ -52,9 +52,9 @@ namespace GarneVio.Business.Backuper.LocalTransfer
 			{
 				session.Events.EndSubOperation();
 			}
-			// flag records that this copy created the destination; only then is the destination
+			// createdDestination records that this copy created the destination; only then is the destination
 			// deleted on failure, and a file that already existed is left in place.
-			bool flag = false;
+			bool createdDestination = false;
 			try
 			{
 				session.Events.BeginSubOperation();
@@ -68,7 +68,7 @@ namespace GarneVio.Business.Backuper.LocalTransfer
 					else
 					{
 						stream = abstractFile.CreateWrite(session.Events, session.UserData);
-						flag = true;
+						createdDestination = true;
 					}
 				}
 				finally
@@ -93,7 +93,7 @@ namespace GarneVio.Business.Backuper.LocalTransfer
 			}
 			catch
 			{
-				if (flag)
+				if (createdDestination)
 				{
 					try
 					{
