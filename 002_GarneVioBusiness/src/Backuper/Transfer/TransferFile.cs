@@ -41,7 +41,7 @@ namespace GarneVio.Business.Backuper.Transfer
             long clientFileSize, string clientFileName, DateTime clientFileDateCreatedUtc, DateTime clientFileDateChangedUtc, 
             DateTime clientFileCreationTime, DateTime clientFileLastWriteTime, string path)
         {
-            bool b = false;
+            bool areIdentical = false;
 
             bool isExchange = path.StartsWith("MSExchange") && clientFileName.ToLower().EndsWith(".edb");
 
@@ -56,16 +56,16 @@ namespace GarneVio.Business.Backuper.Transfer
                     bool sameDatesLocal = serverInfo.Source.CreationDate == clientFileCreationTime
                                           && serverInfo.Source.ModificatinDate == clientFileLastWriteTime;
 
-                    b = sameSizeOnDestination && (sameDatesUtc || sameDatesLocal);
+                    areIdentical = sameSizeOnDestination && (sameDatesUtc || sameDatesLocal);
                 }
                 catch(Exception ex)
                 {
                     EventLogWriter.WriteError(ex);
-                    b = false;
+                    areIdentical = false;
                 }
             }
 
-            return b;
+            return areIdentical;
         }
     }
 
