@@ -6,24 +6,24 @@ namespace GarneVio.Business.Helpers.Implementation
     {
         public int GetTotalProgressPercentage(ProcessedSizeProgressData progressData, ActionType actionType)
         {
-            int res = 0;
+            int progressPercentage = 0;
 
             switch (actionType)
             {
                 case ActionType.Backup:
-                    res = GetTotoalBackupProgressPercentage(progressData);
+                    progressPercentage = GetTotalBackupProgressPercentage(progressData);
                     break;
                 case ActionType.Restore:
-                    res = GetTotoalRestoreProgressPercentage(progressData);
+                    progressPercentage = GetTotalRestoreProgressPercentage(progressData);
                     break;
                 default:
                     break;
             }
 
-            return res;
+            return progressPercentage;
         }
 
-        protected int GetTotoalBackupProgressPercentage(ProcessedSizeProgressData progressData)
+        protected int GetTotalBackupProgressPercentage(ProcessedSizeProgressData progressData)
         {
             int totalProgress;
 
@@ -49,7 +49,7 @@ namespace GarneVio.Business.Helpers.Implementation
             return totalProgress;
         }
 
-        protected int GetTotoalRestoreProgressPercentage(ProcessedSizeProgressData progressData)
+        protected int GetTotalRestoreProgressPercentage(ProcessedSizeProgressData progressData)
         {
             int totalProgress;
 
