@@ -208,8 +208,8 @@ namespace GarneVio.Business.Scheduler
         BackupTask(task,true,false);//Start backup in main thread
       else
       {
-        string text = ResourceStrings.GetString("CONSOLE_CANT_FIND_THE_TASK") + "\n\r" + taskname;
-        EventLogWriter.WriteWarning(text, new Exception(text), LogAction.InternalError, LogType.SchedulerService);
+        string message = ResourceStrings.GetString("CONSOLE_CANT_FIND_THE_TASK") + "\n\r" + taskname;
+        EventLogWriter.WriteWarning(message, new Exception(message), LogAction.InternalError, LogType.SchedulerService);
       }
     }
 
