@@ -180,9 +180,9 @@ namespace GarneVio.Business.ResourceModel {
 					}
 					object[][] parameters = new object[][]{
 						new object[] { "Number", info.versionNumber },
-						new object[] { "Created", ((FileInformation)info).dateCreated },
-						new object[] { "Modified", ((FileInformation)info).dateChanged },
-						new object[] { "Size", ((FileInformation)info).Size },
+						new object[] { "Created", info.dateCreated },
+						new object[] { "Modified", info.dateChanged },
+						new object[] { "Size", info.Size },
 						new object[] { "StoreFolderName", store.FolderName },
 						new object[] { "ForMailboxes", store.ForMailboxes },
 						new object[] { "MailboxFolderName", mailbox.FolderName },
@@ -312,9 +312,9 @@ namespace GarneVio.Business.ResourceModel {
 
 					plugin.MAPIHelper.CreateAttributes(version, new object[][]{
 						new object[] { "Number", info.versionNumber },
-						new object[] { "Created", ((FileInformation)info).dateCreated },
-						new object[] { "Modified", ((FileInformation)info).dateChanged },
-						new object[] { "Size", ((FileInformation)info).Size },
+						new object[] { "Created", info.dateCreated },
+						new object[] { "Modified", info.dateChanged },
+						new object[] { "Size", info.Size },
 						new object[] { "StoreFolderName", store.FolderName },
 						new object[] { "ForMailboxes", store.ForMailboxes },
 						new object[] { "PublicFolderFolderName", publicFolder.FolderName }

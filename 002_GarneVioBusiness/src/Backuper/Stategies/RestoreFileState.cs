@@ -19,7 +19,7 @@ namespace GarneVio.Business.Backuper.Stategies
                 var type = PluginType.Unknown;
                 try
                 {
-                    var path = ((FileInformation) this.FileVersion).Path.Split('\\');
+                    var path = this.FileVersion.Path.Split('\\');
                     var pluginType = string.Empty;
                     if (path.Length > 1)
                     {
@@ -36,7 +36,7 @@ namespace GarneVio.Business.Backuper.Stategies
                 catch (Exception ex)
                 {
                     EventLogWriter.WriteWarning(
-                        string.Format("Failed to get resource type {0}", ((FileInformation) this.FileVersion).Path), ex, KnownObjects.LogAction.Restore, KnownObjects.LogType.Restore);
+                        string.Format("Failed to get resource type {0}", this.FileVersion.Path), ex, KnownObjects.LogAction.Restore, KnownObjects.LogType.Restore);
                 }
                 return type;
             }
