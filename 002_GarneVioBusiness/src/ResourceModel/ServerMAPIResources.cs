@@ -169,14 +169,14 @@ namespace GarneVio.Business.ResourceModel {
 				foreach(FileVersion info in versions)
 				{
 					XmlNode version = root.AppendChild(node.OwnerDocument.CreateElement("version"));
-					int ret = 0;
+					int retentionValue = 0;
 					if(info is LocalFileVersion)
 					{
-						ret = (info as LocalFileVersion).RetentionValue;
+						retentionValue = (info as LocalFileVersion).RetentionValue;
 					}
 					else if(info != null)
 					{
-						ret = retention;
+						retentionValue = retention;
 					}
 					object[][] parameters = new object[][]{
 						new object[] { "Number", info.versionNumber },
@@ -186,7 +186,7 @@ namespace GarneVio.Business.ResourceModel {
 						new object[] { "StoreFolderName", store.FolderName },
 						new object[] { "ForMailboxes", store.ForMailboxes },
 						new object[] { "MailboxFolderName", mailbox.FolderName },
-						new object[] { "RetentionValue", ret }
+						new object[] { "RetentionValue", retentionValue }
 					};
 
 					plugin.MAPIHelper.CreateAttributes(version, parameters);
@@ -247,7 +247,7 @@ namespace GarneVio.Business.ResourceModel {
 
 			Dictionary<string, List<LocalFileVersion>> metadataForFiles = mru.ReadMetadata();
 
-			ArrayList res = new ArrayList();
+			ArrayList matchingVersions = new ArrayList();
 			foreach (string fileKey in metadataForFiles.Keys)
 			{
 				List<LocalFileVersion> list = metadataForFiles[fileKey];
@@ -257,11 +257,11 @@ namespace GarneVio.Business.ResourceModel {
 					string originalName = LocalBackupHelpers.GetOriginalFileNameFromName(localFileVersion.Name);
 					if (originalName == fileName)
 					{
-						res.Add(localFileVersion);
+						matchingVersions.Add(localFileVersion);
 					}
 				}
 			}
-			return (LocalFileVersion[])res.ToArray(typeof(LocalFileVersion));
+			return (LocalFileVersion[])matchingVersions.ToArray(typeof(LocalFileVersion));
 		}
 
 		private void AdjustNode(XmlNode node, STORE store, PUBLIC_FOLDER publicFolder)
@@ -486,12 +486,12 @@ namespace GarneVio.Business.ResourceModel {
 						STORE store = stores.Add(subDir4Store);
 						
 						{
-							ServerItemFolderDescription obj = new ServerItemFolderDescription();
-							obj.Computer = _computerName;
-							obj.Id = store.ID;
-							obj.Name = store.Name;
-							obj.ServerFolder = storesDir + store.FolderName;
-							MapiObjectsDescription.Add(store.ID, obj);
+							ServerItemFolderDescription folderDescription = new ServerItemFolderDescription();
+							folderDescription.Computer = _computerName;
+							folderDescription.Id = store.ID;
+							folderDescription.Name = store.Name;
+							folderDescription.ServerFolder = storesDir + store.FolderName;
+							MapiObjectsDescription.Add(store.ID, folderDescription);
 						}
 
 						#region Process "Mailboxes" subdirectories
@@ -605,24 +605,24 @@ namespace GarneVio.Business.ResourceModel {
 						string mailboxFolderShort = mailboxFolder.Substring(0, mailboxFolder.LastIndexOf(mailbox.FolderName)) + mailbox.FolderName;
 
 						{
-							ServerItemFolderDescription obj = new ServerItemFolderDescription();
-							obj.Computer = _computerName;
-							obj.Id = mailbox.ID;
-							obj.Name = mailbox.Name;
-							obj.ServerFolder = mailboxFolderShort;
-							MapiObjectsDescription.Add(mailbox.ID, obj);
+							ServerItemFolderDescription folderDescription = new ServerItemFolderDescription();
+							folderDescription.Computer = _computerName;
+							folderDescription.Id = mailbox.ID;
+							folderDescription.Name = mailbox.Name;
+							folderDescription.ServerFolder = mailboxFolderShort;
+							MapiObjectsDescription.Add(mailbox.ID, folderDescription);
 						}
 
 						XmlNodeList subFolders = mailbox.CatalogXmlDoc.SelectNodes("//mailbox/folder");
 						foreach(XmlNode sf in subFolders)
 						{
-							ServerItemFolderDescription obj = new ServerItemFolderDescription();
-							obj.Computer = _computerName;
-							obj.Id = sf.Attributes["ID"].Value;
-							obj.Name = sf.Attributes["Name"].Value;
-							obj.FileName = sf.Attributes["FileName"].Value;
-							obj.ServerFolder = mailboxFolderShort;
-							MapiObjectsDescription.Add(sf.Attributes["ID"].Value, obj);
+							ServerItemFolderDescription folderDescription = new ServerItemFolderDescription();
+							folderDescription.Computer = _computerName;
+							folderDescription.Id = sf.Attributes["ID"].Value;
+							folderDescription.Name = sf.Attributes["Name"].Value;
+							folderDescription.FileName = sf.Attributes["FileName"].Value;
+							folderDescription.ServerFolder = mailboxFolderShort;
+							MapiObjectsDescription.Add(sf.Attributes["ID"].Value, folderDescription);
 						}
 
 						xnMailbox = plugin.MAPIHelper.NodeAppendCopy(storeNode, mailbox.CatalogXmlDoc.FirstChild);
