@@ -194,7 +194,7 @@ namespace GarneVio.Business.Backuper.CheckSum
                 RemoteCheckSum[] lcs = new RemoteCheckSum[n];
                 for (int i = 0; i < n; i++)
                 {
-                    int btr = (int)System.Math.Min((int)bufferSize, stream.Length - stream.Position);
+                    int btr = (int)System.Math.Min(bufferSize, stream.Length - stream.Position);
 
                     data = new byte[btr];
 

@@ -22,7 +22,7 @@ namespace GarneVio.Business.Backuper.Cryptor
                 long result = HashedStream.Length;
                 if(NeedCorrection)
                 {
-                     result = result + (long)trimBlockStartBytes.Length;
+                     result = result + trimBlockStartBytes.Length;
                      result = (result/16)*16 + 16;
                 }
                 return result;

@@ -168,7 +168,7 @@ namespace GarneVio.Business.Backuper.Plugins.MAPI
 
                         for (int index = 1; index <= block.blockCount; index++)
                         {
-                            FileBlock dataBlock = CommunicationService.Service.DownloadFile(fileInfo.fullName, (long)index, block.blockSize, false, true);
+                            FileBlock dataBlock = CommunicationService.Service.DownloadFile(fileInfo.fullName, index, block.blockSize, false, true);
                             dataBlock.Data = BackupCryptography.DecryptBlock(dataBlock.Data, index == block.blockCount, index == 1 && index != block.blockCount);
                             pstStream.Write(dataBlock.Data, 0, dataBlock.Data.Length);
 
