@@ -47,9 +47,7 @@ namespace GarneVio.Business.Backuper.Retention
         protected List<FileMetadata> GetFolderMetadata(string path)
         {
             long size;
-            var result = new List<FileMetadata>(RetryProcessHelper.GetFolderFilesMetadata(this.ComputerName, path, out size));
-
-            return result;
+            return new List<FileMetadata>(RetryProcessHelper.GetFolderFilesMetadata(this.ComputerName, path, out size));
         }
 
         public void Dispose()

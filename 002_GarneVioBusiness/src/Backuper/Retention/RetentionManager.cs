@@ -148,7 +148,6 @@ namespace GarneVio.Business.Backuper.Retention
         private bool Flush<T>(ref Dictionary<string, List<T>> source, Func<string, List<T>, RetentionRecord> action, bool useAsync = true, bool sortData = false)
         {
             this.DiagnosticsService.Log("RetentionManager Flush<T>");
-            bool result = true;
             Dictionary<string, List<T>> tempRecords;
 
             lock (source)
@@ -171,9 +170,7 @@ namespace GarneVio.Business.Backuper.Retention
                 ++index;
             }
             
-            result = this.SendData(records);
-
-            return result;
+            return this.SendData(records);
         }
 
         protected bool SendData(RetentionRecord[] records)
