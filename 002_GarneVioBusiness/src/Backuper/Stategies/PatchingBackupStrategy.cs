@@ -1088,16 +1088,16 @@ namespace GarneVio.Business.Backuper.Stategies
         private RemoteCheckSums GetRemoteCheckSumsObjectUsingFileSystem(RestoreFileState restoreState, BackupRestoreMemento information)
         {
             var guid = Guid.NewGuid();
-            var temp = ServiceSettingsEngine.Instance.Settings.TempDirectoryPath + "\\" + guid + ".cs";
-            var tempUnZip = ServiceSettingsEngine.Instance.Settings.TempDirectoryPath + "\\" + guid + ".zipcs";
+            var unzippedPath = ServiceSettingsEngine.Instance.Settings.TempDirectoryPath + "\\" + guid + ".cs";
+            var zippedPath = ServiceSettingsEngine.Instance.Settings.TempDirectoryPath + "\\" + guid + ".zipcs";
 
             try
             {
-                using (FileStream compressed = new FileStream(tempUnZip, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
+                using (FileStream compressed = new FileStream(zippedPath, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
                 {
                     UnTransferAndDecriptFile(compressed, restoreState, information);
 
-                    using (FileStream decompressed = new FileStream(temp, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
+                    using (FileStream decompressed = new FileStream(unzippedPath, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
                     {
                         ZipHelper.UnzipStream64(compressed, decompressed, restoreState.FileVersion.ClientVersion, -1);
                         decompressed.Position = 0;
@@ -1108,8 +1108,8 @@ namespace GarneVio.Business.Backuper.Stategies
             }
             finally
             {
-                FileSystemHelper.DeleteFile(temp);
-                FileSystemHelper.DeleteFile(tempUnZip);
+                FileSystemHelper.DeleteFile(unzippedPath);
+                FileSystemHelper.DeleteFile(zippedPath);
             }
         }
 
