@@ -343,20 +343,20 @@ namespace GarneVio.Business.Backuper.Plugins.File
                 }
                 else if (vssMappingTable.ContainsValue(volumeName))
                 {
-                    string temp = null;
+                    string mappedVolume = null;
 
                     foreach (KeyValuePair<string, string> valuePair in vssMappingTable)
                     {
                         if (valuePair.Value.Equals(volumeName, StringComparison.OrdinalIgnoreCase))
                         {
-                            temp = valuePair.Key;
+                            mappedVolume = valuePair.Key;
                             break;
                         }
                     }
 
-                    if (!String.IsNullOrEmpty(temp))
+                    if (!String.IsNullOrEmpty(mappedVolume))
                     {
-                        mappedPath = path.Replace(volumeName, temp);
+                        mappedPath = path.Replace(volumeName, mappedVolume);
                     }
                 }
             }
