@@ -148,10 +148,10 @@ namespace GarneVio.Business.BackupPluginTasks.ExchangeVss
 				var store = new ClientExchangeStore(resource.Name, true);
 				if(store.Data.Mailboxes.Count == 1)
 				{
-					var temp = ExchangeVssStores.FindExchangeStoreByName(store.Data.Name);
-					if(temp != null)
+					var existingStore = ExchangeVssStores.FindExchangeStoreByName(store.Data.Name);
+					if(existingStore != null)
 					{
-						temp.Data.Mailboxes.Add(store.Data.Mailboxes[0]);
+						existingStore.Data.Mailboxes.Add(store.Data.Mailboxes[0]);
 						continue;
 					}
 				}
