@@ -45,9 +45,9 @@ namespace GarneVio.Business.Scheduler
                 if (existingTask != null)
                 {
                     var index = IndexOf(existingTask);
-                    var existingTaskIndex = this[index];
+                    var storedTask = this[index];
 
-                    if (existingTaskIndex.RetentionValue != task.RetentionValue)
+                    if (storedTask.RetentionValue != task.RetentionValue)
                     {
                         task.RetentionValueChanged = true;
                     }
@@ -113,13 +113,13 @@ namespace GarneVio.Business.Scheduler
         {
                 bool result = false;
                 task = null;
-                DateTime earliest = DateTime.MinValue;
+                DateTime latestStart = DateTime.MinValue;
                 foreach (AbstractSchedulePluginTask t in this)
                 {
                     if ((t.RealScheduler.LastStart.Year != 1) &&
-                        (t.RealScheduler.LastStart > earliest))
+                        (t.RealScheduler.LastStart > latestStart))
                     {
-                        earliest = t.RealScheduler.LastStart;
+                        latestStart = t.RealScheduler.LastStart;
                         task = t;
                         result = true;
                     }
@@ -137,8 +137,8 @@ namespace GarneVio.Business.Scheduler
                 {
                     if (!(t.RealScheduler.ScheduleType == ScheduleType.Once && t.IsExpired))
                     {
-                        var latestNext = earliest.CompareTo(t.NextStart());
-                        if (latestNext > 0)
+                        var comparison = earliest.CompareTo(t.NextStart());
+                        if (comparison > 0)
                         {
                             task = t;
                             earliest = task.NextStart();
