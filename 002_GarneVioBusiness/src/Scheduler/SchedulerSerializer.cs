@@ -34,14 +34,14 @@ namespace GarneVio.Business.Scheduler
         {
             try
             {
-                var tmpTaskBaseDo = (List<SchedulePluginTaskDo>)ResourcesSerializer.DeserializeObject(typeof(List<SchedulePluginTaskDo>), FilePathProvider.SchedulerFilePath);
+                var taskDos = (List<SchedulePluginTaskDo>)ResourcesSerializer.DeserializeObject(typeof(List<SchedulePluginTaskDo>), FilePathProvider.SchedulerFilePath);
                 tasks = new ScheduleTasks();
 
-                foreach (var schedulePluginTaskDo in tmpTaskBaseDo)
+                foreach (var schedulePluginTaskDo in taskDos)
                 {
-                    var tmp = new SchedulePluginTask();
-                    tmp.SetSchedulePluginTaskDo(schedulePluginTaskDo);
-                    tasks.Add(tmp);
+                    var task = new SchedulePluginTask();
+                    task.SetSchedulePluginTaskDo(schedulePluginTaskDo);
+                    tasks.Add(task);
                 }
                 resourceTranformer.TransfromVssExchangeTasks(tasks);
                 resourceTranformer.TransformTaskNames(tasks);
@@ -62,13 +62,13 @@ namespace GarneVio.Business.Scheduler
             // Now save tasks
             try
             {
-                var tmpScheduler = new List<SchedulePluginTaskDo>();
+                var taskDos = new List<SchedulePluginTaskDo>();
                 foreach (var task in tasks)
                 {
-                    tmpScheduler.Add(task.GetSchedulePluginTaskDo());
+                    taskDos.Add(task.GetSchedulePluginTaskDo());
                 }
 
-                var doc = ResourcesSerializer.SerializeObject(tmpScheduler);
+                var doc = ResourcesSerializer.SerializeObject(taskDos);
 
                 // save file
                 resourceTranformer.TransformPluginNode(tasks);
