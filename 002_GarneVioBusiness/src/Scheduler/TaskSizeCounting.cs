@@ -245,11 +245,11 @@ namespace GarneVio.Business.Scheduler
             {
                 return path;
             }
-            string lbl = path.Substring(0, 2).ToUpper();
-            if (hashForMap.ContainsKey(lbl))
+            string drive = path.Substring(0, 2).ToUpper();
+            if (hashForMap.ContainsKey(drive))
             {
                 path = path.Remove(0, 2);
-                return hashForMap[lbl] + path;
+                return hashForMap[drive] + path;
             }
 
             return path;
