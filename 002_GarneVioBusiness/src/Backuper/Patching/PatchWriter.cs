@@ -19,7 +19,7 @@ namespace GarneVio.Business.Backuper.Patching
                 patchFile.Header.AddBlock(block);
                 block.BlockOffset = patchStream.Position;
 
-                var zipData = ZipHelper.ZipData64(block.Data, block.BlockSize, 5);
+                var zipData = ZipHelper.ZipData64(block.Data, block.BlockSize, PatchingConstants.PatchZipLevel);
                 block.DataSize = zipData.Length;
 
                 patchStream.Write(zipData, 0, zipData.Length);

@@ -1308,7 +1308,7 @@ namespace GarneVio.Business.Backuper.Stategies
                                     if (patchingSystem.PatchContainsChanges || !information.ForMAPI)
                                     {
                                         //Patch file bigger then 0.66 originalFile then clean it and send original cuz it's more faster
-                                        if (patchingSystem.PatchFile.Length >= 0.66f * localFile.Length)
+                                        if (patchingSystem.PatchFile.Length >= PatchingConstants.PatchSizeBoundary * localFile.Length)
                                         {
                                             // Example: for a 10 MB local file, a patch of 6.6 MB
                                             // or more is deleted and the whole file is sent
