@@ -194,7 +194,7 @@ namespace GarneVio.Business.Backuper.LocalTransfer
                     // Versions whose EncryptionType is 4 are written exactly as read; all others
                     // pass through EncryptBlock with the same final-block rule as
                     // EncryptAndWriteToArchiveEx.
-                    if (fileVersion.EncryptionType != 4)
+                    if (fileVersion.EncryptionType != (int)EncryptionTypeDefinition.None)
                     {
                         content = guessedBlockCount == totalBlockCount ? BackupCryptography.EncryptBlock(content, true) : BackupCryptography.EncryptBlock(content, false);
                     }

@@ -822,7 +822,7 @@ namespace GarneVio.Business.Backuper.Stategies
                     }
                 }
                 
-                bool isNotNone = state.FileVersion.EncryptionType != 4;
+                bool isNotNone = state.FileVersion.EncryptionType != (int)EncryptionTypeDefinition.None;
                 int ticks;
                 int failedTryCount;
                 if (isNotNone)
@@ -1875,7 +1875,7 @@ namespace GarneVio.Business.Backuper.Stategies
                     transfer.Data = BackupInformation;
                     transfer.Subject.Attach(this);
                     BackupService.Instance.Retention.AddItem(sendVersion.ServerFileName);
-                    TransferFile(sendVersion.ServerFileName, skipFileName, skip, remoteChecksum, transfer, null, inputStream, (sendVersion.EncryptionType != 4), countFileSize);
+                    TransferFile(sendVersion.ServerFileName, skipFileName, skip, remoteChecksum, transfer, null, inputStream, (sendVersion.EncryptionType != (int)EncryptionTypeDefinition.None), countFileSize);
                 }
 				catch (FileMissedOnServerException fex)
 				{
