@@ -167,11 +167,11 @@ namespace GarneVio.Business.Backuper.CheckSum
 
             RemoteCheckSum[] result = new RemoteCheckSum[blockSize];
             int counter = 0;
-            foreach (fileCheckSumBlock trscb in list)
+            foreach (fileCheckSumBlock checkSumBlock in list)
             {
-                foreach (fileCheckSum rcs in trscb.fileCheckSums.CS)
+                foreach (fileCheckSum checkSum in checkSumBlock.fileCheckSums.CS)
                 {
-                    result[counter] = new RemoteCheckSum(rcs, ++counter);
+                    result[counter] = new RemoteCheckSum(checkSum, ++counter);
                 }
             }
             return new RemoteCheckSums(result);
@@ -181,41 +181,41 @@ namespace GarneVio.Business.Backuper.CheckSum
         {
             long streamInitialPosition = stream.Position;
             stream.Position = 0;
-            long lpos, prc, lrpc = 0;
+            long position, scaledProgress, lastReportedProgress = 0;
             const double N = 0.25;
 
             try
             {
                 
                 int blockSizeRest = (int)((stream.Length) % bufferSize);
-                int n = ((int)(stream.Length / bufferSize)) + 1;
+                int blockCount = ((int)(stream.Length / bufferSize)) + 1;
                 
                 byte[] data = new byte[bufferSize];
-                RemoteCheckSum[] lcs = new RemoteCheckSum[n];
-                for (int i = 0; i < n; i++)
+                RemoteCheckSum[] localCheckSums = new RemoteCheckSum[blockCount];
+                for (int i = 0; i < blockCount; i++)
                 {
-                    int btr = (int)System.Math.Min(bufferSize, stream.Length - stream.Position);
+                    int bytesToRead = (int)System.Math.Min(bufferSize, stream.Length - stream.Position);
 
-                    data = new byte[btr];
+                    data = new byte[bytesToRead];
 
-                    if (stream.Read(data, 0, btr) != btr)
+                    if (stream.Read(data, 0, bytesToRead) != bytesToRead)
                         throw new System.IO.IOException(ResourceStrings.GetString("FILE_CHECKSUM_FAILED"));
 
                     if (null != Subject)
                     {
-                        lpos = stream.Position;
-                        prc = (long)(lpos / System.Math.Pow(lpos / (double)stream.Length, N));
-                        if (prc > lrpc)
+                        position = stream.Position;
+                        scaledProgress = (long)(position / System.Math.Pow(position / (double)stream.Length, N));
+                        if (scaledProgress > lastReportedProgress)
                         {
-                            lrpc = prc;
-                            Subject.Notify("indexing-progress", lrpc);
+                            lastReportedProgress = scaledProgress;
+                            Subject.Notify("indexing-progress", lastReportedProgress);
                         }
                     }
 
                     fileCheckSum fcs = CalculateChecksum(data);
-                    lcs[i] = new RemoteCheckSum(fcs, i + 1);
+                    localCheckSums[i] = new RemoteCheckSum(fcs, i + 1);
                 }
-                return new RemoteCheckSums(lcs, blockSizeRest);
+                return new RemoteCheckSums(localCheckSums, blockSizeRest);
             }
             finally
             {
