@@ -1045,7 +1045,7 @@ namespace GarneVio.Business.Backuper
 
 				if (batchFile.NbVersionsToDelete > 0 || resendBatch == true)
 				{
-					FileInformation fmd = new FileInformation
+					FileInformation fileInformation = new FileInformation
 						{
 							Name = batchFile.File.Name,
 							Size = batchFile.File.Length,
@@ -1055,7 +1055,7 @@ namespace GarneVio.Business.Backuper
 						};
 
 					
-					batchItem[10] = fmd;
+					batchItem[10] = fileInformation;
 				}
 
 				else

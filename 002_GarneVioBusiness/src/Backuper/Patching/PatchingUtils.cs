@@ -23,8 +23,8 @@ namespace GarneVio.Business.Backuper.Patching
             var i = fileList.Length;
             while (i-- > 0)
             {
-                var bft = FileVersioningHelper.GetFileStoreType(fileList[i].fullName);
-                if ((bft & BackupFileStoreType.CheckSum) <= 0) continue;
+                var storeType = FileVersioningHelper.GetFileStoreType(fileList[i].fullName);
+                if ((storeType & BackupFileStoreType.CheckSum) <= 0) continue;
                 cFileVersion = fileList[i];
                 break;
             }
