@@ -27,7 +27,7 @@ namespace GarneVio.Business.Helpers
             }
         }
 
-        public void TranformExchnageResoursesFromVssToEse(ScheduleTasks tasks)
+        public void TransformExchangeResourcesFromVssToEse(ScheduleTasks tasks)
         {
         }
 
@@ -39,7 +39,7 @@ namespace GarneVio.Business.Helpers
         {
         }
 
-        public void TransfromVssExchangeTasks(ScheduleTasks tasks)
+        public void TransformVssExchangeTasks(ScheduleTasks tasks)
         {
         }
 

@@ -43,7 +43,7 @@ namespace GarneVio.Business.Scheduler
                     task.SetSchedulePluginTaskDo(schedulePluginTaskDo);
                     tasks.Add(task);
                 }
-                resourceTranformer.TransfromVssExchangeTasks(tasks);
+                resourceTranformer.TransformVssExchangeTasks(tasks);
                 resourceTranformer.TransformTaskNames(tasks);
             }
             catch (Exception e)
@@ -58,7 +58,7 @@ namespace GarneVio.Business.Scheduler
             DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Middle, new object[0], string.Format("Saving {0} tasks.", tasks.Count));
 
             // Before save tasks we return all exchange mailboxes/databases to its original name (back to ESE)
-            resourceTranformer.TranformExchnageResoursesFromVssToEse(tasks);
+            resourceTranformer.TransformExchangeResourcesFromVssToEse(tasks);
             // Now save tasks
             try
             {
