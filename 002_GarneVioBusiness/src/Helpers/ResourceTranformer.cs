@@ -19,11 +19,10 @@ namespace GarneVio.Business.Helpers
             get
             {
                 var osversion = Win32Helper.GetOSVersion();
-                var useVss = (int) ExchangeServerBackend.InstalledExchangeVersion >= 2 ||
+                return (int) ExchangeServerBackend.InstalledExchangeVersion >= 2 ||
                              (ExchangeServerBackend.InstalledExchangeVersion == ExchangeVersion.Exchange2003 &&
                               osversion != Client.Shared.SystemCore.Enums.OSVersion.Win2008 &&
                               osversion != Client.Shared.SystemCore.Enums.OSVersion.WinVista);
-                return useVss;
             }
         }
 
