@@ -19,7 +19,7 @@ namespace GarneVio.Business.Helpers
             get
             {
                 var osversion = Win32Helper.GetOSVersion();
-                return (int) ExchangeServerBackend.InstalledExchangeVersion >= 2 ||
+                return ExchangeServerBackend.InstalledExchangeVersion >= ExchangeVersion.Exchange2010 ||
                              (ExchangeServerBackend.InstalledExchangeVersion == ExchangeVersion.Exchange2003 &&
                               osversion != Client.Shared.SystemCore.Enums.OSVersion.Win2008 &&
                               osversion != Client.Shared.SystemCore.Enums.OSVersion.WinVista);
