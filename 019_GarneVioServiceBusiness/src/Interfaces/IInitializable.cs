@@ -2,6 +2,6 @@ namespace GarneVio.Service.Business.Interfaces
 {
     interface IInitializable
     {
-        void Ininialize();
+        void Initialize();
     }
 }
