@@ -275,7 +275,7 @@ namespace GarneVio.Service
                     RetryProcessHelper.LogMessage("Tasks are already converted");
                 }
             }
-            catch (GetAccountRautingFailed exception)
+            catch (GetAccountRoutingFailed exception)
             {
                 RetryProcessHelper.LogMessage("Exception: " + exception.Message);
                 RetryProcessHelper.LogMessage("Stacktrace: " + exception.StackTrace);

@@ -218,7 +218,7 @@ namespace GarneVio.Service.Business.BaasConversion
 			}
 			catch (WebException we)
 			{
-				throw new GetAccountRautingFailed("Get account routing failed " + we.Message, we);
+				throw new GetAccountRoutingFailed("Get account routing failed " + we.Message, we);
 			}
 		}
 

@@ -8,21 +8,21 @@ using System.Runtime.Serialization;
 namespace GarneVio.Service.Business.BaasConversion.Exceptions
 {
     [Serializable]
-    public class GetAccountRautingFailed : Exception
+    public class GetAccountRoutingFailed : Exception
     {
-        public GetAccountRautingFailed() { }
-        public GetAccountRautingFailed( string message ) : base( message ) { }
+        public GetAccountRoutingFailed() { }
+        public GetAccountRoutingFailed( string message ) : base( message ) { }
         /// <summary>
         /// Wrap the original failure as innerException so its stack trace and details stay
         /// reachable to callers.
         /// </summary>
-        public GetAccountRautingFailed( string message, Exception innerException )
+        public GetAccountRoutingFailed( string message, Exception innerException )
             : base( message, innerException ) { }
         /// <summary>
         /// Restores the exception from serialized data; there are no extra fields to read back.
         /// </summary>
         [System.Security.SecuritySafeCritical]
-        protected GetAccountRautingFailed(
+        protected GetAccountRoutingFailed(
             SerializationInfo info,
             StreamingContext context )
             : base( info, context ) { }
