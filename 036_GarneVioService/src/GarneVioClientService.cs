@@ -239,7 +239,7 @@ namespace GarneVio.Service
                     {
                         AlnotroLogging.Instance.Log = null;
                         RetryProcessHelper.LogMessage("Cleaning alnotro logs");
-                        throw new StatusNotImportedExceptoin(string.Format("Migration status {0} computer {1} ", (MigrationStatus)computerName.MigrationStatus, computerName.Name));
+                        throw new StatusNotImportedException(string.Format("Migration status {0} computer {1} ", (MigrationStatus)computerName.MigrationStatus, computerName.Name));
                     }
 
                     BaasClient.SetMigrationStatus(MigrationStatus.Migrating);
@@ -283,7 +283,7 @@ namespace GarneVio.Service
                 DiagnosticsService.Instance.Log("Exception: " + exception.Message);
                 DiagnosticsService.Instance.Log("Stacktrace: " + exception.StackTrace);
             }
-            catch (StatusNotImportedExceptoin exception)
+            catch (StatusNotImportedException exception)
             {
                 RetryProcessHelper.LogMessage("Exception: " + exception.Message);
                 RetryProcessHelper.LogMessage("Stacktrace: " + exception.StackTrace);

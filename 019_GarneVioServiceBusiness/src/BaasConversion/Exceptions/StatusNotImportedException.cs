@@ -8,21 +8,21 @@ using System.Runtime.Serialization;
 namespace GarneVio.Service.Business.BaasConversion.Exceptions
 {
     [Serializable]
-    public class StatusNotImportedExceptoin : Exception
+    public class StatusNotImportedException : Exception
     {
-        public StatusNotImportedExceptoin() { }
-        public StatusNotImportedExceptoin( string message ) : base( message ) { }
+        public StatusNotImportedException() { }
+        public StatusNotImportedException( string message ) : base( message ) { }
         /// <summary>
         /// Passing the lower-level exception keeps the original cause attached.
         /// </summary>
-        public StatusNotImportedExceptoin( string message, Exception innerException )
+        public StatusNotImportedException( string message, Exception innerException )
             : base( message, innerException ) { }
         /// <summary>
         /// Deserialization constructor paired with [Serializable]; the base restores message and
         /// inner exception.
         /// </summary>
         [System.Security.SecuritySafeCritical]
-        protected StatusNotImportedExceptoin(
+        protected StatusNotImportedException(
             SerializationInfo info,
             StreamingContext context )
             : base( info, context ) { }
