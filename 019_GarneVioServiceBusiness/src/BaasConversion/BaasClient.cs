@@ -643,7 +643,7 @@ namespace GarneVio.Service.Business.BaasConversion
 			}
 		}
 
-		public GetResourcesJson GetReoueces()
+		public GetResourcesJson GetResources()
 		{
 			string url = String.Format(@"/api/ams/{0}/resources?recursive=5", Host);
 			url = string.Format(@"{0}{1}", BackupConsoleUri, url);

@@ -700,7 +700,7 @@ namespace GarneVio.Service.Business.BaasConversion
         private static List<BackupPlan.Inclusion> GetInclusionsWithHost(BaasClient baasClient, string computerName, List<string> hyperVcomputerNames)
         {
             var inclusions = new List<BackupPlan.Inclusion>();
-            GetResourcesJson resources = baasClient.GetReoueces();
+            GetResourcesJson resources = baasClient.GetResources();
             foreach (BackupPlan.Datum datum in resources.Data)
             {
                 if (!string.IsNullOrEmpty(datum.HostName))
@@ -1102,7 +1102,7 @@ namespace GarneVio.Service.Business.BaasConversion
 
         private static BackupPlan.Datum FindDatumByTitle(BaasClient baasClient, string fullqualifiedComputerName)
         {
-            GetResourcesJson resources = baasClient.GetReoueces();
+            GetResourcesJson resources = baasClient.GetResources();
             BackupPlan.Datum result = null;
             foreach (BackupPlan.Datum datum in resources.Data)
             {
