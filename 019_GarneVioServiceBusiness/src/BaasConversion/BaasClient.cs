@@ -186,8 +186,7 @@ namespace GarneVio.Service.Business.BaasConversion
 		{
 			try
 			{
-				var baasClient = new BaasClient(borisUri, username, password, baUserId, domainControllers, computerId, computerName);
-				return baasClient;
+				return new BaasClient(borisUri, username, password, baUserId, domainControllers, computerId, computerName);
 			}
 			catch (WebException webException)
 			{
@@ -278,8 +277,7 @@ namespace GarneVio.Service.Business.BaasConversion
 			request.AddCookie("session", Session);
 
 			WebResponse webResponse = request.GetResponse();
-			var taskList = ReadObject<BackupPlanList>(webResponse);
-			return taskList;
+			return ReadObject<BackupPlanList>(webResponse);
 		}
 
 		public void DeleteTask(string taskId)
@@ -313,8 +311,7 @@ namespace GarneVio.Service.Business.BaasConversion
 			request.AddCookie("session_user", UserId);
 			request.AddCookie("username", Login);
 
-			var backupConsoleResponse = ReadObject<BackupConsoleResponse>(request.GetResponse());
-			return backupConsoleResponse;
+			return ReadObject<BackupConsoleResponse>(request.GetResponse());
 		}
 
 		private string PostRemoteConnection(string accessToken)
@@ -329,9 +326,7 @@ namespace GarneVio.Service.Business.BaasConversion
 			Host = remoteConnectionResult.HostName;
 
 			string cookie = webResponse.Headers["Set-Cookie"];
-			string session = MakeSessionId(cookie);
-
-			return session;
+			return MakeSessionId(cookie);
 		}
 
 		private void PostCreateUpdatePlanRequest(string session, PostBackupPlanJson postBackupPlan, string taskId = null)
@@ -363,8 +358,7 @@ namespace GarneVio.Service.Business.BaasConversion
 			{
 				try
 				{
-					CookieCollection cookieCollection = PostLoginRequest(username, password, domainController);
-					return cookieCollection;
+					return PostLoginRequest(username, password, domainController);
 				}
 				catch (WebException e)
 				{
@@ -651,8 +645,7 @@ namespace GarneVio.Service.Business.BaasConversion
 			request.AddCookie("session", Session);
 
 			WebResponse webResponse = request.GetResponse();
-			var taskList = ReadObject<GetResourcesJson>(webResponse);
-			return taskList;
+			return ReadObject<GetResourcesJson>(webResponse);
 		}
 
 		public GetResourcesWithPluginsJson GetResourcesWithPluginsWithRetry(string computerName)
@@ -694,8 +687,7 @@ namespace GarneVio.Service.Business.BaasConversion
 			request.AddCookie("session", Session);
 
 			WebResponse webResponse = request.GetResponse();
-			var taskList = ReadObject<GetResourcesWithPluginsJson>(webResponse);
-			return taskList;
+			return ReadObject<GetResourcesWithPluginsJson>(webResponse);
 		}
 
 		public ResourcesList GetComputerResourcesWithRetry(string computerId, string uriSuffix,
@@ -745,8 +737,7 @@ namespace GarneVio.Service.Business.BaasConversion
 			request.AddCookie("session", Session);
 
 			WebResponse webResponse = request.GetResponse();
-			var taskList = ReadObject<GetResourcesWithPluginsJson>(webResponse);
-			return taskList;
+			return ReadObject<GetResourcesWithPluginsJson>(webResponse);
 		}
 
 		public string PlanDraft()
@@ -835,8 +826,7 @@ namespace GarneVio.Service.Business.BaasConversion
 
 			using (WebResponse webResponse = request.GetResponse())
 			{
-				var planDraftInfo = ReadObject<BackupPlanV4>(webResponse);
-				return planDraftInfo;
+				return ReadObject<BackupPlanV4>(webResponse);
 			}
 		}
 
@@ -976,8 +966,7 @@ namespace GarneVio.Service.Business.BaasConversion
 			request.AddCookie("session", Session);
 			using (WebResponse webResponse = request.GetResponse())
 			{
-				var trialPage = ReadObject<BackupPlanV4>(webResponse);
-				return trialPage;
+				return ReadObject<BackupPlanV4>(webResponse);
 			}
 		}
 
@@ -989,8 +978,7 @@ namespace GarneVio.Service.Business.BaasConversion
 			request.AddCookie("session", Session);
 			using (WebResponse webResponse = request.GetResponse())
 			{
-				var trialPage = ReadObject<BackupPlans>(webResponse);
-				return trialPage;
+				return ReadObject<BackupPlans>(webResponse);
 			}
 		}
 
