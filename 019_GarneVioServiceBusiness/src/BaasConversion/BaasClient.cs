@@ -143,17 +143,17 @@ namespace GarneVio.Service.Business.BaasConversion
 		{
 			Exception exReceived = null;
 
-			foreach (var domainControler in DomainControllers)
+			foreach (var domainController in DomainControllers)
 			{
 				try
 				{
-					PostActivateRequest(userId, username, password, domainControler);
-					ProvedDomainController = domainControler;
+					PostActivateRequest(userId, username, password, domainController);
+					ProvedDomainController = domainController;
 					return;
 				}
 				catch (WebException e)
 				{
-					RetryProcessHelper.LogMessage("Failed to activate user: " + domainControler);
+					RetryProcessHelper.LogMessage("Failed to activate user: " + domainController);
 					RetryProcessHelper.LogMessage(e.Message);
 					exReceived = e;
 				}
@@ -460,8 +460,8 @@ namespace GarneVio.Service.Business.BaasConversion
 		{
 			PutComputerMigrationStatus((int)migrationStatus);
 
-			ComputerMigrationInfo cmi = GetComputerMigrationStatus();
-			if (cmi.MigrationStatus != (int)migrationStatus)
+			ComputerMigrationInfo computerMigrationInfo = GetComputerMigrationStatus();
+			if (computerMigrationInfo.MigrationStatus != (int)migrationStatus)
 			{
 				throw new ApplicationException("Status was not set to " + migrationStatus);
 			}
@@ -581,19 +581,19 @@ namespace GarneVio.Service.Business.BaasConversion
 
 		private static string GetCookieValue(string cookieName, CookieCollection cookieCollection)
 		{
-			Cookie sessionUser = null;
+			Cookie namedCookie = null;
 			foreach (Cookie cookie in cookieCollection)
 			{
 				if (cookie.Name == cookieName)
 				{
-					sessionUser = cookie;
+					namedCookie = cookie;
 				}
 			}
-			if (sessionUser == null)
+			if (namedCookie == null)
 			{
 				throw new ApplicationException(string.Format("Cookie {0} not found", cookieName));
 			}
-			return sessionUser.Value;
+			return namedCookie.Value;
 		}
 
 		public static string MakeSessionId(string setcookie)
@@ -621,7 +621,7 @@ namespace GarneVio.Service.Business.BaasConversion
 
 			string methodName = active ? "addResource" : "removeResource";
 
-			var bpa = new BackupPlanActivation
+			var activation = new BackupPlanActivation
 			{
 				Action = methodName,
 				Wait = 20,
@@ -630,7 +630,7 @@ namespace GarneVio.Service.Business.BaasConversion
 
 
 
-			request.WriteData(bpa.ToString());
+			request.WriteData(activation.ToString());
 
 			using (request.GetResponse())
 			{
@@ -658,7 +658,7 @@ namespace GarneVio.Service.Business.BaasConversion
 				try
 				{
 					resources = GetResourcesWithPlugins();
-					datum = resources.Data.FirstOrDefault(datumn => datumn.Title == computerName);
+					datum = resources.Data.FirstOrDefault(candidate => candidate.Title == computerName);
 					if (datum == null)
 					{
 						throw new ApplicationException("GetResourcesWithPluginsWithRetry not found for computer: " + computerName);
@@ -725,9 +725,9 @@ namespace GarneVio.Service.Business.BaasConversion
 			};
 			request.WriteData(networkCredentials.ToString());
 			WebResponse webResponse = request.GetResponse();
-			var taskList = ReadObject<ResourcesList>(webResponse);
+			var resources = ReadObject<ResourcesList>(webResponse);
 			webResponse.Close();
-			return taskList;
+			return resources;
 		}
 
 		public GetResourcesWithPluginsJson GetExchangeResources(string exchangeId)
@@ -772,9 +772,9 @@ namespace GarneVio.Service.Business.BaasConversion
 			var request = new BaasRequest(url, @"PUT", ApplicationJsonConstant);
 			request.AddCookie("session", Session);
 
-			var bna = new PlanNameObject { PlanName = planName };
+			var planNameObject = new PlanNameObject { PlanName = planName };
 
-			request.WriteData(bna.ToString());
+			request.WriteData(planNameObject.ToString());
 			using (request.GetResponse())
 			{
 			}
