@@ -40,9 +40,7 @@ namespace GarneVio.Service.Business.BaasConversion
 
         public WebResponse GetResponse()
         {
-            WebResponse response = null;
-            response = HttpWebRequest.GetResponse();
-            return response;
+            return HttpWebRequest.GetResponse();
         }
 
         public void WriteData(string postData)

@@ -298,8 +298,7 @@ namespace GarneVio.Service.Business.BaasConversion
                 items.RemoveAt(items.Count - 1);
             }
             items.Add(packageFilename);
-            var res = String.Join("/", items);
-            return res;
+            return String.Join("/", items);
         }
 
         private static void UnZipTo(string updateZipFileName, string targetFolder)
