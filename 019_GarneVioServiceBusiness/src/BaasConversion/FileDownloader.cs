@@ -19,10 +19,10 @@ namespace GarneVio.Service.Business.BaasConversion
 		{
 			try
 			{
-				using (WebClient Client = new WebClient())
+				using (WebClient client = new WebClient())
 				{
-					Client.DownloadProgressChanged += new DownloadProgressChangedEventHandler(webClient_DownloadProgressChanged);
-					Client.DownloadFile(new Uri(Url), Filepath);
+					client.DownloadProgressChanged += new DownloadProgressChangedEventHandler(webClient_DownloadProgressChanged);
+					client.DownloadFile(new Uri(Url), Filepath);
 				}
 			}
 			catch (Exception ex)
