@@ -65,15 +65,15 @@ namespace GarneVio.Service.Business.BaasConversion
             AddFormData(guid, "subject", ".");
             AddFormData(guid, "html", ".");
 
-           string subject = "{\"filters\" : {\"templates\" : {\"settings\" : {\"enable\" : \"1\",\"template_id\" : \"[TEMPLATEID]\"}}},\"sub\" : {\"%userFullName%\" : [\"[FULLNAME]\"],\"%login%\" : [\"[LOGIN]\"],\"%url%\" : [\"[BORISURI]\"],\"%serviceName%\" : [\"[SERVICENAME]\"]}}";
+           string smtpApiHeader = "{\"filters\" : {\"templates\" : {\"settings\" : {\"enable\" : \"1\",\"template_id\" : \"[TEMPLATEID]\"}}},\"sub\" : {\"%userFullName%\" : [\"[FULLNAME]\"],\"%login%\" : [\"[LOGIN]\"],\"%url%\" : [\"[BORISURI]\"],\"%serviceName%\" : [\"[SERVICENAME]\"]}}";
 
-            subject = subject.Replace("[TEMPLATEID]", "<SENDGRID_TEMPLATE_ID>").
+            smtpApiHeader = smtpApiHeader.Replace("[TEMPLATEID]", "<SENDGRID_TEMPLATE_ID>").
                               Replace("[FULLNAME]", EscapeJson(userFullname)).
                               Replace("[LOGIN]", EscapeJson(login)).
                               Replace("[BORISURI]", EscapeJson(uri)).
                               Replace("[SERVICENAME]", EscapeJson(serviceName));
 
-           AddFormData(guid, "x-smtpapi", subject);
+           AddFormData(guid, "x-smtpapi", smtpApiHeader);
 
             // Add all to emails
            foreach (var emailAddress in emailTo)
