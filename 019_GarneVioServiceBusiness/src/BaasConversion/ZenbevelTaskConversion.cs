@@ -51,20 +51,20 @@ namespace GarneVio.Service.Business.BaasConversion
 
 				foreach (var task in Singleton<SchedulerService>.Instance.Tasks)
 				{
-				    var isSql = task.PluginTask is SqlPluginTask || task.PluginTask is ExchangeVssPluginTask;
-				    isSql = isSql || IsPluginWithId(task.PluginTask.GetPluginTaskDo() as CommonPluginTaskDo, SystemstatePluginGuid);
+				    var isPluginTask = task.PluginTask is SqlPluginTask || task.PluginTask is ExchangeVssPluginTask;
+				    isPluginTask = isPluginTask || IsPluginWithId(task.PluginTask.GetPluginTaskDo() as CommonPluginTaskDo, SystemstatePluginGuid);
 
-				    if (!isSql)
+				    if (!isPluginTask)
 				    {
 				        Console.WriteLine(task.TaskName);
 				        taskName = task.TaskName;
 				        try
 				        {
-				            SchedulePluginTaskDo stask = task.GetSchedulePluginTaskDo();
-				            var plugin = stask.PluginTask as FilePluginTaskDo;
+				            SchedulePluginTaskDo taskDo = task.GetSchedulePluginTaskDo();
+				            var plugin = taskDo.PluginTask as FilePluginTaskDo;
 				            if (plugin != null && plugin.MappedDrives.Count == 0)
 				            {
-				                PostBackupPlanJson postBackupPlan = CreateBackupPlanInBaaS(baasClient, encryptionKey, stask, computerName);
+				                PostBackupPlanJson postBackupPlan = CreateBackupPlanInBaaS(baasClient, encryptionKey, taskDo, computerName);
 				                plans.Add(postBackupPlan);
 				            }
 				            else
@@ -303,18 +303,18 @@ namespace GarneVio.Service.Business.BaasConversion
 
         private static void ChangeTaskNamesToOriginal(BaasClient baasClient, IEnumerable<PostBackupPlanJson> plans, ScheduleTasks scheduleTasks, string computerName)
         {
-            BackupPlanList vList = baasClient.GetBackupPlanList();
+            BackupPlanList backupPlans = baasClient.GetBackupPlanList();
             foreach (var plan in plans)
             {
                 plan.Action = "update";
-                var datum = vList.Data.FirstOrDefault(d => d.Name == plan.Data.Name);
+                var datum = backupPlans.Data.FirstOrDefault(d => d.Name == plan.Data.Name);
                 if (datum != null)
                 {
                     plan.Data.Id = datum.Id;
                     var task = scheduleTasks.FirstOrDefault(t =>
                     {
-                        var temTaskName = GetTempTaskName(t.TaskName, t.Id);
-                        return temTaskName == datum.Name;
+                        var tempTaskName = GetTempTaskName(t.TaskName, t.Id);
+                        return tempTaskName == datum.Name;
                     });
 
                     if (task == null)
@@ -342,23 +342,23 @@ namespace GarneVio.Service.Business.BaasConversion
                 Singleton<AlnotroLogging>.Instance.LogInfo("Starting Rollback");
 
                 Console.WriteLine("=========Rollback============");
-                var vList = baasClient.GetBackupPlanList();
+                var backupPlans = baasClient.GetBackupPlanList();
                 foreach (var task in tasks)
                 {
 
                     var id = task.Id;
                     var tempTaskName = GetTempTaskName(task.TaskName, id);
-                    var vId = vList.Data.FirstOrDefault(d =>
+                    var datum = backupPlans.Data.FirstOrDefault(d =>
                     {
                         return d.Name == tempTaskName;
                     });
 
-                    if (vId != null)
+                    if (datum != null)
                     {
-                        RetryProcessHelper.LogMessage($"Deleting task {task.TaskName} id {vId.Id}");
-                        Singleton<AlnotroLogging>.Instance.LogInfo($"Deleting task {task.TaskName} id {vId.Id}");
+                        RetryProcessHelper.LogMessage($"Deleting task {task.TaskName} id {datum.Id}");
+                        Singleton<AlnotroLogging>.Instance.LogInfo($"Deleting task {task.TaskName} id {datum.Id}");
                         Console.WriteLine("Delete task: " + task.TaskName);
-                        baasClient.DeleteTask(vId.Id);
+                        baasClient.DeleteTask(datum.Id);
                         Thread.Sleep(2000);
                     }
                     else
@@ -687,12 +687,12 @@ namespace GarneVio.Service.Business.BaasConversion
 
             postBackupPlan.Wait = 30;
 
-            var inclusions1 = postBackupPlan.Data.Target.Inclusions;
+            var targetInclusions = postBackupPlan.Data.Target.Inclusions;
             postBackupPlan.Data.Target.Inclusions = new BackupPlan.Inclusion[] {};
 
             baasClient.CreateTask(postBackupPlan, null);
 
-            postBackupPlan.Data.Target.Inclusions = inclusions1;
+            postBackupPlan.Data.Target.Inclusions = targetInclusions;
 
             return postBackupPlan;
         }
@@ -1064,16 +1064,16 @@ namespace GarneVio.Service.Business.BaasConversion
                 switch (filterItem.Type)
                 {
                     case FilterItemType.Folder:
-                        var ext = filterItem.Content;
-                        if (!ext.StartsWith("*"))
+                        var folderMask = filterItem.Content;
+                        if (!folderMask.StartsWith("*"))
                         {
-                            ext = "*" + ext;
+                            folderMask = "*" + folderMask;
                         }
-                        if (!ext.EndsWith("*"))
+                        if (!folderMask.EndsWith("*"))
                         {
-                            ext = ext + "*";
+                            folderMask = folderMask + "*";
                         }
-                        result.Add(ext);
+                        result.Add(folderMask);
                         break;
                     case FilterItemType.AnyType:
                         var anyFileTypeFilter = GetAnyTypeFilters(filterItem.Content);
