@@ -108,21 +108,21 @@ namespace GarneVio.Service.Business.BaasConversion
 
         private static string[] GetExchangeResourceIds(BaasClient baasClient, ExchangeVssPluginTask exchangeVssPluginTask, string computerName)
         {
-            var datum = baasClient.GetResourcesWithPluginsWithRetry(computerName);
+            var resources = baasClient.GetResourcesWithPluginsWithRetry(computerName);
 
-            var serverDatumn = datum.Data.FirstOrDefault(datumn => datumn.Type == "msexchange_server" && datumn.Title == computerName);
-            if (serverDatumn == null)
+            var serverDatum = resources.Data.FirstOrDefault(datum => datum.Type == "msexchange_server" && datum.Title == computerName);
+            if (serverDatum == null)
             {
                 throw new ApplicationException("Exchange datumn not found");
             }
 
-            var excahngeResources = GetExchangeResources(exchangeVssPluginTask);
+            var taskResourceNames = GetExchangeResources(exchangeVssPluginTask);
 
             var exchangeResourcesIds = new List<string>();
-            var exchangeResources = baasClient.GetExchangeResources(serverDatumn.Id);
-            foreach (var res in excahngeResources)
+            var exchangeResources = baasClient.GetExchangeResources(serverDatum.Id);
+            foreach (var resourceName in taskResourceNames)
             {
-                exchangeResourcesIds.AddRange(exchangeResources.Data.Where(exchangeReource => exchangeReource.Title == res).Select(exchangeReource => exchangeReource.Id));
+                exchangeResourcesIds.AddRange(exchangeResources.Data.Where(exchangeResource => exchangeResource.Title == resourceName).Select(exchangeResource => exchangeResource.Id));
             }
 
             if (exchangeResourcesIds.Count == 0)
@@ -216,8 +216,8 @@ namespace GarneVio.Service.Business.BaasConversion
                         var orderedTimes = scheduler.MultiTimes.OrderBy(t => t.GetDateTime()).ToList();
                         var orderedStart = orderedTimes.First().GetDateTime();
                         var orderedEnd = orderedTimes.Last().GetDateTime();
-                        var diffSecinds = (orderedEnd - orderedStart).TotalSeconds;
-                        var intervalSeconds = (int)(diffSecinds / (scheduler.MultiTimes.Count - 1));
+                        var diffSeconds = (orderedEnd - orderedStart).TotalSeconds;
+                        var intervalSeconds = (int)(diffSeconds / (scheduler.MultiTimes.Count - 1));
 
                         ////Rounding because utils uses minutes and number of minutes should be dividable by 60 
                         //so we will use round interval to 1 min = 60 seconds and if equal or more to 60 seconds then rounded to hour
@@ -259,13 +259,13 @@ namespace GarneVio.Service.Business.BaasConversion
         /// <returns>Computer datumn</returns>
         public static string FindComputerDatum(BaasClient baasClient, string computerName)
         {
-            var datum = baasClient.GetResourcesWithPluginsWithRetry(computerName);
+            var resources = baasClient.GetResourcesWithPluginsWithRetry(computerName);
             DatumV4 computerResourceDatum = null;
-            foreach (var datumn in datum.Data)
+            foreach (var datum in resources.Data)
             {
-                if (datumn.Ip != null && datumn.Ip.Length > 0 && datumn.Type == "machine" && datumn.Title == computerName)
+                if (datum.Ip != null && datum.Ip.Length > 0 && datum.Type == "machine" && datum.Title == computerName)
                 {
-                    computerResourceDatum = datumn;
+                    computerResourceDatum = datum;
                 }
             }
 
@@ -369,11 +369,11 @@ namespace GarneVio.Service.Business.BaasConversion
             }
 
             string resourceId = null;
-            foreach (var datumn in fileRoot.Data)
+            foreach (var datum in fileRoot.Data)
             {
-                if (datumn.Name.Equals(path[0], StringComparison.OrdinalIgnoreCase))
+                if (datum.Name.Equals(path[0], StringComparison.OrdinalIgnoreCase))
                 {
-                    resourceId = datumn.Id;
+                    resourceId = datum.Id;
                 }
             }
 
@@ -397,9 +397,9 @@ namespace GarneVio.Service.Business.BaasConversion
             foreach (var pathPart in pathParts)
             {
                 var fileRootMergedId = HttpUtility.UrlEncode(computerId) + "\\" + HttpUtility.UrlEncode(resultId);
-                var datum = baasClient.GetResources(fileRootMergedId, "children", username, password);
+                var children = baasClient.GetResources(fileRootMergedId, "children", username, password);
                 var found = false;
-                foreach (var d in datum.Data)
+                foreach (var d in children.Data)
                 {
                     if (d.Name.Equals(pathPart, StringComparison.OrdinalIgnoreCase))
                     {
