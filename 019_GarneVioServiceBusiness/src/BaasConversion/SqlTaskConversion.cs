@@ -43,7 +43,7 @@ namespace GarneVio.Service.Business.BaasConversion
         public void AddResource(string computerName, string sqlInstance, string databaseName = null)
         {
             var datum = this.BaasClient.GetResourcesWithPluginsWithRetry(computerName);
-            var element = FindeResourceId(datum.Data, sqlInstance, databaseName);
+            var element = FindResource(datum.Data, sqlInstance, databaseName);
             if (!sqlServers.Contains(sqlInstance))
             {
                 sqlServers.Add(sqlInstance);                
@@ -75,14 +75,14 @@ namespace GarneVio.Service.Business.BaasConversion
         public void AddSqlCredentials(string computerName, string sqlInstance, string username, string password)
         {
             var datum = this.BaasClient.GetResourcesWithPluginsWithRetry(computerName);
-            var element = FindeResourceId(datum.Data, sqlInstance);
+            var element = FindResource(datum.Data, sqlInstance);
             this.BaasClient.SetCredentials(element.Id, sqlInstance, username, password);
         }
 
-        private static DatumV4 FindeResourceId(DatumV4[] datumList, string sqlInstance, string databaseName = null)
+        private static DatumV4 FindResource(DatumV4[] datumList, string sqlInstance, string databaseName = null)
         {
-            var parentDatumn = datumList.FirstOrDefault(datum => datum.Title.Equals(sqlInstance, StringComparison.OrdinalIgnoreCase));
-            if (parentDatumn == null)
+            var parentDatum = datumList.FirstOrDefault(datum => datum.Title.Equals(sqlInstance, StringComparison.OrdinalIgnoreCase));
+            if (parentDatum == null)
             {
                 throw new ApplicationException(string.Format("Failed to find parent datum. Instance {0}. DatabaseName {1}", sqlInstance, databaseName));
             }
@@ -90,7 +90,7 @@ namespace GarneVio.Service.Business.BaasConversion
             DatumV4 element;
             if (databaseName == null)
             {
-                element = parentDatumn;
+                element = parentDatum;
             }
             else
             {
@@ -100,7 +100,7 @@ namespace GarneVio.Service.Business.BaasConversion
                     databaseName = "System Databases";
                 }
 
-                element = datumList.FirstOrDefault(datumV4 => parentDatumn.Id == datumV4.ParentId && datumV4.Title == databaseName);
+                element = datumList.FirstOrDefault(datumV4 => parentDatum.Id == datumV4.ParentId && datumV4.Title == databaseName);
                 if (element == null)
                 {
                     throw new ApplicationException(string.Format("Failed to find datum. Instance {0}. DatabaseName {1}", sqlInstance, databaseName));
