@@ -25,7 +25,7 @@ namespace GarneVio.Service.Business.BaasConversion.JsonObjects.BackupPlan.Backup
 				Type = "days",
 				Value = retentionDays
 			};
-			DeleteYongerThan = new DeleteYongerThan
+			DeleteYoungerThan = new DeleteYoungerThan
 			{
 				Type = "days",
 				Value = 0
@@ -51,7 +51,7 @@ namespace GarneVio.Service.Business.BaasConversion.JsonObjects.BackupPlan.Backup
         public bool OnSchedule { get; set; }
 
         [JsonProperty("deleteYongerThan")]
-        public DeleteYongerThan DeleteYongerThan { get; set; }
+        public DeleteYoungerThan DeleteYoungerThan { get; set; }
 
         [JsonProperty("retentionSchedule")]
         public RetentionSchedule RetentionSchedule { get; set; }

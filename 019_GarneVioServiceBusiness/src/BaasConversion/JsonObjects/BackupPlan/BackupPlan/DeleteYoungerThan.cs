@@ -5,7 +5,7 @@ namespace GarneVio.Service.Business.BaasConversion.JsonObjects.BackupPlan.Backup
 
     using Newtonsoft.Json;
 
-    public class DeleteYongerThan
+    public class DeleteYoungerThan
     {
         [JsonProperty("value")]
         public int Value { get; set; }
