@@ -106,8 +106,8 @@ namespace GarneVio.Service.ManagementService
 			}
 
 			Parallel.ForEach(
-				(IEnumerable<IMessageHandler>)snapshot, 
-				(Action<IMessageHandler>)(handler =>
+				snapshot, 
+				handler =>
 				{
 					try
 					{
@@ -117,7 +117,7 @@ namespace GarneVio.Service.ManagementService
 					{
 						DiagnosticsService.Instance.Log(DiagnosticLevel.Info, "Message handler failed: " + handler.GetType().FullName + ": " + ex);
 					}
-				}));
+				});
 		}
 
 		private void CheckQueueThread()
