@@ -61,8 +61,8 @@ namespace GarneVio.Service.ManagementService.Internal
 		public IList<IMessageInfo> GetMessageInfos()
 		{
 			var list = new List<IMessageInfo>();
-			var eventCodes = typeof (EventCode);
-			foreach (EventCode eventCode in Enum.GetValues(eventCodes))
+			var eventCodeType = typeof (EventCode);
+			foreach (EventCode eventCode in Enum.GetValues(eventCodeType))
 			{
 				var info = new MessageInfo
 				           	{
@@ -71,7 +71,7 @@ namespace GarneVio.Service.ManagementService.Internal
 				           	};
 				list.Add(info);
 
-				FieldInfo fieldInfo = eventCodes.GetField(eventCode.ToString());
+				FieldInfo fieldInfo = eventCodeType.GetField(eventCode.ToString());
 				MessageClassInformationAttribute attribute =
 					fieldInfo.GetCustomAttributes(typeof (MessageClassInformationAttribute), true).Cast
 						<MessageClassInformationAttribute>().FirstOrDefault();
