@@ -64,7 +64,7 @@ namespace GarneVio.PowerShell.ManagementPlugin.Communication
 
     internal static BackupTaskInfo Convert(AbstractSchedulePluginTask task)
     {
-      var taskInfo = new BackupTaskInfo
+      return new BackupTaskInfo
         {
           TaskId = task.Id,
           TaskName = task.TaskName,
@@ -72,7 +72,6 @@ namespace GarneVio.PowerShell.ManagementPlugin.Communication
           PluginInfo = CreateBackupPluginInfo(task),
           Resources = CreateBackupResources(task)
         };
-      return taskInfo;
     }
 
     internal static DestinationData CreateDestinationInfo(AbstractSchedulePluginTask task)

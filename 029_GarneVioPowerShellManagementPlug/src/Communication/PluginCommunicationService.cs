@@ -129,8 +129,7 @@ namespace GarneVio.PowerShell.ManagementPlugin.Communication {
         }
 
         public IGarneVioServiceClient GetWebServiceSecureInstance(string webref, string userName, string password, PasswordOption passwordOption) {
-            IGarneVioServiceClient cl = GarneVioServiceFactory.Instance.NewGarneVioServiceClient(webref, userName, password);
-            return cl;
+            return GarneVioServiceFactory.Instance.NewGarneVioServiceClient(webref, userName, password);
         }
 
         /// <summary>
