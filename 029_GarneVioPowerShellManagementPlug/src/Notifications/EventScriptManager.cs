@@ -62,9 +62,9 @@ namespace GarneVio.PowerShell.ManagementPlugin.Notifications
             string filePath = BuildScriptPath(eventId);
             if (File.Exists(filePath))
             {
-                using (StreamReader sw = new StreamReader(filePath, Encoding.UTF8))
+                using (StreamReader reader = new StreamReader(filePath, Encoding.UTF8))
                 {
-                    script = sw.ReadToEnd();
+                    script = reader.ReadToEnd();
                 }
             }
 
