@@ -26,9 +26,7 @@ namespace GarneVio.PowerShell.Client.Monitoring
                 case GetByEventMaskParamSetName:
                     try
                     {
-                        string script;
-                        script = ClientHelper.Instance.GetEventHandler(EventMask);
-                        WriteObject(script);
+                        WriteObject(ClientHelper.Instance.GetEventHandler(EventMask));
                     }
                     catch (Exception e)
                     {
