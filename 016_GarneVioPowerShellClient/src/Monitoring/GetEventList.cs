@@ -12,13 +12,13 @@ namespace GarneVio.PowerShell.Client.Monitoring
     {
         protected override void ProcessRecord()
         {
-            var monInfoList = ClientHelper.Instance.GetEventList();
+            var messageInfos = ClientHelper.Instance.GetEventList();
 
-            if (monInfoList != null)
+            if (messageInfos != null)
             {
-                foreach (var monInfo in monInfoList)
+                foreach (var messageInfo in messageInfos)
                 {
-                    WriteObject(monInfo);
+                    WriteObject(messageInfo);
                 }
             }
         }
