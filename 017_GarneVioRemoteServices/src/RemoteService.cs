@@ -80,7 +80,7 @@ namespace GarneVio.RemoteServices
             var resultList = new List<NodeTransferObject>();
             foreach (var node in result)
             {
-                resultList.Add(NodeTransferObject.ConvertFromTestPluginNode(node));
+                resultList.Add(NodeTransferObject.ConvertFromPluginNode(node));
             }
 
             return resultList;

@@ -19,7 +19,7 @@ namespace GarneVio.RemoteServices.DataTransferObjects
         [DataMember]
         public Boolean IsEnabled { get; set; }
 
-        internal static NodeTransferObject ConvertFromTestPluginNode(INode node)
+        internal static NodeTransferObject ConvertFromPluginNode(INode node)
         {
             var test = new NodeTransferObject
             {
