@@ -21,15 +21,13 @@ namespace GarneVio.RemoteServices.DataTransferObjects
 
         internal static NodeTransferObject ConvertFromPluginNode(INode node)
         {
-            var test = new NodeTransferObject
+            return new NodeTransferObject
             {
                 DisplayName = node.Name,
                 FullPath = node.FullPath,
                 IsChecked = node.IsChecked,
                 IsEnabled = node.IsEnabled
             };
-
-            return test;
         }
     }
 }
