@@ -76,9 +76,9 @@ namespace GarneVio.RemoteServices
 
         public List<NodeTransferObject> GetChildNodes(BackupPluginTransferObject backupPlugin, String path)
         {
-            var result = Singleton<PluginManager>.Instance.GetChildNodes(backupPlugin.Id, path);
+            var childNodes = Singleton<PluginManager>.Instance.GetChildNodes(backupPlugin.Id, path);
             var resultList = new List<NodeTransferObject>();
-            foreach (var node in result)
+            foreach (var node in childNodes)
             {
                 resultList.Add(NodeTransferObject.ConvertFromPluginNode(node));
             }
