@@ -127,8 +127,7 @@ namespace GarneVio.Service.Communication
             {
                 try
                 {
-                    bool result = service.CheckServer(Application.ProductVersion);
-                    return result;
+                    return service.CheckServer(Application.ProductVersion);
                 }
                 catch (Exception exception)
                 {
