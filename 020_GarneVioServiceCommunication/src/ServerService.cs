@@ -64,8 +64,8 @@ namespace GarneVio.Service.Communication
                 {
                     try
                     {
-                        string s = RetryProcessHelper.GetWebserviceVersion(WebServiceUrl);
-                        version = new Version(s);
+                        string versionText = RetryProcessHelper.GetWebserviceVersion(WebServiceUrl);
+                        version = new Version(versionText);
                     }
                     catch (Exception exception)
                     {
