@@ -179,9 +179,9 @@ namespace GarneVio.Service.Business.BaasConversion
                 {
                     scheme.Schedule.Type = "monthlyByDaysOfWeek";
                     var dayMap = new Dictionary<int, string> { { 0, "sunday" }, { 1, "monday" }, { 2, "tuesday" }, { 3, "wednesday" }, { 4, "thursday" }, { 5, "friday" }, { 6, "saturday" } };
-                    var occurenceMap = new Dictionary<int, string> { { 0, "first" }, { 1, "second" }, { 2, "third" }, { 3, "fourth" } };
+                    var occurrenceMap = new Dictionary<int, string> { { 0, "first" }, { 1, "second" }, { 2, "third" }, { 3, "fourth" } };
                     scheme.Schedule.DaysOfWeek = new[] { dayMap[scheduler.StartDay] };
-                    scheme.Schedule.Occurence = new[] { occurenceMap[scheduler.StartWeek] };
+                    scheme.Schedule.Occurrence = new[] { occurrenceMap[scheduler.StartWeek] };
                     scheme.Schedule.StartAt = new SchemeTime { Hour = scheduler.StartHour, Minute = scheduler.StartMinute };
                 }
             }
@@ -204,8 +204,8 @@ namespace GarneVio.Service.Business.BaasConversion
                         throw new ApplicationException("Time can't be null");
                     }
 
-                    var dailyOccurence = new[] { "sunday", "monday", "tuesday", "wednesday", "thursday", "friday", "saturday" };
-                    scheme.Schedule.DaysOfWeek = dailyOccurence;
+                    var dailyOccurrence = new[] { "sunday", "monday", "tuesday", "wednesday", "thursday", "friday", "saturday" };
+                    scheme.Schedule.DaysOfWeek = dailyOccurrence;
                     if (scheduler.MultiTimes.Count == 1)
                     {
                         scheme.Schedule.Type = "daily";

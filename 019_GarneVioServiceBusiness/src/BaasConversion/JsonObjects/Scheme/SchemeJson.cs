@@ -20,7 +20,7 @@ namespace GarneVio.Service.Business.BaasConversion.JsonObjects.Scheme
         public string[] DaysOfWeek { get; set; }
 
         [JsonProperty("occurence", NullValueHandling = NullValueHandling.Ignore)]
-        public string[] Occurence { get; set; }
+        public string[] Occurrence { get; set; }
 
         [JsonProperty("startAt", NullValueHandling = NullValueHandling.Ignore)]
         public SchemeTime StartAt { get; set; }
