@@ -820,7 +820,7 @@ namespace GarneVio.Service.Business.BaasConversion
                     {7, BackupPlan.Enums.Days.Sunday},
                 };
 
-                var startDays = weeklyScheduler.StartDays.Aggregate(127, (current, startDay) => current & (int)dayMap[startDay]);
+                var startDays = weeklyScheduler.StartDays.Aggregate((int)BackupPlan.Enums.Days.All, (current, startDay) => current & (int)dayMap[startDay]);
 
                 calendar.Days = startDays;
                 calendar.Type = "weekly";
@@ -930,7 +930,7 @@ namespace GarneVio.Service.Business.BaasConversion
                     {7, BackupPlan.Enums.Days.Sunday},
                 };
 
-                var startDays = weeklyScheduler.StartDays.Aggregate(127, (current, startDay) => current & (int)dayMap[startDay]);
+                var startDays = weeklyScheduler.StartDays.Aggregate((int)BackupPlan.Enums.Days.All, (current, startDay) => current & (int)dayMap[startDay]);
 
                 postBackupPlan.Data.Scheme.Parameters.BackupSchedule.Schedule.Alarms = new[]
                 {
