@@ -38,7 +38,7 @@ namespace GarneVio.Service.Business
             {
                 if (!Singleton<ServiceSettingsEngine>.Instance.Settings.OnlineBackupServiceIsExpired)
                     DoCheckOnlineStatusService();
-                waitTime = GetLoggingInterval(ApplicationStatus.Instance.IsConnected);
+                waitTime = GetCheckInterval(ApplicationStatus.Instance.IsConnected);
                 if (ApplicationStatus.Instance.IsCredentialExpried)
                 {
                     failedLoginsQuantity++;
@@ -62,7 +62,7 @@ namespace GarneVio.Service.Business
             }
         }
 
-        private int GetLoggingInterval(bool isApplicationConnected)
+        private int GetCheckInterval(bool isApplicationConnected)
         {
             int timeToWait;
             if (isApplicationConnected)
