@@ -110,15 +110,12 @@ namespace GarneVio.ExchangeVssHelper.Wrappers
                 Console.WriteLine("Restore files missing");
             }
             volume = string.Empty;
-            UInt32 hresult = helper.VssExchangeRestore(ref index, backupComponentsXml, writerMetadataXml, volume);
-            return hresult;
+            return helper.VssExchangeRestore(ref index, backupComponentsXml, writerMetadataXml, volume);
         }
 
         public UInt32 VssExchangePostRestore(int index)
         {
-            var hresult = helper.VssExchangePostRestore(index);
-
-            return hresult;
+            return helper.VssExchangePostRestore(index);
         }
 
     }
