@@ -9,7 +9,7 @@ namespace GarneVio.ExchangeVssHelper.Wrappers
         UInt32 AddVolume(string volume);
         int CreateVSSCopy(string volume, ref int index, ref string vssVolume);
         UInt32 CreateVssVolume();
-        bool GetCurrentVolume(ref string orginalVolume, ref string vssVolume);
+        bool GetCurrentVolume(ref string originalVolume, ref string vssVolume);
         bool NextVolume();
         int ReleaseVSSCopy(int index);
         int ReleaseVSSCopy(int index, bool success);

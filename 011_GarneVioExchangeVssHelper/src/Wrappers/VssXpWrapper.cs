@@ -29,9 +29,9 @@ namespace GarneVio.ExchangeVssHelper.Wrappers
             return helper.CreateVssVolume();
         }
 
-        public bool GetCurrentVolume(ref string orginalVolume, ref string vssVolume)
+        public bool GetCurrentVolume(ref string originalVolume, ref string vssVolume)
         {
-            return helper.GetCurrentVolume(ref orginalVolume, ref vssVolume);
+            return helper.GetCurrentVolume(ref originalVolume, ref vssVolume);
         }
 
         public bool NextVolume()
