@@ -250,7 +250,7 @@ namespace GarneVio.Plugins.Systemstate
             return result;
         }
 
-        public override void FinishBackup(bool succeded = true)
+        public override void FinishBackup(bool succeeded = true)
         {
             foreach (var writerMetadata in VssComponents.WriterMetadata)
             {
@@ -262,7 +262,7 @@ namespace GarneVio.Plugins.Systemstate
                         component.Type, 
                         component.LogicalPath, 
                         component.ComponentName, 
-                        succeded);
+                        succeeded);
                 }
             }
 

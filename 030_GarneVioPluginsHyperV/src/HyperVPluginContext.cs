@@ -69,7 +69,7 @@ namespace GarneVio.Plugins.HyperV
             return result;
         }
 
-        public override void FinishBackup(bool succeded = true)
+        public override void FinishBackup(bool succeeded = true)
         {
         }
 

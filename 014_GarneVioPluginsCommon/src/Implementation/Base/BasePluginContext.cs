@@ -13,7 +13,7 @@ namespace GarneVio.Plugins.Common.Implementation.Base
         public abstract bool CanBackup();
         public abstract IList<IPluginData> PrepareForBackup();
 
-        public abstract void FinishBackup(bool succeded = true);
+        public abstract void FinishBackup(bool succeeded = true);
 
         protected BasePluginContext(IPlugin plugin, PluginResourceDo initialResourceSelection = null)
         {
