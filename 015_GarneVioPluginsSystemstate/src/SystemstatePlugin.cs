@@ -5,6 +5,7 @@ using GarneVio.Plugins.Common;
 using GarneVio.Plugins.Common.Exceptions;
 using GarneVio.Plugins.Common.Implementation.Base;
 using GarneVio.Plugins.Common.Interfaces;
+using GarneVio.Plugins.Management;
 using Alphaleonis.Win32.Vss;
 
 namespace GarneVio.Plugins.Systemstate
@@ -23,7 +24,7 @@ namespace GarneVio.Plugins.Systemstate
 
         public override Guid Uid
         {
-            get { return new Guid("7B31A853-EC8E-422B-B14E-BD680561419B"); }
+            get { return PluginManager.SystemstatePluginId; }
         }
 
         public override bool Initialize(IPluginConfiguration configuration, IList<PluginResourceDo> selectedResources = null)

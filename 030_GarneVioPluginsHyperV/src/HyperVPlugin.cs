@@ -6,6 +6,7 @@ using GarneVio.Plugins.Common.Exceptions;
 using GarneVio.Plugins.Common.Implementation.Base;
 using GarneVio.Plugins.Common.Interfaces;
 using GarneVio.DomainObjects.Plugins;
+using GarneVio.Plugins.Management;
 
 namespace GarneVio.Plugins.HyperV
 {
@@ -14,11 +15,6 @@ namespace GarneVio.Plugins.HyperV
     /// </summary>
     public class HyperVPlugin : BasePlugin
     {
-        /// <summary>
-        /// The plugin identifier.
-        /// </summary>
-        private static Guid HyperVPluginGuid = new Guid("{83B04748-22AB-4454-AEDF-E4C084F5D288}");
-
         /// <summary>
         /// Gets the name.
         /// </summary>
@@ -38,7 +34,7 @@ namespace GarneVio.Plugins.HyperV
         /// </value>
         public override Guid Uid
         {
-            get { return HyperVPluginGuid; }
+            get { return PluginManager.HyperVPluginId; }
         }
 
         /// <summary>
