@@ -58,7 +58,7 @@ namespace GarneVio.Plugins.Systemstate
         private const string BackupComponentsDocumentNameTemplate = "BackupComponentsDocument.{0}.xml";
         private const string WriterMetadataDocumentNameTemplate = "WriterMetadataDocument.{0}.xml";
         private const string WriterSuffix = " Writer";
-        private const string VolumeNamePreffixTemplate = "{0}Volume";
+        private const string VolumeNamePrefixTemplate = "{0}Volume";
 
         // Error messages
         private const string VssComponentsSetFileRestoreStatusFailed = "Set of the file restore status for VSS components is failed.{0}{1}";
@@ -447,11 +447,11 @@ namespace GarneVio.Plugins.Systemstate
                     if (node.IsSelected)
                     {
                         resourceDo.Items.Add(new FileResource(Path.DirectorySeparatorChar + ((IVssExamineWriterMetadata)node.Tag).WriterId.ToString(), node.Title));
-                        foreach (IPluginNode dependendNode in node.Dependencies)
+                        foreach (IPluginNode dependentNode in node.Dependencies)
                         {
-                            if (!dependendNode.IsSelected)
+                            if (!dependentNode.IsSelected)
                             {
-                                resourceDo.Items.Add(new FileResource(@"\" + ((IVssExamineWriterMetadata)dependendNode.Tag).WriterId, dependendNode.Title));
+                                resourceDo.Items.Add(new FileResource(@"\" + ((IVssExamineWriterMetadata)dependentNode.Tag).WriterId, dependentNode.Title));
                             }
                         }
                     }
@@ -877,7 +877,7 @@ namespace GarneVio.Plugins.Systemstate
             string rootPath = Path.GetPathRoot(Environment.ExpandEnvironmentVariables(file.Path));
 
             // Logical disk root should be upper-cased, except volume path.
-            if (!rootPath.StartsWith(String.Format(VolumeNamePreffixTemplate, @"\\?\"), StringComparison.OrdinalIgnoreCase))
+            if (!rootPath.StartsWith(String.Format(VolumeNamePrefixTemplate, @"\\?\"), StringComparison.OrdinalIgnoreCase))
             {
                 rootPath = rootPath.ToUpper();
             }
@@ -888,7 +888,7 @@ namespace GarneVio.Plugins.Systemstate
 
                 var logicalDrives = new List<string>();
 
-                if (rootPath.StartsWith(String.Format(VolumeNamePreffixTemplate, @"\\?\"), StringComparison.OrdinalIgnoreCase))
+                if (rootPath.StartsWith(String.Format(VolumeNamePrefixTemplate, @"\\?\"), StringComparison.OrdinalIgnoreCase))
                 {
                     IList<string> volumePathNames = Win32Helper.GetVolumePathNames(rootPath);
 
