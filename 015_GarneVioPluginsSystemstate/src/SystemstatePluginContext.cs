@@ -668,11 +668,9 @@ namespace GarneVio.Plugins.Systemstate
 
         private IList<int> GetVersionsToDelete(DateTime? beforeDate, int specificVersion)
         {
-            IList<int> versionsToDelete = beforeDate.HasValue ?
+            return beforeDate.HasValue ?
                 this.Storage.GetVersionsBeforeDate(this.Plugin.Uid.ToString(), SystemstateXml, beforeDate.Value) :
                 new List<int> { specificVersion };
-
-            return versionsToDelete;
         }
 
         private bool IsFileExcluded(VssWMFileDescriptor file, IList<VssWMFileDescriptor> contentToSkip)
@@ -1106,9 +1104,8 @@ namespace GarneVio.Plugins.Systemstate
                 if (version == -1)
                 {
                     var message = $"No version found for file: {SystemstateXml}. Restore before: {beforeDate}";
-                    var rootNode = this.RootNode;
                     var exception = new ApplicationException(message);
-                    this.RaiseProcessItemFailed(rootNode, message, exception);
+                    this.RaiseProcessItemFailed(this.RootNode, message, exception);
                 }
             }
 
