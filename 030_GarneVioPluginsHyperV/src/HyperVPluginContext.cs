@@ -214,7 +214,7 @@ namespace GarneVio.Plugins.HyperV
         {
             bool v1 = HyperVHelper.IsV1NamespaceSupported;
             ManagementBaseObject result = InvokeImageService(v1 ? "GetVirtualHardDiskInfo" : "GetVirtualHardDiskSettingData", parameters => parameters["Path"] = path);
-            VMDiskInformation disk = v1 ? VMDiskInformation.LoadFromXml(path, (string)result["Info"]) : VMDiskInformation.LoadFromXml2(path, (string)result["SettingData"]);
+            VMDiskInformation disk = v1 ? VMDiskInformation.LoadFromXml(path, (string)result["Info"]) : VMDiskInformation.LoadFromSettingDataXml(path, (string)result["SettingData"]);
             if (!string.IsNullOrEmpty(disk.ParentPath))
             {
                 disk.Parent = GetDiskInformation(disk.ParentPath);

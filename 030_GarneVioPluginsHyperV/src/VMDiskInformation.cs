@@ -87,7 +87,7 @@ namespace GarneVio.Plugins.HyperV
             return diskInformation;
         }
 
-        public static VMDiskInformation LoadFromXml2(string imagePath, string xml)
+        public static VMDiskInformation LoadFromSettingDataXml(string imagePath, string xml)
         {
             var xDoc = new XmlDocument();
             xDoc.XmlResolver = null;
