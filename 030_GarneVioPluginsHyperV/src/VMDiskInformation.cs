@@ -73,7 +73,7 @@ namespace GarneVio.Plugins.HyperV
             xDoc.XmlResolver = null;
             xDoc.LoadXml(xml);
             
-            var diskInformation = new VMDiskInformation
+            return new VMDiskInformation
             {
                 Path = imagePath,
                 FileSize = UInt64.Parse(GetXmlNodeValue(xDoc, "FileSize")),
@@ -83,8 +83,6 @@ namespace GarneVio.Plugins.HyperV
                 InSavedState = Boolean.Parse(GetXmlNodeValue(xDoc, "InSavedState")),
                 ParentPath = GetXmlNodeValue(xDoc, "ParentPath"),
             };
-
-            return diskInformation;
         }
 
         public static VMDiskInformation LoadFromSettingDataXml(string imagePath, string xml)
