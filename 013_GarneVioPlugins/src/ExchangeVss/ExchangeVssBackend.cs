@@ -61,16 +61,16 @@ namespace GarneVio.Plugins.ExchangeVss
 
         public bool IsStoreExist(string name)
         {
-            bool flag = false;
+            bool exists = false;
             foreach (var store in Stores)
             {
                 if (store.Name == name)
                 {
-                    flag = true;
+                    exists = true;
                     break;
                 }
             }
-            return flag;
+            return exists;
         }
 
         public void LoadNodes (ExchangeVssItem parent)
