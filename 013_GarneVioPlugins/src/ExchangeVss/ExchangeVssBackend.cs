@@ -91,18 +91,18 @@ namespace GarneVio.Plugins.ExchangeVss
             List<ExchangeVssItem> nodes = new List<ExchangeVssItem>();
             foreach (var store in storesCopy){
 
-            string[] splitPath1 = parent.FullPath.Split(splitters);
-            string[] splitPath2 = store.LogicalPath.Split(splitters);
-            int index = splitPath1.Length;
+            string[] parentParts = parent.FullPath.Split(splitters);
+            string[] storeParts = store.LogicalPath.Split(splitters);
+            int index = parentParts.Length;
 
                 ExchangeVssItem newItem = null;
 
-                ExchangeVersionHelper evh = new ExchangeVersionHelper();
+                ExchangeVersionHelper versionHelper = new ExchangeVersionHelper();
                 
                 #region exchange 2007
                 //split the sections, compare
                 //if parent level == store level then we want that
-                if (((int) evh.InstalledExchangeVersion >= (int) EVssExchangeVersion.EVssExchangeVersion2007) && splitPath2.Length == splitPath1.Length)
+                if (((int) versionHelper.InstalledExchangeVersion >= (int) EVssExchangeVersion.EVssExchangeVersion2007) && storeParts.Length == parentParts.Length)
                 {
                    newItem = new ExchangeVssItem
                     {
@@ -115,7 +115,7 @@ namespace GarneVio.Plugins.ExchangeVss
                
                 #endregion
                 #region exchange 2003
-                else if (((int) evh.InstalledExchangeVersion < (int) EVssExchangeVersion.EVssExchangeVersion2007) && splitPath2.Length == splitPath1.Length)
+                else if (((int) versionHelper.InstalledExchangeVersion < (int) EVssExchangeVersion.EVssExchangeVersion2007) && storeParts.Length == parentParts.Length)
                 {
                     newItem = new ExchangeVssItem
                     {
@@ -129,13 +129,13 @@ namespace GarneVio.Plugins.ExchangeVss
                 #endregion
                 else
                 {
-                    if (splitPath2.Length > splitPath1.Length)
+                    if (storeParts.Length > parentParts.Length)
                     {
                         newItem = new ExchangeVssItem
                         {
-                            Text = splitPath2[index],
+                            Text = storeParts[index],
                             Type = (PluginBackupItemType) ((int) PluginBackupItemType.ExchangeVssBaseNode + index),
-                            FullPath = parent.FullPath + "\\" + splitPath2[index]
+                            FullPath = parent.FullPath + "\\" + storeParts[index]
                         };
                     }
                     
