@@ -22,7 +22,7 @@ namespace GarneVio.Plugins.ExchangeVss
         {
             get
             {
-            return (int)this.Type >= (int)PluginBackupItemType.ExchangeVssMailbox;
+            return this.Type >= PluginBackupItemType.ExchangeVssMailbox;
             }
         }
 
