@@ -17,7 +17,7 @@ namespace GarneVio.Plugins.MAPI
             SizeBytes = attachment.Size;
             Text = attachment.FileName;
             Type = PluginBackupItemType.Mapi_Attachment;
-            ImageIndex = 35;
+            ImageIndex = (int)IMAGE_INDEX.Attachment;
         }
         public MAPIAttachmentNode(XmlNode node)
             : base(node)
@@ -25,7 +25,7 @@ namespace GarneVio.Plugins.MAPI
             DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Verbose, new object[] { node }, System.Threading.Thread.CurrentThread.Name);
             Text = node.Attributes["FileName"].Value;
             Type = PluginBackupItemType.Mapi_Attachment;
-            ImageIndex = 35;
+            ImageIndex = (int)IMAGE_INDEX.Attachment;
         }
     }
 }

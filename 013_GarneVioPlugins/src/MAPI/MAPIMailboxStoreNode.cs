@@ -35,7 +35,7 @@ namespace GarneVio.Plugins.MAPI
             _name = node.Attributes["Name"].Value;
             _mounted = true;//assume true
             Type = PluginBackupItemType.Mapi_MailboxStore;
-            ImageIndex = 5;
+            ImageIndex = (int)IMAGE_INDEX.MailboxStore;
             ID = node.Attributes["ID"].Value;
         }
 

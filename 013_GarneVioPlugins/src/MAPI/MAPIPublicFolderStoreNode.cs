@@ -40,7 +40,7 @@ namespace GarneVio.Plugins.MAPI
             _mounted = true;//assume true
             _hasMessages = node.SelectNodes("message").Count > 0;
             Type = PluginBackupItemType.Mapi_PublicFolderStore;
-            ImageIndex = 6;
+            ImageIndex = (int)IMAGE_INDEX.PublicFolderStore;
             ID = node.Attributes["ID"].Value;
         }
 

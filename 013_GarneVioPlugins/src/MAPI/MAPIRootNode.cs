@@ -15,14 +15,14 @@ namespace GarneVio.Plugins.MAPI
             _error = error;
             Text = ROOT_NODE_NAME;
             Type= PluginBackupItemType.Mapi_Root;
-            ImageIndex = Helper.IIf<int>(_error == null, 2, 37);
+            ImageIndex = Helper.IIf<int>(_error == null, (int)IMAGE_INDEX.Root, (int)IMAGE_INDEX.GetHiveFailed);
         }
         public MAPIRootNode()
             : base(false)
         {
             Text = ROOT_NODE_NAME;
             Type = PluginBackupItemType.Mapi_Root;
-            ImageIndex = 2;
+            ImageIndex = (int)IMAGE_INDEX.Root;
         }
 
         public Exception Error

@@ -16,7 +16,7 @@ namespace GarneVio.Plugins.MAPI
             _storesCount = 0;
             Text = _name;
             Type = PluginBackupItemType.Mapi_Server;
-            ImageIndex = 4;
+            ImageIndex = (int)IMAGE_INDEX.Server;
         }
         public int StoresCount
         {
