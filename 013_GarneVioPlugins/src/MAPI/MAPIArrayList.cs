@@ -146,8 +146,7 @@ namespace GarneVio.Plugins.MAPI
         /// <returns>An Enumerator.</returns>
         public IEnumerator GetEnumerator()
         {
-            ELEMENT[] nodes = new ELEMENT[] { };
-            nodes = new ELEMENT[this.list.Count];
+            ELEMENT[] nodes = new ELEMENT[this.list.Count];
             for (int i = 0; i < this.list.Count; i++)
             {
                 nodes[i] = ((ELEMENT)this.list[i]);
@@ -165,8 +164,7 @@ namespace GarneVio.Plugins.MAPI
         public bool StartsWith(int index, TreeNode node)
         {
             MAPIBaseNode tag = (MAPIBaseNode)(node.Tag);
-            bool result = ((ELEMENT)this[index]).IDPath.StartsWith(tag.FullIDPath);
-            return result;
+            return this[index].IDPath.StartsWith(tag.FullIDPath);
         }
         #endregion List Methods
 
@@ -240,11 +238,9 @@ namespace GarneVio.Plugins.MAPI
         /// <returns>ID path.</returns>
         private string MakeIDPath(TreeNode node)
         {
-            string IDPath;
             MAPIBaseNode tag = (MAPIBaseNode)(node.Tag);
-            MAPIBaseNode tag1 = (MAPIBaseNode)(tag.TreeParent.Tag);
-            IDPath = String.Format("{0}\\{1}", tag1.FullIDPath, tag.ID);
-            return IDPath;
+            MAPIBaseNode parentTag = (MAPIBaseNode)(tag.TreeParent.Tag);
+            return String.Format("{0}\\{1}", parentTag.FullIDPath, tag.ID);
         }
         #endregion utility methods
     }

@@ -37,13 +37,12 @@ namespace GarneVio.Plugins.MAPI
 
         public IEnumerator GetEnumerator()
         {
-            VERSION[] array = new VERSION[0];
-            array = new VERSION[_list.Count];
+            VERSION[] array = new VERSION[_list.Count];
             for (int i = 0; i < _list.Count; i++)
             {
                 array[i] = (VERSION)_list[i];
             }
-            return (IEnumerator)array.GetEnumerator();
+            return array.GetEnumerator();
         }
 
         public int Add(XmlNode node)
@@ -66,8 +65,7 @@ namespace GarneVio.Plugins.MAPI
                 version.PublicFolderFolderName = node.Attributes["PublicFolderFolderName"].Value;
             }
             version.RetentionValue = int.Parse(node.Attributes["RetentionValue"].Value);
-            int index = Add(version);
-            return index;
+            return Add(version);
         }
     }
 }
