@@ -262,8 +262,8 @@ namespace GarneVio.Plugins.MAPI
                 {
                     string result = this.Type.ToString();
                     result = result.Replace("Mapi_", "");
-                    string[] nodes = Helper.SplitWords(result);
-                    result = String.Join(" ", nodes);
+                    string[] words = Helper.SplitWords(result);
+                    result = String.Join(" ", words);
                     this._displayType = result;
                 }
 
@@ -458,9 +458,9 @@ namespace GarneVio.Plugins.MAPI
         private void AddVersions(XmlNode node)
         {
             XmlNodeList nodes = node.SelectNodes("versions/version");
-            foreach (XmlNode nNode in nodes)
+            foreach (XmlNode versionNode in nodes)
             {
-                this._versions.Add(nNode);
+                this._versions.Add(versionNode);
             }
         }
 
@@ -511,9 +511,9 @@ namespace GarneVio.Plugins.MAPI
                     if (addSorted)
                     {
                         int index = 0;
-                        foreach (System.Windows.Forms.TreeNode fNode in parent.Nodes)
+                        foreach (System.Windows.Forms.TreeNode siblingNode in parent.Nodes)
                         {
-                            if (nodeName.CompareTo(fNode.Text) < 0)
+                            if (nodeName.CompareTo(siblingNode.Text) < 0)
                                 break;
                             ++index;
                         }
@@ -531,17 +531,17 @@ namespace GarneVio.Plugins.MAPI
                     //Code to make sure that the newNodes is not added in the tree right away.
 
 
-                    ArrayList nodeTotal = ((MAPIBaseNode)parent.Tag).ChildCollection;
-                    if (nodeTotal.Count == 1)
+                    ArrayList parentChildrenNotInTree = ((MAPIBaseNode)parent.Tag).ChildCollection;
+                    if (parentChildrenNotInTree.Count == 1)
                     {
-                        object nullValue = nodeTotal[0];
+                        object nullValue = parentChildrenNotInTree[0];
                         if (nullValue == null)
                         {
-                            nodeTotal.Clear();
+                            parentChildrenNotInTree.Clear();
                         }
 
                     }
-                    nodeTotal.Add(newNode);
+                    parentChildrenNotInTree.Add(newNode);
                     this.myTreeParent = parent;
                 }
             }
