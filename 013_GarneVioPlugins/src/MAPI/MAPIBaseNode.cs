@@ -160,7 +160,7 @@ namespace GarneVio.Plugins.MAPI
                 {
                     if (this.Type == PluginBackupItemType.Mapi_Server)
                     {
-                        System.Windows.Forms.TreeNode parent = this.Owner as System.Windows.Forms.TreeNode;
+                        System.Windows.Forms.TreeNode parent = this.Owner;
                         do
                         {
                             MAPIBaseNode parentTag = (MAPIBaseNode)(parent.Tag);
@@ -486,7 +486,6 @@ namespace GarneVio.Plugins.MAPI
                 case PluginBackupItemType.Mapi_Mailbox:
                     addSorted = true;
                     nodeName = ((MAPIMailboxNode)this).Text;
-                    bool err = ((MAPIMailboxNode)this).IsErrorNode;
                     break;
 
                 case PluginBackupItemType.Mapi_PublicFolderStore:
