@@ -291,22 +291,22 @@ namespace GarneVio.Plugins.MAPI
                     if (Helper.IsFilled(_functionsToTrace) &&
                          _functionsToTrace.IndexOf(string.Format("{0};", function)) == -1) { return; }
 
-                    string name = string.Format("{0} | {1,30} | {2}", Helper.GetFormattedDateTime(true),
+                    string line = string.Format("{0} | {1,30} | {2}", Helper.GetFormattedDateTime(true),
                          Helper.Truncate(function, 30), text);
 
                     switch (_traceMode) {
                         case TRACE_MODE.OUTPUT_WINDOW:
-                            System.Diagnostics.Trace.WriteLine(name);
+                            System.Diagnostics.Trace.WriteLine(line);
                             break;
                         case TRACE_MODE.LOG_FILE:
-                            name += "\r\n";
-                            byte[] aux = Helper.StringToByteArray(name);
+                            line += "\r\n";
+                            byte[] lineBytes = Helper.StringToByteArray(line);
                             using (FileStream fs = new FileStream(_logFilePath, FileMode.Append, FileAccess.Write)) {
-                                fs.Write(aux, 0, aux.Length);
+                                fs.Write(lineBytes, 0, lineBytes.Length);
                             }
                             break;
                         case TRACE_MODE.EVENT_VIEWER_LOG:
-                            System.Diagnostics.EventLog.WriteEntry(GarneVio.Resources.ResellerResources.Instance.Title, name,
+                            System.Diagnostics.EventLog.WriteEntry(GarneVio.Resources.ResellerResources.Instance.Title, line,
                                  System.Diagnostics.EventLogEntryType.Information);
                             break;
                         default:
