@@ -543,11 +543,11 @@ namespace GarneVio.Plugins.MAPI
                 // NAME_FORMAT, whose zeros are digit placeholders. The first store becomes
                 // 000-000-001 and the third 000-000-003; a count of 1234 gives 000-001-234.
                 // Numbers stay unique only while no store element is removed from the file.
-                string auxName = string.Format("{0:" + NAME_FORMAT + "}", root.ChildNodes.Count);
-                Global.CreateAttribute(nStore, "FolderName", auxName);
+                string folderName = string.Format("{0:" + NAME_FORMAT + "}", root.ChildNodes.Count);
+                Global.CreateAttribute(nStore, "FolderName", folderName);
                 update = true;
 
-                Global.CreateAttribute(store, "FolderName", auxName);
+                Global.CreateAttribute(store, "FolderName", folderName);
             }
 
             // The file is rewritten only when a store was added. Runs that only reuse known stores
@@ -619,8 +619,8 @@ namespace GarneVio.Plugins.MAPI
                 m33w.Logon(parentNode.ServerName);
 
                 FOLDER folder = m33w.FoldersEnumerate(parentNode.StoreID, parentNode.ID, true);
-                foreach (FOLDER folder2 in folder.Folders) {
-                    MAPIFolderNode node = new MAPIFolderNode(folder2);
+                foreach (FOLDER subfolder in folder.Folders) {
+                    MAPIFolderNode node = new MAPIFolderNode(subfolder);
                     TreeNode tnn = node.AddNode(parentFolderTn, true);
 
                     FOLDER_INFO folderInfo = m33w.FolderQuery(node.ID, node.StoreID);
@@ -887,7 +887,7 @@ namespace GarneVio.Plugins.MAPI
                 // Unchecked nodes contribute only through their children. An unchecked mailbox
                 // holding one checked folder counts 1, and an unchecked node without children
                 // counts 0.
-                foreach (XmlNode nd in node.ChildNodes) { count = count + NodeGetItemsCount(nd, m33w); }
+                foreach (XmlNode child in node.ChildNodes) { count = count + NodeGetItemsCount(child, m33w); }
             }
             return count;
         }
@@ -1361,12 +1361,12 @@ namespace GarneVio.Plugins.MAPI
                     foreach (SERVER server in servers) {
                         m33w.Logon(server.Name);
                         serverNode = new MAPIServerNode(server);
-                        TreeNode nd = serverNode.AddNode(root, true);
+                        TreeNode serverTreeNode = serverNode.AddNode(root, true);
                         si = m33w.ServerQuery();
                         if (si.IsContainer) {
                             serverNode.StoresCount = si.StoresCount;
                             dummyNode = new MAPIDummyNode();
-                            dummyNode.AddNode(nd, true);
+                            dummyNode.AddNode(serverTreeNode, true);
                         }
                     }
                     m33w.Uninitialize();
@@ -1412,12 +1412,12 @@ namespace GarneVio.Plugins.MAPI
                     foreach (SERVER server in servers) {
                         m33w.Logon(server.Name);
                         serverNode = new MAPIServerNode(server);
-                        TreeNode nd = serverNode.AddNode(root, true);
+                        TreeNode serverTreeNode = serverNode.AddNode(root, true);
                         si = m33w.ServerQuery();
                         if (si.IsContainer) {
                             serverNode.StoresCount = si.StoresCount;
                             dummyNode = new MAPIDummyNode();
-                            dummyNode.AddNode(nd, true);
+                            dummyNode.AddNode(serverTreeNode, true);
                         }
                     }
                     m33w.Uninitialize();
