@@ -410,7 +410,7 @@ namespace GarneVio.Plugins.ExchangeServer
         {
             get 
             {
-                return (flags & 16) > 0;
+                return (flags & (int)DatabaseFlags.BACKUPABLE) > 0;
             }
         }
 
