@@ -138,9 +138,9 @@ namespace GarneVio.Plugins.ExchangeServer
                     root.Nodes.Add(node);             
             }
 
-            foreach (ESERegisteredApplication eru in Applications)
-                if (eru.ExchangeHost.Equals(System.Environment.MachineName))
-                    eru.GetBackupItems(ref node);
+            foreach (ESERegisteredApplication application in Applications)
+                if (application.ExchangeHost.Equals(System.Environment.MachineName))
+                    application.GetBackupItems(ref node);
 
             if (this.Child != null)
                 this.Child.GetBackupItems(ref node, false);
@@ -156,9 +156,9 @@ namespace GarneVio.Plugins.ExchangeServer
         return this;
       }
 
-      foreach (ESERegisteredApplication eru in Applications)
+      foreach (ESERegisteredApplication application in Applications)
       {
-        object obj = eru.Locate(fullpath);
+        object obj = application.Locate(fullpath);
         if (obj != null)
         {
           return obj;
@@ -187,8 +187,8 @@ namespace GarneVio.Plugins.ExchangeServer
     public ArrayList GetStorageGroups(bool returnChildrenOnly)
     {
       ArrayList alReturn = new ArrayList();
-      foreach (ESERegisteredApplication eru in Applications)
-        alReturn.AddRange(eru.Storagegroups);
+      foreach (ESERegisteredApplication application in Applications)
+        alReturn.AddRange(application.Storagegroups);
 
         if (Child != null)
             alReturn.AddRange(Child.GetStorageGroups());
@@ -697,9 +697,9 @@ namespace GarneVio.Plugins.ExchangeServer
             if (fullpath.Equals(this.FullPath))
                 return this;
 
-            foreach (ESEDatabaseBackupInfo eru in Databases)
+            foreach (ESEDatabaseBackupInfo database in Databases)
             {
-                object obj = eru.Locate(fullpath);
+                object obj = database.Locate(fullpath);
                 if (obj != null)
                     return obj;
             }
