@@ -912,9 +912,7 @@ namespace GarneVio.Plugins.ExchangeServer
                 // Deserialize config from specified file..
                 IFormatter f = new BinaryFormatter();
 
-                ESEDatabaseBackupInfo obj = f.Deserialize(stream) as ESEDatabaseBackupInfo;
-
-                return obj;
+                return f.Deserialize(stream) as ESEDatabaseBackupInfo;
             }
             catch (Exception e)
             {
@@ -1253,9 +1251,7 @@ namespace GarneVio.Plugins.ExchangeServer
         {
             DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Trace, new object[] { }, "Thread name: " + Thread.CurrentThread.Name);
 
-            int rCode = this.ESEHelper.BackupTruncateLogFiles();
-
-            return rCode;
+            return this.ESEHelper.BackupTruncateLogFiles();
         }
         #endregion
         #region backupinterface
@@ -1883,9 +1879,7 @@ namespace GarneVio.Plugins.ExchangeServer
         {
             DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Trace, new object[] { iconPtr, index }, "Thread name: " + Thread.CurrentThread.Name);
 
-            ESEIconDescription icon = new ESEIconDescription();
-
-            return icon;
+            return new ESEIconDescription();
         }
 
         unsafe private string GetMessage(int HResult)
