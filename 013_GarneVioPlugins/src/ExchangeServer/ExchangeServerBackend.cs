@@ -1468,7 +1468,7 @@ namespace GarneVio.Plugins.ExchangeServer
             DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Trace, new object[] { database, files, isLogFile }, "Thread name: " + Thread.CurrentThread.Name);
 
             int hr;
-            int hr2;
+            int readResult;
             ArrayList processedFiles = new ArrayList();
 
             bool starting_log_file_found = false;
@@ -1520,28 +1520,28 @@ namespace GarneVio.Plugins.ExchangeServer
 
                     if (hr == S_OK)
                     {
-                        hr2 = forceonefullbackup ? this.BackupReadFile(outputFile) : this.BackupReadDummyFile();
-                        int hr3 = this.BackupCloseFile();
+                        readResult = forceonefullbackup ? this.BackupReadFile(outputFile) : this.BackupReadDummyFile();
+                        int closeResult = this.BackupCloseFile();
 
-                        if (hr2 != S_OK)
+                        if (readResult != S_OK)
                         {
                             string error = String.Format(
                                                         "There was a error while reading the exchange backup file. Exchange reported the folowing error: '{0}'.\r\nThe file to be read is: '{1}'",
-                                                        this.GetMessage(hr2), stream);
+                                                        this.GetMessage(readResult), stream);
 
                             DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Trace, new object[] { }, "Thread name: " + Thread.CurrentThread.Name + " " + error);
                             throw new ExchangeException(error);
                         }
-                        if (hr3 != S_OK)
+                        if (closeResult != S_OK)
                         {
                             string error = String.Format(
                                 "There was a error while closing the exchange backup file. Exchange reported the folowing error: '{0}'.\r\nThe file to closed is: '{1}'",
-                                this.GetMessage(hr3), stream);
+                                this.GetMessage(closeResult), stream);
 
                             DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Trace, new object[] { }, "Thread name: " + Thread.CurrentThread.Name + " " + error);
                             throw new ExchangeException(error);
                         }
-                        if ((S_OK == hr3) && (S_OK == hr2))
+                        if ((S_OK == closeResult) && (S_OK == readResult))
                         {
                             if (forceonefullbackup)
                             {
