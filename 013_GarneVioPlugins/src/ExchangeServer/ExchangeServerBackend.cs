@@ -1305,18 +1305,18 @@ namespace GarneVio.Plugins.ExchangeServer
             return result;
         }
 
-        public bool InitializeStoreBackup(ESEBackupInfo storeagegroup)
+        public bool InitializeStoreBackup(ESEBackupInfo storageGroup)
         {
-            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Trace, new object[] { storeagegroup }, "Thread name: " + Thread.CurrentThread.Name
-                + string.Format("\r\nExchange server: '{0}'\r\nExchange storage group: '{1}'", storeagegroup.ExchangeHost, storeagegroup.Name));
+            DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Trace, new object[] { storageGroup }, "Thread name: " + Thread.CurrentThread.Name
+                + string.Format("\r\nExchange server: '{0}'\r\nExchange storage group: '{1}'", storageGroup.ExchangeHost, storageGroup.Name));
 
             int hr;
 
             BackupType type = BackupType.FULL;
-            if (storeagegroup.BackupMethod == PluginBackupMethod.DIFFERENTIAL)
+            if (storageGroup.BackupMethod == PluginBackupMethod.DIFFERENTIAL)
                 type = BackupType.LOGS_ONLY;
 
-            hr = this.BackupSetup(storeagegroup, type);
+            hr = this.BackupSetup(storageGroup, type);
 
             if (hr == F_MISSING_FULL_BACKUP ||
                 hr == F_MISSING_BACKUP_FILES ||
@@ -1334,40 +1334,40 @@ namespace GarneVio.Plugins.ExchangeServer
                 string error = String.Format(
                                         "Backup setup storage group ({1}) has failed. " +
                                         "Exchange reported the folowing error: '{0}'",
-                                            this.GetMessage(hr), storeagegroup.Name);
+                                            this.GetMessage(hr), storageGroup.Name);
 
-                DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Trace, new object[] { storeagegroup }, "Thread name: " + Thread.CurrentThread.Name + " "+ error);
+                DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Trace, new object[] { storageGroup }, "Thread name: " + Thread.CurrentThread.Name + " "+ error);
                 throw new ExchangeException(error);
             }
             return true;
         }
 
-        public void FinalizeStoreBackup(bool successfull, ESEBackupInfo storeagegroup)
+        public void FinalizeStoreBackup(bool successfull, ESEBackupInfo storageGroup)
         {
             DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Trace, new object[] { successfull }, "Thread name: " + Thread.CurrentThread.Name);
 
             Int32 hr = S_OK;
 
             // truncate logfiles if asked to do it..
-            if (successfull && (storeagegroup.BackupMethod == PluginBackupMethod.FULL ||
-                storeagegroup.BackupMethod == PluginBackupMethod.INCREMENTAL))
+            if (successfull && (storageGroup.BackupMethod == PluginBackupMethod.FULL ||
+                storageGroup.BackupMethod == PluginBackupMethod.INCREMENTAL))
             {
                 // Get log list.
-                ArrayList _truncateLogFileNames = this.GetTruncateLogFiles();
+                ArrayList truncateLogFileNames = this.GetTruncateLogFiles();
 
                 // Truncate logfiles if any..
-                if (_truncateLogFileNames != null && _truncateLogFileNames.Count > 0)
+                if (truncateLogFileNames != null && truncateLogFileNames.Count > 0)
                 {
-                    storeagegroup.TruncateFiles = _truncateLogFileNames;
+                    storageGroup.TruncateFiles = truncateLogFileNames;
                     hr = this.TruncateLogFiles();
 
                     if (hr != S_OK)
                     {
                         string error = string.Format(
                                                 "Backup finalize storage group ({1}) has failed during truncation of the log files with the folowing message: '{0}'",
-                                                this.GetMessage(hr), storeagegroup.Name);
+                                                this.GetMessage(hr), storageGroup.Name);
 
-                        DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Trace, new object[] { storeagegroup }, "Thread name: " + Thread.CurrentThread.Name + " " + error);
+                        DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Trace, new object[] { storageGroup }, "Thread name: " + Thread.CurrentThread.Name + " " + error);
                         throw new ExchangeException(error);
                     }
                 }
