@@ -440,7 +440,7 @@ namespace GarneVio.Plugins.ExchangeServer
             return new TreeNode();
         }
 
-        public ArrayList GetStoreageGroups(string fullpath)
+        public ArrayList GetStorageGroups(string fullpath)
         {
             DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Trace, new object[] { fullpath }, "Thread name: " + Thread.CurrentThread.Name);
 
