@@ -254,9 +254,9 @@ namespace GarneVio.Plugins.ExchangeServer
             string dePath = string.Format("LDAP://{0}", domainName);
             string LDAPBase = null;
             // If this fails because it cannot access "distinguishedName"
-            using (DirectoryEntry deRootExchange1 = new DirectoryEntry(dePath))
+            using (DirectoryEntry domainRoot = new DirectoryEntry(dePath))
             {
-                Object objLDAPBase = deRootExchange1.Properties["distinguishedName"][0];
+                Object objLDAPBase = domainRoot.Properties["distinguishedName"][0];
                 LDAPBase = (string)objLDAPBase;
             }
 
@@ -265,20 +265,20 @@ namespace GarneVio.Plugins.ExchangeServer
 
             using (DirectoryEntry deRootExchange = new DirectoryEntry(dePath))
             {
-                using (DirectorySearcher dsDomainControllers = new DirectorySearcher(deRootExchange))
+                using (DirectorySearcher storageGroupSearcher = new DirectorySearcher(deRootExchange))
                 {
-                    dsDomainControllers.PropertiesToLoad.Add("canonicalName");
-                    dsDomainControllers.PropertiesToLoad.Add("msExchESEParamCircularLog");
+                    storageGroupSearcher.PropertiesToLoad.Add("canonicalName");
+                    storageGroupSearcher.PropertiesToLoad.Add("msExchESEParamCircularLog");
 
-                    dsDomainControllers.Filter = "(objectClass=msExchStorageGroup)";
-                    using (SearchResultCollection src = dsDomainControllers.FindAll())
+                    storageGroupSearcher.Filter = "(objectClass=msExchStorageGroup)";
+                    using (SearchResultCollection storageGroups = storageGroupSearcher.FindAll())
                     {
-                        for (int i = 0; i < src.Count; i++)
+                        for (int i = 0; i < storageGroups.Count; i++)
                         {
-                            string SGName = src[i].Properties["canonicalName"][0].ToString();
+                            string SGName = storageGroups[i].Properties["canonicalName"][0].ToString();
                             if (SGName.EndsWith("/" + Environment.MachineName + "/InformationStore/" + storageGroupName))
                             {
-                                circularlogging = (((int)src[i].Properties["msExchESEParamCircularLog"][0] == 0) ? false : true);
+                                circularlogging = (((int)storageGroups[i].Properties["msExchESEParamCircularLog"][0] == 0) ? false : true);
                                 break;
                             }
                         }
