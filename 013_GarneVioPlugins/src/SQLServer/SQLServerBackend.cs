@@ -525,15 +525,15 @@ namespace GarneVio.Plugins.SQLServer
                 if (RestoreConfigs.Count < 2)
                     return false;
                 
-                SQLServerDatabase dbdiff = RestoreConfigs[1] as SQLServerDatabase;
+                SQLServerDatabase fullDatabase = RestoreConfigs[1] as SQLServerDatabase;
 
-                dbdiff.DoMove = true;
-                dbdiff.RestoreName = newDatabaseName;
+                fullDatabase.DoMove = true;
+                fullDatabase.RestoreName = newDatabaseName;
 
-                if (dbdiff.Differential)
+                if (fullDatabase.Differential)
                     return false;
                 
-                return DoRestoreFULLDIFF(dbdiff, db);
+                return DoRestoreFULLDIFF(fullDatabase, db);
             }
 			return false;
 		}
