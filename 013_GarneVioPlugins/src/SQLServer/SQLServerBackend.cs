@@ -962,7 +962,7 @@ namespace GarneVio.Plugins.SQLServer
 
         private const string Copy = "_copy";
         private const string CopyWithBracket = "_copy(";
-	    private const string NumarableCopy = "_copy({0})";
+	    private const string NumberedCopy = "_copy({0})";
 
 	    public static string GetOriginalDataBaseName(string databaseName)
 	    {
@@ -989,11 +989,11 @@ namespace GarneVio.Plugins.SQLServer
                         int startIndex = databaseName.IndexOf(Copy) + Copy.Length + 1; // for bracket
                         string indexStr = databaseName.Substring(startIndex, databaseName.Length - startIndex);
                         int index = Convert.ToInt32(indexStr.Remove(indexStr.Length - 1));
-                        newDatabaseName = String.Format(databaseNameWithoutCopy + NumarableCopy, index + 1);
+                        newDatabaseName = String.Format(databaseNameWithoutCopy + NumberedCopy, index + 1);
                     }
                     else
                     {
-                        newDatabaseName = String.Format(databaseNameWithoutCopy + NumarableCopy, 1);
+                        newDatabaseName = String.Format(databaseNameWithoutCopy + NumberedCopy, 1);
                     }
                 }
                 else
