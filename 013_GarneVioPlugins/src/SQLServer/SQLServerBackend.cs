@@ -1261,8 +1261,8 @@ namespace GarneVio.Plugins.SQLServer
 		    int major = 0;
 		    int minor = 0;
 
-			string dbname = "error";
-			string versionLocation = "";
+			string productName = "error";
+			string versionSuffix = "";
 			
 			try {
 				// eg. 9.0.3042
@@ -1276,30 +1276,30 @@ namespace GarneVio.Plugins.SQLServer
 			
 			switch (major)
 			{
-				case 8: dbname = "MS SQL Server 2000";
+				case 8: productName = "MS SQL Server 2000";
 					break;
-				case 9: dbname = "MS SQL Server 2005";
+				case 9: productName = "MS SQL Server 2005";
 					break;
-				case 10: dbname = "MS SQL Server 2008";
+				case 10: productName = "MS SQL Server 2008";
 					break;
-				case 11: dbname = "MS SQL Server 2012";
+				case 11: productName = "MS SQL Server 2012";
 					break;
-				case 0: dbname = "Unknown SQL";
+				case 0: productName = "Unknown SQL";
 					break;
-				default: dbname = "MS SQL Server "+major;
+				default: productName = "MS SQL Server "+major;
 					break;
 			}
 			
 			if (minor == 50)
 			{
 				if (major > 6) {
-					versionLocation = " R2";
+					versionSuffix = " R2";
 				} else {
-					versionLocation = ".50";
+					versionSuffix = ".50";
 				}
 			}
 			
-			return dbname+versionLocation;
+			return productName+versionSuffix;
 		}
 	}
 }
