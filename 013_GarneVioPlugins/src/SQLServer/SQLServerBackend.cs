@@ -189,7 +189,7 @@ namespace GarneVio.Plugins.SQLServer
 
 		public PluginConfig GetConfig()
 		{
-			SQLServerConfig c = new SQLServerConfig {
+			return new SQLServerConfig {
 				HostName = SqlHost,
 				UserName = SqlUserId,
 				UserPass = SqlUserPass,
@@ -198,8 +198,6 @@ namespace GarneVio.Plugins.SQLServer
 				Active = SqlActive,
 				UseIntegratedSecurity = SqlUseIntegratedSecurity
 			};
-			
-			return c;
 		}
 
 		public  bool Initialize(PluginConfig config)
@@ -278,9 +276,7 @@ namespace GarneVio.Plugins.SQLServer
 
 		public TreeNode GetRestoreItems()
 		{
-			TreeNode	top = null;
-			
-			return top;
+			return null;
 		}
 		#endregion
 
@@ -702,8 +698,7 @@ namespace GarneVio.Plugins.SQLServer
 			{
 				IFormatter formatter = new BinaryFormatter();
 				formatter.Binder = new SqlServerDatabaseSerializationBinder();
-				SQLServerDatabase obj = formatter.Deserialize(stream) as SQLServerDatabase;
-				return obj;
+				return formatter.Deserialize(stream) as SQLServerDatabase;
 			}
 			catch (Exception e)
 			{

@@ -480,9 +480,7 @@ namespace GarneVio.Plugins.SQLServer
         
         public string RenderSerializedFileName()
         {
-            string fullpath = Client.Shared.SystemCore.Win32.Win32Helper.MapPath(this.TempLocation, GetDatabaseSerializedFileName(this.TempFile));
-            
-            return fullpath;
+            return Client.Shared.SystemCore.Win32.Win32Helper.MapPath(this.TempLocation, GetDatabaseSerializedFileName(this.TempFile));
         }
 
         public static string GetDatabaseSerializedFileName(string databaseName)
