@@ -490,8 +490,8 @@ namespace GarneVio.Plugins.SQLServer
 
         public string RenderTempFileName()
         {
-            string diff = (this.Differential ? ".diff" : ".full");
-            return "sql." + this.Name + diff;
+            string methodSuffix = (this.Differential ? ".diff" : ".full");
+            return "sql." + this.Name + methodSuffix;
         }
 
 		/// <summary>
