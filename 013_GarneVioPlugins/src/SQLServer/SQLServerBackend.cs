@@ -823,7 +823,7 @@ namespace GarneVio.Plugins.SQLServer
 					SQLServerDatabase database = new SQLServerDatabase();
 					database.Name = reader.GetString(0);
 					database.FullPath = "\\" + ServerPath + @"\" + reader.GetString(0);
-					database.Size = (long)reader.GetInt32(1) * 1024L;
+					database.Size = reader.GetInt32(1) * 1024L;
 					database.Server = ServerName;
 
 					Databases.Add(database);
