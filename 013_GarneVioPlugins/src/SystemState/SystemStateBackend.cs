@@ -372,8 +372,8 @@ namespace GarneVio.Plugins.SystemState
             ArrayList backupFiles = new ArrayList();
             SystemStateBackend systemstate = item as SystemStateBackend;
 
-            bool backupSystemStateSunccess = systemstate.Backup();
-            if (!backupSystemStateSunccess)
+            bool backupSucceeded = systemstate.Backup();
+            if (!backupSucceeded)
             {
 				if (this.NUnitTesting)
 				{
