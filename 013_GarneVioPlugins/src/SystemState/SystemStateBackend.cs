@@ -509,9 +509,7 @@ namespace GarneVio.Plugins.SystemState
             try
             {
                 IFormatter formatter = new BinaryFormatter();
-                SystemStateBackend systemstate = formatter.Deserialize(stream) as SystemStateBackend;
-
-                return systemstate;
+                return formatter.Deserialize(stream) as SystemStateBackend;
             }
             catch
             {
