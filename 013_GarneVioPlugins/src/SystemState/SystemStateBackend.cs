@@ -569,21 +569,21 @@ namespace GarneVio.Plugins.SystemState
                 // that ntbackup may have a corrupt bkf or not be comprehensive.  We want to 
                 // check the event logs for an indication of success or failure, and we do
                 // that by scanning the last 200 entries of the Application log.
-                EventLog mylog = new EventLog();
-                mylog.Log = "Application";
-				for (int index = mylog.Entries.Count - 1; 
-					 index >= mylog.Entries.Count - 200 &&
+                EventLog applicationLog = new EventLog();
+                applicationLog.Log = "Application";
+				for (int index = applicationLog.Entries.Count - 1; 
+					 index >= applicationLog.Entries.Count - 200 &&
 					 index >= 0; index--) {
 
-					EventLogEntry NTBackupEntry = mylog.Entries[index];
+					EventLogEntry entry = applicationLog.Entries[index];
 
-					if (NTBackupEntry.Source.Equals("NTBackup")) {
+					if (entry.Source.Equals("NTBackup")) {
 						// Event 8019 indicates something about "ntbackup completed"
 						// Event 8001 indicates successful backup of system state
-						if (NTBackupEntry.EventID == 8019 || NTBackupEntry.EventID == 8001) {
+						if (entry.EventID == 8019 || entry.EventID == 8001) {
 							// this section ifs the evetn is not an error, then we know
 							// NTBackup was successful
-							if (EventLogEntryType.Error != NTBackupEntry.EntryType) {
+							if (EventLogEntryType.Error != entry.EntryType) {
 								// NTBackup succeeded
 								break;
 							}
