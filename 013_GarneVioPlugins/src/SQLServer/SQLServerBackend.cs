@@ -167,18 +167,18 @@ namespace GarneVio.Plugins.SQLServer
 
 		public bool LoadConfig(PluginConfig cfg)
 		{
-			SQLServerConfig c = cfg as SQLServerConfig;
+			SQLServerConfig sqlConfig = cfg as SQLServerConfig;
 			
-			if (c == null)
+			if (sqlConfig == null)
 				return false;
 			
-			ServerName = c.ServerName;
-			SqlHost = c.HostName;
-			SqlUserId = c.UserName;
-			SqlUserPass = c.UserPass;
-			SqlActive = c.Active;
-			SqlUseIntegratedSecurity = c.UseIntegratedSecurity;
-			tempLocation = c.TempDir;
+			ServerName = sqlConfig.ServerName;
+			SqlHost = sqlConfig.HostName;
+			SqlUserId = sqlConfig.UserName;
+			SqlUserPass = sqlConfig.UserPass;
+			SqlActive = sqlConfig.Active;
+			SqlUseIntegratedSecurity = sqlConfig.UseIntegratedSecurity;
+			tempLocation = sqlConfig.TempDir;
 
 			Text = ServerPath;
 			FullPath = "\\" + Text;
@@ -252,10 +252,10 @@ namespace GarneVio.Plugins.SQLServer
 								db.Type = PluginBackupItemType.SQLDatabase;
 								db.Length = db.Size;
 
-								TreeNode	t = new TreeNode(db.Text);
-								t.Tag = db;
+								TreeNode	databaseNode = new TreeNode(db.Text);
+								databaseNode.Tag = db;
 
-								top.Nodes.Add(t);
+								top.Nodes.Add(databaseNode);
 							}
 						}
 					}
