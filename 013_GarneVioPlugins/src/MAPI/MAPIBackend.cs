@@ -586,15 +586,15 @@ namespace GarneVio.Plugins.MAPI
                 MAILBOX_STORE_INFO msi = m33w.MailboxStoreQuery();
                 
                 MAPIMailboxStoreNode node = new MAPIMailboxStoreNode(msi);
-                TreeNode tnn = node.AddNode(serverTn, true);
+                TreeNode newTreeNode = node.AddNode(serverTn, true);
 
                 // A placeholder MAPIDummyNode is added only under a mounted container store. A
                 // tree node with a child shows as expandable, so stores without one appear as
                 // leaves.
                 if (msi.IsMounted && msi.IsContainer) {
                     node.MailboxesCount = msi.MailboxesCount;
-                    MAPIDummyNode dn = new MAPIDummyNode();
-                    dn.AddNode(tnn, true);
+                    MAPIDummyNode dummyNode = new MAPIDummyNode();
+                    dummyNode.AddNode(newTreeNode, true);
                 }
                 
                 m33w.Uninitialize();
@@ -621,7 +621,7 @@ namespace GarneVio.Plugins.MAPI
                 FOLDER folder = m33w.FoldersEnumerate(parentNode.StoreID, parentNode.ID, true);
                 foreach (FOLDER subfolder in folder.Folders) {
                     MAPIFolderNode node = new MAPIFolderNode(subfolder);
-                    TreeNode tnn = node.AddNode(parentFolderTn, true);
+                    TreeNode newTreeNode = node.AddNode(parentFolderTn, true);
 
                     FOLDER_INFO folderInfo = m33w.FolderQuery(node.ID, node.StoreID);
                     // Counts are filled in, and a placeholder child added, only for container
@@ -631,8 +631,8 @@ namespace GarneVio.Plugins.MAPI
                         node.MessagesCount = folderInfo.MessagesCount;
                         node.TotalItemsCount = folderInfo.TotalItemsCount;
 
-                        MAPIDummyNode dn = new MAPIDummyNode();
-                        dn.AddNode(tnn, true);
+                        MAPIDummyNode dummyNode = new MAPIDummyNode();
+                        dummyNode.AddNode(newTreeNode, true);
                     }
                 }
                 // Messages stored directly in the expanded folder are appended after all its
@@ -726,7 +726,7 @@ namespace GarneVio.Plugins.MAPI
                     PUBLIC_FOLDER_STORE pfStore = m33w.PublicFolderStoreGet();
                     foreach (FOLDER folder in pfStore.Folders) {
                         MAPIPublicFolderNode node = new MAPIPublicFolderNode(folder);
-                        TreeNode tnn = node.AddNode(publicFolderStoreTn, true);
+                        TreeNode newTreeNode = node.AddNode(publicFolderStoreTn, true);
 
                         FOLDER_INFO folderInfo = m33w.FolderQuery(node.ID, node.StoreID);
                         if (folderInfo.IsContainer) {
@@ -734,8 +734,8 @@ namespace GarneVio.Plugins.MAPI
                             node.MessagesCount = folderInfo.MessagesCount;
                             node.TotalItemsCount = folderInfo.TotalItemsCount;
 
-                            MAPIDummyNode dn = new MAPIDummyNode();
-                            dn.AddNode(tnn, true);
+                            MAPIDummyNode dummyNode = new MAPIDummyNode();
+                            dummyNode.AddNode(newTreeNode, true);
                         }
                     }
                     if (pfStore.HasMessages) { AddMessageNodes(pfStore.Messages, publicFolderStoreTn); }
