@@ -334,24 +334,24 @@ namespace GarneVio.Client.Facade.Options
                 this.sqlServers.AddRange(RemoteServiceSettings.Settings.SqlServers);
             }
             // A missing key, or a key without an InstalledInstances string array, is skipped.
-            List<string> list = new List<string> { @"SOFTWARE\Microsoft\Microsoft SQL Server", @"SOFTWARE\Wow6432Node\Microsoft\Microsoft SQL Server" };
-            foreach (string str in list)
+            List<string> registryKeyPaths = new List<string> { @"SOFTWARE\Microsoft\Microsoft SQL Server", @"SOFTWARE\Wow6432Node\Microsoft\Microsoft SQL Server" };
+            foreach (string keyPath in registryKeyPaths)
             {
-                Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(str);
+                Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(keyPath);
                 if (key != null)
                 {
-                    string[] strArray = (string[])key.GetValue("InstalledInstances");
-                    if ((strArray != null) && (strArray.Length > 0))
+                    string[] instanceNames = (string[])key.GetValue("InstalledInstances");
+                    if ((instanceNames != null) && (instanceNames.Length > 0))
                     {
-                        foreach (string str2 in strArray)
+                        foreach (string instanceName in instanceNames)
                         {
-                            GarneVio.Entities.Settings.SqlServerSettings settings = FindSqlInstanceInServiceSettings(this.sqlServers, str2);
+                            GarneVio.Entities.Settings.SqlServerSettings settings = FindSqlInstanceInServiceSettings(this.sqlServers, instanceName);
                             // An unknown instance gets a new entry named machine\instance. A saved
                             // entry marked WindowsCluster that is found locally becomes LocalNode,
                             // so the RemoveAll below keeps it.
                             if (settings == null)
                             {
-                                string sqlServerName = Path.Combine(Environment.MachineName, str2);
+                                string sqlServerName = Path.Combine(Environment.MachineName, instanceName);
                                 this.sqlServers.Add(new GarneVio.Entities.Settings.SqlServerSettings(sqlServerName));
                             }
                             else if (settings.Type == GarneVio.Entities.Settings.SqlServerType.WindowsCluster)
@@ -436,23 +436,23 @@ namespace GarneVio.Client.Facade.Options
         /// </summary>
         private void SetCheckedListBoxCheckAllStatus()
         {
-            bool flag = false;
-            bool flag2 = false;
-            foreach (GarneVio.Entities.Settings.SqlServerSettings obj2 in this.lstSqlServer.Items)
+            bool anyChecked = false;
+            bool anyUnchecked = false;
+            foreach (GarneVio.Entities.Settings.SqlServerSettings server in this.lstSqlServer.Items)
             {
-                if (obj2.IsChecked)
+                if (server.IsChecked)
                 {
-                    flag = true;
+                    anyChecked = true;
                 }
                 else
                 {
-                    flag2 = true;
+                    anyUnchecked = true;
                 }
             }
-            if (flag)
+            if (anyChecked)
             {
                 this.lstCheckAll.SetItemCheckState(0, sysForms.CheckState.Checked);
-                if (flag2)
+                if (anyUnchecked)
                 {
                     this.lstCheckAll.SetItemCheckState(0, sysForms.CheckState.Indeterminate);
                 }
