@@ -230,16 +230,16 @@ namespace GarneVio.Service
                     BaasClient = GetBaasClient(borisReference, userInfo, computerInfoEx, ref login, ref password, secretKey);
 
                     RetryProcessHelper.LogMessage("Getting computer migration status");
-                    var computerName = BaasClient.GetComputerMigrationStatus();
-                    RetryProcessHelper.LogMessage(computerName.Name);
-                    RetryProcessHelper.LogMessage(computerName.MigrationStatus.ToString(CultureInfo.InvariantCulture));
+                    var migrationInfo = BaasClient.GetComputerMigrationStatus();
+                    RetryProcessHelper.LogMessage(migrationInfo.Name);
+                    RetryProcessHelper.LogMessage(migrationInfo.MigrationStatus.ToString(CultureInfo.InvariantCulture));
 
                     //Stop if status is not initial
-                    if (computerName.MigrationStatus != (int)MigrationStatus.Imported)
+                    if (migrationInfo.MigrationStatus != (int)MigrationStatus.Imported)
                     {
                         AlnotroLogging.Instance.Log = null;
                         RetryProcessHelper.LogMessage("Cleaning alnotro logs");
-                        throw new StatusNotImportedException(string.Format("Migration status {0} computer {1} ", (MigrationStatus)computerName.MigrationStatus, computerName.Name));
+                        throw new StatusNotImportedException(string.Format("Migration status {0} computer {1} ", (MigrationStatus)migrationInfo.MigrationStatus, migrationInfo.Name));
                     }
 
                     BaasClient.SetMigrationStatus(MigrationStatus.Migrating);
