@@ -524,28 +524,28 @@ namespace GarneVio.Service
 
         private void ValidateTcpPortsOpen(BaasClient baasClient)
         {
-            var tcpEndpoitns = baasClient.GetTcpEndpoints();
+            var tcpEndpoints = baasClient.GetTcpEndpoints();
             var builder = new StringBuilder();
             builder.AppendLine("Port requried: ");
-            foreach (var tcpEndpoitn in tcpEndpoitns)
+            foreach (var tcpEndpoint in tcpEndpoints)
             {
-                builder.AppendLine(string.Format("Name: {0}. Host: {1}. Port {2}", tcpEndpoitn.Name, tcpEndpoitn.Host, tcpEndpoitn.Port));
+                builder.AppendLine(string.Format("Name: {0}. Host: {1}. Port {2}", tcpEndpoint.Name, tcpEndpoint.Host, tcpEndpoint.Port));
             }
 
             LoggerService.LogInformation(builder.ToString());
             RetryProcessHelper.LogMessage(builder.ToString());
 
-            foreach (var tcpEndpoitn in tcpEndpoitns)
+            foreach (var tcpEndpoint in tcpEndpoints)
             {
-                if (!IsTcpPortReacheable(tcpEndpoitn.Host, tcpEndpoitn.Port))
+                if (!IsTcpPortReachable(tcpEndpoint.Host, tcpEndpoint.Port))
                 {
                     throw new ApplicationException(
-                        string.Format("Host: {0} {1} is not reachable", tcpEndpoitn.Host, tcpEndpoitn.Port));
+                        string.Format("Host: {0} {1} is not reachable", tcpEndpoint.Host, tcpEndpoint.Port));
                 }
             }
         }
 
-        private bool IsTcpPortReacheable(string host, int port)
+        private bool IsTcpPortReachable(string host, int port)
         {
             try
             {
