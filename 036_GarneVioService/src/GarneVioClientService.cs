@@ -839,8 +839,8 @@ namespace GarneVio.Service
         private void DoLoadSettings()
         {
 
-            var p = Process.GetCurrentProcess();
-            p.PriorityClass = ProcessPriorityClass.BelowNormal;
+            var currentProcess = Process.GetCurrentProcess();
+            currentProcess.PriorityClass = ProcessPriorityClass.BelowNormal;
 
             ServiceSettingsEngine.Instance.Load();
 
