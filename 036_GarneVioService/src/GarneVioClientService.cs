@@ -505,8 +505,7 @@ namespace GarneVio.Service
         {
             RetryProcessHelper.LogMessage(string.Format("GetBaasClient {0} {1}", borisUri, username));
             var possibleDnsValues = GetPossibleDnsValues();
-            var baasClient = BaasClient.CreateNewInstance(borisUri, username, password, baUserId, possibleDnsValues, computerId, computerName);
-            return baasClient;
+            return BaasClient.CreateNewInstance(borisUri, username, password, baUserId, possibleDnsValues, computerId, computerName);
         }
 
         private static List<string> GetPossibleDnsValues()
