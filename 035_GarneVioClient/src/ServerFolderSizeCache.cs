@@ -93,15 +93,15 @@ namespace GarneVio.Client
             return folderPath.Remove(folderPath.LastIndexOf("\\"));
         }
 
-        private void AddCalculationResults(string computerName, SerializableKeyValuePairOfstringlong[] calcualationResult)
+        private void AddCalculationResults(string computerName, SerializableKeyValuePairOfstringlong[] calculationResult)
         {
-            if (calcualationResult.Length > 0)
+            if (calculationResult.Length > 0)
             {
-                var parentFolderPath = GetParentFolderOrRemoveLastSlash(calcualationResult[calcualationResult.Length - 1].Key);
+                var parentFolderPath = GetParentFolderOrRemoveLastSlash(calculationResult[calculationResult.Length - 1].Key);
                 lock (cachedFoldersSize)
                 {
                     CleanCacheForFolderAndParentFolders(computerName + "\\" + parentFolderPath);
-                    foreach (var item in calcualationResult)
+                    foreach (var item in calculationResult)
                     {
                         var fullPath = computerName + "\\" + GetParentFolderOrRemoveLastSlash(item.Key);
                         if (cachedFoldersSize.ContainsKey(fullPath))
@@ -130,13 +130,13 @@ namespace GarneVio.Client
         {
             if (System.Threading.Monitor.TryEnter(syncRoot))
             {
-                var calcualationResult = new FolderSizeCalculationResult();
+                var calculationResult = new FolderSizeCalculationResult();
                 try
                 {
-                    calcualationResult = CommunicationService.Service.GetFolderSizeCalculationResult(computerName.ToString());
-                    if (calcualationResult.State == FolderSizeCalculationJobState.Finished)
+                    calculationResult = CommunicationService.Service.GetFolderSizeCalculationResult(computerName.ToString());
+                    if (calculationResult.State == FolderSizeCalculationJobState.Finished)
                     {
-                        AddCalculationResults((string)computerName, calcualationResult.Result);
+                        AddCalculationResults((string)computerName, calculationResult.Result);
                         if (FolderSizeCalculationFinished != null)
                         {
                             FolderSizeCalculationFinished(this, EventArgs.Empty);
@@ -149,7 +149,7 @@ namespace GarneVio.Client
                 }
                 finally
                 {
-                    if (calcualationResult.State != FolderSizeCalculationJobState.Received)
+                    if (calculationResult.State != FolderSizeCalculationJobState.Received)
                     {
                         FinalizeCalculation();
                     }
