@@ -870,9 +870,9 @@ namespace GarneVio.Client.Facade
             else if (maxSize < 1000.0)
                 maxSizeString = maxSize.ToString() + " MB";
             else if (maxSize < 1000000.0)
-                maxSizeString = ((double)maxSize / 1000.0).ToString() + " GB";
+                maxSizeString = (maxSize / 1000.0).ToString() + " GB";
             else
-                maxSizeString = ((double)maxSize / 1000000.0).ToString() + " TB";
+                maxSizeString = (maxSize / 1000000.0).ToString() + " TB";
             return maxSizeString;
         }
 
