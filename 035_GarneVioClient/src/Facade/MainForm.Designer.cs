@@ -1157,8 +1157,8 @@ namespace GarneVio.Client.Facade
 
                         if (e.KeyCode == System.Windows.Forms.Keys.F5)
                         {
-                            GarneVio.Client.Views.LocalSystemView temp = (GarneVio.Client.Views.LocalSystemView)Controller.GetViewInstance(Controller.ActiveView);
-                            temp.KeyF5Pressed();
+                            GarneVio.Client.Views.LocalSystemView localSystemView = (GarneVio.Client.Views.LocalSystemView)Controller.GetViewInstance(Controller.ActiveView);
+                            localSystemView.KeyF5Pressed();
                             e.Handled = true;
                         }
                         break;
@@ -1167,8 +1167,8 @@ namespace GarneVio.Client.Facade
 
                         if (e.KeyCode == System.Windows.Forms.Keys.F5)
                         {
-                            GarneVio.Client.Views.Main.SystemView temp1 = (GarneVio.Client.Views.Main.SystemView)Controller.GetViewInstance(Controller.ActiveView);
-                            temp1.KeyF5Pressed();
+                            GarneVio.Client.Views.Main.SystemView systemView = (GarneVio.Client.Views.Main.SystemView)Controller.GetViewInstance(Controller.ActiveView);
+                            systemView.KeyF5Pressed();
                             e.Handled = true;
 
                         }
