@@ -595,7 +595,7 @@ namespace GarneVio.Client.Facade
                 {
                     Monitor.Enter(this.updateProgressionSyncRoot, ref lockTaken);
 
-                    this.CloseUpdateProgressionDailog();
+                    this.CloseUpdateProgressionDialog();
                     ApplicationManager.Exit(true);
                 }
                 finally
@@ -613,7 +613,7 @@ namespace GarneVio.Client.Facade
                 {
                     Monitor.Enter(this.updateProgressionSyncRoot, ref lockTaken);
 
-                    this.CloseUpdateProgressionDailog();
+                    this.CloseUpdateProgressionDialog();
                     UpdateManager.StopClientStarter();
                 }
                 finally
@@ -758,7 +758,7 @@ namespace GarneVio.Client.Facade
             this.UpdateView();
         }
 
-        private void CloseUpdateProgressionDailog()
+        private void CloseUpdateProgressionDialog()
         {
             if (this.updateProgressionDlg != null)
             {
