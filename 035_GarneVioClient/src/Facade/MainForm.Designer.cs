@@ -780,10 +780,10 @@ namespace GarneVio.Client.Facade
 
         private void ConfirmBackupInThread(GarneVio.Business.Common.NotificationConstants.BackupRunAnswerData data)
         {
-            var startBakupWindow = new StartBackupWindow(GarneVio.Resources.ResellerResources.Instance, data.TaskName);
-            startBakupWindow.ShowDialog();
+            var startBackupWindow = new StartBackupWindow(GarneVio.Resources.ResellerResources.Instance, data.TaskName);
+            startBackupWindow.ShowDialog();
 
-            data.Answer = startBakupWindow.BackupRunAnswer;
+            data.Answer = startBackupWindow.BackupRunAnswer;
         }
 
         private void Dispose()
