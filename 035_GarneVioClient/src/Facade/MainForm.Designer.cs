@@ -129,7 +129,7 @@ namespace GarneVio.Client.Facade
             // tmrUpdate
             // 
             this.tmrUpdate.Interval = 65536;
-            this.tmrUpdate.Tick += new System.EventHandler(this.timer1_Tick);
+            this.tmrUpdate.Tick += new System.EventHandler(this.UpdateTimerTick);
             // 
             // pnlMain
             // 
@@ -806,7 +806,7 @@ namespace GarneVio.Client.Facade
                 /* load plugins once */
                 PluginsHelper.InitPlugins();
 
-                this.timer1_Tick(this.tmrUpdate, new EventArgs());
+                this.UpdateTimerTick(this.tmrUpdate, new EventArgs());
             }
             catch (Exception exception)
             {
@@ -1207,7 +1207,7 @@ namespace GarneVio.Client.Facade
             ActivateFromTray();
         }
 
-        private void timer1_Tick(object sender, EventArgs e)
+        private void UpdateTimerTick(object sender, EventArgs e)
         {
             if (this.tmrUpdate.Interval == 65536)
             {
