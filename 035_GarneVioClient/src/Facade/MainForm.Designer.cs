@@ -16,7 +16,7 @@ namespace GarneVio.Client.Facade
         private System.Windows.Forms.Timer tmrUpdate;
         public System.Windows.Forms.NotifyIcon NotifyIcon;
         private System.Windows.Forms.ContextMenu mnuTray;
-        private System.Windows.Forms.MenuItem mniItem7;
+        private System.Windows.Forms.MenuItem mniSeparator;
         private System.Windows.Forms.MenuItem mniShowHide;
         private System.Windows.Forms.MenuItem mniExit;
 
@@ -62,7 +62,7 @@ namespace GarneVio.Client.Facade
             this.components = new System.ComponentModel.Container();
             this.mnuTray = new System.Windows.Forms.ContextMenu();
             this.mniShowHide = new System.Windows.Forms.MenuItem();
-            this.mniItem7 = new System.Windows.Forms.MenuItem();
+            this.mniSeparator = new System.Windows.Forms.MenuItem();
             this.mniExit = new System.Windows.Forms.MenuItem();
             this.NotifyIcon = new System.Windows.Forms.NotifyIcon(this.components);
             this.tmrUpdate = new System.Windows.Forms.Timer(this.components);
@@ -97,7 +97,7 @@ namespace GarneVio.Client.Facade
             this.mnuTray.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] 
             {
 				this.mniShowHide,
-				this.mniItem7,
+				this.mniSeparator,
 				this.mniExit
 			});
             this.mnuTray.Popup += new System.EventHandler(this.TrayMenuPopup);
@@ -109,10 +109,10 @@ namespace GarneVio.Client.Facade
             this.mniShowHide.Text = "Show/Hide";
             this.mniShowHide.Click += new System.EventHandler(this.ShowHideMenuItem_Click);
             // 
-            // mniItem7
+            // mniSeparator
             // 
-            this.mniItem7.Index = 1;
-            this.mniItem7.Text = "-";
+            this.mniSeparator.Index = 1;
+            this.mniSeparator.Text = "-";
             // 
             // mniExit
             // 
