@@ -341,7 +341,7 @@ namespace GarneVio.Client.Facade
                 this.SetStyle(ControlStyles.DoubleBuffer | ControlStyles.AllPaintingInWmPaint, true);
                 InitializeComponent();
                 this.InitializeCustomControls();
-                this.SetBackupGroundColor();
+                this.SetBackgroundColor();
                 this.DoInitialize();
                 this.SetNotifyIcon();
                 this.SetTaskbarProgressState(Common.Aero.Interop.ThumbnailProgressState.Normal);
@@ -366,7 +366,7 @@ namespace GarneVio.Client.Facade
             }
         }
 
-        private void SetBackupGroundColor()
+        private void SetBackgroundColor()
         {
             this.pnlMain.BackColor = Style.MainFormColor;
             this.ViewsParent.BackColor = Style.MainFormColor;
