@@ -933,15 +933,15 @@ namespace GarneVio.Client.Facade
                 {
                     return;
                 }
-                int width = 0;
+                int tasksHeight = 0;
                 for (int i = 0; i < controlCount; i++)
                 {
                     if (this.pnlTasks.Controls[i] is GarneVio.Client.XPTaskBar.Expando)
                     {
-                        width += this.pnlTasks.Controls[i].Size.Height;
+                        tasksHeight += this.pnlTasks.Controls[i].Size.Height;
                     }
                 }
-                int diff = width - this.pnlTasks.Size.Height;
+                int diff = tasksHeight - this.pnlTasks.Size.Height;
                 if (diff > 0)
                 {
                     int newHeight = this.Height;
