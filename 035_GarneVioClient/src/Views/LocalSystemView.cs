@@ -97,9 +97,9 @@ namespace GarneVio.Client.Views
         /// CheckNonExistingResources, so once the user answers, later saves reuse that answer
         /// without asking again.
         /// </summary>
-        private MissResoucesResult missResourcesResult;
+        private MissResourcesResult missResourcesResult;
 
-        private enum MissResoucesResult { Undefined, Delete, Retain }
+        private enum MissResourcesResult { Undefined, Delete, Retain }
         /// <summary>
         /// A navigation request posted by the address box and consumed by CheckGoToFolderRequest on
         /// idle; null or empty means nothing is pending.
@@ -585,12 +585,12 @@ namespace GarneVio.Client.Views
             {
                 // The question appears only the first time missing items are found; after that the
                 // remembered answer is applied without prompting.
-                if (missResourcesResult == MissResoucesResult.Undefined)
+                if (missResourcesResult == MissResourcesResult.Undefined)
                 {
                     var showResult = MessageBox.Show(GarneVio.Resources.ResourceStrings.GetString("REMOVE_NONEXISTINGRESOURCES_QUERY"), GarneVio.Resources.ResellerResources.Instance.Title, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
-                    missResourcesResult = (showResult == DialogResult.Yes) ? MissResoucesResult.Delete : MissResoucesResult.Retain;
+                    missResourcesResult = (showResult == DialogResult.Yes) ? MissResourcesResult.Delete : MissResourcesResult.Retain;
                 }
-                if (missResourcesResult == MissResoucesResult.Delete)
+                if (missResourcesResult == MissResourcesResult.Delete)
                 {
                     var hasSystemStateChanges = false;
                     foreach (var item in nonExistingResources)
