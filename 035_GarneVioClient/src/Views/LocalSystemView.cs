@@ -516,9 +516,9 @@ namespace GarneVio.Client.Views
                 var element = new ClientMAPIResource(item);
                 task.PluginTask.Set("MAPIResources", ObjectSerializer.SerializeObject(element));
             }
-            foreach (string str in exchangeStoreResources)
+            foreach (string storeName in exchangeStoreResources)
             {
-                task.PluginTask.Set("ExchangeEseStores", ObjectSerializer.SerializeObject(str));
+                task.PluginTask.Set("ExchangeEseStores", ObjectSerializer.SerializeObject(storeName));
             }
 
             foreach (string item in sqlServerResources)
