@@ -363,12 +363,12 @@ namespace GarneVio.Client.Views
             // The list is rebuilt from scratch, so any selection is lost and must be restored by
             // the caller, as BeforeActivate does.
             TasksView.Items.Clear();
-            foreach (LogEvent l in ApplicationManager.Proxy.RemoteService.GetLogEvents())
+            foreach (LogEvent logEvent in ApplicationManager.Proxy.RemoteService.GetLogEvents())
             {
                 // The four visible columns take severity, short date, short time and message in
                 // header order; the two trailing subitems are empty strings.
-                ListViewItem lvi = new ListViewItem(new string[] { l.SeverityText, l.EventDate.ToShortDateString(), l.EventDate.ToShortTimeString(), l.Message, String.Empty, String.Empty });
-                switch (l.Severity)
+                ListViewItem lvi = new ListViewItem(new string[] { logEvent.SeverityText, logEvent.EventDate.ToShortDateString(), logEvent.EventDate.ToShortTimeString(), logEvent.Message, String.Empty, String.Empty });
+                switch (logEvent.Severity)
                 {
                     case Severity.Error:
                         lvi.ImageIndex = 3;
@@ -382,7 +382,7 @@ namespace GarneVio.Client.Views
                 }
                 // The event object is kept in Tag; details, delete, send and reselection all read
                 // it from there.
-                lvi.Tag = l;
+                lvi.Tag = logEvent;
                 TasksView.Items.Add(lvi);
             }
 
@@ -470,8 +470,8 @@ namespace GarneVio.Client.Views
         {
             // The dialog receives the whole item collection together with the index of the item to
             // show.
-            EventDetailsDlg el = new EventDetailsDlg(TasksView.Items, logIndex);
-            el.ShowDialog();
+            EventDetailsDlg detailsDialog = new EventDetailsDlg(TasksView.Items, logIndex);
+            detailsDialog.ShowDialog();
             // Focus goes back to the list once the modal dialog closes.
             TasksView.Focus();
         }
