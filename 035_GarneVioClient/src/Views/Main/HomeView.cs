@@ -359,16 +359,16 @@ namespace GarneVio.Client.Views.Main
         /// </summary>
         private void UpdateTasksList()
         {
-            ScheduleTasks SheduleTasksList = ApplicationManager.Proxy.RemoteService.GetAllTasks();    // collection of tasks
+            ScheduleTasks scheduleTasksList = ApplicationManager.Proxy.RemoteService.GetAllTasks();    // collection of tasks
             ReportEvents ReportsList = ApplicationManager.Proxy.RemoteService.GetReportEvents();    // collection of reports
-            ReportEventsComparer r = new ReportEventsComparer(ReportsList);
-            ReportsList.Sort(r);
+            ReportEventsComparer reportsComparer = new ReportEventsComparer(ReportsList);
+            ReportsList.Sort(reportsComparer);
 
             List<AbstractSchedulePluginTask> Tasks = new List<AbstractSchedulePluginTask>();
             List<ReportEvent> Reports = new List<ReportEvent>();
 			for (int i = 0; i < ReportsList.Count; i++)
 			{
-				AbstractSchedulePluginTask task = SheduleTasksList.GetTaskById(ReportsList[i].TaskId);
+				AbstractSchedulePluginTask task = scheduleTasksList.GetTaskById(ReportsList[i].TaskId);
                 if ((task != null) && (!Tasks.Exists(e=>e.Equals(task))))	// only the first report of each task is taken
                 {
                     Tasks.Add(task);
