@@ -485,8 +485,7 @@ namespace GarneVio.Client.Views.Main
         public void UpdateTaskStatuses()
         {
             listViewTasks.Items.Clear();
-            UpdateMessageDelegate updateMessageDelegate = this.UpdateTasksList;
-            updateMessageDelegate();
+            UpdateTasksList();
         }
 
 	    public bool CanActivate(bool onActivation)
