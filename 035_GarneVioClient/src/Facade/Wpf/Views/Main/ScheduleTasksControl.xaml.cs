@@ -139,18 +139,18 @@ namespace GarneVio.Client.Facade.Wpf.Views.Main
 
 	    private TaskProperties ShowTaskPropertiesDialog(AbstractSchedulePluginTask task, Action applyButtonClick = null)
 	    {
-			TaskProperties newTaskDlg = new TaskProperties(task);
+			TaskProperties taskPropertiesDlg = new TaskProperties(task);
             if (applyButtonClick != null)
             {
-                newTaskDlg.OnApplyButtonClick += applyButtonClick;
+                taskPropertiesDlg.OnApplyButtonClick += applyButtonClick;
             }
 
-			System.Windows.Interop.WindowInteropHelper wih = new System.Windows.Interop.WindowInteropHelper(newTaskDlg);
-			wih.Owner = Controller.MainForm.Handle;
+			System.Windows.Interop.WindowInteropHelper interopHelper = new System.Windows.Interop.WindowInteropHelper(taskPropertiesDlg);
+			interopHelper.Owner = Controller.MainForm.Handle;
 
             Controller.MainForm.Cursor = System.Windows.Forms.Cursors.Default;
-			newTaskDlg.ShowDialog();
-	        return newTaskDlg;
+			taskPropertiesDlg.ShowDialog();
+	        return taskPropertiesDlg;
 	    }
 		#endregion
 
