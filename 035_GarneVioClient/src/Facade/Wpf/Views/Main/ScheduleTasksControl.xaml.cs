@@ -305,8 +305,8 @@ namespace GarneVio.Client.Facade.Wpf.Views.Main
 		/// <param name="e">Event data.</param>
 		private void TasksViewDoubleClick(object sender, EventArgs e)
 		{
-		    var tasksIsloaded = ApplicationManager.Proxy.RemoteService.IsTasksLoaded();
-            if (tasksIsloaded)
+		    var tasksLoaded = ApplicationManager.Proxy.RemoteService.IsTasksLoaded();
+            if (tasksLoaded)
             {
                 this.EditButtonClick(sender, e);
             }
