@@ -758,8 +758,8 @@ namespace GarneVio.Client.Facade.Wpf.Views.Main
 		/// </summary>
 		private void TasksManagerTaskCounting(string taskName, long size, long filesCount)
 		{
-			Action<string, long, long> cnt = this.OnTaskCounting;
-			LblNumberofFiles.Dispatcher.Invoke(cnt, taskName, size, filesCount);
+			Action<string, long, long> showCounting = this.OnTaskCounting;
+			LblNumberofFiles.Dispatcher.Invoke(showCounting, taskName, size, filesCount);
 		}
 
 		/// <summary>
