@@ -681,7 +681,7 @@ namespace GarneVio.Client.Facade.Wpf.Views.Details
             }
         }
 
-        private string GetPercentage(long totalValue, long doneValue, string fileld, bool forBytes)
+        private string GetPercentage(long totalValue, long doneValue, string shownPercent, bool forBytes)
         {
             string percentText = "-";
             if (totalValue > -1 && doneValue > -1)
@@ -708,7 +708,7 @@ namespace GarneVio.Client.Facade.Wpf.Views.Details
                 percentText = percent.ToString();
             }
 
-            return fileld == percentText ? string.Empty : percentText;
+            return shownPercent == percentText ? string.Empty : percentText;
         }
 
         private void DetailsViewWindowClosing(object sender, CancelEventArgs e)
