@@ -207,7 +207,7 @@ namespace GarneVio.Client.Wpf.Backup
         {
             ChkMonday.IsChecked = startDays.Contains(1);
             ChkTuesday.IsChecked = startDays.Contains(2);
-            ChkWendesday.IsChecked = startDays.Contains(3);
+            ChkWednesday.IsChecked = startDays.Contains(3);
             ChkThursday.IsChecked = startDays.Contains(4);
             ChkFriday.IsChecked = startDays.Contains(5);
             ChkSaturday.IsChecked = startDays.Contains(6);
@@ -307,9 +307,9 @@ namespace GarneVio.Client.Wpf.Backup
                     task.StartDays.Add(2);
                 }
             }
-            if (ChkWendesday.IsChecked != null)
+            if (ChkWednesday.IsChecked != null)
             {
-                if (ChkWendesday.IsChecked.Value)
+                if (ChkWednesday.IsChecked.Value)
                 {
                     task.StartDays.Add(3);
                 }
