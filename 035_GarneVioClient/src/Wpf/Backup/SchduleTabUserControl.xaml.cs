@@ -36,7 +36,7 @@ namespace GarneVio.Client.Wpf.Backup
                 ViewModel = new SchduleTabUserControlViewModel();
                 DataContext = ViewModel;
                 Localize();
-                CmbSchdeulType.ItemsSource = PresentationHelper.GetScheduleTypeItems();
+                CmbScheduleType.ItemsSource = PresentationHelper.GetScheduleTypeItems();
                 InitControls();
             }
         }
@@ -73,12 +73,12 @@ namespace GarneVio.Client.Wpf.Backup
         /// <param name="type">The type.</param>
         private void SetRequiredTaskType(ScheduleType type)
         {
-            for (int itemIndex = 0; itemIndex < CmbSchdeulType.Items.Count; itemIndex++)
+            for (int itemIndex = 0; itemIndex < CmbScheduleType.Items.Count; itemIndex++)
             {
-                var scheduleItem = (ScheduleItem)CmbSchdeulType.Items[itemIndex];
+                var scheduleItem = (ScheduleItem)CmbScheduleType.Items[itemIndex];
                 if (scheduleItem.Type == type)
                 {
-                    CmbSchdeulType.SelectedIndex = itemIndex;
+                    CmbScheduleType.SelectedIndex = itemIndex;
                     return;
                 }
             }
@@ -89,7 +89,7 @@ namespace GarneVio.Client.Wpf.Backup
         public bool IsTaskValid()
         {
             BaseScheduler task = null;
-            switch (((ScheduleItem)CmbSchdeulType.SelectedItem).Type)
+            switch (((ScheduleItem)CmbScheduleType.SelectedItem).Type)
             {
                 case ScheduleType.Once:
                     task = BindOnceBack();
@@ -150,9 +150,9 @@ namespace GarneVio.Client.Wpf.Backup
         public void UpdateView(AbstractSchedulePluginTask task)
         {
             SetRequiredTaskType(task.RealScheduler.ScheduleType);
-            if (CmbSchdeulType.SelectedItem != null)
+            if (CmbScheduleType.SelectedItem != null)
             {
-                var type = ((ScheduleItem)CmbSchdeulType.SelectedItem).Type;
+                var type = ((ScheduleItem)CmbScheduleType.SelectedItem).Type;
                 switch (type)
                 {
                     case ScheduleType.Once:
@@ -386,7 +386,7 @@ namespace GarneVio.Client.Wpf.Backup
         public void SaveTaskInformation(AbstractSchedulePluginTask task)
         {
             DateTime prevTaskTime = task.RealScheduler.LastStart;
-            ScheduleType value = ((ScheduleItem)CmbSchdeulType.SelectedItem).Type;
+            ScheduleType value = ((ScheduleItem)CmbScheduleType.SelectedItem).Type;
             switch (value)
             {
                 case ScheduleType.Once:
@@ -473,14 +473,14 @@ namespace GarneVio.Client.Wpf.Backup
         }
 
         /// <summary>
-        ///   Handles the SelectionChanged event of the CmbSchdeulType control.
+        ///   Handles the SelectionChanged event of the CmbScheduleType control.
         /// </summary>
         /// <param name="sender"> The source of the event. </param>
         /// <param name="e"> The <see cref="System.Windows.Controls.SelectionChangedEventArgs" /> instance containing the event data. </param>
-        private void CmbSchdeulTypeOnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void CmbScheduleTypeOnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var selectedType =
-                ((ScheduleItem)CmbSchdeulType.SelectedItem).Type == ScheduleType.MultiDay;
+                ((ScheduleItem)CmbScheduleType.SelectedItem).Type == ScheduleType.MultiDay;
             BtnAdd.Visibility = selectedType ? Visibility.Visible : Visibility.Collapsed;
         }
 
