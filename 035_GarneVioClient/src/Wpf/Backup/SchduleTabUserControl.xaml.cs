@@ -64,8 +64,8 @@ namespace GarneVio.Client.Wpf.Backup
             TimeCollection = new ObservableCollection<TimeDo>();
 
             LstTimeList.ItemsSource = TimeCollection;
-            SetButtonSpinderValue(BsStartDay, daysCaptions[0]);
-            SetButtonSpinderValue(BsStartWeek, weeksCaptions[0]);
+            SetButtonSpinnerValue(BsStartDay, daysCaptions[0]);
+            SetButtonSpinnerValue(BsStartWeek, weeksCaptions[0]);
             DatePicker.SelectedDate = DateTime.Now.Date;
         }
 
@@ -177,8 +177,8 @@ namespace GarneVio.Client.Wpf.Backup
         {
             TpTime.Value = GetScheduledTime((StartTimeScheduler)task.RealScheduler);
             var monthlyScheduler = (MonthlyScheduler)task.RealScheduler;
-            SetButtonSpinderValue(BsStartWeek, weeksCaptions[monthlyScheduler.StartWeek]);
-            SetButtonSpinderValue(BsStartDay, daysCaptions[monthlyScheduler.StartDay]);
+            SetButtonSpinnerValue(BsStartWeek, weeksCaptions[monthlyScheduler.StartWeek]);
+            SetButtonSpinnerValue(BsStartDay, daysCaptions[monthlyScheduler.StartDay]);
         }
 
         /// <summary> Binds the multiple daily. </summary>
@@ -463,7 +463,7 @@ namespace GarneVio.Client.Wpf.Backup
         /// </summary>
         /// <param name="buttonSpinner"> The button spinner. </param>
         /// <param name="value"> The value. </param>
-        private void SetButtonSpinderValue(ButtonSpinner buttonSpinner, string value)
+        private void SetButtonSpinnerValue(ButtonSpinner buttonSpinner, string value)
         {
             var textBox = buttonSpinner.Content as TextBox;
             if (textBox != null)
