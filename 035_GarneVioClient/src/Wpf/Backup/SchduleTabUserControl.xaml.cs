@@ -479,9 +479,9 @@ namespace GarneVio.Client.Wpf.Backup
         /// <param name="e"> The <see cref="System.Windows.Controls.SelectionChangedEventArgs" /> instance containing the event data. </param>
         private void CmbScheduleTypeOnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var selectedType =
+            var isMultiDay =
                 ((ScheduleItem)CmbScheduleType.SelectedItem).Type == ScheduleType.MultiDay;
-            BtnAdd.Visibility = selectedType ? Visibility.Visible : Visibility.Collapsed;
+            BtnAdd.Visibility = isMultiDay ? Visibility.Visible : Visibility.Collapsed;
         }
 
         private void TpTime_OnKeyDown(object sender, KeyEventArgs keyEventArgs)
