@@ -412,8 +412,8 @@ namespace GarneVio.Client.Wpf.Backup
         {
             var buttonSpinner = (ButtonSpinner)sender;
             var content = (TextBox)buttonSpinner.Content;
-            string weeDayText = content.Text;
-            int index = weeksCaptions.IndexOf(weeDayText);
+            string caption = content.Text;
+            int index = weeksCaptions.IndexOf(caption);
             if (e.Direction == SpinDirection.Increase)
             {
                 index++;
@@ -437,8 +437,8 @@ namespace GarneVio.Client.Wpf.Backup
         {
             var buttonSpinner = (ButtonSpinner)sender;
             var content = (TextBox)buttonSpinner.Content;
-            string weeDayText = content.Text;
-            int index = daysCaptions.IndexOf(weeDayText);
+            string caption = content.Text;
+            int index = daysCaptions.IndexOf(caption);
             if (e.Direction == SpinDirection.Increase)
             {
                 index++;
