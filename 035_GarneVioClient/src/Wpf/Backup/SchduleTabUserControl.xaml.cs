@@ -486,8 +486,8 @@ namespace GarneVio.Client.Wpf.Backup
 
         private void TpTime_OnKeyDown(object sender, KeyEventArgs keyEventArgs)
         {
-            var kc = new KeyConverter();
-            string keyChar = kc.ConvertToString(keyEventArgs.Key);
+            var keyConverter = new KeyConverter();
+            string keyChar = keyConverter.ConvertToString(keyEventArgs.Key);
             int number;
             if (keyEventArgs.Key != Key.Up &&
                 keyEventArgs.Key != Key.Down &&
