@@ -88,26 +88,26 @@ namespace GarneVio.Client.Wpf.Backup
         /// <returns> <c>true</c> if [is task valid]; otherwise, <c>false</c>. </returns>
         public bool IsTaskValid()
         {
-            BaseScheduler task = null;
+            BaseScheduler scheduler = null;
             switch (((ScheduleItem)CmbScheduleType.SelectedItem).Type)
             {
                 case ScheduleType.Once:
-                    task = BindOnceBack();
+                    scheduler = BindOnceBack();
                     break;
                 case ScheduleType.Weekly:
-                    task = BindWeeklyBack();
+                    scheduler = BindWeeklyBack();
                     break;
                 case ScheduleType.MultiDay:
-                    task = BindMultipleDailyBack();
+                    scheduler = BindMultipleDailyBack();
                     break;
                 case ScheduleType.Monthly:
-                    task = BindMonthlyBack();
+                    scheduler = BindMonthlyBack();
                     break;
             }
             bool result = false;
-            if (task != null)
+            if (scheduler != null)
             {
-                TaskValidationStatus validationStatus = task.IsValid;
+                TaskValidationStatus validationStatus = scheduler.IsValid;
                 if (validationStatus != TaskValidationStatus.OK)
                 {
                     ProcessValidation(validationStatus);
@@ -266,123 +266,123 @@ namespace GarneVio.Client.Wpf.Backup
         /// <summary> Binds the once back. </summary>
         private OnceScheduler BindOnceBack()
         {
-            var task = new OnceScheduler();
-            DateTime prevRunDate = task.SelectedRunDate;
+            var scheduler = new OnceScheduler();
+            DateTime prevRunDate = scheduler.SelectedRunDate;
             if (TpTime.Value != null)
             {
-                task.StartHour = TpTime.Value.Value.Hour;
-                task.StartMinute = TpTime.Value.Value.Minute;
+                scheduler.StartHour = TpTime.Value.Value.Hour;
+                scheduler.StartMinute = TpTime.Value.Value.Minute;
             }
             if (DatePicker.SelectedDate != null)
             {
 
-                task.StartYear = DatePicker.SelectedDate.Value.Year;
-                task.StartMonth = DatePicker.SelectedDate.Value.Month;
-                task.StartDay = DatePicker.SelectedDate.Value.Day;
+                scheduler.StartYear = DatePicker.SelectedDate.Value.Year;
+                scheduler.StartMonth = DatePicker.SelectedDate.Value.Month;
+                scheduler.StartDay = DatePicker.SelectedDate.Value.Day;
             }
-            if (task.SelectedRunDate != prevRunDate)
+            if (scheduler.SelectedRunDate != prevRunDate)
             {
-                task.RunOnceDone = false;
+                scheduler.RunOnceDone = false;
             }
-            return task;
+            return scheduler;
         }
 
         /// <summary> Binds the weekly back. </summary>
         private WeeklyScheduler BindWeeklyBack()
         {
-            var task = new WeeklyScheduler();
+            var scheduler = new WeeklyScheduler();
 
-            task.StartDays.Clear();
+            scheduler.StartDays.Clear();
             if (ChkMonday.IsChecked != null)
             {
                 if (ChkMonday.IsChecked.Value)
                 {
-                    task.StartDays.Add(1);
+                    scheduler.StartDays.Add(1);
                 }
             }
             if (ChkTuesday.IsChecked != null)
             {
                 if (ChkTuesday.IsChecked.Value)
                 {
-                    task.StartDays.Add(2);
+                    scheduler.StartDays.Add(2);
                 }
             }
             if (ChkWednesday.IsChecked != null)
             {
                 if (ChkWednesday.IsChecked.Value)
                 {
-                    task.StartDays.Add(3);
+                    scheduler.StartDays.Add(3);
                 }
             }
             if (ChkThursday.IsChecked != null)
             {
                 if (ChkThursday.IsChecked.Value)
                 {
-                    task.StartDays.Add(4);
+                    scheduler.StartDays.Add(4);
                 }
             }
             if (ChkFriday.IsChecked != null)
             {
                 if (ChkFriday.IsChecked.Value)
                 {
-                    task.StartDays.Add(5);
+                    scheduler.StartDays.Add(5);
                 }
             }
             if (ChkSaturday.IsChecked != null)
             {
                 if (ChkSaturday.IsChecked.Value)
                 {
-                    task.StartDays.Add(6);
+                    scheduler.StartDays.Add(6);
                 }
             }
             if (ChkSunday.IsChecked != null)
             {
                 if (ChkSunday.IsChecked.Value)
                 {
-                    task.StartDays.Add(7);
+                    scheduler.StartDays.Add(7);
                 }
             }
 
             if (TpTime.Value != null)
             {
-                task.StartHour = TpTime.Value.Value.Hour;
-                task.StartMinute = TpTime.Value.Value.Minute;
+                scheduler.StartHour = TpTime.Value.Value.Hour;
+                scheduler.StartMinute = TpTime.Value.Value.Minute;
             }
-            return task;
+            return scheduler;
         }
 
         /// <summary> Binds the multiple daily back. </summary>
         /// <returns> res  info</returns>
         private MultipleDailyScheduler BindMultipleDailyBack()
         {
-            var task = new MultipleDailyScheduler();
-            task.MultiTimes.AddRange(TimeCollection);
-            return task;
+            var scheduler = new MultipleDailyScheduler();
+            scheduler.MultiTimes.AddRange(TimeCollection);
+            return scheduler;
         }
 
         /// <summary> Binds the monthly back. </summary>
         private MonthlyScheduler BindMonthlyBack()
         {
-            var task = new MonthlyScheduler();
+            var scheduler = new MonthlyScheduler();
             var content = BsStartDay.Content as TextBox;
             if (content != null)
             {
-                task.StartDay = daysCaptions.IndexOf(content.Text);
+                scheduler.StartDay = daysCaptions.IndexOf(content.Text);
             }
             content = BsStartWeek.Content as TextBox;
             if (content != null)
             {
-                task.StartWeek = weeksCaptions.IndexOf(content.Text);
+                scheduler.StartWeek = weeksCaptions.IndexOf(content.Text);
             }
             if (TpTime.Value != null)
             {
-                task.StartHour = TpTime.Value.Value.Hour;
-                task.StartMinute = TpTime.Value.Value.Minute;
+                scheduler.StartHour = TpTime.Value.Value.Hour;
+                scheduler.StartMinute = TpTime.Value.Value.Minute;
             }
-            return task;
+            return scheduler;
         }
 
-        /// <summary> Saves the task information. </summary>
+        /// <summary> Saves the scheduler information. </summary>
         public void SaveTaskInformation(AbstractSchedulePluginTask task)
         {
             DateTime prevTaskTime = task.RealScheduler.LastStart;
