@@ -36,7 +36,7 @@ namespace GarneVio.Client.Wpf.Backup
 
         public string ScheduledRuns { get; set; }
 
-        public string RemoveButtonCaptoin { get; set; }
+        public string RemoveButtonCaption { get; set; }
 
         public string AddButtonCaption { get; set; }
 
@@ -56,7 +56,7 @@ namespace GarneVio.Client.Wpf.Backup
             Date = ResourceStrings.GetString("DATELABEL");
             Hour = ResourceStrings.GetString("HOURLABEL") + ":";
             ScheduledRuns = ResourceStrings.GetString("SCHEDULED_RUNS") + ":";
-            RemoveButtonCaptoin = ResourceStrings.GetString("REMOVE");
+            RemoveButtonCaption = ResourceStrings.GetString("REMOVE");
             AddButtonCaption = ResourceStrings.GetString("ADD");
             Monday = ResourceStrings.GetString("MONDAY");
             Tuesday = ResourceStrings.GetString("TUESDAY");
