@@ -196,7 +196,7 @@ namespace GarneVio.Client.Wpf.Backup
 
         private void BtnOkAndStartOnClick(object sender, RoutedEventArgs e)
         {
-            this.SaveAndClose(runOnceDone: true);
+            this.SaveAndClose(doBackup: true);
         }
 
         private void BtnOkOnClick(object sender, RoutedEventArgs e)
@@ -204,9 +204,9 @@ namespace GarneVio.Client.Wpf.Backup
             this.SaveChanges(false, true);
         }
 
-        private void SaveAndClose(bool runOnceDone)
+        private void SaveAndClose(bool doBackup)
         {
-            this.SaveChanges(runOnceDone, close: true);
+            this.SaveChanges(doBackup, close: true);
         }
 
         private void ValidateOnceError()
