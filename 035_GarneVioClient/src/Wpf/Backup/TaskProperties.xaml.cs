@@ -159,8 +159,8 @@ namespace GarneVio.Client.Wpf.Backup
             //save MappedDrives only for filePluginTask
             if (taskProvider != null)
             {
-                var listMapedDrives = this.DataTabUserControl.GetMappedDrives();
-                foreach (MapDriveInfo mapDriveInfo in listMapedDrives)
+                var mappedDrives = this.DataTabUserControl.GetMappedDrives();
+                foreach (MapDriveInfo mapDriveInfo in mappedDrives)
                 {
                     mapDriveInfo.CryptDataForSave();
                     taskProvider.Set("MappedDrives", ObjectSerializer.SerializeObject(mapDriveInfo));
@@ -184,8 +184,8 @@ namespace GarneVio.Client.Wpf.Backup
             {
                 taskProvider.CancelDelete();
                 DriveMapper.UnMapDrives(this.editedTask, true);
-                List<MapDriveInfo> listMapedDrives = this.DataTabUserControl.GetMappedDrives();
-                foreach (MapDriveInfo mapDriveInfo in listMapedDrives)
+                List<MapDriveInfo> mappedDrives = this.DataTabUserControl.GetMappedDrives();
+                foreach (MapDriveInfo mapDriveInfo in mappedDrives)
                 {
                     MapHelper.UnMapDrive(mapDriveInfo.Drive);
                 }
