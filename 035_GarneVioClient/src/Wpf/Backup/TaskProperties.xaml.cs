@@ -209,7 +209,7 @@ namespace GarneVio.Client.Wpf.Backup
             this.SaveChanges(doBackup, close: true);
         }
 
-        private void ValidateOnceError()
+        private void SelectScheduleTab()
         {
             this.tabItemSchedule.IsSelected = true;
         }
@@ -236,7 +236,7 @@ namespace GarneVio.Client.Wpf.Backup
             }
             else
             {
-                this.ValidateOnceError();
+                this.SelectScheduleTab();
             }
         }
 
