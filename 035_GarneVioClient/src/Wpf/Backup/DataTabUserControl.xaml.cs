@@ -93,15 +93,15 @@ namespace GarneVio.Client.Wpf.Backup
         private void PopulateDrivesDropDown()
         {
             BtnMapDrive.ClearDrives();
-            List<DriveInfo> infos = DriveMapper.GetAllMappedDrives();
+            List<DriveInfo> mappedDrives = DriveMapper.GetAllMappedDrives();
             string strUnMap = ResourceStrings.GetString("BTN_UNMAPDRIVE_NAME");
 
-            foreach (DriveInfo drv in infos)
+            foreach (DriveInfo drive in mappedDrives)
             {
                 var menuItem = new MenuItem
                 {
-                    Header = string.Format("{0} {1}", strUnMap, drv.Name),
-                    Tag = drv.Name
+                    Header = string.Format("{0} {1}", strUnMap, drive.Name),
+                    Tag = drive.Name
                 };
                 menuItem.Click += MenuItemOnClick;
 
