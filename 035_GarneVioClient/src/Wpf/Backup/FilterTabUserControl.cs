@@ -78,10 +78,10 @@ namespace GarneVio.Client.Wpf.Backup
         private void DataBind()
         {
             LstFiles.ItemsSource = null;
-            lstFilesToExclude.ItemsSource = null;
+            LstOnlyFiles.ItemsSource = null;
 
             LstFiles.ItemsSource = filters[DataFilterType.ExceptFiles];
-            lstFilesToExclude.ItemsSource = filters[DataFilterType.OnlyFiles];
+            LstOnlyFiles.ItemsSource = filters[DataFilterType.OnlyFiles];
         } 
 
         private void ClearFilter()
@@ -164,9 +164,9 @@ namespace GarneVio.Client.Wpf.Backup
 
         private void btnRemoveOnlyFiles_Click(object sender, RoutedEventArgs e)
         {
-            while (lstFilesToExclude.SelectedItems.Count > 0)
+            while (LstOnlyFiles.SelectedItems.Count > 0)
             {
-                filters[DataFilterType.OnlyFiles].Remove((FilterItem)lstFilesToExclude.SelectedItems[0]);
+                filters[DataFilterType.OnlyFiles].Remove((FilterItem)LstOnlyFiles.SelectedItems[0]);
             }
         }
 
@@ -244,7 +244,7 @@ namespace GarneVio.Client.Wpf.Backup
             isDifferent |= (showHiddenFile != CheckBoxHiddenFiles.IsChecked || CheckBoxHiddenFiles.IsChecked == null);
             isDifferent |= (currentFilterType != FileFilterType);
             isDifferent |= currentExceptList.Count != LstFiles.Items.Count;
-            isDifferent |= currentOnlyList.Count != lstFilesToExclude.Items.Count;
+            isDifferent |= currentOnlyList.Count != LstOnlyFiles.Items.Count;
 
             if (!isDifferent)
             {
