@@ -105,10 +105,10 @@ namespace GarneVio.Client.Wpf.Backup
 
         private void BtnAddFolderClick(object sender, RoutedEventArgs e)
         {
-            string tmp = Win32Helper.BrowseForFolder(string.Empty);
-            if (!string.IsNullOrEmpty(tmp))
+            string folder = Win32Helper.BrowseForFolder(string.Empty);
+            if (!string.IsNullOrEmpty(folder))
             {
-                AddPatternToList(new FilterItem { Content = tmp, Type = FilterItemType.Folder }, DataFilterType.ExceptFiles);
+                AddPatternToList(new FilterItem { Content = folder, Type = FilterItemType.Folder }, DataFilterType.ExceptFiles);
             }
         }
 
