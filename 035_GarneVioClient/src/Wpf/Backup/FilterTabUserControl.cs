@@ -223,11 +223,11 @@ namespace GarneVio.Client.Wpf.Backup
             bool isResourceForFiles = type == PluginTaskResourceType.File;
             if (isResourceForFiles)
             {
-                CmbFilterType.SelectedIndex = 1;
+                CmbFilterType.SelectedIndex = (int)DataFilterType.ExceptFiles;
             }
             else
             {
-                CmbFilterType.SelectedIndex = 0;
+                CmbFilterType.SelectedIndex = (int)DataFilterType.AllFiles;
             }
             CmbFilterType.IsEnabled = isResourceForFiles;
         }
