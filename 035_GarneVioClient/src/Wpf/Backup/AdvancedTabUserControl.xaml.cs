@@ -112,12 +112,12 @@ namespace GarneVio.Client.Wpf.Backup
         {
             ResourcesChanged(task);
             ViewModel.ForceFullBackupType = ObjectSerializer.DeserializeObject<ForceFullBackupType>(task.PluginTask.Get("ForceFullBackupMethod"));
-            bool isVssSupported =
+            bool vssEnabled =
                 ObjectSerializer.DeserializeObject<bool>(task.PluginTask.Get("VssEnabled"));
             bool doVssSupported =
                 ObjectSerializer.DeserializeObject<bool>(task.PluginTask.Get("DoVssSupported"));
             this.ChkVssEnabled.IsEnabled = doVssSupported;
-            this.ChkVssEnabled.IsChecked = isVssSupported;
+            this.ChkVssEnabled.IsChecked = vssEnabled;
             this.grdVssOption.Visibility = doVssSupported ? Visibility.Visible : Visibility.Collapsed;
 
             ViewModel.TruncatedLogsChecked = ObjectSerializer.DeserializeObject<bool>(task.PluginTask.Get("ExchangeTruncateLogs"));
