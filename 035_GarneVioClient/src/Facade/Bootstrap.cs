@@ -197,21 +197,21 @@ namespace GarneVio.Client.Facade
             string clientSettingsFileName = "ClientSettings.xml";
             string serviceSettingsFileName = "ServiceSettings.xml";
             string appDataPathFolderName = Win32Helper.GetClientApplicationData();
-            List<string> notContans = new List<string>();
+            List<string> missingFiles = new List<string>();
 
             if (!File.Exists(Path.Combine(appDataPathFolderName, clientSettingsFileName)))
             {
-                notContans.Add(clientSettingsFileName);
+                missingFiles.Add(clientSettingsFileName);
             }
 
             if (!File.Exists(Path.Combine(appDataPathFolderName, serviceSettingsFileName)))
             {
-                notContans.Add(serviceSettingsFileName);
+                missingFiles.Add(serviceSettingsFileName);
             }
 
-            if (notContans.Count > 0)
+            if (missingFiles.Count > 0)
             {
-                SettingsNotFoundException ex = new SettingsNotFoundException(notContans);
+                SettingsNotFoundException ex = new SettingsNotFoundException(missingFiles);
                 throw ex;
             }
         }
