@@ -211,8 +211,7 @@ namespace GarneVio.Client.Facade
 
             if (missingFiles.Count > 0)
             {
-                SettingsNotFoundException ex = new SettingsNotFoundException(missingFiles);
-                throw ex;
+                throw new SettingsNotFoundException(missingFiles);
             }
         }
 
