@@ -54,7 +54,7 @@ namespace GarneVio.Client.Common.Utils
                     break;
             }
 
-            message += GetSevicePacks();
+            message += GetServicePacks();
 
             return message;
         }
@@ -69,7 +69,7 @@ namespace GarneVio.Client.Common.Utils
             return message;
         }
 
-        private static string GetSevicePacks()
+        private static string GetServicePacks()
         {
             string message = string.Empty;
 
