@@ -59,7 +59,7 @@ namespace GarneVio.Client.Common.Utils
             return message;
         }
 
-        private static string GetOSName2()
+        private static string GetOSNameLine()
         {
             string message = string.Empty;
 
@@ -444,7 +444,7 @@ namespace GarneVio.Client.Common.Utils
             }
             else
             {
-                message += GetOSName2();
+                message += GetOSNameLine();
                 message += "------------------------------------------------------------------------\r\n";
             }
             
