@@ -78,13 +78,13 @@ namespace GarneVio.Client.Common.Utils
 
             try
             {
-                ManagementObjectSearcher mos = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem");
+                ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem");
 
                 string servicePacks = string.Empty;
 
-                foreach (ManagementObject mo in mos.Get())
+                foreach (ManagementObject operatingSystem in searcher.Get())
                 {
-                    servicePacks += MessageFormat.DoFormat("\tService Pack {0}\r\n", mo["ServicePackMajorVersion"].ToString());
+                    servicePacks += MessageFormat.DoFormat("\tService Pack {0}\r\n", operatingSystem["ServicePackMajorVersion"].ToString());
                 }
 
                 message += servicePacks;
