@@ -124,8 +124,8 @@ namespace GarneVio.Client.Facade.Options
         /// </summary>
         private void BtnChangePasswordClick(object sender, EventArgs e)
         {
-            WpfChangePasswordDlg wnd = new WpfChangePasswordDlg();
-            wnd.ShowDialog();
+            WpfChangePasswordDlg dialog = new WpfChangePasswordDlg();
+            dialog.ShowDialog();
         }
 
         private void CbxLanguageSelectedIndexChanged(object sender, EventArgs e)
@@ -134,19 +134,19 @@ namespace GarneVio.Client.Facade.Options
             // refilled.
             if (this.cbLanguage.SelectedItem != null)
             {
-                string item = ((LanguageItem)this.cbLanguage.SelectedItem).Extension;
+                string language = ((LanguageItem)this.cbLanguage.SelectedItem).Extension;
 
                 // The comparison means that selecting the language already stored writes nothing
                 // and raises no change.
-                if (Framework.Singleton<ClientSettingsEngine>.Instance.Settings.Language != item)
+                if (Framework.Singleton<ClientSettingsEngine>.Instance.Settings.Language != language)
                 {
-                    Framework.Singleton<ClientSettingsEngine>.Instance.Settings.Language = item;
+                    Framework.Singleton<ClientSettingsEngine>.Instance.Settings.Language = language;
                     // The flag is set only when the value really differs, unlike the other
                     // handlers, which write on every CheckedChanged.
                     Framework.Singleton<ClientSettingsEngine>.Instance.Settings.LanguageChanged = true;
                     // The language goes to both stores, while every other option here goes to only
                     // one of them.
-                    RemoteServiceSettings.Settings.Language = item;
+                    RemoteServiceSettings.Settings.Language = language;
                     this.OnOptionsChanged();
                 }
             }
