@@ -5,7 +5,7 @@
  * value really changes. At load, registry probes decide whether the mail options can be used at
  * all. CheckMapiConfiguration is the single gate for per-folder backup: it runs the wrapper's
  * prerequisite checks, registers the remote machine, and on failure unchecks boxes and fills the
- * info box. EnableRemoteFodlerControls recomputes the dependent enable states after each change.
+ * info box. EnableRemoteFolderControls recomputes the dependent enable states after each change.
  */
 using System;
 using System.Linq;
@@ -106,7 +106,7 @@ namespace GarneVio.Client.Facade.Options
                 chkActivateExchange.Checked = RemoteServiceSettings.Settings.ActivateExchange;
                 chkActivateMapiBackup.Checked = RemoteServiceSettings.Settings.ActivateMAPI;
                 chkRemoteMapi.Checked = RemoteServiceSettings.Settings.RemoteMAPI;
-                // EnableRemoteFodlerControls at the end recomputes this enable state, adding the
+                // EnableRemoteFolderControls at the end recomputes this enable state, adding the
                 // condition that the folder-level box is also enabled.
                 chkRemoteMapi.Enabled = chkActivateMapiBackup.Checked;
                 tbRemoteExchangeServer.Text = RemoteServiceSettings.Settings.RemoteExchangeServer;
@@ -128,7 +128,7 @@ namespace GarneVio.Client.Facade.Options
             else
             {
                 // No version key found, so both mail options are cleared and locked. The remote
-                // box is only cleared here off-domain, but the final EnableRemoteFodlerControls
+                // box is only cleared here off-domain, but the final EnableRemoteFolderControls
                 // call disables it in every case, because the folder-level box is now disabled.
                 chkActivateExchange.Checked = false;
                 chkActivateExchange.Enabled = false;
@@ -144,7 +144,7 @@ namespace GarneVio.Client.Facade.Options
                     tbRemoteExchangeServer.IsEnabled = chkRemoteMapi.Enabled;
                 }
             }
-            EnableRemoteFodlerControls();
+            EnableRemoteFolderControls();
         }
 
         /// <summary>
@@ -152,7 +152,7 @@ namespace GarneVio.Client.Facade.Options
         /// remote box, enabled and checked, enables the text box and the test button. For example,
         /// folder-level checked with remote unchecked leaves the text box and button disabled.
         /// </summary>
-        private void EnableRemoteFodlerControls()
+        private void EnableRemoteFolderControls()
         {
             chkRemoteMapi.Enabled = chkActivateMapiBackup.Enabled
                                     && chkActivateMapiBackup.Checked;
@@ -197,7 +197,7 @@ namespace GarneVio.Client.Facade.Options
                 serviceSettings.MAPISettingsChanged = true;
                 OnOptionsChanged();
             }
-            EnableRemoteFodlerControls();
+            EnableRemoteFolderControls();
         }
 
         private void ActiveExchangeServerFolderLevelClick(object sender,
@@ -398,7 +398,7 @@ namespace GarneVio.Client.Facade.Options
                 serviceSettings.MAPISettingsChanged = true;
                 OnOptionsChanged();
             }
-            EnableRemoteFodlerControls();
+            EnableRemoteFolderControls();
         }
 
         /// <summary>
