@@ -298,10 +298,10 @@ namespace GarneVio.Client.Facade.Options
                         try
                         {
 
-                            RegistrationWizardModel wis= new RegistrationWizardModel();
+                            RegistrationWizardModel registrationModel= new RegistrationWizardModel();
                             // Registers the machine name exactly as typed, which
                             // RemoteExchangeServerTextChanged has already upper-cased and trimmed.
-                            wis.AddComputer(this.tbRemoteExchangeServer.Text);
+                            registrationModel.AddComputer(this.tbRemoteExchangeServer.Text);
                         }
                         catch (Exception ex)
                         {
