@@ -76,7 +76,7 @@ namespace GarneVio.Client.Facade.Options
             InitializeComponent();
             // Must follow InitializeComponent, because it assigns the WPF controls as children of
             // the ElementHost instances created there.
-            InitializeWpfControlss();
+            InitializeWpfControls();
             Localize();
             ApplyApplicationSettings();
             // Runs after ApplyApplicationSettings, so loading the saved values does not pass
@@ -91,7 +91,7 @@ namespace GarneVio.Client.Facade.Options
         /// <summary>
         /// Initialize WPF controls
         /// </summary>
-        private void InitializeWpfControlss()
+        private void InitializeWpfControls()
         {
             // Each ElementHost from the designer starts with a null Child, so the hosted WPF
             // control appears only after this assignment.
