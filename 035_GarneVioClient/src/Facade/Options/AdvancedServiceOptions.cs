@@ -317,8 +317,8 @@ namespace GarneVio.Client.Facade.Options
 
             // Only None is accepted. SameFolder reaches the else branch and matches neither
             // warning, so choosing the folder already shown is ignored without a message.
-            TempFolderRestriction ret = IsTempFolderAllowed(folder);
-            if (ret == TempFolderRestriction.None)
+            TempFolderRestriction restriction = IsTempFolderAllowed(folder);
+            if (restriction == TempFolderRestriction.None)
             {
                 // The TempDirectoryChanged flag is set before the text changes, and only for a
                 // folder that passed every check.
@@ -328,12 +328,12 @@ namespace GarneVio.Client.Facade.Options
             }
             else
             {
-                if (ret == TempFolderRestriction.Root)
+                if (restriction == TempFolderRestriction.Root)
                 {
                     MessageDialogs.ShowWarningMessage(ResourceStrings.GetString("SELECT_FOLDER_NOROOT"));
                 }
 
-                if (ret == TempFolderRestriction.Desktop)
+                if (restriction == TempFolderRestriction.Desktop)
                 {
                     MessageDialogs.ShowWarningMessage(ResourceStrings.GetString("DESKTOP_CANNOT_BE_TEMP"));
                 }
