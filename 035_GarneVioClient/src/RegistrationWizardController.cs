@@ -42,7 +42,7 @@ namespace GarneVio.Client
                                                             "intro-complete"
                                                         };
 
-        private readonly string[] registrationApplienceViews = new[]
+        private readonly string[] registrationApplianceViews = new[]
                                                         {
                                                             "intro-start",
                                                             "intro-server",
@@ -58,7 +58,7 @@ namespace GarneVio.Client
                 if (!ResellerResources.Instance.IsAppliance)
                     return registrationViews;
                 else
-                    return registrationApplienceViews;
+                    return registrationApplianceViews;
             }
         }
 
