@@ -212,7 +212,7 @@ namespace GarneVio.Client
         public void FinishRegistration()
         {
             SaveSettingsToServer();
-            SaveSettingsLocaly();
+            SaveSettingsLocally();
             ResetScheduleTasksData();
             ReinitializeApplicationContext();
             WizardClosedForUpdateRules();
@@ -234,7 +234,7 @@ namespace GarneVio.Client
             model.ChangeDefaultLaungage();
         }
 
-        private void SaveSettingsLocaly()
+        private void SaveSettingsLocally()
         {
             model.SaveSettings();
         }
