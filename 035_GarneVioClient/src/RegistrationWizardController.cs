@@ -231,7 +231,7 @@ namespace GarneVio.Client
                 MessageDialogs.ShowErrorMessage(ResourceStrings.GetString("STORING_REMINDER_FAILED"));
 
             model.StoreSecretKey();
-            model.ChangeDefaultLaungage();
+            model.ChangeDefaultLanguage();
         }
 
         private void SaveSettingsLocally()

@@ -67,7 +67,7 @@ namespace GarneVio.Client
             return Execute(service => service.AddComputer(Environment.MachineName));
         }
 
-        public void ChangeDefaultLaungage()
+        public void ChangeDefaultLanguage()
         {
             try
             {
