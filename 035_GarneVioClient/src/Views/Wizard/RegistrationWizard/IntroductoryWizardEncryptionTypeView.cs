@@ -48,7 +48,7 @@ namespace GarneVio.Client.Views.Wizard.RegistrationWizard
                 var newKey = value ? Visibility.Hidden : Visibility.Visible;
                 control.GrdForgotEncryption.Visibility = value ? Visibility.Visible : Visibility.Hidden;
                 control.ConfirmSecretKeyLabel.Visibility = control.PbConfirmKey.Visibility = newKey;
-                control.LblKeyReminder.Visibility = control.TbKeyRemider.Visibility = newKey;
+                control.LblKeyReminder.Visibility = control.TbKeyReminder.Visibility = newKey;
             }
         }
 

@@ -56,7 +56,7 @@ namespace GarneVio.Client.Views.Wizard.UserControls
                 ConfirmSecretKeyLabel.Visibility = Visibility.Hidden;
                 PbConfirmKey.Visibility = Visibility.Hidden;
                 LblKeyReminder.Visibility = Visibility.Hidden;
-                TbKeyRemider.Visibility = Visibility.Hidden;
+                TbKeyReminder.Visibility = Visibility.Hidden;
 
                 Localize();
                 SetLink();
@@ -207,7 +207,7 @@ namespace GarneVio.Client.Views.Wizard.UserControls
                 if (tmp != null) tmp.UpdateSource();
 
                 validateKeyReminder = true;
-                tmp = TbKeyRemider.GetBindingExpression(TextBox.TextProperty);
+                tmp = TbKeyReminder.GetBindingExpression(TextBox.TextProperty);
                 if (tmp != null) tmp.UpdateSource();
             }));
         }
@@ -238,7 +238,7 @@ namespace GarneVio.Client.Views.Wizard.UserControls
 
         #endregion PasswordBox Event Handlers
 
-        private void TbKeyRemiderLostFocus(object sender, RoutedEventArgs e)
+        private void TbKeyReminderLostFocus(object sender, RoutedEventArgs e)
         {
             validateKeyReminder = true;
         }
