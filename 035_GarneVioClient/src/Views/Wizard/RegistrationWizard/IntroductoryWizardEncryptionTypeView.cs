@@ -45,10 +45,10 @@ namespace GarneVio.Client.Views.Wizard.RegistrationWizard
         {
             set
             {
-                var newKey = value ? Visibility.Hidden : Visibility.Visible;
+                var newKeyVisibility = value ? Visibility.Hidden : Visibility.Visible;
                 control.GrdForgotEncryption.Visibility = value ? Visibility.Visible : Visibility.Hidden;
-                control.ConfirmSecretKeyLabel.Visibility = control.PbConfirmKey.Visibility = newKey;
-                control.LblKeyReminder.Visibility = control.TbKeyReminder.Visibility = newKey;
+                control.ConfirmSecretKeyLabel.Visibility = control.PbConfirmKey.Visibility = newKeyVisibility;
+                control.LblKeyReminder.Visibility = control.TbKeyReminder.Visibility = newKeyVisibility;
             }
         }
 
