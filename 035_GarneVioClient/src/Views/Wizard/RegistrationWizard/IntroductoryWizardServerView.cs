@@ -185,11 +185,11 @@ namespace GarneVio.Client.Views.Wizard.RegistrationWizard
             }
         }
 
-        public void UpdateUrlTestResult(ValidateServerStatus connectionIsValid)
+        public void UpdateUrlTestResult(ValidateServerStatus status)
         {
             // Only Avaliable gives the green success message. OldServerAvaliable gets its own red
             // version message, and every other status falls to the red connection-failed text.
-            switch (connectionIsValid)
+            switch (status)
             {
                 case ValidateServerStatus.Avaliable:
                     introductoryWizardServerUserControl.lblFeedback.Dispatcher.Invoke(new Action(
