@@ -66,9 +66,8 @@ namespace GarneVio.Client.Views.Wizard.RegistrationWizard
 
         public Task<ValidateServerStatus> OnTestConnection()
         {
-            Task<ValidateServerStatus> task = Task<ValidateServerStatus>.Factory.StartNew(ValidateServerUrl, CancellationToken.None, 
+            return Task<ValidateServerStatus>.Factory.StartNew(ValidateServerUrl, CancellationToken.None, 
                 TaskCreationOptions.None, TaskScheduler.Default);
-            return task;
         }
 
         private ValidateServerStatus ValidateServerUrl()
