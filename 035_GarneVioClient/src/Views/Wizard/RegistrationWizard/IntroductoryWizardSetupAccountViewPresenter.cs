@@ -148,7 +148,7 @@ namespace GarneVio.Client.Views.Wizard.RegistrationWizard
         }
         private bool ValidateUserName(string userName)
         {
-            return ValifateUserNameViaRegex(userName, GetServiceSpecificValidationExpression());
+            return ValidateUserNameViaRegex(userName, GetServiceSpecificValidationExpression());
         }
 
         private string GetServiceSpecificValidationExpression()
@@ -167,7 +167,7 @@ namespace GarneVio.Client.Views.Wizard.RegistrationWizard
             return newServiceVersion < Model.WebServiceVersion;
         }
 
-        private bool ValifateUserNameViaRegex(string userName, string regex)
+        private bool ValidateUserNameViaRegex(string userName, string regex)
         {
             var regEx = System.Text.RegularExpressions.Regex.Match(userName, regex);
             return regEx.Success;
