@@ -169,8 +169,8 @@ namespace GarneVio.Client.Views.Wizard.RegistrationWizard
 
         private bool ValidateUserNameViaRegex(string userName, string regex)
         {
-            var regEx = System.Text.RegularExpressions.Regex.Match(userName, regex);
-            return regEx.Success;
+            var match = System.Text.RegularExpressions.Regex.Match(userName, regex);
+            return match.Success;
         }
 
         private bool TrySignIn()
