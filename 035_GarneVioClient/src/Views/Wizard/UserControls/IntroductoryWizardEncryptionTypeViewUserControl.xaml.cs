@@ -29,7 +29,7 @@ namespace GarneVio.Client.Views.Wizard.UserControls
         /// </summary>
         public static readonly DependencyProperty EncryptionKeyProperty = DependencyProperty.Register("EncryptionKeyContent", typeof (string), typeof (IntroductoryWizardSetupAccountViewUserControl));
 
-        public static readonly DependencyProperty PasswordProperty = DependencyProperty.Register("ConfirmKeyContent", typeof (string), typeof (IntroductoryWizardSetupAccountViewUserControl));
+        public static readonly DependencyProperty ConfirmKeyProperty = DependencyProperty.Register("ConfirmKeyContent", typeof (string), typeof (IntroductoryWizardSetupAccountViewUserControl));
 
         public static readonly DependencyProperty KeyReminderProperty = DependencyProperty.Register("KeyReminderContent", typeof (string), typeof (IntroductoryWizardSetupAccountViewUserControl));
 
@@ -91,8 +91,8 @@ namespace GarneVio.Client.Views.Wizard.UserControls
 
         public string ConfirmKeyContent
         {
-            get { return (string) GetValue(PasswordProperty); }
-            set { SetValue(PasswordProperty, value); }
+            get { return (string) GetValue(ConfirmKeyProperty); }
+            set { SetValue(ConfirmKeyProperty, value); }
         }
 
         public string KeyReminderContent
