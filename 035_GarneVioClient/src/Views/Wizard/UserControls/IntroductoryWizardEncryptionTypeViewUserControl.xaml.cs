@@ -197,18 +197,18 @@ namespace GarneVio.Client.Views.Wizard.UserControls
                 // Each flag is set before its UpdateSource, so the indexer query that the update
                 // triggers already validates that field.
                 validateEncryptionKey = true;
-                BindingExpression tmp = PbSecretKey.GetBindingExpression(PasswordHelper.PasswordProperty);
+                BindingExpression binding = PbSecretKey.GetBindingExpression(PasswordHelper.PasswordProperty);
                 // GetBindingExpression returns null when the property has no binding; then that
                 // field is simply not pushed.
-                if (tmp != null) tmp.UpdateSource();
+                if (binding != null) binding.UpdateSource();
 
                 validateConfirmKey = true;
-                tmp = PbConfirmKey.GetBindingExpression(PasswordHelper.PasswordProperty);
-                if (tmp != null) tmp.UpdateSource();
+                binding = PbConfirmKey.GetBindingExpression(PasswordHelper.PasswordProperty);
+                if (binding != null) binding.UpdateSource();
 
                 validateKeyReminder = true;
-                tmp = TbKeyReminder.GetBindingExpression(TextBox.TextProperty);
-                if (tmp != null) tmp.UpdateSource();
+                binding = TbKeyReminder.GetBindingExpression(TextBox.TextProperty);
+                if (binding != null) binding.UpdateSource();
             }));
         }
 
