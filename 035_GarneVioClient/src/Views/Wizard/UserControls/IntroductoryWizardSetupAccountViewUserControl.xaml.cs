@@ -204,12 +204,12 @@ namespace GarneVio.Client.Views.Wizard.UserControls
             {
                 // Activates validation and update the source.
                 validateUsername = true;
-                BindingExpression expression = TbUserName.GetBindingExpression(TextBox.TextProperty);
-                if( expression != null) expression.UpdateSource();
+                BindingExpression userNameBinding = TbUserName.GetBindingExpression(TextBox.TextProperty);
+                if( userNameBinding != null) userNameBinding.UpdateSource();
 
                 validatePassword = true;
-                BindingExpression expression2 = TbPassword.GetBindingExpression(PasswordHelper.PasswordProperty);
-                if( expression2 != null) expression2.UpdateSource();
+                BindingExpression passwordBinding = TbPassword.GetBindingExpression(PasswordHelper.PasswordProperty);
+                if( passwordBinding != null) passwordBinding.UpdateSource();
             }));
         }
 
