@@ -16,7 +16,7 @@ namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
     {
         #region Constants
 
-        private const string ExeceutableFile =
+        private const string ExecutableFilesFilter =
             "Executable Files (*.cmd,*.bat,*.com,*.vbs,*.js,*.exe)|*.cmd;*.bat;*.com;*.vbs;*.js;*.exe";
 
         #endregion Constants
@@ -207,7 +207,7 @@ namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
             var start = string.IsNullOrEmpty(scriptValue) ? null
                 : Directory.Exists(scriptValue) ? scriptValue
                 : File.Exists(scriptValue) ? Path.GetDirectoryName(scriptValue) : null;
-            return Win32Helper.BrowseForFile(start ?? string.Empty, ExeceutableFile, string.Empty);
+            return Win32Helper.BrowseForFile(start ?? string.Empty, ExecutableFilesFilter, string.Empty);
         }
 
         #endregion Private Methods
