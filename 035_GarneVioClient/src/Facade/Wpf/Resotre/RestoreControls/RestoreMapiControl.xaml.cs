@@ -101,7 +101,7 @@ namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
             var selectedItem = CbMapiRestoreType.SelectedItem as ComboBoxItem;
             var restoreMethod = selectedItem != null && selectedItem.Tag is PluginRestoreMethod
                     ? (PluginRestoreMethod)selectedItem.Tag
-                    : (PluginRestoreMethod)PluginRestoreMethod.MapiIS;
+                    : PluginRestoreMethod.MapiIS;
 
             restoreTask.PluginRestoreType = restoreMethod;
         }
