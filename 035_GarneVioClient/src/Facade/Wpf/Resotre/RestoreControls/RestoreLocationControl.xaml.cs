@@ -201,30 +201,30 @@ namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
                 case RestoreDialogMode.SingleFile:
                 case RestoreDialogMode.FileSystemItems:
                 case RestoreDialogMode.Folder:
-                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.Default));
-                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.Original));
-                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.Alternative));
+                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Default));
+                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Original));
+                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Alternative));
                     break;
 
                 case RestoreDialogMode.Mapi:
-                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.Default));
-                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.Alternative));
+                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Default));
+                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Alternative));
                     break;
 
                 case RestoreDialogMode.Database:
-                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.Default));
-                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.Alternative));
+                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Default));
+                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Alternative));
                     break;
 
                 case RestoreDialogMode.ExchangeEse:
-                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.Default));
-                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.Alternative));
+                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Default));
+                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Alternative));
                     break;
 
                 case RestoreDialogMode.ExchangeVss:
-                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.Original));
-                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.Default));
-                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.Alternative));
+                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Original));
+                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Default));
+                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Alternative));
                     comboBoxHelper.Rename(LocationType.Original, LocationItems, ResourceStrings.GetString("EXCHANGE_SERVER_TEXT")); 
                     break;
 
@@ -233,22 +233,22 @@ namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
                     var ntSystemstateSelected = SystemstateHelper.NtSystemstateSelected(treeNodeSelected, listViewSelectedItems);
                     if (!ntSystemstateSelected)
                     {
-                        LocationItems.Add(GetComboBoxItemBylocation(LocationType.Original));
+                        LocationItems.Add(GetComboBoxItemByLocation(LocationType.Original));
                     }
                     else
                     {
-                        LocationItems.Add(GetComboBoxItemBylocation(LocationType.Default));
-                        LocationItems.Add(GetComboBoxItemBylocation(LocationType.Alternative));
+                        LocationItems.Add(GetComboBoxItemByLocation(LocationType.Default));
+                        LocationItems.Add(GetComboBoxItemByLocation(LocationType.Alternative));
                     }
                     break;
 
                 case RestoreDialogMode.HyperV_VM:
-                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.Original));
+                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Original));
                     comboBoxHelper.Rename(LocationType.Original, LocationItems, ResourceStrings.GetString("RESTORELOCATIONORIGINAL"));
                     break;
                 case RestoreDialogMode.HyperV_VHD:
-                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.Default));
-                    LocationItems.Add(GetComboBoxItemBylocation(LocationType.Alternative));
+                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Default));
+                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Alternative));
                     break;
             }
 
@@ -279,7 +279,7 @@ namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
             }
         }
 
-        private ComboBoxItem GetComboBoxItemBylocation(LocationType location)
+        private ComboBoxItem GetComboBoxItemByLocation(LocationType location)
         {
             switch (location)
             {
