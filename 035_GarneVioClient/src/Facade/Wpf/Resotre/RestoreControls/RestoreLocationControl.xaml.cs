@@ -325,11 +325,11 @@ namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
         /// </param>
         private void CbLocationSelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
-            var cb = sender as ComboBox;
+            var comboBox = sender as ComboBox;
 
-            if (cb != null)
+            if (comboBox != null)
             {
-                var selectedItem = cb.SelectedItem as ComboBoxItem;
+                var selectedItem = comboBox.SelectedItem as ComboBoxItem;
                 var currentLocation = LocationType.Alternative;
                 if (selectedItem != null && selectedItem.Tag is LocationType)
                 {
