@@ -35,10 +35,10 @@ namespace GarneVio.Client.Wpf.Facade.Options
             get
             {
                 int val = 0;
-                var cb = SpnRetention.Content as TextBox;
-                if (cb != null)
+                var textBox = SpnRetention.Content as TextBox;
+                if (textBox != null)
                 {
-                    int.TryParse(cb.Text, out val);
+                    int.TryParse(textBox.Text, out val);
                 }
                 return val;
             }
