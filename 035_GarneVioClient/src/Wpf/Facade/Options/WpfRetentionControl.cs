@@ -142,10 +142,10 @@ namespace GarneVio.Client.Wpf.Facade.Options
         /// <param name="e">The <see cref="Xceed.Wpf.Toolkit.SpinEventArgs"/> instance containing the event data.</param>
         private void BsRetentionValueOnSpin(object sender, Xceed.Wpf.Toolkit.SpinEventArgs e)
         {
-            var cb = (Xceed.Wpf.Toolkit.ButtonSpinner)sender;
-            var tb = (TextBox)cb.Content;
+            var spinner = (Xceed.Wpf.Toolkit.ButtonSpinner)sender;
+            var textBox = (TextBox)spinner.Content;
 
-            int val = string.IsNullOrEmpty(tb.Text) ? 0 : Convert.ToInt32(tb.Text);
+            int val = string.IsNullOrEmpty(textBox.Text) ? 0 : Convert.ToInt32(textBox.Text);
 
             if (e.Direction == Xceed.Wpf.Toolkit.SpinDirection.Increase)
             {
@@ -162,7 +162,7 @@ namespace GarneVio.Client.Wpf.Facade.Options
                     val = 0;
                 }
             }
-            tb.Text = val.ToString(CultureInfo.InvariantCulture);
+            textBox.Text = val.ToString(CultureInfo.InvariantCulture);
         }
 
         #endregion
