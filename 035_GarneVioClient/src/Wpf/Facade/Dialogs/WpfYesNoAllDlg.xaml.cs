@@ -183,8 +183,8 @@ namespace GarneVio.Client.Wpf.Facade.Dialogs
         public static void QueryStatus(ref OverwriteState status, string query, string caption)
         {
             //Instantiate the YesNoAllDlg
-            var w = new WpfYesNoAllDlg();
-            w.DoQueryStatus(ref status, query, caption);
+            var dialog = new WpfYesNoAllDlg();
+            dialog.DoQueryStatus(ref status, query, caption);
         }
         // Private Methods (9) 
 
