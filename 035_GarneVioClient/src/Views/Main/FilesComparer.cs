@@ -56,10 +56,10 @@ namespace GarneVio.Client.Views.Main
                                         returnVal = System.String.Compare(listItem1.Text, listItem2.Text, StringComparison.OrdinalIgnoreCase);
                                         break;
                                     case 1:
-                                        returnVal = ((MAPIBaseNode)listItem1.Tag as MAPIFolderNode).SizeBytes.CompareTo(((MAPIBaseNode)listItem2.Tag as MAPIFolderNode).SizeBytes);
+                                        returnVal = (listItem1.Tag as MAPIFolderNode).SizeBytes.CompareTo((listItem2.Tag as MAPIFolderNode).SizeBytes);
                                         break;
                                     case 2:
-                                        returnVal = ((MAPIBaseNode)listItem1.Tag as MAPIFolderNode).Versions.Count.CompareTo(((MAPIBaseNode)listItem2.Tag as MAPIFolderNode).Versions.Count);
+                                        returnVal = (listItem1.Tag as MAPIFolderNode).Versions.Count.CompareTo((listItem2.Tag as MAPIFolderNode).Versions.Count);
                                         break;
                                 }
                             }
