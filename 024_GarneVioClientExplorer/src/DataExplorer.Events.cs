@@ -229,12 +229,12 @@ namespace GarneVio.Client.Explorer
             return hitTreeNode;
         }
 
-        private TreeNode GetTreeNodeHitAtCheckBoxByClientPosition(int xScreenPosition, int yScreenPosition)
+        private TreeNode GetTreeNodeHitAtCheckBoxByClientPosition(int xClientPosition, int yClientPosition)
         {
             TreeNode hitTreeNode = null;
             TreeViewHitTestInfo testInfo = new TreeViewHitTestInfo();
-            testInfo.pt.x = xScreenPosition;
-            testInfo.pt.y = yScreenPosition;
+            testInfo.pt.x = xClientPosition;
+            testInfo.pt.y = yClientPosition;
             testInfo.flags = 0;
             testInfo.hItem = IntPtr.Zero;
             int hitTreeNodeHandle = ShellDll.SendMessage(folderView.Handle, TreeViewMessage.TVM_HITTEST, 0, ref testInfo);
@@ -251,12 +251,12 @@ namespace GarneVio.Client.Explorer
             return GetListViewItemHitAtCheckBoxByClientPosition(pointClientCoordinates.X, pointClientCoordinates.Y);
         }
 
-        private ListViewItem GetListViewItemHitAtCheckBoxByClientPosition(int xScreenPosition, int yScreenPosition)
+        private ListViewItem GetListViewItemHitAtCheckBoxByClientPosition(int xClientPosition, int yClientPosition)
         {
             ListViewItem hitListViewItem = null;
             ListViewHitTestInfo testInfo = new ListViewHitTestInfo();
-            testInfo.pt.x = xScreenPosition;
-            testInfo.pt.y = yScreenPosition;
+            testInfo.pt.x = xClientPosition;
+            testInfo.pt.y = yClientPosition;
             testInfo.flags = 0;
             testInfo.hItem = IntPtr.Zero;
             testInfo.hSubItem = IntPtr.Zero;
