@@ -177,17 +177,17 @@ namespace GarneVio.Client.Explorer
 
         private void Browse(ListViewItem browseMe)
         {
-            var using_Node = (TreeNode) browseMe.Tag;
+            var browsedNode = (TreeNode) browseMe.Tag;
 
-            var type = ((PluginBackupItem)using_Node.Tag).Type;
+            var type = ((PluginBackupItem)browsedNode.Tag).Type;
             if (type == PluginBackupItemType.ExchangeStore)
             {
                 ProcessListItemClick(browseMe);
                 return;
             }
 
-            folderView.SelectedNode = using_Node;
-            using_Node.Expand();
+            folderView.SelectedNode = browsedNode;
+            browsedNode.Expand();
         }
 
         private void Browse(ListViewItem clickedItem, CShItem browseMe)
