@@ -190,9 +190,8 @@ namespace GarneVio.Client.Explorer
             browsedNode.Expand();
         }
 
-        private void Browse(ListViewItem clickedItem, CShItem browseMe)
+        private void Browse(ListViewItem clickedItem, CShItem item)
         {
-            CShItem item = browseMe;
             if (item.IsFolder)
                 GoToFolder(item.Path);
             else if (item.IsLink)
@@ -225,8 +224,7 @@ namespace GarneVio.Client.Explorer
         private TreeNode GetTreeNodeHitAtCheckBoxByScreenPosition(int xScreenPosition, int yScreenPosition)
         {
             Point pointClientCoordinates = folderView.PointToClient(new Point(xScreenPosition, yScreenPosition));
-            TreeNode hitTreeNode = GetTreeNodeHitAtCheckBoxByClientPosition(pointClientCoordinates.X, pointClientCoordinates.Y);
-            return hitTreeNode;
+            return GetTreeNodeHitAtCheckBoxByClientPosition(pointClientCoordinates.X, pointClientCoordinates.Y);
         }
 
         private TreeNode GetTreeNodeHitAtCheckBoxByClientPosition(int xClientPosition, int yClientPosition)
