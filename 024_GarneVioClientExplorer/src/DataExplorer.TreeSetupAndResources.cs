@@ -673,8 +673,8 @@ namespace GarneVio.Client.Explorer
 
         private void UpdateShortcutNodes(ArrayList shortcutNodes, string resource, bool addResource)
         {
-            int sCutCount = shortcutNodes.Count;
-            for (int i = 0; i < sCutCount; i++)
+            int shortcutCount = shortcutNodes.Count;
+            for (int i = 0; i < shortcutCount; i++)
             {
                 UpdateTreeNodeState((TreeNode)shortcutNodes[i], resource, addResource, true);
             }
@@ -721,8 +721,8 @@ namespace GarneVio.Client.Explorer
                     SetTreeNodeAndChildrenStateRecursively(cItem, treeNode, CheckBoxStates.Unchecked);
                 }
                 TreeNodeCollection tempNodes = treeNode.Nodes;
-                int tmpNodNum = tempNodes.Count;
-                for (int i = 0; i < tmpNodNum; i++)
+                int childNodeCount = tempNodes.Count;
+                for (int i = 0; i < childNodeCount; i++)
                 {
                     if (tempNodes[i].Text != " : ")
                     {
@@ -831,8 +831,8 @@ namespace GarneVio.Client.Explorer
 
                     folderView.BeginUpdate();
                     TreeNodeCollection tempNodes = folderView.SelectedNode.Nodes;
-                    int tmpNodNum = tempNodes.Count;
-                    for (int j = 0; j < tmpNodNum; j++)
+                    int childNodeCount = tempNodes.Count;
+                    for (int j = 0; j < childNodeCount; j++)
                     {                                            
                         if(tempNodes[j].Tag.Equals(tCshItem))
                         {
