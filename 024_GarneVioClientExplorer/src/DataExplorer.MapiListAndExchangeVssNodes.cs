@@ -160,10 +160,10 @@ namespace GarneVio.Client.Explorer
 
                 for (i = this.mapiResources.Count - 1; i >= 0; i--)
                 {
-                    MAPIBaseNode node2 = (MAPIBaseNode)node.Tag;
+                    MAPIBaseNode mapiNode = (MAPIBaseNode)node.Tag;
                     var parentPath = this.mapiResources[i].IDPath;
 
-                    if (node2.FullIDPath.StartsWith(parentPath))
+                    if (mapiNode.FullIDPath.StartsWith(parentPath))
                     {
                         // Remove parent Object from the array
                         this.mapiResources.RemoveAt(i);
@@ -176,19 +176,19 @@ namespace GarneVio.Client.Explorer
                 // If we couldn't find the parent in the ArrayList, then no contents will be checked state
                 if (isFound)
                 {
-                    bool children = false;
-                    foreach (ListViewItem item1 in filesView.Items)
+                    bool anyChildChecked = false;
+                    foreach (ListViewItem listItem in filesView.Items)
                     {
-                        TreeNode tempNode = (TreeNode)item1.Tag;
+                        TreeNode tempNode = (TreeNode)listItem.Tag;
                         MAPIBaseNode tempInfo = (MAPIBaseNode)tempNode.Tag;
                         if (node != tempNode && tempInfo.CheckBoxState == Common.CheckBoxStates.Checked)
                         {
-                            children = true;
+                            anyChildChecked = true;
                             this.AddMapiResourceToSchedule(tempNode);
                         }
                     }
 
-                    this.SetMapiNodeState(parentNode, children ? Common.CheckBoxStates.Indeterminate : Common.CheckBoxStates.Unchecked, false, false, false);
+                    this.SetMapiNodeState(parentNode, anyChildChecked ? Common.CheckBoxStates.Indeterminate : Common.CheckBoxStates.Unchecked, false, false, false);
                 }
             }
         }
