@@ -347,10 +347,10 @@ namespace GarneVio.Client.Explorer
                 if (parentNode.Nodes.Count == 1 || ((MAPIBaseNode)parentNode.Tag).ChildCollection.Count == 1)
                     return;
 
-                MAPIBaseNode mbn1 = (MAPIBaseNode) node.Tag;
+                MAPIBaseNode mapiNode = (MAPIBaseNode) node.Tag;
                 CheckBoxStates newState;
 
-                switch (mbn1.CheckBoxState)
+                switch (mapiNode.CheckBoxState)
                 {
                     case CheckBoxStates.Checked:
                     case CheckBoxStates.Indeterminate:
@@ -362,7 +362,7 @@ namespace GarneVio.Client.Explorer
                     case CheckBoxStates.Unav:
                         return;
                     default:
-                        throw new Exception($"Unhandled PluginBackupItem.CheckBoxState: {mbn1.CheckBoxState}");
+                        throw new Exception($"Unhandled PluginBackupItem.CheckBoxState: {mapiNode.CheckBoxState}");
                 }
 
                 IEnumerable childCollection;
@@ -378,12 +378,12 @@ namespace GarneVio.Client.Explorer
 
                 foreach (TreeNode childNode in childCollection)
                 {
-                    MAPIBaseNode mbn2 = (MAPIBaseNode)childNode.Tag;
+                    MAPIBaseNode childMapiNode = (MAPIBaseNode)childNode.Tag;
                    
                     if ( childNode.TreeView != null && childNode.Handle == node.Handle)
                         continue;
 
-                    if (mbn2.IsBackupable && mbn2.CheckBoxState == CheckBoxStates.Unav)
+                    if (childMapiNode.IsBackupable && childMapiNode.CheckBoxState == CheckBoxStates.Unav)
                         SetMapiNodeState(childNode, newState, true, false, false);
                 }
             }
@@ -608,48 +608,48 @@ namespace GarneVio.Client.Explorer
                 case PluginBackupItemType.ExchangeServer:
                     throw new Exception($"Unexpected MAPIBaseNode.Type: {mbn.Type}");
                 case PluginBackupItemType.Mapi_Server:
-                    MAPIServerNode mbn1 = (MAPIServerNode) mbn;
-                    values = MakeListViewItemStringArray(mbn1.StoresCount);
+                    MAPIServerNode serverNode = (MAPIServerNode) mbn;
+                    values = MakeListViewItemStringArray(serverNode.StoresCount);
                     break;
                 case PluginBackupItemType.Mapi_MailboxStore:
-                    MAPIMailboxStoreNode mbn2 = (MAPIMailboxStoreNode)mbn;
+                    MAPIMailboxStoreNode mailboxStoreNode = (MAPIMailboxStoreNode)mbn;
 
-                    if (mbn2.IsMounted)
-                        values = MakeListViewItemStringArray(null, null, mbn2.MailboxesCount);
+                    if (mailboxStoreNode.IsMounted)
+                        values = MakeListViewItemStringArray(null, null, mailboxStoreNode.MailboxesCount);
                     else
                         values = MakeListViewItemStringArray();
                     break;
                 case PluginBackupItemType.Mapi_Mailbox:
-                    MAPIMailboxNode mbn3 = (MAPIMailboxNode) mbn;
+                    MAPIMailboxNode mailboxNode = (MAPIMailboxNode) mbn;
                     
-                    if (mbn3.IsBackupable)
-                        values = MakeListViewItemStringArray(mbn3.FormattedSize, mbn3.TotalItemsCount, mbn3.FoldersCount, mbn3.MessagesCount);
+                    if (mailboxNode.IsBackupable)
+                        values = MakeListViewItemStringArray(mailboxNode.FormattedSize, mailboxNode.TotalItemsCount, mailboxNode.FoldersCount, mailboxNode.MessagesCount);
                     else
                         values = MakeListViewItemStringArray();
                     break;
                 case PluginBackupItemType.Mapi_PublicFolderStore:
-                    MAPIPublicFolderStoreNode mbn4 = (MAPIPublicFolderStoreNode) mbn;
+                    MAPIPublicFolderStoreNode publicFolderStoreNode = (MAPIPublicFolderStoreNode) mbn;
 
-                    if (mbn4.IsMounted)
-                        values = MakeListViewItemStringArray(mbn4.FormattedSize, mbn4.TotalItemsCount, null, mbn4.PublicFoldersCount, mbn4.MessagesCount);
+                    if (publicFolderStoreNode.IsMounted)
+                        values = MakeListViewItemStringArray(publicFolderStoreNode.FormattedSize, publicFolderStoreNode.TotalItemsCount, null, publicFolderStoreNode.PublicFoldersCount, publicFolderStoreNode.MessagesCount);
                     else
                         values = MakeListViewItemStringArray();
                     break;
                 case PluginBackupItemType.Mapi_PublicFolder:
-                    MAPIPublicFolderNode mbn5 = (MAPIPublicFolderNode) mbn;
-                    values = MakeListViewItemStringArray(mbn5.FormattedSize, mbn5.TotalItemsCount, mbn5.SubfoldersCount, mbn5.MessagesCount);
+                    MAPIPublicFolderNode publicFolderNode = (MAPIPublicFolderNode) mbn;
+                    values = MakeListViewItemStringArray(publicFolderNode.FormattedSize, publicFolderNode.TotalItemsCount, publicFolderNode.SubfoldersCount, publicFolderNode.MessagesCount);
                     break;
                 case PluginBackupItemType.Mapi_Folder:
-                    MAPIFolderNode mbn6 = (MAPIFolderNode) mbn;
-                    values = MakeListViewItemStringArray(mbn6.FormattedSize, mbn6.TotalItemsCount, mbn6.SubfoldersCount, mbn6.MessagesCount);
+                    MAPIFolderNode folderNode = (MAPIFolderNode) mbn;
+                    values = MakeListViewItemStringArray(folderNode.FormattedSize, folderNode.TotalItemsCount, folderNode.SubfoldersCount, folderNode.MessagesCount);
                     break;
                 case PluginBackupItemType.Mapi_Message:
-                    MAPIMessageNode mbn7 = (MAPIMessageNode) mbn;
-                    values = MakeListViewItemStringArray(mbn7.FormattedSize, null, null, null, mbn7.AttachmentsCount);
+                    MAPIMessageNode messageNode = (MAPIMessageNode) mbn;
+                    values = MakeListViewItemStringArray(messageNode.FormattedSize, null, null, null, messageNode.AttachmentsCount);
                     break;
                 case PluginBackupItemType.Mapi_Attachment:
-                    MAPIAttachmentNode mbn8 = (MAPIAttachmentNode) mbn;
-                    values = MakeListViewItemStringArray(mbn8.FormattedSize);
+                    MAPIAttachmentNode attachmentNode = (MAPIAttachmentNode) mbn;
+                    values = MakeListViewItemStringArray(attachmentNode.FormattedSize);
                     break;
                 default:
                     throw new Exception($"Unhandled MAPIBaseNode.Type: {mbn.Type}");
