@@ -656,7 +656,7 @@ namespace GarneVio.Client.Explorer
             {
                 if (cShItem.CheckBoxState == CheckBoxStates.Unknown || forceUpdate)
                 {
-                    newState = SetCheckBoxStates(cShItem);
+                    newState = GetScheduledCheckBoxState(cShItem);
                 }
                 else
                 {
@@ -1098,7 +1098,7 @@ namespace GarneVio.Client.Explorer
 
                 if (childNodeState == CheckBoxStates.Unknown)
                 {
-                    childNodeState = SetCheckBoxStates((CShItem) childTreeNodes[index]);
+                    childNodeState = GetScheduledCheckBoxState((CShItem) childTreeNodes[index]);
                 }
 
                 if ((childNodeState != CheckBoxStates.AccessDenied && childNodeState != CheckBoxStates.Unchecked) ||

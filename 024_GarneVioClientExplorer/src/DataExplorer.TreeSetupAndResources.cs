@@ -199,7 +199,7 @@ namespace GarneVio.Client.Explorer
             loadSyncEvent.Set();
         }
 
-        private CheckBoxStates SetCheckBoxStates(CShItem cItem)
+        private CheckBoxStates GetScheduledCheckBoxState(CShItem cItem)
         {
             CheckBoxStates state = CheckBoxStates.Unchecked;
             string cItemPath = cItem.Path;
@@ -263,7 +263,7 @@ namespace GarneVio.Client.Explorer
             }
             else
             {
-                listItemState = SetCheckBoxStates(cItemInListItem);
+                listItemState = GetScheduledCheckBoxState(cItemInListItem);
             }
 
             bool isObjectProcessible = IsResourceProcessible(cItemInListItem);
