@@ -135,11 +135,11 @@ namespace GarneVio.Client.Explorer
         /// </summary>
         System.Threading.Mutex m_Mutex = new System.Threading.Mutex();
         /// <summary>
-        /// mCnt counts cache hits in GetIconIndex; bCnt counts overlay-free keys stored without
+        /// cacheHitCount counts cache hits in GetIconIndex; plainIconKeyCount counts overlay-free keys stored without
         /// adding a picture.
         /// </summary>
-        private int mCnt = 0;                           //For Statistics purpose only!
-        private int bCnt = 0;                           //For Statistics purpose only!
+        private int cacheHitCount = 0;                           //For Statistics purpose only!
+        private int plainIconKeyCount = 0;                           //For Statistics purpose only!
 
         #endregion //member variables
 
@@ -431,7 +431,7 @@ namespace GarneVio.Client.Explorer
         /// <returns>Integer indicating the ImageList Index.</returns>
         public int GetIconIndex(ref CShItem item, bool GetOpenIcon, bool GetSelectedIcon, bool forRestoreView)
         {
-            bool bExtraIc = false;      //Extra Icons!
+            bool hasOverlays = false;      //Extra Icons!
             int hSmall;
             int uFlags = 0x4108; // SHGFI_SYSICONINDEX | SHGFI_ICON | SHGFI_PIDL
             int iAttribute = 0;
@@ -445,35 +445,35 @@ namespace GarneVio.Client.Explorer
             {
                 hash |= 1;                                              //with Link Icon!
                 uFlags |= 0x8000;                                       // SHGFI_LINKOVERLAY
-                bExtraIc = true;                                        //This have extra icons!
+                hasOverlays = true;                                        //This have extra icons!
             }
             if (item.IsShared)
             {
                 hash |= 2;                                              //with Shared Icon!
                 uFlags |= 0x20;                                         // SHGFI_ADDOVERLAYS
-                bExtraIc = true;                                        //This have extra icons!
+                hasOverlays = true;                                        //This have extra icons!
             }
             if (GetSelectedIcon)
             {
                 hash |= 4;                                              //with Selected Icon!
                 uFlags |= 0x10000;                                      // SHGFI_SELECTED
-                bExtraIc = true;
+                hasOverlays = true;
             }
 
             if (m_Table.ContainsKey(hash))
             {
                 hSmall = (int)m_Table[hash];
-                mCnt++;
+                cacheHitCount++;
             }
             else
             {
                 // With no overlays the plain picture is already in the system list, so its index
                 // is the key divided by 256 (1280 / 256 = 5) and nothing is added.
-                if (bExtraIc == false)
+                if (hasOverlays == false)
                 {
                     hSmall = hash / 256;
                     m_Table[hash] = hSmall;
-                    bCnt++;
+                    plainIconKeyCount++;
                 }
                 else
                 {
