@@ -32,10 +32,10 @@ namespace GarneVio.Client.Explorer
         private ArrayList systemStateResources = new ArrayList();
         private MAPIArrayList mapiResources = new MAPIArrayList();
         private bool updateCursors = true;
-        private RefreshStatusUpdatedHandler k;
-        private Action<PluginTaskResourceType> p;
-        private Action l;
-        private Action<bool> o;
+        private RefreshStatusUpdatedHandler onRefreshStatusUpdated;
+        private Action<PluginTaskResourceType> pluginResourceTypeChanged;
+        private Action nodeChanged;
+        private Action<bool> vssPluginChecked;
 
         public DataExplorer(ISettings settings)
         {
@@ -58,8 +58,8 @@ namespace GarneVio.Client.Explorer
 
         public event RefreshStatusUpdatedHandler OnRefreshStatusUpdated
         {
-            add { k += value; }
-            remove { k -= value; }
+            add { onRefreshStatusUpdated += value; }
+            remove { onRefreshStatusUpdated -= value; }
         }
 
         public ISettings Settings { get; private set; }

@@ -691,26 +691,26 @@ namespace GarneVio.Client.Explorer
                 {
                     if (Url != null) AddPathToHistory(item.Path);
                 }
-                if (k != null)
-                    k(this, true);
+                if (onRefreshStatusUpdated != null)
+                    onRefreshStatusUpdated(this, true);
             }
             else if (resourceType.StartsWith("GarneVio.Plugins.ExchangeServer") || resourceType.EndsWith("ExchStorageGroup"))
 			{
                 DisplayExchangeItems();
-                if (k != null)
-                    k(this, false);
+                if (onRefreshStatusUpdated != null)
+                    onRefreshStatusUpdated(this, false);
             }
             else if (e.Node.Tag is SqlDbServer)
             {
                 DisplaySqlItems(e.Node.Text);
-                if (k != null)
-                    k(this, true);
+                if (onRefreshStatusUpdated != null)
+                    onRefreshStatusUpdated(this, true);
             }
             else if (resourceType.EndsWith("SystemStateBackend"))
             {
                 DisplaySystemStateItems(((PluginBackupItem)e.Node.Tag).CheckBoxState == CheckBoxStates.Checked);
-                if (k != null)
-                    k(this, false);
+                if (onRefreshStatusUpdated != null)
+                    onRefreshStatusUpdated(this, false);
             }
             else if (e.Node.Tag is ExchangeVssItem)
             {
@@ -719,8 +719,8 @@ namespace GarneVio.Client.Explorer
             else if (e.Node.Tag.GetType().BaseType == typeof(MAPIBaseNode))
             {
                 FillListView();
-                if (k != null)
-                    k(this, false);
+                if (onRefreshStatusUpdated != null)
+                    onRefreshStatusUpdated(this, false);
             }
             else if (e.Node.Tag is IPluginNode)
             {

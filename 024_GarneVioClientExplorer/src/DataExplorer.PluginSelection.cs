@@ -32,8 +32,8 @@ namespace GarneVio.Client.Explorer
 
         public event Action<PluginTaskResourceType> PluginResourceTypeChanged
         {
-            add { p += value; }
-            remove { p -= value; }
+            add { pluginResourceTypeChanged += value; }
+            remove { pluginResourceTypeChanged -= value; }
         }
 
         #endregion
@@ -264,17 +264,17 @@ namespace GarneVio.Client.Explorer
 
         private void RaiseNodeChanged()
         {
-            if (this.l != null)
+            if (this.nodeChanged != null)
             {
-                this.l();
+                this.nodeChanged();
             }
         }
 
         private void RaiseVssPluginChecked()
         {
-            if (this.o != null)
+            if (this.vssPluginChecked != null)
             {
-                this.o(this.IsVssResourcesSelected());
+                this.vssPluginChecked(this.IsVssResourcesSelected());
             }
         }
 
@@ -325,7 +325,7 @@ namespace GarneVio.Client.Explorer
 
 
                 this.folderView.Select();
-                p(plugin.PluginTaskResourceType);
+                pluginResourceTypeChanged(plugin.PluginTaskResourceType);
             }
         }
 
