@@ -739,7 +739,7 @@ namespace GarneVio.Client.Explorer
             {
                 folderView.ImageList = SystemImageListManager.Instance.imageList;
                 stateImageList = ResellerResources.Instance.GetViewImageList("View.LocalView.CheckBox");
-                ShellDll.SendMessage(folderView.Handle, TreeViewMessage.TVM_SETIMAGELIST, 2, stateImageList.Handle);
+                ShellDll.SendMessage(folderView.Handle, TreeViewMessage.TVM_SETIMAGELIST, SystemImageListManager.TVSIL_STATE, stateImageList.Handle);
 
 
                 if (Root != null)
