@@ -830,7 +830,7 @@ namespace GarneVio.Client.Explorer
             {
                 treeViewItem.mask = TreeViewItemStateAndHandleMask;
                 treeViewItem.hItem = treeNode.Handle;
-                treeViewItem.stateMask = (int)TreeViewItemState.TVIS_STATEIMAGEMASK;
+                treeViewItem.stateMask = TreeViewItemState.TVIS_STATEIMAGEMASK;
                 treeViewItem.state = (converter != null ? converter(imageIndex) : imageIndex) * 4096;
                 ShellDll.SendMessage(folderView.Handle, TreeViewSetItemMessage, 0, ref treeViewItem);
             }
