@@ -504,8 +504,7 @@ namespace GarneVio.Client.Explorer
         {
             root = FileSystemHelper.NormalizePath(root);
             path = FileSystemHelper.NormalizePath(path);
-            string addons = path.Remove(0, root.Length);
-            return addons;
+            return path.Remove(0, root.Length);
         }
 
 
