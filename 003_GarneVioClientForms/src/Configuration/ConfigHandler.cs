@@ -32,8 +32,7 @@ namespace GarneVio.Client.Forms.Configuration
 
 		public object Create(object parent, object input, XmlNode section, IFormatProvider formatProvider)
 		{
-			ConfigSettings configSettings = new ConfigSettings(section, formatProvider);
-			return configSettings;
+			return new ConfigSettings(section, formatProvider);
 		}
 	}
 }
