@@ -13,10 +13,7 @@ namespace GarneVio.Client.Options.Configuration
 
         public object Create(Object parent, Object input, XmlNode section, IFormatProvider formatProvider)
         {
-            ConfigSettings mainConfigSettings
-                = new ConfigSettings(section, formatProvider);
-
-            return mainConfigSettings;
+            return new ConfigSettings(section, formatProvider);
         }
     }
 }
