@@ -64,7 +64,7 @@ namespace GarneVio.Client.Forms.Facade
         {
             Trace.Assert(Instance == null, "Only one controller allowed!");
 
-            invokeForm = GreateInvokeForm();
+            invokeForm = CreateInvokeForm();
 
             taskController = new TasksController(this);
 			
@@ -73,7 +73,7 @@ namespace GarneVio.Client.Forms.Facade
             wizardFormRefactored = WizardFormFactory.CreateRefactoredWizardForm();
         }
         
-		private Form GreateInvokeForm()
+		private Form CreateInvokeForm()
         {
             invokeForm = new Form();
 
