@@ -16,7 +16,7 @@ namespace GarneVio.Client.Forms.Factories
 	///</summary>
 	internal sealed class ViewFactory
     {
-    	private static readonly Hashtable viewsCashe = new Hashtable();
+    	private static readonly Hashtable viewsCache = new Hashtable();
 
     	private static ViewSettings GetViewSettings(string name)
 		{
@@ -26,24 +26,24 @@ namespace GarneVio.Client.Forms.Factories
 		}
         public static Control GetView(string name)
 		{
-			object view = viewsCashe[name];
+			object view = viewsCache[name];
 			if (view == null)
 			{
 				try
 				{
 					view = GenericFactory.Create(GetViewSettings(name));
 					Trace.Assert(view is Control, "View must be descendant of Control Type");
-					Monitor.Enter(viewsCashe);
+					Monitor.Enter(viewsCache);
 					try
 					{
-						if (!viewsCashe.ContainsKey(name))
+						if (!viewsCache.ContainsKey(name))
 						{
-							viewsCashe[name] = view;
+							viewsCache[name] = view;
 						}
 					}
 					finally
 					{
-						Monitor.Exit(viewsCashe);
+						Monitor.Exit(viewsCache);
 					}
 				}
 				catch (Exception)
