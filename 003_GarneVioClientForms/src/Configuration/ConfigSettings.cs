@@ -129,14 +129,14 @@ namespace GarneVio.Client.Forms.Configuration
 		/// <returns>All view settings</returns>
 		public ViewSettings[] GetViews()
 		{
-			ViewSettings[] tasks = new ViewSettings[views.Count];
+			ViewSettings[] allViews = new ViewSettings[views.Count];
 			var index = 0;
 
 			foreach (ViewSettings viewSettings in views.Values)
 			{
-				tasks[index++] = viewSettings;
+				allViews[index++] = viewSettings;
 			}
-			return tasks;
+			return allViews;
 		}
 
 		/// <summary>
