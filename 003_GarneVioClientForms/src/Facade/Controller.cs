@@ -330,8 +330,7 @@ namespace GarneVio.Client.Forms.Facade
 
         public static bool IsViewRegistered(string name)
         {
-            ViewSettings view = UserInterfaceConfiguration.Config.GetView(name);
-            return view != null;
+            return UserInterfaceConfiguration.Config.GetView(name) != null;
         }
         #endregion
 
@@ -395,8 +394,7 @@ namespace GarneVio.Client.Forms.Facade
         #endregion
         private static Form GetCurrentMainForm()
 		{
-			string currentView = ActiveView;
-			return GetMainForm(currentView);
+			return GetMainForm(ActiveView);
 		}
 		private static Form GetMainForm(string viewName)
 		{
