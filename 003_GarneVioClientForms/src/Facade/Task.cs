@@ -74,10 +74,10 @@ namespace GarneVio.Client.Forms.Facade
 		}
 		public string HashCode()
 		{
-			var h = this.description;
-			if (String.IsNullOrEmpty(h))
-				h = !String.IsNullOrEmpty(View) ? View : Url;
-			return h;
+			var key = this.description;
+			if (String.IsNullOrEmpty(key))
+				key = !String.IsNullOrEmpty(View) ? View : Url;
+			return key;
 		}
 		///<summary>Executes the task</summary>
 		public virtual void Execute()

@@ -61,9 +61,9 @@ namespace GarneVio.Client.Forms.Facade
 		{
 			ExecuteTask(Controller.ActiveView, task);
 		}
-		public void ExecuteTask(Control task)
+		public void ExecuteTask(Control taskButton)
 		{
-			ExecuteTask((Task) taskMappings[task]);
+			ExecuteTask((Task) taskMappings[taskButton]);
 		}
 		public void ExecuteTask(Task task)
 		{
