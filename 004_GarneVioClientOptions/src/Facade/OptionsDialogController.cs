@@ -204,7 +204,7 @@ namespace GarneVio.Client.Options.Facade
 
                     ReflectView(path, true);
                     if (path != "options://Opties/Account" || ResellerResources.Instance.ChangePassword)
-                    { // EN-396 hack to hide the change password page in hosted server version
+                    { // hides the change password page in the hosted server version
                         this.Options.MergeView(path);
                     }
 
