@@ -12,8 +12,8 @@ namespace GarneVio.Client.Options
             char[] separator = "/".ToCharArray();
 
             dialog = path.Substring(0, path.IndexOf("://"));
-            string p = path.Substring(path.IndexOf("://") + 3);
-            nodes = p.Split(separator);
+            string nodePath = path.Substring(path.IndexOf("://") + 3);
+            nodes = nodePath.Split(separator);
         }
 
         public static string GetOptionsDialogName(string path)

@@ -70,8 +70,8 @@ namespace GarneVio.Client.Options.Facade
                     ActivateView(this.Options.ActiveView);
                     break;
                 case OptionsDialogNotifications.VALIDATE_VIEWS_NOTIFICATION:
-                    OptionsDialogNotifications.ValidateViewsData event_data = (OptionsDialogNotifications.ValidateViewsData) data;
-                    event_data.Success = ValidateViews();
+                    OptionsDialogNotifications.ValidateViewsData validateViewsData = (OptionsDialogNotifications.ValidateViewsData) data;
+                    validateViewsData.Success = ValidateViews();
                     break;
             }
         }
