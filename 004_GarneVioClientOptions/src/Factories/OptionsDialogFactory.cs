@@ -26,9 +26,8 @@ namespace GarneVio.Client.Options.Factories
         public Form CreateOptionsDialog(string name)
         {
             OptionsDialogSettings settings = OptionsConfiguration.Config.GetDialog(name);
-            object dialog = GenericFactory.Create(settings);
 
-            return (Form)dialog;
+            return (Form)GenericFactory.Create(settings);
         }
 
         public Form CreateOptionsDialog(out IOptionsDialog options, out Control viewsContainer)
