@@ -185,21 +185,21 @@ namespace GarneVio.Client.WpfForms
 			}
 		}
 
-		public void UpdateOperationPercent(int persent)
+		public void UpdateOperationPercent(int percent)
 		{
 			if (Dispatcher.CheckAccess())
 			{
-				if (persent > 0)
+				if (percent > 0)
 				{
-					OperationProgressPercent = persent;
-					OperationProgressPercentText = string.Format(PersentDone, persent);
+					OperationProgressPercent = percent;
+					OperationProgressPercentText = string.Format(PersentDone, percent);
 
 					ProgressPercentChanged(this, EventArgs.Empty);
 				}
 			}
 			else
 			{
-				Dispatcher.Invoke(new Action<int>(UpdateOperationPercent), persent);
+				Dispatcher.Invoke(new Action<int>(UpdateOperationPercent), percent);
 			}
 		}
 
