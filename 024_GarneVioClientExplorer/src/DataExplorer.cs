@@ -413,7 +413,7 @@ namespace GarneVio.Client.Explorer
 
         private void SetSystemStateImage(TreeNode baseSystemStateNode)
         {
-            baseSystemStateNode.ImageIndex = PluginConstants.SysStateImgIndexes[0];
+            baseSystemStateNode.ImageIndex = PluginConstants.SysStateImgIndexes[(int)SystemStateImgIndex.SystemState];
             baseSystemStateNode.SelectedImageIndex = baseSystemStateNode.ImageIndex;
         }
 
@@ -472,26 +472,26 @@ namespace GarneVio.Client.Explorer
                 if (Settings.IsDomainController)
                 {
                     item = new ListViewItem("Active directory");
-                    item.ImageIndex = PluginConstants.SysStateImgIndexes[4];
+                    item.ImageIndex = PluginConstants.SysStateImgIndexes[(int)SystemStateImgIndex.ActiveDirectory];
                     item.StateImageIndex = (int)state;
 
                     filesView.Items.Add(item);
                 }
 
                 item = new ListViewItem("Boot Files");
-                item.ImageIndex = PluginConstants.SysStateImgIndexes[1];
+                item.ImageIndex = PluginConstants.SysStateImgIndexes[(int)SystemStateImgIndex.BootFiles];
                 item.StateImageIndex = (int)state;
 
                 filesView.Items.Add(item);
 
                 item = new ListViewItem("COM+ Class Registration Database");
-                item.ImageIndex = PluginConstants.SysStateImgIndexes[2];
+                item.ImageIndex = PluginConstants.SysStateImgIndexes[(int)SystemStateImgIndex.ClassDatabase];
                 item.StateImageIndex = (int)state;
 
                 filesView.Items.Add(item);
 
                 item = new ListViewItem("Registry");
-                item.ImageIndex = PluginConstants.SysStateImgIndexes[3];
+                item.ImageIndex = PluginConstants.SysStateImgIndexes[(int)SystemStateImgIndex.Registry];
                 item.StateImageIndex = (int)state;
 
                 filesView.Items.Add(item);
@@ -499,7 +499,7 @@ namespace GarneVio.Client.Explorer
                 if (Settings.IsDomainController)
                 {
                     item = new ListViewItem("SYSVOL");
-                    item.ImageIndex = PluginConstants.SysStateImgIndexes[5];
+                    item.ImageIndex = PluginConstants.SysStateImgIndexes[(int)SystemStateImgIndex.SysVol];
                     item.StateImageIndex = (int)state;
 
                     filesView.Items.Add(item);
