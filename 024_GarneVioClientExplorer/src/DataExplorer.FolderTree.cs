@@ -477,7 +477,7 @@ namespace GarneVio.Client.Explorer
                 path = Win32Helper.GetMSOutlookFolder();
                 if (FileSystemHelper.IsPathExist(path))
                 {
-                    this.AddSpecialFolder(baseNode, PluginConstants.OutlookImgIndexes[0], path, "Microsoft Outlook");
+                    this.AddSpecialFolder(baseNode, PluginConstants.OutlookImgIndexes[(int)OutlookImgIndex.Outlook], path, "Microsoft Outlook");
                 }
             }
             if (Win32Helper.GetOSVersion() == OSVersion.Win8)
@@ -487,7 +487,7 @@ namespace GarneVio.Client.Explorer
                     path = Win32Helper.GetMSWindowsMailFolder();
                     if (FileSystemHelper.IsPathExist(path))
                     {
-                        this.AddSpecialFolder(baseNode, PluginConstants.OutlookImgIndexes[1], path, "Windows Mail");
+                        this.AddSpecialFolder(baseNode, PluginConstants.OutlookImgIndexes[(int)OutlookImgIndex.OutlooExpress], path, "Windows Mail");
                     }
                 }
             }
@@ -498,7 +498,7 @@ namespace GarneVio.Client.Explorer
                     path = Win32Helper.GetMSOutlookExpressFolder();
                     if (FileSystemHelper.IsPathExist(path))
                     {
-                        this.AddSpecialFolder(baseNode, PluginConstants.OutlookImgIndexes[1], path, "Outlook Express");
+                        this.AddSpecialFolder(baseNode, PluginConstants.OutlookImgIndexes[(int)OutlookImgIndex.OutlooExpress], path, "Outlook Express");
                     }
                 }
             }

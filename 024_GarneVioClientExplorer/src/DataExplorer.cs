@@ -581,7 +581,7 @@ namespace GarneVio.Client.Explorer
             switch (pluginBackupItem.Type)
             {
                 case PluginBackupItemType.SQLServer:
-                    sqlNode.ImageIndex = PluginConstants.SQLServerImgIndexes[0];
+                    sqlNode.ImageIndex = PluginConstants.SQLServerImgIndexes[(int)SQLServerImgIndex.Server];
 
                     // Replace the SQLServerBackend object with SqlDbServer
                     var key = ((PluginBackupItem)sqlNode.Tag).FullPath;
@@ -598,7 +598,7 @@ namespace GarneVio.Client.Explorer
                     sqlNode.Nodes.Clear();
                     break;
                 case PluginBackupItemType.SQLDatabase:
-                    sqlNode.ImageIndex = PluginConstants.SQLServerImgIndexes[1];
+                    sqlNode.ImageIndex = PluginConstants.SQLServerImgIndexes[(int)SQLServerImgIndex.Database];
                     break;
             }
 
@@ -675,7 +675,7 @@ namespace GarneVio.Client.Explorer
         {
             var lvi = new ListViewItem(db.Name);
             lvi.SubItems.Add(Format.GetHumanSize(db.Size));
-            lvi.ImageIndex = PluginConstants.SQLServerImgIndexes[1];
+            lvi.ImageIndex = PluginConstants.SQLServerImgIndexes[(int)SQLServerImgIndex.Database];
             lvi.Tag = db;
 
             filesView.Items.Add(lvi);
