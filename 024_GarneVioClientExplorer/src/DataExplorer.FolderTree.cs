@@ -449,15 +449,13 @@ namespace GarneVio.Client.Explorer
         /// <returns></returns>
         private TreeNode MakeNode(CShItem cShItem)
         {
-            TreeNode newNode = new TreeNode(cShItem.DisplayName)
+            return new TreeNode(cShItem.DisplayName)
             {
                 Tag = cShItem,
                 ImageIndex = SystemImageListManager.Instance.GetIconIndex(ref cShItem, false, false, false),
                 SelectedImageIndex = SystemImageListManager.Instance.GetIconIndex(ref cShItem, true, false, false),
                 Nodes = { new TreeNode(" : ") }
             };
-
-            return newNode;
         }
 
         /// <summary>
