@@ -98,7 +98,7 @@ namespace GarneVio.Reflection.Serialization
                     value = Encriptor.XORDecript(value.ToString(), this.CurrentSecurityKey);
                 }
 
-                //[#46521]: Fixing serialization problem on type mismatch for inline members.
+                // An inline member whose stored value has another type is converted to the member's type.
                 if (value != null && requiredType != null)
                 {
                     value = ConvertationManager.Convert(value, requiredType, (IConverter)null, value);
