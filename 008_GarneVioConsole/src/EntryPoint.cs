@@ -133,19 +133,19 @@ namespace GarneVio.Console
             {
                 DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.ModuleInfo, new object[0], ex);
                 cmdResult = new CommandResult(ex);
-                cmdResult.ExitCode = 9;
+                cmdResult.ExitCode = ErrorCode.ERROR_URI_FORMAT;
             }
             catch (System.Net.WebException ex)
             {
                 DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.ModuleInfo, new object[0], ex);
                 cmdResult = new CommandResult(ex);
-                cmdResult.ExitCode = 5;
+                cmdResult.ExitCode = ErrorCode.ERROR_UNABLE_CONNECT;
             }
             catch (ArgumentNullException ex)
             {
                 DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.ModuleInfo, new object[0], ex);
                 cmdResult = new CommandResult(new VerifyException("/PASS"));
-                cmdResult.ExitCode = 4;
+                cmdResult.ExitCode = ErrorCode.ERROR_VERIFY_PARAMETERS;
             }
             catch (Exception ex)
             {
@@ -202,7 +202,7 @@ namespace GarneVio.Console
 
         private static int ProcessCommandRun(ICommandResult cmdResult)
         {
-            int exitCode = 0;
+            int exitCode = ErrorCode.ERROR_SUCCESS;
             if (cmdResult.IsSuccessful())
             {
                 string cmdResultMessage = cmdResult.Message;
@@ -213,7 +213,7 @@ namespace GarneVio.Console
             }
             else
             {
-                exitCode = cmdResult.ExitCode == null ? 1 : cmdResult.ExitCode.Value;
+                exitCode = cmdResult.ExitCode == null ? ErrorCode.ERROR_UNKNOWN : cmdResult.ExitCode.Value;
                 Exception exception = cmdResult.GetException();
                 var exHandler = new ProcessException();
                 exHandler.Process(exception);
