@@ -30,10 +30,10 @@ namespace GarneVio.Logging.Encoding
 			var target = string.Empty;
 			foreach (var ch in source)
 			{
-				bool printable = ranges.Exists(range => range.IsSymbolInRange(ch));
+				bool notPrintable = ranges.Exists(range => range.IsSymbolInRange(ch));
 				string hex = ((int)ch).ToString("X");
 				
-				if (printable || hex.EndsWith("FFFE") || hex.EndsWith("FFFF"))
+				if (notPrintable || hex.EndsWith("FFFE") || hex.EndsWith("FFFF"))
 				{
 					target += "0x" + hex;
 				}
