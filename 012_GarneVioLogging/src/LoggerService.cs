@@ -89,7 +89,7 @@ namespace GarneVio.Logging
 		/// <summary>
 		/// Raises the Log Collection Changed event.
 		/// </summary>
-		private static void RaiseLogChaged()
+		private static void RaiseLogsChanged()
 		{
 			if (LogsChanged != null)
 				LogsChanged();
@@ -114,7 +114,7 @@ namespace GarneVio.Logging
             }
             
             Save();
-            RaiseLogChaged();
+            RaiseLogsChanged();
 		}
 
 		/// <summary>
@@ -128,7 +128,7 @@ namespace GarneVio.Logging
                 Items.Clear();
                 saver.Save(Items, FilePathProvider.LogsFilePath);
             }
-            RaiseLogChaged();
+            RaiseLogsChanged();
 		}
 
 		public List<LogShortInfo> FillLogMessagesAndDatesFromDate(DateTime date)
@@ -244,9 +244,9 @@ namespace GarneVio.Logging
 
 		#region public statics
 
-		public static void Init(ILogsSaver logSeaverImpl)
+		public static void Init(ILogsSaver logsSaver)
 		{
-			saver = logSeaverImpl;
+			saver = logsSaver;
 			instance = new LoggerService();
 		}
 
