@@ -13,8 +13,7 @@ namespace GarneVio.Logging
 
         public LogEvents Load(string fileName)
         {
-            var result = IOHelper.LoadSerialized<LogEvents>(fileName) ?? new LogEvents();
-            return result;
+            return IOHelper.LoadSerialized<LogEvents>(fileName) ?? new LogEvents();
         }
     }
 }

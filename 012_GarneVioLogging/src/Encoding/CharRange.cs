@@ -18,8 +18,7 @@ namespace GarneVio.Logging.Encoding
 
 		public bool IsSymbolInRange(char symbol)
 		{
-			var result = (symbol >= rangeBegin && symbol <= rangeEnd);
-			return result;
+			return (symbol >= rangeBegin && symbol <= rangeEnd);
 		}
 
 		private int rangeBegin;
