@@ -173,14 +173,14 @@ namespace GarneVio.Diagnostics
             return this.Log(diagnosticLevel, diagnosticsInfo);
         }
 
-        public override bool ReportDiagnosticsInfo(DiagnosticLevel diagnosticLevel, object[] parameter, string exstraInformation, string exceptions, string stacktraces)
+        public override bool ReportDiagnosticsInfo(DiagnosticLevel diagnosticLevel, object[] parameter, string extraInformation, string exceptions, string stacktraces)
         {
-            return this.ReportDiagnosticsInfo(diagnosticLevel, this.CreateInfoFromParameters(diagnosticLevel, parameter, exstraInformation, exceptions, stacktraces));
+            return this.ReportDiagnosticsInfo(diagnosticLevel, this.CreateInfoFromParameters(diagnosticLevel, parameter, extraInformation, exceptions, stacktraces));
         }
 
-        public override bool ReportDiagnosticsInfo(DiagnosticLevel diagnosticLevel, object[] parameters, string exstraInformation)
+        public override bool ReportDiagnosticsInfo(DiagnosticLevel diagnosticLevel, object[] parameters, string extraInformation)
         {
-            return this.ReportDiagnosticsInfo(diagnosticLevel, this.CreateInfoFromParameters(diagnosticLevel, parameters, exstraInformation, string.Empty, string.Empty));
+            return this.ReportDiagnosticsInfo(diagnosticLevel, this.CreateInfoFromParameters(diagnosticLevel, parameters, extraInformation, string.Empty, string.Empty));
         }
 
         public override bool ReportDiagnosticsInfo(DiagnosticLevel diagnosticlevel, object[] parameter, Exception exception)

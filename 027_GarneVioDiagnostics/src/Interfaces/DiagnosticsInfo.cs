@@ -11,26 +11,26 @@ namespace GarneVio.Diagnostics.Interfaces
 
         private object[] parameters;
 
-        public DiagnosticsInfo(DiagnosticLevel diagnosticlevel, Type classname, string functionname, object[] parameter, string exstrainformation, string exceptions, string stacktraces)
+        public DiagnosticsInfo(DiagnosticLevel diagnosticlevel, Type classname, string functionname, object[] parameter, string extraInformation, string exceptions, string stacktraces)
         {
             this.CreationDateTime = DateTime.Now;
             this.diagnosticLevel = diagnosticlevel;
             this.className = classname;
             this.FunctionName = functionname;
-            this.Information = exstrainformation;
+            this.Information = extraInformation;
             this.parameters = parameter;
             this.Exception = exceptions;
             this.Stacktrace = stacktraces;
         }
 
 
-        public DiagnosticsInfo(DiagnosticLevel diagnosticlevel, Type classname, string functionname, object[] parameter, string exstrainformation)
+        public DiagnosticsInfo(DiagnosticLevel diagnosticlevel, Type classname, string functionname, object[] parameter, string extraInformation)
         {
             this.CreationDateTime = DateTime.Now;
             this.diagnosticLevel = diagnosticlevel;
             this.className = classname;
             this.FunctionName = functionname;
-            this.Information = exstrainformation;
+            this.Information = extraInformation;
             this.parameters = parameter;
         }
 

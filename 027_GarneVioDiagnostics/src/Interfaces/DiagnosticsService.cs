@@ -66,8 +66,8 @@ namespace GarneVio.Diagnostics.Interfaces
         public abstract bool RegisterDiagnosticsListner(IDiagnosticsListner diagnosticsListner);
         public abstract bool UnRegisterDiagnosticsListner(IDiagnosticsListner diagnosticsListner);
         public abstract bool ReportDiagnosticsInfo(DiagnosticsInfo diagnosticsInfo);
-        public abstract bool ReportDiagnosticsInfo(DiagnosticLevel diagnosticlevel, object[] parameter, string exstraInformation, string exceptions, string stacktraces);
-        public abstract bool ReportDiagnosticsInfo(DiagnosticLevel diagnosticlevel, object[] parameter, string exstraInformation);
+        public abstract bool ReportDiagnosticsInfo(DiagnosticLevel diagnosticlevel, object[] parameter, string extraInformation, string exceptions, string stacktraces);
+        public abstract bool ReportDiagnosticsInfo(DiagnosticLevel diagnosticlevel, object[] parameter, string extraInformation);
         public abstract bool ReportDiagnosticsInfo(DiagnosticLevel diagnosticlevel, object[] parameter, Exception exception);
         public abstract bool Log(object[] parameter, Exception exception);
         public abstract bool Log(DiagnosticLevel level, string message);
