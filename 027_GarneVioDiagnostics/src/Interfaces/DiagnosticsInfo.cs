@@ -124,10 +124,10 @@ namespace GarneVio.Diagnostics.Interfaces
                             {
                                 try
                                 {
-                                    XmlSerializer xsle = new XmlSerializer(o.GetType());
-                                    System.IO.StringWriter parameter = new System.IO.StringWriter();
-                                    xsle.Serialize(parameter, o);
-                                    par += parameter + ", ";
+                                    XmlSerializer serializer = new XmlSerializer(o.GetType());
+                                    System.IO.StringWriter writer = new System.IO.StringWriter();
+                                    serializer.Serialize(writer, o);
+                                    par += writer + ", ";
                                 }
                                 catch (Exception)
                                 {
