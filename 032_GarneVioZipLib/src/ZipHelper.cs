@@ -34,7 +34,7 @@ namespace GarneVio.ZipLib
         /// Bytes already moved by earlier files in the current ZipFiles64 run. It is static, so all
         /// callers share it, and OnByteProgression reads it.
         /// </summary>
-        private static long zipFilesProgressionOffset = (long)0;
+        private static long zipFilesProgressionOffset = 0L;
 
         /// <summary>
         /// Compression level that callers pass for index files; ZipStream64 compresses at Normal.
