@@ -202,19 +202,19 @@ namespace GarneVio.ZipLib
             inputStream.Position = 0;
             // Compressed output is written into outputStream through this wrapper, always at
             // Normal level. The input is rewound first, so it must be seekable.
-            CompressedStream inputStreamZip = new CompressedStream(outputStream, Xceed.Compression.CompressionMethod.Deflated64, Xceed.Compression.CompressionLevel.Normal);
+            CompressedStream outputStreamZip = new CompressedStream(outputStream, Xceed.Compression.CompressionMethod.Deflated64, Xceed.Compression.CompressionLevel.Normal);
             try
             {                
                 // Transient leaves the caller's outputStream open when the wrapper is disposed.
                 // Disposing the wrapper in finally ends the compressed data even if the copy
                 // throws.
-                inputStreamZip.Transient = true;
-                CI.CopyStream(inputStream, inputStreamZip, bufferSize);
+                outputStreamZip.Transient = true;
+                CI.CopyStream(inputStream, outputStreamZip, bufferSize);
             }
             finally
             {
-                if (inputStreamZip != null)
-                    inputStreamZip.Dispose();
+                if (outputStreamZip != null)
+                    outputStreamZip.Dispose();
             }
         }
 
