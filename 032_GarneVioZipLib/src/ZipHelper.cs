@@ -92,9 +92,9 @@ namespace GarneVio.ZipLib
                 {
                     outputStream.Write(buffer, 0, bytesRead);
                 }
-                catch (Exception exception2)
+                catch (Exception writeException)
                 {
-                    DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Info, new object[] { inputStream, outputStream, bufferSize }, "error during write: " + exception2.Message);
+                    DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Info, new object[] { inputStream, outputStream, bufferSize }, "error during write: " + writeException.Message);
                     throw;
                 }
                 ZipHelper.Subject.Notify("zipping-progress", inputStream.InnerStream.Position);
@@ -157,9 +157,9 @@ namespace GarneVio.ZipLib
                         ZipHelper.Subject.Notify("zipping-progress", inputStream.InnerStream.Position);
                     }
                 }
-                catch (Exception exception2)
+                catch (Exception writeException)
                 {
-                    DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Info, new object[] { inputStream, outputStream, bufferSize }, "error during write: " + exception2.Message);
+                    DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Info, new object[] { inputStream, outputStream, bufferSize }, "error during write: " + writeException.Message);
                     break;
                 }
             }
