@@ -421,11 +421,11 @@ namespace GarneVio.ZipLib
             // part under destination. Example: destination D:\restore with fileName
             // docs\reports\a.txt gives D:\restore\docs\reports\, into which a.txt is copied,
             // replacing any existing copy.
-            string[] tmp = fileName.Split('\\');
+            string[] pathParts = fileName.Split('\\');
 
-            for (int i = 0; i < tmp.Length - 1; i++)
+            for (int i = 0; i < pathParts.Length - 1; i++)
             {
-                path += tmp[i] + "\\";
+                path += pathParts[i] + "\\";
             }
 
 
