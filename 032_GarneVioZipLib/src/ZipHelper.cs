@@ -305,8 +305,7 @@ namespace GarneVio.ZipLib
 
             Xceed.Compression.Licenser.LicenseKey = "<xceed-license-key>";
 
-            CompressionLevel zipLevel64 = CompressionLevel.Normal;
-            return (QuickCompression.Compress(content, 0, count, CompressionMethod.Deflated64, zipLevel64));
+            return (QuickCompression.Compress(content, 0, count, CompressionMethod.Deflated64, CompressionLevel.Normal));
         }
 
         #endregion

@@ -95,9 +95,9 @@ namespace GarneVio.ZipLib.Common
         /// </summary>
         private void ZipEventsItemException(object sender, ItemExceptionEventArgs e)
         {
-            string str = sender.ToString();
-            Directory.Delete(str, true);
-            this.skippedSupFolders.Add(str);
+            string folderPath = sender.ToString();
+            Directory.Delete(folderPath, true);
+            this.skippedSupFolders.Add(folderPath);
         }
 
         public void Dispose()
