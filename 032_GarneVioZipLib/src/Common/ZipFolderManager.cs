@@ -1,7 +1,7 @@
 /*
  * Moves one folder into a new split zip archive and returns the paths of items deleted along the
  * way. Caller handlers for ByteProgression and ItemException are forwarded to the Xceed events
- * object. A private handler on the same event adds its deletions to skippedSupFolders. That list
+ * object. A private handler on the same event adds its deletions to skippedSubFolders. That list
  * is cleared at the start of each run and returned as the same instance. Dispose only drops the
  * stored paths and handlers.
  */
@@ -22,7 +22,7 @@ namespace GarneVio.ZipLib.Common
 
         public event ItemExceptionEventHandler ItemException;
 
-        private readonly List<string> skippedSupFolders = new List<string>();
+        private readonly List<string> skippedSubFolders = new List<string>();
 
         public ZipFolderManager(string zipFileName, string folderName, string tempFolder)
         {
@@ -39,7 +39,7 @@ namespace GarneVio.ZipLib.Common
 
         public List<string> CreateArchiveAndDeleteFoldersOnError()
         {
-            this.skippedSupFolders.Clear();
+            this.skippedSubFolders.Clear();
             Xceed.Compression.Licenser.LicenseKey = "<xceed-license-key>";
             Xceed.Zip.Licenser.LicenseKey = "<xceed-license-key>";
             ZipEvents fileSystemEvents = new ZipEvents();
@@ -66,7 +66,7 @@ namespace GarneVio.ZipLib.Common
             {
                 while (!moved)
                 {
-                    int skippedBefore = this.skippedSupFolders.Count;
+                    int skippedBefore = this.skippedSubFolders.Count;
                     try
                     {
                         folder.MoveTo(fileSystemEvents, "archiving", archive, true);
@@ -75,7 +75,7 @@ namespace GarneVio.ZipLib.Common
                     catch (Exception ex)
                     {
                         DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Info, new object[0], "Error occurred, when creatong zip zrchive", ex.Message, ex.StackTrace);
-                        if (this.skippedSupFolders.Count == skippedBefore)
+                        if (this.skippedSubFolders.Count == skippedBefore)
                         {
                             throw;
                         }
@@ -86,7 +86,7 @@ namespace GarneVio.ZipLib.Common
             {
                 archive.EndUpdate();
             }
-            return this.skippedSupFolders;
+            return this.skippedSubFolders;
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace GarneVio.ZipLib.Common
         {
             string folderPath = sender.ToString();
             Directory.Delete(folderPath, true);
-            this.skippedSupFolders.Add(folderPath);
+            this.skippedSubFolders.Add(folderPath);
         }
 
         public void Dispose()
