@@ -55,8 +55,7 @@ namespace GarneVio.ZipLib.Common
             // are stored unchanged, in parts named by file extension.
             writeArchive.SplitSize = 0x60000000L;
             writeArchive.SplitNameFormat = Xceed.Zip.SplitNameFormat.FileExtension;
-            Xceed.Zip.ZipArchive archive = writeArchive;
-            archive.BeginUpdate();
+            writeArchive.BeginUpdate();
             DiskFolder folder = new DiskFolder(this.FolderName);
             bool moved = false;
             // Each failed MoveTo is logged and the whole move of the same folder is tried again.
@@ -69,7 +68,7 @@ namespace GarneVio.ZipLib.Common
                     int skippedBefore = this.skippedSubFolders.Count;
                     try
                     {
-                        folder.MoveTo(fileSystemEvents, "archiving", archive, true);
+                        folder.MoveTo(fileSystemEvents, "archiving", writeArchive, true);
                         moved = true;
                     }
                     catch (Exception ex)
@@ -84,7 +83,7 @@ namespace GarneVio.ZipLib.Common
             }
             finally
             {
-                archive.EndUpdate();
+                writeArchive.EndUpdate();
             }
             return this.skippedSubFolders;
         }
