@@ -72,37 +72,31 @@ namespace GarneVio.ConsoleHelper
                 remotePath = args[args.Length - 1];
             }
 
-            DirParameters dirParams = new DirParameters(browseDepth, showMode, remotePath);
-            return dirParams;
+            return new DirParameters(browseDepth, showMode, remotePath);
         }
 
         public LoginParameters GetSpecialLoginParams()
         {
-            LoginParameters loginParams = new LoginParameters(Login, Password, Server);
-            return loginParams;
+            return new LoginParameters(Login, Password, Server);
         }
 
         public BackupParameters GetSpecialBackupParams()
         {           
             string taskName = GetParamValue("/TASK");
             string uid = GetParamValue("/UID");
-            BackupParameters backupParams = new BackupParameters(taskName, EncryptionKey, uid);
-            return backupParams;
+            return new BackupParameters(taskName, EncryptionKey, uid);
         }
 
         public RegisterParameters GetSpecialRegisterParams()
         {
             string keyReminder = GetParamValue("/KEYREMINDER");
 
-            RegisterParameters signinParams = new RegisterParameters(Login, Password, Server, EncryptionKey, keyReminder);
-
-            return signinParams;
+            return new RegisterParameters(Login, Password, Server, EncryptionKey, keyReminder);
         }
 
         private SigninParameters GetSpecialSigninParams()
         {
-            SigninParameters signinParams = new SigninParameters(Login, Password, Server, EncryptionKey);
-            return signinParams;
+            return new SigninParameters(Login, Password, Server, EncryptionKey);
         }
 
         public CommandParameters GetCommandParams(TaskType type)
@@ -143,16 +137,14 @@ namespace GarneVio.ConsoleHelper
             }
 
             ArrayList inputFiles = GetInputFilesInformation(VersionType.Last);
-            RestoreParameters restorePrams = new RestoreParameters(inputFiles, destination, EncryptionKey);
-            return restorePrams;
+            return new RestoreParameters(inputFiles, destination, EncryptionKey);
         }
 
         public DeleteParameters GetSpecialDeleteParams()
         {
             ArrayList inputFiles = GetInputFilesInformation(VersionType.All);
             
-            DeleteParameters deleteParams = new DeleteParameters(inputFiles);
-            return deleteParams;
+            return new DeleteParameters(inputFiles);
 
         }
 
@@ -277,8 +269,7 @@ namespace GarneVio.ConsoleHelper
 
         private bool IsLastParameterPath()
         {
-            bool isPath = (args[args.Length - 1] != string.Empty);
-            return isPath;
+            return (args[args.Length - 1] != string.Empty);
         }
 
         private ArrayList GetItemsFromCommandLine(VersionType type, int versionNumber)
