@@ -255,10 +255,10 @@ namespace GarneVio.ConsoleHelper
                 {
                     // By default use infinite depth
                     depth = Int32.MaxValue;
-                    string[] striped = args[i].Split(':');
-                    if (striped.Length == 2)
+                    string[] parts = args[i].Split(':');
+                    if (parts.Length == 2)
                     {
-                       depth = Int32.Parse(striped[1]);
+                       depth = Int32.Parse(parts[1]);
                     }
                     args[i] = string.Empty;
 
