@@ -46,7 +46,7 @@ namespace GarneVio.ConsoleHelper
             string computer;
             string path;
             string file;
-            FileVersion[] folder = null;
+            FileVersion[] versions = null;
             ParsePath(name, out computer, out path, out file);
             if (file != string.Empty)
             {
@@ -55,13 +55,13 @@ namespace GarneVio.ConsoleHelper
                 remoteFileInfo.Path = path;
                 try
                 {
-                    folder = Service.Communication.RetryProcessHelper.GetFileObject(remoteFileInfo, computer);
+                    versions = Service.Communication.RetryProcessHelper.GetFileObject(remoteFileInfo, computer);
                 }
                 catch (Exception)
                 {
                 }
             }
-            return (folder != null) && (folder.Length > 0);
+            return (versions != null) && (versions.Length > 0);
         }
 
         private static bool IsComputer(string name)
