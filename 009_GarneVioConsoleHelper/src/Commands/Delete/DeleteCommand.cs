@@ -112,11 +112,11 @@ namespace GarneVio.ConsoleHelper.Commands.Delete
 
         private void DeleteFolder(string folder)
         {
-            ServerFolder serv_folder = new ServerFolder(folder);
+            ServerFolder serverFolder = new ServerFolder(folder);
 
-            serv_folder.Refresh(false, null);
-            ServerFiles files = serv_folder.Files;
-            ServerFolders folders = serv_folder.Folders;
+            serverFolder.Refresh(false, null);
+            ServerFiles files = serverFolder.Files;
+            ServerFolders folders = serverFolder.Folders;
 
             DeleteFiles(files);
             foreach (ServerFolder item in folders)
@@ -125,12 +125,12 @@ namespace GarneVio.ConsoleHelper.Commands.Delete
             }
             try
             {
-                serv_folder.Delete(null);
-                Console.WriteLine(serv_folder.FullPath);
+                serverFolder.Delete(null);
+                Console.WriteLine(serverFolder.FullPath);
             }
             catch (Exception)
             {
-                this.notDeletedItems.Add(serv_folder.FullPath);
+                this.notDeletedItems.Add(serverFolder.FullPath);
             }
         }
 
