@@ -13,17 +13,17 @@ namespace GarneVio.ConsoleHelper
         {
             FileVersionParameters commandParameters = null;
 
-            int ind = input.IndexOf(" ");
-            if (ind > 0)
+            int spaceIndex = input.IndexOf(" ");
+            if (spaceIndex > 0)
             {
-                string version = input.Substring(0, ind);
-                string filename = input.Substring(ind + 1);
+                string version = input.Substring(0, spaceIndex);
+                string filename = input.Substring(spaceIndex + 1);
 
-                int restore;
+                int versionNumber;
                 VersionType type;
-                Helper.GetVersion(version, out type, out restore);
+                Helper.GetVersion(version, out type, out versionNumber);
 
-                commandParameters = new FileVersionParameters(filename, type, restore);
+                commandParameters = new FileVersionParameters(filename, type, versionNumber);
             }
 
             return commandParameters;
