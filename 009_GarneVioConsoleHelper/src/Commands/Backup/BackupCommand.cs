@@ -93,9 +93,9 @@ namespace GarneVio.ConsoleHelper.Commands.Backup
                 }
 
             }
-            catch(Exception exeption)
+            catch(Exception ex)
             {
-                exc = exeption;
+                exc = ex;
             }
             finally
             {

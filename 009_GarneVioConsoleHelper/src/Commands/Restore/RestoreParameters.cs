@@ -45,9 +45,9 @@ namespace GarneVio.ConsoleHelper.Commands.Restore
             {
                 throw new SourcesNotSpecifiedException(RestoreConstants.CommandName);
             }
-            foreach(IVerifier tmp in Resources)
+            foreach(IVerifier resource in Resources)
             {
-                tmp.Validate();
+                resource.Validate();
             }
             
         }
