@@ -306,10 +306,10 @@ namespace GarneVio.Entities.Filtering
             var result = false;
             if (filterItemType == FilterItemType.AnyType)
             {
-                var split_strings = pattern.Split(new[] { '|' });
-                foreach (var pattern_string in split_strings)
+                var alternatives = pattern.Split(new[] { '|' });
+                foreach (var alternative in alternatives)
                 {
-                    result = MatchPatternFully(pattern_string, searchString);
+                    result = MatchPatternFully(alternative, searchString);
                     if (result)
                     {
                         break;
