@@ -69,9 +69,7 @@ namespace GarneVio.Entities
                 hashWithSaltBytes[hashBytes.Length + i] = saltBytes[i];
             }
 
-            var hashValue = Convert.ToBase64String(hashWithSaltBytes);
-
-            return hashValue;
+            return Convert.ToBase64String(hashWithSaltBytes);
         }
     }
 }

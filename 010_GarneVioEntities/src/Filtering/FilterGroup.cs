@@ -332,9 +332,7 @@ namespace GarneVio.Entities.Filtering
             escapedPattern = escapedPattern.Replace("\\*", ".*");
 
             var re = new Regex(escapedPattern, RegexOptions.IgnoreCase);
-            var result = re.Match(searchString).Success;
-
-            return result;
+            return re.Match(searchString).Success;
         }
 
         public static bool MatchPatternFully(string pattern, string searchString)
@@ -346,9 +344,7 @@ namespace GarneVio.Entities.Filtering
             escapedPattern = string.Format("^{0}$", escapedPattern);
 
             var re = new Regex(escapedPattern, RegexOptions.IgnoreCase);
-            var result = re.Match(searchString).Success;
-
-            return result;
+            return re.Match(searchString).Success;
         }
 
         public static bool MatchFilter(DataFilterType type, IList<FilterItem> patterns, string resourceName)
