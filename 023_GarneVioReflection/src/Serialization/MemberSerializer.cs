@@ -607,19 +607,19 @@ namespace GarneVio.Reflection.Serialization
             {
                 Array arr = Array.CreateInstance(elementType, keys.Length);
                 int i = 0;
-                object tmp;
+                object element;
                 foreach (SerializationKeyContainer key in keys)
                 {
                     if (SerializationStrategies.IsInlineType(elementType))
                     {
-                        this.ParentSerializer.DoReadInlineValue(member, out tmp, key, elementType);
+                        this.ParentSerializer.DoReadInlineValue(member, out element, key, elementType);
                     }
                     else
                     {
-                        tmp = Activator.CreateInstance(elementType);
-                        this.ParentSerializer.DoReadObjectMembers(tmp, key);
+                        element = Activator.CreateInstance(elementType);
+                        this.ParentSerializer.DoReadObjectMembers(element, key);
                     }
-                    arr.SetValue(tmp, i++);
+                    arr.SetValue(element, i++);
                 }
                 ReflectionUtils.SetMemberValue(member, obj, arr);
                 return true;
@@ -654,19 +654,19 @@ namespace GarneVio.Reflection.Serialization
                 if (tmpList == null) return false;
                 tmpList.Clear();
 
-                object tmp;
+                object element;
                 foreach (SerializationKeyContainer key in keys)
                 {
                     if (SerializationStrategies.IsInlineType(elementType))
                     {
-                        this.ParentSerializer.DoReadInlineValue(member, out tmp, key, elementType);
+                        this.ParentSerializer.DoReadInlineValue(member, out element, key, elementType);
                     }
                     else
                     {
-                        tmp = Activator.CreateInstance(elementType);
-                        this.ParentSerializer.DoReadObjectMembers(tmp, key);
+                        element = Activator.CreateInstance(elementType);
+                        this.ParentSerializer.DoReadObjectMembers(element, key);
                     }
-                    tmpList.Add(tmp);
+                    tmpList.Add(element);
                 }
                 return true;
             }
