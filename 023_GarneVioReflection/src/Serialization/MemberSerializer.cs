@@ -650,9 +650,9 @@ namespace GarneVio.Reflection.Serialization
             {
                 object val;
                 ReflectionUtils.GetMemberValue(member, obj, out val);
-                IList tmpList = val as IList;
-                if (tmpList == null) return false;
-                tmpList.Clear();
+                IList list = val as IList;
+                if (list == null) return false;
+                list.Clear();
 
                 object element;
                 foreach (SerializationKeyContainer key in keys)
@@ -666,7 +666,7 @@ namespace GarneVio.Reflection.Serialization
                         element = Activator.CreateInstance(elementType);
                         this.ParentSerializer.DoReadObjectMembers(element, key);
                     }
-                    tmpList.Add(element);
+                    list.Add(element);
                 }
                 return true;
             }
