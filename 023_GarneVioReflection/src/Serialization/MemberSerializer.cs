@@ -101,7 +101,7 @@ namespace GarneVio.Reflection.Serialization
                 // An inline member whose stored value has another type is converted to the member's type.
                 if (value != null && requiredType != null)
                 {
-                    value = ConvertationManager.Convert(value, requiredType, (IConverter)null, value);
+                    value = ConvertationManager.Convert(value, requiredType, null, value);
                 }
             }
             return result;
