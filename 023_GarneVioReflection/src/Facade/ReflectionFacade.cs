@@ -160,11 +160,11 @@ namespace GarneVio.Reflection.Facade
 			PropertyInfo info= GetPropertyInfo(obj, propertyName);
 			if(info != null)
 			{
-				object returnValue= Convertion.ConvertationManager.Convert(
+				object convertedValue= Convertion.ConvertationManager.Convert(
 					value, info.PropertyType, GetMemberConverter(info), info.GetValue(obj, null));
-				if(returnValue == null || info.PropertyType.IsAssignableFrom(returnValue.GetType()))
+				if(convertedValue == null || info.PropertyType.IsAssignableFrom(convertedValue.GetType()))
 				{
-					info.SetValue(obj, returnValue  , null);
+					info.SetValue(obj, convertedValue  , null);
 				}
 			}
 		}
@@ -185,11 +185,11 @@ namespace GarneVio.Reflection.Facade
 			FieldInfo info= GetFieldInfo(obj, fieldName);
 			if(info != null)
 			{
-				object returnValue= Convertion.ConvertationManager.Convert(
+				object convertedValue= Convertion.ConvertationManager.Convert(
 					value, info.FieldType, GetMemberConverter(info), info.GetValue(obj));
-				if(returnValue== null ||info.FieldType.IsAssignableFrom(returnValue.GetType()))
+				if(convertedValue== null ||info.FieldType.IsAssignableFrom(convertedValue.GetType()))
 				{
-					info.SetValue(obj, returnValue );
+					info.SetValue(obj, convertedValue );
 				}
 			}
 		}
