@@ -91,10 +91,10 @@ namespace GarneVio.Client.Shared.IO
 
 				if (inputStream.Length > 1000000)
 				{
-					long position = inputStream.Position / (buffer.Length * 128);
-					double d = inputStream.Position;
-					double r = d / (buffer.Length * 128);
-					if (position == r)
+					long wholeBlocks = inputStream.Position / (buffer.Length * 128);
+					double currentPosition = inputStream.Position;
+					double exactBlocks = currentPosition / (buffer.Length * 128);
+					if (wholeBlocks == exactBlocks)
 					{
 						Subject.Notify("bytes-copied", outputStream.Length);
 					}

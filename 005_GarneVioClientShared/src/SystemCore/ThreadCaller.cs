@@ -22,13 +22,13 @@ namespace GarneVio.Client.Shared.SystemCore
         private static MethodInfo FindMethod(MethodInfo[] methods, string methodName, int paramCount)
         {
             MethodInfo nameOnly = null;
-            foreach (MethodInfo tmp in methods)
+            foreach (MethodInfo method in methods)
             {
-                if (tmp.Name == methodName)
+                if (method.Name == methodName)
                 {
-                    nameOnly = tmp;
-                    if (tmp.GetParameters().Length == paramCount)
-                        return tmp;
+                    nameOnly = method;
+                    if (method.GetParameters().Length == paramCount)
+                        return method;
                 }
             }
             return nameOnly;
@@ -37,9 +37,9 @@ namespace GarneVio.Client.Shared.SystemCore
         public static Thread CreateThreadedMethod(object caller, MethodInfo method, object[] args)
         {
             ThreadMethodCaller call = new ThreadMethodCaller(caller, method, args);
-            Thread t = new Thread(call.CallMethod);
-            t.Name = method.Name + "Thread";
-            return t;
+            Thread thread = new Thread(call.CallMethod);
+            thread.Name = method.Name + "Thread";
+            return thread;
         }
         public static Thread CreateThreadedMethod(object caller, string methodName, params object[] args)
         {
