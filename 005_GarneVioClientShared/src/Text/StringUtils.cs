@@ -468,10 +468,10 @@ namespace GarneVio.Client.Shared.Text
         return "-";
       }
 
-      long res = value / Mega;
-      if ((res > 0) || (value <= 0))
+      long megabytes = value / Mega;
+      if ((megabytes > 0) || (value <= 0))
       {
-        return res.ToString();
+        return megabytes.ToString();
       }
 
       return "< 1";
