@@ -142,9 +142,9 @@ namespace GarneVio.Client.Shared.Text
         return string.Empty;
       }
 
-      // pl and pr bound the prefix length being searched.
-      int pl = 0;
-      int pr = Math.Max(0, text.Length - 1);
+      // lowerBound and upperBound bound the prefix length being searched.
+      int lowerBound = 0;
+      int upperBound = Math.Max(0, text.Length - 1);
       string result = text;
       
       using (System.Drawing.Graphics gp = Graphics.FromHwnd(hWnd))
@@ -158,22 +158,22 @@ namespace GarneVio.Client.Shared.Text
           return text;
         }
 
-        // The first guess scales the length by the width ratio: for 40 characters (pr = 39),
+        // The first guess scales the length by the width ratio: for 40 characters (upperBound = 39),
         // fullWidth 200 and maxWidth 100, index = min(3900 / 201, 39) = 19.
-        int index = Math.Min((maxWidth * pr) / (fullWidth + 1), pr);
+        int index = Math.Min((maxWidth * upperBound) / (fullWidth + 1), upperBound);
 
         // The loop runs until the bounds are adjacent; with two characters or fewer it never runs,
         // and the result is checked after the loop.
-        while (pl < pr - 1)
+        while (lowerBound < upperBound - 1)
         {
           result = text.Substring(0, index) + CutTextEnding;
           int curWidth = gp.MeasureString(result, font).ToSize().Width;
           if (curWidth > maxWidth)
           {
             // Too wide: the upper bound drops to this guess and the next guess is halfway down
-            // toward pl.
-            pr = index;
-            index = (index + pl) >> 1;
+            // toward lowerBound.
+            upperBound = index;
+            index = (index + lowerBound) >> 1;
           }
           else
           {
@@ -184,18 +184,18 @@ namespace GarneVio.Client.Shared.Text
             }
 
             // Fits: the lower bound rises, and the next guess is the smaller of double the guess
-            // (at least one more) or halfway up toward pr.
-            pl = index;
+            // (at least one more) or halfway up toward upperBound.
+            lowerBound = index;
             index = Math.Min(
                 Math.Max(index << 1, index + 1),
-                (pr + index) >> 1);
+                (upperBound + index) >> 1);
           }
         }
 
         if (gp.MeasureString(result, font).ToSize().Width > maxWidth)
         {
           // The last candidate is too wide: the longest fitting prefix is used, or nothing.
-          result = text.Substring(0, pl) + CutTextEnding;
+          result = text.Substring(0, lowerBound) + CutTextEnding;
           if (gp.MeasureString(result, font).ToSize().Width > maxWidth)
           {
             result = string.Empty;
