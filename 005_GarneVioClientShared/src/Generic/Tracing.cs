@@ -130,10 +130,10 @@ namespace GarneVio.Client.Shared.Generic
                     DeleteFirstBytesFromFile(fileName, bytesToBeDeleted);
                 }
 
-                TextWriterTraceListener fs = new TextWriterTraceListener(fileName);
-                fs.WriteLine(message);
-                fs.Flush();
-                fs.Close();
+                TextWriterTraceListener listener = new TextWriterTraceListener(fileName);
+                listener.WriteLine(message);
+                listener.Flush();
+                listener.Close();
             }
             catch { }
         }
@@ -150,16 +150,16 @@ namespace GarneVio.Client.Shared.Generic
 
                 using (TextReader tr = File.OpenText(fileName))
                 {
-                    string s;
-                    while ((s = tr.ReadLine()) != null)
+                    string line;
+                    while ((line = tr.ReadLine()) != null)
                     {
                         if (bytesToDelete <= 0)
                         {
-                            tw.WriteLine(s);
+                            tw.WriteLine(line);
                         }
                         else
                         {
-                            bytesToDelete -= s.Length;
+                            bytesToDelete -= line.Length;
                         }
                     }
 
