@@ -22,7 +22,7 @@ namespace GarneVio.Client.Shared.IO
         /// <returns></returns>
         public static T LoadSerialized<T>(string file) where T : class
         {
-            T objToSerialize = default(T);
+            T loadedObject = default(T);
             FileStream fileStream = null;
             XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
             try
@@ -30,7 +30,7 @@ namespace GarneVio.Client.Shared.IO
                 if (File.Exists(file))
                 {
                     fileStream = new FileStream(file, FileMode.Open);
-                    objToSerialize = xmlSerializer.Deserialize(fileStream) as T;
+                    loadedObject = xmlSerializer.Deserialize(fileStream) as T;
                     fileStream.Close();
                 }
             }
@@ -43,22 +43,22 @@ namespace GarneVio.Client.Shared.IO
 
                 throw new ExchangeVersionException("Probably it is the wrong Exchange version");
             }
-            return objToSerialize;
+            return loadedObject;
         }
 
         public static T LoadSerialized<T>(XmlTextReader xmlTextReader) where T : class
         {
-            T objToSerialize = default(T);
+            T loadedObject = default(T);
             XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
             try
             {
-                objToSerialize = xmlSerializer.Deserialize(xmlTextReader) as T;
+                loadedObject = xmlSerializer.Deserialize(xmlTextReader) as T;
             }
             catch (Exception)
             {
                 throw new ExchangeVersionException("Probably it is the wrong Exchange version");
             }
-            return objToSerialize;
+            return loadedObject;
         }
 
 
