@@ -65,10 +65,10 @@ namespace GarneVio.GarneVioWebService
         #region Public Methods
         internal long GetResponseLength(string actionName)
         {
-            long responceLength;
+            long responseLength;
             // An action never seen yields 0, the default TryGetValue leaves.
-            ResponseLength.TryGetValue(actionName, out responceLength);
-            return responceLength;
+            ResponseLength.TryGetValue(actionName, out responseLength);
+            return responseLength;
         }
         #endregion
 
