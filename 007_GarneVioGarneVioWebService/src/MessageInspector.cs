@@ -98,11 +98,9 @@ namespace GarneVio.GarneVioWebService
             // An entry module named app.exe gives response.app.exe.xml, or response.app.exe.html
             // for an HTML reply.
             var moduleName = Assembly.GetEntryAssembly().ManifestModule.Name;
-            moduleName = contentType.Equals("text/html")
+            return contentType.Equals("text/html")
                              ? string.Format("response.{0}.html", moduleName)
                              : string.Format("response.{0}.xml", moduleName);
-
-            return moduleName;
         }
 
         private void TraceMessage(MessageBuffer messageBuffer, string actionName)
