@@ -59,10 +59,10 @@ namespace GarneVio.GarneVioWebService {
           .Union(sbe.EndpointSupportingTokenParameters.Signed)
           .Union(sbe.EndpointSupportingTokenParameters.SignedEncrypted)
           .Union(sbe.EndpointSupportingTokenParameters.SignedEndorsing);
-      foreach (var p in supportingParameters) {
+      foreach (var tokenParameters in supportingParameters) {
         // A secure-conversation token is set up through its own bootstrap security element, which
         // has separate client and service settings, so those settings get the same skew.
-        var bootstrapTokenParameters = p as System.ServiceModel.Security.Tokens.SecureConversationSecurityTokenParameters;
+        var bootstrapTokenParameters = tokenParameters as System.ServiceModel.Security.Tokens.SecureConversationSecurityTokenParameters;
         if (bootstrapTokenParameters == null) continue;
         var bootstrapSecurityBindingElement = (SecurityBindingElement)bootstrapTokenParameters.BootstrapSecurityBindingElement;
         if (bootstrapSecurityBindingElement == null) continue;
