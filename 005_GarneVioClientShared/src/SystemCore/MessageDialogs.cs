@@ -38,8 +38,8 @@ namespace GarneVio.Client.Shared.SystemCore
 
 		public static bool QueryMessage(string message, String caption)
 		{
-			DialogResult ret = MessageBox.Show(message, caption, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
-			return ret == DialogResult.Yes;
+			DialogResult answer = MessageBox.Show(message, caption, MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
+			return answer == DialogResult.Yes;
 		}
 
 		#endregion
