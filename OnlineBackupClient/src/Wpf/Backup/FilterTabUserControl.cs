@@ -223,11 +223,11 @@ namespace GarneVio.Client.Wpf.Backup
             bool isResourceForFiles = type == PluginTaskResourceType.File;
             if (isResourceForFiles)
             {
-                CmbFilterType.SelectedIndex = (int)DataFilterType.ExceptFiles;
+                FileFilterType = DataFilterType.ExceptFiles;
             }
             else
             {
-                CmbFilterType.SelectedIndex = (int)DataFilterType.AllFiles;
+                FileFilterType = DataFilterType.AllFiles;
             }
             CmbFilterType.IsEnabled = isResourceForFiles;
         }
