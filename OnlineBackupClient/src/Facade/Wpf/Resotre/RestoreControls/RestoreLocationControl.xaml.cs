@@ -194,65 +194,65 @@ namespace GarneVio.Client.Facade.Wpf.Resotre.RestoreControls
         /// <param name="versions">Versions used to retrieve system state date for ui Element</param>
         public void SetDialogMode(RestoreDialogMode mode, IList<FileVersion> versions, TreeNode treeNodeSelected, System.Windows.Forms.ListView.SelectedListViewItemCollection listViewSelectedItems)
         {
-            LocationItems = new List<ComboBoxItem>();
+            var items = new List<ComboBoxItem>();
 
             switch (mode)
             {
                 case RestoreDialogMode.SingleFile:
                 case RestoreDialogMode.FileSystemItems:
                 case RestoreDialogMode.Folder:
-                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Default));
-                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Original));
-                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Alternative));
+                    items.Add(GetComboBoxItemByLocation(LocationType.Default));
+                    items.Add(GetComboBoxItemByLocation(LocationType.Original));
+                    items.Add(GetComboBoxItemByLocation(LocationType.Alternative));
                     break;
 
                 case RestoreDialogMode.Mapi:
-                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Default));
-                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Alternative));
+                    items.Add(GetComboBoxItemByLocation(LocationType.Default));
+                    items.Add(GetComboBoxItemByLocation(LocationType.Alternative));
                     break;
 
                 case RestoreDialogMode.Database:
-                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Default));
-                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Alternative));
+                    items.Add(GetComboBoxItemByLocation(LocationType.Default));
+                    items.Add(GetComboBoxItemByLocation(LocationType.Alternative));
                     break;
 
                 case RestoreDialogMode.ExchangeEse:
-                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Default));
-                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Alternative));
+                    items.Add(GetComboBoxItemByLocation(LocationType.Default));
+                    items.Add(GetComboBoxItemByLocation(LocationType.Alternative));
                     break;
 
                 case RestoreDialogMode.ExchangeVss:
-                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Original));
-                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Default));
-                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Alternative));
-                    comboBoxHelper.Rename(LocationType.Original, LocationItems, ResourceStrings.GetString("EXCHANGE_SERVER_TEXT")); 
+                    items.Add(GetComboBoxItemByLocation(LocationType.Original));
+                    items.Add(GetComboBoxItemByLocation(LocationType.Default));
+                    items.Add(GetComboBoxItemByLocation(LocationType.Alternative));
+                    comboBoxHelper.Rename(LocationType.Original, items, ResourceStrings.GetString("EXCHANGE_SERVER_TEXT")); 
                     break;
 
                 case RestoreDialogMode.SystemState:
-                    comboBoxHelper.Rename(LocationType.Original, LocationItems, ResourceStrings.GetString("RESTORELOCATIONORIGINAL")); 
+                    comboBoxHelper.Rename(LocationType.Original, items, ResourceStrings.GetString("RESTORELOCATIONORIGINAL")); 
                     var ntSystemstateSelected = SystemstateHelper.NtSystemstateSelected(treeNodeSelected, listViewSelectedItems);
                     if (!ntSystemstateSelected)
                     {
-                        LocationItems.Add(GetComboBoxItemByLocation(LocationType.Original));
+                        items.Add(GetComboBoxItemByLocation(LocationType.Original));
                     }
                     else
                     {
-                        LocationItems.Add(GetComboBoxItemByLocation(LocationType.Default));
-                        LocationItems.Add(GetComboBoxItemByLocation(LocationType.Alternative));
+                        items.Add(GetComboBoxItemByLocation(LocationType.Default));
+                        items.Add(GetComboBoxItemByLocation(LocationType.Alternative));
                     }
                     break;
 
                 case RestoreDialogMode.HyperV_VM:
-                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Original));
-                    comboBoxHelper.Rename(LocationType.Original, LocationItems, ResourceStrings.GetString("RESTORELOCATIONORIGINAL"));
+                    items.Add(GetComboBoxItemByLocation(LocationType.Original));
+                    comboBoxHelper.Rename(LocationType.Original, items, ResourceStrings.GetString("RESTORELOCATIONORIGINAL"));
                     break;
                 case RestoreDialogMode.HyperV_VHD:
-                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Default));
-                    LocationItems.Add(GetComboBoxItemByLocation(LocationType.Alternative));
+                    items.Add(GetComboBoxItemByLocation(LocationType.Default));
+                    items.Add(GetComboBoxItemByLocation(LocationType.Alternative));
                     break;
             }
 
-            LocationItems = new List<ComboBoxItem>(LocationItems);
+            LocationItems = items;
             CbLocation.SelectedIndex = 0;
         }
 
