@@ -111,17 +111,6 @@ namespace GarneVio.Client.Wpf.Backup
                 //Makes the menu owned by this button.
                 Menu.PlacementTarget = this;
 
-                //Sets how the menu should open.
-                switch (MenuPlacement)
-                {
-                    case Placement.Right:
-                        Menu.Placement = PlacementMode.Right;
-                        break;
-                    default:
-                        Menu.Placement = PlacementMode.Bottom;
-                        break;
-                }
-
                 //Enables a button that is not a part of a menu to  drop it's own menu.
                 Click += (a, b) =>
                 {
