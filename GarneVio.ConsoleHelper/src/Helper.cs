@@ -76,8 +76,8 @@ namespace GarneVio.ConsoleHelper
         }
 
         /// <summary>
-        /// Stops the backup service while the settings are changed, makes them read-only again, and starts the
-        /// service again if it was running.
+        /// Stops the backup service while the settings are changed and saved, makes them read-only again, and starts
+        /// the service again if it was running.
         /// </summary>
         public static void ChangeSettingsWithServiceStopped(Action change)
         {
@@ -92,9 +92,12 @@ namespace GarneVio.ConsoleHelper
                     WaitForStatus(service, ServiceControllerStatus.Stopped);
                 }
 
+                ServiceSettingsEngine.Instance.IsReadOnly = false;
                 try
                 {
                     change();
+                    ServiceSettingsEngine.Instance.Settings.RedepositeEncryptionKey = false;
+                    ServiceSettingsEngine.Instance.Save();
                 }
                 finally
                 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Management.Automation;
 using System.ServiceModel;
-using System.ServiceProcess;
 
 using GarneVio.Business.Backuper;
 using GarneVio.Business.Backuper.Service;
@@ -181,7 +180,7 @@ namespace GarneVio.PowerShell.ManagementPlugin.Communication {
                     string previousName = Singleton<ServiceSettingsEngine>.Instance.Settings.Account.UserName;
                     string previousPass = Singleton<ServiceSettingsEngine>.Instance.Settings.Account.Password;
 
-                    ChangeSettingsWithServiceStopped(() => {
+                    GarneVio.ConsoleHelper.Helper.ChangeSettingsWithServiceStopped(() => {
                         Singleton<ServiceSettingsEngine>.Instance.Settings.Account.SecretKey = key;
                         Singleton<ServiceSettingsEngine>.Instance.Settings.Account.UserName = name;
                         Singleton<ServiceSettingsEngine>.Instance.Settings.Account.Password = pass;
@@ -279,7 +278,7 @@ namespace GarneVio.PowerShell.ManagementPlugin.Communication {
                         throw new Exception();
                     }
 
-                    ChangeSettingsWithServiceStopped(() => {
+                    GarneVio.ConsoleHelper.Helper.ChangeSettingsWithServiceStopped(() => {
                         SecretKeyService.StoreSecretKey(key);
                         Singleton<ServiceSettingsEngine>.Instance.Settings.Account.SecretKey = key;
                         Singleton<ServiceSettingsEngine>.Instance.Settings.Account.UserName = name;
@@ -590,38 +589,6 @@ namespace GarneVio.PowerShell.ManagementPlugin.Communication {
                     },
                     "Failed ResetUsnJournalData"
             );
-        }
-
-        /// <summary>
-        /// Stops the backup service, makes the change, saves the settings and sets them back to read-only, then starts the service again if it was running.
-        /// </summary>
-        /// <param name="change">sets the account</param>
-        private static void ChangeSettingsWithServiceStopped(Action change) {
-            var psbackup = new ServiceController("OnlineBackupService");
-            bool wasEnabled = false;
-
-            try {
-                if (psbackup.Status != ServiceControllerStatus.Stopped) {
-                    wasEnabled = true;
-                    psbackup.Stop();
-                    GarneVio.Business.Helpers.ConsoleHelper.WaitForStatus(psbackup, ServiceControllerStatus.Stopped);
-                }
-
-                Singleton<ServiceSettingsEngine>.Instance.IsReadOnly = false;
-                try {
-                    change();
-                    Singleton<ServiceSettingsEngine>.Instance.Settings.RedepositeEncryptionKey = false;
-                    Singleton<ServiceSettingsEngine>.Instance.Save();
-                } finally {
-                    Singleton<ServiceSettingsEngine>.Instance.IsReadOnly = true;
-                }
-            } finally {
-                if (wasEnabled) {
-                    psbackup.Start();
-                    GarneVio.Business.Helpers.ConsoleHelper.WaitForStatus(psbackup, ServiceControllerStatus.Running);
-                }
-                psbackup.Dispose();
-            }
         }
 
         private void Execute(Action action, string actionName) {

@@ -44,12 +44,9 @@ namespace GarneVio.ConsoleHelper.Commands.Register
                     {
                         SecretKeyService.StoreSecretKey(parameters.Key);
 
-                        ServiceSettingsEngine.Instance.IsReadOnly = false;
                         ServiceSettingsEngine.Instance.Settings.Account.SecretKey = parameters.Key;
                         ServiceSettingsEngine.Instance.Settings.Account.UserName = parameters.Login;
                         ServiceSettingsEngine.Instance.Settings.Account.Password = parameters.Password;
-                        ServiceSettingsEngine.Instance.Settings.RedepositeEncryptionKey = false;
-                        ServiceSettingsEngine.Instance.Save();
                     });
                 }
                 else

@@ -38,13 +38,10 @@ namespace GarneVio.ConsoleHelper.Commands.Signin
 
                     Helper.ChangeSettingsWithServiceStopped(() =>
                     {
-                        ServiceSettingsEngine.Instance.IsReadOnly = false;
                         ServiceSettingsEngine.Instance.Settings.Account.SecretKey = parameters.Key;
                         ServiceSettingsEngine.Instance.Settings.Account.UserName = parameters.Login;
                         ServiceSettingsEngine.Instance.Settings.Account.Password = parameters.Password;
                         GarneVio.Business.Backuper.BackupHelper.ValidateEncryptionKey(CommunicationService.Service, LogAction.Signin);
-                        ServiceSettingsEngine.Instance.Settings.RedepositeEncryptionKey = false;
-                        ServiceSettingsEngine.Instance.Save();
                     });
                 }
                 else
