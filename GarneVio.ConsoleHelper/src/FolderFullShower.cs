@@ -29,8 +29,8 @@ namespace GarneVio.ConsoleHelper
         public string Render(ServerFile file, FileInformation fileVersion, int version)
         {
             return string.Format(FileFormat, FileSymbol, GetName(file), fileVersion.Size,
-                string.Format(CultureInfo.InvariantCulture, "{0:" + DateFormat + "}", fileVersion.dateCreated),
-                string.Format(CultureInfo.InvariantCulture, "{0:" + DateFormat + "}", fileVersion.dateChanged),
+                fileVersion.dateCreated.ToString(DateFormat, CultureInfo.InvariantCulture),
+                fileVersion.dateChanged.ToString(DateFormat, CultureInfo.InvariantCulture),
                 version);
         }
 
