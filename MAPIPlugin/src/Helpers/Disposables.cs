@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using MAPI33;
 
 namespace MAPIPlugin.Helpers
@@ -36,6 +38,14 @@ namespace MAPIPlugin.Helpers
 		#endregion		// struct ITEM
 
 
+		// Compares by reference, so the set finds an object exactly as ReferenceEquals would
+		private sealed class ReferenceComparer : IEqualityComparer<object>
+		{
+			bool IEqualityComparer<object>.Equals(object x, object y) { return object.ReferenceEquals(x, y); }
+			int IEqualityComparer<object>.GetHashCode(object obj) { return RuntimeHelpers.GetHashCode(obj); }
+		}
+
+
 		private uint				_sessionsCount	= 0;
 		private uint				_storesCount	= 0;
 		private uint				_foldersCount	= 0;
@@ -50,6 +60,7 @@ namespace MAPIPlugin.Helpers
 
 		private int					_ordinalNumber = 0;
 		private ArrayList			_disposed = new ArrayList();
+		private HashSet<object>		_tracked = new HashSet<object>(new ReferenceComparer());	// the objects in _disposed
 
 
 		public Disposables()
@@ -377,6 +388,7 @@ namespace MAPIPlugin.Helpers
 					if (killObject)
 					{
 						_disposed.RemoveAt(i);
+						_tracked.Remove(item.Object);
 						switch(item.Type)
 						{
 							case ITEM_TYPE.SESSION:			_sessionsCount--;				break;
@@ -442,12 +454,7 @@ namespace MAPIPlugin.Helpers
 		private bool IsNullOrTracked(object obj)
 		{
 			// The Session object may return null after commiting the session changes automatically
-			if (obj == null)
-				return true;
-			foreach (ITEM existing in _disposed)
-				if (object.ReferenceEquals(existing.Object, obj))
-					return true;
-			return false;
+			return obj == null || _tracked.Contains(obj);
 		}
 
 
@@ -465,6 +472,7 @@ namespace MAPIPlugin.Helpers
 			item.Ordinal = GetNextOrdinal();
 
 			_disposed.Add(item);
+			_tracked.Add(obj);
 			return true;
 		}
 
