@@ -201,9 +201,6 @@ namespace MAPIPlugin.Wrapper
             GarneVio.Diagnostics.Interfaces.DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.METHODS, new object[] { backupDirectory, selection }, Thread.CurrentThread.Name);
 
             int result = 0;
-            bool backupCreatedNow = false;
-            bool catalogLoaded = false;
-            string newCatalogPath = "";
 
             _g.LastBackupDirectory = null;
             _g.SomethingBackedUp = false;
@@ -235,8 +232,6 @@ namespace MAPIPlugin.Wrapper
             int storeCount = selection.SelectSingleNode("//root/server").ChildNodes.Count;
             int currStore = 0;
 
-            XmlDocument catalogXml = null;
-
             // back up selection                                                                                        //
             foreach (XmlNode store in selection.SelectSingleNode("//root/server").ChildNodes)
             {
@@ -254,8 +249,10 @@ namespace MAPIPlugin.Wrapper
                     string mailboxDirectory;
 
                     mailboxDirectory = string.Format("{0}{1}\\Mailboxes\\", backupDirectory, store.Attributes["FolderName"].Value);
-                    newCatalogPath = string.Format("{0}Mailboxes.xml", mailboxDirectory);
-                    catalogXml = new XmlDocument();
+                    string newCatalogPath = string.Format("{0}Mailboxes.xml", mailboxDirectory);
+                    XmlDocument catalogXml = new XmlDocument();
+                    bool catalogLoaded;
+                    bool backupCreatedNow = false;
                     if (!(catalogLoaded = Directory.Exists(mailboxDirectory)))
                     {
                         Directory.CreateDirectory(mailboxDirectory);
@@ -340,7 +337,6 @@ namespace MAPIPlugin.Wrapper
                         catalogXml.Save(newCatalogPath);
                     }
                     RaiseEvent(EVENT_TYPE.OBJECT_SUCCESS, string.Format("File '{0}' saved", newCatalogPath));
-                    backupCreatedNow = false;
                 }
 
                 RaiseEvent(EVENT_TYPE.UNDEFINED, string.Format("{0} store '{1}' processed({2}/{3})", Global.IIf(forMailboxes, "Mailbox", "Public folder"), store.Attributes["Name"].Value, currStore, storeCount));
