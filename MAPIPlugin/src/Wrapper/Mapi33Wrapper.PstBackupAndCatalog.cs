@@ -257,16 +257,13 @@ namespace MAPIPlugin.Wrapper {
             store = StoreGet(storeID);
             using (store) {
                 // Add or update folder node
-                if (knownFolder != null) {
+                if (knownFolder != null)
                     UpdateFolderNode(folder, ref knownFolder);
-                    if (knownFolder.Attributes["FileName"] == null) {
-                        MAPIPlugin.Helpers.Global.CreateAttribute(knownFolder, "FileName", System.IO.Path.GetFileName(tempPstPath));
-                        _g.CatalogIsDirty = true;
-                    }
-                } else {
+                else
                     knownFolder = AddFolderNode(folder, catalogParent);
-                    string fileName = System.IO.Path.GetFileName(tempPstPath);
-                    MAPIPlugin.Helpers.Global.CreateAttribute(knownFolder, "FileName", fileName);
+                // a new node never has one (FOLDER has no FileName field); a known one may lack it
+                if (knownFolder.Attributes["FileName"] == null) {
+                    MAPIPlugin.Helpers.Global.CreateAttribute(knownFolder, "FileName", System.IO.Path.GetFileName(tempPstPath));
                     _g.CatalogIsDirty = true;
                 }
                 LogoffStore(store, false);
