@@ -216,16 +216,8 @@ namespace GarneVio.Service.Business.BaasConversion
                         var orderedTimes = scheduler.MultiTimes.OrderBy(t => t.GetDateTime()).ToList();
                         var orderedStart = orderedTimes.First().GetDateTime();
                         var orderedEnd = orderedTimes.Last().GetDateTime();
-                        var diffSeconds = (orderedEnd - orderedStart).TotalSeconds;
-                        var intervalSeconds = (int)(diffSeconds / (scheduler.MultiTimes.Count - 1));
-
-                        ////Rounding because utils uses minutes and number of minutes should be dividable by 60 
-                        //so we will use round interval to 1 min = 60 seconds and if equal or more to 60 seconds then rounded to hour
-                        intervalSeconds = intervalSeconds - intervalSeconds % 60;
-                        if (intervalSeconds > 3600)
-                        {
-                            intervalSeconds = intervalSeconds - intervalSeconds % 3600;
-                        }
+                        // rounded to whole minutes (and hours above an hour), because utils uses minutes
+                        var intervalSeconds = ZenbevelTaskConversion.RepeatIntervalSeconds(orderedStart, orderedEnd, scheduler.MultiTimes.Count);
 
                         scheme.Schedule.Type = "hourly";
                         scheme.Schedule.RepeatInterval = new RepeatInterval { Type = "minutes", Value = intervalSeconds / 60 };

@@ -774,6 +774,21 @@ namespace GarneVio.Service.Business.BaasConversion
             {3, BackupPlan.Enums.Weeks.Fourth},
         };
 
+        /// <summary>
+        /// Seconds between runs spread evenly over a day's first and last time: the span over (count - 1) gaps,
+        /// rounded down to whole minutes and, above an hour, down to whole hours.
+        /// </summary>
+        internal static int RepeatIntervalSeconds(DateTime firstTime, DateTime lastTime, int timesCount)
+        {
+            var timeInterval = (int)((lastTime - firstTime).TotalSeconds / (timesCount - 1));
+            timeInterval = timeInterval - timeInterval % 60;
+            if (timeInterval > 3600)
+            {
+                timeInterval = timeInterval - timeInterval % 3600;
+            }
+            return timeInterval;
+        }
+
         private static void AddLocalBackupSchedule(PostBackupPlanJson postBackupPlan, SchedulePluginTaskDo task)
         {
             var hour = 0;
@@ -855,12 +870,7 @@ namespace GarneVio.Service.Business.BaasConversion
                         var sortedTimes = multipleDailyScheduler.MultiTimes.OrderBy(time => time.GetDateTime()).ToList();
                         var minTime = sortedTimes.First().GetDateTime();
                         var maxTime = sortedTimes.Last().GetDateTime();
-                        var timeInterval = (int)((maxTime - minTime).TotalSeconds / (multipleDailyScheduler.MultiTimes.Count - 1));
-                        timeInterval = timeInterval - timeInterval % 60;
-                        if (timeInterval > 3600)
-                        {
-                            timeInterval = timeInterval - timeInterval % 3600;    
-                        }
+                        var timeInterval = RepeatIntervalSeconds(minTime, maxTime, multipleDailyScheduler.MultiTimes.Count);
                         repeatAtDay = new BackupPlan.RepeatAtDay
                         {
                             TimeInterval = timeInterval,
@@ -993,12 +1003,7 @@ namespace GarneVio.Service.Business.BaasConversion
                     var sortedTimes = multipleDailyScheduler.MultiTimes.OrderBy(t => t.GetDateTime()).ToList();
                     var minTime = sortedTimes.First().GetDateTime();
                     var maxTime = sortedTimes.Last().GetDateTime();
-                    var timeInterval = (int)((maxTime - minTime).TotalSeconds / (multipleDailyScheduler.MultiTimes.Count - 1));
-                    timeInterval = timeInterval - timeInterval % 60;
-                    if (timeInterval > 3600)
-                    {
-                        timeInterval = timeInterval - timeInterval % 3600;
-                    }
+                    var timeInterval = RepeatIntervalSeconds(minTime, maxTime, multipleDailyScheduler.MultiTimes.Count);
 
                     postBackupPlan.Data.Scheme.Parameters.BackupSchedule.Schedule.Alarms = new[]
                         {
