@@ -966,9 +966,9 @@ namespace GarneVio.Service.Business.BaasConversion
                 {
                     new BackupPlan.Alarm((int)dayMap[(byte)monthlyScheduler.StartDay], monthlyScheduler.StartHour, monthlyScheduler.StartMinute)
                     {
-                        Calendar = new BackupPlan.Calendar
+                        // completes the calendar the constructor built with the day
+                        Calendar =
                         {
-                            Days = (int)dayMap[(byte)monthlyScheduler.StartDay],
                             Weeks = (int)WeekMap[monthlyScheduler.StartWeek],
                             Type = "monthlyDayOfWeek"
                         }
