@@ -6,35 +6,21 @@ namespace GarneVio.Client.Shared.SystemCore
 
 	public class BrowseForFolderClass : FolderNameEditor
 	{
-		private FolderBrowserDialog folderBrowser;
 		public string BrowseForFolder(string title, string startPath)
 		{
-			if (folderBrowser != null)
+			using (FolderBrowserDialog folderBrowser = new FolderBrowserDialog())
 			{
-				folderBrowser.Dispose();
-			}
-			folderBrowser = new FolderBrowserDialog();
-			if (!String.IsNullOrEmpty(title))
-			{
-				folderBrowser.Description = title;
+				if (!String.IsNullOrEmpty(title))
+				{
+					folderBrowser.Description = title;
 
-			}
-			if (!String.IsNullOrEmpty(startPath))
-			{
-				folderBrowser.SelectedPath = startPath;
-			}
-			folderBrowser.ShowDialog();
-			string selectPath = folderBrowser.SelectedPath;
-			folderBrowser.Dispose();
-			folderBrowser = null;
-			return selectPath;
-		}
-
-		~BrowseForFolderClass()
-		{
-			if (folderBrowser != null)
-			{
-				folderBrowser.Dispose();
+				}
+				if (!String.IsNullOrEmpty(startPath))
+				{
+					folderBrowser.SelectedPath = startPath;
+				}
+				folderBrowser.ShowDialog();
+				return folderBrowser.SelectedPath;
 			}
 		}
 	}
