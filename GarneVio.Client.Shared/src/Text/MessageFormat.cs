@@ -162,13 +162,16 @@ namespace GarneVio.Client.Shared.Text
         // fullWidth 200 and maxWidth 100, index = min(3900 / 201, 39) = 19.
         int index = Math.Min((maxWidth * upperBound) / (fullWidth + 1), upperBound);
 
+        // The width of result, which is the whole text until the loop builds a candidate.
+        int resultWidth = fullWidth;
+
         // The loop runs until the bounds are adjacent; with two characters or fewer it never runs,
         // and the result is checked after the loop.
         while (lowerBound < upperBound - 1)
         {
           result = text.Substring(0, index) + CutTextEnding;
-          int curWidth = gp.MeasureString(result, font).ToSize().Width;
-          if (curWidth > maxWidth)
+          resultWidth = gp.MeasureString(result, font).ToSize().Width;
+          if (resultWidth > maxWidth)
           {
             // Too wide: the upper bound drops to this guess and the next guess is halfway down
             // toward lowerBound.
@@ -177,7 +180,7 @@ namespace GarneVio.Client.Shared.Text
           }
           else
           {
-            if (curWidth >= maxWidth)
+            if (resultWidth >= maxWidth)
             {
               // An exact fit ends the search at once.
               break;
@@ -192,7 +195,7 @@ namespace GarneVio.Client.Shared.Text
           }
         }
 
-        if (gp.MeasureString(result, font).ToSize().Width > maxWidth)
+        if (resultWidth > maxWidth)
         {
           // The last candidate is too wide: the longest fitting prefix is used, or nothing.
           result = text.Substring(0, lowerBound) + CutTextEnding;
