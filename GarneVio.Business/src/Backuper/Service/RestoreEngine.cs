@@ -3474,7 +3474,7 @@ namespace GarneVio.Business.Backuper.Service
                     var parsedFolder = folder.FullPath;
                     var xPosition = parsedFolder.ToLower().IndexOf("_root", StringComparison.OrdinalIgnoreCase) - 1;
                     parsedFolder = parsedFolder.Substring(xPosition, folder.FullPath.Length - xPosition);
-                    parsedFolder = parsedFolder.Remove(1, 5).Insert(1, @":");
+                    parsedFolder = parsedFolder.Remove(1, Backuper.BackupHelper.RootSuffix.Length).Insert(1, @":");
                     this.RestoreFolder(parsedFolder, folder, information, false, task);
                 }
                 else
@@ -3557,7 +3557,7 @@ namespace GarneVio.Business.Backuper.Service
                 {
                     var restorePath = directory.Substring(1, directory.Length - 1);
                     var rootPosition = restorePath.IndexOf("_root", StringComparison.OrdinalIgnoreCase);
-                    restorePath = restorePath.Remove(rootPosition, 5).Insert(rootPosition, ":");
+                    restorePath = restorePath.Remove(rootPosition, Backuper.BackupHelper.RootSuffix.Length).Insert(rootPosition, ":");
                     this.RestoreFile(restorePath, file, information, false, restoreDate, task);
                 }
                 else
@@ -3624,7 +3624,7 @@ namespace GarneVio.Business.Backuper.Service
                         var parsedFolder = serverFolder.FullPath;
                         var xPosition = parsedFolder.ToLower().IndexOf("_root", StringComparison.OrdinalIgnoreCase) - 1;
                         parsedFolder = parsedFolder.Substring(xPosition, serverFolder.FullPath.Length - xPosition);
-                        parsedFolder = parsedFolder.Remove(1, 5).Insert(1, @":\");
+                        parsedFolder = parsedFolder.Remove(1, Backuper.BackupHelper.RootSuffix.Length).Insert(1, @":\");
                         this.RestoreFolder(parsedFolder, serverFolder, information, false, task);
                     }
                     else
