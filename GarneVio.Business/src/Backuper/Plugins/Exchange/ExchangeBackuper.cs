@@ -178,11 +178,6 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
 							{
 								report.AddStoreUploadedFile(databaseBackupFileName);
 
-								information.forceNoEncryption = false;
-								information.forceNoCompression = false;
-
-								information.UseOriginalSize = false;
-
 								needUploadXml = false;
 							}
 							else
