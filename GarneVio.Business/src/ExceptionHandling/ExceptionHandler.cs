@@ -196,12 +196,9 @@ namespace GarneVio.Business.ExceptionHandling
                     Exception _instance = (Exception)_constructor.Invoke(new object[] { string.Empty, exceptionInstance });
                     throw _instance;
                 }
-                DefaultExceptionHandler(exceptionInstance, message, args);
             }
-            else
-            {
-                DefaultExceptionHandler(exceptionInstance, message, args);
-            }
+
+            DefaultExceptionHandler(exceptionInstance, message, args);
         }
 
         /// <summary>
