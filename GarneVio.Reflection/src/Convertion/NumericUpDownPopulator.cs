@@ -25,36 +25,12 @@ namespace GarneVio.Reflection.Convertion
 				}
 				if((control as NumericUpDown).DecimalPlaces == 0)
 				{
-					if(Decimal.Round(convertible.ToDecimal(CultureInfo.CurrentCulture)) > (control as NumericUpDown).Maximum)
-					{
-						number= (control as NumericUpDown).Maximum;
-					}
-					else if(Decimal.Round(convertible.ToDecimal(CultureInfo.CurrentCulture)) < (control as NumericUpDown).Minimum)
-					{
-						number= (control as NumericUpDown).Minimum;
-					}
-					else
-					{
-						number = Decimal.Round(convertible.ToDecimal(CultureInfo.CurrentCulture));
-					}
+					number = Decimal.Round(convertible.ToDecimal(CultureInfo.CurrentCulture));
 				}
 				else
 				{
 					string groupSeparator = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyGroupSeparator;
-					string decimalSeparator = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
-					decimal dec= Decimal.Parse( value.ToString().Replace(groupSeparator, string.Empty));
-					if(dec > (control as NumericUpDown).Maximum)
-					{
-						number= (control as NumericUpDown).Maximum;
-					}
-					else if(dec < (control as NumericUpDown).Minimum)
-					{
-						number= (control as NumericUpDown).Minimum;
-					}
-					else
-					{
-						number= dec;
-					}
+					number= Decimal.Parse( value.ToString().Replace(groupSeparator, string.Empty));
 				}
 			}
 			(control as NumericUpDown).Value= Math.Max((control as NumericUpDown).Minimum, Math.Min((control as NumericUpDown).Maximum, number));
