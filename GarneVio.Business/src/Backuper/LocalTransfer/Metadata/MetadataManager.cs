@@ -259,18 +259,6 @@ namespace GarneVio.Business.Backuper.LocalTransfer.Metadata
         }
 
         private FileStream inputStream;
-        
-        protected FileStream InputStream
-        {
-            get
-            {
-                if (inputStream == null)
-                {
-                    inputStream = OpenInputStream();
-                }
-                return inputStream;
-            }
-        }
 
         protected string InputMetadataFullPath
         {
