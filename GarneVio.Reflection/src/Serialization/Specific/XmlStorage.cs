@@ -144,7 +144,6 @@ namespace GarneVio.Reflection.Serialization.Specific
 		#region Fields
         public readonly string FileName;
         public readonly string RootPath;
-		private string fileFolderPath = string.Empty;
 		private bool relativePerProject;
 		#endregion
 
@@ -155,8 +154,6 @@ namespace GarneVio.Reflection.Serialization.Specific
 			set
 			{
 				this.relativePerProject = value;
-				if (!this.relativePerProject)
-					this.fileFolderPath = Win32Helper.GetClientApplicationData();
 			}
 		}
 		#endregion
@@ -169,7 +166,6 @@ namespace GarneVio.Reflection.Serialization.Specific
         {
             this.FileName = fileName;
             this.RootPath = rootPath;
-            this.fileFolderPath = Win32Helper.GetClientApplicationData();
         }
 
         public static XmlClassStorageAttribute GetObjectStorageAttribute(object obj)
@@ -190,7 +186,7 @@ namespace GarneVio.Reflection.Serialization.Specific
 				if (xAttribute.RelativePerProject)
 					xResult = Win32Helper.MapPath(Application.StartupPath, xResult);
 				else
-					xResult = Win32Helper.MapPath(xAttribute.fileFolderPath, xResult);
+					xResult = Win32Helper.MapPath(Win32Helper.GetClientApplicationData(), xResult);
             }
             return xResult;
         }
