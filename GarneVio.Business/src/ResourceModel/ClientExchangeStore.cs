@@ -52,12 +52,10 @@ namespace GarneVio.Business.ResourceModel
                 if (path1.Length == 2)
                 {
                     Data.Name = path1[1];
-                    Name = path;
                 }
                 else if (path1.Length == 3)
                 {
                     Data.Name = path1[2];
-                    Name = path;
                 }
                 else if (path1.Length == 4)
                 {
