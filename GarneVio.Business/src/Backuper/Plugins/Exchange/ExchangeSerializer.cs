@@ -40,7 +40,6 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
             long databaseUploadSize;
             ExchangeDatabaseInformation exchangeDatabaseInformation;
             XmlDocument xmlDocument = new XmlDocument();
-            XmlNode exchangeInfoNode = xmlDocument.CreateElement("exchange");
             XmlNode newRootNode = xmlDocument.CreateElement("exchange");
             XmlNode databaseNode = xmlDocument.CreateElement("databases");
             XmlNode logNode = xmlDocument.CreateElement("logs");
@@ -55,7 +54,7 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
                 uploadsize = 0;
                 int filesBefore = alBackupFiles.Count;
                 logNode = PrepareExchangeLogFiles(alBackupFiles, storeElement, xmlDocument, out uploadsize);
-                exchangeInfoNode = xmlDocument.CreateElement("exchange");
+                XmlNode exchangeInfoNode = xmlDocument.CreateElement("exchange");
                 exchangeInfoNode.AppendChild(logNode);
                 information.TotalFiles += alBackupFiles.Count - filesBefore;
                 foreach (ClientExchangeDatabaseElement exchangeDatabaseElement in storeElement.ExchangeDatabaseElement)
