@@ -103,17 +103,26 @@ namespace GarneVio.Business.Backuper.Common
                 Name = file.Name,
                 Path = path
             };
+            SetSizeAndDates(information, file);
+            return information;
+        }
+
+        /// <summary>
+        /// Sets the size and the UTC dates of information from file, or -1 and the current UTC time when
+        /// the file does not exist.
+        /// </summary>
+        internal static void SetSizeAndDates(FileInformation information, CustomFileInfo file)
+        {
             if (file.Exists)
             {
                 information.Size = file.Length;
                 information.dateChanged = file.LastWriteTimeUtc;
                 information.dateCreated = file.CreationTimeUtc;
-                return information;
+                return;
             }
             information.Size = -1L;
             information.dateChanged = DateTime.Now.ToUniversalTime();
             information.dateCreated = DateTime.Now.ToUniversalTime();
-            return information;
         }
 
         public static FileInformation FormServerFileInformation(CustomFileInfo file, ResourceFileType resourceFileType, BackupProcessState processState)
@@ -171,16 +180,7 @@ namespace GarneVio.Business.Backuper.Common
                     null,
                     "Unknown resourceFileType can be the reason of wrong result of this method"));
             }
-            if (file.Exists)
-            {
-                information.Size = file.Length;
-                information.dateChanged = file.LastWriteTimeUtc;
-                information.dateCreated = file.CreationTimeUtc;
-                return information;
-            }
-            information.Size = -1L;
-            information.dateChanged = DateTime.Now.ToUniversalTime();
-            information.dateCreated = DateTime.Now.ToUniversalTime();
+            SetSizeAndDates(information, file);
             return information;
         }
 

@@ -1980,18 +1980,7 @@ namespace GarneVio.Business.Backuper.Stategies
                     break;
 			}
 
-			if (file.Exists)
-			{
-                result.Size = file.Length;
-                result.dateChanged = file.LastWriteTimeUtc;
-                result.dateCreated = file.CreationTimeUtc;
-			}
-			else
-			{
-				result.Size = -1;
-                result.dateChanged = DateTime.Now.ToUniversalTime();
-                result.dateCreated = DateTime.Now.ToUniversalTime();
-			}
+            Common.BackupHelper.SetSizeAndDates(result, file);
 
             return result;
         }
