@@ -2788,14 +2788,25 @@ namespace GarneVio.Business.Backuper.Service
         }
 
         /// <summary>
-        /// Initializes the restore batch.
+        /// Initializes the restore batch and, for a restore by date, sets the batch's restore date.
         /// </summary>
         /// <param name="restoreInformation">The restore information.</param>
-        private void InitializeRestoreBatch(RestoreMemento restoreInformation)
+        /// <param name="task">The task.</param>
+        /// <returns>The task's restore date for a restore by date, otherwise DateTime.MinValue.</returns>
+        private DateTime InitializeRestoreBatch(RestoreMemento restoreInformation, RestoreTask task)
         {
             this.RestoreBatch = new RestoreBatch(63, BatchProcessor.BatchBlockMaxSize, 307200, this.ProcessState, this.Subject);
             this.RestoreBatch.RestoreMemento = restoreInformation;
             this.RestoreBatch.DownloadBatchAction += new Action(this.RestoreBatch.DownloadBatch);
+
+            var restoreDate = DateTime.MinValue;
+            if (task != null && task.RestoreType == RestoreMethod.ByDate)
+            {
+                restoreDate = task.RestoreDate;
+                this.RestoreBatch.RestoreDate = restoreDate;
+            }
+
+            return restoreDate;
         }
 
         /// <summary>
@@ -2849,13 +2860,7 @@ namespace GarneVio.Business.Backuper.Service
                         }
                     }
 
-                    this.InitializeRestoreBatch(information);
-                    var restoreDate = DateTime.MinValue;
-                    if (task.RestoreType == RestoreMethod.ByDate)
-                    {
-                        restoreDate = task.RestoreDate;
-                        this.RestoreBatch.RestoreDate = restoreDate;
-                    }
+                    var restoreDate = this.InitializeRestoreBatch(information, task);
 
                     var pluginContextList = this.AddPluginResources(task, resources, task.PluginResourcesScope);
 
@@ -3700,11 +3705,7 @@ namespace GarneVio.Business.Backuper.Service
                 try
                 {
                     this.EngineCommon.SetRestoreState(BackuperState.Restoring, BackuperStateStatus.SuccessfullyCompleted, task);
-                    this.InitializeRestoreBatch(information);
-                    if (task != null && task.RestoreType == RestoreMethod.ByDate)
-                    {
-                        this.RestoreBatch.RestoreDate = task.RestoreDate;
-                    }
+                    this.InitializeRestoreBatch(information, task);
 
                     this.RestoreComputer(localRootPath, computer, information, task);
                     this.RestoreBatch.RestoreLocation = localRootPath;
