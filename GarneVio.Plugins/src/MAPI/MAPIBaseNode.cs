@@ -623,8 +623,6 @@ namespace GarneVio.Plugins.MAPI
                 }
                 #endregion determine properties
 
-                this._owner = newNode;
-
                 return newNode;
             }
         }
