@@ -61,6 +61,15 @@ namespace GarneVio.Plugins.MAPI
             this.IsBackupable = _accessible && _linkedToUser;
         }
 
+        private void UpdateOwnerColorAndText()
+        {
+            if (Owner != null)
+            {
+                Owner.ForeColor = Helper.IIf<System.Drawing.Color>(this.IsBackupable, System.Drawing.Color.Black, System.Drawing.Color.Red);
+                Owner.Text = this.Text;
+            }
+        }
+
         private int GetMailboxImageIndex()
         {
             IMAGE_INDEX index;
@@ -139,11 +148,7 @@ namespace GarneVio.Plugins.MAPI
 
                 ImageIndex = GetMailboxImageIndex();
 
-                if (Owner != null)
-                {
-                    Owner.ForeColor = Helper.IIf<System.Drawing.Color>(_accessible && _linkedToUser, System.Drawing.Color.Black, System.Drawing.Color.Red);
-                    Owner.Text = this.Text;
-                }
+                UpdateOwnerColorAndText();
             }
         }
         public bool IsAccessible
@@ -161,11 +166,7 @@ namespace GarneVio.Plugins.MAPI
 
                 ImageIndex = GetMailboxImageIndex();
 
-                if (Owner != null)
-                {
-                    Owner.ForeColor = Helper.IIf<System.Drawing.Color>(_accessible && _linkedToUser, System.Drawing.Color.Black, System.Drawing.Color.Red);
-                    Owner.Text = this.Text;
-                }
+                UpdateOwnerColorAndText();
             }
         }
         public string Name
