@@ -784,7 +784,7 @@ namespace GarneVio.Client.Explorer
                 string fullPath = ((PluginBackupItem)parentNode.Tag).FullPath;
                 for (int i = size - 1; i > -1; i--)
                 {
-                    if (((string)this.exchangeStoreResources[i]).StartsWith(fullPath + "\\") || (string)this.exchangeStoreResources[i] == fullPath)
+                    if (IsSameOrBelow((string)this.exchangeStoreResources[i], fullPath))
                     {
                         this.exchangeStoreResources.RemoveAt(i);
                         this.TaskModified = true;
@@ -821,7 +821,7 @@ namespace GarneVio.Client.Explorer
             int i;
             for (i = 0; i < exchangeStoreResources.Count; i++)
             {
-                if (((string)exchangeStoreResources[i]).StartsWith(resource + "\\") || (string)exchangeStoreResources[i] == resource)
+                if (IsSameOrBelow((string)exchangeStoreResources[i], resource))
                 {
                     resourceList.Add(exchangeStoreResources[i]);
                 }
@@ -861,6 +861,14 @@ namespace GarneVio.Client.Explorer
                 }
                 this.TaskModified = true;
             }
+        }
+
+        /// <summary>
+        /// True when path is parentPath itself or lies below it (starts with parentPath and a backslash).
+        /// </summary>
+        private static bool IsSameOrBelow(string path, string parentPath)
+        {
+            return path.StartsWith(parentPath + "\\") || path == parentPath;
         }
 
         protected override void Dispose(bool disposing)

@@ -92,7 +92,7 @@ namespace GarneVio.Client.Explorer
             string cleanResource = cleanPath[0] + "\\"+ cleanPath[1] + "\\" + cleanPath[2];
 
             for (int i = sqlServerResources.Count - 1; i >= 0; i--)
-                if (sqlServerResources[i].ToString() == cleanResource || sqlServerResources[i].ToString().StartsWith(cleanResource + "\\"))
+                if (IsSameOrBelow(sqlServerResources[i].ToString(), cleanResource))
                     sqlServerResources.RemoveAt(i);
         }
 
