@@ -303,7 +303,8 @@ namespace GarneVio.Client.Explorer
                     BuildTree(dirs, e.Node);
 
                     //must be the desktop
-                    if (GetDesktopNode() != null && original.Path == ((CShItem)GetDesktopNode().Tag).Path)
+                    TreeNode desktopNode = GetDesktopNode();
+                    if (desktopNode != null && original.Path == ((CShItem)desktopNode.Tag).Path)
                         AddSpecialFolders(Root);
 
                     //Mark new folder nodes with parents checkbox state
@@ -669,7 +670,8 @@ namespace GarneVio.Client.Explorer
                         BuildTree(dirs, e.Node);
 
                         //must be the desktop
-                        if (GetDesktopNode() != null && item.Path == ((CShItem)GetDesktopNode().Tag).Path)
+                        TreeNode desktopNode = GetDesktopNode();
+                        if (desktopNode != null && item.Path == ((CShItem)desktopNode.Tag).Path)
                             AddSpecialFolders(Root);
 
                         //Mark new folder nodes with parents checkbox state
