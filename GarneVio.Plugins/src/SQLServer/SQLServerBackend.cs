@@ -659,7 +659,6 @@ namespace GarneVio.Plugins.SQLServer
 				{
 					IFormatter formatter = new BinaryFormatter();
 					formatter.Serialize(s, database);
-					s.Close();
 				}
 			}
 			catch (Exception e)
