@@ -270,10 +270,7 @@ namespace GarneVio.Service.Communication
             {
                 if (service == null)
                 {
-                    service = GarneVioServiceFactory.Instance.NewGarneVioServiceClient(ServerUrl, UserName, UserPassword);
-                    service.InitResponseTracking(LogsFolder, TrackResponses);
-                    serviceCredentialsVersion = Thread.VolatileRead(ref credentialsVersion);
-                    
+                    CreateService();
                 }
                 else
                 {
@@ -296,14 +293,22 @@ namespace GarneVio.Service.Communication
                         }
                         finally
                         {
-                            service = GarneVioServiceFactory.Instance.NewGarneVioServiceClient(ServerUrl, UserName, UserPassword);
-                            service.InitResponseTracking(LogsFolder, TrackResponses);
-                            serviceCredentialsVersion = Thread.VolatileRead(ref credentialsVersion);
+                            CreateService();
                         }
                     }
                 }
                 return service;
             }
+        }
+
+        /// <summary>
+        /// Creates this thread's client with the current settings and stamps it with the current credentials version.
+        /// </summary>
+        private static void CreateService()
+        {
+            service = GarneVioServiceFactory.Instance.NewGarneVioServiceClient(ServerUrl, UserName, UserPassword);
+            service.InitResponseTracking(LogsFolder, TrackResponses);
+            serviceCredentialsVersion = Thread.VolatileRead(ref credentialsVersion);
         }
 
         private static string UserName { get; set; }
