@@ -65,7 +65,6 @@ namespace ServiceStopper {
 		/// Stop the Online Backup service if is is running.
 		/// </summary>
 		private static void StopService() {
-			bool stopFailed = false;
 			Exception stopError = null;
 
 			if (service != null) {
@@ -78,10 +77,9 @@ namespace ServiceStopper {
 						service.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, 30));
 					}
 				} catch (Exception ex) {
-					stopFailed = true;
 					stopError = ex;
 				}
-				if (stopFailed) {
+				if (stopError != null) {
 					Process process = GetProcess();
 					if (process != null) {
 						process.Kill();
