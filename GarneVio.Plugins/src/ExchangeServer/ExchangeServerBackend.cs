@@ -101,27 +101,31 @@ namespace GarneVio.Plugins.ExchangeServer
         {
             get
             {
-                RegistryKey rkLocals = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\ExchangeServer\v15");
-
-                if (rkLocals != null)
+                if (KeyExists(@"SOFTWARE\Microsoft\ExchangeServer\v15"))
                 {
-                    rkLocals.Close();
                     return ExchangeVersion.Exchange2013;
                 }
-                rkLocals = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\ExchangeServer\v14");
-                if (rkLocals != null)
+                if (KeyExists(@"SOFTWARE\Microsoft\ExchangeServer\v14"))
                 {
-                    rkLocals.Close();
                     return ExchangeVersion.Exchange2010;
                 }
-                rkLocals = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Exchange\v8.0");
-                if (rkLocals != null)
+                if (KeyExists(@"SOFTWARE\Microsoft\Exchange\v8.0"))
                 {
-                    rkLocals.Close();
                     return ExchangeVersion.Exchange2003;
                 }
 
                 return ExchangeVersion.NotInstalled;
+            }
+        }
+
+        /// <summary>
+        /// True when the key exists under HKEY_LOCAL_MACHINE; the opened key is closed again.
+        /// </summary>
+        private static bool KeyExists(string key)
+        {
+            using (RegistryKey rk = Registry.LocalMachine.OpenSubKey(key))
+            {
+                return rk != null;
             }
         }
 
