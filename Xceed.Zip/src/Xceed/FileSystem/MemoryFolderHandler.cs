@@ -131,40 +131,24 @@ namespace Xceed.FileSystem
 
     internal void RenameItem(MemoryHandler handler , string newName)
     {
-      if(handler is MemoryFolderHandler)
+      bool isFolder = handler is MemoryFolderHandler;
+      Hashtable table = isFolder ? m_folders : m_files;
+
+      lock(table.SyncRoot)
       {
-        lock(m_folders.SyncRoot)
+        if( ! table.Contains(handler.Name) )
+          throw new FileSystemInternalException( isFolder
+            ? "Attempting to rename a folder not in its parent's list."
+            : "Attempting to rename a file not in its parent's list." );
+        table.Remove( handler.Name );
+        try
         {
-          if(! m_folders.Contains(handler.Name) )
-            throw new FileSystemInternalException("Attempting to rename a folder not in its parent's list.");
-          m_folders.Remove( handler.Name );
-          try
-          {
-            m_folders.Add( newName, handler );
-          }
-          catch
-          {
-            m_folders[ handler.Name ] = handler;
-            throw;
-          }
+          table.Add( newName, handler );
         }
-      }
-      else
-      {
-        lock(m_files.SyncRoot)
+        catch
         {
-          if( ! m_files.Contains(handler.Name) )
-            throw new FileSystemInternalException("Attempting to rename a file not in its parent's list.");
-          m_files.Remove( handler.Name );
-          try
-          {
-            m_files.Add( newName, handler );
-          }
-          catch
-          {
-            m_files[ handler.Name ] = handler;
-            throw;
-          }
+          table[ handler.Name ] = handler;
+          throw;
         }
       }
     }
