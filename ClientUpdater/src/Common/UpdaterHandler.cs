@@ -185,7 +185,6 @@ namespace ClientUpdater.Common
             }
             finally
             {
-                downloadCompletedEvent.Reset();
                 downloadCompletedEvent.Close();
                 downloadCompletedEvent = null;
             }
