@@ -45,10 +45,8 @@ namespace ClientUpdater.Tasks
                         destinationKey.SetValue(valueName, value, kind);                        
                     }
                     destinationKey.Close();
-                    srcRootKey.Close();
                 }
-                else
-                    srcRootKey.Close();
+                srcRootKey.Close();
             }
             catch (Exception ex)
             {
