@@ -378,24 +378,16 @@ namespace GarneVio.Client.Explorer
             // Example: once ".doc" has stored the key "12::12", a later extension whose shell
             // indexes are also 12 and 12 finds that key and takes .doc's server index instead of
             // adding a new picture.
-            if (deduplicatedIcons.Count > 0)
+            string iconKey = shinfo.iIcon + "::" + shinfo2.iIcon;
+            if (deduplicatedIcons.Contains(iconKey))
             {
-                // If this is not the first time we retrieve files from Server
-
-                if (deduplicatedIcons.Contains(shinfo.iIcon + "::" + shinfo2.iIcon))
-                {
-                    // First, we check if icon index is already there, if exist, add correct index and skip the rest.
-                    serverIconIndex = (int)m_ServerIconIndexes[deduplicatedIcons[shinfo.iIcon + "::" + shinfo2.iIcon]];
-                }
-                else 
-                {
-                    deduplicatedIcons.Add(shinfo.iIcon + "::" + shinfo2.iIcon, extension);
-                }
+                // First, we check if icon index is already there, if exist, add correct index and skip the rest.
+                serverIconIndex = (int)m_ServerIconIndexes[deduplicatedIcons[iconKey]];
             }
-            else 
+            else
             {
-                // This is the first time we call this method, so store the key.
-                deduplicatedIcons.Add(shinfo.iIcon + "::" + shinfo2.iIcon, extension);
+                // New pair of shell indexes (always so on the first call, when the table is empty), so store the key.
+                deduplicatedIcons.Add(iconKey, extension);
             }
 
             // We add the icon only if the serverIconIndex is still 0 (which means it is a new icon).
