@@ -38,6 +38,14 @@ public class Mapi33WrapperTests : IDisposable
     }
 
     static void Set(object o, string field, object value) { o.GetType().GetField(field, Fields).SetValue(o, value); }
+    void SetGlobal(string field, object value)
+    {
+        // _g is a struct: read a copy, change the field in it, write the copy back.
+        var globals = typeof(Mapi33Wrapper).GetField("_g", Fields);
+        object g = globals.GetValue(wrapper);
+        Set(g, field, value);
+        globals.SetValue(wrapper, g);
+    }
     object Call(string method, Type[] types, params object[] args) { return typeof(Mapi33Wrapper).GetMethod(method, Fields, null, types, null).Invoke(wrapper, args); }
     MAILBOX Alice { get { return wrapper.MailboxesEnumerate().Single(m => m.Name == "Alice"); } }
     FOLDER Inbox { get { return wrapper.MailboxFoldersEnumerate(Alice.ID).Folders.Single(f => f.Name == "Inbox"); } }
@@ -56,11 +64,8 @@ public class Mapi33WrapperTests : IDisposable
     public void BacksUpAFolderToAPstFileAndRestoresItsMessages()
     {
         // The steps Backup and Restore take for each folder, once the mailbox's user is found in Active Directory.
-        var globals = typeof(Mapi33Wrapper).GetField("_g", Fields);
-        object g = globals.GetValue(wrapper);
-        Set(g, "FoldersDirectory", dir + Path.DirectorySeparatorChar);
-        Set(g, "Overwrite", true);
-        globals.SetValue(wrapper, g);
+        SetGlobal("FoldersDirectory", dir + Path.DirectorySeparatorChar);
+        SetGlobal("Overwrite", true);
         var pst = (string)Call("FolderSaveToPst", new[] { typeof(FOLDER), typeof(ENTRYID) }, Inbox, ENTRYID.Create(Alice.ID));
         Assert.True(File.Exists(pst));
 
@@ -77,12 +82,9 @@ public class Mapi33WrapperTests : IDisposable
     public void BacksUpACheckedFolderThatAnEarlierBackupListedWithoutAPstFile()
     {
         // A folder left unchecked in an earlier selection backup is in the catalog without a FileName.
-        var globals = typeof(Mapi33Wrapper).GetField("_g", Fields);
-        object g = globals.GetValue(wrapper);
-        Set(g, "FoldersDirectory", dir + Path.DirectorySeparatorChar);
-        Set(g, "TemplatesDirectory", Directory.CreateDirectory(Path.Combine(dir, "Templates")).FullName + Path.DirectorySeparatorChar);
-        Set(g, "Overwrite", true);
-        globals.SetValue(wrapper, g);
+        SetGlobal("FoldersDirectory", dir + Path.DirectorySeparatorChar);
+        SetGlobal("TemplatesDirectory", Directory.CreateDirectory(Path.Combine(dir, "Templates")).FullName + Path.DirectorySeparatorChar);
+        SetGlobal("Overwrite", true);
         var catalog = new XmlDocument();
         XmlNode mailbox = catalog.AppendChild(catalog.CreateElement("mailbox"));
         var known = (XmlElement)mailbox.AppendChild(catalog.CreateElement("folder"));
@@ -96,15 +98,12 @@ public class Mapi33WrapperTests : IDisposable
     public void RestoresAFolderAsPstBesideAnEarlierRestore()
     {
         // The step Restore takes when the mailbox's user is not found in Active Directory: each folder becomes a pst.
-        var globals = typeof(Mapi33Wrapper).GetField("_g", Fields);
-        object g = globals.GetValue(wrapper);
         string folders = Path.Combine(dir, "Folders") + Path.DirectorySeparatorChar, target = Path.Combine(dir, "Restored");
         Directory.CreateDirectory(folders);
         Directory.CreateDirectory(target);
         File.WriteAllText(Path.Combine(folders, "1.pst"), "backup");
         File.WriteAllText(Path.Combine(target, "Inbox.pst"), "earlier restore");
-        Set(g, "FoldersDirectory", folders);
-        globals.SetValue(wrapper, g);
+        SetGlobal("FoldersDirectory", folders);
         var catalog = new XmlDocument();
         catalog.LoadXml("<store><mailbox Name='Alice'><folder Name='Inbox' FileName='1.pst' IsTop='False'/></mailbox></store>");
         Call("RestoreMailboxToPsts", new[] { typeof(XmlDocument), typeof(string) }, catalog, target);
