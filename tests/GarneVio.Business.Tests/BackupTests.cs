@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using GarneVio.Business.Backuper;
+using GarneVio.Business.Backuper.Retention;
 using GarneVio.Business.Backuper.Service;
 using GarneVio.Business.Common;
 using GarneVio.Business.Reporter;
@@ -10,6 +12,7 @@ using GarneVio.Business.ResourceModel;
 using GarneVio.Business.RestoreTask;
 using GarneVio.Business.Scheduler;
 using GarneVio.Business.Scheduler.Schedulers;
+using GarneVio.Diagnostics.Interfaces;
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
 using GarneVio.Service.Communication;
 using Xunit;
@@ -197,6 +200,31 @@ namespace GarneVio.Business.Tests
             Assert.Equal(-1, task.PreScriptRunResult.ExitCode);
             Assert.Equal(-1, task.PostScriptRunResult.ExitCode);
             Assert.False(string.IsNullOrEmpty(task.PreScriptRunResult.StandardError));
+        }
+
+        private class RetentionRecorder : IRetentionCommunication
+        {
+            public readonly List<long> Ids = new List<long>();
+
+            public void UpdateRetentionInfo(RetentionRecord[] records, int retentionValue, DateTime backupDate)
+            {
+                lock (Ids) Ids.AddRange(records.SelectMany(r => r.FileIds));
+            }
+        }
+
+        [Fact]
+        public void RetentionIdsAddedByThreadsWhileOthersFlushAreAllSent()
+        {
+            var sent = new RetentionRecorder();
+            var retention = new RetentionManager(DiagnosticsService.Instance, BusinessFixture.Computer, 30, DateTime.UtcNow, 3, sent);
+            var threads = Enumerable.Range(0, 4).Select(t => new Thread(() =>
+            {
+                for (int i = 0; i < 20000; i++) retention.AddItem("PC/dir" + (i % 3) + "/" + (t * 20000 + i));
+            })).ToList();
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+            retention.Flush();
+            Assert.Equal(Enumerable.Range(0, 80000).Select(i => (long)i), sent.Ids.OrderBy(i => i));
         }
     }
 }

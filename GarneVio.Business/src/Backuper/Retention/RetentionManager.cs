@@ -20,6 +20,8 @@ namespace GarneVio.Business.Backuper.Retention
 
         private Dictionary<string, List<RetentionFileRecord>> filesToUpdate;
         private int filesCount;
+
+        private readonly object syncRoot = new object();
         #endregion
 
         public RetentionManager(DiagnosticsService diagnosticsService, string computerName, int retentionValue, DateTime serverBackupStartTime, int maxItemsCount, IRetentionCommunication communication)
@@ -104,7 +106,7 @@ namespace GarneVio.Business.Backuper.Retention
             string serverPath = BackupPathController.GetFolderServerPath(fileInfo.DirectoryName);
             string key = this.ComputerName + Path.DirectorySeparatorChar + serverPath.Trim(this.CharsToTrim);
 
-            lock (this.filesToUpdate)
+            lock (this.syncRoot)
             {
                 if (!this.filesToUpdate.ContainsKey(key))
                 {
@@ -123,7 +125,7 @@ namespace GarneVio.Business.Backuper.Retention
         {
             string key = folderOnClient.Trim(this.CharsToTrim);
 
-            lock (this.idsToUpdate)
+            lock (this.syncRoot)
             {
                 if (!this.idsToUpdate.ContainsKey(key))
                 {
@@ -145,15 +147,16 @@ namespace GarneVio.Business.Backuper.Retention
             this.UpdateRetentionByIds(0, false);
         }
 
-        private bool Flush<T>(ref Dictionary<string, List<T>> source, Func<string, List<T>, RetentionRecord> action, bool useAsync = true, bool sortData = false)
+        private bool Flush<T>(ref Dictionary<string, List<T>> source, ref int count, Func<string, List<T>, RetentionRecord> action, bool useAsync = true, bool sortData = false)
         {
             this.DiagnosticsService.Log("RetentionManager Flush<T>");
             Dictionary<string, List<T>> tempRecords;
 
-            lock (source)
+            lock (this.syncRoot)
             {
                 tempRecords = source;
                 source = new Dictionary<string, List<T>>();
+                count = 0;
             }
 
             RetentionRecord[] records = new RetentionRecord[tempRecords.Keys.Count];
@@ -215,12 +218,10 @@ namespace GarneVio.Business.Backuper.Retention
 
             if (this.filesCount > limitValue)
             {
-                result = this.Flush(ref this.filesToUpdate, (relativePath, files) =>
+                result = this.Flush(ref this.filesToUpdate, ref this.filesCount, (relativePath, files) =>
                 {
                     return new RetentionRecord(relativePath, files);
                 }, useAsync);
-
-                this.filesCount = 0;
             }
 
             return result;
@@ -232,12 +233,10 @@ namespace GarneVio.Business.Backuper.Retention
 
             if (this.idsCount > limitValue)
             {
-                result = this.Flush(ref this.idsToUpdate, (relativePath, ids) =>
+                result = this.Flush(ref this.idsToUpdate, ref this.idsCount, (relativePath, ids) =>
                 {
                     return new RetentionRecord(relativePath, ids);
                 }, useAsync, true);
-
-                this.idsCount = 0;
             }
 
             return result;
