@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using GarneVio.Business.Backuper;
+using GarneVio.Business.Backuper.BackupEntities;
+using GarneVio.Business.Backuper.Common;
 using GarneVio.Business.Backuper.Retention;
 using GarneVio.Business.Backuper.Service;
 using GarneVio.Business.Common;
@@ -14,6 +16,7 @@ using GarneVio.Business.Scheduler;
 using GarneVio.Business.Scheduler.Schedulers;
 using GarneVio.Diagnostics.Interfaces;
 using GarneVio.GarneVioWebService.GarneVioServiceReference;
+using GarneVio.Plugins.Enums;
 using GarneVio.Service.Communication;
 using Xunit;
 
@@ -225,6 +228,22 @@ namespace GarneVio.Business.Tests
             threads.ForEach(t => t.Join());
             retention.Flush();
             Assert.Equal(Enumerable.Range(0, 80000).Select(i => (long)i), sent.Ids.OrderBy(i => i));
+        }
+
+        [Fact]
+        public void SystemStateWhoseLastVersionIsASmallPatchIsAdvisedPatch()
+        {
+            var file = new CustomFileInfo(Path.Combine(fixture.NewFolder("systemstate"), "System State"));
+            var state = new BackupProcessState { ComputerName = BusinessFixture.Computer };
+            var info = Backuper.Common.BackupHelper.FormServerFileInformation(file, ResourceFileType.PluginSystemstate, state);
+            foreach (var part in new[] { Tuple.Create("src", 100000), Tuple.Create("patch", 2000) })
+            {
+                long sent;
+                info.Size = part.Item2;
+                var version = CommunicationService.Service.AddVersionExWithByteInformation(out sent, info, BusinessFixture.Computer, part.Item1, 1, 0, 0, 0, 1, "5.0.0.0", DateTime.UtcNow, 30);
+                CommunicationService.Service.UploadFileWithByteInformation(out sent, new FileBlock { fullName = version.fullName, blockCount = -1, Data = new byte[part.Item2] }, false);
+            }
+            Assert.Equal(PluginBackupMethod.Patch, new BackupMethodAdviser(state).AdviseOnMethod(file, ResourceFileType.PluginSystemstate));
         }
     }
 }

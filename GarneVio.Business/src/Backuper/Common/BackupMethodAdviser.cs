@@ -199,8 +199,9 @@ namespace GarneVio.Business.Backuper.Common
 
                                 // because we don't create full backups for Exchange files anymore,
                                 // we do not store any sourcefile for each exchange storage on the server
-                                // therefore we need to check the size of the last available full backup
-                                if (resourceFileType == ResourceFileType.PluginExchange)
+                                // therefore we need to check the size of the last available full backup;
+                                // only SQL databases have the serialized file the lookup below needs
+                                if (resourceFileType != ResourceFileType.PluginSQL)
                                 {
                                     FileVersion lastFullBackupVersion = PatchingUtils.GetSourceFileVersion(latestServerVersion);
                                     sourceFileSize = lastFullBackupVersion.Size;
@@ -248,8 +249,9 @@ namespace GarneVio.Business.Backuper.Common
 
                                 // because we don't create full backups for Exchange files anymore,
                                 // we do not store any sourcefile for each exchange storage on the server
-                                // therefore we need to check the size of the last available full backup
-                                if (resourceFileType == ResourceFileType.PluginExchange)
+                                // therefore we need to check the size of the last available full backup;
+                                // only SQL databases have the serialized file the lookup below needs
+                                if (resourceFileType != ResourceFileType.PluginSQL)
                                 {
                                     FileVersion lastFullBackupVersion = PatchingUtils.GetSourceFileVersion(latestServerVersion);
                                     sourceFileSize = lastFullBackupVersion.Size;
