@@ -96,6 +96,23 @@ public class ClientUpdaterTests : IDisposable
     }
 
     [Fact]
+    public void CopyRegistryKeyTaskCopiesThe32BitProductKeyWhenTheKeyIsMissing()
+    {
+        using (RegistryKey source = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Wow6432Node\OnlineBackupClient"))
+            source.SetValue("CopiedByTest", "yes");
+        Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\OnlineBackupClient", false);
+
+        new ClientUpdater.Tasks.CopyRegistryKeyTask().Execute();
+
+        Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Wow6432Node\OnlineBackupClient", false);
+        using (RegistryKey copy = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\OnlineBackupClient", true))
+        {
+            Assert.Equal("yes", copy.GetValue("CopiedByTest"));
+            copy.DeleteValue("CopiedByTest");
+        }
+    }
+
+    [Fact]
     public void XmlPatcherAppliesThePatchesBetweenTheTwoVersions()
     {
         string file = Write(App, "test.config", "<configuration><a x=\"1\" /><old /></configuration>");

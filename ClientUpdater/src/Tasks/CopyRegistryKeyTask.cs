@@ -13,6 +13,7 @@ namespace ClientUpdater.Tasks
                 RegistryKey srcRootKey = Registry.LocalMachine.OpenSubKey(productsFolderPath);
                 if (srcRootKey == null)
                 {
+                    productsFolderPath = string.Format(@"SOFTWARE\Wow6432Node\{0}", "OnlineBackupClient");
                     srcRootKey = Registry.LocalMachine.OpenSubKey(productsFolderPath);
                     if (srcRootKey == null)
                         throw new ApplicationException("Failed to open HKLM\\" + productsFolderPath);
