@@ -913,8 +913,11 @@ namespace GarneVio.Plugins.ExchangeServer
             DiagnosticsService.Instance.ReportDiagnosticsInfo(DiagnosticLevel.Trace, new object[] { "stream" }, string.Empty);
             try
             {
-                // Deserialize config from specified file..
+                // Deserialize config from specified file, binding only the types Serialize writes into it..
                 IFormatter f = new BinaryFormatter();
+                f.Binder = new AllowedTypesSerializationBinder(typeof(ESEDatabaseBackupInfo), typeof(ESEBackupInfo), typeof(ESEIconDescription),
+                    typeof(BackupMethod), typeof(PluginBackupItemType), typeof(PluginBackupMethod), typeof(GarneVio.Client.Shared.Common.CheckBoxStates),
+                    typeof(ArrayList), typeof(Hashtable), typeof(IComparer), typeof(IHashCodeProvider), typeof(FileInfo), typeof(Guid), typeof(IntPtr));
 
                 return f.Deserialize(stream) as ESEDatabaseBackupInfo;
             }
