@@ -509,6 +509,8 @@ namespace GarneVio.Plugins.SystemState
             try
             {
                 IFormatter formatter = new BinaryFormatter();
+                formatter.Binder = new AllowedTypesSerializationBinder(typeof(SystemStateBackend), typeof(PluginBackupItemType), typeof(PluginBackupMethod),
+                    typeof(GarneVio.Client.Shared.Common.CheckBoxStates), typeof(ArrayList));
                 return formatter.Deserialize(stream) as SystemStateBackend;
             }
             catch
