@@ -63,12 +63,11 @@ namespace GarneVio.Plugins.HyperV.FailoverCluster.Implementation
         /// <param name="parentType">Type of the parent.</param>
         protected void LoadProperties(String parentType)
         {
-            using (ManagementObjectCollection resourceObjects = this.GetResourceCollection(parentType))
-            foreach (ManagementObject resourceObject in resourceObjects)
+            using (ManagementObject groupObject = new ManagementObject(this.ManagementScope, new ManagementPath(string.Format("MSCluster_{0}.Name=\"{1}\"", parentType, this.Name)), null))
             {
-                this.LoadCollection(resourceObject.Properties, out this.properties);
-                this.LoadCollection(resourceObject.SystemProperties, out this.systemProperties);
-                this.LoadCollection(resourceObject.Qualifiers, out this.qualifiers);
+                this.LoadCollection(groupObject.Properties, out this.properties);
+                this.LoadCollection(groupObject.SystemProperties, out this.systemProperties);
+                this.LoadCollection(groupObject.Qualifiers, out this.qualifiers);
             }
         }
 
