@@ -63,7 +63,7 @@ namespace MAPIPlugin.Wrapper
                             String.Format("Messages found {0} but expected {1}", rowsCount, contentCount));
                     }
 
-                    hresult = table.QueryRows(rowsCount, MAPI33.IMAPITable.FLAGS.NoAdvance, out buffer);
+                    hresult = table.QueryRows(rowsCount, MAPI33.IMAPITable.FLAGS.None, out buffer);
                     if(hresult != Error.Success)
                     {
                         throw new MapiException(MapiErrorCodes.MAPICALLFAILED,
@@ -76,7 +76,7 @@ namespace MAPIPlugin.Wrapper
                     {
                         if(bufferIndex == buffer.GetLength(0))
                         {
-                            hresult = table.QueryRows(toReadCount, MAPI33.IMAPITable.FLAGS.NoAdvance, out buffer);
+                            hresult = table.QueryRows(toReadCount, MAPI33.IMAPITable.FLAGS.None, out buffer);
                             if(hresult != Error.Success)
                             {
                                 throw new MapiException(MapiErrorCodes.MAPICALLFAILED,

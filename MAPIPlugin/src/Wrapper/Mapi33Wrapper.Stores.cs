@@ -477,7 +477,7 @@ namespace MAPIPlugin.Wrapper
                     throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("SetColumns on object IMAPITable failed with hr={0}", hr));
 
                 MAPI33.MapiTypes.Value[,] table_values;
-                hr = table.QueryRows(total_rows, MAPI33.IMAPITable.FLAGS.NoAdvance, out table_values);
+                hr = table.QueryRows(total_rows, MAPI33.IMAPITable.FLAGS.None, out table_values);
                 if (hr != MAPI33.Error.Success)
                     throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
 
@@ -488,7 +488,7 @@ namespace MAPIPlugin.Wrapper
                     //check if batch is completed, if so: refetch
                     if (r == table_values.GetLength(0))
                     {
-                        hr = table.QueryRows(batch_rows, MAPI33.IMAPITable.FLAGS.NoAdvance, out table_values);
+                        hr = table.QueryRows(batch_rows, MAPI33.IMAPITable.FLAGS.None, out table_values);
                         if (hr != MAPI33.Error.Success)
                             throw new MapiException(MapiErrorCodes.MAPICALLFAILED, String.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
                         r = 0;

@@ -542,7 +542,7 @@ namespace MAPIPlugin.Wrapper
                     throw new MapiException(19, String.Format("Rows found: {0}, expected: {1}", rowCount, count));
 
                 MAPI33.MapiTypes.Value[,] messages;
-                hr = contentsTable.QueryRows(rowCount, MAPI33.IMAPITable.FLAGS.NoAdvance, out messages);
+                hr = contentsTable.QueryRows(rowCount, MAPI33.IMAPITable.FLAGS.None, out messages);
                 if (hr != 0)
                     throw new MapiException(7, String.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
 
@@ -557,7 +557,7 @@ namespace MAPIPlugin.Wrapper
                     // Query new set upto Marks
                     if (columnIndex == messages.GetLength(0))
                     {
-                        hr = contentsTable.QueryRows(QueryRowCount, MAPI33.IMAPITable.FLAGS.NoAdvance, out messages);
+                        hr = contentsTable.QueryRows(QueryRowCount, MAPI33.IMAPITable.FLAGS.None, out messages);
                         if (hr != 0)
                             throw new MapiException(7, String.Format("QueryRows on object IMAPITable failed with hr={0}", hr));
                         columnIndex = 0; // Reset index to start at the beginning (it will match rowcount)
