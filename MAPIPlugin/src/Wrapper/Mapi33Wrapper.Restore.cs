@@ -371,8 +371,8 @@ namespace MAPIPlugin.Wrapper
 
 				RaiseEvent(EVENT_TYPE.OBJECT_NOTIFY, String.Format("New mailbox name: '{0}'", srcMailbox.Name));
 
-				// Because we only read/write from unexisting mailbox
-				_g.Overwrite = true;
+				// No mailbox of the new name is made here: the found one gets copies of the folders, and is neither cleared nor overwritten
+				clearMailbox = false;
 			}
 			else
 			{
