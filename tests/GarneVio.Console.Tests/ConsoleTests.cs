@@ -164,6 +164,17 @@ namespace GarneVio.Console.Tests
                 Assert.Equal(version == "1" ? first : second, File.ReadAllBytes(Directory.GetFiles(dest, "a.bin", SearchOption.AllDirectories).Single()));
             }
         }
+
+        [Fact]
+        public void RestoreOfAWildcardUnderAFileFailsThatResourceAndGoesOnToTheNext()
+        {
+            using (var client = f.Client("ann", "pw1"))
+                f.Store(client, "PC-WILD", "/data/docs", "a.bin", new byte[] { 7 });
+            var dest = Path.Combine(f.Root, "restore-wild");
+            var run = f.Run("ann", "pw1", "RESTORE", "/KEY", ConsoleFixture.Key, "/DEST", dest, "PC-WILD/data/docs/a.bin/*", "PC-WILD/data/docs/a.bin");
+            Assert.True(run.Item1 == 1 && run.Item2.Contains("Restore partially completed"), run.Item2);
+            Assert.Equal(new byte[] { 7 }, File.ReadAllBytes(Directory.GetFiles(dest, "a.bin", SearchOption.AllDirectories).Single()));
+        }
     
         [Fact]
         public void BackupRunsTheScheduledTaskUpToTheLicenceCheck()

@@ -316,6 +316,11 @@ namespace GarneVio.ConsoleHelper.Commands.Restore
                 Console.WriteLine("Error: \"" + v.FullPath + "\": file or folder not found.");
                 return 1;
             }
+            catch (Exception ex)
+            {
+                Console.WriteLine("Error: \"" + v.FullPath + "\": could not restore file or folder (" + ex.Message + ")");
+                return 1;
+            }
 
             int failedItemsCount = 0;
 
