@@ -83,6 +83,13 @@ namespace GarneVio.Client.Shared.Tests
         }
 
         [Fact]
+        public void BytesToArrayReadsEightBitCharactersOneByteEach()
+        {
+            var bytes = System.Text.Encoding.ASCII.GetBytes("ab\0cd\0\0");
+            Assert.Equal(new[] { "ab", "cd" }, Text.StringUtils.BytesToArray(bytes, false));
+        }
+
+        [Fact]
         public void VolumeWithoutJournalMakesEveryFileCountAsChanged()
         {
             var processor = Singleton<UsnJournalProcessor>.Instance;

@@ -215,10 +215,10 @@ namespace GarneVio.Client.Shared.Text
       StringBuilder item = new StringBuilder();
       char ch;
       int i = 0;
-      for (; i < bytes.Length - 1; i += 2)
+      for (; i < bytes.Length - (unicode ? 1 : 0); i += unicode ? 2 : 1)
       {
-        // Bytes are always read in pairs: in 8-bit mode, or when the high byte is zero, only the
-        // first byte of each pair is used; otherwise the pair is read low byte first.
+        // In 8-bit mode each byte is one character. In 16-bit mode bytes are read in pairs: when
+        // the high byte is zero only the first byte is used; otherwise the pair is read low byte first.
         if (!unicode || bytes[i + 1] == 0)
         {
           ch = (char)bytes[i];
