@@ -51,5 +51,9 @@ namespace MAPI33.Helpers.Processors
 		public uint QuotaWarningThreshold;
 		public uint QuotaSendThreshold;
 		public uint QuotaReceiveThreshold;
+
+		internal ProcessMailboxEventArgs(MAPI33.MapiTypes.Value id, MAPI33.MapiTypes.Value[,] rows): base(id, rows)
+		{
+		}
 	}
 }

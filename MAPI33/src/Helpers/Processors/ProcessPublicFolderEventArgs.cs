@@ -75,5 +75,9 @@ namespace MAPI33.Helpers.Processors
 
 		public string InternetNewsGroupName;
 		public uint ContentUnread;
+
+		internal ProcessPublicFolderEventArgs(MAPI33.MapiTypes.Value id, MAPI33.MapiTypes.Value[,] rows): base(id, rows)
+		{
+		}
 	}
 }
