@@ -10,15 +10,15 @@ namespace MAPIPlugin.Helpers
         
         // http://msdn.microsoft.com/en-us/library/ms724875%28VS.85%29.aspx
         [System.Runtime.InteropServices.DllImportAttribute("advapi32.dll", EntryPoint = "RegOpenKeyExW", SetLastError = true, CharSet = System.Runtime.InteropServices.CharSet.Unicode, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
-        static extern int RegOpenKeyEx(int hKey, string lpSubKey, uint ulOptions, uint samDesired, ref int phkResult);
+        static extern int RegOpenKeyEx(IntPtr hKey, string lpSubKey, uint ulOptions, uint samDesired, ref IntPtr phkResult);
 
         // http://msdn.microsoft.com/en-us/library/ms724837%28v=VS.85%29.aspx
         [System.Runtime.InteropServices.DllImportAttribute("advapi32.dll", EntryPoint = "RegCloseKey", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
-        static extern int RegCloseKey(int hKey);
+        static extern int RegCloseKey(IntPtr hKey);
 
         // http://msdn.microsoft.com/en-us/library/ms724923(v=vs.85).aspx
         [System.Runtime.InteropServices.DllImportAttribute("advapi32.dll", EntryPoint = "RegSetValueExW", SetLastError = true, CharSet = System.Runtime.InteropServices.CharSet.Unicode, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
-        static extern int RegSetValueEx(int hKey, string lpValueName, UInt32 Reserved, UInt32 dwType, IntPtr lpData, UInt32 cbData);
+        static extern int RegSetValueEx(IntPtr hKey, string lpValueName, UInt32 Reserved, UInt32 dwType, IntPtr lpData, UInt32 cbData);
         
         private enum HKEY_ : int
         {
@@ -284,7 +284,7 @@ namespace MAPIPlugin.Helpers
             }
 
             // Wir brauchen für den Schreibvorgang einen kompletten Zugriff auf den Registry-Key
-            int hkResult = GetMainKeyHandle(MainKey);
+            IntPtr hkResult = new IntPtr(GetMainKeyHandle(MainKey));
             int lResult = RegOpenKeyEx(hkResult, Path, 0, (uint)KEY_.SET_VALUE, ref hkResult);
             if (lResult != (int)CONSTANTS.ERROR_SUCCESS)
             {
@@ -332,7 +332,7 @@ namespace MAPIPlugin.Helpers
             }
 
             // Wir brauchen für den Schreibvorgang einen kompletten Zugriff auf den Registry-Key
-            int hkResult = GetMainKeyHandle(MainKey);
+            IntPtr hkResult = new IntPtr(GetMainKeyHandle(MainKey));
             int lResult = RegOpenKeyEx(hkResult, Path, 0, (uint)KEY_.SET_VALUE, ref hkResult);
             if (lResult != (int)CONSTANTS.ERROR_SUCCESS)
             {
