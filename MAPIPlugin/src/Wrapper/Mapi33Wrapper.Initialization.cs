@@ -484,8 +484,8 @@ namespace MAPIPlugin.Wrapper
                     string.Format("MS Exchange folder level configuration file '{0}' does not exist.", fileName));
             }
 
-            string value = new String(' ', 256);
-            if (GetPrivateProfileString("Services", serviceName, null, value, (uint)value.Length, fileName) == 0)
+            StringBuilder value = new StringBuilder(256);
+            if (GetPrivateProfileString("Services", serviceName, null, value, (uint)value.Capacity, fileName) == 0)
             {
                 throw new MapiConfigurationException(1,
                     string.Format("Cannot find service '{0}' in the 'Services' section of the MS Exchange folder level configuration file ('{1}').", serviceName, fileName));

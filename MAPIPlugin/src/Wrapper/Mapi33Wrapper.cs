@@ -44,7 +44,7 @@ namespace MAPIPlugin.Wrapper
             string lpDefault,
             [System.Runtime.InteropServices.Out()]
             [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPWStr)]
-            string lpReturnedString,
+            System.Text.StringBuilder lpReturnedString,
             uint nSize,
             [System.Runtime.InteropServices.In()]
             [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPWStr)]
