@@ -32,7 +32,7 @@ namespace GarneVio.Business.Backuper.Plugins.MAPI
             this.BackupService = backupService;
             this.BackupStrategy = new BackupStrategyBase(this.BackupService.Subject, this.BackupService.ProcessState, this.BackupService.SkipResouresCollector);
             this.MapiLoader = new MapiLoader(this.BackupService, settings);
-            this.TempDirectoryPath = settings.tempDirectoryPath;
+            this.TempDirectoryPath = settings.TempDirectoryPath;
         }
 
         protected DiagnosticsService DiagnosticsService
