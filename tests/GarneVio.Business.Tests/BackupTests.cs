@@ -205,6 +205,15 @@ namespace GarneVio.Business.Tests
             Assert.False(string.IsNullOrEmpty(task.PreScriptRunResult.StandardError));
         }
 
+        [Fact]
+        public void AFailedPreScriptThatMustStopTheTaskMarksTheBackupFailed()
+        {
+            var task = fixture.NewTask("PreFails", fixture.NewFolder("pre"));
+            task.ContinueExecuting = false;
+            ScriptHelper.ProcessScriptRunResult(task, ScriptHelper.PreScriptName, new Scripts.ScriptRunResult(string.Empty, "failed", 1, false));
+            Assert.Equal(BackuperStateStatus.Failed, BackupService.Instance.ProcessState.Status);
+        }
+
         private class RetentionRecorder : IRetentionCommunication
         {
             public readonly List<long> Ids = new List<long>();

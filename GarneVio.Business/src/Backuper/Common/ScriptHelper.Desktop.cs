@@ -54,7 +54,7 @@ namespace GarneVio.Business.Backuper.Common
         /// </summary>
         private static IBackupHelper backupHelperInstance;
 
-        protected IBackupHelper BackupHelperInstance
+        protected static IBackupHelper BackupHelperInstance
         {
             get
             {
@@ -97,7 +97,7 @@ namespace GarneVio.Business.Backuper.Common
                             isFailed = true;
                             infoMsg = String.Format(BackupFailedTemplate, scriptName, task.TaskName, result.StandardError);
                             // indicate a pre-script failure or we will get misleading results such as wrongly assuming that a backup was successful
-                            backupHelperInstance.PrescriptFailed();
+                            BackupHelperInstance.PrescriptFailed();
                         }
                     }
                     else
