@@ -214,6 +214,19 @@ namespace GarneVio.Business.Tests
             Assert.Equal(BackuperStateStatus.Failed, BackupService.Instance.ProcessState.Status);
         }
 
+        [Fact]
+        public void AnotherThreadsKeyDoesNotChangeTheKeyThisThreadEncryptsWith()
+        {
+            byte[] data = Bytes(100, 7), mine = Bytes(32, 8), other = Bytes(32, 9);
+            Backuper.Cryptor.BackupCryptography.GetInstance(null, mine);
+            var expected = Backuper.Cryptor.BackupCryptography.EncryptBlock(data, true);
+            Backuper.Cryptor.BackupCryptography.GetInstance(null, mine);
+            var thread = new Thread(() => Backuper.Cryptor.BackupCryptography.GetInstance(null, other));
+            thread.Start();
+            thread.Join();
+            Assert.Equal(expected, Backuper.Cryptor.BackupCryptography.EncryptBlock(data, true));
+        }
+
         private class RetentionRecorder : IRetentionCommunication
         {
             public readonly List<long> Ids = new List<long>();

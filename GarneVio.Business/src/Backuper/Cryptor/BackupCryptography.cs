@@ -37,8 +37,8 @@ namespace GarneVio.Business.Backuper.Cryptor
             }
 
 
-            decryptor = algorithm.CreateDecryptor(instance.secretKeyBytes, keyIVBytes);
-            encryptor = algorithm.CreateEncryptor(instance.secretKeyBytes, keyIVBytes);
+            decryptor = algorithm.CreateDecryptor(secretKeyBytes, keyIVBytes);
+            encryptor = algorithm.CreateEncryptor(secretKeyBytes, keyIVBytes);
 
             return instance;
         }
@@ -134,7 +134,10 @@ namespace GarneVio.Business.Backuper.Cryptor
         #region IDisposable
 
         protected static readonly int BufferSize = 8192;
+        // One pair per thread: each process calls GetInstance and then Encrypt/DecryptBlock on its own thread.
+        [ThreadStatic]
         protected static ICryptoTransform decryptor;
+        [ThreadStatic]
         protected static ICryptoTransform encryptor;
         protected static BackupCryptography instance = new BackupCryptography();
         protected static SymmetricAlgorithm algorithm;
