@@ -252,6 +252,22 @@ namespace GarneVio.Business.Tests
             Assert.Equal(Enumerable.Range(0, 80000).Select(i => (long)i), sent.Ids.OrderBy(i => i));
         }
 
+        private class FaultingRetention : IRetentionCommunication
+        {
+            public void UpdateRetentionInfo(RetentionRecord[] records, int retentionValue, DateTime backupDate)
+            {
+                throw new System.ServiceModel.FaultException("BAWS001001 Server busy");
+            }
+        }
+
+        [Fact]
+        public void ARetentionUpdateTheServerRefusesIsNotDroppedSilently()
+        {
+            var retention = new RetentionManager(DiagnosticsService.Instance, BusinessFixture.Computer, 30, DateTime.UtcNow, 3, new FaultingRetention());
+            retention.AddItem("PC/dir/1");
+            Assert.Throws<System.ServiceModel.FaultException>(() => retention.Flush());
+        }
+
         [Fact]
         public void SystemStateWhoseLastVersionIsASmallPatchIsAdvisedPatch()
         {

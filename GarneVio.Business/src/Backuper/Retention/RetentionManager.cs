@@ -194,7 +194,7 @@ namespace GarneVio.Business.Backuper.Retention
                         throw new DataIsOutOfDateException("Cannot update retention value for files on server", e);
                     }
 
-                    result = false;
+                    throw;
                 }
             }
 
