@@ -269,6 +269,13 @@ namespace GarneVio.Business.Tests
         }
 
         [Fact]
+        public void MetadataOfAFolderWithoutAMetadataFileIsAnEmptyList()
+        {
+            using (var manager = new Backuper.LocalTransfer.Metadata.MetadataManager(fixture.NewFolder("nometa")))
+                Assert.Empty(manager.ReadMetadata());
+        }
+
+        [Fact]
         public void SystemStateWhoseLastVersionIsASmallPatchIsAdvisedPatch()
         {
             var file = new CustomFileInfo(Path.Combine(fixture.NewFolder("systemstate"), "System State"));

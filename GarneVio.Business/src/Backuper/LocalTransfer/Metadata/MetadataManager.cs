@@ -387,6 +387,8 @@ namespace GarneVio.Business.Backuper.LocalTransfer.Metadata
 
         public MetadataList ReadMetadata()
         {
+            if (!InputFileInfo.Exists)
+                return new MetadataList(1L);
             using (var reader = GetMetadataReader())
             {
                 return new MetadataList(reader);
