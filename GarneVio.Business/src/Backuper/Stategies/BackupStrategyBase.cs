@@ -121,6 +121,13 @@ namespace GarneVio.Business.Backuper.Stategies
 			get; set;
 		}
 
+		// The file, state, date and overwrite choice of the restore whose exception is being processed,
+		// so that a retry restores the same version of that file.
+		private ServerFile retryRestoreFile;
+		private RestoreFileState retryRestoreState;
+		private DateTime retryRestoreDate;
+		private bool retryRestoreOverwrite;
+
 	    protected virtual bool DoBackupFile(CustomFileInfo file, bool isFirstTry, long originalSize, ResourceFileType resourceFileType)
         {
             throw new NotImplementedException();
@@ -600,6 +607,10 @@ namespace GarneVio.Business.Backuper.Stategies
             }
             catch (Exception e)
             {
+                retryRestoreFile = serverFile;
+                retryRestoreState = state;
+                retryRestoreDate = restoreDate;
+                retryRestoreOverwrite = forceOverwrite;
                 ProcessException(e, serverFile, rootFolder.FullName, RestoreInformation, ResourceFileType.LocalFile);
             }
             finally
@@ -1582,7 +1593,14 @@ namespace GarneVio.Business.Backuper.Stategies
 
 			Tracing.Instance.TraceStack("RETRY: " + ProcessState.RetryCount + "\r\nRESTOREFILE: " + serverFile.Computer + "\\"
 				+ serverFile.Directory + "\\" + serverFile.FileName + "\r\nEXCEPTION:\r\n" + e);
-			RestoreFile(new CustomDirectoryInfo(extraData), serverFile);
+			if (serverFile == retryRestoreFile)
+			{
+				RestoreFile(new CustomDirectoryInfo(extraData), serverFile, retryRestoreState, retryRestoreDate, retryRestoreOverwrite);
+			}
+			else
+			{
+				RestoreFile(new CustomDirectoryInfo(extraData), serverFile);
+			}
         }
 
         protected void TransferFile(string serverFileName, string skipFileName, bool skip, RemoteCheckSums remoteCS, TransferSystem transfer, BackupEncryptor encryptor, Stream inputStream, bool encrypt, bool countFileSize)
