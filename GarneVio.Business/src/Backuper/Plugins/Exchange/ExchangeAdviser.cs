@@ -85,21 +85,25 @@ namespace GarneVio.Business.Backuper.Plugins.Exchange
             foreach (ClientExchangeStoreElement storeElement in serverelements.ExchangeStoreElement)
             {
                 ESEBackupInfo storeageGroup = storeElement.StoreageGroupInfo;
+                bool copyAdvised = false;
                 foreach (ClientExchangeDatabaseElement dbElement in storeElement.ExchangeDatabaseElement)
                 {
                     AdviseExchangeElementBackupMethod(dbElement, serverelements.ForeBackupMethod);
                     ESEDatabaseBackupInfo dbInfo = dbElement.BackupDatabaseInfo;
-                    // CopyBackup and Full always replace the group's method, while any other
-                    // method replaces it only while the group is still Normal. For example, a
-                    // Normal group followed by databases with method M, then Full, then M ends at
-                    // Full; a later CopyBackup would still replace that.
+                    // CopyBackup always replaces the group's method, Full replaces it unless a
+                    // database of the group got CopyBackup in this run (so the logs are not
+                    // truncated, whatever the order), while any other method replaces it only
+                    // while the group is still Normal. For example, a Normal group followed by
+                    // databases with method M, then Full, then M ends at Full; a CopyBackup
+                    // before or after the Full makes it CopyBackup.
+                    copyAdvised |= dbInfo.BackupMethod == PluginBackupMethod.COPY;
                     if (storeageGroup.BackupMethod != dbInfo.BackupMethod)
                     {
                         if (dbInfo.BackupMethod == PluginBackupMethod.COPY)
                         {
                             storeageGroup.BackupMethod = dbInfo.BackupMethod;
                         }
-                        else if (dbInfo.BackupMethod == PluginBackupMethod.FULL)
+                        else if (dbInfo.BackupMethod == PluginBackupMethod.FULL && !copyAdvised)
                         {
                             storeageGroup.BackupMethod = dbInfo.BackupMethod;
                         }
