@@ -166,6 +166,17 @@ namespace GarneVio.Console.Tests
         }
 
         [Fact]
+        public void RestoreOfAVersionTheFileDoesNotHaveFails()
+        {
+            using (var client = f.Client("ann", "pw1"))
+                f.Store(client, "PC-NOVER", "/data/docs", "a.bin", new byte[] { 7 });
+            var dest = Path.Combine(f.Root, "restore-nover");
+            var run = f.Run("ann", "pw1", "RESTORE", "/KEY", ConsoleFixture.Key, "/DEST", dest, "/VERSION", "2", "PC-NOVER/data/docs/a.bin");
+            Assert.True(run.Item1 == 1 && run.Item2.Contains("Restore failed"), run.Item2);
+            Assert.False(Directory.Exists(dest) && Directory.GetFiles(dest, "*", SearchOption.AllDirectories).Any());
+        }
+
+        [Fact]
         public void RestoreOfAWildcardUnderAFileFailsThatResourceAndGoesOnToTheNext()
         {
             using (var client = f.Client("ann", "pw1"))

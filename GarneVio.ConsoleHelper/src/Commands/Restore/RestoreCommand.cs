@@ -151,6 +151,10 @@ namespace GarneVio.ConsoleHelper.Commands.Restore
                                 task.RestoreFileVersion = versions[v.VersionNumder - 1];
                                 task.RestoreType = RestoreMethod.SpecificVersion;
                             }
+                            else
+                            {
+                                throw new Exception("the file has no version " + v.VersionNumder);
+                            }
                         }
                         else
                         {
