@@ -177,6 +177,16 @@ namespace GarneVio.Console.Tests
         }
 
         [Fact]
+        public void ACompositeCommandReturnsTheFailureOfItsCommands()
+        {
+            var restore = new ConsoleHelper.Commands.Restore.RestoreCommand();
+            restore.SetCommandParameters(new ConsoleHelper.Commands.Restore.RestoreParameters(new System.Collections.ArrayList(), null, null));
+            var composite = new ConsoleHelper.Base.CompositeCommand();
+            composite.Commands.Add(restore);
+            Assert.Equal(ConsoleHelper.ErrorCode.ERROR_VERIFY_PARAMETERS, composite.Execute().ExitCode);
+        }
+
+        [Fact]
         public void RestoreOfAWildcardUnderAFileFailsThatResourceAndGoesOnToTheNext()
         {
             using (var client = f.Client("ann", "pw1"))

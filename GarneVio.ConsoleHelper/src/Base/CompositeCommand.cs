@@ -21,8 +21,7 @@ namespace GarneVio.ConsoleHelper.Base
         public override ICommandResult Execute()
         {
             this.VerifyParameterns();
-            this.DoExecute();
-            return null;
+            return this.DoExecute();
         }
 
         public override void SetCommandParameters(CommandParameters commandParamenters)
@@ -32,12 +31,17 @@ namespace GarneVio.ConsoleHelper.Base
 
         protected override ICommandResult DoExecute()
         {
+            ICommandResult result = new CommandResult(null);
             foreach (ICommand item in this.Commands)
             {
-                item.Execute();
+                ICommandResult itemResult = item.Execute();
+                if (result.IsSuccessful())
+                {
+                    result = itemResult;
+                }
             }
 
-            return null;
+            return result;
         }
 
         protected override void VerifyParameterns()
