@@ -117,6 +117,7 @@ namespace GarneVio.Client.Explorer
         ImageList m_serverImgList = new System.Windows.Forms.ImageList();
         ImageList m_serverLargeImgList = new System.Windows.Forms.ImageList();
         ImageList m_imgLargeList = new System.Windows.Forms.ImageList();
+        ImageList m_imgLargeListForRestore = new System.Windows.Forms.ImageList();
         /// <summary>
         /// Next free positions in m_imgList and m_imgListForRestore; GetIconIndex and the
         /// AddImageList methods both draw from these counters, so one sequence of indexes is shared
@@ -210,6 +211,10 @@ namespace GarneVio.Client.Explorer
             m_imgLargeList.ColorDepth = ColorDepth.Depth32Bit;
             m_imgLargeList.ImageSize = new Size(32, 32);
             m_imgLargeList.TransparentColor = Color.Transparent;
+
+            m_imgLargeListForRestore.ColorDepth = ColorDepth.Depth32Bit;
+            m_imgLargeListForRestore.ImageSize = new Size(32, 32);
+            m_imgLargeListForRestore.TransparentColor = Color.Transparent;
 
             m_Initialized = true;
         }
@@ -329,14 +334,26 @@ namespace GarneVio.Client.Explorer
         }
 
         /// <summary>
-        /// Gets one 32x32 picture for every picture added by GetIconIndex, AddImageList or
-        /// AddImageListForRestore.
+        /// Gets one 32x32 picture for every picture added by GetIconIndex without forRestoreView
+        /// or by AddImageList, so positions match imageList.
         /// </summary>
         public ImageList imageLargeList
         {
             get
             {
                 return m_imgLargeList;
+            }
+        }
+
+        /// <summary>
+        /// Gets one 32x32 picture for every picture added by GetIconIndex with forRestoreView or
+        /// by AddImageListForRestore, so positions match imageListForRestore.
+        /// </summary>
+        public ImageList imageLargeListForRestore
+        {
+            get
+            {
+                return m_imgLargeListForRestore;
             }
         }
 
@@ -506,7 +523,7 @@ namespace GarneVio.Client.Explorer
             }
 
             // Each view copies the picture for a key once into its own list and records the next
-            // counter value for it; a large copy goes into m_imgLargeList in either case.
+            // counter value for it; a large copy goes into that view's own large list.
             if (forRestoreView && !m_IconIndexesForRestore.Contains(hash))
             {
                 //Get the System Image icon to ImageList
@@ -522,7 +539,7 @@ namespace GarneVio.Client.Explorer
                 // The large picture is read at the same system index as the small one; the paired
                 // appends above keep those positions matched.
                 IntPtr hLargeIcon = ShellDll.ImageList_GetIcon(m_lgImgList, hSmall, 0);
-                m_imgLargeList.Images.Add(Icon.FromHandle(hLargeIcon));
+                m_imgLargeListForRestore.Images.Add(Icon.FromHandle(hLargeIcon));
 
                 ShellDll.DestroyIcon(hIcon);
                 ShellDll.DestroyIcon(hLargeIcon);
@@ -609,7 +626,7 @@ namespace GarneVio.Client.Explorer
         }
 
         /// <summary>
-        /// Same as AddImageList, but for the restore list and its counter maxIconIndexForRestore.
+        /// Same as AddImageList, but for the restore lists and their counter maxIconIndexForRestore.
         /// </summary>
         public int[] AddImageListForRestore(ImageList imgList)
         {
@@ -620,7 +637,7 @@ namespace GarneVio.Client.Explorer
             {
                 IntPtr hIcon = GraphicUtils.CreateIcon(img).Handle;
                 this.m_imgListForRestore.Images.Add(Icon.FromHandle(hIcon));
-                this.m_imgLargeList.Images.Add(Icon.FromHandle(hIconLarge));
+                this.m_imgLargeListForRestore.Images.Add(Icon.FromHandle(hIconLarge));
                 imgIndexes[i] = maxIconIndexForRestore;
                 i++;
                 maxIconIndexForRestore++;
