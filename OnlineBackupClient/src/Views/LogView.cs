@@ -416,17 +416,20 @@ namespace GarneVio.Client.Views
                     content += String.Format("{0}\r\n-------------------------------------------\r\n", GetLogEventReport(log));
                 }
 
+                bool sent = true;
                 try
                 {
                     ApplicationManager.Proxy.RemoteService.SendEMail("logs", content);
                 }
                 catch
                 {
+                    sent = false;
+                    MessageDialogs.ShowInformationMessage(Resources.ResourceStrings.GetString("EMAIL_SEND_FAILED"), true);
                 }
 
-                // The completion message is shown only while the main panel still has a window
-                // handle.
-                if (pnlMain.IsHandleCreated)
+                // The completion message is shown only after a successful send and while the main
+                // panel still has a window handle.
+                if (sent && pnlMain.IsHandleCreated)
                 {
                     EndSendReport();
                 }
