@@ -152,6 +152,21 @@ namespace OnlineBackupClient.Tests
         }
 
         [Fact]
+        public void HomeBannerKeepsTheLastStatusWhenTheServiceSettingsChange()
+        {
+            var task = service.NewTask("banner-task");
+            File.Delete(Path.Combine(service.Root, "banner-task", "a.txt"));
+            ApplicationManager.RunBackupTask(task.Id);
+            ServiceFixture.Until(() => ApplicationManager.Proxy.RemoteService.GetReportEvents().Cast<ReportEvent>().Any(r => r.TaskId == task.Id) && !ApplicationManager.Proxy.RemoteService.GetAppStatus().IsBackuping);
+            using (var home = new HomeView())
+            {
+                ((IView)home).Activated();
+                ApplicationManager.Proxy.Callbacks.RaiseServiceSettingsChanged(RemoteServiceSettings.Settings);
+                Assert.Equal(ResourceStrings.GetString("APP_STATUS_SUCCESSFULLY_COMPLETED"), Find(home, "lblLastBackupStatus").Text);
+            }
+        }
+
+        [Fact]
         public void LogsAndReportsListTheServicesReports()
         {
             using (var view = new LogsAndReports())

@@ -74,6 +74,11 @@ namespace GarneVio.Client.Views.Main
         /// nothing.
         /// </summary>
         private Boolean AcceptLinkClick { get; set; }
+        /// <summary>
+        /// Status of the first kept report at the last UpdateTasksList, so SetConvertedToBaas can
+        /// show the real status again for a user who is not migrated.
+        /// </summary>
+        private BackuperStateStatus lastBackupStatus = BackuperStateStatus.SuccessfullyCompleted;
 
         #region Constructors
 
@@ -343,8 +348,9 @@ namespace GarneVio.Client.Views.Main
             }
 
             bool isMigrated = RegistryHelper.IsUserMigrated();
-            // When migrated is true, the status argument is ignored by ShowLastStatusMessage.
-            ShowLastStatusMessage(BackuperStateStatus.ConvertedToBaas, isMigrated);
+            // When migrated is true, the status argument is ignored by ShowLastStatusMessage;
+            // otherwise the last real status is shown again.
+            ShowLastStatusMessage(lastBackupStatus, isMigrated);
             // Also hides the row when not migrated, since ShowLastStatusMessage only ever shows
             // it.
             tlpInfoMessageMigrated.Visible = isMigrated;
@@ -384,8 +390,8 @@ namespace GarneVio.Client.Views.Main
 
             // The banner reflects the first kept report; with no reports it shows the Ok state.
             // Migration overrides either.
-            BackuperStateStatus status = Reports.Count > 0 ? Reports[0].Status : BackuperStateStatus.SuccessfullyCompleted;
-            ShowLastStatusMessage(status, RegistryHelper.IsUserMigrated());
+            lastBackupStatus = Reports.Count > 0 ? Reports[0].Status : BackuperStateStatus.SuccessfullyCompleted;
+            ShowLastStatusMessage(lastBackupStatus, RegistryHelper.IsUserMigrated());
         }
         
         /// <summary>
